@@ -1,0 +1,10 @@
+namespace ChList.Storage;
+
+public enum ESubListType
+{
+	All,
+	RadioAndTV,
+	Transponder,
+	CurrentChannelList,
+	ForDeviceID
+}

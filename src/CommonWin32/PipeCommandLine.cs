@@ -1,0 +1,171 @@
+using System;
+using System.Text;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Tools;
+using System.IO.Pipes;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace CommonWin32
+{
+    /// <summary>
+    /// Keeps a single running instance: a second launch sends its arguments over a named pipe,
+    /// unique to the install folder, and then exits.
+    /// </summary>
+    class PipeCommandLine : IDisposable
+    {
+        public delegate void ReceiveCommandHandler(string[] args);
+        public static ReceiveCommandHandler ReceiveCommand;
+
+        private NamedPipeServerStream _Pipe;
+        private IAsyncResult _AsyncResult;
+        private StreamReader _StreamReader;
+        private static PipeCommandLine _m;
+
+        private static String GetPipeName()
+        {
+            // Built from the install folder, for example "c:\apps\tv" gives "c__apps_tv_cm", so
+            // copies installed in different folders do not collide.
+            return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).Replace(':', '_').Replace('\\', '_').ToLower() + "_cm";
+        }
+
+        public static String GetCommandLine()
+        {
+            string[] args = Win32AppPath.GetCommandLineArgsWithoutApp();
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < args.Length; i++)
+            {
+                // Joins the arguments with a separator that is unlikely to appear in an argument,
+                // so the receiver can split them back apart.
+                if (i > 0)
+                    sb.Append("°°°°");   
+                sb.Append(args[i]);
+            }
+            return sb.ToString().Trim();
+        }
+
+        /// <summary>
+        /// Returns true when this process should exit, either because the arguments were passed on
+        /// or because the pipe could not be set up. Returns false when this process becomes the
+        /// server.
+        /// </summary>
+        public static bool TrySendCommandLineAndInit()
+        {
+            try
+            {
+                string strName = GetPipeName();
+
+                if (System.IO.File.Exists(@"\\.\pipe\" + strName))
+                {
+                    // if is runing, send command line to server
+                    using (var pc = new NamedPipeClientStream(strName))
+                    {
+                        // Times out after 10 ms; a timeout throws, and the catch then also tells
+                        // the caller to exit.
+                        pc.Connect(10);
+
+                        using (var quote = new StreamWriter(pc))
+                        {
+                            string str = GetCommandLine();
+                            quote.WriteLine(str);
+                        }
+                    }
+
+                    return true; // true - stop runing
+                }
+
+                bool ok;
+                _m = new PipeCommandLine(out ok);
+                if (!ok)
+                    return true; // stoped by error
+            }
+            catch
+            {
+                return true; // stoped by error
+            }
+
+            return false; // false - contitue
+        }
+
+        public static void Done()
+        {
+            if (_m != null)
+            {
+                _m.Dispose();
+                _m = null;
+            }
+        }
+
+        private bool _bRunning = true;
+
+        protected PipeCommandLine(out bool ok)
+        {
+            ok = true;
+
+            try
+            {
+                string strName = GetPipeName();
+
+                // Allows one instance at a time and connects asynchronously, so startup is not
+                // blocked waiting for a client.
+                _Pipe = new NamedPipeServerStream(strName, PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+                _StreamReader = new StreamReader(_Pipe);
+                _AsyncResult = _Pipe.BeginWaitForConnection(Connected, null);
+            }
+            catch 
+            {
+                ok = false;
+            }
+        }
+
+        public void Dispose()
+        {
+            // Set first, so a connection callback fired by closing the pipe returns early.
+            _bRunning = false;
+            if (_Pipe != null)
+            {
+                try
+                {
+                    if (_Pipe.IsConnected)
+                        _Pipe.Disconnect();
+                    _Pipe.Close();
+                    _StreamReader.Dispose();
+                    _Pipe.Dispose();
+                }
+                catch
+                {
+                }
+                _Pipe = null;
+            }
+        }
+
+        /// <summary>
+        /// Reads every line from a client until it disconnects, then waits for the next one. An
+        /// exception ends listening for good.
+        /// </summary>
+        private void Connected(IAsyncResult ar)
+        {
+            if (!_bRunning)
+                return;
+
+            try
+            {
+                _Pipe.EndWaitForConnection(ar);
+
+                string strRead;
+                while ((strRead = _StreamReader.ReadLine()) != null)
+                {
+                    if (ReceiveCommand != null)
+                        ReceiveCommand(TALSALIA.Engines.ProgEngine.JniTextConvertor.MySplit(strRead, "°°°°").ToArray ());
+                }
+
+                _Pipe.Disconnect();
+                _AsyncResult = _Pipe.BeginWaitForConnection(Connected, null);
+            }
+            catch
+            {
+            }
+        }
+    }
+}

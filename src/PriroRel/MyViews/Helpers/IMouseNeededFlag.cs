@@ -1,0 +1,6 @@
+namespace PriroRel.MyViews.Helpers;
+
+interface IMouseNeededFlag
+{
+	bool IMouseNeededFlag_IsNeed();
+}

@@ -1,0 +1,72 @@
+using ProgSharedRes;
+using UIC.OSD.GuideInfo;
+using UIC.CommonData;
+using UIC.Focus;
+using Microsoft.Maui.Controls;
+using UIC.AppWindows;
+using UIC.Tools;
+using BaseTypes;
+using UIC.Helpers;
+using Tools;
+using CPC.PlatformDepended;
+using TALSALIA.Customization;
+using CPC.DB;
+using CPC.Network.Configs;
+using CPC.Responses.Parameters;
+using TALSALIA.Engines;
+using UIC.Managers;
+using UIC.Customization;
+using PriroRel.MyViews;
+using Microsoft.Maui.Graphics;
+using UIC.Focus.Faders;
+using UICTools.Graphs;
+using UIC.Properties;
+using BaseTypes.EPG;
+using static UICTools.Graphs.GraphManager;
+using Microsoft.Maui;
+using UICTools.Properties;
+using UIC.LeftSide;
+
+namespace PriroRel.OSD.GuideInfo
+{
+    /// <summary>
+    /// ProgTV version of the channel info model; it adds the logo handling to the base model.
+    /// </summary>
+    internal class GuideInfoModel : UICChannelGuideInfoModel
+    {
+        GuideInfoViews _ProgTVViews;
+
+        ChannelInfoLogoModel _LogoModel;
+
+        public GuideInfoModel(GuideInfoViews v) : base(v, v.OwnerAppWindow)
+        {
+            _ProgTVViews = v;
+
+            _LogoModel = new ChannelInfoLogoModel(v.Zones.LogoView);
+        }
+        public override void OnDestroy()
+        {
+            _LogoModel.OnDestroy();
+            base.OnDestroy();
+        }
+        /// <summary>
+        /// The null check covers a call from the base class before the constructor has set
+        /// _LogoModel.
+        /// </summary>
+        protected override void LogoModel_OnSetChannel(Channel channel)
+        {
+            if(_LogoModel!=null)
+                _LogoModel.OnChannelChange(channel);
+        }
+
+        /// <summary>
+        /// In this layout the frame for the next programmes is the right panel zone.
+        /// </summary>
+        public override void SetNextEpgFrameVisible(bool v)
+        {
+            _ProgTVViews.Zones.bRightPanelVisible = v;
+        }
+
+
+    }
+}

@@ -1,0 +1,9 @@
+using VOD;
+
+namespace Providers;
+
+public interface IVodSourceProviderExtApi
+{
+	IVodSource ProviderExtApi_GetVodSource();
+	IVodSource ProviderExtApi_GetSeriesSource();
+}

@@ -1,0 +1,8 @@
+namespace Providers.MenuTree
+{
+	public enum EMode
+	{
+		Menu,
+		Tree
+	}
+}

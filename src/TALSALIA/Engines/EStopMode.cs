@@ -1,0 +1,10 @@
+namespace TALSALIA.Engines;
+
+/// <summary>
+/// Background keeps something running instead of a full stop.
+/// </summary>
+public enum EStopMode
+{
+	Stop,
+	Background
+}

@@ -1,0 +1,8 @@
+namespace TALSALIA.Helpers;
+
+public enum ELockOrientation
+{
+	None,
+	Portrait,
+	Landscape
+}

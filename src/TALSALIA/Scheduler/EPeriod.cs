@@ -1,0 +1,8 @@
+namespace TALSALIA.Scheduler;
+
+public enum EPeriod
+{
+	Once,
+	EveryDay,
+	EveryWeek
+}

@@ -1,0 +1,15 @@
+namespace TALSALIA.Scheduler
+{
+	public enum ESchedulerCommand
+	{
+		None,
+		ChangeChannel,
+		StartRecord2,
+		StopRecord,
+		PowerOff,
+		StandBy,
+		Hibernate,
+		Exit2,
+		StopChannel,
+	}
+}

@@ -1,0 +1,33 @@
+using ExchangeHub;
+
+using UIC.AppWindows;
+using UIC.Helpers;
+using UIC.LeftSide;
+using UIC.MessageBoxExt;
+using UIC.UIElementModels.Text;
+
+using BaseTypes;
+
+using ProgTV.Lib.MyException;
+using CPC.View;
+
+namespace UIC.OSD
+{
+    /// <summary>
+    /// Bottom OSD panel, with key handling and auto-hide on top of the base panel.
+    /// </summary>
+    public interface IBaseBottomPanel : IBaseOSDPanel
+    {
+        void UpdateInformation(object param);
+        /// <summary>
+        /// When false, the panel stays visible after the hide timeout.
+        /// </summary>
+        bool IsPossibleForAutoHide();
+        bool IsTimeShiftVisible();
+        /// <summary>
+        /// Return true if the key was handled; set ProcessByGui to pass the key on to the GUI as
+        /// well.
+        /// </summary>
+        bool OsdOnKeypress(Helpers.UICKeyEventArgs args, ref bool ProcessByGui);
+    }
+}

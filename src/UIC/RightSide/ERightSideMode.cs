@@ -1,0 +1,43 @@
+namespace UIC.RightSide
+{
+    /// <summary>
+    /// Selects which content the right-hand panel shows.
+    /// </summary>
+    public enum ERightSideMode
+    {
+        /// <summary>
+        /// Unknow is the first member, so it is the default value of the enum.
+        /// </summary>
+        Unknow,
+        NoneNone, NoneExtOrRadio, NoneExt2,
+        EPG_GridNormal, EPG_GridTV, EPG_List,
+        ChannelsRelations, Scheduler,
+        Teletext,
+        Video2,
+        RadioOnRight,
+        RadioOnTop2,
+        /// <summary>
+        /// NoChange sits among the real modes, so code that switches on this enum must handle it as
+        /// well.
+        /// </summary>
+        NoChange,
+        RightOptions,
+        /// <summary>
+        /// Has its own mode, separate from the normal panels, for picture-in-picture on Android.
+        /// </summary>
+        SmallestInfoForAndroidPiP,
+        VOD_Info,
+        /// <summary>
+        /// The MMTV_ members from here down form one group of modes with a shared prefix.
+        /// </summary>
+        MMTV_RootMenu,
+        MMTV_ChannelList,
+        MMTV_OTTProperties,
+        MMTV_OptionsParentControl,
+        MMTV_Films,
+        MMTV_Films_Theaters,
+        MMTV_AccountInfo,
+        MMTV_AppOptions,
+        MMTV_SpeedTest,
+    }
+}

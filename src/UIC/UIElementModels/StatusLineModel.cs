@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Text;
+using ExchangeHub;
+using Providers;
+using UIC.DialogPanels;
+using UIC.PC;
+
+namespace UIC.UIElementModels
+{
+    /// <summary>
+    /// Status line hidden until the first text; it listens to report-manager error and finish
+    /// events after an update starts.
+    /// </summary>
+    public class StatusLineModel : UIElementBaseModel
+    {
+        private ILabelView _View;
+        private bool _onErrorUsed;
+        public StatusLineModel(BaseDlgPanel context, IGroup group) : base(context)
+        {
+            _View = UIElementModelsViewCreator.Factory.CreateStatusLineView(group, this);
+            _View.SetVisible(false);
+            // Marks this control as the last one, anchored at the panel bottom.
+            context.Creator.bLastControlInBottom = true;
+        }
+
+        /// <summary>
+        /// Must be called when the panel closes; otherwise the global manager keeps the handlers
+        /// and this model stays alive.
+        /// </summary>
+        public void OnDestroy()
+        {
+            if (_onErrorUsed)
+            {
+                ExchangeHub.TaskReportManager._m.OnErrorEvent -= new TaskReportManager.ErrorEventHandler(SetErrorText);
+                ExchangeHub.TaskReportManager._m.OnFinishEvent -= new TaskReportManager.FinishEventHandler(_m_OnFinishEvent);
+            }
+        }
+        /// <summary>
+        /// Tasks are collected first, handlers attached, and only then queued, so a fast finish or
+        /// error is not missed.
+        /// </summary>
+        public void UpdateProvider(Provider prov, NoPCL.SimpleEventHandler afterUpdate)
+        {
+            List<Task> list = new List<Task>();
+            prov.ScanOrUpdate(null, list, false);
+            // The flag keeps the shared handlers from being attached twice across repeated
+            // updates.
+            if (!_onErrorUsed)
+            {
+                ExchangeHub.TaskReportManager._m.OnErrorEvent += new TaskReportManager.ErrorEventHandler(SetErrorText);
+                ExchangeHub.TaskReportManager._m.OnFinishEvent += new TaskReportManager.FinishEventHandler(_m_OnFinishEvent);
+            }
+            // This lambda is never detached in OnDestroy, and each call adds one more, so repeated
+            // updates run every earlier callback on finish.
+            if (afterUpdate != null)
+                ExchangeHub.TaskReportManager._m.OnFinishEvent += new TaskReportManager.FinishEventHandler(() => { afterUpdate(); });
+            _onErrorUsed = true;
+            ExchangeHub.TaskManager._m.AddTasks(list);
+        }
+        public void UpdateGuideLinks(bool messagebeepIfNoEvents)
+        {
+            ExchangeHub.UpdateProviderRequestParams up = new UpdateProviderRequestParams(new List<Task>(), Task.EForceMode.ShowError);
+            up.IntervalMode = UpdateProviderRequestParams.EIntervalMode.Manual;
+            ExchangeHub.TaskManager._m.GetGlobalGuideLinks(up);
+            // Only when guide links exist is "Updating" shown and the tasks queued; otherwise an
+            // optional error beep is played.
+            if (up.Result.Count > 0)
+            {
+                SetNormalText(TALSALIA.Loc.g.GetString("Updating"));
+                if (!_onErrorUsed)
+                {
+                    ExchangeHub.TaskReportManager._m.OnErrorEvent += new TaskReportManager.ErrorEventHandler(SetErrorText);
+                    ExchangeHub.TaskReportManager._m.OnFinishEvent += new TaskReportManager.FinishEventHandler(_m_OnFinishEvent);
+                }
+                _onErrorUsed = true;
+                ExchangeHub.TaskManager._m.AddTasks(up.Result);
+            }
+            else if (messagebeepIfNoEvents)
+            {
+                PlatformDepended.API.UiSounds.PlayError();
+            }
+        }
+
+
+        private void _m_OnFinishEvent()
+        {
+            SetNormalText(TALSALIA.Loc.g.GetString("Completed"));
+        }
+
+        public void Hide()
+        {
+            _View.SetVisible(false);
+        }
+        public void SetNormalText(string t)
+        {
+            _View.SetVisible(true);
+            _View.SetText(t);
+            _View.SetErrorColor(false);
+        }
+        public void SetErrorText(string t)
+        {
+            _View.SetVisible(true);
+            _View.SetText(t);
+            _View.SetErrorColor(true);
+        }
+    }
+}
