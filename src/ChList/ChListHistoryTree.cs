@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using TALSALIA;
-using CPC.Loc;
-using CPC.Tools.WinUI.IniFilesFactories;
-using CPC.Tools;
-using static ChList.Helpers;
+using static TALSALIA.Loc;
+using Tools;
+using ChList.Helpers;
 using TALSALIA.Customization;
 using BaseTypes;
 using TALSALIA.Engines;

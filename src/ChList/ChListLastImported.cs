@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using TALSALIA;
-using CPC.Loc;
-using CPC.Tools.WinUI.IniFilesFactories;
-using CPC.Tools;
-using static ChList.Helpers;
+using static TALSALIA.Loc;
+using Tools;
+using ChList.Helpers;
 using System.Security.Cryptography;
 using Providers.Devices;
 using BaseTypes;
 using Providers;
-using BaseIni;
 using TALSALIA.Engines;
-using TALSALIA.Engines.Devices;
 using System.Runtime.Versioning;
 
 namespace ChList
@@ -47,7 +44,7 @@ namespace ChList
 			PredefindedTreeCaptions._m.SetLastImportedCaption(s);
 		}
 
-		public override EListCaps Info_GetCaps(ChList.Tree.Node n, bool isMask, out ChList.Tree.EGroupType[] groups)
+		public override EListCaps Info_GetCaps(ChList.Node n, bool isMask, out ChList.Tree.EGroupType[] groups)
 		{
 			EListCaps listCaps = base.Info_GetCaps(n, isMask, out groups);
 			groups = null;

@@ -1,17 +1,14 @@
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using System;
 using System.Collections.Generic;
 
 using ChList.Tree;
 using Providers;
-using Language;
-using Tuners.Plugins;
 using System.Text;
 using Providers.LocalFiles;
 using NoPCL;
 using BaseTypes;
-using CPC.Storage;
 using TALSALIA;
 using TALSALIA.Customization;
 using ChList.Storage;

@@ -6,7 +6,7 @@ namespace ChList;
 /// Each capability is one bit; 8388608 (bit 23) is not used, so Repeat is bit 24.
 /// </summary>
 [Flags]
-public enum EListCaps
+public enum EListCaps : long
 {
 	N = 0,
 	Open = 1,
@@ -36,6 +36,13 @@ public enum EListCaps
 	DislikedPresent = 33554432,
 	SatellitePresent = 67108864,
 	NoVideoChannels = 134217728,
+	Sortable = 1L << 28,
+	RenameChannel = 1L << 29,
+	FavoritesMenu = 1L << 30,
+	RecordList = 1L << 31,
+	ProgramGuide = 1L << 32,
+	GuideDatesList = 1L << 33,
+	AddTreeMenu = 1L << 34,
 }
 
 public enum EUpdateChannelsMode

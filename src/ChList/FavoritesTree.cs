@@ -1,13 +1,12 @@
 using TALSALIA;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using CPC.Loc;
-using CPC.Tools;
-using LibFilesData;
+using static TALSALIA.Loc;
+using Tools;
 using System;
 using System.Collections.Generic;
-using static ChList.Helpers;
-using static ChList.Tree;
+using ChList.Helpers;
+using ChList.Tree;
 
 namespace ChList
 {

@@ -91,12 +91,9 @@ namespace NoPCLImp
       }
     }
 
-    /// <summary>
-    /// The handler that sets headers, proxy and decompression is not passed to this HttpClient.
-    /// </summary>
     public MyGZipHttpClient()
     {
-      _Client = new HttpClient();
+      _Client = new HttpClient(new CustomHttpClientHandler(this));
     }
 
     /// <summary>

@@ -20,7 +20,7 @@ namespace PriroRel
     /// Static helpers that move rectangles, colours and grid operations between MAUI types and the
     /// UIC layer.
     /// </summary>
-    public class FrameworkConverter
+    public static class FrameworkConverter
     {
         public static UIC.UICRect ToUICRect(Rect r)
         {
@@ -32,9 +32,14 @@ namespace PriroRel
             return new Rect(r.Top, r.Left, r.Width, r.Height);
         }
 
-        public static void GridAdd(Grid g, View v, int left, int top)
+        public static void GridAdd(this Grid g, View v, int left, int top = 0)
         {
             g.Add(v, left, top);
+        }
+
+        public static void StackAdd(Layout l, View v)
+        {
+            l.Children.Add(v);
         }
 
         public static void GridRemove(Grid g, View v)

@@ -1,9 +1,7 @@
 using TALSALIA.Customization;
-using CPC.PlatformDepended;
 using Microsoft.Maui.Graphics;
 using PriroRel.MyViews;
 using UIC.Helpers;
-using UIC.PP;
 
 namespace PriroRel
 {

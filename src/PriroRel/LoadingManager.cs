@@ -1,8 +1,6 @@
-using ProgSharedRes.Helpers;
 using Tools;
 using UIC;
-using UIC.LifeCycle.AppLoading;
-using UicBase;
+using static UIC.LifeCycle.AppLoading;
 
 namespace PriroRel
 {

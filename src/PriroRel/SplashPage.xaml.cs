@@ -1,10 +1,8 @@
 using TALSALIA;
 using Microsoft.Maui.Controls;
 using PriroRel.MyViews;
-using Settings;
 using UIC.Helpers;
-using UIC.LifeCycle.AppLoading;
-using UicBase;
+using static UIC.LifeCycle.AppLoading;
 
 namespace PriroRel
 {

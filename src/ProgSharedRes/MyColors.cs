@@ -1,5 +1,3 @@
-using ProgSharedRes.OSD.ChannelMarks;
-using ProgSharedRes.Resources;
 using UIC.RightSide.UicEpg;
 
 namespace ProgSharedRes;

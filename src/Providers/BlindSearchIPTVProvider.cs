@@ -1,22 +1,14 @@
 using System;
 using System.Collections.Generic;
 
-using CPC.Log;
-using CPC.Utils;
-using CorporateLib;
-using BaseDialogs;
+using Tools;
 using BaseTypes;
 using BaseEngine;
 
 using ProvidersEngine;
-using CPC.ExchangeHub;
-using CPC.Dialogs;
+using ExchangeHub;
 
 using TALSALIA;
-using SystemProcessData;
-using CPC.Plugins;
-using CPC.Incapsulation;
-using WatchdogService;
 
 
 namespace Providers

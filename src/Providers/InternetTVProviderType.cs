@@ -1,41 +1,23 @@
 using System.Collections.Generic;
-using BaseDialogs;
 using BaseEngine;
 using BaseTypes;
 using ChList.Tree;
 using ProvidersEngine;
 using TALSALIA;
-using CPC.Groups;
-using CPC.ExchangeHub;
-using Plugins.Providers.InternetTV6.Pages;
+using ExchangeHub;
 using Providers.InternetTV;
 using Providers.Devices;
 using Providers.Satellite;
 using Providers.Satellite.TranspondersBase;
-using Plugins.Providers.InternetTV6.Forms;
 
 
-using Containers;
 
-using CourierLastVersion.Api;
-using CourierLastVersion.HtmlForms;
 
-using CPC.PluginShell;
-using GarvaVex.PucClient;
-using CourierPortable.PucClient;
-using CourierMobile.PucClient;
 
-using CPC.Utils;
+using Tools;
 using NoPCL;
 using TALSALIA.Customization;
-using CourierCore;
 
-using PEMain;
-using CPC.App;
-using CPC.Service;
-using CPC.Log;
-using M3u = Providers.InternetTV.M3u;
-using CPC.Dvbip;
 using Microsoft.Win32;
 
 namespace Providers

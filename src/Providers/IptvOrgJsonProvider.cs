@@ -1,25 +1,17 @@
 using System.Collections.Generic;
 
-using CorporateLib;
 
 using TALSALIA;
-using CPC.Log;
-using CPC.Utils;
+using Tools;
 
-using BaseDialogs;
 using BaseTypes;
-using CourierCore;
-using CPC.ExchangeHub;
-using Tools.C45;
+using ExchangeHub;
 using BaseEngine;
 using ChList;
-using CPC.Dialogs;
-using Director.DefaultScreen;
 using Providers.IPTV;
 using Providers.IptvOrg;
 using ProvidersEngine;
 using NoPCL;
-using CPCDialogs;
 
 namespace Providers
 {

@@ -1,31 +1,21 @@
 using System;
 using System.Collections.Generic;
 
-using BaseDialogs;
 using BaseEngine;
 using BaseTypes;
 
-using CourierLastVersion.Api;
 
 using TALSALIA;
 
-using CPC.App;
 using TALSALIA.Customization;
-using CPC.Dialogs;
-using CPC.ExchangeHub;
-using CPC.PluginShell;
-using CPC.Service;
-using CPC.Utils;
+using ExchangeHub;
+using Tools;
 
 using Providers.Satellite;
 using Providers.Satellite.Objects;
 using Providers.Satellite.TranspondersBase;
 
 using ProvidersEngine;
-using CPC.Multimedia;
-using CourierLastVersion.HtmlForms;
-using Providers.Puc;
-using CPC.Dvbip;
 
 namespace Providers
 {

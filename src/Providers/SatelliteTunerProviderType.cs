@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using BaseEngine;
-using BaseDialogs;
 using ProvidersEngine;
 using BaseTypes;
-using CPC.ExchangeHub;
-using CPC.Log;
-using CPC.Utils;
-using PEMain;
-using CPC.Dialogs;
-using CPC.Service;
+using ExchangeHub;
+using Tools;
+using NoPCL;
 using Providers.Satellite.Objects;
 
 namespace Providers

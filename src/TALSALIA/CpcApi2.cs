@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using NoPCL;
 using ProvidersEngine;
-using Mmth;
-using SatIpApi;
-using CPC.DVBIP;
 
 
 using TALSALIA;

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
-using Sync = PlatformDepended.Sync;
+using static TALSALIA.PlatformDepended;
 
 using BaseTypes;
 using TALSALIA.Engines;
@@ -219,7 +219,7 @@ namespace TALSALIA
 				case Providers.Devices.ENetProvID.DvbOverIP:
 				case Providers.Devices.ENetProvID.SatIP:
 				case Providers.Devices.ENetProvID.BlindSearchIPTV:
-					return Customization.GlobalCPC.IsMeldaTraEnginePossible;
+					return Customization.GlobalCPC.IsProgDVBEnginePossible;
 				case Providers.Devices.ENetProvID.TorrentTV:
 				case Providers.Devices.ENetProvID.OldTorrentTV:
                 case Providers.Devices.ENetProvID.Old_M3uList:
@@ -254,7 +254,7 @@ namespace TALSALIA
 						Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_UWP_Win ||
 						Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_WinUI3 ||
 						Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_WPF ||
-						Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_MeldaTra;
+						Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_ProgDVB;
 				case Providers.Devices.ENetProvID.Downloads:
 				case Providers.Devices.ENetProvID.Recordings:
 				case Providers.Devices.ENetProvID.TV:

@@ -222,4 +222,126 @@ namespace Tools
             return r;
         }
     }
+    /// <summary>
+    /// Helpers for the urls and local paths that channels, lists and logos use.
+    /// </summary>
+    public static class MyUrl
+    {
+        private static readonly string[] g_DownloadExts = { ".mp4", ".mkv", ".avi", ".ts", ".mpg", ".mpeg", ".mov", ".wmv", ".flv", ".webm", ".mp3", ".aac", ".m4a", ".ogg", ".flac", ".wav" };
+
+        /// <summary>
+        /// True for "scheme://..." texts (http, https, rtsp, udp ...).
+        /// </summary>
+        public static bool IsUrlStrict(string s)
+        {
+            if (string.IsNullOrEmpty(s))
+                return false;
+            int i = s.IndexOf("://");
+            if (i < 2)
+                return false;
+            for (int k = 0; k < i; k++)
+                if (!char.IsLetterOrDigit(s[k]) && s[k] != '+' && s[k] != '-' && s[k] != '.')
+                    return false;
+            return !s.StartsWith("file://", System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// True for rooted paths of this machine ("/x", "C:\x", "\\server\x") and file:// urls.
+        /// </summary>
+        public static bool IsLocalStrict(string s)
+        {
+            if (string.IsNullOrEmpty(s))
+                return false;
+            if (s.StartsWith("file://", System.StringComparison.OrdinalIgnoreCase) || s[0] == '/' || s.StartsWith("\\\\"))
+                return true;
+            return s.Length > 2 && char.IsLetter(s[0]) && s[1] == ':' && (s[2] == '\\' || s[2] == '/');
+        }
+
+        /// <summary>
+        /// True when the text is no network url, so it names a file.
+        /// </summary>
+        public static bool IsLocalFile(string s)
+        {
+            return !string.IsNullOrEmpty(s) && !IsUrlStrict(s);
+        }
+
+        /// <summary>
+        /// Guesses from the url alone whether it points at a whole media file that can be
+        /// downloaded (http/ftp and a media file extension), rather than at a live stream.
+        /// </summary>
+        public static bool ForecastIsUrlGoodForDownload(string url)
+        {
+            if (!IsUrlStrict(url))
+                return false;
+            string l = CfgString.ToLower(url);
+            if (!l.StartsWith("http://") && !l.StartsWith("https://") && !l.StartsWith("ftp://"))
+                return false;
+            int q = l.IndexOfAny(new[] { '?', '#', '|' });
+            if (q >= 0)
+                l = l.Substring(0, q);
+            foreach (string e in g_DownloadExts)
+                if (l.EndsWith(e))
+                    return true;
+            return false;
+        }
+
+        /// <summary>
+        /// Joins a base url and a relative part with one '/'; a part that is a url itself is
+        /// returned as it is.
+        /// </summary>
+        public static string CombineUrl(string baseUrl, string part)
+        {
+            if (string.IsNullOrEmpty(baseUrl) || IsUrlStrict(part))
+                return part ?? "";
+            if (string.IsNullOrEmpty(part))
+                return baseUrl;
+            return baseUrl.TrimEnd('/') + "/" + part.TrimStart('/');
+        }
+
+        public static void UnpackUri(string packed, out string url, out string login, out string password)
+        {
+            PackedUrlInfo p = new PackedUrlInfo(packed);
+            url = p.Url;
+            login = p.Login;
+            password = p.Password;
+        }
+
+        public static string PackUri(string url, string login, string password)
+        {
+            PackedUrlInfo p = new PackedUrlInfo(url);
+            p.Login = login ?? "";
+            p.Password = password ?? "";
+            return p.PacketUrl;
+        }
+
+        /// <summary>
+        /// The url without a packed login and without "user:password@" before the host, for logs
+        /// and captions.
+        /// </summary>
+        public static string GetUrlWithoutLoginAndPassword(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+                return url;
+            url = new PackedUrlInfo(url).Url;
+            int i = url.IndexOf("://");
+            if (i < 0)
+                return url;
+            int hostEnd = url.IndexOf('/', i + 3);
+            int at = url.LastIndexOf('@', hostEnd < 0 ? url.Length - 1 : hostEnd);
+            if (at > i)
+                url = url.Substring(0, i + 3) + url.Substring(at + 1);
+            return url;
+        }
+
+        /// <summary>
+        /// The host name of a url, for captions; the text itself when it is no url.
+        /// </summary>
+        public static string GetHostForUiCaption(string url)
+        {
+            System.Uri u;
+            if (System.Uri.TryCreate(GetUrlWithoutLoginAndPassword(url), System.UriKind.Absolute, out u) && !string.IsNullOrEmpty(u.Host))
+                return u.Host;
+            return url;
+        }
+    }
 }

@@ -1,5 +1,5 @@
 using TALSALIA;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using System.Globalization;
 using Tools;
 
@@ -13,12 +13,12 @@ namespace UIC
         }
         public virtual BaseTypes.LanguageID GetLocDefaultLanguageID()
         {
-            return Loc.DefaultLanguageID;
+            return TALSALIA.Loc.DefaultLanguageID;
         }
         public virtual string Get2CharsIDOfLocalization()
         {
             if (_TwoCharsNameCache == "")
-                _TwoCharsNameCache = Loc.Lng2ID;
+                _TwoCharsNameCache = TALSALIA.Loc.Lng2ID;
             return _TwoCharsNameCache;
         }
         public virtual string GetLocalRegion()

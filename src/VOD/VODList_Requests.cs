@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TALSALIA.Utils;
 using System.IO;
-using PluginEngines_Base.CE;
 using System.Web;
-using TALSALIA.Loc;
+using static TALSALIA.Loc;
 
 namespace VOD
 {

@@ -1,7 +1,7 @@
 using BaseTypes;
 using TALSALIA.Engines;
 using TALSALIA.Engines.Settings;
-using TALSALIA.Loc;
+using static TALSALIA.Loc;
 using ExchangeHub;
 using System;
 using System.Collections.Generic;

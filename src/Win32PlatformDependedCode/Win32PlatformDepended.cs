@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using TALSALIA.Engines.ProgEngine;
 using Tools;
-using Tools.Net_Ini_File;
 
 using BaseEngine;
 using TALSALIA;
@@ -17,12 +16,10 @@ using System.IO.Pipes;
 using System.Collections.Generic;
 using BaseTypes;
 
-using mytags2;
-using ProgDVBNET;
 using LibVLCSharp.Shared;
 using CommonWin32;
 using TALSALIA.Engines.Settings;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.LifeCycle;
 using UIC;
 using UIC.PlatformDepended;

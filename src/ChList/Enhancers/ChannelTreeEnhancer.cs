@@ -3,7 +3,7 @@ using TALSALIA.Customization;
 using ChList.Storage;
 using System;
 using System.Collections.Generic;
-using ChList.Providers;
+using Providers;
 
 namespace ChList.Enhancers
 {

@@ -21,11 +21,11 @@ namespace ChList.File
         /// Folders nested inside folders are not kept: their slots in m_IDs stay at the default id.
         /// The deleted-channels pseudo-folder is added only when the root has nodes.
         /// </summary>
-        public static void Save(ChList.Tree.ChannelTree tree, NoPCL.PclFile file)
+        public static void Save(ChList.ChannelTree tree, NoPCL.PclFile file)
         {
             List<TreeNode> list = new List<TreeNode>();
 
-            ChList.Tree.NodesCollection nodes = tree.NodesForFriends;
+            ChList.NodesCollection nodes = tree.NodesForFriends;
             if (nodes.Count > 0)
             {
                 TreeNode node;
@@ -336,7 +336,7 @@ namespace ChList.File
         {
             BaseTypes.Channel channel;
             ChList.Storage.DevChannelsGroup devChannelsGroup = null;
-            ChList.Tree.NodesCollection nodes;
+            ChList.NodesCollection nodes;
             
             tree.NodesForFriends.Clear();
             for (int i = 0; i < readedNodes.Count; i++)
@@ -355,8 +355,8 @@ namespace ChList.File
                     }
                     else
                     {
-                        nodes = new ChList.Tree.NodesCollection();
-                        tree.NodesForFriends.Add(new ChList.Tree.Node(readedNodes[i].m_Caption, nodes));
+                        nodes = new ChList.NodesCollection();
+                        tree.NodesForFriends.Add(new ChList.Node(readedNodes[i].m_Caption, nodes));
                     }
                 }
 
@@ -365,7 +365,7 @@ namespace ChList.File
                     channel = ChannelList._m.FindChannel2(readedNodes[i].m_IDs[j], ref devChannelsGroup);
                     if(channel!=null)
                     {
-                        nodes.Add(new ChList.Tree.Node(channel));
+                        nodes.Add(new ChList.Node(channel));
                     }
                 }
             }

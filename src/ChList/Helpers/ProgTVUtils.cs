@@ -1,5 +1,5 @@
 using BaseTypes;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using NoPCL;
-using ChList.Providers;
+using Providers;
 using BaseTypes;
 
 namespace ChList.Import

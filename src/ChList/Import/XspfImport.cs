@@ -1,5 +1,4 @@
 using BaseTypes;
-using ChList.IFace;
 using NoPCL;
 using System.Collections.Generic;
 using System.Text;

@@ -28,6 +28,10 @@ public enum EGroupType
 	Folder = 8,
 	Performers = 9,
 	Album = 10,
+	NoGroups = None,
+	GroupsCountN_NoGroup = None,
+	GroupsCountN = ProviderName,
+	GroupsFromColumn = Folder,
 }
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using BaseTypes;
 using System.IO;
-using ProcessArguments;
 using ChList;
 using ChList.Storage;
 

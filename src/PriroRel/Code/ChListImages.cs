@@ -6,7 +6,9 @@ using Tools;
 
 #if UWPFIXED || UNO
 #else
+#if WINDOWS
 using Microsoft.Maui.Graphics.Win2D;
+#endif
 #endif
 
 namespace PriroRel.Code

@@ -2,13 +2,17 @@
 #nullable disable
 #pragma warning disable CA1416 // Validate platform compatibility
 using System;
+#if WINDOWS
 using Windows.Foundation;
 using Windows.Storage;
 using Windows.UI;
+#endif
 using Color = Microsoft.Maui.Graphics.Color;
 using Microsoft.Maui.Platform;
+#if WINDOWS
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
+#endif
 
 
 namespace PriroRel.Code

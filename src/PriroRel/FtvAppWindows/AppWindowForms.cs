@@ -1,7 +1,8 @@
 using Microsoft.Maui.Graphics.Platform;
+#if WINDOWS
 using Windows.Graphics;
+#endif
 
-using CPC.PlatformDepended;
 
 using UIC.AppWindows;
 using PriroRel.MainForm;
@@ -10,12 +11,12 @@ using PriroRel.LeftSideForms;
 using PriroRel.RightSideForms;
 using UIC.RightSide;
 using UIC.MultiChannel;
-using UIC.PlatformDepended.API;
 using Microsoft.Maui.Platform;
 using Microsoft.Maui.Handlers;
 using PriroRel.PlatformDependedCode;
 using PriroRel.FtvAppWindows.AppHeaderTopMenu;
 using PriroRel.PlaybackUI;
+#if WINDOWS
 using WinRT;
 using Microsoft.UI.Composition;
 using Microsoft.UI.Xaml;
@@ -26,6 +27,7 @@ using Microsoft.UI.Composition.SystemBackdrops;
 using Windows.Foundation.Collections;
 using Microsoft.UI.Composition.Interactions;
 using PriroRel.WinUI3Windows.PlatformDependedCode;
+#endif
 using PriroRel.OSD;
 using UIC.Helpers;
 

@@ -1,7 +1,9 @@
+#if WINDOWS
 using PriroRel.WinUI3Windows;
 using PriroRel.WinUI3Windows.PlatformDependedCode;
 using WinRT.Interop;
 using Microsoft.UI.Xaml.Controls;
+#endif
 using System.Linq;
 using System;
 using System.Runtime.InteropServices;
@@ -9,7 +11,9 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
 using Microsoft.Maui.Platform.Compatibility;
+#if WINDOWS
 using Microsoft.UI.Xaml;
+#endif
 using CommonWin32;
 using UIC;
 using UIC.AppWindows;

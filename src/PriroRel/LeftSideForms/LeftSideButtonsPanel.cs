@@ -1,5 +1,4 @@
-using CPC.PlatformDepended;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using Microsoft.Maui.Controls;
 using UIC.DialogPanels;
 using UIC.Actions;

@@ -3,7 +3,6 @@ using UIC.Actions;
 using UIC.DialogPanels;
 using ChList;
 using UIC.RightSide;
-using UIC.DialogsPlayer;
 using UIC.LeftSide;
 using PriroRel.MyViews;
 using PriroRel.MyViews.Helpers;

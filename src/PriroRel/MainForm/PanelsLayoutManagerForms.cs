@@ -1,6 +1,5 @@
 using System;
 using TALSALIA.Customization;
-using CPC.PlatformDepended;
 using TALSALIA.Engines.ProgEngine;
 
 using UIC.AppWindows;

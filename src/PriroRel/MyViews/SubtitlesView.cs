@@ -1,11 +1,12 @@
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Graphics.Text;
+#if WINDOWS
 using Microsoft.Maui.Graphics.Win2D;
+#endif
 using Microsoft.Maui.Layouts;
 using System;
 using System.Collections.Generic;
 using UIC;
-using UIC.Platformed;
 
 using UCI = UIC.MyNoAndroidControls;
 using static System.Net.WebRequestMethods;

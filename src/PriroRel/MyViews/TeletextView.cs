@@ -1,6 +1,5 @@
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Graphics.Text;
-using PriroRel.MyControls;
 using System;
 using UIC;
 using UIC.Actions;

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Maui.Graphics;
+#if WINDOWS
 using Microsoft.Maui.Graphics.Win2D;
+#endif
 
 using UIC;
 using UIC.Actions;

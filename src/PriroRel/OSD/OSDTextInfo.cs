@@ -12,7 +12,7 @@ using FormsState = PriroRel.Code.FTVDisplayState;
 using UIC.Managers;
 using ProgSharedRes;
 using NoPCL;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 
 namespace PriroRel.OSD
 {

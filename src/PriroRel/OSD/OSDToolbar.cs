@@ -10,7 +10,6 @@ using UIC.RightSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TopButtons;
 using UIC.Layouts;
-using CPC.PlatformDepended;
 using UIC;
 using PriroRel.UIElements;
 using PriroRel.UIElements.TopPanel;

@@ -6,15 +6,13 @@ using UIC.Dialogs;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
-using CPC.PlatformDepended;
 using UIC.Layouts;
-using UIC.TopMenu;
 using UIC.OSD;
 using Microsoft.Maui.Controls;
 using UIC.UIElementModels;
 using PriroRel.MyViews;
 using Microsoft.Maui.Controls.Shapes;
-using UIC.PlatformDepended.IFrameworkFunctions;
+using static UIC.PlatformDepended.IFrameworkFunctions;
 
 namespace PriroRel.OSD
 {         

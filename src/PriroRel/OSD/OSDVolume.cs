@@ -1,5 +1,4 @@
 using TALSALIA.Customization;
-using CPC.Responses.Parameters;
 using ProgSharedRes;
 using System;
 using UIC;
@@ -7,30 +6,17 @@ using UIC.AppWindows;
 using UIC.Helpers;
 using UIC.OSD;
 using Microsoft.Maui.Controls;
-using UIC.Actions.Items;
 using UIC.Actions;
-using UIC.Dialogs.AppMenuAndSettings;
-using UIC.Dialogs.ChannelLists;
-using UIC.Dialogs.Common;
-using UIC.Dialogs.EditAChannel;
-using UIC.Dialogs.SetupDialog;
-using UIC.Dialogs.Wizard;
 using UIC.DialogPanels;
-using UIC.Focus;
 using UIC.LeftSide;
 using UIC.OSD.GuideInfo;
 using UIC.RightSide;
 
 using System.Linq;
 using Microsoft.Maui.Controls;
-using CPC.PlatformDepended;
-using UIC.LeftSide.Panels.ChFormat;
 
 using UIC.Customization;
-using UIC.Focus;
 using UIC.Dialogs;
-using UIC.Dialogs.Common;
-using UIC.Dialogs.ChannelLists;
 
 using AppMenuAction = UIC.Dialogs.AppMenuAndSettings.AppMenuAction;
 using Microsoft.Maui.Controls;
@@ -40,7 +26,6 @@ using PriroRel.MyViews;
 
 
 #if !PROGTOGO
-using CPC.Pay;
 #endif
 
 #pragma warning disable 1591

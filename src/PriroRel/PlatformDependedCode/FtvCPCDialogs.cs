@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.AppWindows;
 
 namespace PriroRel.PlatformDependedCode

@@ -8,7 +8,6 @@ using Android.Content.Res;
 using System.Net.Http.Headers;
 
 using TALSALIA.Customization;
-using CPC.PlatformDepended;
 using UIC;
 using UIC.Managers;
 using UIC.AppWindows;

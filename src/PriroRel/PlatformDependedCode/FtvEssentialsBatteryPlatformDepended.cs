@@ -1,5 +1,4 @@
 using Microsoft.Maui.Devices;
-using CPC.PlatformDepended;
 namespace PriroRel.PlatformDependedCode
 {
     class FtvEssentialsBatteryPlatformDepended : FtvPlatformDepended.IBatteryLevel

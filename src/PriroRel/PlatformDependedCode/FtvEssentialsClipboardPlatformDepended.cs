@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Maui.ApplicationModel.DataTransfer; 
 using UIC.PlatformDepended;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using System.Runtime.CompilerServices;
 
 namespace PriroRel.PlatformDependedCode

@@ -9,7 +9,9 @@ using UIC.Managers;
 using Microsoft.Maui.Controls;
 using TALSALIA.Engines;
 using TALSALIA.Engines.SystemPlayers;
+#if WINDOWS
 using PriroRel.WinUI3Windows.PlatformDependedCode;
+#endif
 using View = Microsoft.Maui.Controls.View;
 
 namespace PriroRel.PlaybackEngines

@@ -1,7 +1,6 @@
 using BaseEngine;
 using BaseEngine.VideoSurface;
 using TALSALIA.Customization;
-using M3UBase;
 using PriroRel.FtvAppWindows;
 using PriroRel.MyViews;
 using PriroRel.Code;
@@ -10,7 +9,6 @@ using UIC;
 using UIC.AppWindows;
 using UIC.MultiChannel;
 using UIC.OptionsElements;
-using VideoWindowGeo;
 
 
 

@@ -1,11 +1,5 @@
-using CommunityToolkit.Maui.Extensions;
 using TALSALIA;
 using TALSALIA.Customization;
-using CPC.Favorites;
-using CPC.IPTVCommon;
-using CPC.IPTVPlayer;
-using FtvLib.Core;
-using FtvLib.Core.Graphics;
 using Microsoft.Maui.Controls.Shapes;
 using PriroRel.FtvAppWindows;
 using PriroRel.MainForm;

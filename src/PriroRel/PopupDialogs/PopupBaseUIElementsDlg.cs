@@ -4,10 +4,9 @@ using NoPCL;
 using UIC;
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.DialogPanels.DlgPanelsMetaParams;
 using UIC.LeftSide;
 using UIC.PlatformDepended;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 
 namespace PriroRel.PopupDialogs

@@ -3,18 +3,15 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Application_Specific;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using PriroRel.FtvAppWindows;
 using PriroRel.MyViews;
 using ProgSharedRes;
-using ProgSharedRes.Localization;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using UIC;
 using UIC.AppWindows;
 using UIC.PlatformDepended;
-using UIC.PlatformDepended.Constants;
 using UIC.UIElementModels.List;
 
 namespace PriroRel.PopupDialogs

@@ -3,14 +3,12 @@ using PriroRel.FtvAppWindows;
 using PriroRel.MyViews;
 using PriroRel.MyViews.Helpers;
 using ProgSharedRes;
-using ProgSharedRes.Localization;
 using Microsoft.Maui.Graphics;
 using System;
 using System.Collections.Generic;
 using UIC;
 using UIC.AppWindows;
-using UIC.PlatformDepended.API;
-using UIC.PlatformDepended.Constants;
+using static UIC.PlatformDepended.API;
 
 namespace PriroRel.PopupDialogs
 {

@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Application_Specific;
 using TALSALIA.Customization;
-using CPC.PlatformDepended;
 using PriroRel.FtvAppWindows;
 using PriroRel.MyViews;
 using ProgSharedRes;
-using ProgSharedRes.Localization;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using UIC;
 using UIC.AppWindows;
 using UIC.PlatformDepended;
-using UIC.PlatformDepended.Constants;
 using UIC.UIElementModels.List;
 
 namespace PriroRel.PopupDialogs

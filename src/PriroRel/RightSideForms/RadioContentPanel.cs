@@ -15,7 +15,6 @@ using UIC.MenuModels;
 using UIC.PlatformDepended;
 using UIC.RightSide;
 using UIC.UIElementModels;
-using UIC.UIHistory;
 namespace PriroRel.RightSideForms
 {
     /// <summary>

@@ -1,10 +1,9 @@
 using BaseTypes;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using TALSALIA.Scheduler;
 using ChList;
 using Microsoft.Maui.Controls;
 using PriroRel.MyViews;
-using PriroRel.MyViews.UIEpg;
 using Providers;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 using BaseTypes;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using CrossPlatformCpp;
 using EPG.Data;
 using Microsoft.Maui.Controls;

@@ -1,7 +1,6 @@
 using PriroRel.Code;
 using PriroRel.MyViews;
 using PriroRel.OSD;
-using ProgTVResources;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -15,8 +14,6 @@ using UIC.MenuModels;
 using UIC.PlatformDepended;
 using UIC.RightSide;
 using UIC.UIElementModels;
-using UIC.UIHistory;
-using UIC.UILogic.Actions;
 
 namespace PriroRel.RightSideForms
 {

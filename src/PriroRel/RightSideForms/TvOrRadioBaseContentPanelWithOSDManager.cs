@@ -7,13 +7,13 @@ using UIC;
 using UIC.AppWindows;
 using UIC.LeftSide;
 using UIC.UIElementModels;
-using UIC.UILogic.Actions;
+#if WINDOWS
 using Microsoft.UI.Input;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Input;
+#endif
 using Microsoft.Maui.Platform;
 using ChList;
-using RC;
 
 namespace PriroRel.RightSideForms
 {

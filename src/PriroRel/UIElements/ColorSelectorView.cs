@@ -1,12 +1,10 @@
 using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Controls.Compatibility;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Layouts;
 
 
 
 using UIC.AppWindows;
-using UIC.Code;
 using ProgSharedRes;
 
 using PriroRel.PopupDialogs;
@@ -19,7 +17,6 @@ namespace PriroRel.UIElements
     using Microsoft.Maui;
     using Microsoft.Maui.Controls.Shapes;
     using Microsoft.Maui.Layouts;
-    using Microsoft.Maui.Controls.Compatibility;
     using Microsoft.Maui.Controls.Platform;
     using Microsoft.Maui.Graphics;
     using Microsoft.Maui.Controls.Internals;

@@ -3,15 +3,13 @@ using System.IO;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Controls.Compatibility;
 using Microsoft.Maui.Controls.Xaml;
 
 using TALSALIA;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC;
 using UIC.UIElementModels;
 using UIC.AppWindows;
-using UIC.Code;
 using PriroRel.MyViews;
 using PriroRel.Code;
 using ProgSharedRes;

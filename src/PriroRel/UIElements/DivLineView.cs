@@ -4,7 +4,6 @@ namespace PriroRel.UIElements
     using Microsoft.Maui;
     using Microsoft.Maui.Controls.Shapes;
     using Microsoft.Maui.Layouts;
-    using Microsoft.Maui.Controls.Compatibility;
     using Microsoft.Maui.Controls.Platform;
     using Microsoft.Maui.Graphics;
     using Microsoft.Maui.Controls.Internals;

@@ -15,7 +15,6 @@ using UIC.AppWindows;
 using UIC.UIElementModels;
 using UIC.UIElementModels.Folder;
 using UIC.Managers;
-using UIC.Code;
 
 using PriroRel.MyViews;
 

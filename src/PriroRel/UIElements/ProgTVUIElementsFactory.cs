@@ -5,7 +5,6 @@ using UIC.DialogPanels.TVSourcesDlgPanel;
 using UIC.MenuModels;
 using UIC.RightSide.UicEpg;
 
-using UIC.RightSideForms.VODui;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ColorSelector;
@@ -14,7 +13,6 @@ using UIC.UIElementModels.NumberUpDownPanel;
 using UIC.UIElementModels.Scanner;
 using UIC.UIElementModels.TopButtons;
 using UIC.UIElementModels.TopPanel;
-using UIC.PlatformDepended.API;
 using UID = UIC.UIElementModels.DateTimePicker;
 using PriroRel.UIElements.DateTimePicker;
 using Microsoft.Maui.Controls;

@@ -1,19 +1,15 @@
-using CommunityToolkit.Maui.Layouts;
-using TALSALIA.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using Microsoft.Maui.Controls;
 using NoPCL;
 using PriroRel.FtvAppWindows;
-using PriroRel.Native;
-using PriroRel.NativeDialogPanels;
 using PriroRel.MyViews.Helpers;
-using ProgResources;
 using ProgSharedRes;
 using System;
 using UIC;
 using UIC.Actions;
 using UIC.DialogPanels.TVSourcesDlgPanel;
 using UIC.Managers;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 
 namespace PriroRel.UIElements

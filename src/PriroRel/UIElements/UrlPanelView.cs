@@ -3,7 +3,7 @@ using PriroRel.MyViews.Helpers;
 using UIC.Actions;
 using UIC.DialogPanels;
 using UIC.Managers;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 using UIC.UIElementModels.Scanner;
 using UIC;
@@ -13,7 +13,6 @@ using Grd = Microsoft.Maui.Controls.Grid;
 
 using Sys = System;
 using ProgSharedRes;
-using CommunityToolkit.Maui.Alerts;
 
 namespace PriroRel.UIElements
 {

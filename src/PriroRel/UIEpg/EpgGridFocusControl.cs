@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+#if WINDOWS
 using Microsoft.UI.Xaml;
+#endif
 using System.Windows.Input;
+#if WINDOWS
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
-using DialogService;
+#endif
 
 namespace PriroRel.UIEpg
 {

@@ -1,11 +1,9 @@
 using PriroRel.LeftSideForms;
 using PriroRel.UIElements;
-using CPC.PlatformDepended;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 using UIC;
-using CPC.Loc;
 using UIC.AppWindows;
 using UIC.LeftSide;
 using UIC.DialogPanels;

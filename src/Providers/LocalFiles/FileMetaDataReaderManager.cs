@@ -6,7 +6,6 @@ using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
 using ChList;
-using CPC.Loc;
 
 namespace Providers.LocalFiles
 {

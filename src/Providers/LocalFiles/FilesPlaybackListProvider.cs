@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using BaseTypes;
-using CPC.Loc;
 using ExchangeHub;
 using ChList.Helpers;
 using Providers.Devices;

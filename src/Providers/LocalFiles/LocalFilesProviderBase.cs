@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using CPC.Loc;
 using ExchangeHub;
 using Providers.OTTBase;
 using ChList;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BaseTypes;
-using Session;
 using ExchangeHub;
 
 namespace Providers.OTTBase

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using BaseTypes;
 using ExchangeHub;
-using ExchangeHub.Task;
-using Session;
-using CPC.Settings;
 
 namespace Providers.OTTBase
 {

@@ -1,6 +1,5 @@
 using BaseTypes;
 using Channel = BaseTypes.Channel;
-using mytags2;
 using System.Web;
 
 namespace Providers.OTTBase

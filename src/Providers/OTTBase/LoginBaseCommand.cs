@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ProgTVManager.Providers;
 using ExchangeHub;
 
 namespace Providers.OTTBase
@@ -11,7 +10,7 @@ namespace Providers.OTTBase
     /// </summary>
     class LoginBaseCommand : ApiCommand
     {
-        delegate void ApplyLoginSessionUIHandler(Session.Session session, String err);
+        delegate void ApplyLoginSessionUIHandler(Session session, String err);
         private event ApplyLoginSessionUIHandler OnApplyLoginSessionUI;
 
         internal LoginBaseCommand(ApiManagerBase manager)
@@ -51,7 +50,7 @@ namespace Providers.OTTBase
             // Removes a leading byte order mark that would otherwise break parsing of the first
             // token.
             if (!String.IsNullOrEmpty(text) && text[0] == 0xFEFF) text = text.Remove(0, 1);
-            Session.Session session = ParseResult(text, out err);
+            Session session = ParseResult(text, out err);
 
             if (ApiManagerBase.bOfflineMode)
             {
@@ -84,7 +83,7 @@ namespace Providers.OTTBase
             return Tools.CfgString.ToLower(sb.ToString());
         }
 
-        protected virtual Session.Session ParseResult(String text, out String err)
+        protected virtual Session ParseResult(String text, out String err)
         {
             err = "";
             return null;

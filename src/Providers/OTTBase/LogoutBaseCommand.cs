@@ -1,9 +1,7 @@
 using System;
 using System.Threading;
-using ProgTVManager.Providers;
 using ExchangeHub;
 using BaseTypes;
-using WebBase;
 
 namespace Providers.OTTBase
 {

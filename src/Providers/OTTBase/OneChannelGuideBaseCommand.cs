@@ -1,7 +1,6 @@
 using TALSALIA.Engines;
 using ExchangeHub;
 using BaseTypes;
-using CPC.Settings;
 using EPG;
 
 namespace Providers.OTTBase

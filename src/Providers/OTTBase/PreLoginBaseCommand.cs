@@ -1,5 +1,4 @@
 using System;
-using ProgTVManager.Providers;
 using ExchangeHub;
 using TALSALIA.Engines;
 using TALSALIA.Engines.ProgEngine;

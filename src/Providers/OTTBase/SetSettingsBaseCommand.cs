@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ExchangeHub;
-using CPC.Settings;
 using TALSALIA.Engines;
 
 namespace Providers.OTTBase

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ExchangeHub;
 using VOD;
 using BaseTypes;
-using ProgTVManager.Tools;
+using Tools;
 
 namespace Providers.OTTBase
 {

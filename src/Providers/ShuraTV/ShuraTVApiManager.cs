@@ -1,6 +1,6 @@
 using ChList;
 using ChList.Import;
-using Providers.ExtApiProvider;
+using Providers.ProviderExtApi;
 using Providers.OTTBase;
 using System;
 using Tools;

@@ -6,7 +6,6 @@ using Providers.OTTBase;
 using TALSALIA;
 using TALSALIA.Engines;
 using Tools;
-using PublicResources;
 using VOD;
 
 namespace Providers.XtreamCodes

@@ -40,7 +40,7 @@ namespace TALSALIA.Customization
             if (GlobalCPC.ExtProvidersMode == GlobalCPC.EExtProvidersMode.None)
                 return false;
 
-            if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra || GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WPF)
+            if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB || GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WPF)
                 return false;
 
             if (string.IsNullOrEmpty(ZipConfigStore.g_InitCfgZip))
@@ -172,7 +172,7 @@ namespace TALSALIA.Customization
                 case EHideFlags.TimelineTV:
                     // The timeline TV view is hidden on the MeldaTra Windows engine and whenever
                     // the UI background is transparent.
-                    return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra || GlobalUI.bTransparentUiBackground;
+                    return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB || GlobalUI.bTransparentUiBackground;
                 case EHideFlags.Dislike:
                     return true;
                 case EHideFlags.PhoneStatePermission:
@@ -180,7 +180,7 @@ namespace TALSALIA.Customization
                 case EHideFlags.AboutMe_SupportEmail:
                     return false;
                 case EHideFlags.TvSources_Import:
-                    return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra;
+                    return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB;
                 case EHideFlags.ShowCW:
                     return false;
                 default:
@@ -400,11 +400,11 @@ namespace TALSALIA.Customization
         /// <summary>
         /// Timeshift step: 60 s on MeldaTra, 30 s elsewhere.
         /// </summary>
-        public virtual int GetTimeShiftStepInSeconds() { return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra ? 60 : 30; }
+        public virtual int GetTimeShiftStepInSeconds() { return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB ? 60 : 30; }
         /// <summary>
         /// Max timeshift scale: 4 h (14400 s) on MeldaTra, 8 h (28800 s) elsewhere.
         /// </summary>
-        public virtual int GetTimeShiftMaxScaleDurationInSeconds() { return (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_MeldaTra ? 8 : 4) * 60 * 60; }
+        public virtual int GetTimeShiftMaxScaleDurationInSeconds() { return (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB ? 8 : 4) * 60 * 60; }
 
 
 		/// <summary>
@@ -442,7 +442,7 @@ namespace TALSALIA.Customization
                 case EBool.StartApplicationAfterBoot:
                     return false;
                 case EBool.FormatInChInfo:
-                    return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra;
+                    return GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB;
                 case EBool.ForceOneColumnList:
                     // TV2 display format forces a single-column list.
                     return DisplayState.DisplayFormat2 == EDisplayFormat.TV2;

@@ -2,24 +2,13 @@ using System;
 using System.Collections.Generic;
 using BaseEngine;
 using BaseTypes;
-using CPC.Recording;
-using HttpTools;
-using HttpTools.Patterns;
-using ChannelSource;
-using Messages.Delegates;
-using PlatformDepended;
 using Providers;
-using SimpleHttpServer.Channel;
-using Utils;
 
 using TALSALIA.Engines.Settings;
 
 using VOD;
-using CPC.Providers.Devices;
-using CPC.Providers.Devices.NetProviders;
+using Providers.Devices;
 
-using MMTV;
-using CPC.Providers.NetPattern;
 using TALSALIA.Engines;
 
 namespace TALSALIA.Customization
@@ -72,7 +61,7 @@ namespace TALSALIA.Customization
                     return false;
 
                 case ECpcBool.SavePictureFromPrev:
-                    return DefaultPlaybackSettings.IsSavePictureFromPrevChannel();
+                    return PlatformDepended.DefaultPlaybackSettings.IsSavePictureFromPrevChannel();
 
                 case ECpcBool.DefaultMediaPlayerForTsPlayback:
                     return false;
@@ -170,7 +159,7 @@ namespace TALSALIA.Customization
 
         public virtual EPlayerWay GetDefault_PlaybackWay(EChannelCodecClass id, ref string codecName)
         {
-            return DefaultPlaybackSettings.GetPlaybackMode(id, ref codecName);
+            return PlatformDepended.DefaultPlaybackSettings.GetPlaybackMode(id, ref codecName);
         }
 
 		public virtual EnginesSettings.EDeinterlaceMode GetDefault_Deinterlace_Mpeg2()
@@ -187,7 +176,7 @@ namespace TALSALIA.Customization
 
         public virtual EPlayerWay GetDefault_PlaybackWay_VOD()
         {
-            return DefaultPlaybackSettings.GetVODPlaybackWay();
+            return PlatformDepended.DefaultPlaybackSettings.GetVODPlaybackWay();
         }
 
 		public virtual string GetDefault_RecordPath()
@@ -288,8 +277,6 @@ namespace TALSALIA.Customization
 
 
     }
-
-    public enum EEngineCustomMode { None, EnabledList, DevbID }
 
     public class CpcEnginesCustomManager
     {

@@ -1,5 +1,5 @@
-using CPC.Providers;
-using static TALSALIA.Providers.Devices.NetProviders;
+using Providers;
+using static Providers.Devices.NetProviders;
 using System.Collections.Generic;
 
 using UICParameters = UIC.Parameters;

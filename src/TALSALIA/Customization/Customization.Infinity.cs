@@ -3,7 +3,7 @@ using ChList;
 using Providers;
 using System;
 using System.Collections.Generic;
-using UIC.Options;
+using static UIC.Options;
 
 namespace TALSALIA.Customization
 {

@@ -2,10 +2,9 @@ using BaseTypes;
 using TALSALIA.Engines;
 using TALSALIA.Engines.Settings;
 using ExchangeHub;
-using PlatformDepended;
 using Providers;
 using System.Collections.Generic;
-using UIC.Options;
+using static UIC.Options;
 
 namespace TALSALIA.Customization
 {

@@ -1,7 +1,7 @@
 using Providers;
 using Providers.Devices;
 using System.Collections.Generic;
-using UIC.Options;
+using static UIC.Options;
 
 namespace TALSALIA.Customization
 {

@@ -1,7 +1,7 @@
 using Providers;
 using Providers.Devices;
 using System.Collections.Generic;
-using UIC.Options;
+using static UIC.Options;
 
 namespace TALSALIA.Customization
 {
@@ -18,7 +18,7 @@ namespace TALSALIA.Customization
             // Registers the app as a custom Pro build, so Pro features are available without a
             // purchase.
             UIC.Options.ProVersionRegistred = UIC.Options.EProVersionRegistredState.CustomPro;
-            global::TALSALIA.GlobalCPC.ExtProvidersMode = GlobalCPC.EExtProvidersMode.None;
+            global::GlobalCPC.ExtProvidersMode = GlobalCPC.EExtProvidersMode.None;
             CpcEnginesCustomManager.Current = new IptvOnlineCPC();
             global::TALSALIA.Loc.DEFAULT_LANG = "Russian.txt";
 
@@ -33,7 +33,7 @@ namespace TALSALIA.Customization
             GlobalUI.IsPossiblePurchasePro = false;
             // Channel numbering defaults to the Force strategy.
             ChList.ChListOptions._m.m_DefaultChNumberStrategy = ChList.ChListOptions.EChNumberStrategy.Force;
-            global::TALSALIA.GlobalCPC.NewVersionNotification = GlobalCPC.ENewVersionNotification.Disabled;
+            global::GlobalCPC.NewVersionNotification = GlobalCPC.ENewVersionNotification.Disabled;
         }
 
         public override string GetAppEdition()

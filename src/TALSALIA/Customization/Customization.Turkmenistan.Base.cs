@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using BaseTypes;
 using Providers;
 using Providers.Devices;
-using UIC.Options;
+using static UIC.Options;
 
 namespace TALSALIA.Customization
 {

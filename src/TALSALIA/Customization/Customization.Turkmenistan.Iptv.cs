@@ -5,14 +5,11 @@ using TALSALIA.Engines.Settings;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using UIC.Options;
-using PlatformDepended;
+using static UIC.Options;
 using Providers.Devices;
 using ChList;
 using Providers;
-using BaseTypes.Data;
 
-using CPC.UIC.Options.Lev1;
 
 namespace TALSALIA.Customization
 {

@@ -1,10 +1,9 @@
 using BaseTypes;
 using TALSALIA.Engines;
 using TALSALIA.Engines.Settings;
-using PlatformDepended;
 using System;
 using System.Text;
-using UIC.Options;
+using static UIC.Options;
 
 namespace TALSALIA.Customization
 {

@@ -1,9 +1,7 @@
 using BaseTypes;
 using TALSALIA.Engines;
 using TALSALIA.Scanner;
-using DirectX.Capture;
 using Providers;
-using XML;
 
 namespace TALSALIA.Customization
 {
@@ -86,7 +84,7 @@ namespace TALSALIA.Customization
         /// <summary>
         /// Evaluated on every read, not cached.
         /// </summary>
-        public static bool bYoutubeSupported { get { return TALSALIA.Providers.YouTube.YoutubeManager.IsYoutubeSupported(); } }
+        public static bool bYoutubeSupported { get { return Providers.YouTube.YoutubeManager.IsYoutubeSupported(); } }
 		public enum EBetaType { None, BETA, Plus }
 		public static EBetaType BetaType = EBetaType.None;
         public static string VersionHistoryFileName = "xtv.std.txt";

@@ -1,7 +1,7 @@
-using CPC.Providers;
-using static TALSALIA.Providers.Devices.NetProviders;
+using Providers;
+using static Providers.Devices.NetProviders;
 
-using TALSALIA.Customization.Bridadex;
+using ProgXTV.Code.Customization.Bridadex;
 
 namespace TALSALIA.Customization
 {

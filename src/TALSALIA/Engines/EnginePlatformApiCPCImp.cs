@@ -290,7 +290,7 @@ namespace TALSALIA.Engines
                 }
                 catch (System.Exception ex)
                 {
-                    Engines.ProgEngineWrapperManager.LogLine("Except MediaProperties.Get " + ex.ToString());
+                    ProgEngineWrapperManager.LogLine("Except MediaProperties.Get " + ex.ToString());
                 }
                 return null;
             }

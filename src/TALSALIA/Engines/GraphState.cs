@@ -1,11 +1,11 @@
 using System.Threading;
 using TALSALIA;
-using TALSALIA.BaseTypes;
+using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Helpers;
-using TALSALIA.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using Providers;
-using static TALSALIA.BaseEngine;
+using BaseEngine;
 
 namespace TALSALIA.Engines;
 
@@ -381,7 +381,7 @@ public class GraphStatus
     public static string GetNetworkTextState(ENetworkConnectionStatus state, int buffering, int peers, string _Extra)
     {
         var text = "";
-        switch (state = TalsaliaEnginesCustomManager.Current.FilterNetworkStatus(state))
+        switch (state = CpcEnginesCustomManager.Current.FilterNetworkStatus(state))
         {
             case ENetworkConnectionStatus.Locating2:
                 text = "Network_State_Locating";

@@ -18,7 +18,7 @@ namespace TALSALIA.Engines
             // offered another provider's channel of the same name.
             if (currentChannel.m_TunerType != BaseTypes.ETunerType.LocalFiles)
             {
-                Engines.ChList.ChannelList._m.GetAllChannelsWithSameName(currentChannel, list);
+                ChList.ChannelList._m.GetAllChannelsWithSameName(currentChannel, list);
                 if (list.Count > 0)
                     return true;
             }
@@ -51,7 +51,7 @@ namespace TALSALIA.Engines
             currentID = 0;
             var currentChannel = Engines.CurrentChannelStore.Engine_GetCurrentChannel();
 
-            var x = Engines.Tools.AdditionStreamUrlManager.GetAdditionStreamUrlCollecttion(currentChannel, BaseEngine.GraphID.Current(), Engines.Tools.AdditionStreamUrlManager.EFilter.All);
+            var x = Tools.AdditionStreamUrlManager.GetAdditionStreamUrlCollecttion(currentChannel, BaseEngine.GraphID.Current(), Tools.AdditionStreamUrlManager.EFilter.All);
             if (x != null && currentChannel != null)
             {
                 // 0 means no current sub-stream, so a sub-stream whose ID is 0 cannot be told
@@ -98,11 +98,11 @@ namespace TALSALIA.Engines
 
             // The list copy is preferred because it carries the stored settings that the name
             // lookup below works from.
-            var currentFromChannelList = Engines.ChList.ChannelList._m.FindChannel(currentChannel.m_ID);
+            var currentFromChannelList = ChList.ChannelList._m.FindChannel(currentChannel.m_ID);
             if (currentFromChannelList != null)
                 currentChannel = currentFromChannelList;
 
-            Engines.ChList.ChannelList._m.GetAllChannelsWithSameName(currentChannel, list);
+            ChList.ChannelList._m.GetAllChannelsWithSameName(currentChannel, list);
             foreach (var channel in list)
             {
                 var provider = Providers.ProvidersManager._m.FindProviderForDeviceID(channel.m_ID.m_DevID);

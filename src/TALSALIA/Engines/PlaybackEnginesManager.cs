@@ -1,13 +1,10 @@
 using TALSALIA.Customization;
 using TALSALIA.Engines.Settings;
-using CrossPlatformPclHelper;
 using NoPCLImp;
-using Plugin;
-using PlatformDepended;
 using Providers.LocalFiles;
 using Providers.Devices;
 using Main = TALSALIA.Engines.Main;
-using ChannelList = TALSALIA.Engines.ChList.ChannelList;
+using ChannelList = ChList.ChannelList;
 using BaseEngine;
 
 namespace TALSALIA.Engines
@@ -249,7 +246,7 @@ namespace TALSALIA.Engines
                 if (channelinListArr != null)
                 {
                     channelinListArr.m_PlaybackTag = prms.Channel.m_PlaybackTag;
-                    ChannelList._m.TrySaveSingleChannelFromBase(channelinListArr, Engines.ChList.Storage.ChannelsStorage.EQickSaveFields.BaseTag);
+                    ChannelList._m.TrySaveSingleChannelFromBase(channelinListArr, ChList.Storage.ChannelsStorage.EQickSaveFields.BaseTag);
                 }
             }
             prms.ForcePlaybackWay = tag;

@@ -1,4 +1,3 @@
-using CrossPlatformPclHelper;
 using TALSALIA.Customization;
 using TALSALIA.Engines.Settings;
 using BaseTypes;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BaseEngine.VideoSurface;
-using DlgAddEvent = Panels3.Dlg.DlgAddEvent;
 using TALSALIA.Engines.SystemPlayers;
 using TALSALIA.Customization;
 using Tools;
@@ -15,13 +14,9 @@ using ChList;
 
 using TALSALIA;
 using ChList.Storage;
-using CPC.Tuners;
-using BaseEngine.VideoSurface.WorkImplementation;
 using TALSALIA.Scheduler;
 using Microsoft.Win32;
-using CpcApi;
 using BaseTypes;
-using PlatformDepended;
 
 namespace TALSALIA.Engines
 {
@@ -97,7 +92,7 @@ namespace TALSALIA.Engines
 				FirstUpdateRecordState( id, state, fname, finishComand );
 			}
 			// Subscribers are read when the queued action runs, not when it is queued.
-			Sync.UIRunAsync( ()=>{
+			PlatformDepended.Sync.UIRunAsync( ()=>{
 				if ( UpdateRecordState != null ) {
 					UpdateRecordState( id, state, fname, finishComand );
 				}
@@ -151,11 +146,11 @@ namespace TALSALIA.Engines
 
 		public static event OnMediaPropertiesHandler MediaPropertiesChanged;
 		/// <summary>
-		/// On the Windows_MeldaTra platform handlers run synchronously on the caller's thread;
+		/// On the Windows_ProgDVB platform handlers run synchronously on the caller's thread;
 		/// everywhere else they run on the thread pool.
 		/// </summary>
 		public static void DoMediaProperties( BaseEngine.GraphID graphID, BaseEngine.MediaProperties mp ) {
-			if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra) {
+			if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB) {
 				if ( MediaPropertiesChanged != null ) {
 					MediaPropertiesChanged( graphID, mp );
 				}

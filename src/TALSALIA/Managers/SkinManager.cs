@@ -25,7 +25,7 @@ namespace TALSALIA.Managers
 					{
 						case Customization.ECpcPlatform.Windows_UWP_Win:
 						case Customization.ECpcPlatform.Windows_UWP_XBOX:
-						case Customization.ECpcPlatform.Windows_MeldaTra:
+						case Customization.ECpcPlatform.Windows_ProgDVB:
 						case Customization.ECpcPlatform.Windows_WinUI3:
 							g___SkinFolder = Tools.MyFolders.GetDataPath().OpenDirInfo("Skins").GetPath();
 							break;
@@ -56,7 +56,7 @@ namespace TALSALIA.Managers
 				switch (Customization.GlobalCPC.CpcPlatform)
 				{
 					case Customization.ECpcPlatform.Windows_WPF:
-					case Customization.ECpcPlatform.Windows_MeldaTra:
+					case Customization.ECpcPlatform.Windows_ProgDVB:
 						return Tools.MyFolders.GetApplicationPath().OpenDirInfo("Skins").GetPath();
 					default:
 						return null;

@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using ProvidersEngine;
 using BaseTypes;
-using CPC.Providers;
-using CPC.Providers.OTTBase;
+using Providers;
+using Providers.OTTBase;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
-using Sync = PlatformDepended.Sync;
+using static TALSALIA.PlatformDepended;
 using UIC.DialogPanels.TVSourcesDlgPanels;
 using VOD.VodSources.VODList;
 using ChList;
-using CPC.Providers.Satellite.Objects;
-using EvdDataObjects;
+using Providers.Satellite.Objects;
 using TALSALIA.Managers;
-using CPC.Providers.Satellite;
-using VOD.VodSources.Playlists;
 
 namespace TALSALIA.PEWrapper
 {

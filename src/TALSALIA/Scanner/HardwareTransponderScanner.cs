@@ -5,7 +5,6 @@ using BaseEngine;
 using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using PlatformDepended;
 
 namespace TALSALIA.Scanner
 {
@@ -183,7 +182,7 @@ namespace TALSALIA.Scanner
 
             // Work is moved to the UI thread, so the band index, result list and owner callbacks
             // are touched only there.
-            Sync.UIRunAsync(delegate ()
+            PlatformDepended.Sync.UIRunAsync(delegate ()
             {
                 // A negative frequency marks the end of the current sub-band, not a transponder.
                 // It advances to the next sub-band or reports completion.

@@ -11,5 +11,7 @@ namespace TALSALIA.Scheduler
 		Hibernate,
 		Exit2,
 		StopChannel,
+		DoNothing = None,
+		Exit = Exit2,
 	}
 }

@@ -3,30 +3,6 @@ using NoPCL;
 
 namespace TALSALIA.Scheduler
 {
-	public enum ESchedulerMode
-	{
-		MsScheduler,
-		ServiceScheduler,
-		Pip,
-		View
-	}
-    /// <summary>
-    /// Callbacks SchedulerProcessor uses to carry out due items in the app.
-    /// </summary>
-    public interface ICommandPerformance
-    {
-        bool ICommandPerformance_Reminder(int ItemID, SReminderParams p);
-        bool ICommandPerformance_DoCommand(int ItemID, ESchedulerCommand cmd, string param);
-        /// <summary>
-        /// isError is set on every return path; an invalid GraphID with isError false means nothing
-        /// was tuned.
-        /// </summary>
-        BaseEngine.GraphID ICommandPerformance_SetChannel(SchedulerItem Item, System.DateTime startTime, SSetChannelParams p, out bool isError);
-        BaseEngine.RecordProcessID ICommandPerformance_StartRecord(SchedulerItem ItemID, BaseTypes.ChannelID chID, SRecordStartParams p);
-        void ICommandPerformance_OnError(int ItemID, EErrors err);
-        bool ICommandPerformance_EngineControl(bool start);
-
-    }
     public class SReminderParams
 	{
 		public BaseTypes.ChannelID m_ChannelID;

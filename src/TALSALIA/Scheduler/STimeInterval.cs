@@ -1,4 +1,3 @@
-using TALSALIA.BaseChannels;
 using System;
 
 namespace TALSALIA.Scheduler

@@ -719,4 +719,235 @@ namespace TALSALIA.Scheduler
 		}
 	}
 	////////////////////////////////////////////
+
+	/// <summary>
+	/// Holds the scheduler items (scheduler.dat in the data folder), orders them by start time and
+	/// carries out the due ones on each timer tick through the ICommandPerformance it was started
+	/// with.
+	/// </summary>
+	public static class SchedulerProcessor
+	{
+		public static readonly TimeSpan TIME_FOR_START_ENGINE = TimeSpan.FromSeconds(30);
+		public static readonly TimeSpan TIME_FOR_SET_CHANNEL = TimeSpan.FromSeconds(15);
+		public static readonly TimeSpan TIME_FOR_START_RECORD = TimeSpan.FromSeconds(5);
+		public static readonly TimeSpan TIME_FOR_BEFORE_FOR_REMINDER = TimeSpan.FromMinutes(1);
+		/// <summary>
+		/// An item run within this time is not run again by a nearby tick.
+		/// </summary>
+		public static readonly TimeSpan EXECUTE_WINDOW_TIME_DOUBLE = TimeSpan.FromMinutes(2);
+
+		public static Tools.Log g_Log;
+		internal static PclFolder _DataPath;
+		public static event EventHandler OnUpdateSchedulerList;
+
+		static readonly object _Sync = new object();
+		static SchedulerItemList _List = new SchedulerItemList();
+		static SCreateInstanceParams2 _Params;
+		static DateTime _UtcLastTick = DateTime.MinValue;
+
+		public static void InitLog(PclFolder logPath, bool enabled)
+		{
+			if (g_Log == null)
+				g_Log = new Tools.Log(logPath, "Scheduler.txt", enabled);
+		}
+
+		public static void Log(string s)
+		{
+			if (g_Log != null)
+				g_Log.WriteLine(s);
+		}
+
+		public static bool Start(SCreateInstanceParams2 p)
+		{
+			if (p == null || p.m_pCommandPerformance == null || p.m_DataPath == null)
+				return false;
+			lock (_Sync)
+			{
+				_Params = p;
+				_DataPath = p.m_DataPath;
+				_List.Load();
+				_UtcLastTick = DateTime.UtcNow;
+			}
+			RaiseUpdate();
+			return true;
+		}
+
+		public static void Stop()
+		{
+			lock (_Sync)
+			{
+				if (_Params != null)
+					_List.Save();
+				_Params = null;
+			}
+		}
+
+		/// <summary>
+		/// Runs the items whose start fell between the last tick and now; the list is saved when an
+		/// item changed.
+		/// </summary>
+		public static void OnTimer()
+		{
+			bool changed = false;
+			lock (_Sync)
+			{
+				if (_Params == null)
+					return;
+				var now = DateTime.UtcNow;
+				var last = _UtcLastTick;
+				_UtcLastTick = now;
+				foreach (var item in Sorted())
+				{
+					bool ch;
+					var stage = item.m_Stage;
+					try
+					{
+						item.TryExecute(false, _Params.m_pCommandPerformance, now, last, false, out ch);
+					}
+					catch (Exception ex)
+					{
+						Log("Execute error " + item.TextLogID + " " + ex.Message);
+						item.m_Stage = EStage.AfterError;
+						item.m_LastExecuteResult = EErrors.Error;
+						_Params.m_pCommandPerformance.ICommandPerformance_OnError(item.m_ID, EErrors.Error);
+						ch = true;
+					}
+					changed |= ch || stage != item.m_Stage;
+				}
+				if (changed)
+					_List.Save();
+			}
+			if (changed)
+				RaiseUpdate();
+		}
+
+		static List<SchedulerItem> Sorted()
+		{
+			var l = new List<SchedulerItem>(_List);
+			l.Sort((a, b) => a.m_UtcStartTime.CompareTo(b.m_UtcStartTime));
+			return l;
+		}
+
+		public static List<SchedulerItem> GetList()
+		{
+			var l = new List<SchedulerItem>();
+			lock (_Sync)
+				foreach (var x in Sorted())
+				{
+					var c = x.Clone();
+					c.m_GraphID = x.m_GraphID;
+					c.m_RecordCursorID2 = x.m_RecordCursorID2;
+					l.Add(c);
+				}
+			return l;
+		}
+
+		public static void AddItem(SchedulerItem it)
+		{
+			lock (_Sync)
+			{
+				int id = 0;
+				foreach (var x in _List)
+					id = Math.Max(id, x.m_ID);
+				var item = it.Clone();
+				item.m_ID = id + 1;
+				item.m_Stage = EStage.NotYetStarted;
+				it.m_ID = item.m_ID;
+				_List.Add(item);
+				SyncOsJob(item, true);
+				SaveIfStarted();
+			}
+			RaiseUpdate();
+		}
+
+		public static void SetItemAfterEdit(SchedulerItem it)
+		{
+			lock (_Sync)
+			{
+				var item = _List.Find(x => x.m_ID == it.m_ID);
+				if (item == null)
+				{
+					item = it.Clone();
+					_List.Add(item);
+				}
+				else
+				{
+					SyncOsJob(item, false);
+					item.Assing(it);
+				}
+				item.m_Stage = EStage.NotYetStarted;
+				item.m_LastExecuteResult = EErrors.None;
+				SyncOsJob(item, true);
+				SaveIfStarted();
+			}
+			RaiseUpdate();
+		}
+
+		public static void DeleteItems(List<int> ids)
+		{
+			lock (_Sync)
+			{
+				foreach (var item in _List.FindAll(x => ids.Contains(x.m_ID)))
+				{
+					SyncOsJob(item, false);
+					_List.Remove(item);
+				}
+				SaveIfStarted();
+			}
+			RaiseUpdate();
+		}
+
+		public static void Clear()
+		{
+			lock (_Sync)
+			{
+				foreach (var item in _List)
+					SyncOsJob(item, false);
+				_List.Clear();
+				SaveIfStarted();
+			}
+			RaiseUpdate();
+		}
+
+		public static List<STimeInterval> GetIntervals(List<ChannelID> channels, DateTime utcStart, DateTime utcEnd)
+		{
+			var res = new List<STimeInterval>();
+			lock (_Sync)
+			{
+				foreach (var item in Sorted())
+				{
+					if (item.m_bDisabled || item.m_Stage == EStage.Completed || item.m_Stage == EStage.AfterError)
+						continue;
+					if (channels != null && !channels.Exists(c => c.CompareIDes(item.m_ChannelID) == 0))
+						continue;
+					item.GetIntervals(res, utcStart, utcEnd);
+				}
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// In the OS-scheduler mode each item also has a job in the OS that wakes the app for it.
+		/// </summary>
+		static void SyncOsJob(SchedulerItem item, bool add)
+		{
+			if (_Params == null || _Params.m_Mode != ESchedulerMode.MsScheduler)
+				return;
+			var pcp = _Params.m_pCommandPerformance;
+			bool ok = add ? pcp.AddMsSchedulerJob(item) : pcp.DeleteMsSchedulerJob(item);
+			if (add && !ok && item.m_MsSchedulerID != null)
+				item.m_LastExecuteResult = EErrors.MsScheduler;
+		}
+
+		static void SaveIfStarted()
+		{
+			if (_DataPath != null)
+				_List.Save();
+		}
+
+		static void RaiseUpdate()
+		{
+			OnUpdateSchedulerList?.Invoke(null, EventArgs.Empty);
+		}
+	}
 }

@@ -240,7 +240,7 @@ namespace TALSALIA.Scheduler
                     {
                         string fname = p.m_FileName;
                         BaseEngine.ERecordResult res;
-                        result = Engines.Record.DoRecord(true, gr2, ref fname, p.m_ClipDurationOr0, p.m_FinishAction, Engines.Settings.TalsaliaEnginesOptions.RecordFormat, out res, false);
+                        result = Engines.Record.DoRecord(true, gr2, ref fname, p.m_ClipDurationOr0, p.m_FinishAction, Engines.Settings.CpcEnginesOptions.RecordFormat, out res, false);
                         if (res != BaseEngine.ERecordResult.Ok)
                         {
                             PlatformDepended.Dialogs.ShowRecordErrorMessage(res, fname);

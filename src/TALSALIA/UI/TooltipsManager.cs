@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using NoPCL;
 using UIC.AppWindows;
-using UIC.Options;
+using static UIC.Options;
 namespace TALSALIA.UI
 {
     /// <summary>
@@ -105,7 +105,7 @@ namespace TALSALIA.UI
             if (Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.TooltipsMessageBoxs)) return;
             // Playback and exit hints are skipped on Win32 Windows platforms and wherever the
             // MeldaTra engine is not possible.
-            if (Customization.GlobalCPC.IsWin32WindowsCpcPlatform || !Customization.GlobalCPC.IsMeldaTraEnginePossible)
+            if (Customization.GlobalCPC.IsWin32WindowsCpcPlatform || !Customization.GlobalCPC.IsProgDVBEnginePossible)
             {
                 if (id == EID.Playback) return;
                 if (id == EID.LongBackForExit) return;

@@ -4,11 +4,9 @@ using UIC.AppWindows;
 using UIC.Dialogs;
 using UIC.DialogPanels;
 using UIC.LeftSide;
-using UIC.Providers;
 using UIC.RightSide;
 using VOD;
-using static TALSALIA.Loc.g;
-using static EPG.ExtEpgInterface;
+using static TALSALIA.Loc;
 
 namespace UIC.ChannelList
 {
@@ -59,12 +57,12 @@ namespace UIC.ChannelList
         public static ChannelItemBaseModel.EMode
             SelectChannelItemLayoutMode(ChannelListViewSetNodesParams setNodesParams, ChannelListModel.EColumnMode cm)
         {
-            if (setNodesParams.LogoStyle == UIC.ChList.Tree.ETreeLayoutStyle.NotUseChannelLogos)
+            if (setNodesParams.LogoStyle == ChList.Tree.ETreeLayoutStyle.NotUseChannelLogos)
             {
                 return ChannelItemBaseModel.EMode.NoLogoWithDescription;
             }
 
-            if (setNodesParams.LogoStyle == UIC.ChList.Tree.ETreeLayoutStyle.Grid &&
+            if (setNodesParams.LogoStyle == ChList.Tree.ETreeLayoutStyle.Grid &&
                 cm != ChannelListModel.EColumnMode.TEST)
             {
                 return ChannelItemBaseModel.EMode.Grid;
@@ -74,7 +72,7 @@ namespace UIC.ChannelList
             {
                 // Any logo style other than LargeNormal, including styles not listed here, gets
                 // the WithLogo2 layout.
-                if (setNodesParams.LogoStyle != UIC.ChList.Tree.ETreeLayoutStyle.LargeNormal)
+                if (setNodesParams.LogoStyle != ChList.Tree.ETreeLayoutStyle.LargeNormal)
                 {
                     return ChannelItemBaseModel.EMode.WithLogo2;
                 }
@@ -97,13 +95,13 @@ namespace UIC.ChannelList
         /// True as soon as one channel node has a logo link; menu and folder nodes are ignored. Any
         /// exception is logged and treated as "no logos".
         /// </summary>
-        public static bool IsLogoPresentInList(List<UIC.ChList.Node> nodes)
+        public static bool IsLogoPresentInList(List<ChList.Node> nodes)
         {
             try
             {
                 foreach (var node in nodes)
                 {
-                    if (node.Type == UIC.ChList.Node.EType.Channel)
+                    if (node.Type == ChList.Node.EType.Channel)
                     {
                         if (Tools.ChLogos.ChannelLogosManager.IsChannelHaveLinkToLogo(node.Channel))
                         {
@@ -125,7 +123,7 @@ namespace UIC.ChannelList
         /// RadioOnTop2. progressNeed can only be set to true by channel checks, and it stays false
         /// when the method returns early.
         /// </summary>
-        public static bool IsDescriptionPresentInList(UIC.AppWindows.AppWindow wnd, List<UIC.ChList.Node> nodes,
+        public static bool IsDescriptionPresentInList(UIC.AppWindows.AppWindow wnd, List<ChList.Node> nodes,
             out bool progressNeed)
         {
             progressNeed = false;
@@ -149,7 +147,7 @@ namespace UIC.ChannelList
 
                     // A channel node is checked even when it also reported a custom description
                     // without nonCanceledOrEpg.
-                    if (node.Type == UIC.ChList.Node.EType.Channel)
+                    if (node.Type == ChList.Node.EType.Channel)
                     {
                         if (ChListRenderFunctions.IsChannelDescriptionOrEpg(node.Channel,
                                 Options.bShowGuideDescriptionInChannelList, ref progressNeed))

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UIC.AppWindows;
-using UIC.ChList;
 using UIC.DialogPanels;
 using UIC.LeftSide;
-using UIC.Providers;
 using UIC.RightSide;
 using VOD;
-using static TALSALIA.Loc.g;
+using static TALSALIA.Loc;
 
 namespace UIC.ChannelList
 {

@@ -1,8 +1,7 @@
 using System.Text;
-using UIC.ChList;
-using UIC.ChList.Tree;
 using UIC.Customization;
 using Tools.ChLogos;
+using ChList.Tree;
 
 namespace UIC.ChannelList
 {
@@ -119,7 +118,7 @@ namespace UIC.ChannelList
             }
 
 
-            if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_MeldaTra &&
+            if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB &&
                 ch.ChannelType == BaseTypes.EChannelType.Tv)
             {
                 return "";

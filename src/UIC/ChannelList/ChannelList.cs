@@ -8,21 +8,9 @@ using UIC.UIElementModels.List;
 
 using ProvidersEngine;
 using UIC.UIElementModels;
-using UIC.UIElementModels.TouchElement;
-using UIC.UIElementModels.UIBorder;
 
-using UIC.UIElementModels.Items;
 using ChList;
-using ProgTV.UIHelpers.IListViewInfo;
-using ProgTV.UIHelpers;
-using CPC.LanguageProcessor;
-using Engines;
-using UIC.UIElementModels.Text;
-using FavoritesMulti;
-using UIC.UIElementModels.Visibility;
 using BaseTypes;
-using MediaStreaming;
-using CPC.Utils;
 using Providers.Satellite;
 
 namespace UIC.ChannelList

@@ -11,7 +11,6 @@ using UIC.AppWindows;
 using UIC.Helpers;
 using UIC.RightSide;
 
-using CPC.PlatformDepended;
 
 using System.Threading.Tasks;
 
@@ -20,7 +19,7 @@ using VOD;
 using UIC.UIElementModels;
 using UIC.UIElementModels.List;
 using TALSALIA.Customization;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.PlatformDepended;
 
 namespace UIC.ChannelList

@@ -1,8 +1,6 @@
 using BaseEngine;
 using TALSALIA;
-using UIC.MultiChannel.PipTV;
 using TALSALIA.Engines;
-using UIC.MultiChannel.ComplexVideoPages;
 using CrossPlatformCpp;
 
 namespace UIC.MultiChannel

@@ -3,12 +3,9 @@ using ExchangeHub;
 using UIC.AppWindows;
 using UIC.Helpers;
 using UIC.LeftSide;
-using UIC.MessageBoxExt;
-using UIC.UIElementModels.Text;
 
 using BaseTypes;
 
-using ProgTV.Lib.MyException;
 
 namespace UIC.OSD
 {

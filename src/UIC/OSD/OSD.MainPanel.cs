@@ -1,31 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.Timers;
-using P = Languages.Phrases;
 using UIC.LeftSide;
-using UIC.MainControlsSpc;
 using UIC.Managers;
 using UIC.AppWindows;
 using BaseTypes;
-using Utils;
 using UIC;
 
 namespace UIC.OSD
 {
-    public interface IBaseOSDPanel
-    {
-        void OnDestroy();
-        void OnTimer();
-        bool IsPossibleForAutoHide();
-    }
-    public interface IBaseBottomPanel : IBaseOSDPanel
-    {
-        void UpdateInformation(object param);
-        void OnSubtitlesTrackChanged(int trackIndex);
-        void UpdateSizes();
-        bool OsdOnKeypress(UIC.Helpers.UICKeyEventArgs args, ref bool ProcessByGui);
-        bool IsTimeShiftVisible();
-    }
 
     public abstract class OSDManager
     {

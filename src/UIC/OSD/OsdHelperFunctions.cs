@@ -1,13 +1,9 @@
 using TALSALIA.Engines;
 using TALSALIA.Engines.ProgEngine;
-using UIC.UIElements;
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.Controls;
-using UIC.UIStyle;
 using UIC.LeftSide;
 using UIC.RightSide;
-using CPC.Loc;
 using UIC.UIElementModels;
 using UIC.Actions;
 

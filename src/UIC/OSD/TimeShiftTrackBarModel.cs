@@ -1,13 +1,13 @@
 using System;
 using UIC.Actions;
 using TALSALIA.Engines;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using CrossPlatformCpp;
 using EPG;
 using EPG.Data;
 using UIC.Helpers;
 using UIC.OSD.ChannelInfo;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using Tools;
 using BaseEngine;
 using UIC.AppWindows;

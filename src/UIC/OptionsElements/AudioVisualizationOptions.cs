@@ -1,5 +1,4 @@
-using CPC.PlatformDepended;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.OptionsElements
 {

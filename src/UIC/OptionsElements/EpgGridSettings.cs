@@ -5,7 +5,6 @@ using TALSALIA.Customization;
 using static TALSALIA.Customization.BaseCustom;
 using BaseTypes;
 using System.Collections.Generic;
-using BaseEngine.Interface;
 using UIC.AppWindows;
 using UIC.LeftSide;
 using UIC.RightSide;

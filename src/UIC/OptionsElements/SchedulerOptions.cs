@@ -1,7 +1,7 @@
 using System;
 using TALSALIA.Scheduler;
 using NoPCL;
-using NoPCL.API;
+using static NoPCL.API;
 using Tools;
 
 namespace UIC.OptionsElements

@@ -39,5 +39,11 @@ namespace UIC.RightSide
         MMTV_AccountInfo,
         MMTV_AppOptions,
         MMTV_SpeedTest,
+        /// <summary>
+        /// Names that callers use as well (video, radio and guide layouts, the bare list).
+        /// </summary>
+        Video, Video3, Video4, VideoBigPlus, None, NoneDemo,
+        Radio, RadioOnLeft, RadioOnBottom, RadioOnBottom2,
+        EPG_Grid, EPG_GridLarge, ChannelList,
     }
 }

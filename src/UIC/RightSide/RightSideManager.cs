@@ -11,28 +11,6 @@ using TALSALIA.Engines.Main;
 
 namespace UIC.RightSide
 {
-    /// <summary>
-    /// Right-side content modes. The value is saved as an int in the instance state, so reordering
-    /// members changes what a saved state restores to.
-    /// </summary>
-    public enum ERightSideMode
-    {
-        Unknow,
-        NoneExt2,
-        NoResultExt,
-        EpgList,
-        EpgDesc,
-        EpgRecordings,
-        Ext2Info,
-        Ext2List,
-        EPG_List,
-        EPG_GridNormal,
-        EPG_GridTV,
-
-        RadioOnRight,
-        RadioOnTop2,
-        Video2,
-    }
     public class RightSideMode
     {
         public static bool IsEpgPanel(ERightSideMode m)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 
-using CPC.Loc;
+using static TALSALIA.Loc;
 using BaseTypes;
 using BaseEngine;
 

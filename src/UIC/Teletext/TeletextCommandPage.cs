@@ -2,7 +2,7 @@ using System;
 using System.Text;
 
 using UIC.DialogPanels;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using BaseEngine;
 using UIC.MenuModels;
 using UIC.LeftSide;
@@ -10,7 +10,6 @@ using BaseTypes;
 using TALSALIA.Engines;
 using UIC.RightSide;
 using UIC.PlatformDepended;
-using UIC.Telexes;
 using UIC.Managers;
 using UIC.UIElementModels;
 using UIC.Teletext;

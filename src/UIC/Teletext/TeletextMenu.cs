@@ -1,4 +1,3 @@
-using CPC.Loc;
 using BaseTypes;
 using BaseEngine;
 using UIC.MenuModels;

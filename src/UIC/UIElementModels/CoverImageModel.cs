@@ -1,4 +1,3 @@
-using UIC.PC;
 using UIC.DialogPanels;
 using UIC.Actions;
 using NoPCL;
@@ -19,7 +18,7 @@ namespace UIC.UIElementModels
             : base(context)
         {
             _Click = click;
-            _View = (ICoverImageView)UIC.PC.UIElementModelsViewCreator.Factory.CreateCoverImageModelView(this, group);
+            _View = (ICoverImageView)UIElementModelsViewCreator.Factory.CreateCoverImageModelView(this, group);
         }
         public void SetImage(string fname, byte[] streamImage)
         {

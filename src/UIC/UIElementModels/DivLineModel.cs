@@ -1,6 +1,5 @@
 using UIC.Actions;
 using UIC.DialogPanels;
-using UIC.PC;
 
 namespace UIC.UIElementModels
 {

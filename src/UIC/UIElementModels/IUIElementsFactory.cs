@@ -1,5 +1,4 @@
 using UIC.ChannelList;
-using UIC.UIElementModels.BaseListKeyImp;
 using UIC.UIElementModels.Folder;
 using UIC.UIElementModels.NumberUpDownPanel;
 using UIC.UIElementModels.TopPanel;

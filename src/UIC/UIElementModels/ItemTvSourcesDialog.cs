@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.ComponentModel;
 
-using UIC.Dialogs;
 using UIC.DialogPanels;
 using UIC.UIElementModels;
 
@@ -12,18 +11,7 @@ using Providers.Devices;
 using NoPCL;
 using UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB;
 using UIC.DialogPanels.TVSourcesDlgPanel;
-using static Providers.ProvidersEngine;
-
-namespace UIC.UIElementModels
-{
-	public interface ITvSourcesMenuPanelItemView
-	{
-		void ITvSourcesMenuPanelItemView_SetDesription(string s);
-		void ITvSourcesMenuPanelItemView_SetCaption(string s);
-		bool ITvSourcesMenuPanelItemView_SetChecked(bool newVal);
-		void ITvSourcesMenuPanelItemView_SetTextColor(bool isError);
-	}
-}
+using ProvidersEngine;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanel
 {

@@ -1,5 +1,4 @@
 using System;
-using UIC.PC;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels

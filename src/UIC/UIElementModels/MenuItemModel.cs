@@ -1,4 +1,3 @@
-using UIC.PC;
 using UIC.DialogPanels;
 using TALSALIA.Customization;
 using BaseTypes;

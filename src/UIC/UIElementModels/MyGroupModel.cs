@@ -1,4 +1,3 @@
-using UIC.PC;
 
 namespace UIC.UIElementModels
 {

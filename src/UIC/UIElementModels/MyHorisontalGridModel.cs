@@ -1,5 +1,4 @@
 using UIC.DialogPanels;
-using UIC.PC;
 
 namespace UIC.UIElementModels
 {

@@ -105,7 +105,7 @@ namespace UIC.UIElementModels
       if (selecdteIndex != current)
       {
         PlatformDepended.API.UiSounds.PlayUp();
-        _Owner.IBaseListKeyImpOwner_SelectItem(selecdteIndex, pageUpDown ? Helpers.EEnsureVisibleMode.MakeSelectVerticalCentered : Helpers.EEnsureVisibleMode.MakeVisible);
+        _Owner.IBaseListKeyImpOwner_SelectItem(selecdteIndex, pageUpDown ? Helpers.EEnsureVisibleMode.Center : Helpers.EEnsureVisibleMode.MakeVisible);
       }
       else
       {
@@ -166,7 +166,7 @@ namespace UIC.UIElementModels
       if (selecdteIndex != current)
       {
         PlatformDepended.API.UiSounds.PlayDown();
-        _Owner.IBaseListKeyImpOwner_SelectItem(selecdteIndex, pageUpDown ? Helpers.EEnsureVisibleMode.MakeSelectVerticalCentered : Helpers.EEnsureVisibleMode.MakeVisible);
+        _Owner.IBaseListKeyImpOwner_SelectItem(selecdteIndex, pageUpDown ? Helpers.EEnsureVisibleMode.Center : Helpers.EEnsureVisibleMode.MakeVisible);
       }
       else
       {
@@ -182,7 +182,7 @@ namespace UIC.UIElementModels
             PlatformDepended.API.UiSounds.PlayDown();
             // Wrapping to the top keeps the centering used for a page move, while wrapping up in
             // DoUp always uses MakeVisible.
-            _Owner.IBaseListKeyImpOwner_SelectItem(0, pageUpDown ? Helpers.EEnsureVisibleMode.MakeSelectVerticalCentered :Helpers.EEnsureVisibleMode.MakeVisible);
+            _Owner.IBaseListKeyImpOwner_SelectItem(0, pageUpDown ? Helpers.EEnsureVisibleMode.Center :Helpers.EEnsureVisibleMode.MakeVisible);
           }
           else
           {
@@ -360,10 +360,10 @@ namespace UIC.UIElementModels
     {
       _IsRightSideIfNeeded  = isRightSide;
       _EventHandler = ev;
-      // On the Windows_MeldaTra platform a special custom button gets no view. The panel holds it
+      // On the Windows_ProgDVB platform a special custom button gets no view. The panel holds it
       // as its single special button, so the setters do nothing and RequestFocus would fail on a
       // null view.
-      if (isSpecialCustom && TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_MeldaTra)
+      if (isSpecialCustom && TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)
       {
         _SpecialCustomCaption = caption;
         context._SpecialCustomButton = this;

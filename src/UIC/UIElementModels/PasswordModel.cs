@@ -2,7 +2,6 @@ using NoPCL;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using UIC.PC;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels

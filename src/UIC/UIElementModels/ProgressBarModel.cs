@@ -1,4 +1,3 @@
-using UIC.PC;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels

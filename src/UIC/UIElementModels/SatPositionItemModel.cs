@@ -1,11 +1,8 @@
 using TALSALIA.Customization;
-using CPC.Loc;
 using Providers;
 using System;
 using UIC.Actions;
-using UIC.PC;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
 using UIC.Helpers;
 
 namespace UIC.UIElementModels

@@ -3,7 +3,6 @@ using System.Text;
 using ExchangeHub;
 using Providers;
 using UIC.DialogPanels;
-using UIC.PC;
 
 namespace UIC.UIElementModels
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using UIC.PC;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using UIC.PC;
-using UIC.PlatformDepended.API;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels

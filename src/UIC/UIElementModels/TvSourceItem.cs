@@ -1,8 +1,7 @@
 using System.Text;
-using UIC.PC;
 using UIC.DialogPanels;
 using TALSALIA.Customization;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using Providers.Satellite.Objects;
 using Providers;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UIC.AppWindows;
 
-using UIC.PC;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels

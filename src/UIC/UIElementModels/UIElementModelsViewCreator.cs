@@ -6,11 +6,9 @@ namespace UIC.UIElementModels
 
 	using DialogPanels;
 
-	using Log;
 
 	using Managers;
 
-	using Playlists;
 
 
 	/// <summary>
@@ -91,7 +89,7 @@ namespace UIC.UIElementModels
 
 		#endregion
 
-		public UIElementModelsViewCreator(IGroup parent, IButtonsControl btn, ILeftMenuPageOwnerApi own)
+		public UIElementModelsViewCreator(IGroup parent, IButtonsControl btn, ILeftMenuPageOwnerApi own = null)
 		{
 			this.LeftMenuPageOwnerApi = own;
 			ButtonsControl = btn;

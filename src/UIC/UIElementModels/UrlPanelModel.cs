@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using Tools;
 using TALSALIA.Customization;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
-using UIC.PC;
 using UIC.DialogPanels;
 using Providers;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using NoPCL;
 
 namespace UIC.UIElementModels
@@ -41,13 +40,13 @@ namespace UIC.UIElementModels
         public const string EXTS_M3U_LISTS = "m3u:m3u8:xspf:json";
         public const string EXTS_GUIDE_LISTS = "xml:xmltv:zip:gz";
 
-        public UrlPanelModel(BaseDlgPanel context, IGroup group, string caption, string value, string description, string stateName, List<string> casesOrNull, ExchangeHub.XmlTvSource epgAlias, bool bPossibleSelectFile, string fileExtsList)
+        public UrlPanelModel(BaseDlgPanel context, IGroup group, string caption, string value, string description, string stateName, List<string> casesOrNull, ExchangeHub.XmlTvSource epgAlias, bool bPossibleSelectFile, string fileExtsList = null)
             : base(context)
         {
             _Cases = casesOrNull;
             _EpgAlias = epgAlias;
             m_FileExtsList = fileExtsList;
-            _View = (IOptionsUrlPanelView)UIC.PC.UIElementModelsViewCreator.Factory.CreateUrlPanelView(group, this);
+            _View = (IOptionsUrlPanelView)UIElementModelsViewCreator.Factory.CreateUrlPanelView(group, this);
 
             m_StateSaveName = stateName;
             // With state present the saved value is used, and its default is an empty string, not
@@ -142,7 +141,7 @@ namespace UIC.UIElementModels
             if (cap == g.GetString("From clipboard"))
             {
                 // An empty clipboard leaves the value unchanged and beeps.
-                string url = Clipboard.GetClipboardLine();
+                string url = UIC.PlatformDepended.API.Clipboard.GetClipboardLine();
                 if (!string.IsNullOrEmpty(url))
                 {
                     _View.IOptionsUrlPanelView_SetValue(url);

@@ -2,12 +2,8 @@ using ChList;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using TALSALIA.Loc;
-using TALSALIA.Net;
-using UserControls;
+using static TALSALIA.Loc;
 using BaseTypes;
-using TALSALIA.Utils;
-using TALSALIA.SaveServices;
 
 namespace VOD.VodSources
 {

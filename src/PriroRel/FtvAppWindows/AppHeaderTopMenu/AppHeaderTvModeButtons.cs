@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
-using PriroRel.Code.FrameworkConverter;
+using static PriroRel.FrameworkConverter;
 using PriroRel.MyViews;
 using PriroRel.UIElements;
 using PriroRel.UIElements.TopPanel;

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Maui.Controls;
-using PriroRel.Code.FrameworkConverter;
+using static PriroRel.FrameworkConverter;
 using PriroRel.MyViews;
 using PriroRel.PopupDialogs;
 using UIC;

@@ -1,12 +1,9 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
 using Microsoft.Maui.Platform.Compatibility;
-using MyMaui;
-using PriroRel.Code.FrameworkConverter;
+using static PriroRel.FrameworkConverter;
 using PriroRel.MyViews;
 using PriroRel.PopupDialogs;
-using PriroRel.Renderers;
-using PriroRel.UIElements.PopupButton.MyToolBar;
 using UIC;
 using UIC.MenuModels;
 using UIC.MenuModels.TopMenus;

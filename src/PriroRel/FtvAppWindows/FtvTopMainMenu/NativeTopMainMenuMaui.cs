@@ -11,8 +11,6 @@ using UIC;
 using UIC.UIElementModels;
 using UIC.MenuModels;
 using static PriroRel.ProgSpec;
-using SlideButton_NS;
-using UIC.MenuModels.ToolBar;
 using static UIC.MenuModels.MenuSelectionData;
 using Microsoft.Extensions.Primitives;
 using System.Windows.Markup;

@@ -1,11 +1,13 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
-using PriroRel.Code.FrameworkConverter;
+using static PriroRel.FrameworkConverter;
 using UIC;
 using UIC.UIElementModels.TopButtons;
 using UIC.Layouts;
+#if WINDOWS
 using static PriroRel.WinUI3Windows.PlatformDependedCode.AppWindowPanelHeader;
+#endif
 using UIC.AppWindows;
 using static UIC.Layouts.WindowButtonsHelper;
 using System.Collections.Generic;

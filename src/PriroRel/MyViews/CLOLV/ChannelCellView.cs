@@ -1,11 +1,11 @@
 using PriroRel.MyViews.CLOLV;
 using ProgSharedRes;
-using MyListView;
 using TALSALIA;
+#if WINDOWS
 using Microsoft.UI.Xaml.Controls;
+#endif
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using FtvPlugin.Interfaces.Logo;
 using PriroRel.MyViews.Helpers;
 
 

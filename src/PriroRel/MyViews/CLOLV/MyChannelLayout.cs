@@ -7,17 +7,12 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 
 using TALSALIA;
-using UIC.Prog;
-using FtvPlugin.Interfaces.Logo;
-using UIC.List;
 
-using MyListView;
 
 using UIC.ChannelList;
 
-using PriroRel.MainTabs.CLOLV;
 using PriroRel.MyViews.Helpers;
-using PriroRel.Code.FtvPopupMenus;
+using static PriroRel.Code.FtvPopupMenus;
 
 
 namespace PriroRel.MyViews.CLOLV;

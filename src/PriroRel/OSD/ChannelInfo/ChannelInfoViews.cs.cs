@@ -1,6 +1,5 @@
 using System.Text;
 
-using PriroRel.Helpers;
 using PriroRel.MyViews;
 using UIC.Actions;
 using BaseEngine;

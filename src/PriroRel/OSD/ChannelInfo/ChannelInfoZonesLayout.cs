@@ -1,7 +1,6 @@
 using CommonAllPlayers;
 using TALSALIA;
 using TALSALIA.Customization;
-using QF.GlobalShortcuts;
 using UIC.AppWindows;
 using UIC.Managers;
 

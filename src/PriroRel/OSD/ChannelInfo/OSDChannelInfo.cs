@@ -1,6 +1,3 @@
-using CPC.OSDSystem;
-using CPC.PlatformDepended;
-using QF.GlobalShortcuts;
 using System;
 using UIC.Actions;
 using UIC.AppWindows;

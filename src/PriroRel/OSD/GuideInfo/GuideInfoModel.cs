@@ -1,30 +1,18 @@
 using ProgSharedRes;
 using UIC.OSD.GuideInfo;
-using UIC.CommonData;
-using UIC.Focus;
 using Microsoft.Maui.Controls;
 using UIC.AppWindows;
-using UIC.Tools;
 using BaseTypes;
 using UIC.Helpers;
 using Tools;
-using CPC.PlatformDepended;
 using TALSALIA.Customization;
-using CPC.DB;
-using CPC.Network.Configs;
-using CPC.Responses.Parameters;
 using TALSALIA.Engines;
 using UIC.Managers;
 using UIC.Customization;
 using PriroRel.MyViews;
 using Microsoft.Maui.Graphics;
-using UIC.Focus.Faders;
-using UICTools.Graphs;
-using UIC.Properties;
-using BaseTypes.EPG;
 using static UICTools.Graphs.GraphManager;
 using Microsoft.Maui;
-using UICTools.Properties;
 using UIC.LeftSide;
 
 namespace PriroRel.OSD.GuideInfo

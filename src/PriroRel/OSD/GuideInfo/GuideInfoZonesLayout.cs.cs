@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using PriroRel.Helpers;
 using PriroRel.MyViews;
 using UIC.Actions;
 using BaseEngine;

@@ -1,11 +1,9 @@
 using System;
 
-using PriroRel.Helpers;
 using PriroRel.MyViews;
 using UIC.Actions;
 using TALSALIA;
 using BaseTypes;
-using TShift;
 using UIC;
 
 using BaseEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CPC.ToolBox;
 using Microsoft.Maui.Controls;
 using PriroRel.MyViews;
 using PriroRel.MyViews.Helpers;

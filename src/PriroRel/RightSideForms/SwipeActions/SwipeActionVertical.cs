@@ -1,4 +1,3 @@
-using CPC.PlatformDepended;
 using Microsoft.Maui.Controls;
 using UIC.AppWindows;
 using UIC.Managers;

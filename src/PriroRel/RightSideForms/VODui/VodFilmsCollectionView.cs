@@ -4,32 +4,29 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
 using TALSALIA.Customization;
-using CPC.Loc;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+#if WINDOWS
 using Microsoft.Maui.Graphics.Win2D;
+#endif
 using PriroRel.Code;
 using PriroRel.FtvAppWindows;
 using PriroRel.MyViews;
 using PriroRel.MyViews.CLOLV;
 using PriroRel.MyViews.Helpers;
-using PriroRel.RightSideForms.ChsCtrl;
 using ProgSharedRes;
 using UIC;
 using UIC.AppWindows;
 using UIC.Helpers;
 using UIC.PlatformDepended;
-using UIC.PlatformDepended.API;
-using UIC.RightSide.UicPL;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 using UIC.Actions;
-using UIC.PlatformDepended.UiRequests;
 using UIC.RightSide.UicVOD;
 using VOD;
 using Color = Microsoft.Maui.Graphics.Color;
 using System.IO;
-using UIC.NavigationElements;
 
 namespace PriroRel.RightSideForms.VODui
 {

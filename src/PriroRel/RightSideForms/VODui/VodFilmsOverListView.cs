@@ -4,12 +4,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using TALSALIA.Helpers;
-using CPC.Loc;
-using CPC.PlatformDepended;
-using CPC.ToolBox;
+using static TALSALIA.Loc;
 using UIC.AppWindows;
 using UIC.Helpers;
-using UIC.RightSide.UicVOD.VodMenu;
+using static UIC.RightSide.UicVOD.VodMenu;
 using UIC.UIElementModels;
 using VOD;
 

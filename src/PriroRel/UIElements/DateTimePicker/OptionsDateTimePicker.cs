@@ -7,17 +7,15 @@ using UIC.Actions;
 using UIC.UIElementModels;
 using UIC.UIElementModels.DateTimePicker;
 using UIC;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.Helpers;
 using System;
 using ProgSharedRes;
 using System.Collections.Generic;
-using Microsoft.VisualBasic;
 using PriroRel.FtvAppWindows;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using static UIC.Helpers.UICValidator;
-using ProgMaui;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using System.Timers;
 
 namespace PriroRel.UIElements.DateTimePicker

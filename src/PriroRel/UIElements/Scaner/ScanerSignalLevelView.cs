@@ -5,7 +5,6 @@ using Microsoft.Maui.Controls;
 using UIC;
 using UIC.UIElementModels;
 using UIC.UIElementModels.Scanner;
-using ProgMaui;
 using PriroRel.MyViews;
 using UIC.Helpers;
 

@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 
 using PriroRel.MyViews;
-using ProgMaui;
 using UIC;
 using UIC.UIElementModels;
 using UIC.UIElementModels.Scanner;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using NoPCL;
 using Tools;
-using ChList.Import.M3uFormat;
+using static ChList.Import.M3uFormat;
 using System.IO;
 using BaseTypes;
 using Providers.IPTV;

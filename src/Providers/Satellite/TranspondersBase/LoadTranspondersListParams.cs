@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ChList.Import.M3uFormat;
+using static ChList.Import.M3uFormat;
 using BaseTypes;
 
 namespace Providers.Satellite.TranspondersBase

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using NoPCL;
 using BaseTypes;
-using ChList.Import.M3uFormat;
+using static ChList.Import.M3uFormat;
 using Providers.IPTV;
 using Tools;
 

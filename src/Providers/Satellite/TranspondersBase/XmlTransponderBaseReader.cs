@@ -1,5 +1,4 @@
 using BaseTypes;
-using DVB;
 using EPG.Data.Xml;
 using ExchangeHub;
 using NoPCL;

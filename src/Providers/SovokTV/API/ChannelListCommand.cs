@@ -1,4 +1,3 @@
-using KartinaTVApi;
 using Providers.OTTBase;
 
 namespace Providers.SovokTV.API

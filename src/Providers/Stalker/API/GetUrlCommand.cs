@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using BaseHttpApiProvider;
 using ExchangeHub;
 using Providers.IPTV;
 using Providers.OTTBase;
 using Tools;
-using XmlDOMSerializer;
 using EPG.Data;
 
 namespace Providers.Stalker.API

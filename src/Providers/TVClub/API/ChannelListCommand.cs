@@ -6,7 +6,6 @@ using ExchangeHub;
 using ChList.Import;
 using BaseTypes;
 using Tools;
-using CPC.Loc;
 using Providers.OTTBase;
 
 namespace Providers.TVClub.API

@@ -161,7 +161,7 @@ namespace TALSALIA.Engines.AP
         if (AudioProcessorSettings._APSettings == null)
         {
           AudioProcessorSettings._APSettings = new AudioProcessorSettings();
-          AudioProcessorSettings._APSettings.Load(TALSALIA.Engines.Settings.TalsaliaEnginesOptions.CommonIni);
+          AudioProcessorSettings._APSettings.Load(TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni);
         }
         return AudioProcessorSettings._APSettings;
       }

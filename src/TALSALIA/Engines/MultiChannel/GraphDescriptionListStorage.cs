@@ -42,11 +42,11 @@ namespace TALSALIA.Engines.MultiChannel
 		/// </summary>
 		public void InitEvents()
 		{
-			EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.AfterChangeGraph_AddEvent(RefreshGraphList2);
+			EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.AfterChangeGraph_AddEvent(RefreshGraphList2);
 		}
 		public void DoneEvents()
 		{
-			EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.AfterChangeGraph_RemoveEvent(RefreshGraphList2);
+			EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.AfterChangeGraph_RemoveEvent(RefreshGraphList2);
 		}
 
 		public BaseEngine.GraphDescription GetDescription(BaseEngine.GraphID graphID)

@@ -1,15 +1,12 @@
 using BaseEngine;
 using static BaseEngine.CI;
-using BaseEngine.Mosaic;
+using static BaseEngine.Mosaic;
 using BaseTypes;
 using TALSALIA;
 using EPG.Data;
 using TALSALIA.Customization;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Scheduler;
-using TALSALIA.Storage;
-using PlatformDepended.Diagnostics;
-using PlatformDepended.WinForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,29 +72,29 @@ namespace TALSALIA.Engines.ProgEngine
             {
                 case GE_InitRender: BaseEngine.VideoSurface.EngineEvents.AsyncRaiseAfterInitPlayback(new GraphID((int)graphID)); break;
                 case GE_AfterChangeGraph:
-                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoAfterChangeGraph(true, new GraphID((int)graphID)); break;
+                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoAfterChangeGraph(true, new GraphID((int)graphID)); break;
                 case GR_RequestDownloadClipInPlaceOfRecord:
                     // Any nonzero param means the graph should be closed.
-                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoRequestDownloadClipInPlaceOfRecord(new GraphID((int)graphID), param != 0); break;
+                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoRequestDownloadClipInPlaceOfRecord(new GraphID((int)graphID), param != 0); break;
                 case GE_SendSubChannels:
-                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoOnSendSubChannels(new GraphID((int)graphID)); break;
+                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoOnSendSubChannels(new GraphID((int)graphID)); break;
                 case GE_UpdateSecondScreenState:
                     // Passes the full 64-bit param through so the back API can unpack four 16-bit
                     // edges from it.
-                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoUpdateSecondScreenState(new GraphID((int)graphID), param); break;
+                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoUpdateSecondScreenState(new GraphID((int)graphID), param); break;
                 case GE_BeforeStopOldChannelOnGraph:
-                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoBeforeStopOldChannelOnGraph(new GraphID((int)graphID)); break;
+                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoBeforeStopOldChannelOnGraph(new GraphID((int)graphID)); break;
             }
         }
 
         public void OnChangeTunerState(GraphID graphID, int state, int bufferLevel, int peers)
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoChangeTunerState(graphID, state, bufferLevel, peers);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoChangeTunerState(graphID, state, bufferLevel, peers);
         }
 
         public void OnNotSupportedChannel(string url, string type, int operation, bool permanent)
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoNotSupportedChannel(url, type, operation, permanent);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoNotSupportedChannel(url, type, operation, permanent);
         }
 
         public void OnMediaProperties(GraphID graphID, String text)
@@ -109,14 +106,14 @@ namespace TALSALIA.Engines.ProgEngine
         public void OnAddEpgEvent(int sid, ulong TransponderID, uint devID, int tid, int nid, int content, long utcTime,
             int duataion, string text)
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.OnAddEpgEvent(
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.OnAddEpgEvent(
                 sid, TransponderID, devID, tid, nid, content, utcTime,
             duataion, text);
         }
 
         public void OnAfterScanTransponder(bool signal_locked)
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._ScannerAPI.DoAfterScanTransponder(signal_locked);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._ScannerAPI.DoAfterScanTransponder(signal_locked);
         }
 
         public void OnUpdateRecordState(RecordProcessID id, String fnameOrNull, ERecordUpdateType state,
@@ -143,12 +140,12 @@ namespace TALSALIA.Engines.ProgEngine
 
         public void OnUpdateDynamicUrl(GraphID graphID, string line)
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoUpdateDynamicUrl(graphID, line);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoUpdateDynamicUrl(graphID, line);
         }
 
         public void OnPlaybackFinished(GraphID gr, int framesOrMinus, int durationMS, int scale100ms)
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.OnPlaybackFinished(
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.OnPlaybackFinished(
                 gr, framesOrMinus, durationMS, scale100ms);
         }
 
@@ -200,7 +197,7 @@ namespace TALSALIA.Engines.ProgEngine
                             {
                                 string? xml = StaticEngineEvents.OnRequestXmltvGuide();
                                 if (!string.IsNullOrEmpty(xml))
-                                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UiCommandResult(CMD_RequestEpg, xml);
+                                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UiCommandResult(CMD_RequestEpg, xml);
                             }
                             break;
                         }
@@ -411,7 +408,7 @@ namespace TALSALIA.Engines.ProgEngine
             switch (param)
             {
                 case 0:
-                    chs = StaticEngineEvents.OnGetChannelList(TALSALIA.ChList.Storage.ESubListType.CurrentChannelList, null, errs);
+                    chs = StaticEngineEvents.OnGetChannelList(ChList.Storage.ESubListType.CurrentChannelList, null, errs);
                     break;
                 case 1:
                     {
@@ -419,7 +416,7 @@ namespace TALSALIA.Engines.ProgEngine
                         if (currCh == null)
                             return;
 
-                        chs = StaticEngineEvents.OnGetChannelList(TALSALIA.ChList.Storage.ESubListType.Transponder, currCh, errs);
+                        chs = StaticEngineEvents.OnGetChannelList(ChList.Storage.ESubListType.Transponder, currCh, errs);
                         break;
                     }
             }
@@ -438,7 +435,7 @@ namespace TALSALIA.Engines.ProgEngine
                 result.Append(JniTextConvertor.JniFromChannel(ch));
             }
 
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UiCommandResult(CMD_RequestChannelList, result.ToString());
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UiCommandResult(CMD_RequestChannelList, result.ToString());
         }
 
         public void OnRemoteControlKey(string key)
@@ -451,7 +448,7 @@ namespace TALSALIA.Engines.ProgEngine
             // A null channel string leaves the info without a channel instead of calling the
             // converter.
             info.m_Channel0 = channel == null ? null : JniTextConvertor.JniToChannel(channel);
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi._BackApi.DoChannelTextInfo2(info);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoChannelTextInfo2(info);
         }
 
         public void OnMPOpenUrl(GraphID graphID, int setChID, string url)
@@ -479,10 +476,10 @@ namespace TALSALIA.Engines.ProgEngine
             if (async)
                 PlatformDepended.Sync.UIRunAsync(() =>
                 {
-                    EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UIThreadCall();
+                    EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UIThreadCall();
                 });
             else
-                PlatformDepended.Sync.UIRunSyncAndWait(() => { EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UIThreadCall(); });
+                PlatformDepended.Sync.UIRunSyncAndWait(() => { EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_UIThreadCall(); });
         }
 
         //                       Mosaic
@@ -543,7 +540,7 @@ namespace TALSALIA.Engines.ProgEngine
         {
             // The error text from preinit is collected but not used here.
             string? err = "";
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.PreinitIfNeed(BaseEngine.EngineInitParams.Default, logPath, logMode, ref err);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.PreinitIfNeed(BaseEngine.EngineInitParams.Default, logPath, logMode, ref err);
         }
     }
 }

@@ -4,8 +4,6 @@ using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Scheduler;
 using EPG.Data;
 using LibVLCSharp.Shared;
-using PlatformDepended.Diagnostics;
-using PlatformDepended.WinForms;
 using System;
 using System.Runtime.Versioning;
 using System.Threading.Tasks;
@@ -210,11 +208,11 @@ namespace TALSALIA.Engines.ProgEngine
         /// </summary>
         public void DoAfterChangeGraph(Boolean fromProgDVBEngine, GraphID id)
         {
-            if (GlobalTALSALIA.TalsaliaPlatform == ETalsaliaPlatform.Windows_ProgDVB ||
-                GlobalTALSALIA.TalsaliaPlatform == ETalsaliaPlatform.Windows_WinUI3 ||
-                GlobalTALSALIA.TalsaliaPlatform == ETalsaliaPlatform.Windows_WPF ||
-                GlobalTALSALIA.TalsaliaPlatform == ETalsaliaPlatform.Windows_UWP_XBOX ||
-                GlobalTALSALIA.TalsaliaPlatform == ETalsaliaPlatform.Android)
+            if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB ||
+                GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WinUI3 ||
+                GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WPF ||
+                GlobalCPC.CpcPlatform == ECpcPlatform.Windows_UWP_XBOX ||
+                GlobalCPC.CpcPlatform == ECpcPlatform.Android)
             {
                 lock (csAfterChangeGraph)
                 {

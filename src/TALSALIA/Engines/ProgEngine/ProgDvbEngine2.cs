@@ -3,7 +3,6 @@ using BaseTypes;
 using TALSALIA.Engines;
 using TALSALIA.Engines.AP;
 using TALSALIA.Engines.Settings;
-using ProgDvbEngine;
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +15,7 @@ namespace TALSALIA.Engines.ProgEngine
 
         protected ProgDvbEngineGraphList _GraphList;
 
-        protected EnginePlatformApiTALSALIAImp _EnginePlatformApi;
+        protected EnginePlatformApiCPCImp _EnginePlatformApi;
 
         internal AndroidEngineEqualizer _AndroidEngineEqualizer;
 
@@ -33,7 +32,7 @@ namespace TALSALIA.Engines.ProgEngine
         BaseEngineSetChannelParams _LastBaseEngineSetChannelParams;
 
 
-        public ProgDvbEngine2(BaseEngine.GraphID graphid, out bool ok, ref string err, bool bChromecastPlus, EnginePlatformApiTALSALIAImp api)
+        public ProgDvbEngine2(BaseEngine.GraphID graphid, out bool ok, ref string err, bool bChromecastPlus, EnginePlatformApiCPCImp api)
         {
             _EnginePlatformApi = api;
 
@@ -238,7 +237,7 @@ namespace TALSALIA.Engines.ProgEngine
         public virtual bool Engine_Init(EngineInitParams prm, ref string err, bool notBeforeSetChannel)
         {
             bool isok = _EnginePlatformApi.PreinitIfNeed(prm, ProgEngineWrapperManager.GetLogPath(), 
-                Settings.TalsaliaEnginesOptions.LogEnabled, ref err);
+                Settings.CpcEnginesOptions.LogEnabled, ref err);
             if (isok)
             {
                 isok = _EnginePlatformApi.Start(ref err, notBeforeSetChannel);
@@ -372,7 +371,7 @@ namespace TALSALIA.Engines.ProgEngine
     public class ProgDvbEngineGraphList
     {
         ProgDvbGraph _Current;
-        EnginePlatformApiTALSALIAImp _Api;
+        EnginePlatformApiCPCImp _Api;
 
         public List<ProgDvbGraph> All
         {
@@ -381,7 +380,7 @@ namespace TALSALIA.Engines.ProgEngine
 
         List<ProgDvbGraph> _Graphs = new List<ProgDvbGraph>();
 
-        public ProgDvbEngineGraphList(BaseEngine.GraphID graphid, EnginePlatformApiTALSALIAImp api)
+        public ProgDvbEngineGraphList(BaseEngine.GraphID graphid, EnginePlatformApiCPCImp api)
         {
             _Api = api;
         }
@@ -464,7 +463,7 @@ namespace TALSALIA.Engines.ProgEngine
                 foreach (var grdescr in list)
                 {
                     var gr = GetByID(grdescr.m_GraphID);
-                    if (gr == null && grdescr.m_Type != BaseEngine.EGraphType.Invalid)
+                    if (gr == null && grdescr.m_GraphID.IsGood)
                     {
                         // The new graph is not added to the list here; only _Current may point to
                         // it, so All must get it through AddNewGraph.

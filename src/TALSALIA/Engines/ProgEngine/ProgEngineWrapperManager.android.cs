@@ -454,7 +454,7 @@ namespace TALSALIA.Engines.ProgEngine
                     var cOld = ProgEngineWrapperManager.UpdateOldChannelAfterPmtScan(c_java, c_ui.m_ID);
                     if (cOld != null)
                     {
-                        TALSALIA.Engines.Storage.CurrentChannelStore.UpdateCurrentChannelAfterPmtParse(c_java, cOld);
+                        CurrentChannelStore.UpdateCurrentChannelAfterPmtParse(c_java, cOld);
                     }
                 }
             }
@@ -540,7 +540,7 @@ namespace TALSALIA.Engines.ProgEngine
                         // The player way is taken from the channel's playback tag, so a fallback
                         // chosen earlier is kept after the URL refresh.
                         f.ForcePlaybackWay = (EPlayerWay)ch.m_PlaybackTag;
-                        var e = BaseEngine.Main.Engines.GetEngineByIDOrCurrent(graphID);
+                        var e = Main.Engines.GetEngineByIDOrCurrent(graphID);
                         e.Engine_SetChannel(f);
                     }
                 }
@@ -559,7 +559,7 @@ namespace TALSALIA.Engines.ProgEngine
         {
             // The AceStream hook is attached only when an owner and system functions exist. Done
             // checks only SystemFunctions before detaching.
-            if (null != Customization.CpcApi2.Owner && null != PlatformDepended.SystemFunctions)
+            if (null != CpcApi2.Owner && null != PlatformDepended.SystemFunctions)
                 StaticEngineEvents.OnStartAceStream += PlatformDepended.SystemFunctions.TryRunAceStreamEngine;
 
             StaticEngineEvents.OnDVBDeviceBusy += OnDVBBusy;
@@ -592,10 +592,10 @@ namespace TALSALIA.Engines.ProgEngine
 				UILog._m.WriteLine(s);
 		}
 
-        public static BaseEngine.Graph CreateProgDvbEngineGraph(BaseEngine.GraphID graphID, IEnginePlatformApi api)
+        public static ProgDvbGraph CreateProgDvbEngineGraph(BaseEngine.GraphID graphID, IEnginePlatformApi api)
         {
             // Returns null when the engine for this ID is not a ProgDvbEngine2.
-            var engine = BaseEngine.Main.Engines.GetEngineByIDOrCurrent(graphID) as ProgDvbEngine2;
+            var engine = Main.Engines.GetEngineByIDOrCurrent(graphID) as ProgDvbEngine2;
             if (engine == null)
                 return null;
             var ret = new ProgDvbGraph(engine, graphID);
@@ -723,7 +723,7 @@ namespace TALSALIA.Engines.ProgEngine
                     {
                         currentChannel.m_Caption = info.m_Name;
 
-                        var graph = BaseEngine.Main.GetGraph(info.m_GraphID);
+                        var graph = Main.GetGraph(info.m_GraphID);
                         if( graph != null )
                         {
                             graph.UpdateChannelParameters(currentChannel);
@@ -774,7 +774,7 @@ namespace TALSALIA.Engines.ProgEngine
 
                     // A bitrate of 0 means none was reported. It is written into the packed format
                     // only when it differs.
-                    if (info.m_BitrateBPS != 0 && TALSALIA.Engines.Tools.StreamMediaFormatUnpack.GetBitrate(fromList.m_FormatPack) != info.m_BitrateBPS)
+                    if (info.m_BitrateBPS != 0 && Tools.StreamMediaFormatUnpack.GetBitrate(fromList.m_FormatPack) != info.m_BitrateBPS)
                     {
                         fromList.m_FormatPack = StreamMediaFormatUnpack.SetBitrate(fromList.m_FormatPack, info.m_BitrateBPS);
                         isModified = true;
@@ -791,7 +791,7 @@ namespace TALSALIA.Engines.ProgEngine
                 {
                     ((ChList.Storage.ChannelsStorage) ChList.ChannelList._m).TrySaveSingleChannelFromBase(fromList,
                         ChList.Storage.ChannelsStorage.EQickSaveFields.All, false);
-					TALSALIA.Engines.Storage.CurrentChannelStore.RaiseUpdateCurrentChannelFieldsIfNeed(info.m_GraphID, fromList);
+					CurrentChannelStore.RaiseUpdateCurrentChannelFieldsIfNeed(info.m_GraphID, fromList);
                 }
             }else
             {
@@ -800,7 +800,7 @@ namespace TALSALIA.Engines.ProgEngine
                 currentChannel.m_Description = info.m_Description;
                 currentChannel.m_WebSite = info.m_WebSite;
                 currentChannel.m_ItvGenre = info.m_Genre;
-                TALSALIA.Engines.Tools.StreamMediaFormatUnpack.SetBitrate(currentChannel.m_FormatPack,
+                Tools.StreamMediaFormatUnpack.SetBitrate(currentChannel.m_FormatPack,
                     info.m_BitrateBPS);
                 if (info.m_VideoPresentOrMinus >= 0)
 				{

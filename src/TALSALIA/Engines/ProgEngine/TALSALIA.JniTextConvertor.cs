@@ -744,25 +744,6 @@ public class JniTextConvertor
         return res;
     }
 
-    public class GraphPlaybackInfo
-    {
-        public BaseEngine.SignalInfo Signal = new BaseEngine.SignalInfo();
-        public ETunerType TunerType;
-        public bool bIsPaused;
-        public bool bIsCrypted2; // 2 is to indicate that has different name from crypted in status
-        public bool bNoKey;
-        public bool IsMoreOneStream;
-        public EPlayerWay EnginePlayBackMode;
-        public bool bIsTS;
-        public BaseTypes.EVideoFormatType VideoType;
-
-        public GraphPlaybackInfo()
-        {
-            this.Signal.m_bSignalLockedOrMinus = -1;
-            this.Signal.m_bSignalPresentOrMinus = -1;
-            this.Signal.m_QualityOrMinus = -1;
-        }
-    }
     public static TALSALIA.Engines.GraphPlaybackInfo JniToEngineState(string text, ref string criticalMessage)
     {
         TALSALIA.Engines.GraphPlaybackInfo gs = new TALSALIA.Engines.GraphPlaybackInfo();

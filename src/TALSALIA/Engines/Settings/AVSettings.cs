@@ -65,7 +65,7 @@ namespace TALSALIA.Engines.Settings
 				{
 					m_SubtitlesColor = value;
 					// Stored as hex without a prefix, matching the HexNumber parse in Load.
-					TalsaliaEnginesOptions.CommonIni.WriteString(INI_FOLDER, "SubColor", m_SubtitlesColor.ToString("X"));
+					CpcEnginesOptions.CommonIni.WriteString(INI_FOLDER, "SubColor", m_SubtitlesColor.ToString("X"));
 					if (OnSubtitlesColorChanged != null) OnSubtitlesColorChanged();
 				}
 			}
@@ -85,7 +85,7 @@ namespace TALSALIA.Engines.Settings
 				if (m_SubtitlesPerimeterColor != value)
 				{
 					m_SubtitlesPerimeterColor = value;
-					TalsaliaEnginesOptions.CommonIni.WriteString(INI_FOLDER, "SubPerColor", m_SubtitlesPerimeterColor.ToString("X"));
+					CpcEnginesOptions.CommonIni.WriteString(INI_FOLDER, "SubPerColor", m_SubtitlesPerimeterColor.ToString("X"));
 					if (OnSubtitlesColorChanged != null) OnSubtitlesColorChanged();
 				}
 			}
@@ -99,7 +99,7 @@ namespace TALSALIA.Engines.Settings
 				if (m_bSubtititlesBackRect != value)
 				{
 					m_bSubtititlesBackRect = value;
-					TalsaliaEnginesOptions.CommonIni.WriteBool(INI_FOLDER, "SubsBackRect", m_bSubtititlesBackRect);
+					CpcEnginesOptions.CommonIni.WriteBool(INI_FOLDER, "SubsBackRect", m_bSubtititlesBackRect);
 				}
 			}
 		}
@@ -113,7 +113,7 @@ namespace TALSALIA.Engines.Settings
 				{
 					m_SubtitlesShowTime = value;
 					// Whole seconds only; any fraction is dropped when saved.
-					TalsaliaEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "SubsShowTime", (int)m_SubtitlesShowTime.TotalSeconds);
+					CpcEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "SubsShowTime", (int)m_SubtitlesShowTime.TotalSeconds);
 				}
 			}
 		}
@@ -127,7 +127,7 @@ namespace TALSALIA.Engines.Settings
 					m_SubtitlesScale = value;
 					// Scale is stored as a fixed-point int with four decimals, so 1.25 is stored
 					// as 12500; Load divides by 10000.
-					TalsaliaEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "SubsScale", (int)(m_SubtitlesScale * 10000));
+					CpcEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "SubsScale", (int)(m_SubtitlesScale * 10000));
 				}
 			}
 		}
@@ -143,7 +143,7 @@ namespace TALSALIA.Engines.Settings
 				if (SubtitlesFont != value)
 				{
 					m_SubtitlesFont = value;
-					TalsaliaEnginesOptions.CommonIni.WriteString(INI_FOLDER, "SubsFont", m_SubtitlesFont);
+					CpcEnginesOptions.CommonIni.WriteString(INI_FOLDER, "SubsFont", m_SubtitlesFont);
 				}
 			}
 		}
@@ -157,7 +157,7 @@ namespace TALSALIA.Engines.Settings
 				if (m_SubtitlesBackTransparency != value)
 				{
 					m_SubtitlesBackTransparency = value;
-					TalsaliaEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "SubsBackTransp", (int)(m_SubtitlesBackTransparency * 10000));
+					CpcEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "SubsBackTransp", (int)(m_SubtitlesBackTransparency * 10000));
 				}
 			}
 		}
@@ -214,11 +214,11 @@ namespace TALSALIA.Engines.Settings
 		{
 			SetDefault();
 
-			m_LetterBoxMode = (ELetterBox)TalsaliaEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "LetterBox", (int)m_LetterBoxMode);
-			m_DisplayRatio.Value = (ushort)TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "DisplayRatio", m_DisplayRatio.Value);
-			m_MultiDisplayMode = (EMultiDisplayMode)TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "MultiDisplay", (int)m_MultiDisplayMode);
+			m_LetterBoxMode = (ELetterBox)CpcEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "LetterBox", (int)m_LetterBoxMode);
+			m_DisplayRatio.Value = (ushort)CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "DisplayRatio", m_DisplayRatio.Value);
+			m_MultiDisplayMode = (EMultiDisplayMode)CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "MultiDisplay", (int)m_MultiDisplayMode);
 
-			string[] mainDispRect = TalsaliaEnginesOptions.OsIni.ReadString(INI_FOLDER, "MainDisp", GetMainDispRectStr()).Split(':');
+			string[] mainDispRect = CpcEnginesOptions.OsIni.ReadString(INI_FOLDER, "MainDisp", GetMainDispRectStr()).Split(':');
 			// A stored rectangle without exactly four parts is ignored and the defaults stay; any
 			// part that fails to parse is handled by SafeToInt.
 			if (mainDispRect.Length == 4)
@@ -229,28 +229,28 @@ namespace TALSALIA.Engines.Settings
 				m_MainDisplayBottom = MyStrings.SafeToInt(mainDispRect[3]);
 			}
 
-			m_bDetectRealVideoSize = TalsaliaEnginesOptions.OsIni.ReadBool(INI_FOLDER, "DetectRealVideoSize", m_bDetectRealVideoSize);
+			m_bDetectRealVideoSize = CpcEnginesOptions.OsIni.ReadBool(INI_FOLDER, "DetectRealVideoSize", m_bDetectRealVideoSize);
 			// If parsing fails, TryParse sets the field to 0, not to the default.
-			uint.TryParse(TalsaliaEnginesOptions.OsIni.ReadString(INI_FOLDER, "BlackBorder", m_BlackBorderColor.ToString()), out m_BlackBorderColor);
-			m_bHighQualityResize = TalsaliaEnginesOptions.OsIni.ReadBool(INI_FOLDER, "HighQualityResize", m_bHighQualityResize);
-			m_BorderCutZoom = TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "BorderCutZoom2", m_BorderCutZoom);
-			m_IccFileName = TalsaliaEnginesOptions.OsIni.ReadString(INI_FOLDER, "ICCFile", m_IccFileName);
-			m_3DViewingMethod = (E3DViewingMethod)TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "3DViewingMethod", (int)m_3DViewingMethod);
-			m_3DParam = (E3DParam)TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "3DParam", (int)m_3DParam);
-			m_3DParallax = TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "3DParallax", m_3DParallax);
-			m_b3DSwappedLR = TalsaliaEnginesOptions.OsIni.ReadBool(INI_FOLDER, "3DSwappedLR", m_b3DSwappedLR);
-			m_AudioDelayMS = TalsaliaEnginesOptions.OsIni.ReadInt(INI_FOLDER, "AudioDelay", m_AudioDelayMS);
-			m_bIsSyncRecord = TalsaliaEnginesOptions.CommonIni.ReadBool(INI_FOLDER, "SyncRecord", m_bIsSyncRecord);
+			uint.TryParse(CpcEnginesOptions.OsIni.ReadString(INI_FOLDER, "BlackBorder", m_BlackBorderColor.ToString()), out m_BlackBorderColor);
+			m_bHighQualityResize = CpcEnginesOptions.OsIni.ReadBool(INI_FOLDER, "HighQualityResize", m_bHighQualityResize);
+			m_BorderCutZoom = CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "BorderCutZoom2", m_BorderCutZoom);
+			m_IccFileName = CpcEnginesOptions.OsIni.ReadString(INI_FOLDER, "ICCFile", m_IccFileName);
+			m_3DViewingMethod = (E3DViewingMethod)CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "3DViewingMethod", (int)m_3DViewingMethod);
+			m_3DParam = (E3DParam)CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "3DParam", (int)m_3DParam);
+			m_3DParallax = CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "3DParallax", m_3DParallax);
+			m_b3DSwappedLR = CpcEnginesOptions.OsIni.ReadBool(INI_FOLDER, "3DSwappedLR", m_b3DSwappedLR);
+			m_AudioDelayMS = CpcEnginesOptions.OsIni.ReadInt(INI_FOLDER, "AudioDelay", m_AudioDelayMS);
+			m_bIsSyncRecord = CpcEnginesOptions.CommonIni.ReadBool(INI_FOLDER, "SyncRecord", m_bIsSyncRecord);
 
 			// A value that is not valid hex sets the colour to 0, fully transparent black, not the
 			// default.
-			uint.TryParse(TalsaliaEnginesOptions.CommonIni.ReadString(INI_FOLDER, "SubColor", m_SubtitlesColor.ToString("X")), NumberStyles.HexNumber, null, out m_SubtitlesColor);
-			uint.TryParse(TalsaliaEnginesOptions.CommonIni.ReadString(INI_FOLDER, "SubPerColor", m_SubtitlesPerimeterColor.ToString("X")), NumberStyles.HexNumber, null, out m_SubtitlesPerimeterColor);
-			m_bSubtititlesBackRect = TalsaliaEnginesOptions.CommonIni.ReadBool(INI_FOLDER, "SubsBackRect", m_bSubtititlesBackRect);
-			m_SubtitlesScale = TalsaliaEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "SubsScale", (int)(m_SubtitlesScale * 10000)) / 10000f;
-			m_SubtitlesBackTransparency = TalsaliaEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "SubsBackTransp", (int)(SubtitlesBackTransparency * 10000)) / 10000f;
-			m_SubtitlesShowTime = TimeSpan.FromSeconds(TalsaliaEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "SubsShowTime", (int)m_SubtitlesShowTime.TotalSeconds));
-			m_SubtitlesFont = TalsaliaEnginesOptions.CommonIni.ReadString(INI_FOLDER, "SubsFont", m_SubtitlesFont);
+			uint.TryParse(CpcEnginesOptions.CommonIni.ReadString(INI_FOLDER, "SubColor", m_SubtitlesColor.ToString("X")), NumberStyles.HexNumber, null, out m_SubtitlesColor);
+			uint.TryParse(CpcEnginesOptions.CommonIni.ReadString(INI_FOLDER, "SubPerColor", m_SubtitlesPerimeterColor.ToString("X")), NumberStyles.HexNumber, null, out m_SubtitlesPerimeterColor);
+			m_bSubtititlesBackRect = CpcEnginesOptions.CommonIni.ReadBool(INI_FOLDER, "SubsBackRect", m_bSubtititlesBackRect);
+			m_SubtitlesScale = CpcEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "SubsScale", (int)(m_SubtitlesScale * 10000)) / 10000f;
+			m_SubtitlesBackTransparency = CpcEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "SubsBackTransp", (int)(SubtitlesBackTransparency * 10000)) / 10000f;
+			m_SubtitlesShowTime = TimeSpan.FromSeconds(CpcEnginesOptions.CommonIni.ReadInt(INI_FOLDER, "SubsShowTime", (int)m_SubtitlesShowTime.TotalSeconds));
+			m_SubtitlesFont = CpcEnginesOptions.CommonIni.ReadString(INI_FOLDER, "SubsFont", m_SubtitlesFont);
 		}
 
 		/// <summary>
@@ -258,9 +258,9 @@ namespace TALSALIA.Engines.Settings
 		/// </summary>
 		public void Save()
 		{
-			NetIniFile osIni = TalsaliaEnginesOptions.OsIni;
+			NetIniFile osIni = CpcEnginesOptions.OsIni;
 
-			TalsaliaEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "LetterBox", (int)m_LetterBoxMode);
+			CpcEnginesOptions.CommonIni.WriteInt(INI_FOLDER, "LetterBox", (int)m_LetterBoxMode);
 			osIni.WriteInt(INI_FOLDER, "DisplayRatio", m_DisplayRatio.Value);
 			osIni.WriteInt(INI_FOLDER, "MultiDisplay", (int)m_MultiDisplayMode);
 			osIni.WriteString(INI_FOLDER, "MainDisp", GetMainDispRectStr());
@@ -273,8 +273,8 @@ namespace TALSALIA.Engines.Settings
 			osIni.WriteInt(INI_FOLDER, "3DParam", (int)m_3DParam);
 			osIni.WriteInt(INI_FOLDER, "3DParallax", m_3DParallax);
 			osIni.WriteBool(INI_FOLDER, "3DSwappedLR", m_b3DSwappedLR);
-			TalsaliaEnginesOptions.OsIni.WriteInt(INI_FOLDER, "AudioDelay", m_AudioDelayMS);
-			TalsaliaEnginesOptions.CommonIni.WriteBool(INI_FOLDER, "SyncRecord", m_bIsSyncRecord);
+			CpcEnginesOptions.OsIni.WriteInt(INI_FOLDER, "AudioDelay", m_AudioDelayMS);
+			CpcEnginesOptions.CommonIni.WriteBool(INI_FOLDER, "SyncRecord", m_bIsSyncRecord);
 		}
 
 		/// <summary>
@@ -313,8 +313,8 @@ namespace TALSALIA.Engines.Settings
 
 			// Letterbox and display ratio are sent as neutral values unless video geometry is
 			// handled in the engine.
-			sb.AppendFormat("lbx{0}||dsr{1}||mdm{2}", GlobalTALSALIA.bVideoGeomeriaInEngine ? (int)m_LetterBoxMode : 0,
-				GlobalTALSALIA.bVideoGeomeriaInEngine ? m_DisplayRatio.Value : Ratio.Unknow().Value,
+			sb.AppendFormat("lbx{0}||dsr{1}||mdm{2}", GlobalCPC.bVideoGeomeriaInEngine ? (int)m_LetterBoxMode : 0,
+				GlobalCPC.bVideoGeomeriaInEngine ? m_DisplayRatio.Value : Ratio.Unknow().Value,
 				(int)m_MultiDisplayMode);
 			sb.AppendFormat("||mdr{0}||drs{1}||bbc{2}||hqr{3}", GetMainDispRectStr(), m_bDetectRealVideoSize ? 1 : 0, m_BlackBorderColor, m_bHighQualityResize ? 1 : 0);
 			// The ICC file name is inserted as is, so a name containing "||" would break the

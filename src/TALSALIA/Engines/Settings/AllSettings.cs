@@ -63,7 +63,7 @@ namespace TALSALIA.Engines.Settings
     /// </summary>
     public static void CheckFirstLoad()
     {
-      if (TalsaliaEnginesOptions.OsIni.ReadString("Record", "RecordDir", "") != "")
+      if (CpcEnginesOptions.OsIni.ReadString("Record", "RecordDir", "") != "")
         return;
       NoPCL.PclFile info = Tools.MyFolders.GetDataPath().OpenFileInfo("ProgDVBEngine.ini");
       if (!info.IsExists())

@@ -25,7 +25,7 @@ namespace TALSALIA.Engines.Settings
 				return;
 
 
-			TalsaliaEnginesBaseCustom cust = TalsaliaEnginesCustomManager.Current;
+			CpcEnginesBaseCustom cust = CpcEnginesCustomManager.Current;
 
 			Ways.Add(new PlaybackWay(EChannelCodecClass.Mpeg2, "mpg", "mpg"));
 			Ways.Add(new PlaybackWay(EChannelCodecClass.H264_Low, "h264", "h264"));
@@ -244,12 +244,12 @@ namespace TALSALIA.Engines.Settings
 		{
 			List<EPlayerWay> result = new List<EPlayerWay>();
 
-			if (GlobalTALSALIA.IsOpenMAXPossible)
+			if (GlobalCPC.IsOpenMAXPossible)
 				result.Add(EPlayerWay.OpenMAX);
 
-			if (GlobalTALSALIA.IsFFMpegPossible)
+			if (GlobalCPC.IsFFMpegPossible)
 			{
-				var av = EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_GetEngineCodecsCaps();
+				var av = EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_GetEngineCodecsCaps();
 				// Each FFmpeg flag is tested separately, so software and hardware may both be
 				// listed.
 				if ((av & IEnginePlatformApi.EEngineCodecsCaps.FFmpegSoftware) == IEnginePlatformApi.EEngineCodecsCaps.FFmpegSoftware)
@@ -258,10 +258,10 @@ namespace TALSALIA.Engines.Settings
 					result.Add(EPlayerWay.FFmpegTvHardware);
 			}
 
-			if (GlobalTALSALIA.IsMPPlusPossible)
+			if (GlobalCPC.IsMPPlusPossible)
 				result.Add(EPlayerWay.MediaPlayerPlusTS);
 
-			if (GlobalTALSALIA.IsMPPlusHLSPossible)
+			if (GlobalCPC.IsMPPlusHLSPossible)
 				result.Add(EPlayerWay.MediaPlayerPlusHls);
 
 

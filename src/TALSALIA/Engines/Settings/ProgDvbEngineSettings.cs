@@ -25,13 +25,13 @@ namespace TALSALIA.Engines.Settings
         /// </summary>
         public static bool ApplySettings2()
         {
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi
                 .OsWrapper.EnAPI_SetSettings(EnginesSettings.Record.GetEngineString(),
                 EnginesSettings.AV.GetEngineString(), EnginesSettings.DVBEngine.GetEngineString(),
                 EnginesSettings.TimeShift.GetEngineString(), EnginesSettings.Other.GetEngineString(),
                 EnginesSettings.Languages.GetEngineString());
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi.ProxyParams_Set(EnginesSettings.Other.m_Proxy);
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.ProxyParams_Set(EnginesSettings.Other.m_Proxy);
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi
                 .NetworkRecommendations_Set(EnginesSettings.Other.m_NetworkRecommendations);
             ApplyCodecSettings();
             return true;
@@ -44,7 +44,7 @@ namespace TALSALIA.Engines.Settings
         public static void ApplyCodecSettings()
         {
             string str = "";
-            if (TALSALIA.Customization.GlobalTALSALIA.IsWinCodecsMode)
+            if (TALSALIA.Customization.GlobalCPC.IsWinCodecsMode)
             {
                 str = WinCodec.GetCodecsString();
             }
@@ -70,7 +70,7 @@ namespace TALSALIA.Engines.Settings
 
             // The engine receives the platform's possible-codecs mask together with the string and
             // the two remux and picture flags.
-            EnginePlatformApiTALSALIAImp.g_DefaultEnginePlatformApi
+            EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi
                 .OsWrapper.EnAPI_SetCodecs((int)PlatformDepended.PlatformDeviceInfo.GetCodecsPossible(), str,
                     EnginesSettings.bRemuxForOpenMAX,EnginesSettings.bSavePictureFromPreviousChannel);
         }

@@ -3,7 +3,6 @@ using System.Text;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
 using NoPCL;
-using PlatformDepended;
 using Tools;
 
 namespace TALSALIA.Engines.Settings
@@ -79,7 +78,7 @@ namespace TALSALIA.Engines.Settings
         {
             // Fallback chain for the record folder: customization default, then the platform
             // default, then a "Record" subfolder created under the data path.
-            m_Folder = TalsaliaEnginesCustomManager.Current.GetDefault_RecordPath();
+            m_Folder = CpcEnginesCustomManager.Current.GetDefault_RecordPath();
             if (m_Folder == "")
             {
                 m_Folder = PlatformDepended.FileSystem.GetDefaultFolder(PlatformDepended.IFileSystem.EFolderType.Record);
@@ -98,7 +97,7 @@ namespace TALSALIA.Engines.Settings
             {
                 m_ScreenShortsFolder = m_Folder;
             }
-            m_AndroidMediaStoreMode = GlobalTALSALIA.IsMediaStoreRecordingPossible;
+            m_AndroidMediaStoreMode = GlobalCPC.IsMediaStoreRecordingPossible;
             m_AndroidMediaStoreRecordFolder = PlatformDepended.FileSystem.GetDefaultMediaStoreRecordFolder();
             m_AndroidUseExternalDialog = true;
             m_ScreenshotFormat = EScreenshotFormat.PNG;
@@ -127,13 +126,13 @@ namespace TALSALIA.Engines.Settings
         /// </summary>
         public void Load()
         {
-            NetIniFile ini = TalsaliaEnginesOptions.OsIni;
+            NetIniFile ini = CpcEnginesOptions.OsIni;
 
             SetDefault();
 
             // The record folder is never read on iOS platforms, so the default from SetDefault
             // stays in place there.
-            if (!GlobalTALSALIA.IsAnyIOSPlatform)
+            if (!GlobalCPC.IsAnyIOSPlatform)
             {
                 var recordPathFromProgEngine = ini.ReadString("ProgEngine", "RecordPath", "");
                 // A legacy "ProgEngine/RecordPath" is used only when the "Record/Folder" key is
@@ -183,9 +182,9 @@ namespace TALSALIA.Engines.Settings
         /// </summary>
         public void Save()
         {
-            NetIniFile ini = TalsaliaEnginesOptions.OsIni;
+            NetIniFile ini = CpcEnginesOptions.OsIni;
 
-            if (!GlobalTALSALIA.IsAnyIOSPlatform)
+            if (!GlobalCPC.IsAnyIOSPlatform)
             {
                 ini.WriteString(INI_FOLDER, "Folder", m_Folder);
             }

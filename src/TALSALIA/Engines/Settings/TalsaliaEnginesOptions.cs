@@ -12,7 +12,7 @@ namespace TALSALIA.Engines.Settings
 	/// Static store for global player settings; LoadSettingsIfFirstTime must run before any setter
 	/// writes, or the ini is null.
 	/// </summary>
-	public class TalsaliaEnginesOptions
+	public class CpcEnginesOptions
 	{
 		static NetIniFile _OsIni = null;
 		static NetIniFile _CommonIni = null;
@@ -33,7 +33,7 @@ namespace TALSALIA.Engines.Settings
 
 		public static string RecordFormat
 		{
-			get { return TalsaliaEnginesOptions._RecordFormat; }
+			get { return CpcEnginesOptions._RecordFormat; }
 			set
 			{
 				if (_RecordFormat != value)
@@ -133,7 +133,7 @@ namespace TALSALIA.Engines.Settings
 		static int _Brightness;
 		public static int Brightness
 		{
-			get { return TalsaliaEnginesOptions._Brightness; }
+			get { return CpcEnginesOptions._Brightness; }
 			set
 			{
 				if (_Brightness != value)
@@ -147,7 +147,7 @@ namespace TALSALIA.Engines.Settings
 		static int _Contrast;
 		public static int Contrast
 		{
-			get { return TalsaliaEnginesOptions._Contrast; }
+			get { return CpcEnginesOptions._Contrast; }
 			set
 			{
 				if (_Contrast != value)
@@ -159,7 +159,7 @@ namespace TALSALIA.Engines.Settings
 		static int _Saturation;
 		public static int Saturation
 		{
-			get { return TalsaliaEnginesOptions._Saturation; }
+			get { return CpcEnginesOptions._Saturation; }
 			set
 			{
 				if (_Saturation != value)
@@ -171,7 +171,7 @@ namespace TALSALIA.Engines.Settings
 		static int _Hue;
 		public static int Hue
 		{
-			get { return TalsaliaEnginesOptions._Hue; }
+			get { return CpcEnginesOptions._Hue; }
 			set
 			{
 				if (_Hue != value)
@@ -234,10 +234,10 @@ namespace TALSALIA.Engines.Settings
 		{
 			_OsIni = osini;
 			_CommonIni = commonIni;
-			_LogEnabled = (ELogMode)_CommonIni.ReadInt("Debug", "Logs", (int)TalsaliaEnginesCustomManager.Current.GetDefault_LogMode());
+			_LogEnabled = (ELogMode)_CommonIni.ReadInt("Debug", "Logs", (int)CpcEnginesCustomManager.Current.GetDefault_LogMode());
 			_bStopRadioInBackground = _CommonIni.ReadBool(ControlKey, "StopRadioInBackground", false);
 			_bStopEngineInBackground = _CommonIni.ReadBool(ControlKey, "StopEngineInBackground", false);
-			_bUseGlobalVolume = _OsIni.ReadBool("Audio", "bUseGlobalVolume", TalsaliaEnginesCustomManager.Current.GetDefault_BoolValue(ETalsaliaBool.NotUseGlobalVolume));
+			_bUseGlobalVolume = _OsIni.ReadBool("Audio", "bUseGlobalVolume", CpcEnginesCustomManager.Current.GetDefault_BoolValue(ECpcBool.NotUseGlobalVolume));
 			// The platform's default volume is used when no volume is stored, and 100 when no
 			// audio API exists; a stored value is not clamped here.
 			_Volume = _CommonIni.ReadInt("Audio", "Volume", PlatformDepended.AudioPlatformApi!=null ? PlatformDepended.AudioPlatformApi.GetDefaultIndexVolume() : _Volume);

@@ -1,5 +1,5 @@
 using TALSALIA.Customization;
-using CPC.NoPCLImp;
+using NoPCLImp;
 using System;
 
 namespace TALSALIA.Engines.Settings

@@ -33,7 +33,7 @@ namespace TALSALIA.Engines.Settings
             // 5 * 1000 * 1024 = 5,120,000.
             m_MaxRecordSpeed = 5 * 1000 * 1024;
             m_TsMode = BaseEngine.ETimeShiftMode.OneChannel;
-            m_TsStorageType = TalsaliaEnginesCustomManager.Current.GetTimeshiftStoreType();
+            m_TsStorageType = CpcEnginesCustomManager.Current.GetTimeshiftStoreType();
             //200 Mb
             m_TsBufferSize = 200 << 20;
             m_TsFolder = "";
@@ -45,15 +45,15 @@ namespace TALSALIA.Engines.Settings
         {
             SetDefault();
 
-            NetIniFile ini = TalsaliaEnginesOptions.OsIni;
+            NetIniFile ini = CpcEnginesOptions.OsIni;
             m_MaxRecordSpeed = ini.ReadInt(INI_FOLDER, "MaxRecordSpeed", m_MaxRecordSpeed);
             m_TsMode = (BaseEngine.ETimeShiftMode)ini.ReadInt(INI_FOLDER, "Mode", (int)m_TsMode);
             m_TsStorageType = (BaseEngine.ETimeshiftStoreType)ini.ReadInt(INI_FOLDER, "StorageType", (int)m_TsStorageType);
             // Any customization store type other than Memory overrides the stored value. Only a
             // Memory customization lets the INI choose.
-            if ((TalsaliaEnginesCustomManager.Current.GetTimeshiftStoreType() != BaseEngine.ETimeshiftStoreType.Memory))
+            if ((CpcEnginesCustomManager.Current.GetTimeshiftStoreType() != BaseEngine.ETimeshiftStoreType.Memory))
             {
-                m_TsStorageType = TalsaliaEnginesCustomManager.Current.GetTimeshiftStoreType();
+                m_TsStorageType = CpcEnginesCustomManager.Current.GetTimeshiftStoreType();
             }
             // Read as megabytes and then shifted to bytes. The shift happens on the long field, so
             // it does not overflow.
@@ -72,7 +72,7 @@ namespace TALSALIA.Engines.Settings
 
         public void Save()
         {
-            NetIniFile ini = TalsaliaEnginesOptions.OsIni;
+            NetIniFile ini = CpcEnginesOptions.OsIni;
             ini.WriteInt(INI_FOLDER, "MaxRecordSpeed", m_MaxRecordSpeed);
             ini.WriteInt(INI_FOLDER, "Mode", (int)m_TsMode);
             ini.WriteInt(INI_FOLDER, "StorageType", (int)m_TsStorageType);

@@ -1,5 +1,5 @@
-using CPC.ChList;
-using CPC.ChList.Storage;
+using ChList;
+using ChList.Storage;
 using TALSALIA.Customization;
 using TALSALIA.Engines.Settings;
 using Tools;

@@ -169,12 +169,12 @@ namespace TALSALIA.Engines.Storage
 
                     if (qSavePropris || bNeedSave)
                     {
-                        TALSALIA.ChList.ChannelList._m.TrySaveSingleChannelFromBase(oldCh, oldCh.m_ID, bNeedSave ? ChList.Storage.ChannelsStorage.EQickSaveFields.FilePlaybackAndCounters : ChList.Storage.ChannelsStorage.EQickSaveFields.OnlyCounters);
+                        ChList.ChannelList._m.TrySaveSingleChannelFromBase(oldCh, oldCh.m_ID, bNeedSave ? ChList.Storage.ChannelsStorage.EQickSaveFields.FilePlaybackAndCounters : ChList.Storage.ChannelsStorage.EQickSaveFields.OnlyCounters);
                     }
 
                     if (qSavePropris) // запись логов по скипам
                     {
-                        var devGroup = TALSALIA.ChList.ChannelList._m.GetDevGroup(oldCh.m_ID.m_DevID.All);
+                        var devGroup = ChList.ChannelList._m.GetDevGroup(oldCh.m_ID.m_DevID.All);
                         if (null != devGroup)
                         {
                             var logFileName = devGroup.CurrentPath.OpenFileInfo(devGroup.GetShortFileName()).GetLongFileName();
@@ -218,7 +218,7 @@ namespace TALSALIA.Engines.Storage
             {
                 ch.m_SkipCounter = SKIP_LIMIT_FOR_DISLINE;
             }
-            TALSALIA.ChList.ChannelList._m.TrySaveSingleChannelFromBase(ch, ch.m_ID, ChList.Storage.ChannelsStorage.EQickSaveFields.OnlyCounters);
+            ChList.ChannelList._m.TrySaveSingleChannelFromBase(ch, ch.m_ID, ChList.Storage.ChannelsStorage.EQickSaveFields.OnlyCounters);
             return true;
         }
 

@@ -1,7 +1,6 @@
-using CPC.ChList.File;
+using ChList.File;
 using TALSALIA.Customization;
-using CPC.EPG;
-using CPC.EPG.Data;
+using EPG.Data;
 using TALSALIA.Engines.MultiChannel;
 using System;
 using System.Collections.Generic;
@@ -45,7 +44,7 @@ namespace TALSALIA.Engines.Storage
                 m_ChannelID = chID;
                 if (string.IsNullOrEmpty(listID))
                 {
-                    ChList.ChannelTree ctree = TALSALIA.ChList.ChannelList._m.GetCurrentTree();
+                    ChList.ChannelTree ctree = ChList.ChannelList._m.GetCurrentTree();
                     if (ctree != null)
                         listID = ctree.Parameters.m_FileName;
                 }
@@ -64,14 +63,14 @@ namespace TALSALIA.Engines.Storage
             public string SetChannel(bool useArchiveIfPossible)
             {
                 if (!string.IsNullOrEmpty(m_ListID))
-                    TALSALIA.ChList.ChannelList._m.SelectList(m_ListID, false);
+                    ChList.ChannelList._m.SelectList(m_ListID, false);
 
-                BaseTypes.Channel ch = TALSALIA.ChList.ChannelList._m.FindChannel(m_ChannelID);
+                BaseTypes.Channel ch = ChList.ChannelList._m.FindChannel(m_ChannelID);
                 if (ch == null)
                     return "channel not founded";
 
                 //вытащить номер канала
-                ChList.ChannelTree ctree = TALSALIA.ChList.ChannelList._m.GetCurrentTree();
+                ChList.ChannelTree ctree = ChList.ChannelList._m.GetCurrentTree();
                 if (ctree == null)
                     return "no current tree";
 
@@ -85,7 +84,7 @@ namespace TALSALIA.Engines.Storage
                     if ((useArchiveIfPossible) && DateTime.UtcNow - m_UtcLastPlaybackTime > TimeSpan.FromMinutes(15))
                         p.utcTime = m_UtcLastPlaybackTime;
 
-                    CpcResult res = TALSALIA.Main.SetCurrentChannel(p);
+                    var res = TALSALIA.Engines.Main.SetCurrentChannel(p);
                     if (!res.IsGood)
                         return "HistoryOwner SetChannel Error ! by node.";
                     return "OK";
@@ -220,7 +219,7 @@ namespace TALSALIA.Engines.Storage
         
         public ChannelsHistory()
         {
-            TALSALIA.Main.OnSetChannelOrFile += Main_OnSetChannelOrFile;
+            TALSALIA.Engines.Main.OnSetChannelOrFile += Main_OnSetChannelOrFile;
         }
 
         public void Clear()

@@ -26,19 +26,19 @@ namespace TALSALIA.Engines.Storage
     {
       this._State = CrashChannelProtection.EState.ChannelBeginPlayback;
       this._ChannelStartTime = DateTime.UtcNow;
-      TALSALIA.Engines.Settings.TalsaliaEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", false);
+      TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", false);
     }
 
     public void OnAppExit()
     {
       this._State = CrashChannelProtection.EState.None;
-      TALSALIA.Engines.Settings.TalsaliaEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", true);
+      TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", true);
     }
 
     public void OnStopChannel()
     {
       this._State = CrashChannelProtection.EState.None;
-      TALSALIA.Engines.Settings.TalsaliaEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", true);
+      TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", true);
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ namespace TALSALIA.Engines.Storage
       if (this._State != CrashChannelProtection.EState.ChannelBeginPlayback || (DateTime.UtcNow - this._ChannelStartTime).TotalSeconds <= 15.0)
         return;
       this._State = CrashChannelProtection.EState.ChannelAfter15Seconds;
-      TALSALIA.Engines.Settings.TalsaliaEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", true);
+      TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.WriteBool("Controls", "NoCrashOnChannel", true);
     }
 
     /// <summary>
@@ -59,7 +59,7 @@ namespace TALSALIA.Engines.Storage
     /// </summary>
     public bool IsNoCrashOnLastChannel()
     {
-      return TALSALIA.Engines.Settings.TalsaliaEnginesOptions.CommonIni.ReadBool("Controls", "NoCrashOnChannel", true);
+      return TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.ReadBool("Controls", "NoCrashOnChannel", true);
     }
 
     private enum EState

@@ -1,8 +1,7 @@
 using BaseTypes;
 using BaseEngine;
 using BaseEngine.VideoSurface;
-using Platform;
-using Customization;
+using TALSALIA.Customization;
 using TALSALIA.Engines.ProgEngine;
 
 namespace TALSALIA.Engines.SystemPlayers

@@ -1,8 +1,7 @@
 using System;
 using BaseEngine;
 using BaseTypes;
-using BaseSettings;
-using Customization;
+using TALSALIA.Customization;
 using TALSALIA.Engines.ProgEngine;
 
 namespace TALSALIA.Engines.SystemPlayers

@@ -1,10 +1,7 @@
 using BaseEngine;
 using BaseEngine.VideoSurface;
-using Customization;
-using PlatformDepended;
-using Platform;
+using TALSALIA.Customization;
 using BaseTypes;
-using BaseSettings;
 using TALSALIA.Engines.ProgEngine;
 
 namespace TALSALIA.Engines.SystemPlayers
@@ -135,7 +132,7 @@ namespace TALSALIA.Engines.SystemPlayers
                 return;
             }
 
-            Sync.UIRunAsync(() =>
+            PlatformDepended.Sync.UIRunAsync(() =>
             {
                 lock (_cs)
                 {
@@ -262,7 +259,7 @@ namespace TALSALIA.Engines.SystemPlayers
                 if (!force && Engines.Settings.EnginesSettings.bSavePictureFromPreviousChannel)
                 {
                     _Player = old;
-                    Sync.UIRunAsync(() =>
+                    PlatformDepended.Sync.UIRunAsync(() =>
                     {
                         if (old != null)
                         {
@@ -273,7 +270,7 @@ namespace TALSALIA.Engines.SystemPlayers
                 }
                 else
                 {
-                    Sync.UIRunAsync(() =>
+                    PlatformDepended.Sync.UIRunAsync(() =>
                     {
                         if (old != null)
                         {

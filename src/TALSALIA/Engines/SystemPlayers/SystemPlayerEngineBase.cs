@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using BaseEngine;
 using BaseEngine.VideoSurface;
-using Customization;
+using TALSALIA.Customization;
 using TALSALIA.Customization;
 using BaseTypes;
-using BaseSettings;
 using TALSALIA.Engines;
 using TALSALIA.Engines.ProgEngine;
 

@@ -1,4 +1,4 @@
-using Customization;
+using TALSALIA.Customization;
 using BaseEngine;
 using BaseEngine.VideoSurface;
 using TALSALIA.Engines.ProgEngine;

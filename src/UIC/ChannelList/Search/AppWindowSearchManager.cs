@@ -70,7 +70,7 @@ namespace UIC.ChannelList.Search
         }
 
 
-        public void SearchModeChanged(SearchingImplementationBase si, global::UIC.SearchState.ESearchMode mode,
+        public void SearchModeChanged(SearchingImplementationBase si, SearchState.ESearchMode mode,
             string text)
         {
             // Mode changes from implementations that are not connected are ignored.

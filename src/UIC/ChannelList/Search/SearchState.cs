@@ -24,7 +24,8 @@ namespace UIC.ChannelList.Search
             /// </summary>
             NormalChars,
 
-            Voice
+            Voice,
+            Unknow, InputText, RcPropositionNumbers, SystemKeyboard
         }
         ESearchMode _CurrentMode;
         ESearchMode _PrevSearchMode;

@@ -5,7 +5,6 @@ using UIC.Helpers;
 using UIC.LeftSide;
 using UIC.Managers;
 using UIC.RightSide;
-using UserMediaContainerModel.SearchPanel;
 
 namespace UIC.ChannelList.Search
 {
@@ -67,7 +66,7 @@ namespace UIC.ChannelList.Search
             return _SearchTextPanelController != null && _SearchTextPanelController.BackPressed();
         }
 
-        public virtual void ISearchingImplementation_RestoreState(global::UIC.SearchState.ESearchMode mode, string text)
+        public virtual void ISearchingImplementation_RestoreState(SearchState.ESearchMode mode, string text)
         {
             _SearchTextPanelController.Restore(mode, text);
         }

@@ -1,7 +1,6 @@
 using UIC.AppWindows;
 using ChList;
 using ChList.Tree;
-using UIC.Panels;
 using UIC.PlatformDepended;
 
 namespace UIC.MenuModels.ChListMenuSubs

@@ -1,7 +1,6 @@
 using System.Text;
 using UIC.AppWindows;
-using CPC.Loc;
-using UIC.Panels;
+using static TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.PlatformDepended;
 using ChList.Tree;

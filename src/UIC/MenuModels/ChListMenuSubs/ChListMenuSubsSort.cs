@@ -1,6 +1,5 @@
 using System;
 using UIC.AppWindows;
-using UIC.Panels;
 using ChList;
 using ChList.Tree;
 using UIC.UIElementModels.ComboBox;

@@ -7,14 +7,14 @@ using ChList.Helpers;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
 using TALSALIA.Engines.Settings;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.Actions.Items;
 using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.Managers;
 using UIC.MenuModels.ChListMenuSubs;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.RightSide;
 using Action = System.Action;
 

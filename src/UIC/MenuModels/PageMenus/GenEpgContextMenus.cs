@@ -1,12 +1,8 @@
 using BaseTypes;
-using CommunityToolkit.Maui.Core.Extensions;
 using TALSALIA.Customization;
-using CPC.Loc;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using EPG;
 using EPG.Data;
-using EPG.Storage;
-using EPG.Sync.MainExchengers;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -15,11 +11,10 @@ using UIC.DialogPanels;
 using UIC.Managers;
 using UIC.MultiChannel;
 using UIC.OptionsElements;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.PopupDialogs;
 using UIC.RightSide.Scheduler;
 using UIC.RightSide.UicEpg;
-using static UIC.RightSide.UicEpg.EpgCircularArray;
 
 namespace UIC.MenuModels.PageMenus
 {
@@ -295,7 +290,7 @@ namespace UIC.MenuModels.PageMenus
                 }));
             }
 
-            if (GlobalCPC.IsMeldaTraEnginePossible)
+            if (GlobalCPC.IsProgDVBEnginePossible)
             {
                 list.Add(new UicMenuItem(list.OwnerAppWindow, Loc.g.GetString("Scheduler"), () =>
                 {
@@ -478,7 +473,7 @@ namespace UIC.MenuModels.PageMenus
             }
         }
 
-        private static void CreateEpgLanguages(UicMenuItemList list, ref int current)
+        internal static void CreateEpgLanguages(UicMenuItemList list, ref int current)
         {
             var subs = ChList.ChannelList._m.GetSubChannelListProc(ChList.Storage.ESubListType.CurrentChannelList);
             var lngList = EpgInstance.MainStorage.GetLanguageSortedList(subs);

@@ -7,7 +7,6 @@ using UIC.RightSide;
 using UIC.AppWindows;
 using BaseTypes;
 
-using UIC.Tools;
 using UIC.Actions.Items;
 using BaseEngine;
 using ChList;
@@ -17,7 +16,7 @@ using UIC.DialogPanels;
 using UIC.MenuModels;
 using UIC.MenuModels.PopupContextMenus;
 using TALSALIA.Customization;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.Managers;
 using UIC.Actions;
 
@@ -321,7 +320,7 @@ namespace UIC.MenuModels.PlaybackMenusSubs
                         () => {
                             list.OwnerAppWindow.OSD.ShowZoomInfoPanel(true);
                         }));
-                    if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra)
+                    if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
                     {
                         AddAutoSizeWindowMenu(list);
                     }
@@ -329,8 +328,8 @@ namespace UIC.MenuModels.PlaybackMenusSubs
                     if (GlobalUI.bIsBrightnessPossible)
                     {
                         // "Color" is shown when more than one colour parameter exists, except on
-                        // Windows_MeldaTra, which always shows "Brightness".
-                        bool color = VideoColorsController.GetAllColorParameters().Count > 1 && GlobalCPC.CpcPlatform != ECpcPlatform.Windows_MeldaTra;
+                        // Windows_ProgDVB, which always shows "Brightness".
+                        bool color = VideoColorsController.GetAllColorParameters().Count > 1 && GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB;
                         list.Add(new UicMenuItem(list.OwnerAppWindow, color ? TALSALIA.Loc.g.GetString("Color") : TALSALIA.Loc.g.GetString("Brightness"), 
                             () => {
                                 // The panel is opened asynchronously on the UI thread.

@@ -5,8 +5,7 @@ using TALSALIA.Customization;
 
 using TALSALIA.Engines;
 using UIC.DialogPanels;
-using UIC.Tools;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using ChList;
 using ChList.Storage;
 using BaseEngine;
@@ -16,14 +15,10 @@ using UIC.RightSide;
 using UIC.Managers;
 using UIC.AppWindows;
 
-using CPC.Logs;
-using UIC.Drawing;
-using BaseGraph;
 using UIC.Actions;
 using UIC.Actions.Items;
 using UIC.MenuModels;
 using UIC.Actions.MenuHotKeysActions;
-using UIC.Providers;
 
 namespace UIC.MenuModels.PlaybackMenusSubs
 {

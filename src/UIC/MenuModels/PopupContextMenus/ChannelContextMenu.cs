@@ -5,7 +5,7 @@ using UIC.LeftSide;
 using UIC.MenuModels.ChListMenuSubs;
 using UIC.MenuModels.TopMenus;
 using UIC.MultiChannel;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.MenuModels.PopupContextMenus
 {

@@ -2,7 +2,6 @@ using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.MenuModels.ChListMenuSubs;
 using UIC.MenuModels.PageMenus;
-using UIC.PlatformDepended.API;
 using UIC.RightSide;
 
 namespace UIC.MenuModels.PopupContextMenus

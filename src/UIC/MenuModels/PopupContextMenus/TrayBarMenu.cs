@@ -2,7 +2,7 @@ using System.Text;
 using UIC.Actions;
 using UIC.MenuModels.TopMenus;
 using TALSALIA.Engines;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.AppWindows;
 using UIC.Managers;
 

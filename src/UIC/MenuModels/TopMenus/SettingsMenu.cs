@@ -6,18 +6,12 @@ using BaseEngine;
 using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Customization.Attributes;
-using CPC.MacroRecorder;
-using CPC.PlatformDepended;
-using CPC.PlatformDepended.DialogProgress;
 using TALSALIA.Scheduler;
-using CPC.Tcp2;
-using CPC.Loc;
 using ExchangeHub;
 using ChList;
 using Providers;
 using UIC.Actions;
 using UIC.DialogPanels;
-using UIC.DialogPanels.Pages;
 using UIC.LeftSide;
 using UIC.MenuModels;
 using UIC.MenuModels.ChListMenuSubs;
@@ -26,7 +20,6 @@ using UIC.OptionsElements;
 using UIC.PlatformDepended;
 using UIC.RightSide;
 using Tools;
-using View;
 
 namespace UIC.MenuModels.TopMenus
 {

@@ -1,5 +1,4 @@
 using ChList;
-using CPC.Loc;
 using Providers;
 using System;
 using System.Collections.Generic;
@@ -8,12 +7,11 @@ using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
 using UIC.PlatformDepended;
-using static ProvidersEngine.Platform2;
 using UIC.Managers;
 using UIC.Actions;
 using UIC.Actions.Items;
 using static UIC.MenuModels.UicMenuItemList;
-using CPC.CpcApi2;
+using TALSALIA;
 using TALSALIA.Customization.Attributes;
 using TALSALIA.Customization;
 

@@ -1,7 +1,6 @@
 using ChList;
 using TALSALIA;
 using TALSALIA.Customization;
-using CPC.Loc;
 using Tools;
 using System;
 using System.Collections.Generic;

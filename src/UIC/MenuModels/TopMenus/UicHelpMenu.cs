@@ -3,8 +3,8 @@ namespace UIC.MenuModels.TopMenus
     using BaseTypes;
     using TALSALIA;
     using TALSALIA.Customization;
-    using CPC.PlatformDepended;
-    using UIC.Loc;
+    using static TALSALIA.PlatformDepended;
+    using static UIC.Loc;
 
     using TALSALIA.Engines;
 
@@ -12,22 +12,13 @@ namespace UIC.MenuModels.TopMenus
     using UIC.DialogPanels;
     using UIC.RightSide;
 
-    using CPC.Logs;
-    using CPC.Services;
-    using UIC.Drawing;
     using UIC.Managers;
     using UIC.Actions.Items;
-    using TALSALIA.Customization.Dornelia;
-    using UIC.Providers;
     using UIC.AppWindows;
     using TALSALIA.Engines.Settings;
-    using BaseTypes.StatEvents;
-    using Autoupdate;
     using UIC.MenuModels.PopupContextMenus;
     using UIC.Actions;
     using UIC.Actions.MenuHotKeysActions;
-    using UIC.Actions.Mini;
-    using UIC.MenuModels.TopMenus.TopMenusAllHard;
     using UIC.Helpers;
 
     /// <summary>

@@ -13,7 +13,6 @@ namespace UIC.MenuModels.TopMenus
     using UIC.Actions.Items;
     using UIC.Managers;
     using UIC.Actions.MenuHotKeysActions;
-    using UIC.MenuModels.Youtube;
     /// <summary>
     /// Builds the View top menu for the window that owns it.
     /// </summary>
@@ -38,14 +37,14 @@ namespace UIC.MenuModels.TopMenus
             view.AddActionItem(EAction.AppWindowMaximization);
 
             view.AddSeparatorMark();
-            MeldaTraVideoContextMenu.AddTopMostItem(view);
+            ProgDvbVideoContextMenu.AddTopMostItem(view);
 
             view.AddSeparatorMark();
             // The window size items are skipped when the customization hides the TV mode for
             // radio-only builds.
             if (!Manager.Current.IsHide(BaseCustom.EHideFlags.HideTvModeOnlyRadio))
             {
-                MeldaTraVideoContextMenu.AddAppWindowSize(view);
+                ProgDvbVideoContextMenu.AddAppWindowSize(view);
                 view.AddSeparatorMark();
             }
 
@@ -66,11 +65,11 @@ namespace UIC.MenuModels.TopMenus
             }
             view.AddSeparatorMark();
            
-            // Visualisations are offered only on the Windows_MeldaTra platform and only for a
+            // Visualisations are offered only on the Windows_ProgDVB platform and only for a
             // radio channel.
-            if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra && (chCurrent != null && chCurrent.ChannelType == EChannelType.Radio ))
+            if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB && (chCurrent != null && chCurrent.ChannelType == EChannelType.Radio ))
             {
-                MeldaTraVideoContextMenu.AddVisualisations(view, chCurrent);
+                ProgDvbVideoContextMenu.AddVisualisations(view, chCurrent);
             }
             view.AddSeparatorMark();
 

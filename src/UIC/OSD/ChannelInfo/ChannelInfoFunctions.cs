@@ -7,7 +7,6 @@ using EPG.Data;
 using UIC.ChannelList;
 using BaseEngine;
 using ChList;
-using UIC.OSD.LogoInfo;
 
 namespace UIC.OSD.ChannelInfo
 {

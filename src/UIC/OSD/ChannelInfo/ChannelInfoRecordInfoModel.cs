@@ -6,7 +6,6 @@ using Tools;
 using TALSALIA.Customization;
 using UIC.ChannelList;
 using EPG;
-using UIC.OSD.LogoInfo;
 using UIC.OSD.GuideInfo;
 using UIC.MultiChannel;
 

@@ -3,21 +3,18 @@ using BaseEngine;
 using TALSALIA;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using CPC.Loc;
-using CPC.PlatformDepended;
+using static TALSALIA.Loc;
+using static TALSALIA.PlatformDepended;
 
 using System;
 using System.Collections.Generic;
 
 using UIC.AppWindows;
-using UIC.CPC_Native;
-using UIC.Data.MediaInfo;
-using UIC.InterfaceRealisation;
 using UIC.LeftSide;
 using UIC.Managers;
 using UIC.OSD;
 using UIC.OSD.ChannelInfo.Indicators;
-using UIC.Options;
+using static UIC.Options;
 using UIC.PlatformDepended;
 using UIC.RightSide;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using ChList;
 using UIC.RightSide;
 using UIC.MultiChannel;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using TALSALIA.Customization;
 
 using BaseTypes;

@@ -5,7 +5,6 @@ using EPG.Data;
 using BaseTypes;
 using TALSALIA.Customization;
 using UIC.Actions.Items;
-using EPG.Local;
 using UIC.OSD.ChannelInfo;
 using Tools;
 

@@ -1,8 +1,5 @@
-using TALSALIA.UI.VisualElements;
 using UIC.AppWindows;
-using CPC.Utils;
 using ProvidersEngine;
-using UIC.UIElementModels.Visibility;
 using BaseTypes;
 
 namespace UIC.OSD.Timeshift

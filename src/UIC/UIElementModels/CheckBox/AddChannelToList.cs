@@ -1,7 +1,6 @@
 using System.Text;
 using UIC.DialogPanels;
-using UIC.TreeUIContainers;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
@@ -9,7 +8,7 @@ namespace UIC.UIElementModels.CheckBox
     /// Check box for adding a channel opened by URL to the list; it also shows or hides the caption
     /// box.
     /// </summary>
-    class AddChannelToList : UIC.UIElementModels.BaseModel
+    class AddChannelToList : UIC.UIElementModels.CheckBox.BaseModel
     {
         /// <summary>
         /// Assigned from outside; while it is null, changing the box leaves no caption box to show

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using TALSALIA.Engines.AP;
 using TALSALIA.Engines.Settings;
-using Loc = CPC.Loc;
+using Loc = TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.NumberUpDownPanel;

@@ -1,5 +1,4 @@
 using TALSALIA.Engines.Settings;
-using TALSALIA.PlatformDepended;
 using TALSALIA.Engines.AP;
 using TALSALIA.Customization;
 
@@ -170,18 +169,18 @@ namespace UIC.UIElementModels.CheckBox
             // The checkbox is the inverse of the stored flag: checked means the global volume is
             // not used.
             var v = !GetValueFromUI();
-            if (TalsaliaEnginesOptions.bUseGlobalVolume == v)
+            if (CpcEnginesOptions.bUseGlobalVolume == v)
             {
                 return UIC.DialogPanels.EApplyDialogResult.NoChanged;
             }
 
-            TalsaliaEnginesOptions.bUseGlobalVolume = v;
+            CpcEnginesOptions.bUseGlobalVolume = v;
             return UIC.DialogPanels.EApplyDialogResult.ChangedNeedRefreshRestartApp;
         }
 
         protected override bool GetValue()
         {
-            return !TalsaliaEnginesOptions.bUseGlobalVolume;
+            return !CpcEnginesOptions.bUseGlobalVolume;
         }
 
         protected override string GetValueName()
@@ -206,13 +205,13 @@ namespace UIC.UIElementModels.CheckBox
         /// </summary>
         public override UIC.DialogPanels.EApplyDialogResult OnOK()
         {
-            TalsaliaEnginesOptions.bStopRadioInBackground2 = GetValueFromUI();
+            CpcEnginesOptions.bStopRadioInBackground2 = GetValueFromUI();
             return UIC.DialogPanels.EApplyDialogResult.Changed;
         }
 
         protected override bool GetValue()
         {
-            return TalsaliaEnginesOptions.bStopRadioInBackground2;
+            return CpcEnginesOptions.bStopRadioInBackground2;
         }
 
         protected override string GetValueName()
@@ -240,9 +239,9 @@ namespace UIC.UIElementModels.CheckBox
         {
             // The stored flag is the inverse of the checkbox. Changes apply only for this engine,
             // matching the row being disabled for others.
-            if (EnginesSettings.UsedEngine == EnginesSettings.EEngine.ProgDVBEngine && TalsaliaEnginesOptions.bStopEngineInBackground != !GetValueFromUI()) 
+            if (EnginesSettings.UsedEngine == EnginesSettings.EEngine.ProgDVBEngine && CpcEnginesOptions.bStopEngineInBackground != !GetValueFromUI()) 
             {
-                TalsaliaEnginesOptions.bStopEngineInBackground = !GetValueFromUI();
+                CpcEnginesOptions.bStopEngineInBackground = !GetValueFromUI();
                 return UIC.DialogPanels.EApplyDialogResult.Changed;
             }
 
@@ -251,7 +250,7 @@ namespace UIC.UIElementModels.CheckBox
 
         protected override bool GetValue()
         {
-            return !TalsaliaEnginesOptions.bStopEngineInBackground;
+            return !CpcEnginesOptions.bStopEngineInBackground;
         }
 
         protected override string GetValueName()
@@ -266,7 +265,7 @@ namespace UIC.UIElementModels.CheckBox
 
         protected override string GetToolTip()
         {
-            return TALSALIA.Loc.g.GetString("No stop Engine tooltip") + (GlobalTALSALIA.TalsaliaPlatform == ETalsaliaPlatform.Android ? " (FFmpeg, MediaCodec)" : "");
+            return TALSALIA.Loc.g.GetString("No stop Engine tooltip") + (GlobalCPC.CpcPlatform == ECpcPlatform.Android ? " (FFmpeg, MediaCodec)" : "");
         }
     }
 

@@ -1,7 +1,7 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
@@ -9,7 +9,7 @@ namespace UIC.UIElementModels.CheckBox
     /// Check box for the one-column channel list layout; the shown value comes from Options and
     /// OnOK writes it back only when the user changed it.
     /// </summary>
-    class ChListInOneColumnOption : UIC.UIElementModels.BaseModel
+    class ChListInOneColumnOption : UIC.UIElementModels.CheckBox.BaseModel
     {
         public ChListInOneColumnOption(BaseDlgPanel context)
             : base(context) {

@@ -1,14 +1,14 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for the channels history option kept in ChListOptions.
     /// </summary>
-    class ChannelsHistory : UIC.UIElementModels.BaseModel
+    class ChannelsHistory : UIC.UIElementModels.CheckBox.BaseModel
     {
         public ChannelsHistory(BaseDlgPanel context)
             : base(context) {

@@ -1,14 +1,14 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for showing the last-imported channels section of the channel list.
     /// </summary>
-    class ChannelsLastImported : UIC.UIElementModels.BaseModel
+    class ChannelsLastImported : UIC.UIElementModels.CheckBox.BaseModel
     {
         public ChannelsLastImported(BaseDlgPanel context)
             : base(context) {

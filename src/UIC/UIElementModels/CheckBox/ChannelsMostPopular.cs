@@ -1,14 +1,14 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for showing the most popular channels section.
     /// </summary>
-    class ChannelsMostPopular : UIC.UIElementModels.BaseModel
+    class ChannelsMostPopular : UIC.UIElementModels.CheckBox.BaseModel
     {
         public ChannelsMostPopular(BaseDlgPanel context)
             : base(context) {

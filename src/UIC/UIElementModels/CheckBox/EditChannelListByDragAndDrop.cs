@@ -1,14 +1,14 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for editing the channel list; the stored flag is Options.bAbilityToEditTheList.
     /// </summary>
-    class EditChannelListByDragAndDrop : UIC.UIElementModels.BaseModel
+    class EditChannelListByDragAndDrop : UIC.UIElementModels.CheckBox.BaseModel
     {
         public EditChannelListByDragAndDrop(BaseDlgPanel context)
             : base(context) {

@@ -1,13 +1,13 @@
 using System.Text;
 using UIC.DialogPanels;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for checking for updates on startup; OnOK reports Changed in both branches.
     /// </summary>
-    class NewVersionNotificator : UIC.UIElementModels.BaseModel
+    class NewVersionNotificator : UIC.UIElementModels.CheckBox.BaseModel
     {
         public NewVersionNotificator(UIC.DialogPanels.BaseDlgPanel context)
             : base(context) {

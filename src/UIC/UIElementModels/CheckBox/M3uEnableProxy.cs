@@ -1,6 +1,6 @@
 using System.Text;
 using UIC.DialogPanels;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
@@ -8,7 +8,7 @@ namespace UIC.UIElementModels.CheckBox
     /// Check box for the UDP-to-HTTP proxy of a custom list; it shows or hides the host and port
     /// boxes.
     /// </summary>
-    class M3uEnableProxy : UIC.UIElementModels.BaseModel
+    class M3uEnableProxy : UIC.UIElementModels.CheckBox.BaseModel
     {
         TextBoxModel _Host;
         TextBoxModel _Port;

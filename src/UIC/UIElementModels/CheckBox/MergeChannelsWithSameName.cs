@@ -1,14 +1,14 @@
 using System.Linq;
 using System.Text;
 using UIC.DialogPanels;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for merging channels with the same name in a custom list.
     /// </summary>
-    class MergeChannelsWithSameName : UIC.UIElementModels.BaseModel
+    class MergeChannelsWithSameName : UIC.UIElementModels.CheckBox.BaseModel
     {
         private Providers.CustomListProvider _Provider;
 

@@ -1,20 +1,17 @@
 using System;
 using System.Linq;
 using System.Text;
-using TALSALIA.Engines.Duneplayervb;
 using TALSALIA.Engines.Settings;
-using Loc = CPC.Loc;
+using Loc = TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.NumberUpDownPanel;
 using UIC.OptionsElements;
 using System.Timers;
-using UIC.AppWindows.Implementation;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.AppWindows;
 using UIC.Managers;
 using TALSALIA.Managers;
-using CPC.Enums;
 
 namespace UIC.UIElementModels.CheckBox
 {
@@ -602,7 +599,7 @@ namespace UIC.UIElementModels.CheckBox
                 return EApplyDialogResult.NoChanged;
 
             // Unchecking always stores Keep.
-            Options.CloseListAfterSetChannel = GetValueFromUI() ? Options.ECloseListAfterSetChannelMode.Close : Options.ECloseListAfterSetChannelMode.Keep;
+            Options.CloseListAfterSetChannel = GetValueFromUI() ? Options.ECloseListAfterSetChannelMode.Close : Options.ECloseListAfterSetChannelMode.NoClose;
 
             return EApplyDialogResult.Changed;
         }

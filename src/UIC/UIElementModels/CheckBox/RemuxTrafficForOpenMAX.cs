@@ -1,15 +1,14 @@
 using System.Linq;
 using System.Text;
 using UIC.DialogPanels;
-using UIC.TreeUIContainers;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for remuxing TS traffic for OpenMAX; it is disabled when ProgEngine cannot run.
     /// </summary>
-    class RemuxTrafficForOpenMAX : UIC.UIElementModels.BaseModel
+    class RemuxTrafficForOpenMAX : UIC.UIElementModels.CheckBox.BaseModel
     {
         public RemuxTrafficForOpenMAX(BaseDlgPanel context)
             : base(context) {
@@ -49,7 +48,7 @@ namespace UIC.UIElementModels.CheckBox
     /// Check box for keeping the previous channel's picture while switching; it is also disabled
     /// without ProgEngine.
     /// </summary>
-    class SavePictureFromOldChannel : UIC.UIElementModels.BaseModel
+    class SavePictureFromOldChannel : UIC.UIElementModels.CheckBox.BaseModel
     {
         public SavePictureFromOldChannel(BaseDlgPanel context)
             : base(context) {

@@ -1,14 +1,14 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for searching across all lists instead of only the current one.
     /// </summary>
-    class SearchInAllLists : UIC.UIElementModels.BaseModel
+    class SearchInAllLists : UIC.UIElementModels.CheckBox.BaseModel
     {
         public SearchInAllLists(BaseDlgPanel context)
             : base(context) {

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
@@ -10,7 +10,7 @@ namespace UIC.UIElementModels.CheckBox
     /// Check box that decides whether channel info is shown after a channel is picked from the
     /// list.
     /// </summary>
-    class ShowChannelInfoAfterSelectFromList : UIC.UIElementModels.BaseModel
+    class ShowChannelInfoAfterSelectFromList : UIC.UIElementModels.CheckBox.BaseModel
     {
         public ShowChannelInfoAfterSelectFromList(BaseDlgPanel context)
             : base(context) {

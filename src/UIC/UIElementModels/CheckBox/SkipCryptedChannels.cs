@@ -1,14 +1,14 @@
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box that keeps crypted channels out of the list.
     /// </summary>
-    class SkipCryptedChannels : UIC.UIElementModels.BaseModel
+    class SkipCryptedChannels : UIC.UIElementModels.CheckBox.BaseModel
     {
         public SkipCryptedChannels(BaseDlgPanel context)
             : base(context) {

@@ -1,13 +1,13 @@
 using System.Text;
 using UIC.DialogPanels;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for the two-week guide archive; a change is saved to the guide config at once.
     /// </summary>
-    class TwoWeeksArchive : UIC.UIElementModels.BaseModel
+    class TwoWeeksArchive : UIC.UIElementModels.CheckBox.BaseModel
     {
         public TwoWeeksArchive(BaseDlgPanel context)
             : base(context) {

@@ -1,13 +1,11 @@
 using UIC.DialogPanels;
-using UIC.TreeUIContainers;
-using CPC.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Chromecast check box, disabled when the platform cannot cast.
     /// </summary>
-    class UseChromecast : UIC.UIElementModels.BaseModel
+    class UseChromecast : UIC.UIElementModels.CheckBox.BaseModel
     {
         public UseChromecast(BaseDlgPanel context)
             : base(context) {

@@ -1,14 +1,13 @@
 using System.Text;
 using UIC.DialogPanels;
-using UIC.TreeUIContainers;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box for using the engine for external players.
     /// </summary>
-    class UseEngineForExternalPlayer : UIC.UIElementModels.BaseModel
+    class UseEngineForExternalPlayer : UIC.UIElementModels.CheckBox.BaseModel
     {
         public UseEngineForExternalPlayer(BaseDlgPanel context)
             : base(context) {

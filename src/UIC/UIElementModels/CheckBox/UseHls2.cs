@@ -1,13 +1,11 @@
 using UIC.DialogPanels;
-using UIC.TreeUIContainers;
-using CPC.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// HLS check box whose value comes from the constructor; it does not override OnOK.
     /// </summary>
-    class UseHLS2 : UIC.UIElementModels.BaseModel
+    class UseHLS2 : UIC.UIElementModels.CheckBox.BaseModel
     {
         private bool _HLS=false;
 

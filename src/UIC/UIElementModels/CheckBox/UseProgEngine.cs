@@ -1,8 +1,7 @@
 using System;
 using System.Text;
 using UIC.DialogPanels;
-using UIC.TreeUIContainers;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
@@ -10,7 +9,7 @@ namespace UIC.UIElementModels.CheckBox
     /// Check box showing whether ProgEngine is the engine in use; it stays disabled when the engine
     /// cannot run here.
     /// </summary>
-    class UseProgEngine : UIC.UIElementModels.BaseModel
+    class UseProgEngine : UIC.UIElementModels.CheckBox.BaseModel
     {
         public UseProgEngine(BaseDlgPanel context)
             : base(context) {

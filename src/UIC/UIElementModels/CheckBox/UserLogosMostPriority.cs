@@ -2,14 +2,14 @@ using System.Linq;
 using System.Text;
 using UIC.DialogPanels;
 using ChList;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.UIElementModels.CheckBox
 {
     /// <summary>
     /// Check box that gives logos from the user folder priority.
     /// </summary>
-    class UserLogosMostPriority : UIC.UIElementModels.BaseModel
+    class UserLogosMostPriority : UIC.UIElementModels.CheckBox.BaseModel
     {
         public UserLogosMostPriority(BaseDlgPanel context)
             : base(context) {

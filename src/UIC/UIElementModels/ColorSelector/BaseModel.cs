@@ -1,8 +1,4 @@
 using TALSALIA.Engines.Settings;
-using TALSALIA.Channels;
-using UIC.Skins;
-using UIC.Skins.Main;
-using TALSALIA.PlatformDepended;
 
 namespace UIC.UIElementModels.ColorSelector
 {

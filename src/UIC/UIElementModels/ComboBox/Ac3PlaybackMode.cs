@@ -5,15 +5,15 @@ namespace UIC.UIElementModels.ComboBox
   using TALSALIA.Engines;
   using TALSALIA.Engines.ProgEngine;
   using TALSALIA.Engines.Settings;
-  using CPC.Loc;
-  using CPC.PlatformDepended;
+  using static TALSALIA.Loc;
+  using static TALSALIA.PlatformDepended;
   using DialogPanels;
   using UIC.PopupDialogs;
 
   /// <summary>
   /// CompoBox with playback modes (EPlayerWay) for AC3
   /// </summary>
-  internal class Ac3PlaybackMode : BaseTypes.BaseModel
+  internal class Ac3PlaybackMode : BaseModel
   {
     /// <summary>
     /// Replaced by the list built in the constructor; that list may be empty when no playback way

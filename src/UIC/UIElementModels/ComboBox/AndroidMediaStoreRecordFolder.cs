@@ -1,11 +1,10 @@
 namespace UIC.UIElementModels.ComboBox
 {
     using TALSALIA.Engines.Settings;
-    using CPC.Loc;
-    using CPC.PlatformDepended;
+    using static TALSALIA.Loc;
+    using static TALSALIA.PlatformDepended;
     using System.Collections.Generic;
     using UIC.DialogPanels;
-    using UIC.PlatformDepended.API;
 
     internal class AndroidMediaStoreRecordFolder : BaseModel
     {

@@ -11,7 +11,7 @@ namespace UIC.UIElementModels.ComboBox
   /// <summary>
   /// The UI element model that represented a combo box with the playback mode selection based on a channel type.
   /// </summary>
-  internal class ChannelContextPlaybackWayCombobox : BaseTypes.BaseModel
+  internal class ChannelContextPlaybackWayCombobox : BaseModel
   {
     private string _Caption;
     private string _ToolTip;

@@ -5,7 +5,7 @@ using System.Text;
 using BaseTypes;
 using TALSALIA;
 using EPG;
-using Loc = CPC.Loc;
+using Loc = TALSALIA.Loc;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels.ComboBox

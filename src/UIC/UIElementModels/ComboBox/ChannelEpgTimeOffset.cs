@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using BaseTypes;
 using TALSALIA;
-using Loc = CPC.Loc;
+using Loc = TALSALIA.Loc;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels.ComboBox

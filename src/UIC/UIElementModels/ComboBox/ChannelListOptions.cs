@@ -4,7 +4,7 @@ namespace UIC.UIElementModels.ComboBox
     using ChList;
     using UIC.DialogPanels;
     using ChList.Tree;
-    using CPC.Loc;
+    using static TALSALIA.Loc;
     using UIC.ChannelList;
 
     /// <summary>

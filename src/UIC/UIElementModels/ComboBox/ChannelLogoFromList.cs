@@ -8,7 +8,7 @@ using TALSALIA.Engines;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.PlatformDepended;
-using Loc = CPC.Loc;
+using Loc = TALSALIA.Loc;
 
 namespace UIC.UIElementModels.ComboBox
 {
@@ -150,7 +150,7 @@ namespace UIC.UIElementModels.ComboBox
 				// The cached logo file name is cleared so the new logo is loaded again.
 				_Channel.m_LogoFileNameCache = null;
 
-				ChannelList._m.OnLogoUpdate(_Channel.m_ID, null, null);
+				ChList.ChannelList._m.OnLogoUpdate(_Channel.m_ID, null, null);
 
 				return true;
 			}

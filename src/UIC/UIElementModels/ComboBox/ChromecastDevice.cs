@@ -3,13 +3,13 @@ namespace UIC.UIElementModels.ComboBox
   using System;
   using System.Collections.Generic;
   using TALSALIA.Engines;
-  using CPC.PlatformDepended;
+  using static TALSALIA.PlatformDepended;
   using UIC.DialogPanels;
 
   /// <summary>
   /// UI element model - combo box with Chromecast cast devices list.
   /// </summary>
-  internal class ChromecastDevice : BaseTypes.BaseModel
+  internal class ChromecastDevice : BaseModel
   {
     private int _CurrentIndex;
     private List<ChromecastDeviceInfo> _List = new List<ChromecastDeviceInfo>();

@@ -5,15 +5,14 @@ namespace UIC.UIElementModels.ComboBox
   using TALSALIA.Customization;
   using TALSALIA.Engines;
   using TALSALIA.Engines.ProgEngine;
-  using CPC.Loc;
-  using CPC.PlatformDepended;
+  using static TALSALIA.Loc;
   using DialogPanels;
   using UIC.PopupDialogs;
 
   /// <summary>
   /// The UI element model that representing a combo box with codec selection from the WinCodec type class.
   /// </summary>
-  internal class CodecCombobox : BaseTypes.BaseModel
+  internal class CodecCombobox : BaseModel
   {
     private string _Caption;
     private string _ToolTip;

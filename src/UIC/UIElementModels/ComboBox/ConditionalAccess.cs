@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BaseTypes;
-using Loc = CPC.Loc;
+using Loc = TALSALIA.Loc;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels.ComboBox

@@ -21,9 +21,9 @@ namespace UIC.UIElementModels.ComboBox
             : base(context)
         {
             System.Collections.Generic.List<EnginesSettings.EEngine> available = new System.Collections.Generic.List<EnginesSettings.EEngine>();
-            if (TALSALIA.Customization.GlobalCPC.IsMeldaTraEnginePossible)
+            if (TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible)
             {
-                available.Add(EnginesSettings.EEngine.MeldaTraEngine);
+                available.Add(EnginesSettings.EEngine.ProgDVBEngine);
             }
             if(TALSALIA.Customization.GlobalCPC.IsLibVlcPossible)
             {
@@ -66,7 +66,7 @@ namespace UIC.UIElementModels.ComboBox
                 }
             }
             // A caption matching no listed engine falls back to this default.
-            return EnginesSettings.GetDefaultEngineIfMeldaTraEngineNotPossible();
+            return EnginesSettings.GetDefaultEngineIfProgDVBEngineNotPossible();
         }
 
         public override void OnChanged(string v)
@@ -101,7 +101,7 @@ namespace UIC.UIElementModels.ComboBox
             {
                 case EnginesSettings.EEngine.ExoPlayer:
                     return TALSALIA.Loc.g.GetString("ExoPlayer tooltip");
-                case EnginesSettings.EEngine.MeldaTraEngine:
+                case EnginesSettings.EEngine.ProgDVBEngine:
                     return TALSALIA.Loc.g.GetString("ProgEngine tooltipn1");
                 case EnginesSettings.EEngine.MediaPlayer:
                     return TALSALIA.Loc.g.GetString("MediaPlayer tooltip");

@@ -1,14 +1,14 @@
 namespace UIC.UIElementModels.ComboBox
 {
   using System.Collections.Generic;
-  using CPC.PlatformDepended;
+  using static TALSALIA.PlatformDepended;
   using DialogPanels;
   using NoPCL;
 
   /// <summary>
   /// UI element model of the combobox with external players.
   /// </summary>
-  internal class ExternalPlayers : BaseTypes.BaseModel
+  internal class ExternalPlayers : BaseModel
   {
     private string _ValueID;
     /// <summary>

@@ -6,7 +6,7 @@ namespace UIC.UIElementModels.ComboBox
     using BaseEngine;
     using UIC.LeftSide;
     using TALSALIA.Customization;
-    using CPC.Loc;
+    using static TALSALIA.Loc;
 
     internal class FormatOfTvRecord : BaseModel
     {

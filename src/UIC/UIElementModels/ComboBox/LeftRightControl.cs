@@ -1,7 +1,7 @@
 namespace UIC.UIElementModels.ComboBox
 {
     using TALSALIA.Helpers;
-    using CPC.Loc;
+    using static TALSALIA.Loc;
     using System.Collections.Generic;
     using UIC.DialogPanels;
 

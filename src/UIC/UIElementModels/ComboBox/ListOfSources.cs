@@ -6,11 +6,11 @@ namespace UIC.UIElementModels.ComboBox {
     /// Source picker limited to providers with the same tuner type as the channel.
     /// </summary>
     class ListOfSources : BaseModel {
-        public UIC.BaseTypes.Channel _Channel;
+        public BaseTypes.Channel _Channel;
         Provider _Provider;
         List<Provider> _ProviderList = new List<Provider>();
 
-        public ListOfSources(UIC.DialogPanels.BaseDlgPanel context, UIC.BaseTypes.Channel ch) : base(context) {
+        public ListOfSources(UIC.DialogPanels.BaseDlgPanel context, BaseTypes.Channel ch) : base(context) {
             TvSourcesManager._m.PublicGetProviders(_ProviderList, EGetProvidersType.Service | EGetProvidersType.ScanAndUpdateProviderOnly | EGetProvidersType.VOD);
             for (int i = 0; i < _ProviderList.Count; i++) {
                 if (ch.m_TunerType != _ProviderList[i].GetTunerType()) {
@@ -21,7 +21,7 @@ namespace UIC.UIElementModels.ComboBox {
             }
 
             // The found provider is used unchecked in GetValue, so a null result would fail there.
-            _Provider = TvSourcesManager._m.FlexyFindProviderForChannelID(ch.m_ID, ch.m_TunerType, TvSourceItem.EObjectFindMode.Full2);
+            _Provider = TvSourcesManager._m.FlexyFindProviderForChannelID(ch.m_ID, ch.m_TunerType, Providers.TvSourceItem.EObjectFindMode.Full2);
 
             _Channel = ch;
             CreateView(context, null);
@@ -46,8 +46,8 @@ namespace UIC.UIElementModels.ComboBox {
         /// Rebinds the current provider only; the list is still filtered by the tuner type of the
         /// first channel.
         /// </summary>
-        public void OnSelectChannel(UIC.BaseTypes.Channel ch) {
-            _Provider = TvSourcesManager._m.FlexyFindProviderForChannelID(ch.m_ID, ch.m_TunerType, TvSourceItem.EObjectFindMode.Full2);
+        public void OnSelectChannel(BaseTypes.Channel ch) {
+            _Provider = TvSourcesManager._m.FlexyFindProviderForChannelID(ch.m_ID, ch.m_TunerType, Providers.TvSourceItem.EObjectFindMode.Full2);
             UpdateValue();
         }
 

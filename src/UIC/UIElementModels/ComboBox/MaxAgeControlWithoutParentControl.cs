@@ -1,12 +1,13 @@
 namespace UIC.UIElementModels.ComboBox
 {
-    using CPC.Loc;
+    using static TALSALIA.Loc;
     using ChList;
     using Tools;
     using System.Collections.Generic;
     using UIC.DialogPanels;
     using ProvidersEngine;
-    using Providers.ProviderType;
+    using NoPCL;
+    using static Providers.ProviderType;
 
     /// <summary>
     /// Model "Max age" for "Parent control"

@@ -5,11 +5,11 @@ namespace UIC.UIElementModels.ComboBox {
     /// Modulation picker over every known modulation, shown in the long caption form (true).
     /// </summary>
     class Modulation : BaseModel {
-        public UIC.BaseTypes.Channel _Channel;
-        List<UIC.BaseTypes.EModulationValues> _Modes = new List<UIC.BaseTypes.EModulationValues>();
+        public BaseTypes.Channel _Channel;
+        List<BaseTypes.EModulationValues> _Modes = new List<BaseTypes.EModulationValues>();
 
-        public Modulation(UIC.DialogPanels.BaseDlgPanel context, UIC.BaseTypes.Channel ch) : base(context) {
-            foreach (UIC.BaseTypes.EModulationValues m in UIC.BaseTypes.Values.GetAllModulations())
+        public Modulation(UIC.DialogPanels.BaseDlgPanel context, BaseTypes.Channel ch) : base(context) {
+            foreach (BaseTypes.EModulationValues m in BaseTypes.Values.GetAllModulations())
                 _Modes.Add(m);
 
             _Channel = ch;
@@ -23,7 +23,7 @@ namespace UIC.UIElementModels.ComboBox {
             if (_Channel.DVB == null)
                 return "";
 
-            return UIC.BaseTypes.Values.ModulationAsString(_Channel.DVB.m_DvbModulationPack.Modulation, true);
+            return BaseTypes.Values.ModulationAsString(_Channel.DVB.m_DvbModulationPack.Modulation, true);
         }
 
         protected override string GetValueName() {
@@ -34,21 +34,21 @@ namespace UIC.UIElementModels.ComboBox {
             return TALSALIA.Loc.g.GetString("Tr_Modulation");
         }
 
-        public UIC.BaseTypes.EModulationValues GetModulationValue() {
+        public BaseTypes.EModulationValues GetModulationValue() {
             string m = GetValueFromUI();
-            foreach (UIC.BaseTypes.EModulationValues mode in _Modes) {
-                if (UIC.BaseTypes.Values.ModulationAsString(mode, true) == m) {
+            foreach (BaseTypes.EModulationValues mode in _Modes) {
+                if (BaseTypes.Values.ModulationAsString(mode, true) == m) {
                     return mode;
                 }
             }
 
             // Unmatched text returns NotDefined.
-            return UIC.BaseTypes.EModulationValues.NotDefined;
+            return BaseTypes.EModulationValues.NotDefined;
         }
 
         public override void OpenPopupMenuHelper(string currentValue, System.Collections.Generic.List<string> list, ref int current) {
-            foreach (UIC.BaseTypes.EModulationValues mode in _Modes) {
-                string capt = UIC.BaseTypes.Values.ModulationAsString(mode, true);
+            foreach (BaseTypes.EModulationValues mode in _Modes) {
+                string capt = BaseTypes.Values.ModulationAsString(mode, true);
                 if (capt == currentValue)
                     current = list.Count;
                 list.Add(capt);

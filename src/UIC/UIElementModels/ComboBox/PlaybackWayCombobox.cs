@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using mytags2;
 using UIC.DialogPanels;
 
 namespace UIC.UIElementModels.ComboBox

@@ -3,9 +3,9 @@ namespace UIC.UIElementModels.ComboBox {
     /// Polarisation toggle; a channel without DVB data shows as horizontal.
     /// </summary>
     class Polarisation : BaseModel {
-        public UIC.BaseTypes.Channel _Channel;
+        public BaseTypes.Channel _Channel;
 
-        public Polarisation(UIC.DialogPanels.BaseDlgPanel context, UIC.BaseTypes.Channel ch) : base(context) {
+        public Polarisation(UIC.DialogPanels.BaseDlgPanel context, BaseTypes.Channel ch) : base(context) {
             _Channel = ch;
             CreateView(context, null);
 

@@ -7,8 +7,8 @@ namespace UIC.UIElementModels.ComboBox
     using TALSALIA.Customization;
     using Tools;
     using UIC.DialogPanels;
-    using UIC.PlatformDepended.API;
-    using CPC.Loc;
+    using static UIC.PlatformDepended.API;
+    using static TALSALIA.Loc;
 
     internal class RcModulesCombobox : BaseModel
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using TALSALIA.Managers;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.LeftSide;

@@ -1,4 +1,4 @@
-using CPC.Loc;
+using static TALSALIA.Loc;
 using Tools;
 using UIC.DialogPanels;
 

@@ -4,13 +4,13 @@ namespace UIC.UIElementModels.ComboBox
   using TALSALIA.Customization;
   using TALSALIA.Engines;
   using TALSALIA.Engines.Settings;
-  using CPC.Loc;
+  using static TALSALIA.Loc;
   using DialogPanels;
 
   /// <summary>
   /// ComboBox with TS modes for the engine
   /// </summary>
-  internal class TimeshiftMode : BaseTypes.BaseModel
+  internal class TimeshiftMode : BaseModel
   {
     // First is default
     private BaseEngine.ETimeshiftStoreType[] _Modes =

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using UIC.BaseTypes;
 using UIC.UIElementModels;
-using UIC.PlatformDepended.API;
 using TALSALIA;
-using CPC.BaseTypes;
+using BaseTypes;
 using Providers.Satellite.TranspondersBase;
-using UIC.Elements;
 
 namespace UIC.UIElementModels.ComboBox
 {
@@ -370,7 +367,7 @@ namespace UIC.UIElementModels.ComboBox
 		}
 		protected override string GetCaption()
 		{
-			return Loc.GetTunerTypeCaption(GetTunerType());// "Вид вещания"
+			return TALSALIA.Loc.GetTunerTypeCaption(GetTunerType());// "Вид вещания"
 		}
 		protected List<Providers.Satellite.TranspondersBase.ListInfo> CheckTablesList()
 		{
@@ -401,7 +398,7 @@ namespace UIC.UIElementModels.ComboBox
 		}
 
 		List<int> _SelectedPositionsList = new List<int>();
-		public Satelitte(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, UIC.Elements.IGroup group)
+		public Satelitte(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, IGroup group)
 			: base(context, trID, group)
 		{
 			_TransponderListID = trID;
@@ -425,7 +422,7 @@ namespace UIC.UIElementModels.ComboBox
 		/// This constructor passes a null ID to the base, so the base creates no view. It runs
 		/// Update to set _CurrentID before creating the view itself.
 		/// </summary>
-		public Satelitte(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.Objects.Lnb lnb, UIC.Elements.IGroup group)
+		public Satelitte(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.Objects.Lnb lnb, IGroup group)
 			: base(context, null, group)
 		{
 			_Lnb = lnb;
@@ -434,9 +431,9 @@ namespace UIC.UIElementModels.ComboBox
 			SetMinWidthID(ESetMinWidthIDParam.TextBoxLongWidth);
 		}
 
-		internal List<TALSALIA.BaseTypes.ShortProviderID> GetCurrentrProviders()
+		internal List<BaseTypes.ShortProviderID> GetCurrentrProviders()
 		{
-			List<TALSALIA.BaseTypes.ShortProviderID> list = new List<TALSALIA.BaseTypes.ShortProviderID>();
+			List<BaseTypes.ShortProviderID> list = new List<BaseTypes.ShortProviderID>();
 			var providers = _Lnb.PublicGetProviders(Providers.EGetProvidersType.NormalProviders2);
 			if (providers.Count == 0)
 				return null;
@@ -552,7 +549,7 @@ namespace UIC.UIElementModels.ComboBox
 	{
 		List<ListInfo> _CableList;
 
-		public Cable(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, UIC.Elements.IGroup group)
+		public Cable(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, IGroup group)
 			: base(context, trID, group)
 		{
 		}
@@ -641,7 +638,7 @@ namespace UIC.UIElementModels.ComboBox
 	}
 	class Terristeral2 : Cable
 	{
-		public Terristeral2(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, UIC.Elements.IGroup group)
+		public Terristeral2(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, IGroup group)
 			: base(context, trID, group)
 		{
 		}
@@ -660,7 +657,7 @@ namespace UIC.UIElementModels.ComboBox
 	}
 	class ATSC : Cable
 	{
-		public ATSC(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, UIC.Elements.IGroup group)
+		public ATSC(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.CTransponderListID trID, IGroup group)
 			: base(context, trID, group)
 		{
 		}
@@ -681,7 +678,7 @@ namespace UIC.UIElementModels.ComboBox
 	class LnbType : BaseModel
 	{
 		Providers.Satellite.Objects.Lnb _Lnb;
-		public LnbType(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.Objects.Lnb Lnb, UIC.Elements.IGroup group)
+		public LnbType(UIC.DialogPanels.BaseDlgPanel context, Providers.Satellite.Objects.Lnb Lnb, IGroup group)
 			: base(context)
 		{
 			_Lnb = Lnb;

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
-using UIC.StaticCollections;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 using static UIC.UIElementModels.ComboBox.DiseqDeviceType;
 

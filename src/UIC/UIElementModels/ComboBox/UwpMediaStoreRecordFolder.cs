@@ -2,7 +2,7 @@ namespace UIC.UIElementModels.ComboBox
 {
     using TALSALIA.Engines.Settings;
     using UIC.DialogPanels;
-    using UIC.PlatformDepended.API;
+    using static UIC.PlatformDepended.API;
 
     internal class UwpMediaStoreRecordFolder : AndroidMediaStoreRecordFolder
     {

@@ -1,8 +1,8 @@
 using System;
-using TALSALIA.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using Tools;
 using UIC.Helpers;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.UIElementModels.DateTimePicker
 {
@@ -143,7 +143,7 @@ namespace UIC.UIElementModels.DateTimePicker
             }
         }
 
-        public TimePickerModel(UIC.DialogPanels.BaseDlgPanel context, IGroup group, string caption, TimeSpan value, string stateName, bool durationMode) : base(context, group, caption, stateName, durationMode ? EType.Duration : EType.Time)
+        public TimePickerModel(UIC.DialogPanels.BaseDlgPanel context, IGroup group, string caption, TimeSpan value, string stateName, bool durationMode = false) : base(context, group, caption, stateName, durationMode ? EType.Duration : EType.Time)
         {
             _Value = value;
             _View.SetMinWidthID(ESetMinWidthIDParam.TextBoxShortWidth);

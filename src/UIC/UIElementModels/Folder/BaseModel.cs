@@ -1,7 +1,5 @@
-using TALSALIA.Channels;
-using TALSALIA.PlatformDepended;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using Tools.ChLogos;
 using Tools;
 using NoPCL;

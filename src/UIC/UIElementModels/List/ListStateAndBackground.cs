@@ -1,4 +1,3 @@
-using TALSALIA.Channels;
 using UIC.Helpers;
 
 namespace UIC.UIElementModels.List

@@ -4,7 +4,7 @@ using UIC.UIElementModels;
 
 using UIC.Actions;
 using UIC.Helpers;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {
@@ -35,7 +35,7 @@ namespace UIC.UIElementModels.NumberUpDownPanel
         {
             get
             {
-                return !_Context.bRightOptionsMode || (OwnerAppWindow.WindowClassID != TALSALIA.AppWindows.EAppWindowClassID.WcMain);
+                return !_Context.bRightOptionsMode || (OwnerAppWindow.WindowClassID != AppWindows.MultiAppWindow.EWCID.Main);
             }
         }
 

@@ -1,8 +1,6 @@
-using CPC.Loc;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.LayoutPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

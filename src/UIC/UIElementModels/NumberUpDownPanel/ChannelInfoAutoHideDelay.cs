@@ -2,13 +2,10 @@ using System;
 
 using System.Text;
 
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.LayoutPanels;
-using UIC.PlatformDepended.API;
-using UIC.UIElementPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

@@ -1,10 +1,10 @@
 using System;
 
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.UIElementModels;
 using UIC.Helpers;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

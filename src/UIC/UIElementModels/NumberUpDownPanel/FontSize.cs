@@ -1,13 +1,11 @@
 using System.Text;
 
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
-using UIC.UIElementPanels;
+using static UIC.PlatformDepended.API;
 
-using UIC.LayoutPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

@@ -2,14 +2,11 @@ using System;
 
 using System.Text;
 
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
-using UIC.UIElementPanels;
 
-using UIC.LayoutPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

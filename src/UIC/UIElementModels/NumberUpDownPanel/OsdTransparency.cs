@@ -1,14 +1,12 @@
 using System;
 using System.Text;
 
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
-using UIC.UIElementPanels;
+using static UIC.PlatformDepended.API;
 
-using UIC.LayoutPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

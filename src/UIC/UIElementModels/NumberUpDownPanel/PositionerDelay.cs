@@ -4,10 +4,9 @@ using System.Linq;
 using System.Text;
 
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using UIC.DialogPanels;
-using UIC.LayoutPanels;
 
 
 namespace UIC.UIElementModels.NumberUpDownPanel

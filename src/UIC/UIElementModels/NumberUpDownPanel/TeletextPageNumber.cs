@@ -1,10 +1,6 @@
-using CPC.Loc;
-using CPC.Presentation;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.UIElementPanels;
-using UIC.LayoutPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

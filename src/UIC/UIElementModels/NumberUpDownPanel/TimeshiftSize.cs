@@ -1,11 +1,9 @@
 using TALSALIA.Engines;
 using TALSALIA.Engines.Settings;
-using CPC.Presentation;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.LayoutPanels;
 
 namespace UIC.UIElementModels.NumberUpDownPanel
 {

@@ -1,9 +1,8 @@
 using System;
 using System.Text;
 
-using CPC.DialogPanels;
 using TALSALIA.Helpers;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.ChannelList.Search;
 using UIC.UIElementModels.TopButtons;
 using UIC.Helpers;

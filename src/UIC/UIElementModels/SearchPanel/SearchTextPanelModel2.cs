@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using UIC.ChannelList.Search;
 using UIC.LeftSide;
 using UIC.RightSide;
-using CPC.Loc;
 using UIC.Actions;
-using UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TopButtons;
 

@@ -1,12 +1,9 @@
-using CPC.PlatformDepended.Common.UICommon;
 using UIC.ChannelList.Search;
 using UIC.LeftSide;
 using UIC.RightSide;
-using CPC.Loc;
-using UIC.PlatformDepended.API;
+using static TALSALIA.Loc;
 using UIC.UIElementModels.TopButtons;
 
-using UIC.Genres;
 
 namespace UIC.UIElementModels.SearchPanel
 {

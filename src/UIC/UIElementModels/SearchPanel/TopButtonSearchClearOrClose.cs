@@ -4,9 +4,8 @@ using System.Threading.Tasks;
 using UIC.ChannelList.Search;
 using UIC.LeftSide;
 using UIC.RightSide;
-using CPC.PlatformDepended;
-using CPC.Loc;
-using CPC.Actions;
+using static TALSALIA.PlatformDepended;
+using static TALSALIA.Loc;
 using UIC.UIElementModels.TopButtons;
 
 using UIC.Managers;

@@ -3,8 +3,7 @@ using UIC.ChannelList.Search;
 using UIC.Managers;
 using UIC.LeftSide;
 using UIC.RightSide;
-using CPC.Loc;
-using UIC.PlatformDepended.API;
+using static TALSALIA.Loc;
 
 using UIC.Actions;
 using UIC.UIElementModels.TopButtons;

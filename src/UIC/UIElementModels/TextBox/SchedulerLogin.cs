@@ -1,4 +1,4 @@
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.UIElementModels;
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using CPC.Loc;
-using CPC.Providers.OTTBase;
+using static TALSALIA.Loc;
+using Providers.OTTBase;
 using UIC.DialogPanels;
 using UIC.Managers;
 using UIC.UIElementModels;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using CPC.Loc;
-using CPC.Providers.OTTBase;
+using static TALSALIA.Loc;
+using Providers.OTTBase;
 using UIC.DialogPanels;
 using UIC.Managers;
 

@@ -8,7 +8,6 @@ namespace UIC.UIElementModels.TopButtons
 
 	using Helpers;
 
-	using Playlists;
 
 	/// <summary>
 	/// Back button. In app-header mode it can switch to the app logo image; otherwise it follows
@@ -149,7 +148,7 @@ namespace UIC.UIElementModels.TopButtons
 		public override void OnUpdateVisible(LeftSide.ELeftSideMode leftpanel, RightSide.ERightSideMode vmp)
 		{
 			// Non-default window classes skip all the layout logic below.
-			if(_ButtonBaseParams.OwnerAppWindow.WindowClassID != MultiAppWindowClass.DEFAULT)
+			if(_ButtonBaseParams.OwnerAppWindow.WindowClassID != AppWindows.MultiAppWindow.EWCID.Main)
 			{
 				_bAppLogoMode = _bEnabled = MultiAppWindow.IsNeedBackButton(_ButtonBaseParams.OwnerAppWindow.WindowClassID);
 

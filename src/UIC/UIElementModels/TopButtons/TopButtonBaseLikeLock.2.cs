@@ -3,7 +3,6 @@ namespace UIC.UIElementModels.TopButtons
 
 	using Managers;
 
-	using Playlists;
 
 	/// <summary>
 	/// Shared visibility for touch-only buttons over video, with a mobile-portrait rule that

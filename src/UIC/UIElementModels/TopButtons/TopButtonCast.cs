@@ -2,11 +2,9 @@ namespace UIC.UIElementModels.TopButtons
 {
 	using TALSALIA.Engines;
 
-	using Dialog;
 
 	using DialogPanels;
 
-	using Playlists;
 
 	public class TopButtonCast : TopButtonBase
 	{

@@ -50,7 +50,7 @@ namespace UIC.UIElementModels.TopButtons
 
 		public override void OnUpdateVisible(LeftSide.ELeftSideMode m, RightSide.ERightSideMode vm)
 		{
-			if (_ButtonBaseParams.OwnerAppWindow.WindowClassID != MultiAppWindowClass.DEFAULT)
+			if (_ButtonBaseParams.OwnerAppWindow.WindowClassID != AppWindows.MultiAppWindow.EWCID.Main)
 			{
 				_bEnabled = false;
 

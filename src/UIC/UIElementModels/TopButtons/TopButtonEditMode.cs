@@ -4,7 +4,6 @@ namespace UIC.UIElementModels.TopButtons
 
 	using DialogPanels;
 
-	using Playlists;
 
 	public class TopButtonEditMode : TopButtonBase
 	{
@@ -75,7 +74,7 @@ namespace UIC.UIElementModels.TopButtons
 
 		public override void OnUpdateVisible(LeftSide.ELeftSideMode m, RightSide.ERightSideMode vm)
 		{
-			if (_ButtonBaseParams.OwnerAppWindow.WindowClassID != MultiAppWindowClass.DEFAULT)
+			if (_ButtonBaseParams.OwnerAppWindow.WindowClassID != AppWindows.MultiAppWindow.EWCID.Main)
 			{
 				_bEnabled = false;
 			}

@@ -1,4 +1,4 @@
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.LeftSide;
 using UIC.RightSide;
 

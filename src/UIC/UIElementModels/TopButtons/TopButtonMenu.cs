@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using UIC.AppWindows;
-using UIC.Graf;
 using UIC.LeftSide;
 using UIC.RightSide;
 

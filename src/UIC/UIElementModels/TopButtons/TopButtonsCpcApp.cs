@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using CPC.ChList;
 using TALSALIA.Engines;
 using TALSALIA.Engines.MultiChannel;
 using UIC.Actions;
 using UIC.LeftSide;
 using UIC.Managers;
 using UIC.RightSide;
-using UIC.PopupDialogs.Channels;
 using UIC.Layouts;
 using UIC.DialogPanels;
 using UIC.PopupDialogs;
@@ -461,7 +459,7 @@ namespace UIC.UIElementModels.TopButtons
 		{
 			// The main window asks for confirmation through a close dialog; other windows close
 			// asynchronously.
-			if (_ButtonBaseParams.OwnerAppWindow.WindowClassID == UIC.AppWindows.AppWindowsManager.EWindowClassID.Main)
+			if (_ButtonBaseParams.OwnerAppWindow.WindowClassID == UIC.AppWindows.MultiAppWindow.EWCID.Main)
 			{
 				UIC.PopupDialogs.MessageBox.CloseApplicationDialog();
 				return;

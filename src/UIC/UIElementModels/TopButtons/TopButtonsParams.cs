@@ -55,7 +55,23 @@ namespace UIC.UIElementModels.TopButtons
 			_TopButtonView = UIElementModelsViewCreator.Factory.CreateTopButtonView(group, this);
 		}
 
-		public virtual void OnDestroy() { }
+		public virtual void OnDestroy() { _Dispacher?.Detach(this); }
+		protected virtual TopButtonDispacher _Dispacher { get { return null; } set { } }
+
+		/// <summary>
+		/// Joins the dispatcher shared by the copies of this button (created on first use).
+		/// </summary>
+		protected void AttachToDispacher()
+		{
+			if (_Dispacher == null)
+				_Dispacher = new TopButtonDispacher();
+			_Dispacher.Attach(this);
+		}
+
+		public virtual void OnDispacherActiveChanged(bool active)
+		{
+			ApplyVisible();
+		}
 		protected virtual bool IsForceVisible() { return false; }
 		public virtual bool IsNeedLongClick() { return false; }
 		public virtual void OnLongClick(UIElementModels.List.EClickSource eClickSource) { }

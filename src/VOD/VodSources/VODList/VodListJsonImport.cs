@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VOD;
-using TALSALIA.Json;
 
 namespace VOD.VodSources.VODList
 {

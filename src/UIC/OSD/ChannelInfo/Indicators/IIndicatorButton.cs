@@ -1,14 +1,7 @@
-using TALSALIA.UI.VisualElements;
-using CPC.View;
-using CPC.Utils.DragDrop;
 
 using UIC.AppWindows;
 using UIC.ChannelList;
-using UIC.Templates;
-using UIC.UIElementModels.Visibility;
 
-using Message.Client;
-using ProgTV.UIHelpers;
 
 namespace UIC.OSD.ChannelInfo.Indicators
 {

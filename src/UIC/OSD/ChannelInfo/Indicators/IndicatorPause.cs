@@ -1,13 +1,10 @@
 using BaseTypes;
 using TALSALIA.Engines;
-using CPC.Loc;
-using CPC.PlatformDepended;
-using CPC.PlatformDepended.API;
+using static TALSALIA.Loc;
+using static TALSALIA.PlatformDepended;
 using TALSALIA.Customization;
 using UIC.OptionsElements.Hotkeys;
-using OSD.ChannelInfo;
 using UIC.OptionsElements;
-using OSD.ChannelInfo.Items;
 
 namespace UIC.OSD.ChannelInfo.Indicators
 {

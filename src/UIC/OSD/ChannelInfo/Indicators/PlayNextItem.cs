@@ -1,12 +1,11 @@
 using BaseTypes;
 using TALSALIA.Engines;
-using CPC.Loc;
-using CPC.PlatformDepended;
+using static TALSALIA.Loc;
+using static TALSALIA.PlatformDepended;
 using UIC.RightSide;
 using UIC.RightSide.UicVOD;
 using TALSALIA.Customization;
 using UIC.OptionsElements;
-using OSD.ChannelInfo;
 using UIC.OptionsElements.Hotkeys;
 using UIC.AppWindows;
 

@@ -1,0 +1,7 @@
+namespace BaseEngine.DeviceInfo;
+
+/// <summary>Device attribute asked for through StaticCheckAttributes.</summary>
+public enum EAttributes
+{
+	None = 0
+}

@@ -1,0 +1,7 @@
+namespace BaseEngine;
+
+/// <summary>Search mode of the engine scanner.</summary>
+public enum EScannerMode
+{
+	Normal = 0
+}

@@ -1,0 +1,104 @@
+using System.IO;
+using System.Text;
+using BaseTypes;
+
+namespace ChList.File
+{
+	/// <summary>
+	/// Channel record of the channel base: the fixed Channel2FileOld1926 record followed by tagged
+	/// strings for the fields that record has no room for, ended by TAG_END.
+	/// </summary>
+	public static class Channel2FileTags
+	{
+		const byte TAG_END = 0xFF, TAG_LOGO = 1, TAG_DESCRIPTION = 2, TAG_WEBSITE = 3, TAG_FORMATPACK = 4, TAG_USERAGENT = 5,
+			TAG_REFERER = 6, TAG_CATCHUP_SOURCE = 7, TAG_ALBUM = 8, TAG_GENRES = 9, TAG_PERFORMERS = 10, TAG_LNGIDS = 11, TAG_EXTGENRES = 12,
+			TAG_FAVORITES = 13;
+
+		/// <summary>int byte count (-1 for null) and the UTF-8 bytes.</summary>
+		public static void MyUtf8_LongStringWriter(BinaryWriter bw, string s)
+		{
+			if (s == null)
+			{
+				bw.Write(-1);
+				return;
+			}
+			byte[] b = Encoding.UTF8.GetBytes(s);
+			bw.Write(b.Length);
+			bw.Write(b);
+		}
+
+		public static string UTF8_ReadLongString(BinaryReader br)
+		{
+			int len = br.ReadInt32();
+			if (len < 0) return null;
+			return Encoding.UTF8.GetString(br.ReadBytes(len));
+		}
+
+		static void Tag(BinaryWriter bw, byte tag, string s)
+		{
+			if (string.IsNullOrEmpty(s)) return;
+			bw.Write(tag);
+			MyUtf8_LongStringWriter(bw, s);
+		}
+
+		public static void Write(BinaryWriter bw, Channel ch)
+		{
+			Channel2FileOld1926.Write(bw, ch);
+			Tag(bw, TAG_LOGO, ch.m__LogoUrl);
+			if (ch.m_TextDescription != null)
+			{
+				Tag(bw, TAG_DESCRIPTION, ch.m_TextDescription.m_Description);
+				Tag(bw, TAG_WEBSITE, ch.m_TextDescription.m_WebSite);
+				Tag(bw, TAG_FORMATPACK, ch.m_TextDescription.m_FormatPack);
+			}
+			if (ch.Network != null)
+			{
+				Tag(bw, TAG_USERAGENT, ch.Network.m_IptvUserAgent);
+				Tag(bw, TAG_REFERER, ch.Network.m_IptvReferer);
+				Tag(bw, TAG_CATCHUP_SOURCE, ch.Network.m_CatchupSource);
+			}
+			if (ch.FileMetaData != null)
+			{
+				Tag(bw, TAG_ALBUM, ch.FileMetaData.m_Album);
+				Tag(bw, TAG_GENRES, ch.FileMetaData.m_Genres);
+				Tag(bw, TAG_PERFORMERS, ch.FileMetaData.m_Performers);
+			}
+			if (ch.OttExtFields != null)
+			{
+				Tag(bw, TAG_LNGIDS, ch.OttExtFields.LanguageIDs);
+				Tag(bw, TAG_EXTGENRES, ch.OttExtFields.ExtGenres);
+			}
+			if (ch.Favorites != 0)
+				Tag(bw, TAG_FAVORITES, ch.Favorites.ToString());
+			bw.Write(TAG_END);
+		}
+
+		/// <summary>Null when the record is of an older, shorter layout (it is skipped).</summary>
+		public static Channel Read(BinaryReader br)
+		{
+			Channel ch = Channel2FileOld1926.Read(br);
+			for (byte tag = br.ReadByte(); tag != TAG_END; tag = br.ReadByte())
+			{
+				string s = UTF8_ReadLongString(br);
+				if (ch == null) continue;
+				switch (tag)
+				{
+					case TAG_LOGO: ch.m__LogoUrl = s; break;
+					case TAG_DESCRIPTION: (ch.m_TextDescription ??= new()).m_Description = s; break;
+					case TAG_WEBSITE: (ch.m_TextDescription ??= new()).m_WebSite = s; break;
+					case TAG_FORMATPACK: (ch.m_TextDescription ??= new()).m_FormatPack = s; break;
+					case TAG_USERAGENT: (ch.Network ??= new()).m_IptvUserAgent = s; break;
+					case TAG_REFERER: (ch.Network ??= new()).m_IptvReferer = s; break;
+					case TAG_CATCHUP_SOURCE: (ch.Network ??= new()).m_CatchupSource = s; break;
+					case TAG_ALBUM: (ch.FileMetaData ??= new()).m_Album = s; break;
+					case TAG_GENRES: (ch.FileMetaData ??= new()).m_Genres = s; break;
+					case TAG_PERFORMERS: (ch.FileMetaData ??= new()).m_Performers = s; break;
+					case TAG_LNGIDS: (ch.OttExtFields ??= new()).LanguageIDs = s; break;
+					case TAG_EXTGENRES: (ch.OttExtFields ??= new()).ExtGenres = s; break;
+					case TAG_FAVORITES: if (uint.TryParse(s, out uint f)) ch.Favorites = f; break;
+				}
+			}
+			return ch;
+		}
+	}
+}

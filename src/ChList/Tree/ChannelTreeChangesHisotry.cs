@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+
+namespace ChList.Tree
+{
+	/// <summary>Undo/redo steps of one tree: each outermost change stores a copy of the nodes as they were before it.</summary>
+	public class ChannelTreeChangesHisotry
+	{
+		const int MAX_STEPS = 20;
+		readonly ChannelTree m_Tree;
+		readonly List<NodesCollection> m_Undo = new(), m_Redo = new();
+		NodesCollection m_Before;
+
+		public ChannelTreeChangesHisotry(ChannelTree tree) { m_Tree = tree; }
+
+		static NodesCollection Copy(NodesCollection src)
+		{
+			NodesCollection res = new();
+			foreach (Node n in src)
+				res.Add(n.Type == Node.EType.Folder ? new Node(n.Text, Copy(n.Nodes)) : new Node(n));
+			return res;
+		}
+
+		void Restore(NodesCollection state)
+		{
+			lock (m_Tree.csNodes)
+			{
+				m_Tree.RootNode.Nodes.Clear();
+				m_Tree.RootNode.Nodes.AddRange(Copy(state));
+			}
+			m_Tree.Save(null);
+			ChannelList._m.GetUiChannelTreeIfCurrent(m_Tree)?.TotalRecreate();
+		}
+
+		public void BeforeChanges()
+		{
+			lock (m_Tree.csNodes)
+				m_Before = Copy(m_Tree.RootNode.Nodes);
+		}
+
+		public void AfterChanges(bool changed)
+		{
+			if (changed && m_Before != null)
+			{
+				m_Undo.Add(m_Before);
+				if (m_Undo.Count > MAX_STEPS) m_Undo.RemoveAt(0);
+				m_Redo.Clear();
+			}
+			m_Before = null;
+		}
+
+		public bool IsPossibleUndo() { return m_Undo.Count > 0; }
+		public bool IsPossibleRedo() { return m_Redo.Count > 0; }
+
+		public void Undo()
+		{
+			if (m_Undo.Count == 0) return;
+			lock (m_Tree.csNodes) m_Redo.Add(Copy(m_Tree.RootNode.Nodes));
+			var s = m_Undo[^1]; m_Undo.RemoveAt(m_Undo.Count - 1);
+			Restore(s);
+		}
+
+		public void Redo()
+		{
+			if (m_Redo.Count == 0) return;
+			lock (m_Tree.csNodes) m_Undo.Add(Copy(m_Tree.RootNode.Nodes));
+			var s = m_Redo[^1]; m_Redo.RemoveAt(m_Redo.Count - 1);
+			Restore(s);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace NoPCL;
+
+/// <summary>
+/// The platform services the start installs (NoPLCImpementation.Init).
+/// </summary>
+public static class API
+{
+	public static INoPCL Owner;
+	public static char DirectorySeparatorChar = System.IO.Path.DirectorySeparatorChar;
+}

@@ -1,0 +1,20 @@
+namespace UIC.Actions
+{
+    /// <summary>
+    /// Touch and mouse actions passed to the views' touch handlers.
+    /// </summary>
+    public enum EMyTouchAction
+    {
+        Unknow,
+        Down,
+        Up,
+        Move,
+        Cancel,
+        Outside,
+        Pointer,
+        Left,
+        LeftDblClick,
+        RightButtonDown,
+        RightButtonUp,
+    }
+}

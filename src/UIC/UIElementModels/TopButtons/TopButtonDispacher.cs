@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+
+namespace UIC.UIElementModels.TopButtons
+{
+	/// <summary>
+	/// Several copies of one button (header, caption panel, OSD toolbar) share a dispatcher: only
+	/// the newest living copy is active, the others count as replaced by another button.
+	/// </summary>
+	public class TopButtonDispacher
+	{
+		readonly List<TopButtonBase> _Buttons = new List<TopButtonBase>();
+
+		public TopButtonBase Active => _Buttons.Count == 0 ? null : _Buttons[_Buttons.Count - 1];
+
+		public void Attach(TopButtonBase b)
+		{
+			_Buttons.Remove(b);
+			_Buttons.Add(b);
+			Update();
+		}
+
+		public void Detach(TopButtonBase b)
+		{
+			if (_Buttons.Remove(b))
+				Update();
+		}
+
+		void Update()
+		{
+			var active = Active;
+			foreach (var b in _Buttons.ToArray())
+			{
+				b.bUsedOtherButton = b != active;
+				b.OnDispacherActiveChanged(b == active);
+			}
+		}
+	}
+}
