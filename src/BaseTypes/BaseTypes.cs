@@ -1,19 +1,11 @@
 using System;
 using System.Collections.Generic;
 using PriroRel.PlaybackEngines;
-using BaseEngine.FilterGraph;
 using System.Windows;
 using BaseEngine;
 using NoPCL;
 using NoPCLImp;
-using mytags2;
 using System.Resources;
-using Tools.Dispatcher;
-using CollectionTools;
-using Tools.Net_Ini_File;
-using CollectionTools.CfgTools;
-using Tools.Net_Ini_Impl;
-using Tools.OS_PLATFORM_DEPENDED;
 
 
 namespace BaseTypes

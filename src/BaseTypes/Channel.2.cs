@@ -3,22 +3,6 @@ using System.Diagnostics;
 
 namespace BaseTypes
 {
-    public class ChannelDescription
-    {
-        public string? m_Description;
-        public string? m_WebSite;
-        public string? m_FormatPack;
-
-        public ChannelDescription() { }
-
-        public ChannelDescription(ChannelDescription other)
-        {
-            m_Description = other.m_Description;
-            m_WebSite = other.m_WebSite;
-            m_FormatPack = other.m_FormatPack;
-        }
-    }
-
     [DebuggerDisplay("{m_UserChangedFlags}")]
     public class Channel : Channel0
     {
@@ -389,13 +373,13 @@ namespace BaseTypes
 
         public EChangesSourceType EpgAliasSourceType
         {
-            // Bits 7 and up under MaskEpgAliasSource hold the EPG alias source. A higher
+            // Bits 7 and up under EpgAliasSourceMask hold the EPG alias source. A higher
             // EChangesSourceType has priority.
-            get { return (EChangesSourceType)(((int)m_UserChangedFlags & (int)(EUserChangedFlags.MaskEpgAliasSource)) >> 7); }
+            get { return (EChangesSourceType)(((int)m_UserChangedFlags & (int)(EUserChangedFlags.EpgAliasSourceMask)) >> 7); }
             set
             {
                 var f = (EUserChangedFlags)((int)value << 7);
-                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.MaskEpgAliasSource | f;
+                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.EpgAliasSourceMask | f;
             }
         }
         public bool SetEpgAlias(EChangesSourceType type, EpgAlias? al)
@@ -406,7 +390,7 @@ namespace BaseTypes
             {
                 m_EpgAlias = al;
                 var f = (EUserChangedFlags)((int)type << 7);
-                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.MaskEpgAliasSource | f;
+                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.EpgAliasSourceMask | f;
                 return true;
             }
             return false;
@@ -469,7 +453,7 @@ namespace BaseTypes
                 m__LogoUrl = string.IsNullOrEmpty(url) ? null : url;
                 m_LogoFileNameCache = null;
                 var f = (EUserChangedFlags)((int)type << 5);
-                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.MaskLogoSource | f;
+                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.LogoSourceMask | f;
                 return true;
             }
             return false;
@@ -477,12 +461,12 @@ namespace BaseTypes
 
         public EChangesSourceType LogoSourceTypeByUser
         {
-            // The logo source is kept in bits 5 and up under MaskLogoSource.
-            get { return (EChangesSourceType)(((int)m_UserChangedFlags & (int)(EUserChangedFlags.MaskLogoSource)) >> 5); }
+            // The logo source is kept in bits 5 and up under LogoSourceMask.
+            get { return (EChangesSourceType)(((int)m_UserChangedFlags & (int)(EUserChangedFlags.LogoSourceMask)) >> 5); }
             set
             {
                 var f = (EUserChangedFlags)((int)value << 5);
-                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.MaskLogoSource | f;
+                m_UserChangedFlags = m_UserChangedFlags & ~EUserChangedFlags.LogoSourceMask | f;
             }
         }
 

@@ -12,4 +12,6 @@ public enum EStreamTypes
 	Teletext = 7,
 	HlsAudio = 64,
 	HlsSubtitles = 65,
+	PrimaryAudio = Audio,
+	DVBSubtitles = Subtitle,
 }

@@ -128,7 +128,7 @@ namespace ChList
 		}
 		protected List<Node> GetCurrentItems()
 		{
-			uint cur_channel = CurrentChannelStore.UI_GetCurrent_ChannelID(BaseEngine.GraphID.Current());
+			var cur_channel = CurrentChannelStore.UI_GetCurrent_ChannelID(BaseEngine.GraphID.Current());
 
 			List<HistoryItem> backList = ChannelsHistory._m.GetBackList(true);
 			List<Node> nodes = new List<Node>(backList.Count);
@@ -190,7 +190,7 @@ namespace ChList
 			bool bHideHistoryList = CpcEnginesCustomManager.Current.GetDefault_BoolValue(ECpcBool.HideHistoryList);
 			// On this platform the history list is always hidden, whatever the default setting
 			// says.
-			if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra)
+			if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
 			{
 				bHideHistoryList = true;
 			}

@@ -201,6 +201,7 @@ namespace ChList
 		{
 			OnAsyncImportChannelBeforeImport?.Invoke(p);
 			if (p.Channels == null) return;
+			Enhancers.ChannelTreeEnhancer.Process(new DeviceID(p.m_DevID), p.Channels);
 			var group = GetOrCreateDevGroup(p.m_DevID);
 			List<Channel> newChannels = new(), removed = new();
 			HashSet<Channel> present = new();

@@ -253,4 +253,238 @@ namespace ExchangeHub
     public bool IsForceStartUpdateAll = false;
     public bool IsNeedUpdateEpgOnSecondStep = true;
   }
+
+  /// <summary>
+  /// Settings of the background updates, kept in the providers engine's ini file.
+  /// </summary>
+  public class TaskManagerSettings
+  {
+    public bool bUpdateGuideAndFilesOverWifi
+    {
+      get { return NoPCL.PEMain.st != null && NoPCL.PEMain.st.peConfig.ReadBool("TaskManager", "UpdateOverWifi", false); }
+      set { NoPCL.PEMain.st?.peConfig.WriteBool("TaskManager", "UpdateOverWifi", value); }
+    }
+  }
+
+  /// <summary>
+  /// Runs the background tasks (channel lists, guides, logos, data files, update checks) one after
+  /// another on its own thread, ordered by Task.GetSortIndex, and every CheckPeriod asks the
+  /// providers for the updates that are due.
+  /// </summary>
+  public class TaskManager
+  {
+    public static TaskManager _m = new TaskManager();
+    /// <summary>
+    /// User agent and headers for every download that sets none itself.
+    /// </summary>
+    public static string g_CustomUserAgent;
+    public static Dictionary<string, string> g_CustomHeaders;
+    public static TimeSpan CheckPeriod = TimeSpan.FromMinutes(30);
+
+    public Log m_Log = new Log(null, "", false);
+    internal StateInfoStore m_StateInfoStore = new StateInfoStore();
+    public TaskManagerSettings Settings = new TaskManagerSettings();
+    public AppUpdate.NewVersionNotificator NewVersionNotificator = new AppUpdate.NewVersionNotificator();
+
+    private readonly List<Task> m_Queue = new List<Task>();
+    private Task m_Current;
+    private bool m_bStarted;
+    private bool m_bPaused;
+    private NoPCL.Timer m_Timer;
+
+    public bool bAnyProcessesPresent => m_StateInfoStore.bAnyProcessesPresent;
+    public DateTime statusTimeOfLastFinishOrMax => m_StateInfoStore.TimeOfLastFinishOrMax;
+
+    public string GetStateText()
+    {
+      return m_StateInfoStore.GetStateText();
+    }
+
+    /// <summary>
+    /// Starts the worker thread and the periodic check, and queues the first round of updates.
+    /// </summary>
+    public void Start(TaskManagerStartParams p)
+    {
+      if (m_bStarted)
+        return;
+      NoPCL.PclFolder logs = NoPCL.PEMain.st != null ? NoPCL.PEMain.st.InitParameters.LogsPath : MyFolders.GetLogsPath();
+      m_Log = new Log(logs, "UI_Tasks.txt", Log.bEnabledLogs);
+      m_bStarted = true;
+      NoPCL.Thread th = NoPCL.API.Owner.Thread_Create(WorkerProc, "TaskManager", true);
+      NoPCL.API.Owner.Thread_Start(th);
+
+      List<Task> tasks = new List<Task>();
+      if (p != null && p.IsForceStartUpdateAll)
+        CheckAll(Task.EForceMode.UpdateIfSame, tasks, UpdateProviderRequestParams.EIntervalMode.Manual);
+      else
+        CheckAll(Task.EForceMode.None, tasks, UpdateProviderRequestParams.EIntervalMode.Auto);
+      AddTasks(tasks);
+      m_Timer = NoPCL.API.Owner.Timer_Create((int)CheckPeriod.TotalMilliseconds, OnTimer);
+    }
+
+    private void OnTimer()
+    {
+      if (m_bPaused)
+        return;
+      List<Task> tasks = new List<Task>();
+      CheckAll(Task.EForceMode.None, tasks, UpdateProviderRequestParams.EIntervalMode.Auto);
+      AddTasks(tasks);
+    }
+
+    /// <summary>
+    /// Collects the update tasks of all providers (those that are due, unless the interval mode is
+    /// Manual) and the check for a new application version.
+    /// </summary>
+    public void CheckAll(Task.EForceMode mode, List<Task> tasks, UpdateProviderRequestParams.EIntervalMode intervalMode)
+    {
+      foreach (Providers.Provider p in Providers.ProvidersManager._m.GetProviders())
+      {
+        try
+        {
+          UpdateProviderRequestParams up = new UpdateProviderRequestParams(tasks, mode);
+          up.IntervalMode = intervalMode;
+          up.bNeedChannelList = true;
+          up.bNeedEpg = true;
+          p.GetTaskListForProviderUpdate(up);
+        }
+        catch (Exception e)
+        {
+          m_Log.WriteLine("CheckAll " + p.GetCaption() + " crash " + e);
+        }
+      }
+      if (NewVersionNotificator.IsEnabled)
+        AppUpdate.VersionCheckerCreator._m.Create2(tasks, mode, null);
+    }
+
+    /// <summary>
+    /// The guide tasks of all providers.
+    /// </summary>
+    public void GetGlobalGuideLinks(UpdateProviderRequestParams up)
+    {
+      up.bNeedEpg = true;
+      up.bNeedChannelList = false;
+      foreach (Providers.Provider p in Providers.ProvidersManager._m.GetProviders())
+        p.GetTaskListForProviderUpdate(up);
+    }
+
+    /// <summary>
+    /// Queues the tasks; a task whose m_UniqClassID is queued or running already is dropped.
+    /// False when nothing could be queued because the manager does not run.
+    /// </summary>
+    public bool AddTasks(List<Task> tasks)
+    {
+      if (!m_bStarted || tasks == null)
+        return false;
+      lock (m_Queue)
+      {
+        foreach (Task t in tasks)
+        {
+          if (t == null || (m_Current != null && m_Current.m_UniqClassID == t.m_UniqClassID) || m_Queue.Exists(q => q.m_UniqClassID == t.m_UniqClassID))
+            continue;
+          int i = m_Queue.Count;
+          while (i > 0 && m_Queue[i - 1].GetSortIndex() > t.GetSortIndex())
+            i--;
+          m_Queue.Insert(i, t);
+        }
+        m_StateInfoStore.UpdateTaskCount(m_Queue.Count + (m_Current != null ? 1 : 0));
+        Monitor.PulseAll(m_Queue);
+      }
+      return true;
+    }
+
+    public void Pause()
+    {
+      lock (m_Queue)
+        m_bPaused = true;
+    }
+
+    public void Resume()
+    {
+      lock (m_Queue)
+      {
+        m_bPaused = false;
+        Monitor.PulseAll(m_Queue);
+      }
+    }
+
+    /// <summary>
+    /// At exit: drops the queue and aborts the running task, but guide saving.
+    /// </summary>
+    public void StopAllExludeSave()
+    {
+      lock (m_Queue)
+      {
+        m_Queue.RemoveAll(t => !(t is AsyncEpgBaseSaving));
+        m_bPaused = false;
+        if (m_Current != null && !(m_Current is AsyncEpgBaseSaving))
+          m_Current.Abort();
+        Monitor.PulseAll(m_Queue);
+      }
+      if (m_Timer != null)
+      {
+        NoPCL.API.Owner.Timer_Destroy(m_Timer);
+        m_Timer = null;
+      }
+    }
+
+    private void WorkerProc()
+    {
+      while (true)
+      {
+        Task t;
+        List<string> stack;
+        lock (m_Queue)
+        {
+          while (m_bPaused || m_Queue.Count == 0)
+            Monitor.Wait(m_Queue);
+          t = m_Queue[0];
+          m_Queue.RemoveAt(0);
+          m_Current = t;
+          stack = new List<string>();
+          stack.Add(t.GetUICaption());
+          foreach (Task q in m_Queue)
+            stack.Add(q.GetUICaption());
+        }
+        m_StateInfoStore.OnNewTask(stack, t);
+        List<Task> newTasks = new List<Task>();
+        string error = null;
+        Task.EResult r;
+        try
+        {
+          r = t.Run(newTasks, ref error);
+        }
+        catch (Exception e)
+        {
+          r = Task.EResult.Error;
+          error = e.Message;
+          m_Log.WriteLine("Task " + t.GetUICaption() + " crash " + e);
+        }
+        m_Log.WriteLine("Task " + t.GetUICaption() + " " + r + (error == null ? "" : " " + error));
+        if (r == Task.EResult.Error && (t.GetForceMode() & Task.EForceMode.ShowError) != 0)
+          TaskReportManager._m.DoError(t, error);
+        try
+        {
+          t.OnFinish(r, newTasks);
+        }
+        catch (Exception e)
+        {
+          m_Log.WriteLine("Task.OnFinish crash " + e);
+        }
+        int left;
+        lock (m_Queue)
+        {
+          m_Current = null;
+        }
+        AddTasks(newTasks);
+        lock (m_Queue)
+          left = m_Queue.Count;
+        m_StateInfoStore.AfterOnFinish(left, t.m_bIsServiceTask);
+        if (left == 0)
+        {
+          m_StateInfoStore.Clear();
+          TaskReportManager._m.DoFinish();
+        }
+      }
+    }
+  }
 }

@@ -96,7 +96,7 @@ namespace PriroRel
         }
 
         //forms
-        PriroRel.MainLifeCycle.FormsLoading _Loader = new PriroRel.UWP.MainLifeCycle.WinUI3Loading();
+        PriroRel.MainLifeCycle.FormsLoading _Loader = PriroRel.MainLifeCycle.FormsLoading.Create();
         
         /// <summary>
         /// Trial, plus, freeware and free-region states open the upgrade URL when one exists. Every

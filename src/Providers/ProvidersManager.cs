@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BaseTypes;
 using ExchangeHub;
+using Task = ExchangeHub.Task;
 using NoPCL;
 using ProvidersEngine;
 using Providers.Devices;

@@ -1,6 +1,5 @@
 using TALSALIA.Customization;
 using Providers.Devices;
-using static Providers.OTTBase;
 
 namespace Providers;
 

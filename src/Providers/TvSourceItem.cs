@@ -202,7 +202,7 @@ namespace Providers
 				case EObjID.Lnb:
 					return new Lnb(this);
 				case EObjID.Switch:
-					return new Switch(this);
+					return new Satellite.Objects.Switch(this);
 				case EObjID.Positioner:
 					return new Positioner(this);
 				case EObjID.SatellitePosition:

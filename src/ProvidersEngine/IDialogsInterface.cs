@@ -4,7 +4,7 @@ using System.Linq;
 using BaseTypes;
 using Providers.Satellite.Objects;
 using Providers;
-using Providers.ProviderType;
+using static Providers.ProviderType;
 using ProvidersEngine;
 
 namespace ProvidersEngine
@@ -36,7 +36,7 @@ namespace ProvidersEngine
             /// </summary>
             void LnbSettingDlg(MyDialogOwner owner , Lnb lnb, DialogResultAction result_action);
             void DiseqPositionerDlg(MyDialogOwner owner, Positioner obj, DialogResultAction result_action);
-            void SwitchSettingsDlg(MyDialogOwner owner, Switch p, DialogResultAction result_action);
+            void SwitchSettingsDlg(MyDialogOwner owner, Providers.Satellite.Objects.Switch p, DialogResultAction result_action);
             /// <summary>
             /// Asks for the parental password only when the settings require it; otherwise nothing
             /// is shown.

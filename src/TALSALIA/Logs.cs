@@ -364,7 +364,8 @@ namespace TALSALIA
                 ProVersionRegistredOrUnknow,
                 TestVersion,
                 FreeRegion,
-                ProgTVPlus
+                ProgTVPlus,
+                UnknownBefore_ProVersionRegistredOrUnknow
             }
 
             public virtual ERegState GetRegState(ref int trialdays)

@@ -90,6 +90,7 @@ namespace TALSALIA
 			Providers.TvSourcesManager._m.StartupInitSettingsAndUpdateProvidersIfNeed_FromStartApplication(new PEWrapper.DialogOwner(null));
 
 			TALSALIA.Engines.HybridTimeShift._m.Init();
+			Scheduler.TALSALIAScheduler._m.Init();
 			EPG.EpgInstance.MainStorage.NextAfterNextEpgEvent = new EPG.Data.UICurrentEventEx();
 
 			Customization.Manager.Current.OnAfterEngineInit();

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using NoPCL;
 using NoPCLImp;
 using TALSALIA.Customization;
@@ -43,7 +43,7 @@ namespace Tools
         {
             if (_RootPath == null)
             {
-                _RootPath = FileSystem.GetDefaultAppDataFolder();
+                _RootPath = TALSALIA.PlatformDepended.FileSystem.GetDefaultAppDataFolder();
 
                 try
                 {
@@ -84,7 +84,7 @@ namespace Tools
         /// </summary>
         public static void SetDataFolderForNextStart(string path)
         {
-            var defroot = FileSystem.GetDefaultAppDataFolder();
+            var defroot = TALSALIA.PlatformDepended.FileSystem.GetDefaultAppDataFolder();
             PclFile desirableFile = defroot.OpenFileInfo("datapath.ini");
             if (string.IsNullOrEmpty(path) || path == defroot.GetPath())
             {
@@ -127,7 +127,7 @@ namespace Tools
                 string configLogPath = TALSALIA.Engines.Settings.CpcEnginesOptions.GetConfigLogPath();
                 if (string.IsNullOrEmpty(configLogPath))
                 {
-                    configLogPath = FileSystem.GetDefaultLogsFolder();
+                    configLogPath = TALSALIA.PlatformDepended.FileSystem.GetDefaultLogsFolder();
                     if (!string.IsNullOrEmpty(configLogPath))
                         _LogPath = new PclFolderImp(configLogPath);
                     if (_LogPath == null)

@@ -29,7 +29,7 @@ namespace Tools
             return neg ? -r : r;
         }
 
-        public static int SafeToInt(string s)
+        public static int SafeToInt(this string s)
         {
             return unchecked((int)LeadingInteger(s));
         }

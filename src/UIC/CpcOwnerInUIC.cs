@@ -1,11 +1,9 @@
 using TALSALIA;
-using CPC.PlatformDepended;
 using Providers;
 using ProgXTV.Code;
 using System.Collections.Generic;
 using UIC.AppWindows;
 using UIC.DialogPanels;
-using UIC.OrangeWindows;
 using UIC.PlatformDepended;
 using UIC.RightSide;
 

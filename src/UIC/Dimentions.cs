@@ -1,5 +1,4 @@
 using TALSALIA.Customization;
-using CPC.SettingsLib;
 using NoPCL;
 using System.Collections.Generic;
 using Tools;

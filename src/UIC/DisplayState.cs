@@ -22,8 +22,8 @@ namespace UIC
         public event Action OnChangeOrientation;
 
         readonly AppWindows.AppWindow _Owner;
-        public double ScreenWidthDip { get; private set; }
-        public double ScreenHeightDip { get; private set; }
+        public float ScreenWidthDip { get; private set; }
+        public float ScreenHeightDip { get; private set; }
         public double Density { get; private set; } = 1;
         public double ScreenWidthPixels { get { return ScreenWidthDip * Density; } }
         public double ScreenHeightPixels { get { return ScreenHeightDip * Density; } }
@@ -65,8 +65,8 @@ namespace UIC
             if (widthDip < 1 || heightDip < 1)
                 return;
             bool wasPortrait = IsPortrait, first = ScreenWidthDip < 1;
-            ScreenWidthDip = widthDip;
-            ScreenHeightDip = heightDip;
+            ScreenWidthDip = (float)widthDip;
+            ScreenHeightDip = (float)heightDip;
             double min = Math.Min(widthDip, heightDip);
             if (Math.Max(ScreenWidthPixels, ScreenHeightPixels) >= 3000)
                 SizeMode = ESizeMode.FourK;
@@ -79,9 +79,9 @@ namespace UIC
             if (!first && wasPortrait != IsPortrait)
                 OnChangeOrientation?.Invoke();
         }
-        public float DipToPixels(double dip)
+        public int DipToPixels(double dip)
         {
-            return (float)(dip * Density);
+            return (int)Math.Round(dip * Density);
         }
         public float PixelsToDip(double pixels)
         {

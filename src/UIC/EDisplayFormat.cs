@@ -12,6 +12,9 @@ namespace UIC
         Phone, ///< для мобильных устройств  in for mobile devices
         Tab,  ///< для планшетов  in for tablets
         TV2, ///< для телевизионных экранов  for TV screens
-        PC ///< для ПК для ПК
+        PC, ///< для ПК для ПК
+        /// <summary>a 4:3 screen (larger posters and buttons)</summary>
+        Format4To3,
+        Landscape_4x3 = Format4To3,
     }
 }

@@ -492,7 +492,9 @@ namespace UIC
             None,
             SetLastChannel,
             SetFirstChannelInList,
-            ChannelList
+            ChannelList,
+            /// <summary>the channel at the remembered remote-control position of the list</summary>
+            RemoteControlPosition
         }
         private static ESetLastChannelMode _SetLastChannelOnStartMode;
         public static ESetLastChannelMode SetLastChannelOnStartMode

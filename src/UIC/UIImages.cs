@@ -1,13 +1,10 @@
 using NoPCL;
-using Neutrino.Tools;
 using System;
 using System.IO;
 using TALSALIA.Customization;
 using UIC.ChannelList;
-using Neutrino.User;
 using UIC.AppWindows;
 using EPG.Data;
-using static EPG.LowMemEpgData;
 
 namespace UIC
 {

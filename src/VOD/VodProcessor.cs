@@ -395,7 +395,7 @@ namespace VOD
                         if (_Owner != null) _Owner.IVodProcessorOwner_BeforeNewRequest(true);
                         req.VodPath = np;    
                         
-                        return RequestDetails(cn, (bs ? ERequestDetailsTag.ForSerials : ERequestDetailsTag.ForDescription), System.TimeSpan.Zero);
+                        return RequestDetails(cn, (bs ? ERequestDetailsTag.ForSerialsInfo : ERequestDetailsTag.ForDescription), System.TimeSpan.Zero);
                     }
                 }
                 else if (cn.Childs != null && cn.Childs.Count > 0)  // уже нашли в кеше файлы для этого пути

@@ -32,7 +32,7 @@ namespace ChList.File
                 for (int i = 0; i < nodes.Count; i++)
                 {
                     node = new TreeNode();
-                    if (nodes[i].Type == Tree.Node.EType.Folder)
+                    if (nodes[i].Type == Node.EType.Folder)
                     {
                         int len = nodes[i].Nodes.Count;
 
@@ -41,7 +41,7 @@ namespace ChList.File
 
                         for (int j = 0; j < len; j++)
                         {
-                            if (nodes[i].Nodes[j].Type == Tree.Node.EType.Channel)
+                            if (nodes[i].Nodes[j].Type == Node.EType.Channel)
                             {
                                 node.m_IDs[j] = nodes[i].Nodes[j].Channel.m_ID;
                             }
@@ -52,7 +52,7 @@ namespace ChList.File
                     {
                         int j;
                         // Counts the run of consecutive top-level channels starting at i.
-                        for (j = 1; (i + j < nodes.Count) && (nodes[i + j].Type == Tree.Node.EType.Channel); j++) ;
+                        for (j = 1; (i + j < nodes.Count) && (nodes[i + j].Type == Node.EType.Channel); j++) ;
 
                         node.m_Caption = "@root@";
                         node.m_IDs = new BaseTypes.ChannelID[j];
@@ -60,7 +60,7 @@ namespace ChList.File
 
                         for (int k = 0; k < j; k++)
                         {
-                            if (nodes[i + k].Type == Tree.Node.EType.Channel)
+                            if (nodes[i + k].Type == Node.EType.Channel)
                             {
                                 node.m_IDs[k] = nodes[i + k].Channel.m_ID;
                             }

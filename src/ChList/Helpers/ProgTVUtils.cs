@@ -59,9 +59,9 @@ namespace ChList.Helpers
 
 				MakeLine(result, "Freq", dvb.m_Frequency);
 				MakeLine(result, "SR", dvb.m_SymbolRate);
-				if (dvb.m_DvbModulationPack.Modulation != DvbModulations.Undefined)
+				if (dvb.m_DvbModulationPack.Modulation != EModulationValues.NotDefined)
 					MakeLine(result, "Modulation", BaseTypes.Values.ModulationAsString(dvb.m_DvbModulationPack.Modulation, false));
-				if (dvb.m_DvbModulationPack.FEC != DvbFECs.Undefined)
+				if (dvb.m_DvbModulationPack.FEC != EFecValues.FEC_AUTO)
 					MakeLine(result, "FEC", BaseTypes.Values.FecAsString(dvb.m_DvbModulationPack.FEC));
 				// Polarization is written only for DVB-S. Pilot and roll-off are written only when
 				// the modulation is DVB-S2.

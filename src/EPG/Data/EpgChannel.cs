@@ -308,7 +308,7 @@ namespace EPG.Data
                         }
                         catch (Exception ex)
                         {
-                            ChannelList.g_Log.Write("Load2 1 ext " + ex.ToString());
+                            ChannelList.g_Log.WriteLine("Load2 1 ext " + ex.ToString());
                             return false;
                         }
                         // An event is kept while any part of it is after the cut, so a show that
@@ -322,7 +322,7 @@ namespace EPG.Data
             }
             catch (Exception ex)
             {
-                ChannelList.g_Log.Write("Load2 2 ext " + ex.ToString());
+                ChannelList.g_Log.WriteLine("Load2 2 ext " + ex.ToString());
                 return false;
             }
             return true;
@@ -392,7 +392,7 @@ namespace EPG.Data
                         catch (Exception ex)
                         {
                             bOk = false;
-                            ChannelList.g_Log.Write("Load2 2 ext " + ex.ToString());
+                            ChannelList.g_Log.WriteLine("Load2 2 ext " + ex.ToString());
                             break;
                         }
 

@@ -15,7 +15,8 @@ public enum EEventOrder
 {
 	Now,
 	Next,
-	NextAfterNext
+	NextAfterNext,
+	Current = Now
 }
 
 /// <summary>

@@ -418,7 +418,7 @@ namespace EPG.Data
                             // This branch needs file to be non-null; with stream input and a .ndx
                             // or .pdt url it throws and the method returns null.
                             ret = JtvImport.ReadJTV(Path.GetDirectoryName(file.GetLongFileName()) + NoPCL.API.DirectorySeparatorChar, pd, ref error);
-                            ret = EPG.Data.EpgInstance.PreImportItems2(ret, prm.m_Url, prm.m_Alias, prm._ProviderOrNull, prm._ProviderOrNull != null);
+                            ret = EPG.EpgInstance.PreImportItems2(ret, prm.m_Url, prm.m_Alias, prm._ProviderOrNull, prm._ProviderOrNull != null);
                             break;
                         case EType.Zip:
                             // The zip is opened again by path, so the file handle is released
@@ -426,7 +426,7 @@ namespace EPG.Data
                             if (stream == null)
                                 Incapsulate.Close();
                             ret = ReadFromZip(file, stream, pd, ref error, prm);
-                            ret = EPG.Data.EpgInstance.PreImportItems2(ret, prm.m_Url, prm.m_Alias, prm._ProviderOrNull, prm._ProviderOrNull != null);
+                            ret = EPG.EpgInstance.PreImportItems2(ret, prm.m_Url, prm.m_Alias, prm._ProviderOrNull, prm._ProviderOrNull != null);
                             break;
                         default:
                             error = TALSALIA.Loc.g.GetString("Format not supported");

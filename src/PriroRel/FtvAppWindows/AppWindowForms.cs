@@ -45,12 +45,17 @@ namespace PriroRel.FtvAppWindows
         public PriroRel.Code.FtvBackgroudManager BackgroudManager;
         public PriroRel.Code.FocusManagerForms FocusManager;
         public PriroRel.PlatformDependedCode.IFtvOsWindowApi OsWindowApi;
+        public static Func<IAppWindowHandler, AppWindowForms, AppWindowContentPage, PriroRel.PlatformDependedCode.IFtvOsWindowApi> OsWindowApiCreator;
 
 
         //------------------------------
         protected AppWindowForms(IAppWindowHandler windowHandler, MultiAppWindow.EWCID id, AppWindowContentPage cp) : base(id)
         {
+#if WINDOWS
             OsWindowApi = new WinUI3OsWindowApi(windowHandler, this, cp);
+#else
+            OsWindowApi = OsWindowApiCreator(windowHandler, this, cp);
+#endif
             // A screen width below 1 means the display state has not been measured yet.
             if (DisplayState.ScreenWidthDip < 1)
             {

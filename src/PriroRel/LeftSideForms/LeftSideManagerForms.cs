@@ -1,5 +1,5 @@
 using PriroRel.FtvAppWindows;
-using static PriroRel.LeftSideForms.CaptionForms;
+using PriroRel.LeftSideForms.CaptionForms;
 using UIC.LeftSide;
 using UIC.AppWindows;
 using UIC.Actions;

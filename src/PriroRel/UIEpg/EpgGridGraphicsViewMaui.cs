@@ -7,7 +7,7 @@ using ChList;
 using BaseTypes;
 using EPG.Data;
 using PriroRel.FtvAppWindows;
-using static PriroRel.LeftSideForms.CaptionForms;
+using PriroRel.LeftSideForms.CaptionForms;
 using PriroRel.MyViews;
 using PriroRel.MyViews.Helpers;
 using UIC.Actions;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BaseTypes;
 using ExchangeHub;
+using static ExchangeHub.Task;
 
 namespace Providers.OTTBase
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 
-using UICParameters = UIC.Parameters;
 using UIC.LeftSide;
 using UIC;
 using UIC.AppWindows;
@@ -224,7 +223,8 @@ namespace TALSALIA.Customization
             NotDestroyVodProcessorWhenCloseVodUI,
             SingleLevelVOD,
             NotGroupEpgList,
-            MMTV_UseMediaButtonsForPositionInList
+            MMTV_UseMediaButtonsForPositionInList,
+            JALDEBEX_UseMediaButtonsForPositionInList = MMTV_UseMediaButtonsForPositionInList
         }
 
         public virtual bool IsUicFlag(EUicFlag flag)

@@ -8,6 +8,7 @@ using TALSALIA.Engines.Settings;
 
 using VOD;
 using Providers.Devices;
+using static Providers.Devices.NetProviders;
 
 using TALSALIA.Engines;
 
@@ -41,6 +42,7 @@ namespace TALSALIA.Customization
         BrariRoNoGroup,
         BrariRoNotSaveVODPosition,
         PerChannelGuideRequests,
+		RemoveOpenMaxWorkaround,
 	}
 
     /// <summary>
@@ -67,7 +69,7 @@ namespace TALSALIA.Customization
                     return false;
 
                 case ECpcBool.SelectNotAc3AudioIfPossible:
-                    return !PlatformDeviceInfo.IsAc3PossibleForProgEngine();
+                    return !PlatformDepended.PlatformDeviceInfo.IsAc3PossibleForProgEngine();
 
                 case ECpcBool.SkipTVSTFiles:
                     return false;
@@ -220,7 +222,7 @@ namespace TALSALIA.Customization
         public virtual void OnFirstTvSourcesInit(bool firstTimeForApp)
         {
             if (firstTimeForApp)
-                TvSourcesManager._m.SaveTree();
+                TvSourcesManager._m.SaveTree(null, null);
         }
 
         /// <summary>

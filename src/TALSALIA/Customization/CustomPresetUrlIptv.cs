@@ -2,7 +2,6 @@ using Providers;
 using static Providers.Devices.NetProviders;
 using System.Collections.Generic;
 
-using UICParameters = UIC.Parameters;
 using UIC.LeftSide;
 using UIC;
 using UIC.AppWindows;

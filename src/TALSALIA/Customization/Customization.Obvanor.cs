@@ -18,7 +18,7 @@ namespace TALSALIA.Customization
             // Registers the app as a custom Pro build, so Pro features are available without a
             // purchase.
             UIC.Options.ProVersionRegistred = UIC.Options.EProVersionRegistredState.CustomPro;
-            global::GlobalCPC.ExtProvidersMode = GlobalCPC.EExtProvidersMode.None;
+            global::TALSALIA.Customization.GlobalCPC.ExtProvidersMode = GlobalCPC.EExtProvidersMode.None;
             CpcEnginesCustomManager.Current = new IptvOnlineCPC();
             global::TALSALIA.Loc.DEFAULT_LANG = "Russian.txt";
 
@@ -33,7 +33,7 @@ namespace TALSALIA.Customization
             GlobalUI.IsPossiblePurchasePro = false;
             // Channel numbering defaults to the Force strategy.
             ChList.ChListOptions._m.m_DefaultChNumberStrategy = ChList.ChListOptions.EChNumberStrategy.Force;
-            global::GlobalCPC.NewVersionNotification = GlobalCPC.ENewVersionNotification.Disabled;
+            global::TALSALIA.Customization.GlobalCPC.NewVersionNotification = GlobalCPC.ENewVersionNotification.Disabled;
         }
 
         public override string GetAppEdition()

@@ -31,5 +31,6 @@ public enum EEngineCustomMode // ProgDVB / WWW
 
 public enum EProgTVCustomMode // ProgDVB / Win
 {
-	GalnoTor
+	GalnoTor,
+	PelroFen = GalnoTor
 }

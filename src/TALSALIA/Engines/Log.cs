@@ -13,5 +13,12 @@ namespace TALSALIA.Engines
 			if (l != null)
 				l.WriteLine(s);
 		}
+
+		public static void Write(string s)
+		{
+			var l = g_EngineLog;
+			if (l != null)
+				l.Write(s);
+		}
 	}
 }

@@ -27,6 +27,10 @@ namespace TALSALIA.Engines
 		public static readonly CpcEngines Engines = new CpcEngines();
 		public static IVideoWindow g_IVideoWindow;
 		public static bool bForceShowChannelInfoModeInLastSetChannel;
+		/// <summary>
+		/// Marks in the common ini that a channel is opening, so a crash there skips it at the next start.
+		/// </summary>
+		public static readonly Storage.CrashChannelProtection CrashChannelProtection = new Storage.CrashChannelProtection();
 
 		static bool _bClosing;
 		static readonly Dictionary<int, IVideoWindowController> _VideoPanels = new Dictionary<int, IVideoWindowController>();
@@ -76,6 +80,10 @@ namespace TALSALIA.Engines
 		{
 			_bClosing = false;
 			ProgEngine.ProgEngineWrapperManager.Init();
+			if (ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi != null)
+				MultiChannel.GraphDescriptionListStorage._m.InitEvents();
+			MultiChannel.RecordIdCollection._m.InitEvents();
+			Storage.ChannelsHistory._m.InitEvents();
 			GraphPlaybackInfo.StartTimer();
 		}
 
@@ -109,6 +117,10 @@ namespace TALSALIA.Engines
 			GraphPlaybackInfo.StopTimer();
 			CrashChannelProtection.OnAppExit();
 			DestroyEngine();
+			if (ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi != null)
+				MultiChannel.GraphDescriptionListStorage._m.DoneEvents();
+			MultiChannel.RecordIdCollection._m.DoneEvents();
+			Storage.ChannelsHistory._m.DoneEvents();
 			ProgEngine.ProgEngineWrapperManager.Done();
 		}
 
@@ -296,7 +308,7 @@ namespace TALSALIA.Engines
 		public static Ratio CurrentGraph_GetAutoRatio()
 		{
 			var g = GetCurrentGraph();
-			return g == null ? new Ratio(0) : g.VideoWindow_GetRatio();
+			return g == null ? Ratio.Unknow() : g.VideoWindow_GetRatio();
 		}
 		#endregion
 
@@ -322,6 +334,9 @@ namespace TALSALIA.Engines
 			Channel ch = p.Channel;
 			if (!isFile && ch == null)
 				return GraphID.Invalid();
+			// A protected channel asks for the parental password first; the dialog replays p.
+			if (!isFile && !Storage.ParentControlBC._m.PCCheckChannel(ch, p))
+				return GraphID.Invalid();
 
 			EPlaybackEngineType type = isFile
 				? PlaybackEnginesManager.GetPlaybackWayForFile(p.Url, IsAudioFile(p.Url))
@@ -330,9 +345,8 @@ namespace TALSALIA.Engines
 			if (!CreateEngineIfNeed(type, false))
 				return GraphID.Invalid();
 
-			CrashChannelProtection.OnBeforeSetChannel();
+			CrashChannelProtection.OnChannelStart();
 			CurrentChannelStore.BeforeSetChannel(p);
-			OnSetChannelOrFile?.Invoke(ch, isFile ? p.Url : null, p.SetChildChannelMode);
 
 			GraphID res;
 			var engine = Engines.Current;
@@ -341,7 +355,7 @@ namespace TALSALIA.Engines
 				if (isFile)
 				{
 					res = engine.Engine_PlaybackFile(p.Url, p.Operation == SetChannelParams.EOperation.FileSpeedTest, p.FileStartPosition, TimeSpan.Zero, TimeSpan.Zero)
-						? engine.Engine_GetCurrentGraph2().ID : GraphID.Invalid();
+						? (engine.Engine_GetCurrentGraph2()?.ID ?? GraphID.Current()) : GraphID.Invalid();
 				}
 				else
 				{
@@ -362,9 +376,13 @@ namespace TALSALIA.Engines
 				res = GraphID.Invalid();
 			}
 			if (res.IsInvalid)
+			{
+				CrashChannelProtection.OnStopChannel();
 				return res;
+			}
 
 			CurrentChannelStore.OnSetChannel(p, res);
+			OnSetChannelOrFile?.Invoke(ch, isFile ? p.Url : null, p.SetChildChannelMode);
 			OnAfterChannelOrFileChange?.Invoke(res, ch, p.Url, isFile, IsCurrentGraphID(res), true);
 			return res;
 		}
@@ -404,7 +422,7 @@ namespace TALSALIA.Engines
 				try { engine.Engine_SetChannel(f); }
 				catch (Exception ex) { Log.WriteLine("Stop " + ex.Message); }
 			}
-			CrashChannelProtection.OnStop();
+			CrashChannelProtection.OnStopChannel();
 			CurrentChannelStore.OnSetChannel(p, p.GraphID);
 			OnAfterChannelOrFileChange?.Invoke(p.GraphID, null, null, false, true, engine != null);
 		}
@@ -449,54 +467,5 @@ namespace TALSALIA.Engines
 		}
 		#endregion
 
-		/// <summary>
-		/// Remembers (in the common ini) that a channel switch is under way until playback has run a
-		/// while, so that a crash while opening a channel does not repeat at the next start.
-		/// </summary>
-		public static class CrashChannelProtection
-		{
-			const string Section = "Controls";
-			const string Key = "SetChannelNotFinished";
-			static DateTime _UtcSetChannel = DateTime.MinValue;
-
-			internal static void OnBeforeSetChannel()
-			{
-				_UtcSetChannel = DateTime.UtcNow;
-				Write(true);
-			}
-
-			internal static void OnStop()
-			{
-				_UtcSetChannel = DateTime.MinValue;
-				Write(false);
-			}
-
-			/// <summary>
-			/// Called each second by the playback status timer.
-			/// </summary>
-			public static void OnTimer()
-			{
-				if (_UtcSetChannel != DateTime.MinValue && DateTime.UtcNow - _UtcSetChannel > TimeSpan.FromSeconds(10))
-					OnStop();
-			}
-
-			public static void OnAppExit()
-			{
-				OnStop();
-			}
-
-			public static bool IsNoCrashOnLastChannel()
-			{
-				var ini = CpcEnginesOptions.CommonIni;
-				return ini == null || !ini.ReadBool(Section, Key, false);
-			}
-
-			static void Write(bool v)
-			{
-				var ini = CpcEnginesOptions.CommonIni;
-				if (ini != null)
-					ini.WriteBool(Section, Key, v);
-			}
-		}
 	}
 }

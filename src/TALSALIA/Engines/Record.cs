@@ -83,10 +83,10 @@ namespace TALSALIA.Engines
             )
         {
             rr = ERecordResult.Error;
-            string destDir = FileSystem.GetRecordDirectoryAndAsk();
+            string destDir = PlatformDepended.FileSystem.GetRecordDirectoryAndAsk();
             if (destDir == null)
                 return null;
-            IFolder directory = new NoPCLImp.PclFolderImp(destDir);
+            NoPCL.PclFolder directory = new NoPCLImp.PclFolderImp(destDir);
 
             var ch = graph.GetCurrentChannel();
             // A file name that was passed in is kept; only an empty one is built from the format,
@@ -103,13 +103,13 @@ namespace TALSALIA.Engines
 
             // Checked after the name is built, so a caller passing FileName by ref gets the
             // generated name even when the limit stops the record.
-            if (!AppBilling.CheckAndShowLimitMessage())
+            if (!PlatformDepended.AppBilling.CheckAndShowLimitMessage())
             {
                 rr = ERecordResult.ProVersionLimit;
                 return null;
             }
 
-            FileSystem.RequestExternalStoragePermissionsIfNeed();
+            PlatformDepended.FileSystem.RequestExternalStoragePermissionsIfNeed();
             // The download path never returns a RecordProcessID; rr is OK only when a clip
             // download took over, and stays Error otherwise.
             if (needDownload)

@@ -4,6 +4,7 @@ using ProvidersEngine;
 using BaseTypes;
 using Providers;
 using Providers.OTTBase;
+using Providers.IPTV;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
@@ -118,7 +119,7 @@ namespace TALSALIA.PEWrapper
 				}
 				else if (_prov is XtreamCodesProvider)
 				{
-					mpm = Customization.Manager.Current.GetDefault_BoolValue(Customization.BaseCustom.EBool.CustomTVSources) ? ELeftSideMode.IPTV_XtreamCodes : ELeftSideMode.Xtream_IptvOrgPrototype_IPTV_Xtream;
+					mpm = ELeftSideMode.XtreamCustom;
 				}
 				else if (_prov is OTTBaseProvider)
 				{
@@ -177,7 +178,7 @@ namespace TALSALIA.PEWrapper
 		{
 			resultAction.Action(false);
 		}
-		public virtual void SwitchSettingsDlg(MyDialogOwner owner, Switch sw, DialogResultAction resultAction)
+		public virtual void SwitchSettingsDlg(MyDialogOwner owner, Providers.Satellite.Objects.Switch sw, DialogResultAction resultAction)
 		{
 			resultAction.Action(false);
 		}

@@ -3,17 +3,6 @@ using System.Collections.Generic;
 namespace TALSALIA.Scanner
 {
 	/// <summary>
-	/// One frequency band of a hardware blind scan (MHz) with the polarizations to scan.
-	/// </summary>
-	public class DvbHardwareScannerBand
-	{
-		public int StartMhz;
-		public int StopMhz;
-		public bool VertPol = true;
-		public bool HorPol = true;
-	}
-
-	/// <summary>
 	/// The bands of the hardware blind scan, read from [HardwareScanner] of the common ini in the
 	/// data folder; without an entry the whole Ku band is scanned.
 	/// </summary>

@@ -106,7 +106,7 @@ namespace TALSALIA.Scanner
 			}
 			if (this._ScanBands.Count <= 0)
 			{
-				SystemFunctions.ErrorBeep();
+				PlatformDepended.SystemFunctions.ErrorBeep();
 				return false;
 			}
 

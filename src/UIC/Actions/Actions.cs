@@ -140,6 +140,13 @@ namespace UIC.Actions
         AndroidPiP = 88, // picture in picture - for android and ios(ipad)(phone)
         BrightnessPlus = 89,  // increase the brightness of the screen
         BrightnessMinus = 90,
+
+        /// <summary>
+        /// Up/down keys over the video: the key that brings the next channel and the one that brings
+        /// the previous one (Options.bNextChannelByUpKey picks which is which).
+        /// </summary>
+        NextChannel_OrVolumeDown = ChannelMinus,
+        PrevChannel_OrVolumeUp = ChannelPlus,
     }
 
     /// <summary>

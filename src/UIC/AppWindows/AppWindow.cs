@@ -129,7 +129,7 @@ namespace UIC.AppWindows
             // Only the main window creates its own channel list state. Every other window builds
             // its state from the main window's state, so the main window must already exist in
             // AppWindowsManager before any secondary window is constructed.
-            ChannelListState = (id == MultiAppWindow.EWCID.MainWindowId) ?
+            ChannelListState = (id == MultiAppWindow.EWCID.Main) ?
                 new ChannelList.AppWindowChannelListStates.ChannelListState(EditModeManager) :
                 new ChannelList.AppWindowChannelListStates.ChannelListState(AppWindowsManager.MainWindow.ChannelListState, EditModeManager);
             MenuHistory = new MenuHistory(this);
@@ -466,7 +466,7 @@ namespace UIC.AppWindows
             }
 
             // NoneExt2 is reserved for the main window. Secondary windows use NoneNone instead.
-            if (vmode == RightSide.ERightSideMode.NoneExt2 && WindowClassID != MultiAppWindow.EWCID.MainWindowId)
+            if (vmode == RightSide.ERightSideMode.NoneExt2 && WindowClassID != MultiAppWindow.EWCID.Main)
             {
                 vmode = RightSide.ERightSideMode.NoneNone;
             }
@@ -592,7 +592,7 @@ namespace UIC.AppWindows
         /// Entry point for every mode switch. A null imps is replaced by empty parameters, so the
         /// code below never sees null.
         /// </summary>
-        public void IUIMainApi_SwitchMode(LeftSide.ELeftSideMode leftSideMode, RightSide.ERightSideMode rightSideMode, DlgPanelInitParams imps)
+        public void IUIMainApi_SwitchMode(LeftSide.ELeftSideMode leftSideMode, RightSide.ERightSideMode rightSideMode = RightSide.ERightSideMode.NoChange, DlgPanelInitParams imps = null)
         {
             if (imps == null)
             {
@@ -739,7 +739,7 @@ namespace UIC.AppWindows
 
         protected virtual void CloseWindowOrApp()
         {
-            if (WindowClassID == MultiAppWindow.EWCID.MainWindowId) //main window app
+            if (WindowClassID == MultiAppWindow.EWCID.Main) //main window app
             {
                 PopupDialogs.MessageBox.CloseApplicationDialog();
             }
@@ -785,7 +785,7 @@ namespace UIC.AppWindows
                     {
                         return true;
                     }
-                    if (VideoTapMode.ShortClickAction == Actions.EAction.ChannelInfo)
+                    if (Managers.VideoTapMode.ShortClickAction == Actions.EAction.ChannelInfo)
                     {
                         IUIMainApi_DoContextMenu(MenuEventParams.FromRemoteControl());
                     }
@@ -815,7 +815,7 @@ namespace UIC.AppWindows
         /// description panel, video, right side, left side, menu history. If none accepts, "up one
         /// level" closes the window or app, and any other back type tries to restore playback.
         /// </summary>
-        public void IUIMainApi_Back(EBackType bt, ELeftSideDialogButton btn, bool isHardwareButton = false)
+        public void IUIMainApi_Back(EBackType bt, ELeftSideDialogButton btn = ELeftSideDialogButton.Unknow, bool isHardwareButton = false)
         {
             if (Tools.Log.bEnabledLogs)
             {
@@ -1134,7 +1134,7 @@ namespace UIC.AppWindows
             // During a forced exit every key is swallowed.
             if (LifeCycle.MainLifeCycle._m.bForceTotalExit)
             {
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("keys: res=bForceTotalExit");
                 }
@@ -1175,7 +1175,7 @@ namespace UIC.AppWindows
 
             if (Actions.ActionsManager.DoGlobalKeyHookEvent(key, args.bIsDown))
             {
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("key: res=global hook");
                 }
@@ -1189,11 +1189,11 @@ namespace UIC.AppWindows
             if (!bIsFocus && DispatchKeyEventBack.DispatchKeyEvent_IsTextInFocus() == true && !Actions.MyKeycodes.IsBackKey(key) && !Actions.MyKeycodes.IsOKKey(key) &&
                 key != Actions.MyKeycode.DpadUp && key != Actions.MyKeycode.DpadDown && key != Actions.MyKeycode.PageDown && key != Actions.MyKeycode.PageUp && key != Actions.MyKeycode.Back)
             {
-                if (TALSALIA.Customization.GlobalTALSALIA.IsAnyIOSPlatform)
+                if (TALSALIA.Customization.GlobalCPC.IsAnyIOSPlatform)
                 {
                     routeToOS = true;
                 }
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("keys: res=IsTextInFocus=false");
                 }
@@ -1208,7 +1208,7 @@ namespace UIC.AppWindows
 
             if (Managers.LongPressManager2.OnAnyKey(key, args.bIsDown, args.bIsLongPress))
             {
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("keys: res=LongPress");
                 }
@@ -1257,7 +1257,7 @@ namespace UIC.AppWindows
             if (((RightSideManager.RightSideMode == RightSide.ERightSideMode.Video2)
                     && !(isSmallChListMenuMode) && OSD != null && OSD.OsdOnKeypress(args, ref processByGui)))
             {
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("keys: res=OSD");
                 }
@@ -1270,7 +1270,7 @@ namespace UIC.AppWindows
             {
                 PanelsLayout.DispatchKeyInResizeMode(key, args.bIsDown);
 
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("keys: res=Resize");
                 }
@@ -1285,7 +1285,7 @@ namespace UIC.AppWindows
                 // Keys reserved by the left panel are kept away from the global action bindings.
                 if (!LeftSideManager.IsReserveThisKey(key) && Actions.ActionsManager._m.TryExecuteByKeycode(key, args.bIsDown, pbs))
                 {
-                    if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                    if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                     {
                         TALSALIA.UILog.Log("keys: res=Action");
                     }
@@ -1337,7 +1337,7 @@ namespace UIC.AppWindows
                     {
                         IUIMainApi_DoSearch();
                     }
-                    if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                    if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                     {
                         TALSALIA.UILog.Log("keys: res=Search");
                     }
@@ -1349,7 +1349,7 @@ namespace UIC.AppWindows
                     {
                         IUIMainApi_SwitchMode(LeftSide.ELeftSideMode.Menu, RightSide.ERightSideMode.NoneExtOrRadio, new DlgPanelInitParams(LeftSide.EMenuMode.MainMenu));
                     }
-                    if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                    if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                     {
                         TALSALIA.UILog.Log("keys: res=Home");
                     }
@@ -1371,7 +1371,7 @@ namespace UIC.AppWindows
                                 }
                             }
                         }
-                        if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                        if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                         {
                             TALSALIA.UILog.Log("keys: res=Enter");
                         }
@@ -1392,7 +1392,7 @@ namespace UIC.AppWindows
                             // option, and Up uses the opposite choice.
                             Actions.ActionsManager._m.Execute(Options.bNextChannelByUpKey ? Actions.EAction.NextChannel_OrVolumeDown : Actions.EAction.PrevChannel_OrVolumeUp);
                         }
-                        if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                        if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                         {
                             TALSALIA.UILog.Log("keys: res=Down");
                         }
@@ -1410,7 +1410,7 @@ namespace UIC.AppWindows
                             PlatformDepended.API.UiSounds.PlayUp();
                             Actions.ActionsManager._m.Execute(Options.bNextChannelByUpKey ? Actions.EAction.PrevChannel_OrVolumeUp : Actions.EAction.NextChannel_OrVolumeDown);
                         }
-                        if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                        if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                         {
                             TALSALIA.UILog.Log("keys: res=Up");
                         }
@@ -1434,7 +1434,7 @@ namespace UIC.AppWindows
 
                             Actions.ActionsManager._m.DoFirstLeftRight(this, key);
                         }
-                        if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                        if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                         {
                             TALSALIA.UILog.Log("keys: res=Left/Right");
                         }
@@ -1443,7 +1443,7 @@ namespace UIC.AppWindows
                     break;
                 // Unknown keys are swallowed, so they never reach the OS.
                 case Actions.MyKeycode.Unknown:
-                    if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                    if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                     {
                         TALSALIA.UILog.Log("keys: res=Unknow");
                     }
@@ -1522,7 +1522,7 @@ namespace UIC.AppWindows
                     }
                 }
 
-                if (TALSALIA.Engines.Settings.TalsaliaEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
+                if (TALSALIA.Engines.Settings.CpcEnginesOptions.LogEnabled == BaseEngine.ELogMode.Verbose)
                 {
                     TALSALIA.UILog.Log("keys: res=UIC back");
                 }

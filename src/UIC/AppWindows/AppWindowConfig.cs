@@ -217,7 +217,7 @@ namespace UIC.AppWindows
                     }
 
                     // Screenshot modes force a 1920x1080 size but keep the saved position.
-                    if(CPC.Customization.GlobalCPC.ScreenShortMode != CPC.Customization.GlobalCPC.EScreenShotMode.Normal)
+                    if(TALSALIA.Customization.GlobalCPC.ScreenShortMode != TALSALIA.Customization.GlobalCPC.EScreenShotMode.None)
                     {
                         width = 1920;
                         height = 1080;

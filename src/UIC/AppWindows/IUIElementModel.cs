@@ -1,4 +1,3 @@
-using ProgTV.UIHelpers;
 
 namespace UIC.AppWindows
 {   
@@ -12,6 +11,10 @@ namespace UIC.AppWindows
         NotExit,
         UpToNextMenuLevel,
         NormalAndNoCloseMessageBox,
+        /// <summary>back from a context menu to the channel list it was opened from</summary>
+        Back_Context = UpToNextMenuLevel,
+        /// <summary>back as the back key does</summary>
+        Back_Arrow = Normal,
     }
 
     /// <summary>
@@ -24,6 +27,8 @@ namespace UIC.AppWindows
         Cancel,
         Custom,
         SecondCustom,
+        /// <summary>the back key or button, mapped to OK or Cancel by the panel</summary>
+        Back,
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using BaseEngine;
 using UIC.DialogPanels;
-using UIC.MenuPages;
 
 namespace UIC.AppWindows
 {

@@ -117,7 +117,7 @@ namespace UIC.AppWindows
                 // existed and passed the monitor check.
                 switch (Options.StartupWindowPosition)
                 {
-                    case Options.EStartupWindowPosition.Normal: state = EAppMainWindowFullScreenMode.Normal; _LastNormalBounds = CalculMiddleOfRectPxl(currentDisplayPxl, CalculDefaultSizeOfMainWindowPxl(currentDisplayPxl), true); break;                  
+                    case Options.EStartupWindowPosition.Default: state = EAppMainWindowFullScreenMode.Normal; _LastNormalBounds = CalculMiddleOfRectPxl(currentDisplayPxl, CalculDefaultSizeOfMainWindowPxl(currentDisplayPxl), true); break;                  
                     case Options.EStartupWindowPosition.Fullscreen:
                         state = EAppMainWindowFullScreenMode.Fullscreen;
                         break;

@@ -19,7 +19,7 @@ namespace UIC.AppWindows
 
             public static bool IsChannelListInRoot()
             {
-                if (!CPC.Customization.Manager.Current.IsHide(CPC.Customization.BaseCustom.EHideFlags.ChannelListOnFirstStartInPlaceOfMainMenu))
+                if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.ChannelListOnFirstStartInPlaceOfMainMenu))
                     return false;
 
                 return IsChannelListPossibleAfterStartup();
@@ -222,13 +222,13 @@ namespace UIC.AppWindows
 
         private void PrintStack(bool isPop)
         {
-            CPC.UILog.Log("");
-            CPC.UILog.Log("---------------------------" + (isPop ? "POP": "push"));
+            TALSALIA.UILog.Log("");
+            TALSALIA.UILog.Log("---------------------------" + (isPop ? "POP": "push"));
             foreach(Item item in _Stack)
             {
-                CPC.UILog.Log(string.Format("{0} - {1} - {2}", item.RightSideMode, item.MenuPanelMode, item.DlgPanelInitParams == null ? LeftSide.EMenuMode.None : item.DlgPanelInitParams.MenuMode));
+                TALSALIA.UILog.Log(string.Format("{0} - {1} - {2}", item.RightSideMode, item.MenuPanelMode, item.DlgPanelInitParams == null ? LeftSide.EMenuMode.None : item.DlgPanelInitParams.MenuMode));
             }
-            CPC.UILog.Log("****************************");
+            TALSALIA.UILog.Log("****************************");
 
         }
 

@@ -6,12 +6,8 @@ using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
 
-using CommonTypes;
 
-using TAS.Descriptors;
 
-using Platformer.RemoteAdministratory;
-using static UIC.Actions.FocusNavigator;
 
 namespace UIC.AppWindows
 {

@@ -4,11 +4,8 @@ using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
 
-using CommonTypes;
 
-using TAS.Descriptors;
 
-using Platformer.RemoteAdministratory;
 using UIC.Actions;
 
 using static UIC.DisplayState;

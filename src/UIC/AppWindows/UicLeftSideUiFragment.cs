@@ -1,10 +1,8 @@
 using UIC.DialogPanels;
-using UIC.Models;
 
 namespace UIC.AppWindows
 {
 	using Actions;
-	using MenuPages;
 
 	/// <summary>
 	/// Base for panels shown in the side menu. Every hook defaults to no-op or false, so a subclass
@@ -36,7 +34,7 @@ namespace UIC.AppWindows
 			{
 				if (btn == ELeftSideDialogButton.Back)
 				{
-					btn = IsCancelBackButton() ? ELeftSideDialogButton.Cancel : ELeftSideDialogButton.Ok;
+					btn = IsCancelBackButton() ? ELeftSideDialogButton.Cancel : ELeftSideDialogButton.OK;
 				}
 				else
 					btn = ELeftSideDialogButton.Unknow;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UIC.AppWindows;
-using UIC.Dialogs;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
@@ -63,7 +62,7 @@ namespace UIC.ChannelList
             }
 
             if (setNodesParams.LogoStyle == ChList.Tree.ETreeLayoutStyle.Grid &&
-                cm != ChannelListModel.EColumnMode.TEST)
+                cm != ChannelListModel.EColumnMode.AlwaysOne)
             {
                 return ChannelItemBaseModel.EMode.Grid;
             }

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using ChList;
 using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;
 using VOD;
+using Providers;
 using static TALSALIA.Loc;
 
 namespace UIC.ChannelList
@@ -130,7 +132,7 @@ namespace UIC.ChannelList
             switch (MenuTag)
             {
                 case EMenu.OpenUrl:
-                    return GetString("OpenChannel_ToolTip");
+                    return g.GetString("OpenChannel_ToolTip");
                 case EMenu.EmptyToolTip:
                     return TALSALIA.Loc.g.GetString("Short manual");
                 default:

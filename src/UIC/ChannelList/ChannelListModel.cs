@@ -782,7 +782,7 @@ namespace UIC.ChannelList
 			return Options.ChListStyleForLogos;
 		}
 
-		public void SetNodes(List<Node> list, ChannelListViewSetNodesParams p, int marketIndex, ChannelTree channelTree, bool optionalScrollPosition)
+		public void SetNodes(List<Node> list, ChannelListViewSetNodesParams p, int marketIndex = -1, ChannelTree channelTree = null, bool optionalScrollPosition = false)
 		{
 			// Subscribers get the old list before it is cleared. It is the same instance as the
 			// new one, so they must not keep it.

@@ -11,6 +11,7 @@ using TALSALIA.Engines;
 using BaseTypes;
 using UIC.TopMenu;
 using UIC.ChannelList.CpcOwner;
+using UIC.ChannelList.AppWindowChannelListStates;
 using TALSALIA.Customization;
 using UIC.Managers;
 using UIC.Helpers;
@@ -53,7 +54,7 @@ namespace UIC.ChannelList
         /// the change afterwards.
         /// </summary>
         private bool _bDelayedRefreshAfterWorking;
-        private Timer _Timer;
+        private NoPCL.Timer _Timer;
 
         #endregion
 
@@ -86,7 +87,7 @@ namespace UIC.ChannelList
             {
                 LogosDownloader.OnUpdateChLogoEvent += LogosDownloader_OnUpdateChLogoEvent;
                 OwnerAppWindow.ChannelListState.SelectedChanged += OnSelectedChannelChanged;
-                GarroDorMultiChannelManager._m.OnUpdateCurrentGraph1 += OnUpdateCurrentGraph;
+                ProgTVMultiChannelManager._m.OnUpdateCurrentGraph1 += OnUpdateCurrentGraph;
                 _bSetEvents = true;
             }
         }
@@ -98,8 +99,8 @@ namespace UIC.ChannelList
         public IChannelListViewBeforeCreate CreateView(UIElementModelsViewCreator creator)
         {
             ChannelListModel.EColumnMode type = OwnerAppWindow.ChannelListState.bEpgMode
-                ? ChannelListModel.EColumnMode.OneRowEpg
-                : (Options.bForceOneColumnList ? ChannelListModel.EColumnMode.SingleColumn : ChannelListModel.EColumnMode.MultiColumn);
+                ? ChannelListModel.EColumnMode.AlwaysOne
+                : (Options.bForceOneColumnList ? ChannelListModel.EColumnMode.MoreOneForGrid : ChannelListModel.EColumnMode.MoreOne);
 
             ChannelListModel.ChannelListModelParams _params = new ChannelListModel.ChannelListModelParams();
             {
@@ -184,7 +185,7 @@ namespace UIC.ChannelList
 
                 if (_bSetEvents)
                 {
-                    GarroDorMultiChannelManager._m.OnUpdateCurrentGraph1 -= OnUpdateCurrentGraph;
+                    ProgTVMultiChannelManager._m.OnUpdateCurrentGraph1 -= OnUpdateCurrentGraph;
                     OwnerAppWindow.ChannelListState.SelectedChanged -= OnSelectedChannelChanged;
                     LogosDownloader.OnUpdateChLogoEvent -= LogosDownloader_OnUpdateChLogoEvent;
                     _bSetEvents = false;
@@ -413,7 +414,7 @@ namespace UIC.ChannelList
 
             if (CustomClick != null)
             {
-                if ((eClickSource == EClickSource.ShortTouch) || (eClickSource == EClickSource.KeyboardOK))
+                if ((eClickSource == EClickSource.ShortTouch) || (eClickSource == EClickSource.KeyboardShortOK))
                 {
                     bool IsNeedSelectItem = false;
                     CustomClick(node, eClickSource == EClickSource.ShortTouch, ref IsNeedSelectItem);

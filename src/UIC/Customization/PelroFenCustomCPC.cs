@@ -5,7 +5,7 @@ using BaseTypes;
 using TALSALIA.Engines.Settings;
 using TALSALIA.Customization;
 
-using Providers.Devices.NetProviders;
+using static Providers.Devices.NetProviders;
 
 namespace UIC.Customization
 {

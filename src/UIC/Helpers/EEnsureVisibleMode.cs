@@ -11,5 +11,6 @@ namespace UIC.Helpers
         MakeVisible = 0,
         Center = 1,
         Top = 2,
+        CenterVertical = Center,
     }
 }

@@ -1,7 +1,6 @@
 using NoPCL;
 using System;
 using System.Collections.Generic;
-using UIC.Menu;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TopButtons;
 using UIC.UIElementModels.TopPanel;

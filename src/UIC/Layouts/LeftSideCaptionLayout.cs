@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using UIC.ChannelList.Search;
-using UIC.UIElementModels.Widgets;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TopButtons;
 using UIC.AppWindows;

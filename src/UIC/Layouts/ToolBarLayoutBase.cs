@@ -1,15 +1,11 @@
 using BaseTypes;
-using CommonTypes;
-using Customization;
+using TALSALIA.Customization;
 using NoPCL;
-using OsEngine;
 using System;
 using System.Collections.Generic;
 using UIC.AppWindows;
 using UIC.ChannelList.Search;
 using UIC.LeftSide;
-using UIC.Menu;
-using UIC.Playback;
 using UIC.RightSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TopButtons;
@@ -106,7 +102,7 @@ namespace UIC.Layouts
 				_ButtonBaseParams.OwnerAppWindow.LeftSideManager.LeftSideMode,
 				_ButtonBaseParams.OwnerAppWindow.RightSideManager.RightSideMode);
 
-			Layouts.Dimentions.OnUpdateFontSize += UpdateAfterScale;
+			Dimentions.OnUpdateFontSize += UpdateAfterScale;
 		}
 
 		protected virtual void OnSearchModeChange(SearchState.ESearchMode mode, string text)
@@ -317,7 +313,7 @@ namespace UIC.Layouts
 		public virtual void OnDestroy()
 		{
 			_bVisible = false;
-			Layouts.Dimentions.OnUpdateFontSize -= UpdateAfterScale;
+			Dimentions.OnUpdateFontSize -= UpdateAfterScale;
 
 			if (_SearchTextPanelController != null)
 			{

@@ -1,5 +1,4 @@
 using BaseTypes;
-using Customization;
 using TALSALIA.Customization;
 using NoPCL;
 using UIC.AppWindows;
@@ -15,6 +14,7 @@ namespace UIC.Layouts
 		{
 			ChannelList,
 			SelectManager,
+			User,
 		}
 
 

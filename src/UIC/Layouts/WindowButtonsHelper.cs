@@ -31,7 +31,7 @@ namespace UIC.Layouts
         public void Create(List<ITopPanelItem> topButtons, IGroup buttonsGroup, TopButtonsParams btnParams, EOwner owner, bool needPip)
         {
             // Outside the app header, buttons are added only for the main window.
-            if (owner != EOwner.AppHeader && btnParams.OwnerAppWindow.WindowClassID != EAppWindowIndex.Main)
+            if (owner != EOwner.AppHeader && btnParams.OwnerAppWindow.WindowClassID != EAppWindowClassID.Main)
                 return;
 
             if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WPF || GlobalCPC.CpcPlatform == ECpcPlatform.Windows_UWP_Win || GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WinUI3)
@@ -44,7 +44,7 @@ namespace UIC.Layouts
                     _HorizontalDivModel = new HorizontalDivModel(buttonsGroup, HorizontalDivModelWidth);
                     HorizontalDivModelWidth += btnParams._LocalToolBarButtonDiv;
                     CurrentHorizontalDivModelWidth = HorizontalDivModelWidth;
-                    if (btnParams.OwnerAppWindow.WindowClassID == EAppWindowIndex.Main)
+                    if (btnParams.OwnerAppWindow.WindowClassID == EAppWindowClassID.Main)
                     {
                         topButtons.Add(TopButtonWindowMinimization = new TopButtonWindowMinimization(buttonsGroup, btnParams, owner));
                         TopButtonWindowMinimization.VisibleChangedEvent += TopButtonWindowMinimization_VisibleChangedEvent;

@@ -5,7 +5,7 @@ using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.PlatformDepended;
 using TALSALIA.Engines;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.RightSide;
 using UIC.MultiChannel;
 

@@ -19,11 +19,26 @@ namespace UIC.LeftSide
         /// </summary>
         NoneButHiding = 2, //текущее состояние - подготовка левой панели к скрытию 
                            //current state - preparation of the left panel to hide
+        /// <summary>
+        /// In a mode request: keep the left side as it is.
+        /// </summary>
+        NoChange = 3,
+        /// <summary>
+        /// Mask for LeftSideMode.IsOptionsOrMenu: the channel list bit, which options pages lack
+        /// and the other panels (0x3xx) share.
+        /// </summary>
+        __ChannelList_OR_Options = 0x100,
         
         // Список каналов tv/radio, 
         // HiddenEncrypted, Scrambled, Odd, Ghost,
         // Teletexr, Hide, Zero, Deleted, Other.
         ChannelList_TvRadio = 0x100,
+        /// <summary>
+        /// Other names of the channel list panel used by the playback code.
+        /// </summary>
+        TvChannels_teletext_zero = ChannelList_TvRadio,
+        RadioChannels_teletext_zero = ChannelList_TvRadio,
+        OtherSources = ChannelList_TvRadio,
 
 
         /// <summary>
@@ -328,5 +343,15 @@ namespace UIC.LeftSide
         ///  
         /// </summary>
         RESERVED_FOR_SUBLIST_IN_PARAM2,
+
+        /// <summary>
+        /// Submenus of the view direction (VOD menu: opening up from the header, down elsewhere).
+        /// </summary>
+        DirectionUp,
+        DirectionDown,
+        /// <summary>
+        /// The main menu opened from a key or remote (not from the GUI button).
+        /// </summary>
+        MainMenu_Opened2 = MainMenu,
     }
 }

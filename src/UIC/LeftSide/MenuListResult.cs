@@ -4,7 +4,6 @@ using BaseTypes;
 using ChList;
 using UIC.AppWindows;
 using UIC.Managers;
-using CPC.PlatformDepended;
 using TALSALIA.Engines;
 
 namespace UIC.LeftSide

@@ -30,9 +30,9 @@ namespace UIC.LifeCycle
 			// Subscribes on each resume and OnPause unsubscribes the same two handlers; calls must
 			// stay paired or handlers pile up and fire twice.
 			StaticEngineEvents.UpdateRecordState += OnUpdateRecordStateProc;
-			StaticEngineEvents.UpdateRecordState += TALSALIA.Scheduler.CPCScheduler._m.OnUpdateRecordStateProc;
+			StaticEngineEvents.UpdateRecordState += TALSALIA.Scheduler.TALSALIAScheduler._m.OnUpdateRecordStateProc;
 
-			TALSALIA.Scheduler.CPCScheduler._m.Resume();
+			TALSALIA.Scheduler.TALSALIAScheduler._m.Resume();
 		}
 
 
@@ -45,10 +45,10 @@ namespace UIC.LifeCycle
 				// Handlers are removed before the scheduler pauses, so no record event reaches a
 				// paused scheduler.
 				StaticEngineEvents.UpdateRecordState -= OnUpdateRecordStateProc;
-				StaticEngineEvents.UpdateRecordState -= TALSALIA.Scheduler.CPCScheduler._m.OnUpdateRecordStateProc;
+				StaticEngineEvents.UpdateRecordState -= TALSALIA.Scheduler.TALSALIAScheduler._m.OnUpdateRecordStateProc;
 			}
 
-			TALSALIA.Scheduler.CPCScheduler._m.Pause();
+			TALSALIA.Scheduler.TALSALIAScheduler._m.Pause();
 		}
 
 		#endregion OnPause/OnResume

@@ -26,7 +26,7 @@ using UIC.DialogPanels;
 using UIC.PopupDialogs;
 using UIC.Managers;
 
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.LifeCycle
 {
@@ -350,7 +350,7 @@ namespace UIC.LifeCycle
         protected virtual void Stop()
         {
             IsStarted = false;
-            TALSALIA.Scheduler.CPCScheduler._m.Done();
+            TALSALIA.Scheduler.TALSALIAScheduler._m.Done();
             TALSALIA.UicCPCMainManager.Stop();
             NoPCLImp.PclFileImp.ClearTempIfPossibleForSomeOSs();
 

@@ -54,7 +54,7 @@ namespace UIC.LifeCycle
         public void OnPause()
         {
             if (_bInitedButWaitSomeExternalActivity && 
-                AppWindows.AppWindowsManager.MainWindow.PlatformDependedWindowApi.IAppMainWindow_GetFullscreenMode() != PlatformDepended.EAppMainWindowFullScreenMode.TvWindow)
+                AppWindows.AppWindowsManager.MainWindow.PlatformDependedWindowApi.IAppMainWindow_GetFullscreenMode() != UIC.PlatformDepended.EAppMainWindowFullScreenMode.TvWindow)
             {
                 LifeCycle.MainLifeCycle._m.OnPause();
                 LifeCycle.MainLifeCycle._m.OnStop();
@@ -72,7 +72,7 @@ namespace UIC.LifeCycle
             if (_bPaused)
             {
                 _bPaused = false;
-                if (AppWindows.AppWindowsManager.MainWindow.PlatformDependedWindowApi.IAppMainWindow_GetFullscreenMode() != PlatformDepended.EAppMainWindowFullScreenMode.TvWindow)
+                if (AppWindows.AppWindowsManager.MainWindow.PlatformDependedWindowApi.IAppMainWindow_GetFullscreenMode() != UIC.PlatformDepended.EAppMainWindowFullScreenMode.TvWindow)
                 {
                     LifeCycle.MainLifeCycle._m.OnStart();
                     LifeCycle.MainLifeCycle._m.OnResume();

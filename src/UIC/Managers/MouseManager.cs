@@ -1,5 +1,3 @@
-using CPC.PlatformDepended;
-
 namespace UIC.Managers
 {
     /// <summary>

@@ -13,7 +13,6 @@ using UIC.AppWindows;
 using Tools;
 using UIC.UIElementModels;
 using NoPCL;
-using CPC.PlatformDepended;
 using UIC.LifeCycle;
 using UIC.DialogPanels;
 using UIC.RightSide;
@@ -23,7 +22,6 @@ using Providers.TvSourcesTemplates;
 using Providers.LocalFiles;
 using TALSALIA.PEWrapper;
 using UIC.PopupDialogs;
-using CPC.Loc;
 using UIC.PlatformDepended;
 
 namespace UIC.Managers
@@ -137,7 +135,7 @@ namespace UIC.Managers
                 }
                 catch (Exception e)
                 {
-                    ChannelList.g_Log.WriteLine("Error! OpenFolderWithDialog " + e.ToString());
+                    ChList.ChannelList.g_Log.WriteLine("Error! OpenFolderWithDialog " + e.ToString());
                     PopupDialogs.MessageBox.ShowMessageBox(TALSALIA.Loc.g.GetString("Caption_Error"), e.Message, null, AppWindowsManager.PlaybackWindow);
                 }
             });

@@ -1,6 +1,6 @@
 using System;
-using CPC.Loc;
-using CPC.PlatformDepended;
+using static TALSALIA.Loc;
+using static TALSALIA.PlatformDepended;
 using NoPCL;
 using Tools;
 using UIC.Actions;

@@ -5,8 +5,6 @@ using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using CPC.PlatformDepended;
-
 namespace UIC.Managers
 {
 	/// <summary>
@@ -262,7 +260,7 @@ namespace UIC.Managers
 		/// </summary>
 		private static void Main_OnCreatePlaybackEngine(bool ok, TALSALIA.Engines.EPlaybackEngineType playbackEngineType)
 		{
-			if(playbackEngineType!=TALSALIA.Engines.EPlaybackEngineType.Stop)
+			if(playbackEngineType!=TALSALIA.Engines.EPlaybackEngineType.None)
 			{
 				VideoColorsController.SetupColorParameters(BaseEngine.GraphID.Current());
 			}

@@ -8,12 +8,9 @@ using UIC.MenuModels;
 using UIC.RightSide;
 using TALSALIA.Engines.Settings;
 using UIC.PopupDialogs;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels.SearchPanel;
-using CPC.Actions;
 using TALSALIA.Engines;
-using CPC.PlatformDepended;
-using TALSALIA.Customization.DataServicesObjects;
 
 namespace UIC.Managers
 {
@@ -32,7 +29,7 @@ namespace UIC.Managers
 			set
 			{
 				_LongPressAction = value;
-				TALSALIA.Options.CommonIni.WriteInt("Controls", "LongPressAction", (int)_LongPressAction);
+				Options.CommonIni.WriteInt("Controls", "LongPressAction", (int)_LongPressAction);
 			}
 		}
 
@@ -42,7 +39,7 @@ namespace UIC.Managers
 			set
 			{
 				_ShortClickAction = value;
-				TALSALIA.Options.CommonIni.WriteInt("Controls", "ShortClick", (int)_ShortClickAction);
+				Options.CommonIni.WriteInt("Controls", "ShortClick", (int)_ShortClickAction);
 			}
 		}
 
@@ -61,8 +58,8 @@ namespace UIC.Managers
 			// The short-tap default depends on the customisation flag; a value already saved in
 			// the ini file overrides it.
 			EAction defaultAction = TALSALIA.Customization.Manager.Current.GetDefault_BoolValue(BaseCustom.EBool.ChannelListOnFirstTap) ? EAction.ChannelList : EAction.ChannelInfo;
-			_ShortClickAction = (EAction) TALSALIA.Options.CommonIni.ReadInt("Controls", "ShortClick",(int)defaultAction );
-			_LongPressAction = (EAction) TALSALIA.Options.CommonIni.ReadInt("Controls", "LongPressAction",(int)Manager.Current.GetDefault_LongPressOnTVAction() );
+			_ShortClickAction = (EAction) Options.CommonIni.ReadInt("Controls", "ShortClick",(int)defaultAction );
+			_LongPressAction = (EAction) Options.CommonIni.ReadInt("Controls", "LongPressAction",(int)Manager.Current.GetDefault_LongPressOnTVAction() );
 		}
 
 		public enum EVideoTapMode

@@ -1,30 +1,19 @@
 using System;
 using System.Text;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using CPC.Options;
-
 #if ANDROID
-using UIC.PlatformDepended.API_Android;
 #endif
-using CPC.PlatformDepended;
 using UIC.AppWindows;
-using UIC.Controls;
 using UIC.PopupDialogs;
-using UIC.ScreenRegions;
 using UIC.UIElementModels;
-using tlc.UI;
 using UIC.LeftSide;
 using UIC.RightSide;
 using UIC.DialogPanels;
-using WidgetModels = UIC.UIElementModels.ControlModels.WidgetModels;
 using UIC.Actions;
 using UIC.Managers;
-using UIC.UIElements;
-using UIC.PlatformDepended.API;
-using UIC.DialogPlayers.ContextMenu;
-using CPC.Actions;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels.SearchPanel;
 
 namespace UIC.Managers

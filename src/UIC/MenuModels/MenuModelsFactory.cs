@@ -38,6 +38,8 @@ namespace UIC.MenuModels
 					PagesRootMenu.Create(list, isGuiMenu);
 					break;
 				case EMenuMode.TopMainMenu:
+				case EMenuMode.DirectionUp:
+				case EMenuMode.DirectionDown:
 					RootTopMainMenu.Create(list, RootTopMainMenu.ECase.Normal, wnd != AppWindowsManager.MainWindow, wnd.ChannelListState != null);
 					break;
 				case EMenuMode.OptionsRoot:
@@ -168,7 +170,9 @@ namespace UIC.MenuModels
 			switch (mode)
 			{
 				case EMenuMode.MainMenu:
-				case EMenuMode.TopMainMenu: return TALSALIA.Loc.g.GetString("Main menu");
+				case EMenuMode.TopMainMenu:
+				case EMenuMode.DirectionUp:
+				case EMenuMode.DirectionDown: return TALSALIA.Loc.g.GetString("Main menu");
 				case EMenuMode.ChannelListContext: return TALSALIA.Loc.g.GetString("Action_ChannelList");
 				case EMenuMode.ChannelContext_Edit: return TALSALIA.Loc.g.GetString("Edit");
 				case EMenuMode.ChannelList_SortBy: return TALSALIA.Loc.g.GetString("Sort By");

@@ -11,11 +11,13 @@ namespace UIC.MenuModels
 	public static class MenuPanelFunctions
 	{
 		/// <summary>
-		/// Shows the channel list in the mode it had (guide list or channels).
+		/// Shows the channel list in the mode it had (guide list or channels); returns whether the
+		/// left side shows it now.
 		/// </summary>
-		public static void ShowEpgOrTvChannelList(AppWindow wnd)
+		public static bool ShowEpgOrTvChannelList(AppWindow wnd)
 		{
 			wnd.IUIMainApi_SwitchMode(ELeftSideMode.ChannelList_TvRadio, ERightSideMode.NoChange, new DlgPanelInitParams());
+			return wnd.LeftSideManager != null && LeftSideMode.IsChannelList(wnd.LeftSideManager.LeftSideMode);
 		}
 
 		/// <summary>

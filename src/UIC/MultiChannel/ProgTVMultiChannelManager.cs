@@ -17,6 +17,7 @@ namespace UIC.MultiChannel
 
     public ProgTVMultiChannelManager(AppWindows.AppWindow o)
     {
+      _m = this;
       OwnerAppWindow = o;
       _PlaybackChannelTypeDetector = new PlaybackChannelTypeDetector(o, this);
       // Every playback mode change from the detector is routed into Main_OnVideoVideoRequest,

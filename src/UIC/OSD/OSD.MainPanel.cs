@@ -43,7 +43,7 @@ namespace UIC.OSD
         }
         public enum ETextInfoType
         {
-            Downloading, Recording, ScreenShot, Subtitles, Audio, Ratio, LetterBox, Other, None
+            Downloading, Recording, ScreenShot, Subtitles, Audio, Ratio, LetterBox, Other, None, NetInfo
         }        
 
         public AppWindow OwnerAppWindow;
@@ -1338,6 +1338,7 @@ namespace UIC.OSD
             TvIndicatorsBar,
             ToolBar2,
             ToolBarForAppHeader,
+            ToolBar1,
         }
 
         protected virtual void CreateAndSetTopPanel(ETopPanelMode mode)

@@ -15,7 +15,7 @@ namespace UIC.OSD
 		{
 			// Maps a zoom value onto 0..1 between ZoomMin and ZoomMax, then onto the pixel span
 			// l..r; values outside the zoom range fall outside l..r.
-			float rel=(value-Items.ZoomIn.ZoomMin) / (Items.ZoomIn.ZoomMax-Items.ZoomIn.ZoomMin);
+			float rel=(value-Actions.Items.ZoomIn.ZoomMin) / (Actions.Items.ZoomIn.ZoomMax-Actions.Items.ZoomIn.ZoomMin);
 			return (int)(l+(r-l)*rel);
 		}
 		

@@ -125,7 +125,7 @@ namespace UIC.OptionsElements
 			// The default of 200 is one of the Grid_Zooms entries.
 			_GridZoom = _Ini.ReadInt(EpgKey, "GridZoom", 200);
 			// The description is shown by default only when the display format is above Portrait.
-			_ShowDescription = _Ini.ReadBool(EpgKey, "ShowDescription", DisplayState.DisplayFormat2 > DisplayState.EDisplayOrientation.Portrait);
+			_ShowDescription = _Ini.ReadBool(EpgKey, "ShowDescription", DisplayState.DisplayFormat2 > EDisplayFormat.Tab);
 		}
 	}
 }

@@ -37,7 +37,7 @@ namespace UIC.OptionsElements
 
 			// Screen aspect divided by the configured display ratio. A 1920x1080 screen with a
 			// ratio of 1.777 gives about 1.0.
-			return ds.ScreenWidthPixels / ds.ScreenHeightPixels / ratio.FloatValue;
+			return (float)(ds.ScreenWidthPixels / ds.ScreenHeightPixels / ratio.FloatValue);
 		}
 
 		public static EOverscanMode OverscanMode

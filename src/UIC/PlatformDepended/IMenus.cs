@@ -9,7 +9,7 @@ namespace UIC.PlatformDepended
         public virtual void InitContextMenu(object v, ContextMenuOpeningHandler onOpening)
         {
         }
-        public virtual void ShowContextMenu(UicMenuItemList uicMenuList, AppWindow wnd, BaseEngine.GraphID id, object view, UIC.ChannelList.ChannelListModel modelOrNull, double x, double y)
+        public virtual void ShowContextMenu(UicMenuItemList uicMenuList, AppWindow wnd, BaseEngine.GraphID id, object view, UIC.ChannelList.ChannelListModel modelOrNull = null, double x = 0, double y = 0)
         {
         }
         /// <summary>

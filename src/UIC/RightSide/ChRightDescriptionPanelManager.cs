@@ -62,8 +62,8 @@ namespace UIC.RightSide
             if (ch == null)
                 return false;
 
-            var customSettings = Customization.Manager.Current;
-            bool forceWithoutGuide = customSettings.GetDefault_BoolValue(Customization.BaseCustom.EBool.ForceRightDescriptionWithoutGuide);
+            var customSettings = TALSALIA.Customization.Manager.Current;
+            bool forceWithoutGuide = customSettings.GetDefault_BoolValue(TALSALIA.Customization.BaseCustom.EBool.ForceRightDescriptionWithoutGuide);
 
             epgChannel = EpgInstance.MainStorage.FindGlobal(ch.m_ID);
             if (epgChannel == null & forceWithoutGuide)

@@ -4,10 +4,10 @@ using UIC.LeftSide;
 using UIC.UIElementModels;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.MultiChannel;
 using NoPCL;
-using TALSALIA.Engines.Main;
+using static TALSALIA.Engines.Main;
 
 namespace UIC.RightSide
 {
@@ -46,7 +46,7 @@ namespace UIC.RightSide
             OwnerAppWindow = wnd;
             // The multichannel singleton exists only for ProgTV windows. OnSuspend calls it
             // whatever the window class.
-            if (wnd.WindowClassID == WindowClassID.ProgTV)
+            if (wnd.WindowClassID == AppWindows.EAppWindowClassID.Main)
                 ProgTVMultiChannelManager._m = new ProgTVMultiChannelManager(wnd);
         }
 
@@ -114,7 +114,7 @@ namespace UIC.RightSide
         {
             if (_UiFragment != null)
                 _UiFragment.OnBeforeDestroyView();
-            if (OwnerAppWindow.WindowClassID == WindowClassID.ProgTV)
+            if (OwnerAppWindow.WindowClassID == AppWindows.EAppWindowClassID.Main)
                 ProgTVMultiChannelManager._m.OnDestroy();
         }
         public void OnAfterDestroy()
@@ -124,7 +124,7 @@ namespace UIC.RightSide
         }
         public void OnResume()
         {
-            if (OwnerAppWindow.WindowClassID == WindowClassID.ProgTV) {
+            if (OwnerAppWindow.WindowClassID == AppWindows.EAppWindowClassID.Main) {
                 ProgTVMultiChannelManager._m.OnResume();
             }
             if (_UiFragment != null)

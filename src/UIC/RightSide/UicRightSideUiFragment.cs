@@ -1,7 +1,7 @@
 using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.LeftSide;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 
 namespace UIC.RightSide

@@ -360,7 +360,7 @@ namespace UIC.UIElementModels
     {
       _IsRightSideIfNeeded  = isRightSide;
       _EventHandler = ev;
-      // On the Windows_ProgDVB platform a special custom button gets no view. The panel holds it
+      // On the Windows_MeldaTra platform a special custom button gets no view. The panel holds it
       // as its single special button, so the setters do nothing and RequestFocus would fail on a
       // null view.
       if (isSpecialCustom && TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)

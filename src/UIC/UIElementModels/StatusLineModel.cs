@@ -40,7 +40,7 @@ namespace UIC.UIElementModels
         /// </summary>
         public void UpdateProvider(Provider prov, NoPCL.SimpleEventHandler afterUpdate)
         {
-            List<Task> list = new List<Task>();
+            List<ExchangeHub.Task> list = new List<ExchangeHub.Task>();
             prov.ScanOrUpdate(null, list, false);
             // The flag keeps the shared handlers from being attached twice across repeated
             // updates.
@@ -58,7 +58,7 @@ namespace UIC.UIElementModels
         }
         public void UpdateGuideLinks(bool messagebeepIfNoEvents)
         {
-            ExchangeHub.UpdateProviderRequestParams up = new UpdateProviderRequestParams(new List<Task>(), Task.EForceMode.ShowError);
+            ExchangeHub.UpdateProviderRequestParams up = new UpdateProviderRequestParams(new List<ExchangeHub.Task>(), ExchangeHub.Task.EForceMode.ShowError);
             up.IntervalMode = UpdateProviderRequestParams.EIntervalMode.Manual;
             ExchangeHub.TaskManager._m.GetGlobalGuideLinks(up);
             // Only when guide links exist is "Updating" shown and the tasks queued; otherwise an

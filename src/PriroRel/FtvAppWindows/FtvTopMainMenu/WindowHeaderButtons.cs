@@ -1,5 +1,6 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using PriroRel.MyViews;
 using Microsoft.Maui.Layouts;
 using static PriroRel.FrameworkConverter;
 using UIC;

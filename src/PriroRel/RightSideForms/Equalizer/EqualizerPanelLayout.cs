@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using PriroRel.MyViews;
 
 namespace PriroRel.RightSideForms.Equalizer
 {

@@ -129,7 +129,7 @@ namespace TALSALIA.Engines.ProgEngine
             // request; in Normal mode it stops playback instead of tuning. Other modes fall
             // through and are still sent to the engine.
             if ((p.Channel == null || (string.IsNullOrEmpty(p.Channel.m_Url) && p.Channel.m_ID.m_SID == 0)) &&  //если аргументы налаживания пустые
-                (p.Mode == EPlayMode.Normal))
+                (p.Mode == ESetChildChannelMode.Normal))
             {
                 if (graph != null)
                     graph._UIPlayerForProgEngineManager.OnStopChannel();

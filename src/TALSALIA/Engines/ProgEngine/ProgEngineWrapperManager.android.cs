@@ -103,7 +103,7 @@ namespace TALSALIA.Engines.ProgEngine
 			// Reads the stream start time as a state string from the native engine. An empty or
 			// null answer means no start time is known, and DateTime.MinValue is returned in that
 			// case.
-			string startTime = IEnginePlatformApi.g_EnginePlatformApi.EnAPI_ThGetState(ID.UnsafeID, IEnginePlatformApi.EStateMode.UtcStartTime);
+			string startTime = IEnginePlatformApi.g_EnginePlatformApi.EnAPI_ThGetState((uint)ID.UnsafeID, IEnginePlatformApi.EStateMode.UtcStartTime);
 			if (!String.IsNullOrEmpty(startTime))
 				return JniTextConvertor.DateTimeFromStateString (startTime);
 			return System.DateTime.MinValue;
@@ -223,7 +223,7 @@ namespace TALSALIA.Engines.ProgEngine
         }
 
         //================================
-        internal override BaseEngine.GraphPlaybackInfo XtvGraph_GetGraphPlaybackInfo(bool force)
+        internal override GraphPlaybackInfo XtvGraph_GetGraphPlaybackInfo(bool force)
         {
             // A forced request refreshes the shared static snapshot and returns it, instead of
             // querying the engine directly for this graph.
@@ -316,7 +316,7 @@ namespace TALSALIA.Engines.ProgEngine
 			{
 				// Any failure while reading or parsing the record possibility is reported as null,
 				// meaning unknown.
-				return BaseEngine.JniTextConvertor.String2RecordPossibility (IEnginePlatformApi.g_EnginePlatformApi.EnAPI_Record_GetPossibility (ID));
+				return JniTextConvertor.String2RecordPossibility (IEnginePlatformApi.g_EnginePlatformApi.EnAPI_Record_GetPossibility (ID));
 			}
 			catch
 			{

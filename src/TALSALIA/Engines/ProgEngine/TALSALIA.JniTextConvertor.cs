@@ -262,7 +262,7 @@ public class JniTextConvertor
                 sb.Append("||vid");
                 sb.Append(mpeg.m_VideoPID);
             }
-            if (mpeg.m_VideoFormat != EVideoFormatType._2D)
+            if (mpeg.m_VideoFormat != EVideoFormatType.None)
             {
                 sb.Append("||vfm");
                 sb.Append((int)mpeg.m_VideoFormat);
@@ -320,7 +320,7 @@ public class JniTextConvertor
             sb.Append("||onm");
             sb.Append(ch.m_OriginalChannelNumberOrFilePositionInSeconds);
         }
-        if (ch.m_UserChangedFlags != EChUserChageType.none)
+        if (ch.m_UserChangedFlags != EUserChangedFlags.NoFlags)
         {
             sb.Append("||upd");
             sb.Append((int)ch.m_UserChangedFlags);
@@ -335,7 +335,7 @@ public class JniTextConvertor
             sb.Append("||cdp");
             sb.Append(ch2.Network.m_ItvCodePage);
         }
-        if (ch2.m_3DFormat != EVideoFormat.Video_2D)
+        if (ch2.m_3DFormat != E3DFormat.None)
         {
             sb.Append("||3df");
             sb.Append((int)ch2.m_3DFormat);

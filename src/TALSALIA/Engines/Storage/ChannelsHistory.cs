@@ -1,5 +1,6 @@
 using ChList.File;
 using TALSALIA.Customization;
+using EPG;
 using EPG.Data;
 using TALSALIA.Engines.MultiChannel;
 using System;

@@ -16,7 +16,7 @@ namespace TALSALIA.Engines.SystemPlayers
 		private ISystemPlayerImpOwner _SystemPlayerImpOwner = null;
 		protected BaseEngine.IVideoWindowController _VideoWindowController=null;
 		protected bool _bTerminated = false;
-		protected BaseTypes.Ratio _AutoRatio = null;
+		protected BaseTypes.Ratio _AutoRatio = BaseTypes.Ratio.Unknow();
 		protected DateTime _LastSetChannelTime = DateTime.MinValue;
 		/// <summary>
 		/// Sentinel a backend passes as playerRatio to force an unknown ratio in OnRatio.
@@ -165,7 +165,7 @@ namespace TALSALIA.Engines.SystemPlayers
 					// Example: playerRatio==2;
 					_AutoRatio = BaseTypes.Ratio.FromFloat(playerRatio);
 				} else if(height > 0) {
-					_AutoRatio = width.RatioFromSize(height);
+					_AutoRatio = BaseTypes.Ratio.FromFloat((float)width / height);
 				}
 			}
 			

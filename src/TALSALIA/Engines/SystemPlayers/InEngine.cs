@@ -85,7 +85,7 @@ namespace TALSALIA.Engines.SystemPlayers
             isPossibleNow = apstate == ProgEngine.IEnginePlatformApi.EAPState.Present;
             // Returns null only when the audio state is unknown; when it is known but absent, the
             // engine's equalizer is still returned with isPossibleNow set to false.
-            if (apstate == ProgEngine.IEnginePlatformApi.EAPState.Unknown)
+            if (apstate == ProgEngine.IEnginePlatformApi.EAPState.None)
                 return null;
 
             return engineApi;

@@ -367,12 +367,12 @@ namespace TALSALIA.Engines.SystemPlayers
             return null;
         }
 
-        public List<DeviceInfo.DeviceInfo> Engine_GetNotNetDevices(bool onlyStarted)
+        public List<BaseEngine.DeviceInfo.DeviceInfo> Engine_GetNotNetDevices(bool onlyStarted)
         {
             return null;
         }
 
-        public bool Engine_StartDevices(List<DeviceInfo.DevDllNameID> list)
+        public bool Engine_StartDevices(List<BaseEngine.DeviceInfo.DevDllNameID> list)
         {
             return false;
         }

@@ -79,26 +79,26 @@ namespace UIC.MenuModels.ChListMenuSubs
 			// four are disabled without a node.
 			if ((lc & (EListCaps.Copy | EListCaps.Paste)) != 0)
 			{
-				UicMenuItem item = list.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Copy);
+				UicMenuItem item = list.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Copy);
 
 				if (item != null)
 				{
 					item.bEnabled = node != null;
 
-					list.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Cut)
+					list.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Cut)
 						.bEnabled = node != null;
 
-					list.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Paste)
+					list.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Paste)
 						.bEnabled = node != null;
 
-					list.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Delete)
+					list.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Delete)
 						.bEnabled = node != null;
 				}
 			}
 
 			if ((lc & (EListCaps.Favorites | EListCaps.CopyTo | EListCaps.Copy | EListCaps.Paste)) != 0)
 			{
-				list.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.SelectAll);
+				list.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.SelectAll);
 			}
 
 		}

@@ -42,7 +42,7 @@ namespace UIC.MenuModels.ChListMenuSubs
 			}
 			else
 			{
-				ChList.ChannelList._m.m_UiChannelTree.RefreshDataInNodes();
+				ChList.ChannelList._m.m_UiChannelTree.RefreshDataInNodes(null);
 			}
 		}
 

@@ -185,7 +185,7 @@ namespace UIC.MenuModels.PageMenus
             Node node = null;
             if (tvCh != null)
             {
-                ChannelTree tree = ChannelList._m.GetCurrentTree();
+                ChannelTree tree = ChList.ChannelList._m.GetCurrentTree();
                 if (tree != null)
                 {
                     node = tree.FindChannel(tvCh);
@@ -642,7 +642,7 @@ namespace UIC.MenuModels.PageMenus
 
         public static void CreateChannelContextWinGraphCodecs(UicMenuItemList list)
         {
-            Dictionary<string, string> items = ProgDVB.WinCodecs_GetGraphCodecs();
+            Dictionary<string, string> items = UIC.PlatformDepended.API.MeldaTra.WinCodecs_GetGraphCodecs();
             if (items == null || items.Count == 0) return;
             foreach (KeyValuePair<string, string> item in items)
             {
@@ -664,7 +664,7 @@ namespace UIC.MenuModels.PageMenus
                                                               TALSALIA.PlatformDepended.Sync.UIRunAsync(() => {
                                                                   // A false result from the native dialog is reported
                                                                   // with the error sound.
-                                                                  if(!ProgDVB.WinCodecs_ShowNativeCondecDialog(caption, item.Key))
+                                                                  if(!UIC.PlatformDepended.API.MeldaTra.WinCodecs_ShowNativeCondecDialog(caption, item.Key))
                                                                       UiSounds.PlayError();
                                                               });
                                                           }, caption);
@@ -680,7 +680,7 @@ namespace UIC.MenuModels.PageMenus
             {
                 if (list.OwnerAppWindow.IUIMainApi_VideoPanel_GetMode() != ERightSideMode.Video2) return;
             }
-            if (ProgEngine.EnginePlatformApiCPCImp.IsPossible == false) return;
+            if (TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.IsPossible == false) return;
 
             // In Windows codecs mode, the menu needs LibVLC to offer any alternative way.
             if (GlobalCPC.IsWinCodecsMode && GlobalCPC.IsLibVlcPossible == false) return;

@@ -205,7 +205,7 @@ namespace UIC.MenuModels.PageMenus
                 {
                     var setChannelParams = new TALSALIA.Engines.SetChannelParams(prm.ChannelNode, true)
                     {
-                        SetChildChannelMode = TALSALIA.Engines.BaseEngine.ESetChildChannelMode.BackgroundRecord
+                        SetChildChannelMode = BaseEngine.ESetChildChannelMode.BackgroundRecord
                     };
 
                     var time = SchedulerOptions.AdditionTime;
@@ -240,7 +240,7 @@ namespace UIC.MenuModels.PageMenus
                 list.Add(new UicMenuItem(list.OwnerAppWindow, Loc.g.GetString("Copy"), () =>
                 {
                     GetEventCaptionAndDescription(prm.EpgEvent, out string caption, out string description, prm.LanguageID);
-                    Clipboard.SetClipboardLine(caption + "\n" + description);
+                    UIC.PlatformDepended.API.Clipboard.SetClipboardLine(caption + "\n" + description);
                 }));
 
                 // Only future events can get a recording or reminder. Past and running events skip
@@ -300,7 +300,7 @@ namespace UIC.MenuModels.PageMenus
 
             // Main menu is only offered on a display window whose header is hidden, since
             // otherwise the header gives that access.
-            if (list.OwnerAppWindow.WindowClassID == EUICWinClassID.Display && !list.OwnerAppWindow.AppWindowHeaderApi.IsVisible())
+            if (list.OwnerAppWindow.WindowClassID == MultiAppWindow.EWCID.Main && !list.OwnerAppWindow.AppWindowHeaderApi.IsVisible())
             {
                 list.Add(new UicMenuItem(list.OwnerAppWindow, Loc.g.GetString("Main menu"), () =>
                 {
@@ -316,7 +316,7 @@ namespace UIC.MenuModels.PageMenus
 
         static private int ILanguageComparer_Compare(LanguageID x, LanguageID y)
         {
-            return x.GetName().CompareTo(y.GetName());
+            return x.GetName(-1).CompareTo(y.GetName(-1));
         }
 
         public static void AddEpgLanguagesIfNeed(UicMenuItemList list)

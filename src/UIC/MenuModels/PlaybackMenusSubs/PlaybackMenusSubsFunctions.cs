@@ -171,7 +171,7 @@ namespace UIC.MenuModels.PlaybackMenusSubs
                 sp.bIncludeExt = false;
                 sp.bIncludeTrees = false;
                 sp.DevIDList = listDevIDs;
-                ChannelList._m.Save(sp);
+                ChList.ChannelList._m.Save(sp);
             }
         }
 

@@ -10,6 +10,8 @@ using ChList;
 using ChList.Storage;
 using BaseEngine;
 using BaseTypes;
+using Providers;
+using Tools;
 using UIC.LeftSide;
 using UIC.RightSide;
 using UIC.Managers;
@@ -226,7 +228,7 @@ namespace UIC.MenuModels.PlaybackMenusSubs
                 {
                     if (chCurrent != null)
                     {
-                        Channel forPlay = ChannelList._m.FindChannel(chCurrent.m_ID);
+                        Channel forPlay = ChList.ChannelList._m.FindChannel(chCurrent.m_ID);
                         if (forPlay != null)
                         {
                             // A sub-stream block is created only for a non-zero id. An id of 0
@@ -243,7 +245,7 @@ namespace UIC.MenuModels.PlaybackMenusSubs
 
                             // The chosen sub-stream is saved with the channel before playback, so
                             // it persists.
-                            ChannelList._m.TrySaveSingleChannelFromBase(forPlay, ChannelsStorage.EQickSaveFields.All, true);
+                            ChList.ChannelList._m.TrySaveSingleChannelFromBase(forPlay, ChannelsStorage.EQickSaveFields.All, true);
 
                             Main.SetCurrentChannel(new SetChannelParams(forPlay, false));
 

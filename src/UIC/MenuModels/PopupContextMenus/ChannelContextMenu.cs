@@ -250,7 +250,7 @@ namespace UIC.MenuModels.PopupContextMenus
         protected virtual void RaiseOpenChannel(ChList.Node node, ESetChildChannelMode mode, AppWindow w)
         {
             w.ChannelListState.SetEpgMode(false);
-            TALSALIA.Engines.Main.SetCurrentChannel(new TALSALIA.Engines.SetChannelParams(node, canSearch: false) { SetChildChannelMode = mode });
+            TALSALIA.Engines.Main.SetCurrentChannel(new TALSALIA.Engines.SetChannelParams(node) { SetChildChannelMode = mode });
         }
 
         protected void OpenYoutubeChannel(ChList.Node node, AppWindow w)

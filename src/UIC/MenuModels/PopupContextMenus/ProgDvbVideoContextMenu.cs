@@ -147,7 +147,7 @@ namespace UIC.MenuModels.PopupContextMenus
 			if (Main.IsAnyPlayback())
 			{
 				// Time shift is only offered in windowed size mode.
-				if (list.OwnerAppWindow.DisplayState.SizeMode == EDisplayStateSizeMode.Windowed)
+				if (mode == EAppMainWindowFullScreenMode.Normal)
 				{
 					GenChannelContextMenu.AddTimeShiftIfNeed(list, true);
 				}
@@ -201,7 +201,7 @@ namespace UIC.MenuModels.PopupContextMenus
 
 						Main.SetCurrentChannel( new SetChannelParams(ch, false));
 
-						ChannelList._m.TrySaveSingleChannelFromBase(ch, ch.m_ID, ChannelsStorage.EQickSaveFields.All);
+						ChList.ChannelList._m.TrySaveSingleChannelFromBase(ch, ch.m_ID, ChannelsStorage.EQickSaveFields.All);
 					}, 
 				onValue);
 				mi.IsCheckable = true;
@@ -258,15 +258,15 @@ namespace UIC.MenuModels.PopupContextMenus
 				int cur = AutoFitAppWindow._m.ZoomValue;
 
 				UicMenuItemList sub = new UicMenuItemList(list.OwnerAppWindow);
-				AddAutoFitZoomValue(sub, MenuHotKeysActions.Shortcuts.AppWndZoom50, cur == 50);
-				AddAutoFitZoomValue(sub, MenuHotKeysActions.Shortcuts.AppWndZoom100, cur == 100);
-				AddAutoFitZoomValue(sub, MenuHotKeysActions.Shortcuts.AppWndZoom150, cur == 150);
-				AddAutoFitZoomValue(sub, MenuHotKeysActions.Shortcuts.AppWndZoom200, cur == 200);
-				AddAutoFitZoomValue(sub, MenuHotKeysActions.Shortcuts.AppWndZoom2Width, cur == -2);
-				AddAutoFitZoomValue(sub, MenuHotKeysActions.Shortcuts.AppWndZoom2Height, cur == -1);
+				AddAutoFitZoomValue(sub, Actions.MenuHotKeysActions.Shortcuts.AppWndZoom50, cur == 50);
+				AddAutoFitZoomValue(sub, Actions.MenuHotKeysActions.Shortcuts.AppWndZoom100, cur == 100);
+				AddAutoFitZoomValue(sub, Actions.MenuHotKeysActions.Shortcuts.AppWndZoom150, cur == 150);
+				AddAutoFitZoomValue(sub, Actions.MenuHotKeysActions.Shortcuts.AppWndZoom200, cur == 200);
+				AddAutoFitZoomValue(sub, Actions.MenuHotKeysActions.Shortcuts.AppWndZoom2Width, cur == -2);
+				AddAutoFitZoomValue(sub, Actions.MenuHotKeysActions.Shortcuts.AppWndZoom2Height, cur == -1);
 				sub.AddSeparatorMark();
 
-				UicMenuItem miZoom = sub.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.AppWndAutoZoom);
+				UicMenuItem miZoom = sub.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.AppWndAutoZoom);
 				if (miZoom != null)
 				{
 					miZoom.SetChecked(AutoFitAppWindow._m.bAutoSizeAppWindow);

@@ -76,8 +76,8 @@ namespace UIC.MenuModels.TopMenus
                 uicMenu.AddActionItem(EAction.Guide);
             }
 
-            uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.UpdateAndScanEpg);
-            uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Scheduler);
+            uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.UpdateAndScanEpg);
+            uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Scheduler);
             {
                 MediaProperties mp = Main.CurrentGraph_GetMediaInfo();
                 // Teletext shows when the current media reports it or any provider offers it, but
@@ -97,14 +97,14 @@ namespace UIC.MenuModels.TopMenus
 
             if ((availableFunctions & Providers.AvailableFunctions.VOD) == Providers.AvailableFunctions.VOD)
             {
-                var it = uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Vod);
+                var it = uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Vod);
                 // Video on demand and mosaic stay visible but disabled while any recording runs.
                 it.bEnabled = !RecordProcessID.IsAnyRecording();
             }
 
             if ((availableFunctions & Providers.AvailableFunctions.Mosaic) == Providers.AvailableFunctions.Mosaic && currentCh != null)
             {
-                var itm = uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.Mosaic);
+                var itm = uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.Mosaic);
                 if (itm != null)
                 {
                     itm.bEnabled = !RecordProcessID.IsAnyRecording();
@@ -359,7 +359,7 @@ namespace UIC.MenuModels.TopMenus
 
             si.m_FileName = RecordFileNameGenerator._m.Make(TALSALIA.Engines.Settings.CpcEnginesOptions.RecordFormat, ch, ep, ev.UtcTimeAsDT.ToLocalTime());
 
-            CPCScheduler._m.AddSchedulerItem(si);
+            TALSALIA.Scheduler.TALSALIAScheduler._m.AddSchedulerItem(si);
 
 
         }

@@ -5,7 +5,6 @@ using UIC;
 using BaseEngine;
 using BaseTypes;
 using TALSALIA.Customization;
-using TALSALIA.Customization.Attributes;
 using TALSALIA.Scheduler;
 using ExchangeHub;
 using ChList;
@@ -40,7 +39,7 @@ namespace UIC.MenuModels.TopMenus
 
             if (TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.TvSources) == false)
             {
-                var tis = uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.SettingsTVSources);
+                var tis = uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.SettingsTVSources);
                 if (tis != null)
                 {
                     tis.bEnabled = it_eim_normal_stopped;
@@ -58,7 +57,7 @@ namespace UIC.MenuModels.TopMenus
                     // current device, or the device of the current list.
                     if (pt.GetDeviceID().Compare(cs) == 0)
                     {
-                        itm.Hotkey = MenuHotKeysActions.Shortcuts.SettingsDeviceOptions;
+                        itm.Hotkey = Actions.MenuHotKeysActions.Shortcuts.SettingsDeviceOptions;
                     }
                 }
                 uicMenu.AddSeparatorMark();
@@ -69,10 +68,10 @@ namespace UIC.MenuModels.TopMenus
             // function.
             if (curPr != null && (curPr.GetAvailableFunctions() & Providers.AvailableFunctions.CAM) == Providers.AvailableFunctions.CAM)
             {
-                uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.SettingsCAM);
+                uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.SettingsCAM);
             }
 
-            uicMenu.AddMenuHotkeyAction(MenuHotKeysActions.Shortcuts.SettingsOptions);
+            uicMenu.AddMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.SettingsOptions);
 
             return uicMenu;
         }
@@ -80,7 +79,7 @@ namespace UIC.MenuModels.TopMenus
 
         static private void ShowOptionsDevice(ProviderType pt)
         {
-            var aa = ActionsManager._m.FindMenuHotkeyAction(MenuHotKeysActions.Shortcuts.SettingsDeviceOptions) as MenuHotKeysActions.UicCurrentDeviceOptionsHotKeyAction;
+            var aa = ActionsManager._m.FindMenuHotkeyAction(Actions.MenuHotKeysActions.Shortcuts.SettingsDeviceOptions) as Actions.MenuHotKeysActions.UicCurrentDeviceOptionsHotKeyAction;
             if (aa != null)
             {
                 aa.ShowOptionsDevice(pt);

@@ -12,7 +12,6 @@ using UIC.Actions;
 using UIC.Actions.Items;
 using static UIC.MenuModels.UicMenuItemList;
 using TALSALIA;
-using TALSALIA.Customization.Attributes;
 using TALSALIA.Customization;
 
 namespace UIC.MenuModels.TopMenus
@@ -60,8 +59,8 @@ namespace UIC.MenuModels.TopMenus
 
         protected void AddListOfLists(UicMenuItemList list)
         {
-            List<ChannelTree> treesList = ChannelList._m.GetTreesList();
-            ChannelTree currtree = ChannelList._m.GetCurrentTree();
+            List<ChannelTree> treesList = ChList.ChannelList._m.GetTreesList();
+            ChannelTree currtree = ChList.ChannelList._m.GetCurrentTree();
 
             foreach (var tree in treesList)
             {
@@ -131,13 +130,13 @@ namespace UIC.MenuModels.TopMenus
 
         private void SelectTree(UIC.AppWindows.AppWindow wnd, ChannelTree tree)
         {
-            ChannelList._m.SelectList(tree.Parameters.m_FileName, false);
+            ChList.ChannelList._m.SelectList(tree.Parameters.m_FileName, false);
             MenuPanelFunctions.ShowTvChannelList(wnd);
         }
 
         public static void AddChannelListProperties(UicMenuItemList list)
         {
-            var currenttree = ChannelList._m.GetCurrentTree();
+            var currenttree = ChList.ChannelList._m.GetCurrentTree();
 
             var aa = list.AddProcItem(TALSALIA.Loc.g.GetString("List properties"), delegate ()
             {

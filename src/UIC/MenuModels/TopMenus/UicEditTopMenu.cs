@@ -146,7 +146,7 @@ namespace UIC.MenuModels.TopMenus
                 list.AddProcItemEnable(TALSALIA.Loc.g.GetString("List properties"), delegate ()
                 {
                     // Uses the tree current at click time, not the tree passed in.
-                    UicChannelListMenu.ShowListProperties(list.OwnerAppWindow, ChannelList._m.GetCurrentTree());
+                    UicChannelListMenu.ShowListProperties(list.OwnerAppWindow, ChList.ChannelList._m.GetCurrentTree());
                 }
                 , (lc & EListCaps.ListPropertesDlg) != 0);
             }

@@ -2,8 +2,6 @@ using ChList;
 using ChList.Import;
 using TALSALIA;
 using TALSALIA.Customization;
-using TALSALIA.Customization.Attributes;
-using TALSALIA.Customization.Settings;
 using Tools;
 using ExchangeHub;
 using ProvidersEngine;
@@ -15,11 +13,8 @@ using UIC.LeftSide;
 using UIC.Managers;
 using UIC.PlatformDepended;
 using UIC.RightSide;
-using UIC.UicEvents;
-using UIC.UicEvents.WebEvents;
 using static System.Net.WebUtility;
 using static UIC.PlatformDepended.IPlatformDialogs;
-using static UIC.UicEvents.DialogsResultHelper;
 
 namespace UIC.MenuModels.TopMenus
 {
@@ -55,7 +50,7 @@ namespace UIC.MenuModels.TopMenus
             {
                 uicMenu.AddSeparatorMark();
 
-                bool isListNonEmpty = M3uFormat.IsGoodForExportToM3u(ChannelList._m.GetCurrentTree());
+                bool isListNonEmpty = M3uFormat.IsGoodForExportToM3u(ChList.ChannelList._m.GetCurrentTree());
                 uicMenu.AddProcItem(TALSALIA.Loc.g.GetString("Save playlist"), DoSaveFileList).bEnabled = isListNonEmpty;
 
             }
@@ -89,7 +84,7 @@ namespace UIC.MenuModels.TopMenus
         /// </summary>
         static public void DoSaveFileList()
         {
-            var tree = ChannelList._m.GetCurrentTree();
+            var tree = ChList.ChannelList._m.GetCurrentTree();
             if (tree == null) return;
 
             API.PlatformDialogs.CreateFileDlg(Options.ExportPath, "playlist.m3u", delegate (string fname,Stream streamOrNull, string fileCaptionm )

@@ -53,7 +53,7 @@ namespace UIC.MenuModels.TopMenus
             if (item3D != null)
             {
                 // 3D is enabled only when the render caps contain the VRC_SupperZoom bit.
-                item3D.bEnabled = (ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_Video_GetRenderSupportedCaps(null) & BaseEngine.EVideoRenderCaps.VRC_SupperZoom) == BaseEngine.EVideoRenderCaps.VRC_SupperZoom;
+                item3D.bEnabled = (TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_Video_GetRenderSupportedCaps(null) & BaseEngine.EVideoRenderCaps.VRC_SupperZoom) == BaseEngine.EVideoRenderCaps.VRC_SupperZoom;
                 if (item3D.bEnabled)
                 {
                     Graph g3d = TALSALIA.Engines.Main.GetCurrentGraph();

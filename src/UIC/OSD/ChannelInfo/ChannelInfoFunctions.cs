@@ -25,7 +25,7 @@ namespace UIC.OSD.ChannelInfo
             }
             else if (channel != null && channel.m_Caption != null && !TALSALIA.Engines.HybridTimeShift._m.IsFileOld)
             {
-                return ChListRenderFunctions.PrepareChannelCaption(channel, Tree.EChannelNumberMode.Numbers);
+                return ChListRenderFunctions.PrepareChannelCaption(channel, ChList.Tree.EChannelNumberMode.Numbers);
             }
             else
             {
@@ -33,7 +33,7 @@ namespace UIC.OSD.ChannelInfo
                 if (!String.IsNullOrEmpty(fname))
                     return System.IO.Path.GetFileName(fname);
                 else if ( channel != null && !String.IsNullOrEmpty(channel.m_Caption))
-                    return ChListRenderFunctions.PrepareChannelCaption(channel, Tree.EChannelNumberMode.Numbers);
+                    return ChListRenderFunctions.PrepareChannelCaption(channel, ChList.Tree.EChannelNumberMode.Numbers);
             }
             return "";
         }

@@ -8,6 +8,7 @@ using UIC.ChannelList;
 using EPG;
 using UIC.OSD.GuideInfo;
 using UIC.MultiChannel;
+using static TALSALIA.PlatformDepended;
 
 namespace UIC.OSD.ChannelInfo
 {

@@ -41,7 +41,7 @@ namespace UIC.OSD.ChannelInfo
             if (_ForceVisible)
                 return EVisibleState.Visible;
 
-            if (Engines.Main.IsExternalPlayer)
+            if (TALSALIA.Engines.Main.IsExternalPlayer)
                 return EVisibleState.Gone;
 
             var rsmode = ownerAppWindow.RightSideManager.RightSideMode;
@@ -598,7 +598,7 @@ namespace UIC.OSD.ChannelInfo.Indicators
         }
         public override void OnClick()
         {
-            if (Engines.Main.Engine_IsSubtitlesPossible())
+            if (TALSALIA.Engines.Main.Engine_IsSubtitlesPossible())
             {
                 // Opens the list only while the indicator is shown, so a click on a hidden button
                 // has no effect.

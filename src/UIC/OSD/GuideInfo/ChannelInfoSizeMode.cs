@@ -52,16 +52,15 @@ namespace UIC.OSD.GuideInfo
 
 			switch (TALSALIA.Customization.GlobalCPC.CpcPlatform)
 			{
-				case TALSALIA.Customization.ECpcPlatform.WindowsUWP:
-				case TALSALIA.Customization.ECpcPlatform.WindowsWinUI:
-				case TALSALIA.Customization.ECpcPlatform.WindowsWPF:
-				case TALSALIA.Customization.ECpcPlatform.WindowsWinForm:
-				case TALSALIA.Customization.ECpcPlatform.WindowsDuilib:
-				case TALSALIA.Customization.ECpcPlatform.WindowsConsole:
+				case TALSALIA.Customization.ECpcPlatform.Windows_UWP_Win:
+				case TALSALIA.Customization.ECpcPlatform.Windows_WinUI3:
+				case TALSALIA.Customization.ECpcPlatform.Windows_WPF:
+				case TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB:
+				case TALSALIA.Customization.ECpcPlatform.Windows_UWP_XBOX:
 					return width > 800;
 
-				case TALSALIA.Customization.ECpcPlatform.iOSXaml:
-				case TALSALIA.Customization.ECpcPlatform.MacOSXaml:
+				case TALSALIA.Customization.ECpcPlatform.iOSmobile:
+				case TALSALIA.Customization.ECpcPlatform.macOS:
 					return width > 700;
 
 				case TALSALIA.Customization.ECpcPlatform.Android:

@@ -7,6 +7,7 @@ using TALSALIA.Customization;
 using UIC.Actions.Items;
 using UIC.OSD.ChannelInfo;
 using Tools;
+using static TALSALIA.PlatformDepended;
 
 namespace UIC.OSD.GuideInfo
 {

@@ -6,7 +6,7 @@ using UIC.Engines.ProgEngine;
 using TALSALIA.Engines.ProgEngine;
 using UIC.PopupDialogs;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using BaseEngine;
 
 namespace UIC.PD.WinLicense
@@ -137,7 +137,7 @@ namespace UIC.PD.WinLicense
 
         public override bool DoSecondCustomButton()
         {
-            Clipboard.SetClipboardLine(this._EngineState.m_HardwareID);
+            UIC.PlatformDepended.API.Clipboard.SetClipboardLine(this._EngineState.m_HardwareID);
             return true;
         }
 

@@ -140,11 +140,11 @@ namespace UIC.PD.WinLicense
             /// <summary>
             /// ProgDVB 4
             /// </summary>
-            ProgDVB = 1,
+            MeldaTra = 1,
             /// <summary>
             /// ProgDVB 7
             /// </summary>
-            ProgDVBNet = 7,
+            MeldaTraNet = 7,
 
             NDI = 10,
         };

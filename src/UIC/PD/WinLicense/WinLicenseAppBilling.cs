@@ -2,7 +2,7 @@ using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Helpers;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using NoPCL;
 using System;
 using UIC.AppWindows;
@@ -12,7 +12,7 @@ using UIC.LeftSide;
 using UIC.PopupDialogs;
 using static TALSALIA.PlatformDepended;
 using static TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp;
-using static OnlineActivation;
+using static UIC.PD.WinLicense.OnlineActivation;
 
 namespace UIC.PD.WinLicense
 {
@@ -138,8 +138,8 @@ namespace UIC.PD.WinLicense
             {
                 case BaseEngine.ERegistrationState.Registered:
                     // A Registered state still shows as an invalid licence unless
-                    // m_bGarroDorActived is set.
-                    if (a.m_bGarroDorActived)
+                    // m_bProgTvActived is set.
+                    if (a.m_bProgTvActived)
                     {
                         text = g.GetString("Registration_Registered");
                     }

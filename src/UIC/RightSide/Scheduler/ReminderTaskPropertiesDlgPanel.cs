@@ -1,4 +1,4 @@
-using CPC.Loc;
+using static TALSALIA.Loc;
 using System;
 using System.Text;
 using UIC.PopupDialogs;
@@ -6,7 +6,7 @@ using TALSALIA.Scheduler;
 using UIC.UIElementModels.DateTimePicker;
 using UIC.AppWindows;
 using UIC.UIElementModels.ComboBox;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using UIC.DialogPanels;
 using UIC.UIElementModels;
 
@@ -74,7 +74,7 @@ namespace UIC.RightSide.Scheduler
             {
                 MessageBox.ShowMessageBox(g.GetString("Caption_Confirmation"), g.GetString("Do you wish to delete task"), () =>
                 {
-                    CPCScheduler._m.DeleteSchedulerItem(_Item);
+                    TALSALIA.Scheduler.TALSALIAScheduler._m.DeleteSchedulerItem(_Item);
                 }, this.OwnerAppWindow);
             });
 
@@ -102,11 +102,11 @@ namespace UIC.RightSide.Scheduler
 
             if (_bIsNew)
             {
-                CPCScheduler._m.AddSchedulerItem(_Item);
+                TALSALIA.Scheduler.TALSALIAScheduler._m.AddSchedulerItem(_Item);
             }
             else
             {
-                CPCScheduler._m.SetItemAfterEdit(_Item);
+                TALSALIA.Scheduler.TALSALIAScheduler._m.SetItemAfterEdit(_Item);
             }
 
             return EResult.Normal;

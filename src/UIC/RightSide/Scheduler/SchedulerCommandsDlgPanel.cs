@@ -1,18 +1,15 @@
 using System;
 using System.Text;
 using UIC.LeftSide;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.PopupDialogs;
 using BaseTypes;
 using TALSALIA.Scheduler;
 using UIC.UIElementModels;
 using UIC.AppWindows;
-using UIC.UIElementModels.EPGGuide;
 using UIC.DialogPanels;
 using UIC.ChannelList;
-using UIC.UIElementModels.ComboBoxEx;
 using UIC.UIElementModels.ComboBox;
-using UIC.UIElementModels.ComboBox.Dates;
 using TALSALIA.Customization;
 using UIC.MultiChannel;
 using UIC.MenuModels;
@@ -47,11 +44,11 @@ namespace UIC.RightSide.Scheduler
             // Back to channel appears only during playback in the main window, and its model is
             // created only in that case.
             var pp = ProgTVMultiChannelManager._m.IsPlayback;
-            if (pp && OwnerAppWindow.WindowClassID == AppWindowManager.EClassID.MainWindow)
+            if (pp && OwnerAppWindow.WindowClassID == AppWindows.EAppWindowClassID.Main)
             {
                 _BackToChannel = new MenuItemModel(this, 3, new UicMenuItem(OwnerAppWindow, g.GetString("Back to channel"), () =>
                 {
-                    Items.LastChannel.BackToChannelClick();
+                    Actions.Items.LastChannel.BackToChannelClick();
                 }));
             }
         }

@@ -1,7 +1,6 @@
 using TALSALIA;
 using TALSALIA.Customization;
-using CPC.DateFormatCpc;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using TALSALIA.Scheduler;
 using NoPCL;
 using System.Text;
@@ -12,12 +11,9 @@ using UIC.MenuModels;
 using UIC.OptionsElements;
 using UIC.PopupDialogs;
 using UIC.UIElementModels;
-using UIC.UIElementModels.ButtonSubCaptionRight90;
 using UIC.UIElementModels.ComboBox;
 using UIC.UIElementModels.DateTimePicker;
 using UIC.UIElementModels.TopButtons;
-using UIC.Vlc;
-using static UIC.UIElementModels.TopButtons.ViewBox.ViewBoxShowBehavior;
 
 namespace UIC.RightSide.Scheduler
 {
@@ -100,7 +96,7 @@ namespace UIC.RightSide.Scheduler
 				Loc.g.GetString("Do you wish to delete task"),
 				delegate
 				{
-					CPCScheduler._m.DeleteSchedulerItem(_Item);
+					TALSALIA.Scheduler.TALSALIAScheduler._m.DeleteSchedulerItem(_Item);
 				}, OwnerAppWindow);
 
 			});
@@ -132,11 +128,11 @@ namespace UIC.RightSide.Scheduler
 
 			if (_bIsNew)
 			{
-				CPCScheduler._m.AddSchedulerItem(_Item);
+				TALSALIA.Scheduler.TALSALIAScheduler._m.AddSchedulerItem(_Item);
 			}
 			else
 			{
-				CPCScheduler._m.SetItemAfterEdit(_Item);
+				TALSALIA.Scheduler.TALSALIAScheduler._m.SetItemAfterEdit(_Item);
 			}
 			return EResult.Normal;
 		}

@@ -32,7 +32,7 @@ namespace UIC.RightSide.Scheduler
 			List<ChannelID> chIds = new();
 			// Folder rows are skipped; only channel rows have scheduler intervals.
 			foreach (var n in nodes) if (n.Node.Type == ChList.Node.EType.Channel) chIds.Add(n.Node.Channel.m_ID);
-			List<STimeInterval> tlist = CPCScheduler._m.GetIntervals(chIds, DateTime.MinValue, DateTime.MaxValue);
+			List<STimeInterval> tlist = TALSALIA.Scheduler.TALSALIAScheduler._m.GetIntervals(chIds, DateTime.MinValue, DateTime.MaxValue);
 			if (tlist != null)
 			{
 				foreach (STimeInterval t in tlist)
@@ -57,7 +57,7 @@ namespace UIC.RightSide.Scheduler
 		/// </summary>
 		public void UpdateRecordIntervals(List<ChannelID> list)
 		{
-			var tlist = CPCScheduler._m.GetIntervals(list, DateTime.MinValue, DateTime.MaxValue);
+			var tlist = TALSALIA.Scheduler.TALSALIAScheduler._m.GetIntervals(list, DateTime.MinValue, DateTime.MaxValue);
 			if (tlist != null)
 			{
 				foreach (var t in tlist)
@@ -78,7 +78,7 @@ namespace UIC.RightSide.Scheduler
 			{
 				if (item.Interval.m_UtcStart <= ev.UtcTimeAsDT && item.Interval.m_UtcEnd >= ev.UtcEndTimeAsDT && item.Interval.m_Type == EType.Record)
 				{
-					foreach (var i in CPCScheduler._m.GetList())
+					foreach (var i in TALSALIA.Scheduler.TALSALIAScheduler._m.GetList())
 					{
 						if (i.m_ID == item.Interval.m_ItemID) return i;
 					}
@@ -93,7 +93,7 @@ namespace UIC.RightSide.Scheduler
 		/// </summary>
 		public SchedulerItem FindReminderTask(EpgEvent ev)
 		{
-			foreach (SchedulerItem i in CPCScheduler._m.GetList())
+			foreach (SchedulerItem i in TALSALIA.Scheduler.TALSALIAScheduler._m.GetList())
 			{
 				if (i.m_Type == EType.Reminder)
 				{

@@ -2,7 +2,6 @@ using UIC.Layouts;
 using UIC.PlatformDepended;
 using UIC.UIElementModels.TopPanel;
 using static UIC.Layouts.ToolBarLayoutBase;
-using static UIC.UIElementModels.TopButtons.ViewBox.ViewBoxShowBehavior;
 using System.Collections.Generic;
 using NoPCL;
 using UIC.UIElementModels.TopButtons;

@@ -14,7 +14,7 @@ public class TopButtonEpgPanelNow: TopButtonBase
 	{
 		_SearchTextPanelModel = stp;
 	}
-    public override string GetImageName() => nameof(rs8.toolbar_now);
+    public override string GetImageName() => "toolbar_now";
     public override string GetToolTipText() => TALSALIA.Loc.g.GetString("EPG_Now");
     public override void OnClick()
     {
@@ -37,7 +37,7 @@ public class TopButtonEpgPanelNow: TopButtonBase
 public class TopButtonEpgSwitchDescription: TopButtonBase
 {
     public TopButtonEpgSwitchDescription(IGroup group, TopButtonsParams prms) : base(group, prms) { }
-    public override string GetImageName() => nameof(rs8.toolbar_subtitles);
+    public override string GetImageName() => "toolbar_subtitles";
     public override string GetToolTipText() => TALSALIA.Loc.g.GetString("Guide");
 	public override void OnClick()
     {
@@ -65,7 +65,7 @@ public class TopButtonEpgTimelineToggle: TopButtonBase
         // first mode change.
         OnUpdateVisible(ELeftSideMode.None, ERightSideMode.NoneExt2);
     }
-    public override string GetImageName() => nameof(rs4.menu_guide);
+    public override string GetImageName() => "menu_guide";
     public override string GetToolTipText() => TALSALIA.Loc.g.GetString("StyleOfChannelsWithLogoShort");
     public override void OnClick()
     {
@@ -106,7 +106,7 @@ public class TopButtonEpgPanelToTV: TopButtonBase
     {
         OnUpdateVisible(ELeftSideMode.Unknow, ERightSideMode.Unknow);
     }
-    public override string GetImageName() => nameof(rs8.toolbar_tv);
+    public override string GetImageName() => "toolbar_tv";
     public override string GetToolTipText() => TALSALIA.Loc.g.GetString("Close");
     public override void OnClick() => Actions.Items.LastChannel.BackToChannelClick();
     public override void OnUpdateVisible(ELeftSideMode m, ERightSideMode vm)
@@ -128,7 +128,7 @@ public class TopButtonEpgPanelMenu: TopButtonBase
     {
         _SearchTextPanelModel = stp;
     }
-    public override string GetImageName() => nameof(rs8.toolbar_menu);
+    public override string GetImageName() => "toolbar_menu";
     public override string GetToolTipText() => TALSALIA.Loc.g.GetString("EPG_Menu");
 	public override void OnClick() => _ButtonBaseParams.OwnerAppWindow.IUIMainApi_DoContextMenu(MenuEventParams.FromBindKey(), EMenuMode.None);
 	public override void OnUpdateVisible(ELeftSideMode m, ERightSideMode vm)

@@ -14,6 +14,8 @@ public class EpgEventItemModel: UIElementModels.List.ListItemBaseModel
     public EPG.Data.EpgChannel EpgChannel; // для отображения принадлежности в режиме одного поиска для всех каналов
     public override string GetTextForWidth() => Caption;
 
+    /// <summary>colour of the mark right of the event (reminder, record, archive), for binding</summary>
+    public Microsoft.Maui.Graphics.Color RightMarkColor => ProgSharedRes.MyColors.GetEpgRightMarkColor(this);
     public virtual void UpdateRightMarkColor()
     {
         OnPropertyChanged(nameof(RightMarkColor));

@@ -3,7 +3,6 @@ using ChList;
 using TALSALIA;
 using TALSALIA.Scheduler;
 using EPG.Data;
-using EPG.EpgDataLoader;
 using System;
 using System.Collections.Generic;
 using UIC.AppWindows;
@@ -15,10 +14,8 @@ using UIC.OptionsElements;
 using UIC.PopupDialogs;
 using UIC.RightSide.Epg.List;
 using UIC.RightSide.Scheduler;
-using UIC.RightSide.UicEpg.TopButtons;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TopButtons;
-using UIC.UIElementModels.TopButtons.ViewBox;
 
 namespace UIC.RightSide.UicEpg
 {

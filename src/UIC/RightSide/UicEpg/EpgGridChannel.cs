@@ -1,7 +1,6 @@
 using EPG.Data;
 using ChList;
 using System.Collections.Generic;
-using UIC.LogoDownload;
 using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA;

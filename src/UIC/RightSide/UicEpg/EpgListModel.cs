@@ -8,7 +8,6 @@ using BaseTypes;
 
 using TALSALIA;
 using TALSALIA.Engines;
-using TALSALIA.Engines.ShortPlayEvents;
 
 using UIC.AppWindows;
 using UIC.DialogPanels;
@@ -19,14 +18,13 @@ using UIC.Helpers;
 using UIC.MenuModels;
 using UIC.MenuModels.PageMenus;
 using UIC.ChannelList;
-using UIC.Autorecord;
 using UIC.OptionsElements;
 using UIC.PopupDialogs;
 using UIC.Actions;
 using ChList;
 using NoPCL;
 using TALSALIA.Customization;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using CrossPlatformCpp;
 
 namespace UIC.RightSide.UicEpg
@@ -229,7 +227,7 @@ namespace UIC.RightSide.UicEpg
 
 
 
-        public void SetEventsList(EpgChannel epgChannel, bool isSearch, Node node)
+        public void SetEventsList(EpgChannel epgChannel, bool isSearch = false, Node node = null)
         {
             // A null node reuses the node from the previous call, so Update and search refreshes
             // keep the node of the channel already shown.

@@ -3,7 +3,7 @@ using ChList;
 using EPG.Data;
 using System;
 using System.Collections.Generic;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using static EPG.Data.EpgListBase;
 using static UIC.RightSide.UicEpg.EpgListBaseSearcher;
 
@@ -31,6 +31,12 @@ namespace UIC.RightSide.UicEpg
 		public virtual void DoSearch(string text, bool fromBegin)
 		{
 
+		}
+
+		/// <summary>turns the search on for the text, from the start of the list</summary>
+		public virtual void EnableSearchMode(string text)
+		{
+			DoSearch(text, true);
 		}
 
 		public virtual void OnSetChannel(Node node)

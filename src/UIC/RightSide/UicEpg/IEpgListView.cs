@@ -1,6 +1,6 @@
 using UIC.AppWindows;
 using UIC.Helpers;
-using UIC.UIElementModels.BaseListKeyImp;
+using static UIC.UIElementModels.BaseListKeyImp;
 
 namespace UIC.RightSide.UicEpg
 {

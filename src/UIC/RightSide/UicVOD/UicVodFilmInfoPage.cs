@@ -1,7 +1,7 @@
 using System;
 using UIC.LeftSide;
 using UIC.DialogPanels;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 using VOD;
 using ExchangeHub;
@@ -237,7 +237,7 @@ namespace UIC.RightSide.UicVOD
         public static bool IsPossibleInRightSize(DisplayState ds)
         {
             // Shown on the right only in landscape with a size mode of Large or above.
-            if (ds.IsPortrait || ds.SizeMode < ESizeMode.Large)
+            if (ds.IsPortrait || ds.SizeMode < DisplayState.ESizeMode.Large)
                 return false;
 
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.AppWindows;
 using UIC.MenuModels;
 using VOD;
@@ -11,7 +11,7 @@ using TALSALIA.Customization;
 using UIC.LeftSide;
 using UIC.ChannelList.Search;
 using UIC.Actions;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 
 namespace UIC.RightSide.UicVOD
 {
@@ -234,7 +234,7 @@ namespace UIC.RightSide.UicVOD
 
 					list.AddProcItem(g.GetString("Back to channel"), () =>
 					{
-                        Items.LastChannel.BackToChannelClick();
+                        Actions.Items.LastChannel.BackToChannelClick();
                     });
 					break;
 			}

@@ -1,6 +1,6 @@
 using UIC.ChannelList.Search;
 using UIC.AppWindows;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.Helpers;
 using VOD;
 

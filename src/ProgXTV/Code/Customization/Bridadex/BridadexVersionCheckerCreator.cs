@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Tools;
+using Task = ExchangeHub.Task;
 
 namespace ProgXTV.Code.Customization.Bridadex
 {

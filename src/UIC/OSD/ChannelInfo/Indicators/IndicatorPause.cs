@@ -3,7 +3,6 @@ using TALSALIA.Engines;
 using static TALSALIA.Loc;
 using static TALSALIA.PlatformDepended;
 using TALSALIA.Customization;
-using UIC.OptionsElements.Hotkeys;
 using UIC.OptionsElements;
 
 namespace UIC.OSD.ChannelInfo.Indicators

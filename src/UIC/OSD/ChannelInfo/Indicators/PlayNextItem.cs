@@ -6,7 +6,6 @@ using UIC.RightSide;
 using UIC.RightSide.UicVOD;
 using TALSALIA.Customization;
 using UIC.OptionsElements;
-using UIC.OptionsElements.Hotkeys;
 using UIC.AppWindows;
 
 namespace UIC.OSD.ChannelInfo.Indicators
@@ -613,7 +612,7 @@ namespace UIC.OSD.ChannelInfo.Indicators
         {
             // The record parameters in p.RP are passed by ref, so this check can change them for
             // later users of p.
-            return TALSALIA.Engines.Record.IsPossibleRecord(BaseEngine.GraphID.Current(), ref p.RP) != TALSALIA.Engines.Record.EPossibleRecord.No;
+            return TALSALIA.Engines.Record.IsPossibleRecord(BaseEngine.GraphID.Current(), ref p.RP) != TALSALIA.Engines.Record.EPossible.None;
         }
 
         public override void OnClick()

@@ -1,0 +1,86 @@
+using Microsoft.Maui.Controls;
+using PriroRel.MyViews;
+using PriroRel.UIElements;
+using UIC.AppWindows;
+using UIC.Layouts;
+using UIC.RightSide;
+
+namespace PriroRel.LeftSideForms.CaptionForms
+{
+	/// <summary>
+	/// The caption bar above a menu, guide or scheduler panel: a row of top buttons and the search
+	/// panel in the given parent layout. The UIC tool bar layout that fits the right side mode
+	/// (Layout) fills it and decides which buttons show.
+	/// </summary>
+	public class LeftSideCaptionForms : ToolBarLayoutBase.IButtonsAndSearchLayoutOwner
+	{
+		readonly Layout _Parent;
+		readonly AppWindow _Wnd;
+		readonly Grid _ButtonsLayout = new DefaultFrameworkGrid("leftCaptionButtons") { HorizontalOptions = LayoutOptions.Fill };
+		readonly Grid _CaptionLayout;
+		public readonly ToolBarLayoutBase Layout;
+
+		public LeftSideCaptionForms(Layout parent, AppWindow wnd, bool withCaptionRow, bool epgGrid, ERightSideMode mode)
+		{
+			_Parent = parent;
+			_Wnd = wnd;
+			parent.Children.Add(_ButtonsLayout);
+			if (withCaptionRow)
+			{
+				_CaptionLayout = new DefaultFrameworkGrid("leftCaptionText") { HorizontalOptions = LayoutOptions.Fill };
+				parent.Children.Add(_CaptionLayout);
+			}
+			var buttons = new MyGridGroupHor(_ButtonsLayout);
+			switch (mode)
+			{
+				case ERightSideMode.EPG_GridTV:
+				case ERightSideMode.EPG_GridNormal:
+					Layout = new UIC.RightSide.UicEpg.EpgGridButtonsAndSearchLayout(this, buttons, new MyGridGroupHor(_CaptionLayout ?? _ButtonsLayout), wnd);
+					break;
+				case ERightSideMode.EPG_List:
+					Layout = new UIC.RightSide.UicEpg.EpgListButtonsAndSearchLayout(this, buttons, wnd);
+					break;
+				case ERightSideMode.Scheduler:
+					Layout = new UIC.RightSide.Scheduler.SchedulerToolbarLayout(this, buttons, wnd);
+					break;
+				default:
+					Layout = new LeftSideCaptionLayout(this, buttons, wnd);
+					break;
+			}
+		}
+
+		public double GetWidth(out double horizontalPadding)
+		{
+			horizontalPadding = _Parent.Padding.Left + _Parent.Padding.Right;
+			double w = _Parent.Width;
+			if (w <= 0 && _Wnd.DisplayState != null)
+				w = _Wnd.DisplayState.ScreenWidthDip;
+			return w;
+		}
+
+		public void SetVisible(bool visible)
+		{
+			_ButtonsLayout.IsVisible = visible;
+			if (_CaptionLayout != null)
+				_CaptionLayout.IsVisible = visible;
+		}
+
+		public void FromToolBarLayoutBaseOnDestroy()
+		{
+			_Parent.Children.Remove(_ButtonsLayout);
+			if (_CaptionLayout != null)
+				_Parent.Children.Remove(_CaptionLayout);
+		}
+
+		/// <summary>Back first leaves the search mode; returns true when it did.</summary>
+		public bool OnBackPressed()
+		{
+			return Layout.SearchTextPanelController != null && Layout.SearchTextPanelController.BackPressed();
+		}
+
+		public void EnableSearchMode()
+		{
+			Layout.SearchTextPanelController?.SwitchSearchModeView(UIC.ChannelList.Search.SearchState.ESearchMode.NormalChars);
+		}
+	}
+}

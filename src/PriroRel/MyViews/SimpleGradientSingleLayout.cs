@@ -1,0 +1,28 @@
+using Microsoft.Maui.Controls;
+
+namespace PriroRel.MyViews
+{
+	/// <summary>
+	/// Holds one view (an OSD panel) on a gradient background; the OSD manager swaps the content.
+	/// </summary>
+	public class SimpleGradientSingleLayout : ContentView
+	{
+		public SimpleGradientSingleLayout(bool fillWidth, bool fillHeight)
+		{
+			HorizontalOptions = fillWidth ? LayoutOptions.Fill : LayoutOptions.Center;
+			VerticalOptions = fillHeight ? LayoutOptions.Fill : LayoutOptions.Start;
+		}
+
+		public View Root2 => this;
+
+		public void ClearChilds()
+		{
+			Content = null;
+		}
+
+		public void SetBackgroundType(NativeGradientBackground.EBackgroundType type, bool force = false)
+		{
+			Background = NativeGradientBackground.CreateBrush(type);
+		}
+	}
+}

@@ -1,0 +1,73 @@
+using System;
+using ExchangeHub;
+
+namespace Providers.OTTBase
+{
+	/// <summary>
+	/// Requests the account settings; the parsed settings become the session's and go to the
+	/// receiver on the UI thread.
+	/// </summary>
+	class GetSettingsBaseCommand : ApiCommand
+	{
+		private readonly OTTBaseProvider.OnReceiveSettinsEventHandler m_Proc;
+
+		internal GetSettingsBaseCommand(ApiManagerBase manager, OTTBaseProvider.OnReceiveSettinsEventHandler proc)
+			: base(manager)
+		{
+			m_Proc = proc;
+		}
+
+		protected virtual string MakeUrl() { return ""; }
+
+		public override bool Do()
+		{
+			if (!ApiManagerBase.IsSessionReady)
+			{
+				ApiManagerBase.m_Log.WriteLine("GetSettingsCommand skiped. Session=0");
+				OnError(new ApiCommandErrorArgs(ApiCommandErrorArgs.EType.NOT_SESSION));
+				return false;
+			}
+			ApiManagerBase.DownloadRouter(MakeUrl(), this);
+			return true;
+		}
+
+		internal override string GetApiCommandCaption() { return "GetSettings"; }
+
+		public override void OnError(ApiCommandErrorArgs args)
+		{
+			base.OnError(args);
+			if (m_Proc != null)
+				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => m_Proc(null));
+		}
+
+		public override bool ApplyResult(string text, out bool repeat)
+		{
+			base.ApplyResult(text, out repeat);
+			if (ApiManagerBase.bOfflineMode)
+				text = GetDebugXmlText();
+			else
+				SaveForDebug("GetSettings", text);
+			string err;
+			SessionSettings ss = ParseText(text, out err);
+			if (ss != null && string.IsNullOrEmpty(err))
+			{
+				if (ss != ApiManagerBase.m_SessionSettings)
+					ApiManagerBase.m_SessionSettings.SetSettingsFrom(ss);
+			}
+			else
+			{
+				ApiManagerBase.m_Log.WriteLine("GetSettings error: " + err);
+				ss = null;
+			}
+			if (m_Proc != null)
+				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => m_Proc(ss));
+			return true;
+		}
+
+		protected virtual SessionSettings ParseText(string text, out string err)
+		{
+			err = "not implemented";
+			return null;
+		}
+	}
+}
