@@ -19,6 +19,8 @@ namespace ChList
 	{
 		const string LISTS_FILE_NAME = "Lists.txt";
 		public static ChannelList _m;
+		/// <summary>Set by the list UI while a global search runs from the root of the lists.</summary>
+		public static bool g_TempIsRootAndSearching;
 		static Tools.Log _Log;
 		public static Tools.Log g_Log { get { return _Log ??= new Tools.Log(Tools.MyFolders.GetLogsPath(), "chlist.log", Tools.Log.bEnabledLogs); } }
 

@@ -15,6 +15,8 @@ namespace ChList
 		protected string _Text;
 		protected object _Object;
 		public Channel Channel;
+		/// <summary>The VOD entry a node of type VOD shows.</summary>
+		public VOD.VodNode VodNode;
 		public EType Type { get; protected set; }
 		public NodesCollection Nodes { get; private set; }
 		public NodesCollection ParentNodes { get; internal set; }

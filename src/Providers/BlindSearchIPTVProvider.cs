@@ -9,6 +9,7 @@ using ProvidersEngine;
 using ExchangeHub;
 
 using TALSALIA;
+using Task = ExchangeHub.Task;
 
 
 namespace Providers

@@ -231,7 +231,7 @@ namespace Providers
 
 		public PclFile IAutoUpdateInterface_GetLocalFileName()
 		{
-			return IPTV.M3uLocalCopes.GetLocalFile(GetDeviceID());
+			return IPTV.M3uLocalCopes.GetLocalFileNameIncludeLocalFiles(IAutoUpdateInterface_GetChannelListUrlAsUserEnter());
 		}
 
 		public virtual bool IAutoUpdateInterface_ApplyChannelListFile(PclFile local_file, List<Task> newTasks, Task.EForceMode fm, bool fileIsSame, ref string errorOrNull, M3uDownloaderTask task)

@@ -20,8 +20,8 @@ using Tools;
 
 using NoPCL;
 using Microsoft.Win32;
-using static Providers.InternetTV.TransportProtokol2;
 using static Providers.Satellite.TranspondersBase.MuxTablesManager;
+using Task = ExchangeHub.Task;
 
 
 namespace Providers

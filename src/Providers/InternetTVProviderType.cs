@@ -19,6 +19,7 @@ using NoPCL;
 using TALSALIA.Customization;
 
 using Microsoft.Win32;
+using Task = ExchangeHub.Task;
 
 namespace Providers
 {
@@ -69,7 +70,7 @@ namespace Providers
         /// </summary>
         public static bool IsNotSkipThisProviderInAndroid(InternetTVProvider prov)
         {
-            if ( GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra)
+            if ( GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
                 return true;
 			ushort dllid = prov.GetDeviceID().DllID;
             return dllid == 3 || dllid == 2 || dllid == 1;

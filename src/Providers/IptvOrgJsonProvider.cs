@@ -12,6 +12,7 @@ using Providers.IPTV;
 using Providers.IptvOrg;
 using ProvidersEngine;
 using NoPCL;
+using Task = ExchangeHub.Task;
 
 namespace Providers
 {

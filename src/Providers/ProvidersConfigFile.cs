@@ -33,6 +33,16 @@ namespace Providers
 			m_bEmptyFile = m_Data.Count == 0;
 		}
 
+		/// <summary>
+		/// Reads the given text (saving writes to file).
+		/// </summary>
+		public ProvidersConfigFile(PclFile file, string text)
+		{
+			m_File = file;
+			Parse((text ?? "").Replace("\r", "").Split('\n'));
+			m_bEmptyFile = m_Data.Count == 0;
+		}
+
 		private void Parse(string[] lines)
 		{
 			Dictionary<string, string> sec = null;

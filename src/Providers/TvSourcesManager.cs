@@ -12,6 +12,7 @@ using Providers.Satellite;
 using TALSALIA.Engines.Settings;
 using TALSALIA.Customization;
 using Providers.TvSourcesTemplates;
+using Task = ExchangeHub.Task;
 
 namespace Providers
 {

@@ -12,6 +12,7 @@ namespace VOD
 		public string SmallLogoUrl = "", BigLogoUrl = "", Category = "", TextGenres = "";
 		public System.DateTime DateInProviderBase = System.DateTime.MinValue;
 		public int Year;
+		public int DurationSec;
 		public bool bParentControl;
 		public List<VodGenre> Genres = new();
 

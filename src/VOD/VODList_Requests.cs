@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using NoPCL;
 using System.Web;
 using static TALSALIA.Loc;
 
@@ -266,8 +267,8 @@ namespace VOD
         /// </summary>
         public void Load()
         {
-            SortType.Type = TALSALIA.Customization.TalsaliaEnginesCustomManager.Current.GetDefaultVodSortType();
-            if (TALSALIA.Customization.TalsaliaEnginesCustomManager.Current.GetDefault_BoolValue(TALSALIA.Customization.ETalsaliaBool.BrariRoNotSaveVODPosition))
+            SortType.Type = TALSALIA.Customization.CpcEnginesCustomManager.Current.GetDefaultVodSortType();
+            if (TALSALIA.Customization.CpcEnginesCustomManager.Current.GetDefault_BoolValue(TALSALIA.Customization.ECpcBool.BrariRoNotSaveVODPosition))
             {
                 return;
             }

@@ -11,6 +11,22 @@ namespace VOD
 		public ELevel Level;
 		/// <summary>The source's own short name of the genre (some APIs request by it).</summary>
 		public string Alias2 = "";
+		/// <summary>Set by sources that mark adult genres.</summary>
+		public bool bAdult;
+
+		static readonly string[] g_AdultMarks = { "adult", "xxx", "18+", "эрот", "для взрослых" };
+		/// <summary>Adult by the source's flag or by its caption.</summary>
+		public bool IsAdultFlagOrCaption
+		{
+			get
+			{
+				if (bAdult) return true;
+				string c = Caption.ToLower();
+				foreach (var m in g_AdultMarks)
+					if (c.Contains(m)) return true;
+				return false;
+			}
+		}
 
 		public VodGenre(string id, string caption, ELevel level)
 		{

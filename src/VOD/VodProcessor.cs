@@ -44,7 +44,7 @@ namespace VOD
 
         public static DeviceID CurrentSourceDeviceID;
 
-        public static Log g_Log;
+        public static Tools.Log g_Log;
       
         public IVodProcessorUIOwner Owner { get { return _Owner; } }
 
@@ -58,14 +58,14 @@ namespace VOD
         {
             if (g_Log == null)
             {
-                g_Log = new Log(PEMain.st.InitParameters.LogsPath, "UI_Vod.log", Log.bEnabledLogs);
+                g_Log = new Tools.Log(NoPCL.PEMain.st.InitParameters.LogsPath, "UI_Vod.log", Tools.Log.bEnabledLogs);
             }
             _Sources = Providers.ProvidersManager._m.GetVodSourceList(false);
 
             _LastRequest.Load();
             // With a single source it is always used. Otherwise the saved ID chooses one, and with
             // no match there is no current source and the source list is shown.
-            string vods = TalsaliaEnginesOptions.CommonIni.ReadString("VOD", "SourceID", "");
+            string vods = CpcEnginesOptions.CommonIni.ReadString("VOD", "SourceID", "");
             if (_Sources.Count==1) 
             {
                 _CurrentSource = _Sources[0];
@@ -213,7 +213,7 @@ namespace VOD
             // exact text to restore the source.
             string vods=_CurrentSource == null ? "" : _CurrentSource.IVodSource_GetDeviceID2().All.ToString("X");
 
-            TalsaliaEnginesOptions.CommonIni.WriteString("VOD", "SourceID", vods);
+            CpcEnginesOptions.CommonIni.WriteString("VOD", "SourceID", vods);
         }
 
         public override List<VodSortType> GetSortTypes() 

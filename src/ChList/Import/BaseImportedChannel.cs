@@ -21,6 +21,8 @@ namespace ChList.Import
 		public string IconUrl;
 		public string Language;
 		public string TvgID;
+		/// <summary>The source's category of the channel (its folder when it has no group).</summary>
+		public string Сategory;
 		public OttID ID = OttID.Empty();
 		public BaseImportedGroup Group;
 		public bool IsHD, IsTV = true, IsAdult;
@@ -34,7 +36,7 @@ namespace ChList.Import
 			ch.m_Caption = Name;
 			ch.m_Url = Url;
 			ch.m_TunerType = p.m_DevID.m_TunerType;
-			ch.m_FolderName = Group?.Name ?? "";
+			ch.m_FolderName = !string.IsNullOrEmpty(Group?.Name) ? Group.Name : Сategory ?? "";
 			ch.m_IndexInSourceList = (ushort)index;
 			if (!string.IsNullOrEmpty(IconUrl)) ch.m__LogoUrl = IconUrl;
 			if (ChannelNumber > 0)

@@ -28,6 +28,17 @@ namespace EPG.Data
 			return res >= 0 && Events[res].UtcEndTimeSec > t ? res : -1;
 		}
 
+		public EpgEvent FindEventForTime(DateTime utcTime)
+		{
+			lock (csEvents)
+			{
+				int i = unsafeFindEventForTime(utcTime);
+				return i < 0 ? null : Events[i];
+			}
+		}
+
+		public void unsafeMySort() { Events.Sort(this); }
+
 		/// <summary>Like unsafeFindEventForTime, but in a gap gives the next event (or the last one).</summary>
 		public int unsafeFindNearEvent(DateTime utcTime)
 		{

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BaseEngine.DeviceInfo;
+using DeviceInfo = BaseEngine.DeviceInfo.DeviceInfo;
 using BaseTypes;
 
 namespace Providers.Devices

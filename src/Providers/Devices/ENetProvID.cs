@@ -1,7 +1,7 @@
 namespace Providers.Devices;
 
 /// <summary>
-/// Stored as ushort; 8 and 13 are unused, and values from 513 up are local file sources.
+/// Stored as ushort; 8 is unused, and values from 513 up are local file sources.
 /// </summary>
 public enum ENetProvID : ushort
 {
@@ -17,6 +17,7 @@ public enum ENetProvID : ushort
 	DvbOverIP = 10,
 	SatIP = 11,
 	SyneNia =12,
+	TolkunTV = 13,
 	OttClub = 14,
 	ShuraTV = 15,
 	SovokTV = 16,

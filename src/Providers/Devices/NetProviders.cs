@@ -210,7 +210,7 @@ namespace Providers.Devices
         private static List<MetaProvider> GetTotalAllList()
         {
             var allList = new List<MetaProvider>();
-            TalsaliaEnginesCustomManager.Current.AddCustomMetaProviders(allList);
+            CpcEnginesCustomManager.Current.AddCustomMetaProviders(allList);
 
             allList.Add(g_Iptv);
 
@@ -219,7 +219,7 @@ namespace Providers.Devices
 
             // The demo list is offered only when the platform is not Windows_ProgDVB and
             // "ShortDemo" is among the list IDs.
-            if (GlobalTALSALIA.TalsaliaPlatform != ETalsaliaPlatform.Windows_ProgDVB && Array.IndexOf(Providers.InternetTV.ListIDManager.g_ListIDArray, "ShortDemo") >= 0)
+            if (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB && Array.IndexOf(Providers.InternetTV.ListIDManager.g_ListIDArray, "ShortDemo") >= 0)
                 allList.Add(g_InternetDemoList);
 
             allList.Add(g_MediaClient);
@@ -228,7 +228,7 @@ namespace Providers.Devices
             allList.Add(g_DvbOverIP);
 
             // SAT>IP is hidden on Android unless the Plus beta type is active.
-            if (GlobalTALSALIA.TalsaliaPlatform != ETalsaliaPlatform.Android || GlobalTALSALIA.BetaType == GlobalTALSALIA.EBetaType.Plus)
+            if (GlobalCPC.CpcPlatform != ECpcPlatform.Android || GlobalCPC.BetaType == GlobalCPC.EBetaType.Plus)
                 allList.Add(g_SatIP);
 
             allList.Add(g_OttClub);
@@ -237,7 +237,7 @@ namespace Providers.Devices
             allList.Add(g_GenUrlIPTV);
             allList.Add(g_TolkunTV);
 
-            if (GlobalTALSALIA.TalsaliaPlatform != ETalsaliaPlatform.Windows_ProgDVB)
+            if (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB)
             {
                 allList.Add(g_NascheTV);
                 allList.Add(g_RodnoeTV);
@@ -261,7 +261,7 @@ namespace Providers.Devices
             allList.Add(g_LocalFiles_MyVideoFolder);
             allList.Add(g_LocalFiles_AudioBooks);
 
-            if (GlobalTALSALIA.bYoutubeSupported)
+            if (GlobalCPC.bYoutubeSupported)
             {
                 allList.Add(g_YouTube);
             }
@@ -621,7 +621,7 @@ namespace Providers.Devices
         /// </summary>
         public static int GetSortNetProviderIndex(BaseTypes.DeviceIDWT devID)
         {
-            int iRest = TalsaliaEnginesCustomManager.Current.GetSortNetProviderIndex(devID);
+            int iRest = CpcEnginesCustomManager.Current.GetSortNetProviderIndex(devID);
             if (iRest != int.MinValue)
                 return iRest;
 

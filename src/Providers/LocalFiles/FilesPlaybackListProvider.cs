@@ -7,6 +7,7 @@ using ChList.Helpers;
 using Providers.Devices;
 using ChList;
 using ChList.Tree;
+using Task = ExchangeHub.Task;
 
 namespace Providers.LocalFiles
 {

@@ -9,6 +9,7 @@ using ChList;
 using ChList.Storage;
 using Tools;
 using ChList.Tree;
+using Task = ExchangeHub.Task;
 
 namespace Providers.LocalFiles
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ExchangeHub;
 using TALSALIA.Engines;
+using Task = ExchangeHub.Task;
 
 namespace Providers.OTTBase
 {

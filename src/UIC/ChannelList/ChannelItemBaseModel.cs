@@ -30,6 +30,8 @@ namespace UIC.ChannelList
 		protected EMode _Mode;
 		bool _bIncludeGuideDescription;
 		int _Progress = -1;
+		string _Description;
+		bool _bDescriptionReady;
 
 		public ChannelItemBaseModel(CreateParams cp, Node n) : base(cp._ListStateAndBackground, cp._ClickReceiver)
 		{
@@ -37,8 +39,7 @@ namespace UIC.ChannelList
 			_Mode = cp._LayoutStyle;
 			_bIncludeGuideDescription = cp._bIncludeGuideDescription;
 			_AttrImagesHelper = new AttrImagesHelper(cp._OwnerAppWindow);
-			if (cp._LayoutStyle == EMode.LargeLogo)
-				g_CurrentMaxLines = Dimentions.ChList_LargeMaxDescriptionLines;
+			g_CurrentMaxLines = cp._LayoutStyle == EMode.LargeLogo ? Dimentions.ChList_LargeMaxDescriptionLines : Dimentions.ChList_MaxDescriptionLines;
 		}
 
 		public Node Node { get { return _Node; } }
@@ -62,22 +63,27 @@ namespace UIC.ChannelList
 		}
 
 		/// <summary>
-		/// The guide's now-playing text (or the channel's description); it also sets the progress of
-		/// the current event.
+		/// The guide's now-playing text (or the channel's description); read once per refresh,
+		/// together with the progress of the current event.
 		/// </summary>
 		public string DescriptionText
 		{
-			get
-			{
-				if (_Mode == EMode.NoLogoNoDescr || _Node.Type != Node.EType.Channel || _Node.Channel == null)
-					return null;
-				int epgState;
-				bool wait;
-				string s = ChListRenderFunctions.GetChannelDescriptionOrEpg(_Node.Channel, out epgState, _bIncludeGuideDescription, out wait);
-				_Progress = epgState;
-				_bGuideProgressPresent = epgState >= 0;
-				return s;
-			}
+			get { EnsureDescription(); return _Description; }
+		}
+
+		void EnsureDescription()
+		{
+			if (_bDescriptionReady)
+				return;
+			_bDescriptionReady = true;
+			_Description = null;
+			_Progress = -1;
+			_bGuideProgressPresent = false;
+			if (_Mode == EMode.NoLogoNoDescr || _Node.Type != Node.EType.Channel || _Node.Channel == null)
+				return;
+			bool wait;
+			_Description = ChListRenderFunctions.GetChannelDescriptionOrEpg(_Node.Channel, out _Progress, _bIncludeGuideDescription, out wait);
+			_bGuideProgressPresent = _Progress >= 0;
 		}
 
 		public bool IsDescriptionVisible
@@ -87,13 +93,13 @@ namespace UIC.ChannelList
 
 		public bool IsProgressVisible
 		{
-			get { return _bGuideProgressPresent; }
+			get { EnsureDescription(); return _bGuideProgressPresent; }
 		}
 
 		/// <summary>Elapsed part of the current event, 0..100.</summary>
 		public double ProgressValue
 		{
-			get { return _Progress < 0 ? 0 : _Progress > 100 ? 100 : _Progress; }
+			get { EnsureDescription(); return _Progress < 0 ? 0 : _Progress > 100 ? 100 : _Progress; }
 		}
 
 		public EAttrImage GetAttrImg(int index)
@@ -104,6 +110,7 @@ namespace UIC.ChannelList
 		/// <summary>Tells the view to read every property again (guide tick, attribute change).</summary>
 		public void Refresh()
 		{
+			_bDescriptionReady = false;
 			OnPropertyChanged(null);
 		}
 

@@ -263,11 +263,11 @@ namespace UIC.DialogPanels
 				// around the refresh and cleared straight after.
 				if(ret >= EApplyDialogResult.NeedRefreshChannel && TALSALIA.Engines.Main.IsAnyPlayback())
 				{
-					if(GarroDorMultiChannelManager.bNeedSkipSwitchMode)
+					if(ProgTVMultiChannelManager.bNeedSkipSwitchMode)
 						PlaybackChannelTypeDetector.bSkipSwitchMode = true;
 					ShortFunctions.RefreshChannelAfterUpdateSettings();
 					PlaybackChannelTypeDetector.bSkipSwitchMode = false;
-					if(GarroDorMultiChannelManager.bNeedSkipSwitchMode)
+					if(ProgTVMultiChannelManager.bNeedSkipSwitchMode)
 						ret = EApplyDialogResult.NoChanged;
 				}
 			}

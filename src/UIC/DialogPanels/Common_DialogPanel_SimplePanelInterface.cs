@@ -1,6 +1,5 @@
 using System;
 
-using TALSALIA.UI.VisualElements;
 
 using UIC.AppWindows;
 using UIC.Helpers;
@@ -22,6 +21,9 @@ namespace UIC.DialogPanels
         /// The change takes effect only after the app restarts.
         /// </summary>
         ChangedNeedRefreshRestartApp = 4,
+        // names the callers of another version use for the same values
+        None = NoChanged, NotChanged = NoChanged, ErrorMessage = Error, RedrawAll = Changed,
+        NeedRefreshChannel = ChangedNeedRefreshChannel, NeedRestartApp = ChangedNeedRefreshRestartApp,
     }
 
 }

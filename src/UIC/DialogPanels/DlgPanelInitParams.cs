@@ -2,9 +2,8 @@ using System;
 using BaseTypes;
 using TALSALIA;
 using TALSALIA.Engines;
-using CPC.EPG;
+using EPG;
 using TALSALIA.Scheduler;
-using CPC.ChanList;
 using cmn;
 using ChList;
 using UIC.AppWindows;
@@ -12,7 +11,6 @@ using UIC.EPG;
 using UIC.LeftSide;
 using UIC.MenuModels;
 using UIC.Managers;
-using CPC.PlatformDepended;
 using Providers;
 
 namespace UIC.DialogPanels

@@ -499,7 +499,7 @@ public class DlgPanelsFactory
                 // Popups are refused only when the window is portrait and its size mode is at or
                 // below Size_As_Designed. Returning false here tells the caller to show the panel
                 // inline through Create instead of as a popup.
-                if (wnd.DisplayState.SizeMode <= EFixedSizeModes.Size_As_Designed && wnd.DisplayState.IsPortrait )
+                if (wnd.DisplayState.SizeMode <= DisplayState.ESizeMode.Normal && wnd.DisplayState.IsPortrait )
                     return false;
                 
                 // A missing init block is replaced with a fresh one so the owner window can always

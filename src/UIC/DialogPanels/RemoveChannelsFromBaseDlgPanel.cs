@@ -13,11 +13,10 @@ using ChList;
 using ChList.Storage;
 using Options;
 using Providers;
-using CPC.Loc;
 using UIC.PopupDialogs;
 using UIC.Helpers;
 
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 
 using BaseSignalAbstract;
 using BaseScanner;

@@ -237,14 +237,14 @@ namespace UIC.LeftSide
 		}
 	}
 
-	public class LeftSideMode
+	public static class LeftSideMode
 	{
 		public static bool IsNone(ELeftSideMode e)
 		{
 			return e == ELeftSideMode.None || e == ELeftSideMode.NoneButHiding;
 		}
 
-		public static bool IsChannelList(ELeftSideMode e)
+		public static bool IsChannelList(this ELeftSideMode e)
 		{
 			switch (e)
 			{

@@ -232,6 +232,9 @@ namespace UIC.LeftSide
         /// Reminder properties panel
         /// </summary>
         ReminderPropertiesTask = 0x33E,
+        /// <summary>editors of a scheduler task by its type: record tasks, other tasks</summary>
+        SchedulerItemEditRecEvent = SchedulerTask,
+        SchedulerItemEditRecCurrentEvent = ReminderPropertiesTask,
 
         /// <summary>
         /// Panel shown when a reminder becomes due.

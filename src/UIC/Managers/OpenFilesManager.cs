@@ -334,7 +334,7 @@ namespace UIC.Managers
             }
 
             DlgPanelInitParams o = new DlgPanelInitParams();
-            o.DeviceID = templ == null ? BaseTypes.DeviceID.Empty : templ.GetDeviceID();
+            o.DeviceID = templ == null ? BaseTypes.DeviceID.Empty : templ.GetDeviceID().m_ID;
             w.IUIMainApi_SwitchMode(ELeftSideMode.TvSources, ERightSideMode.NoneExtOrRadio, o);
             startupWay = EStartupWay.None;
             return true;

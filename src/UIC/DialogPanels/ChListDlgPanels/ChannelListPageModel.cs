@@ -1,8 +1,7 @@
 using System;
 using TALSALIA;
 using TALSALIA.Customization;
-using TALSALIA.Engines.Main;
-using CPC.Loc;
+using static TALSALIA.Engines.Main;
 
 using ChList;
 using UIC.LeftSide;

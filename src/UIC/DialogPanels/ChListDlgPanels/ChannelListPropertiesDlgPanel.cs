@@ -6,7 +6,6 @@ using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
 using UIC.AppWindows;
 using UIC.Helpers;
-using CPC.Loc;
 using UIC.DialogPanels;
 using ChList;
 using ChList.Storage;
@@ -462,7 +461,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 				itree.UpdateStyle();
 			}
 
-			var res2 = (bNewCompact2 ? BaseDlgPanel.EApplyDialogResult.RedrawAll : BaseDlgPanel.EApplyDialogResult.None);
+			var res2 = (bNewCompact2 ? EApplyDialogResult.RedrawAll : EApplyDialogResult.None);
 
 			if (_Tree.GetTreeCaption() != _Caption.GetValueFromUI())
 			{

@@ -10,7 +10,6 @@ using BaseTypes;
 
 using NoPCL;
 
-using CPC.Loc;
 
 using Windows.UI.ViewManagement;
 

@@ -2,10 +2,9 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using TALSALIA.Customization;
-using CPC.Loc;
-using CPC.PlatformDepended;
+using static TALSALIA.Loc;
+using static TALSALIA.PlatformDepended;
 using NoPCL;
-using NoPCL.API;
 using NoPCLImp;
 using Tools;
 using UIC;
@@ -13,7 +12,7 @@ using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.Helpers;
 using UIC.LeftSide;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.PopupDialogs;
 using UIC.RightSide;
 using UIC.UIElementModels;
@@ -91,7 +90,7 @@ public class AppDataOptions : BaseDlgPanel
             UIElementModelsViewCreator.Factory.CreateDivLiveView(base.Creator.RootGroup);
             new ButtonModel(this, creator.RootGroup, "MD Plugins", "", delegate
             {
-                Application.OpenMDFolder();
+                TALSALIA.PlatformDepended.Application.OpenMDFolder();
             });
         }
         UIElementModelsViewCreator.Factory.CreateDivLiveView(base.Creator.RootGroup);
@@ -131,7 +130,7 @@ public class AppDataOptions : BaseDlgPanel
 
     public bool DoExport()
     {
-        FileSystem.RequestExternalStoragePermissionsIfNeed();
+        TALSALIA.PlatformDepended.FileSystem.RequestExternalStoragePermissionsIfNeed();
         DateTime now = DateTime.Now;
         // The name carries a two-digit year and minutes, for example ProgData240315-0907.zip for
         // 15 March 2024 at 09:07.
@@ -167,7 +166,7 @@ public class AppDataOptions : BaseDlgPanel
 
     public bool DoImport()
     {
-        FileSystem.RequestExternalStoragePermissionsIfNeed();
+        TALSALIA.PlatformDepended.FileSystem.RequestExternalStoragePermissionsIfNeed();
         PlatformDialogs.OpenFileDialog(Options.ExportPath, "*.zip", "", delegate(string fname, Stream streamOrNull, string fileCaption)
         {
             SetWaitState(isWait: true);
@@ -302,7 +301,7 @@ public class AppDataOptions : BaseDlgPanel
             ShortFunctions.MessageBox_Dlg(g.GetString("Caption_Confirmation"), description,
                 delegate
                 {
-                    Application.RestartApp();
+                    TALSALIA.PlatformDepended.Application.RestartApp();
                 }, AppWindowsManager.DefaultDialogWindow);
         }
     }
@@ -333,7 +332,7 @@ public class AppDataOptions : BaseDlgPanel
 
     private void TryToFindProgDVB()
     {
-        string? s = FileSystem.TryFindProgDVBFolder();
+        string? s = TALSALIA.PlatformDepended.FileSystem.TryFindProgDVBFolder();
         // A null or empty result only plays an error sound, and the field keeps its value.
         if (string.IsNullOrEmpty(s))
         {
@@ -347,7 +346,7 @@ public class AppDataOptions : BaseDlgPanel
 
     private void ToDefaultFolder()
     {
-        _AppDataPath.SetUIValue(FileSystem.GetDefaultAppDataFolder().GetPath());
+        _AppDataPath.SetUIValue(TALSALIA.PlatformDepended.FileSystem.GetDefaultAppDataFolder().GetPath());
     }
 
 }

@@ -1,6 +1,6 @@
 using TALSALIA.Customization;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.UIElementModels;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using TALSALIA.Customization;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.DialogPanels;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
@@ -81,7 +81,7 @@ public class AudioOptions : BaseDlgPanel
             }
             if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
             {
-                this._MuteOnMinimize = UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.MuteMinization);
+                this._MuteOnMinimize = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.MuteMinization);
             }
             if (!TALSALIA.Customization.Manager.Current.IsHide(BaseCustom.EHideFlags.OptionsForTV))
             {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.Actions;
 using UIC.UIElementModels;
 

@@ -64,29 +64,29 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
             
             if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.OptionsForTV)) {
                 if (TALSALIA.Customization.GlobalCPC.CpcPlatform==TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
-                    UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.VideoClick );
+                    UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.VideoClick );
                 }
                 else {
-                    _ShortClick = new ComboBox.ShortClick(this);
-                    _LongPressInTvModeControl = new ComboBox.LongPressInTvModeControl(this);
+                    _ShortClick = new UIElementModels.ComboBox.ShortClick(this);
+                    _LongPressInTvModeControl = new UIElementModels.ComboBox.LongPressInTvModeControl(this);
                     if (!TALSALIA.Customization.GlobalUI.IsOnlyTouchUI) {
-                        _LeftRightControl = new ComboBox.LeftRightControl(this);
+                        _LeftRightControl = new UIElementModels.ComboBox.LeftRightControl(this);
                     }
                 }
 
                 _Div1 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup); 
 
                 if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB && !TALSALIA.Customization.GlobalUI.IsOnlyTouchUI) { 
-                    _CyclicMovingCheckBoxPanel = new CheckBox.CyclicMoving(this);
+                    _CyclicMovingCheckBoxPanel = new UIElementModels.CheckBox.CyclicMoving(this);
                 }
 
                 if (!TALSALIA.Customization.GlobalUI.IsOnlyTouchUI) {
-                    _NextChannelByUpKeyCheckBoxPanel = new CheckBox.NextChannelByUpKey(this);
+                    _NextChannelByUpKeyCheckBoxPanel = new UIElementModels.CheckBox.NextChannelByUpKey(this);
                 }
 
                 if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
                     if (!TALSALIA.Customization.GlobalUI.IsOnlyTouchUI) {
-                        _LeftKeyForBack = new CheckBox.LeftKeyForBack(this);
+                        _LeftKeyForBack = new UIElementModels.CheckBox.LeftKeyForBack(this);
                     }
 
                     if (!TALSALIA.Customization.GlobalUI.IsOnlyTouchUI && !TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.OptionsForTV)) {
@@ -106,7 +106,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
             // Shown exactly when the TV key options above are hidden, so one of the two groups
             // always sets b.
             if (TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.OptionsForTV)) {
-                _DoubleClickVolumeButtonsToSwitch = new CheckBox.DoubleClickVolumeButtonsToSwitch(this); 
+                _DoubleClickVolumeButtonsToSwitch = new UIElementModels.CheckBox.DoubleClickVolumeButtonsToSwitch(this); 
                 b = true;
             }
 
@@ -116,21 +116,21 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
 
 
 
-            if ( TALSALIA.Engines.Audio.ControlType == TALSALIA.Engines.EEngineControlType.SystemAndroidDivece  ) {
-                _VolumeStep = new NumberUpDownPanel.VolumeStep(this, a.RootGroup);
+            if ( TALSALIA.Engines.Audio.ControlType == TALSALIA.Engines.Audio.EControlType.BySystemKeys  ) {
+                _VolumeStep = new UIElementModels.NumberUpDownPanel.VolumeStep(this, a.RootGroup);
             }
 
 
-            _TimeShift = new NumberUpDownPanel.TimeshiftStep(this, a.RootGroup);
+            _TimeShift = new UIElementModels.NumberUpDownPanel.TimeshiftStep(this, a.RootGroup);
 
             _Div3 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 
 
             if ( TALSALIA.Customization.GlobalUI.bPossibleStartAfterBoot) {
-                _StartAppAfterBootCheckBoxPanel =  new CheckBox.StartAppAfterBoot(this);
+                _StartAppAfterBootCheckBoxPanel =  new UIElementModels.CheckBox.StartAppAfterBoot(this);
             }
 
-            _SetLastChannelComboBox = new ComboBox.SetLastChannelMode(this);
+            _SetLastChannelComboBox = new UIElementModels.ComboBox.SetLastChannelMode(this);
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
                 _SetLastChannelComboBox.SetMinWidthID(UIElementModels.ESetMinWidthIDParam.TextBoxLongWidth);
             }
@@ -141,18 +141,18 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
                 || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WPF
                 || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WinUI3)
             {
-                _StartupWindowPosition = new ComboBox.StartupWindowPosition(this);
+                _StartupWindowPosition = new UIElementModels.ComboBox.StartupWindowPosition(this);
                 _StartupWindowPosition.SetMinWidthID(UIElementModels.ESetMinWidthIDParam.TextBoxLongWidth);
             }
 
 
             if (TALSALIA.Customization.GlobalUI.bPossibleSleep ){
-                _SleepTimerDelay = new ComboBox.SleepTimerDelay(this);
+                _SleepTimerDelay = new UIElementModels.ComboBox.SleepTimerDelay(this);
             }
           
 
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
-                UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.DisableScreenSaver);
+                UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.DisableScreenSaver);
             }
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
                 if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_UWP_XBOX
@@ -160,7 +160,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
                     && TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_WPF
                     && TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_WinUI3) {
                     if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.OptionsForTV)) {
-                        _StopEngineInBackground = new CheckBox.StopEngineInBackground(this);
+                        _StopEngineInBackground = new UIElementModels.CheckBox.StopEngineInBackground(this);
                     }
                 }
                 else {
@@ -172,7 +172,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
 
                 if (!TALSALIA.Customization.GlobalUI.IsOnlyTouchUI) {
                     if (TALSALIA.Customization.GlobalCPC.IsWin32WindowsCpcPlatform == false) {
-                        _RemoteControlOptionsCheckBoxPanel = new CheckBox.RemoteControlOptions(this);
+                        _RemoteControlOptionsCheckBoxPanel = new UIElementModels.CheckBox.RemoteControlOptions(this);
                         // Toggling the remote option re-evaluates which key controls are visible.
                         _RemoteControlOptionsCheckBoxPanel.Changed += OnRemoteControlChanged;
                     }
@@ -183,12 +183,12 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
                     }
 
                     if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.OptionsForTV)) {
-                        _InputTextType = new ComboBox.InputTextType(this);
+                        _InputTextType = new UIElementModels.ComboBox.InputTextType(this);
                     }
                 }
 
                 if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.OptionsForTV)) { 
-                    _TouchControlOptionsCheckBoxPanel = new CheckBox.TouchControlOptions(this);
+                    _TouchControlOptionsCheckBoxPanel = new UIElementModels.CheckBox.TouchControlOptions(this);
                     _TouchControlOptionsCheckBoxPanel.Changed += OnTouchChanged;
                 }
             }
@@ -197,8 +197,8 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
                 if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WPF
                     || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
                     UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-                    UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.ProgLauncherEnable);
-                    _RcModulesCombobox = new ComboBox.RcModulesCombobox(this);
+                    UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.ProgLauncherEnable);
+                    _RcModulesCombobox = new UIElementModels.ComboBox.RcModulesCombobox(this);
                     if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB) {
                         _RcModulesCombobox.SetMinWidthID(UIElementModels.ESetMinWidthIDParam.TextBoxLongWidth);
                     }
@@ -227,7 +227,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
             }
 
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WinUI3) {
-                _MultiWindow = new CheckBox.MultiWindow(this);
+                _MultiWindow = new UIElementModels.CheckBox.MultiWindow(this);
                 // Multiple windows cannot be enabled while the main window is forced to show all
                 // screens on a small screen.
                 if (AppWindowsManager.MainWindow.DisplayState.bForceAllScreenOnSmallScreen) {
@@ -239,13 +239,13 @@ namespace UIC.DialogPanels.OptionsDlgPanels {
 
 
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_WinUI3 && UIC.TopMenu.UicTopMainMenu.IsGoodOS4AppHeader) {
-                _AppHeaderMainMenu = new CheckBox.AppHeaderMainMenu(this);
+                _AppHeaderMainMenu = new UIElementModels.CheckBox.AppHeaderMainMenu(this);
                 b = true;
             }
 
 
             if (bLockOrientation) {
-                _LockOrientation = new ComboBox.LockOrientation(this);
+                _LockOrientation = new UIElementModels.ComboBox.LockOrientation(this);
             }
 
             

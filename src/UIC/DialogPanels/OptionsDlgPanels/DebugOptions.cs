@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using CPC.ExchangeHub;
-using CPC.Loc;
-using NoPCL.API;
+using ExchangeHub;
 using Providers.Devices;
 using Providers.LocalFiles;
 using UIC.LeftSide;
-using UIC.PlatformDepended.API;
 using UIC.PlatformDepended.Player;
 
 namespace UIC.DialogPanels.OptionsDlgPanels;
@@ -16,10 +13,10 @@ namespace UIC.DialogPanels.OptionsDlgPanels;
 using TALSALIA;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
-using TALSALIA.Engines.Main;
+using static TALSALIA.Engines.Main;
 using TALSALIA.Engines.Settings;
-using CPC.PlatformDepended;
-using CPC.Tools;
+using static TALSALIA.PlatformDepended;
+using Tools;
 using PlatformDepended;
 using PopupDialogs;
 using Providers;
@@ -47,15 +44,15 @@ public class DebugOptions : BaseDlgPanel
         if ((ECpcPlatform)GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
         {
             var factory = UIElementModelsViewCreator.Factory;
-            factory.CreateProgDVBElement(this, EProgDVBElements.RecoveryDialog);
-            factory.CreateProgDVBElement(this, EProgDVBElements.RestartAfterCrash2);
+            factory.CreateMeldaTraElement(this, EMeldaTraElements.RecoveryDialog);
+            factory.CreateMeldaTraElement(this, EMeldaTraElements.RestartAfterCrash2);
             _Div1 = factory.CreateDivLiveView(cp.Creator.RootGroup);
-            _LockTunerEveryCh = factory.CreateProgDVBElement(this, EProgDVBElements.LockTunerEveryCh);
-            _SendDiseqEveryCh = factory.CreateProgDVBElement(this, EProgDVBElements.SendDiseqEveryCh);
-            _DisableCAM        = factory.CreateProgDVBElement(this, EProgDVBElements.DisableCAM);
-            _MinSR = factory.CreateProgDVBElement(this, EProgDVBElements.MinSR);
+            _LockTunerEveryCh = factory.CreateMeldaTraElement(this, EMeldaTraElements.LockTunerEveryCh);
+            _SendDiseqEveryCh = factory.CreateMeldaTraElement(this, EMeldaTraElements.SendDiseqEveryCh);
+            _DisableCAM        = factory.CreateMeldaTraElement(this, EMeldaTraElements.DisableCAM);
+            _MinSR = factory.CreateMeldaTraElement(this, EMeldaTraElements.MinSR);
             factory.CreateDivLiveView(cp.Creator.RootGroup);
-            factory.CreateProgDVBElement(this, EProgDVBElements.SimpleOSDMode);
+            factory.CreateMeldaTraElement(this, EMeldaTraElements.SimpleOSDMode);
             // _Div1 is reassigned to the second divider, so visibility toggling drives only that
             // divider. The one created above is left as is.
             _Div1 = factory.CreateDivLiveView(cp.Creator.RootGroup);
@@ -167,7 +164,7 @@ public class DebugOptions : BaseDlgPanel
 
                 // The Android log is dumped first so that it lands in the logs folder before that
                 // folder is zipped.
-                SystemFunctions.DumpAndroidLogToFile();
+                TALSALIA.PlatformDepended.SystemFunctions.DumpAndroidLogToFile();
                 if (!ExportImport.ExportLogs(MyFolders.GetLogsPath(), NoPCL.API.Owner.File_FromUri(fname), streamOrNull))
                 {
                     // The callback may run off the UI thread, so message boxes are marshalled with

@@ -1,6 +1,5 @@
 using TALSALIA;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using ExchangeHub;
 using Providers;
 using UIC.UIElementModels;
@@ -9,9 +8,8 @@ using UIC.UIElementModels.ComboBox;
 
 namespace UIC.DialogPanels.OptionsDlgPanels;
 
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using PlatformDepended;
-using UIC.UIElementModels.ComboIcon;
 using UIC.UIElementModels.NumberUpDownPanel;
 
 /// <summary>
@@ -22,15 +20,15 @@ internal class NetworkOptions : BaseDlgPanel
 {
     private RefreshSignalIfLost _RefreshSignalIfLost;
     private BufferingMS _BufferingMSNumberUpDownPanel;
-    private BaseModel2 _ProxyEnabled;
+    private UIElementModels.CheckBox.BaseModel2 _ProxyEnabled;
     private TextBoxModel _ProxyHost;
     private ProxyPort _ProxyPort;
-    private BaseModel2 _ProxyAuthorization;
+    private UIElementModels.CheckBox.BaseModel2 _ProxyAuthorization;
     private TextBoxModel _ProxyLogin;
     private TextBoxModel _ProxyPassword;
     private MaxVideoSize _MaxVideoSize;
     private MaxBitrate _MaxBitrate;
-    private BaseModel2? _UpdateOnlyOwerWifi;
+    private UIElementModels.CheckBox.BaseModel2? _UpdateOnlyOwerWifi;
     public NetworkOptions(ContextParams cp) : base(cp)
     {
         _RefreshSignalIfLost = new(this);

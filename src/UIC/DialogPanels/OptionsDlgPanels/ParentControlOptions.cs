@@ -1,5 +1,4 @@
 using UIC.UIElementModels;
-using CPC.Loc;
 using UIC.UIElementModels.ComboBox;
 using TALSALIA.Customization;
 

@@ -1,8 +1,7 @@
 using BaseEngine;
 using TALSALIA.Customization;
-using TALSALIA.Engines.Main;
+using static TALSALIA.Engines.Main;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using System;
 using System.Collections.Generic;
 using UIC.DialogPanels.OptionsDlgPanels.Helpers;
@@ -47,8 +46,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			: base(cp)
 		{
 			_EnginesComboBox = new UIC.UIElementModels.ComboBox.Engines(this);
-			CpcCustomization globalCPC = CpcCustomization.GlobalCPC;
-			if (globalCPC.IsFFMpegPossible)
+			if (TALSALIA.Customization.GlobalCPC.IsFFMpegPossible)
 			{
 				_UseFFmpegH264CheckBoxPanel = new PlaybackWayCombobox(this, PlaybackWays._m.Find(EChannelCodecClass.H264_Low), Loc.g.GetString("Playback way for h.264 channels"));
 				_UseFFmpegHighRes = new PlaybackWayCombobox(this, PlaybackWays._m.Find(EChannelCodecClass.H264_1080), Loc.g.GetString("Playback way for hi-resolution channels"), Loc.g.GetString("More then 720p"));
@@ -86,7 +84,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 				_RemuxTrafficForOpenMAX = new RemuxTrafficForOpenMAX(this);
 			}
 			_SavePictureFromOldChannel = new SavePictureFromOldChannel(this);
-			if (globalCPC.IsFFMpegPossible)
+			if (TALSALIA.Customization.GlobalCPC.IsFFMpegPossible)
 			{
 				_VodPlaybackMode = new VodPlaybackMode(this);
 				_Ac3PlaybackMode = new Ac3PlaybackMode(this);
@@ -95,16 +93,15 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 					_Ac3PlaybackMode.SetVisible(visible: false);
 				}
 			}
-			if (globalCPC.IsLibVlcPossible)
+			if (TALSALIA.Customization.GlobalCPC.IsLibVlcPossible)
 			{
 				new LibVlcOptionsHelpler(this, needWMV_HDTV_c: true);
 			}
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 			bool needDivLine = false;
-			CpcCustomization globalCPC2 = CpcCustomization.GlobalCPC;
 			// External-player rows exist only on Android with external playback possible. The
 			// extra divider is added only when those rows were built.
-			if (globalCPC2.IsExternalPossible && globalCPC2.CpcPlatform == ECpcPlatform.Android)
+			if (TALSALIA.Customization.GlobalCPC.IsExternalPossible && TALSALIA.Customization.GlobalCPC.CpcPlatform == ECpcPlatform.Android)
 			{
 				needDivLine = true;
 				_ExternalPlayers = new ExternalPlayers(this);

@@ -1,7 +1,6 @@
 using BaseEngine;
 using TALSALIA.Customization;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using Providers;
 using UIC.DialogPanels.TVSourcesDlgPanels;
 using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
@@ -31,8 +30,8 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			: base(cp)
 		{
 			UIElementModelsViewCreator creator = cp.Creator;
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.SingleClick);
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.TooltipsGuide);
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.SingleClick);
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.TooltipsGuide);
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(creator.RootGroup);
 			// The history row is omitted when the customization hides it, and the field stays
 			// null.
@@ -40,8 +39,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			{
 				_ChannelsHistory = new ChannelsHistory(this);
 			}
-			CpcCustomization globalCPC = CpcCustomization.GlobalCPC;
-			if (globalCPC.IsProgDVBEnginePossible)
+			if (TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible)
 			{
 				_SkipCryptedChannels = new SkipCryptedChannels(this);
 			}

@@ -1,6 +1,5 @@
 using BaseEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using System;
 using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
 using UIC.UIElementModels;
@@ -27,7 +26,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			: base(cp)
 		{
 			_GlobalGuideLinksHelper = new GlobalGuideLinksHelper(this, cp.Creator, Loc.g.GetString("Global Guide links"));
-			_UpdateButton = new ButtonModel(this, Creator.RootGroup, Loc.g.GetString("Update"), "", Update_Click, needMinWith: false, bNeedDivLinesBefore: true);
+			_UpdateButton = new ButtonModel(this, Creator.RootGroup, Loc.g.GetString("Update"), "", Update_Click, false, true);
 			_Div1 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 			_TwoWeeksArchiveCheckBoxPanel = new TwoWeeksArchive(this);
 		}

@@ -1,7 +1,6 @@
 using BaseEngine;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
@@ -43,7 +42,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			_AlwaysToShowTime = new AlwaysToShowTime(this);
 			_ChannelInfoAutoHideDelay = new ChannelInfoAutoHideDelay(this, Creator.RootGroup);
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(creator.RootGroup);
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.OsdProgTVHint);
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.OsdProgTVHint);
 		}
 
 		public override string GetCaption()

@@ -1,6 +1,5 @@
 using BaseEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using UIC.UIElementModels;
 using UIC.UIElementModels.ComboBox;
 
@@ -18,7 +17,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 		public ProgDvbParentControlOptions(BaseDlgPanel.ContextParams cp)
 			: base(cp)
 		{
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.SetParentPassword);
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.SetParentPassword);
 			_MaxAgeControl = new MaxAgeControlWithoutParentControl(this);
 		}
 

@@ -1,9 +1,8 @@
 using BaseTypes;
 using TALSALIA.Customization;
-using TALSALIA.Engines.Main;
+using static TALSALIA.Engines.Main;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
 using UIC.DialogPanels.OptionsDlgPanels.Helpers;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
@@ -29,10 +28,9 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			: base(cp)
 		{
 			UIElementModelsViewCreator creator = cp.Creator;
-			CpcCustomization globalCPC = CpcCustomization.GlobalCPC;
 			// The engine and VOD controls exist only when LibVLC is possible. Without them both
 			// stay null, and the demux and no-graph rows keep their initial enabled state.
-			if (globalCPC.IsLibVlcPossible)
+			if (TALSALIA.Customization.GlobalCPC.IsLibVlcPossible)
 			{
 				_EnginesComboBox = new UIC.UIElementModels.ComboBox.Engines(this);
 				_VodPlaybackMode = new VodPlaybackMode(this);
@@ -45,12 +43,12 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			_Demux = new CodecCombobox(this, WinCodec.Demultiplexor, "Demultiplexor");
 			_ = new LabelModel(this, creator.RootGroup, Loc.g.GetString("DemuxHint"));
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-			_NoGraph = UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.ChWithoutPlayback);
+			_NoGraph = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.ChWithoutPlayback);
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.CloseChannelWhenFile);
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.DualTuner);
-			UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.PipWindowSize);
-			if (globalCPC.IsLibVlcPossible)
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.CloseChannelWhenFile);
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.DualTuner);
+			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.PipWindowSize);
+			if (TALSALIA.Customization.GlobalCPC.IsLibVlcPossible)
 			{
 				new LibVlcOptionsHelpler(this, needWMV_HDTV_c: true);
 			}

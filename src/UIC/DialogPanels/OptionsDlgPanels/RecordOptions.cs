@@ -1,9 +1,9 @@
 namespace UIC.DialogPanels.OptionsDlgPanels
 {
   using TALSALIA.Customization;
-  using TALSALIA.Engines.Main;
+  using static TALSALIA.Engines.Main;
   using TALSALIA.Engines.Settings;
-  using CPC.Loc;
+  using static TALSALIA.Loc;
   using System;
   using UIC.AppWindows;
   using UIC.DialogPanels.OptionsDlgPanels.Helpers;
@@ -45,30 +45,30 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       UIElementModelsViewCreator creator = cp.Creator;
       // When the app may only use its own data folder, no folder pickers are built; a read-only
       // label shows where recordings go instead.
-      if (!Customization.GlobalUI.bAccessOnlyToAppDataFolder)
+      if (!TALSALIA.Customization.GlobalUI.bAccessOnlyToAppDataFolder)
       {
         _RecordPathPanel1 = new SimplePath(this, "Record folder", EnginesSettings.Record.m_Folder, "RecPath", "");
         // The folder fields are editable only with the MeldaTra engine; other engines still show
         // the value.
-        _RecordPathPanel1.Enable(EnginesSettings.UsedEngine == EnginesSettings.EEngine.MeldaTraEngine);
+        _RecordPathPanel1.Enable(EnginesSettings.UsedEngine == EnginesSettings.EEngine.ProgDVBEngine);
         _SecondRecordPathPanel = new SimplePath(this, "Spare record folder", EnginesSettings.Record.m_SecondFolder, "RecPath2", "");
-        _SecondRecordPathPanel.Enable(EnginesSettings.UsedEngine == EnginesSettings.EEngine.MeldaTraEngine);
+        _SecondRecordPathPanel.Enable(EnginesSettings.UsedEngine == EnginesSettings.EEngine.ProgDVBEngine);
         if (GlobalCPC.IsMediaStoreRecordingPossible)
           _AndroidMediaStoreRecordFolder = new AndroidMediaStoreRecordFolder(this);
         // _Div1 exists only on this branch, so every later use checks it for null.
         _Div1 = UIElementModelsViewCreator.Factory.CreateDivLiveView(creator.RootGroup);
       }
-      else if (Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.iOS_Mac)
+      else if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.iOS_Mac)
         new LabelModel(this, creator.RootGroup, EnginesSettings.Record.m_Folder, true, true, false);
       else
         new LabelModel(this, creator.RootGroup, g.GetString("Files in record folder").Replace("ProgTV", "ProgTV/Record"), true, true, false);
       _RecordFileName = new RecordFileNameTemplate(this, creator.RootGroup);
-      if (Customization.GlobalCPC.IsMediaStoreRecordingPossible)
+      if (TALSALIA.Customization.GlobalCPC.IsMediaStoreRecordingPossible)
       {
         _AndroidMediaStoreMode = new AndroidMediaStoreMode(this);
         _AndroidMediaStoreMode.Changed += _AndroidMediaStoreMode_Changed;
       }
-      if (Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Android)
+      if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Android)
       {
         _AndroidUseExternalDialog = new AndroidUseExternalDialog(this);
       }
@@ -81,16 +81,16 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       _RecordMinFile = new RecordMinFile(this, Creator.RootGroup);
       // Output formats and the screenshots folder are offered only on Win32 Windows platforms;
       // elsewhere the format fields stay null and UpdateRecordFormat does nothing.
-      if (Customization.GlobalCPC.IsWin32WindowsCpcPlatform)
+      if (TALSALIA.Customization.GlobalCPC.IsWin32WindowsCpcPlatform)
       {
         _Div3 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
         _FormatOfRadioRecord = new FormatOfRadioRecord(this);
         _FormatOfTvRecord = new FormatOfTvRecord(this);
         _FormatOfTvRecord.OnChangeEvent += UpdateRecordFormat;
-        if (!Customization.GlobalUI.bAccessOnlyToAppDataFolder)
+        if (!TALSALIA.Customization.GlobalUI.bAccessOnlyToAppDataFolder)
         {
           _Div4 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-          if (EnginesSettings.UsedEngine == EnginesSettings.EEngine.MeldaTraEngine)
+          if (EnginesSettings.UsedEngine == EnginesSettings.EEngine.ProgDVBEngine)
           {
             _ScreenshortPathPanel = new SimplePath(this, "Screenshots path", EnginesSettings.Record.m_ScreenShortsFolder, "RecSS", "");
           }
@@ -144,7 +144,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
     /// First compares every control with the stored settings, then writes and applies only if
     /// something differed.
     /// </summary>
-    public override BaseDlgPanel.EApplyDialogResult ApplyOptions()
+    public override EApplyDialogResult ApplyOptions()
     {
       bool bChanged = (_RecordPathPanel1 != null) && (_RecordPathPanel1.GetValueFromUI() != EnginesSettings.Record.RecordPath);
       if (_SecondRecordPathPanel != null)
@@ -152,20 +152,20 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       if (_ScreenshortPathPanel != null)
         bChanged |= (_ScreenshortPathPanel.GetValueFromUI() != EnginesSettings.Record.m_ScreenShortsFolder);
       if (_AndroidMediaStoreRecordFolder != null)
-        bChanged = _AndroidMediaStoreRecordFolder.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
+        bChanged = _AndroidMediaStoreRecordFolder.OnOK() >= EApplyDialogResult.Changed | bChanged;
 
-      bChanged = _RecordFileName.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
-      bChanged = _RecordSplitterSize.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
-      bChanged = _RecordSplitterTime.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
+      bChanged = _RecordFileName.OnOK() >= EApplyDialogResult.Changed | bChanged;
+      bChanged = _RecordSplitterSize.OnOK() >= EApplyDialogResult.Changed | bChanged;
+      bChanged = _RecordSplitterTime.OnOK() >= EApplyDialogResult.Changed | bChanged;
       if (_RecordMinFile != null)
-        bChanged = _RecordMinFile.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
+        bChanged = _RecordMinFile.OnOK() >= EApplyDialogResult.Changed | bChanged;
 
-      bChanged = _RecordAllStream.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
+      bChanged = _RecordAllStream.OnOK() >= EApplyDialogResult.Changed | bChanged;
 
       if (_FormatOfTvRecord != null)
-        bChanged = _FormatOfTvRecord.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
+        bChanged = _FormatOfTvRecord.OnOK() >= EApplyDialogResult.Changed | bChanged;
       if (_FormatOfRadioRecord != null)
-        bChanged = _FormatOfRadioRecord.OnOK() >= BaseDlgPanel.EApplyDialogResult.Changed | bChanged;
+        bChanged = _FormatOfRadioRecord.OnOK() >= EApplyDialogResult.Changed | bChanged;
       // The media-store mode and external-dialog flags are only compared here; they are saved
       // after the no-change return below.
       if (_AndroidMediaStoreMode != null)
@@ -175,7 +175,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 
       // Nothing differed: settings are not saved and the engine is not re-applied.
       if (bChanged == false)
-        return BaseDlgPanel.EApplyDialogResult.NoChanged;
+        return EApplyDialogResult.NoChanged;
 
       if (_RecordPathPanel1 != null)
         EnginesSettings.Record.m_Folder = _RecordPathPanel1.GetValueFromUI();
@@ -192,12 +192,12 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       // Save before the engine re-reads settings, then refresh the recorded-files list so it
       // reflects a new folder.
       EnginesSettings.Record.Save();
-      BaseEngine.IBaseEngine e = Engines.Current;
+      BaseEngine.IBaseEngine e = TALSALIA.Engines.Main.Engines.Current;
       if (e != null)
         e.Engine_ApplySettings();
       Providers.LocalFiles.RecordedFilesProvider.CreateListOrRefreshIfNeed();
       UpdateRecordFormat(0, null);
-      return BaseDlgPanel.EApplyDialogResult.Changed;
+      return EApplyDialogResult.Changed;
     }
 
     bool _bSimpleMode;

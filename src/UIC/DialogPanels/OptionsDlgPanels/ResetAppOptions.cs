@@ -1,15 +1,13 @@
 namespace UIC.DialogPanels.OptionsDlgPanels
 {
   using TALSALIA.Customization;
-  using CPC.Loc;
+  using static TALSALIA.Loc;
   using NoPCL;
   using System;
   using UIC.AppWindows;
   using UIC.UIElementModels;
   using UIC.UIElementModels.CheckBox;
   using UIC.UIElementModels.ComboBox;
-  using UIC.UIElementModels.HorizontalButton;
-  using UIC.UIElementModels.Wizard;
 
   /// <summary>
   /// Page that deletes chosen stored data: logos, guide, channel list and app configs. It has no OK
@@ -37,7 +35,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       _Guide.Changed += UpdateResetButton;
       _Channels.Changed += UpdateResetButton;
       _Configs.Changed += UpdateResetButton;
-      if (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_MeldaTra)
+      if (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB)
         UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
       _StatusLine = new StatusLineModel(this, Creator.RootGroup);
     }
@@ -116,7 +114,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       {
         // On MeldaTra the configs are cleared by a restart after the user confirms; elsewhere the
         // config files are removed and fresh ones used at once.
-        if (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_MeldaTra)
+        if (GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB)
         {
           Tools.ExportImport.RemoveConfigs(Tools.MyFolders.GetDataPath());
           AppDataOptions.UseNewConfigFiles();
@@ -126,7 +124,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
           string txt = g.GetString("Result_Your_must_restart").Replace("ProgTV", Manager.OrigenalAppName);
           UIC.Helpers.ShortFunctions.MessageBox_Dlg(g.GetString("Caption_Confirmation"), txt, () =>
           {
-            TALSALIA.PlatformDepended.Application.ClearConfigAndRestartMeldaTra();
+            TALSALIA.PlatformDepended.Application.ClearConfigAndRestartProgDVB();
           }, OwnerAppWindow);
         }
         _Configs.SetValue(false);

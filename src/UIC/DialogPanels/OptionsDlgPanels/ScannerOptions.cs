@@ -1,7 +1,6 @@
 namespace UIC.DialogPanels.OptionsDlgPanels
 {
   using TALSALIA.Engines.Settings;
-  using CPC.Loc;
   using UIC.AppWindows;
   using UIC.UIElementModels;
 

@@ -2,7 +2,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 {
   using TALSALIA.Customization;
   using TALSALIA.Engines.Settings;
-  using CPC.Loc;
+  using static TALSALIA.Loc;
   using NoPCL;
   using UIC.AppWindows;
   using UIC.UIElementModels;
@@ -26,7 +26,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       UIElementModelsViewCreator a = cp.Creator;
       _schMode = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.SchMode);
       if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WPF || GlobalCPC.CpcPlatform == ECpcPlatform.Windows_WinUI3 ||
-        GlobalCPC.CpcPlatform == ECpcPlatform.Windows_MeldaTra)
+        GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
       {
         _schLogin = new SchedulerLogin(this);
         _schPassword = new SchedulerPassword(this);

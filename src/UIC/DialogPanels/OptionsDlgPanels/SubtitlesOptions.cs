@@ -1,7 +1,7 @@
 namespace UIC.DialogPanels.OptionsDlgPanels
 {
-  using CPC.Loc;
-  using CPC.PlatformDepended;
+  using static TALSALIA.Loc;
+  using static TALSALIA.PlatformDepended;
   using UIC.UIElementModels;
   using UIC.UIElementModels.ColorSelector;
   using UIC.UIElementModels.ComboBox;
@@ -31,9 +31,9 @@ namespace UIC.DialogPanels.OptionsDlgPanels
       // Three language slots; simple mode keeps only the first.
       for (int i = 0; i < 3; i++)
         _PreferredLngBoxComboxPanels.Add(new PreferredSubtitlesLng(this, i));
-      if (TALSALIA.Customization.GlobalCPC.IsMeldaTraEnginePossible)
+      if (TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible)
         _Div1 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-      if (TALSALIA.Customization.GlobalCPC.IsMeldaTraEnginePossible)
+      if (TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible)
       {
         _DisplayTime = new SubtitlesDisplayTime(this);
         _Div2 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);

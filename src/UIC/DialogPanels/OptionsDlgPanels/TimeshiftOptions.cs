@@ -45,7 +45,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
                 _TimeshiftForAllMux = new UIElementModels.CheckBox.TimeshiftForAllMux(this);
                 _TimeshiftForAllMuxHint = new UIElementModels.LabelModel(this
                     , Creator.RootGroup
-                    , TALSALIA.Loc.g.GetString("Timeshift all tooltip"), false, IsVisible: true, false);
+                    , TALSALIA.Loc.g.GetString("Timeshift all tooltip"), false, true, false);
             }
 
             // Subscribe first, then run the handler once so the enabled states and size limit

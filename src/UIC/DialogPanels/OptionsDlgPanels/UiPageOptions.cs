@@ -49,7 +49,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
             var guiFactory = cp.Creator;
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)
             {
-                _ProgDVBLocalizationComboxBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.Localization);
+                _ProgDVBLocalizationComboxBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.Localization);
             }
             else
             {
@@ -62,9 +62,9 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)
             {
-                _ProgDVBSkinComboxBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.Skin);
+                _ProgDVBSkinComboxBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.Skin);
                 _ColorScheme = new UIElementModels.ComboBox.ColorScheme(this, isWin: true);
-                var _3DMethodComboBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.FontSize);
+                var _3DMethodComboBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.FontSize);
             }
             else
             {
@@ -136,9 +136,9 @@ namespace UIC.DialogPanels.OptionsDlgPanels
             }
             else
             {
-                _TraybarCheck = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.TraybarCheck);
-                _TaskBarCheck = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.TaskBarCheck);
-                _SnapToDesktop = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.SnapToDesktop);
+                _TraybarCheck = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.TraybarCheck);
+                _TaskBarCheck = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.TaskBarCheck);
+                _SnapToDesktop = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.SnapToDesktop);
             }
 
             _MoreOptionsButtonHelper = new Helpers.MoreOptionsButtonHelper(this);

@@ -14,9 +14,9 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 
         public Video3DOptions(ContextParams cp) : base(cp)
         {
-            _D3Method = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.D3Method);
-            _D3Parallax = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.D3Parallax);
-            _D3Swap = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.D3Swap);
+            _D3Method = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.D3Method);
+            _D3Parallax = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.D3Parallax);
+            _D3Swap = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.D3Swap);
             new UIElementModels.StatusLineModel(this, Creator.RootGroup).SetNormalText(TALSALIA.Loc.g.GetString("3D function request"));
 
             // Run once at construction so the enabled state is correct before the page is first

@@ -16,7 +16,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)
             { 
-                var _VideoRenderHintLabel = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.VideoRenderHint);
+                var _VideoRenderHintLabel = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.VideoRenderHint);
             }
         }
 

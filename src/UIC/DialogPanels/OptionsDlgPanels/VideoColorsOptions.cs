@@ -22,7 +22,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 
             new UIElementModels.ButtonModel(this, Creator.RootGroup, TALSALIA.Loc.g.GetString("Relation reset"), "", ColorReset, false, false);
             _Div = UIElementModels.UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-            _ColorProfiles = UIElementModels.UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, UIElementModels.EProgDVBElements.ColorProfiles);
+            _ColorProfiles = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.ColorProfiles);
 
 
         }

@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using System.Text;
 using TALSALIA;
-using CPC.Config;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using TALSALIA.Customization;
-using TALSALIA.Engines.Main;
-using CPC.Container;
+using static TALSALIA.Engines.Main;
 using UIC.DialogPanels.OptionsDlgPanels.Helpers;
 using UIC.UIElementModels;
 using UIC.UIElementModels.ComboBox;
@@ -82,12 +80,12 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 				// hidden in simple mode; the first one stays visible.
 				_Div1 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 
-				_DetectVideoSize = UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.DetectVideoSize);
-				_HiQualityResize = UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.HiQualityResize);
+				_DetectVideoSize = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.DetectVideoSize);
+				_HiQualityResize = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.HiQualityResize);
 
 				_Div1 = UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
-				_MultiDisplay_Mode = UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.MD_Mode);
-				_MultiDisplay_Display = UIElementModelsViewCreator.Factory.CreateProgDVBElement(this, EProgDVBElements.MD_Display);
+				_MultiDisplay_Mode = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.MD_Mode);
+				_MultiDisplay_Display = UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.MD_Display);
 			}
 
 			// This must come last: when not in advanced mode it calls SwitchSimpleMode(true),
@@ -115,7 +113,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 				EnginesSettings.AV.Save();
 				// There may be no current engine, for example before playback starts, so the apply
 				// step is skipped then.
-				BaseEngine.IBaseEngine eng = Engines.Current;
+				BaseEngine.IBaseEngine eng = TALSALIA.Engines.Main.Engines.Current;
 				if (eng != null)
 					eng.Engine_ApplySettings();
 			}

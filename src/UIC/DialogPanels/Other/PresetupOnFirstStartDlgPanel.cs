@@ -4,7 +4,7 @@ using UIC.UIElementModels;
 using UIC.UIElementModels.Folder;
 using UIC.UIElementModels.CheckBox;
 using TALSALIA.Customization;
-using UIC.PlatformDepended.API;
+using static UIC.PlatformDepended.API;
 using UIC.AppWindows;
 using UIC.UIElementModels.ComboBox;
 
@@ -75,7 +75,7 @@ namespace UIC.DialogPanels.Other
         }
         void TryToFindMeldaTra()
         {
-            string path = TALSALIA.PlatformDepended.FileSystem.TryFindMeldaTraFolder();
+            string path = TALSALIA.PlatformDepended.FileSystem.TryFindProgDVBFolder();
             // No folder found gives an error sound and leaves the field unchanged.
             if (String.IsNullOrEmpty(path))
             {

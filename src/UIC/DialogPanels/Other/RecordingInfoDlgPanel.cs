@@ -82,7 +82,7 @@ namespace UIC.DialogPanels.Other
         public override string GetCustomButtonCaptionOrNull()
         {
             if ((TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WinUI3)
-                || (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_MeldaTra))
+                || (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB))
                 return TALSALIA.Loc.g.GetString("Edit");
             return base.GetCustomButtonCaptionOrNull();
         }

@@ -359,7 +359,7 @@ namespace UIC.DialogPanels.Other
             return base.DoCustomButton();
         }
 
-        void OnTunerStatus(TALSALIA.Engines.BaseEngine.GraphID grID, TALSALIA.Engines.BaseEngine.ENetworkConnectionStatus s, int bufferLevel, int peers)
+        void OnTunerStatus(BaseEngine.GraphID grID, BaseEngine.ENetworkConnectionStatus s, int bufferLevel, int peers)
         {
             TALSALIA.PlatformDepended.Sync.UIRunAsync(() =>
             {
@@ -566,7 +566,7 @@ namespace UIC.DialogPanels.Other
             }
         }
 
-        public void IScannerProcessorOwner_BeforeScanTransponder(TALSALIA.BaseTypes.TransponderInfo tr)
+        public void IScannerProcessorOwner_BeforeScanTransponder(BaseTypes.TransponderInfo tr)
         {
             if (_UIState != null)
             {

@@ -48,12 +48,12 @@ namespace UIC.DialogPanels.OtherDlgPanels
             }
 
             _Login = new TextBoxModel(
-                Owner: this,
-                g: cr.Creator.RootGroup,
-                sValue: TALSALIA.Loc.g.GetString("Login"),
-                sValue2: sLogin,
-                autoComplete: "login",
-                filenameproperty: null);
+                this,
+                cr.Creator.RootGroup,
+                TALSALIA.Loc.g.GetString("Login"),
+                sLogin,
+                "login",
+                null);
                 
             _Password = new PasswordModel(this, Creator.RootGroup, PasswordModel.EType.Single, sPassword, "");
 

@@ -11,7 +11,7 @@ using UIC.RightSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using NoPCL;
 
 namespace UIC.DialogPanels.OtherDlgPanels
@@ -404,19 +404,19 @@ namespace UIC.DialogPanels.OtherDlgPanels
 		{
 			String url = _UrlPanetl.GetValueFromUI();
 			// Channel text history is reset only when adding to the list is newly turned on.
-			if (_AddChannel.GetValueFromUI() && !Engines.Storage.OpenUrlManager.bAddChannelToList)
+			if (_AddChannel.GetValueFromUI() && !TALSALIA.Engines.Storage.OpenUrlManager.bAddChannelToList)
 			{
-				Engines.ProgEngine.ProgEngineWrapperManager.ResetChannelTextInfoHistory();
+				TALSALIA.Engines.ProgEngine.ProgEngineWrapperManager.ResetChannelTextInfoHistory();
 			}
 			_AddChannel.OnOK();
-			Engines.Storage.OpenUrlManager.bWaitingAddChannelToList = false;
+			TALSALIA.Engines.Storage.OpenUrlManager.bWaitingAddChannelToList = false;
 
 			if (_Params.PopupDoCloseOnwer2 != null)
 				_Params.PopupDoCloseOnwer2();
 
 			// The URL is opened after the dialog is asked to close; a failed open only plays an
 			// error sound.
-			if (!Engines.Storage.OpenUrlManager.OpenNewChannelFromUrlProgTV(url, _AddChannel.GetValueFromUI(), _ChannelCaption.GetValueFromUI()))
+			if (!TALSALIA.Engines.Storage.OpenUrlManager.OpenNewChannelFromUrlProgTV(url, _AddChannel.GetValueFromUI(), _ChannelCaption.GetValueFromUI()))
 			{
 				PlatformDepended.API.UiSounds.PlayError();
 			}
@@ -492,7 +492,7 @@ namespace UIC.DialogPanels.OtherDlgPanels
 		public RecordingEditDlgPanel(ContextParams p, DlgPanelInitParams pip)
 			: base(p)
 		{
-			_RecordID = (TALSALIA.Engines.BaseEngine.RecordProcessID)pip.ObjectParam;
+			_RecordID = (BaseEngine.RecordProcessID)pip.ObjectParam;
 			_RecordStatus = _RecordID.GetStatus();
 			_EditPart = new RecordingClipPropertyHelper(_RecordID, this, Creator.RootGroup);
 		}
@@ -537,7 +537,7 @@ namespace UIC.DialogPanels.Other
 		public AboutCreaditsDlgPanel(ContextParams cp)
 			: base(cp)
 		{
-			new LabelModel(this, Creator.RootGroup, Customization.Manager.Current.GetCredits(), false);
+			new LabelModel(this, Creator.RootGroup, TALSALIA.Customization.Manager.Current.GetCredits(), false);
 		}
 		public override string GetCaption()
 		{
@@ -560,7 +560,7 @@ namespace UIC.DialogPanels.Other
 		{
 			{
 				string ver = UIC.Helpers.AppVersion.GetFullVersionString();
-				if (Customization.Manager.OrigenalAppName.IndexOf("ProgTV") < 0 && !Customization.Manager.Current.IsHide(Customization.BaseCustom.EHideFlags.AboutMe_BasedOnProgTV))
+				if (TALSALIA.Customization.Manager.OrigenalAppName.IndexOf("ProgTV") < 0 && !TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.AboutMe_BasedOnProgTV))
 					ver = "Powered by ProgTV";
 				new LabelModel(this, Creator.RootGroup, ver, true);
 				_LastVersionOnSiteView = new LabelModel(this, Creator.RootGroup, "", true, false, true);
@@ -579,7 +579,7 @@ namespace UIC.DialogPanels.Other
 
 				UIElementModelsViewCreator.Factory.CreateVerticalDivForButtonsView(Creator.RootGroup);
 
-				if (!Customization.Manager.Current.IsHide(Customization.BaseCustom.EHideFlags.AboutMe_Credits))
+				if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.AboutMe_Credits))
 				{
 					new ButtonModel(this, Creator.RootGroup, TALSALIA.Loc.g.GetString("Credits"), "", (object sender, EventArgs ev) =>
 					{
@@ -588,7 +588,7 @@ namespace UIC.DialogPanels.Other
 					UIElementModelsViewCreator.Factory.CreateVerticalDivForButtonsView(Creator.RootGroup);
 				}
 
-				if (!Customization.Manager.Current.IsHide(Customization.BaseCustom.EHideFlags.Site))
+				if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.Site))
 				{
 					System.String txt2 = StartUrls.MeldaTra_Com_Root;
 					int pos = txt2.IndexOf("://");
@@ -606,18 +606,18 @@ namespace UIC.DialogPanels.Other
 					if (TALSALIA.PlatformDepended.AppBilling.IsNeedMenuForUpgrateToPro())
 						registrationLable.AddOnClick(() => { SystemFunctions.OpenURL(StartUrls.MeldaTra_Com_Root); });
 				}
-				if (!Customization.Manager.Current.IsHide(Customization.BaseCustom.EHideFlags.AboutMe_SupportEmail))
+				if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.AboutMe_SupportEmail))
 				{
 					_LastButton = new ButtonModel(this, Creator.RootGroup, StartUrls.EMail, "", (object sender, EventArgs ev) =>
 					{
-						String subj = "ProgTV " + Customization.GlobalCPC.CpcPlatform.ToString() + " " + ver;
+						String subj = "ProgTV " + TALSALIA.Customization.GlobalCPC.CpcPlatform.ToString() + " " + ver;
 						String mail = String.Format("mailto:{0}?subject={1}", StartUrls.EMail, subj);
 						SystemFunctions.OpenURL(mail);
 					});
 				}
 			}
 
-			if (!Customization.Manager.Current.IsHide(Customization.BaseCustom.EHideFlags.AboutMe_Rate))
+			if (!TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.AboutMe_Rate))
 			{
 				if (!String.IsNullOrEmpty(StartUrls.GoogleProgTVPage))
 				{
@@ -630,7 +630,7 @@ namespace UIC.DialogPanels.Other
 			}
 			// Hook is added only on these Windows platforms; BeforeDestroy removes it under the
 			// same condition, so both lists must change together.
-			if (Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_UWP_XBOX || Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_UWP_Win || Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_WinUI3)
+			if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_UWP_XBOX || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_UWP_Win || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WinUI3)
 				ActionsManager.GlobalKeyHookEvent += DoGlobalKeyHookProc;
 			// Focus goes to the last child of the root group, which is the last button added
 			// above, or the last label or divider when every button is hidden.
@@ -797,7 +797,7 @@ namespace UIC.DialogPanels.Other
 		/// </summary>
 		public override void BeforeDestroy()
 		{
-			if (Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_UWP_XBOX || Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_UWP_Win || Customization.GlobalCPC.CpcPlatform == Customization.ECpcPlatform.Windows_WinUI3)
+			if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_UWP_XBOX || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_UWP_Win || TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WinUI3)
 				ActionsManager.GlobalKeyHookEvent -= DoGlobalKeyHookProc;
 			if (m_CheckVersionTask != null)
 				m_CheckVersionTask.Abort();

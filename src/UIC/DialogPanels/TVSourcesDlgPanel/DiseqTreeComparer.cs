@@ -9,7 +9,6 @@ using ExchangeHub;
 using Providers;
 using UIC;
 using UIC.Actions;
-using UIC.PlatformDepended.API;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanel
 {

@@ -6,10 +6,7 @@ using ExchangeHub;
 using UIC.AppWindows;
 using UIC.Helpers;
 using UIC.LeftSide;
-using UIC.MessageBoxExt;
-using UIC.UIElementModels.Text;
 
-using ProgTV.Lib.MyException;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanel
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UIC.MainApi;
 using UIC.LeftSide;
 using UIC.RightSide;
-using UIC.PlatformDepended.API;
 using UIC.PopupDialogs;
 using UIC.UIElementModels;
 using UIC.Helpers;
@@ -164,16 +163,16 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 					if (bIsHideVostok_OpenSite)
 					{
 						new ButtonModel(
-							Owner: this,
-							g: Creator.RootGroup,
-							sValue: TALSALIA.Loc.g.GetString("Button_WebSite"),
-							sValue2: TALSALIA.Loc.g.GetString("Playback_TvSourcesShort"),
-							clickHandler: delegate (object o, System.EventArgs ar)
+							this,
+							Creator.RootGroup,
+							TALSALIA.Loc.g.GetString("Button_WebSite"),
+							TALSALIA.Loc.g.GetString("Playback_TvSourcesShort"),
+							delegate (object o, System.EventArgs ar)
 							{
 								TALSALIA.PlatformDepended.SystemFunctions.OpenURL(StartUrls.ProgDVB_Com_Update);
 							},
-							needAskForOption: false,
-							checkProperty: false);
+							false,
+							false);
 
 						bIsHideVostok_OpenSite = false;
 						lastPanel = null;
@@ -182,11 +181,11 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 					if (TALSALIA.Customization.GlobalCPC.IsAllowedFileOperation)
 					{
 						new ButtonModel(
-							Owner: this,
-							g: Creator.RootGroup,
-							sValue: TALSALIA.Loc.g.GetString("ExportImport_Import"),
-							sValue2: TALSALIA.Loc.g.GetString("TVSources_Import_Tooltip"),
-							clickHandler: delegate (object o, System.EventArgs ar)
+							this,
+							Creator.RootGroup,
+							TALSALIA.Loc.g.GetString("ExportImport_Import"),
+							TALSALIA.Loc.g.GetString("TVSources_Import_Tooltip"),
+							delegate (object o, System.EventArgs ar)
 							{
 								// open external file
 								PlatformDepended.API.PlatformDialogs.OpenFileDialog(
@@ -240,15 +239,15 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 									},
 									false);
 							},
-							needAskForOption: false,
-							checkProperty: false);
+							false,
+							false);
 					}
 				}
 			}
 
 			if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB && !TALSALIA.Customization.Manager.Current.IsHide(TALSALIA.Customization.BaseCustom.EHideFlags.Vostok_AdvTVSources))
 			{
-				new ToAdvancedTvSources(Owner: this);
+				new ToAdvancedTvSources(this);
 			}
 
 			TALSALIA.UILog.Log("TV Sources Create panels. Finish");

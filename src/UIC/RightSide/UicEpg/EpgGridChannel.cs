@@ -8,8 +8,9 @@ using System;
 
 namespace UIC.RightSide.UicEpg
 {
-	public class EpgGridChannel
+	public class EpgGridChannel : IUicEpgListHolderElement
 	{
+		Node IUicEpgListHolderElement.Node => Node;
 		public bool IsFolder
 		{
 			get

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.UIElementModels;
 using UIC.LeftSide;
 using BaseTypes;

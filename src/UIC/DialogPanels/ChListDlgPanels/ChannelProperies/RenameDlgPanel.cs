@@ -2,7 +2,7 @@ using System;
 using UIC.UIElementModels;
 using UIC.LeftSide;
 using UIC.PlatformDepended;
-using CPC.Loc;
+using static TALSALIA.Loc;
 
 namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
 {

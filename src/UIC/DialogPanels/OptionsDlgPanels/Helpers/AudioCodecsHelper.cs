@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using TALSALIA;
-using CPC.Container;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Log;
 
 using UIC.UIElementModels;
 using UIC.UIElementModels.ComboBox;

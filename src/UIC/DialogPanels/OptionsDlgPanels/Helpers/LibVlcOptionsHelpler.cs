@@ -1,6 +1,5 @@
 using TALSALIA;
 using TALSALIA.Engines;
-using CPC.Loc;
 
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
@@ -28,7 +27,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels.Helpers
 					context,
 					context.Creator.RootGroup,
 					PlaybackModesConsts.LibVLCPlayerName,
-					headText: true, bold: false, bBlueText: false);
+					true, false, false);
 			}
 
 			_LibVlcHadware = new LibVlcHardware(context);

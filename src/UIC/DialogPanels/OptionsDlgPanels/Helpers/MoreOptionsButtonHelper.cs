@@ -1,6 +1,6 @@
 using System;
 using TALSALIA.Customization;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 
@@ -29,8 +29,8 @@ namespace UIC.DialogPanels.OptionsDlgPanels.Helpers
 						c,
 						c.Creator.RootGroup,
 						g.GetString("More options"),
-						headerText: "",
-						userJob: new EventHandler
+						"",
+						new EventHandler
 							(delegate(Object o, EventArgs ev)
 							{
 								c.SwitchSimpleMode(simple: false);

@@ -1,8 +1,7 @@
 using TALSALIA;
-using CPC.Container;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.UIElementModels;
 using UIC.UIElementModels.ComboBox;
 
@@ -33,7 +32,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels.Helpers
 
 			_VideoPostProcessor = new CodecCombobox(context, WinCodec.VideoPostProcessor, "Post processor", "");
 			if (GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
-				UIElementModelsViewCreator.Factory.CreateProgDVBElement(context, EProgDVBElements.VideoPostProcessorHint);
+				UIElementModelsViewCreator.Factory.CreateMeldaTraElement(context, EMeldaTraElements.VideoPostProcessorHint);
 
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 			_VideoRenderer = new CodecCombobox(context, WinCodec.VideoRenderer, "Video renderer", g.GetString("VideoRendererRecommend"));

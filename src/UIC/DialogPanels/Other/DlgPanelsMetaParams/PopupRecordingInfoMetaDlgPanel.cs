@@ -1,5 +1,5 @@
 using UIC.Lists;
-using CPC.BaseTypes;
+using BaseTypes;
 using UIC.AppWindows;
 using UIC.MenuModels;
 using UIC.DialogPanels;

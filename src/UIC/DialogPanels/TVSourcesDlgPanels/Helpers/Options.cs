@@ -1,4 +1,4 @@
-using CPC.PlatformDepended;
+using static TALSALIA.PlatformDepended;
 using ExchangeHub;
 using Providers;
 using Providers.Devices;
@@ -12,7 +12,6 @@ using UIC.DialogPanels.TVSourcesDlgPanels.SupportControls;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
-using UIC.UIElementModels.ElementsStates;
 using UIC.UIElementModels.NumberUpDownPanel;
 using UIC.UIElementModels.TextBox;
 

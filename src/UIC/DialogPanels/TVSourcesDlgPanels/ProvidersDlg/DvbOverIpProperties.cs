@@ -1,12 +1,10 @@
 using System.Text;
 using UIC.AppWindows;
 using UIC.UIElementModels;
-using UIC.UIElementModels.Buttons;
 using UIC.UIElementModels.TextBox;
 using UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB;
 using Providers;
-using CPC.Loc;
-using static TALSALIA.Loc.CPCNameLanguages;
+using static TALSALIA.Loc;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 {
@@ -22,7 +20,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
             _UrlBox = new UrlPanelModel(this, Creator.RootGroup, g.GetString("UrlLabel"), prov.GetChannelListM3uUrl(),
                                 Loc.GetM3uLinkHint(), "Options_URL",
                                 TALSALIA.Engines.Storage.InputHistory._m.GetHistory(TALSALIA.Engines.Storage.InputHistory.Aliases.M3uUrl), null, true, "m3u:m3u8:xspf:json");
-            _CaptionTextBox = new TextBox.CaptionTextBox(this, Creator.RootGroup, _Provider.GetCaption());
+            _CaptionTextBox = new UIElementModels.TextBox.CaptionTextBox(this, Creator.RootGroup, _Provider.GetCaption());
             // The caption box is hidden when only one provider type shares this network base, so
             // the caption still comes from the provider.
             if (prov.IsOnlyOneProviderTypeWithSameNetBase())

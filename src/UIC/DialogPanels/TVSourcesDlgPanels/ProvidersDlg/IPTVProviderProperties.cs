@@ -7,7 +7,7 @@ using UIC.UIElementModels.TextBox;
 using UIC.UIElementModels.ComboBox;
 using TALSALIA.Customization;
 using Providers;
-using static TALSALIA.Loc.CPCNameLanguages;
+using static TALSALIA.Loc;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 {

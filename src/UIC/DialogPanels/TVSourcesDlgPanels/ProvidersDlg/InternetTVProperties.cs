@@ -5,7 +5,6 @@ using UIC.AppWindows;
 using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
 using UIC.UIElementModels;
 using UIC.UIElementModels.TextBox;
-using UIC.UIElementModels.Buttons;
 using UIC.UIElementModels.CheckBox;
 using TALSALIA.Customization;
 using Providers;

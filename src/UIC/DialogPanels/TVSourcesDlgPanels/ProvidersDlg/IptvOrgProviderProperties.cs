@@ -5,7 +5,6 @@ using UIC.UIElementModels.TextBox;
 using UIC.UIElementModels.ComboBox;
 using TALSALIA.Customization;
 using Providers;
-using static TALSALIA.Loc.CPCNameLanguages;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 {
@@ -24,7 +23,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
         public IptvOrgProviderProperties(ContextParams cp, DlgPanelInitParams imps) : base(cp, imps)
         {
             _GroupMode = new IptvOrgMode(this, CustomListProvider);
-            _ArchiveApiType = new ComboBox.ArchiveApiType(this, CustomListProvider);
+            _ArchiveApiType = new UIElementModels.ComboBox.ArchiveApiType(this, CustomListProvider);
             // The user agent field exists only when the platform allows it, so it is null-checked
             // on apply.
             if (GlobalUI.bPossibleUserAgent)

@@ -3,7 +3,6 @@ using UIC.AppWindows;
 using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
 using UIC.UIElementModels;
 using UIC.UIElementModels.Folder;
-using UIC.UIElementModels.Buttons;
 using UIC.UIElementModels.CheckBox;
 using TALSALIA.Customization;
 
@@ -21,13 +20,13 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
             
             // The provider must be a MyMusicFolderProvider, as prov is used without a null check.
             _FolderPanel = new SimplePath(this, "Folder", prov.m_Folder, "path", "");
-            _CaptionTextBox = new TextBox.CaptionTextBox(this, Creator.RootGroup, _Provider.GetCaption());
+            _CaptionTextBox = new UIElementModels.TextBox.CaptionTextBox(this, Creator.RootGroup, _Provider.GetCaption());
 
             UIC.UIElementModels.UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 
-            _MyMediaCaptionFromTags = new CheckBox.MyMediaCaptionFromTags(this, prov);
-            _MyMediaHideExt = new CheckBox.MyMediaHideExt(this, prov);
-            _MyMediaHideNumber = new CheckBox.MyMediaHideNumber(this, prov);
+            _MyMediaCaptionFromTags = new UIElementModels.CheckBox.MyMediaCaptionFromTags(this, prov);
+            _MyMediaHideExt = new UIElementModels.CheckBox.MyMediaHideExt(this, prov);
+            _MyMediaHideNumber = new UIElementModels.CheckBox.MyMediaHideNumber(this, prov);
 
             UIC.UIElementModels.UIElementModelsViewCreator.Factory.CreateVerticalDivForButtonsView(Creator.RootGroup);
             // Unlike the other panels, the disable button is always added, without checking
@@ -71,8 +70,8 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
         }
         SimplePath _FolderPanel;
         TextBoxModel _CaptionTextBox;
-        CheckBox.MyMediaCaptionFromTags _MyMediaCaptionFromTags;
-        CheckBox.MyMediaHideExt _MyMediaHideExt;
-        CheckBox.MyMediaHideNumber _MyMediaHideNumber;
+        UIElementModels.CheckBox.MyMediaCaptionFromTags _MyMediaCaptionFromTags;
+        UIElementModels.CheckBox.MyMediaHideExt _MyMediaHideExt;
+        UIElementModels.CheckBox.MyMediaHideNumber _MyMediaHideNumber;
     }
 }

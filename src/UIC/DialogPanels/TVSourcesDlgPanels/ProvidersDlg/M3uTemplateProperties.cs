@@ -4,13 +4,12 @@ using System.Text;
 using UIC.AppWindows;
 using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
 using UIC.UIElementModels;
-using UIC.UIElementModels.Buttons;
 using UIC.UIElementModels.TextBox;
 using UIC.UIElementModels.CheckBox;
 using Providers;
 using Providers.TvSourcesTemplates;
 using TALSALIA.Customization;
-using static TALSALIA.Loc.CPCNameLanguages;
+using static TALSALIA.Loc;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 {

@@ -1,4 +1,4 @@
-using TALSALIA.Loc;
+using static TALSALIA.Loc;
 using ProgTV.DPSManager;
 using Providers;
 using Providers.DeviceInfo.Graph;

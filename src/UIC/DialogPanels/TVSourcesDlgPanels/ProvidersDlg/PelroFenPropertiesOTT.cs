@@ -3,12 +3,11 @@ using System.Text;
 using UIC.AppWindows;
 using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
 using UIC.UIElementModels;
-using UIC.UIElementModels.Buttons;
 using UIC.UIElementModels.TextBox;
 using UIC.UIElementModels.CheckBox;
 using Providers;
 using TALSALIA.Customization;
-using static TALSALIA.Loc.CPCNameLanguages;
+using static TALSALIA.Loc;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 {

@@ -1,4 +1,4 @@
-using TALSALIA.Loc;
+using static TALSALIA.Loc;
 using Providers;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg

@@ -1,5 +1,4 @@
 using TALSALIA;
-using TALSALIA.Loc;
 using Providers;
 using UIC.UIElementModels;
 using VOD.VodSources.VodFilesFolder;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using BaseTypes;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
-using CPC.Loc;
+using static TALSALIA.Loc;
 using UIC.UIElementModels.ComboBox;
 using UIC.PopupDialogs;
 using UIC.LeftSide;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using BaseTypes;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
-using CPC.Loc;
 using UIC.UIElementModels.ComboBox;
 
 namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies.Helpers

@@ -10,7 +10,6 @@ using Providers.Satellite;
 using Providers.Satellite.Objects;
 using Tools;
 using UIC.LeftSide;
-using UIC.PlatformDepended.API;
 using UIC.RightSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
@@ -36,12 +35,12 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
         UIC.UIElementModels.TextBoxModel _Lof2;
         internal UIC.UIElementModels.CheckBox.LnbPower _Power;
         DvbTunerProviderType _ProviderType;
-        TvSourceItem _ParentTvSourceItem;
+        Providers.TvSourceItem _ParentTvSourceItem;
         int _PortIndex;
 
         BaseDlgPanel _Context;
 
-        internal void Init(BaseDlgPanel context, UIC.UIElementModels.IGroup group, ETunerType tunerType, TvSourceItem ParentTvSourceItem, int portIndex, DvbTunerProviderType pt, Providers.Satellite.Objects.Lnb lnbIfNoPort)
+        internal void Init(BaseDlgPanel context, UIC.UIElementModels.IGroup group, ETunerType tunerType, Providers.TvSourceItem ParentTvSourceItem, int portIndex, DvbTunerProviderType pt, Providers.Satellite.Objects.Lnb lnbIfNoPort)
         {
             _Context = context;
             _TunerType = tunerType;
@@ -77,7 +76,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
                             _ParentTvSourceItem.SetPort(0, _Lnb);
                         }
                         _PositionComboBox = new UIC.UIElementModels.ComboBox.Satelitte(context, _Lnb, group);
-                        if (Customization.GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB)
+                        if (TALSALIA.Customization.GlobalCPC.CpcPlatform != ECpcPlatform.Windows_ProgDVB)
                         {
                             new ButtonModel(context, group, Loc.g.GetString("Satellite positions"), "", MoreOnePositionClick);
                         }
@@ -174,7 +173,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
         }
         void AddTransponderListIfNeeded(BaseDlgPanel context, UIC.UIElementModels.IGroup group)
         {
-            if (Customization.GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB
+            if (TALSALIA.Customization.GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB
                 && _PositionComboBox != null)
             {
                 _TransponderList = new ButtonModel(context, group, Loc.g.GetString("List of transponder"), "", TransponderListClick);

@@ -8,7 +8,6 @@ using UIC.AppWindows;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
-using UIC.PlatformDepended.API;
 using BaseTypes;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB

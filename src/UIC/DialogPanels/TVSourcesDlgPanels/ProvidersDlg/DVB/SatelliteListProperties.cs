@@ -33,7 +33,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
         {
             // The list is built as flat pairs: position, then its alias, repeated.
             List<int> aliases = new List<int>();
-            var bChanged = BaseDlgPanel.EApplyDialogResult.NoChanged;
+            var bChanged = EApplyDialogResult.NoChanged;
 
             foreach (var item in _SatPositionsModels)
             {

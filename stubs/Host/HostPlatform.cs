@@ -1,0 +1,137 @@
+// Part of the stand-in for the MAUI platform on Linux: the platform registries that the Windows
+// head fills in WinUI3PlatformDependedCodeManager.PreInit. Portable classes of the program are
+// reused; only what is tied to a window system or a speaker is written here, plainly.
+using TALSALIA;
+using UIC.PlatformDepended;
+
+namespace Host
+{
+    static class HostPlatform
+    {
+        public const int Width = 1280, Height = 720;
+
+        public static void PreInit(HostUiLoop loop)
+        {
+            PlatformDepended.Sync = loop;
+            PlatformDepended.DefaultPlaybackSettings = new PlatformDepended.DefImplementation.DefaultPlaybackSettings(
+                BaseTypes.EPlayerWay.LibVLC, BaseTypes.EPlayerWay.LibVLC, BaseTypes.EPlayerWay.LibVLC, false);
+            PlatformDepended.Application = new HostApplicationFunctions(loop);
+            PlatformDepended.SystemFunctions = new HostSystemFunctions();
+            PlatformDepended.Dialogs = new PriroRel.PlatformDependedCode.FtvCPCDialogs();
+            PlatformDepended.PlatformDeviceInfo = new Win32PlatformDependedCode.Win32PlatformDeviceInfo();
+            PlatformDepended.FileSystem = new ProgDVBPlatformDependedCode.Win32FileSystem();
+            PlatformDepended.AudioPlatformApi = new ProgDVBPlatformDependedCode.Win32AudioPlatformApi();
+            PlatformDepended.EnginesCreator = new ProgDVBPlatformDependedCode.Win32PlaybackEnginesCreator();
+            API.DisplayPlatformApi = new HostDisplayPlatformApi();
+            API.AppResources = new ProgDVBPlatformDependedCode.Win32AppResources();
+            API.UiSounds = new HostUiSounds();
+            API.LibVlc = new CommonAllPlayers.LibVlcPlayer.LibVlcPlatformDepended();
+            PriroRel.FtvPlatformDepended.PlatformUI = new PriroRel.FtvPlatformDepended.IPlatformUI();
+            TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =
+                new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new EngineWrapper.ProgEngine.EmptyDirectEngineAPI());
+            PriroRel.FtvAppWindows.AppWindowForms.OsWindowApiCreator = (handler, wnd, cp) => new HostOsWindowApi();
+            PriroRel.MainLifeCycle.FormsLoading.Create = () => new HostLoading();
+        }
+    }
+
+    class HostApplicationFunctions : PlatformDepended.IApplicationFunctions
+    {
+        readonly HostUiLoop _Loop;
+        public HostApplicationFunctions(HostUiLoop loop) { _Loop = loop; }
+
+        public void FinalTerminateApp() => _Loop.Stop();
+        public void RestartApp() => _Loop.Stop();
+        public void RaiseClosingApp() => UIC.LifeCycle.MainLifeCycle._m.DoCloseApplication();
+        public void ClearConfigAndRestartProgDVB() => _Loop.Stop();
+        public void ScreenShot(string fname = null) => Console.WriteLine(HostScreen.Print());
+        public nint GetMainWinHandleForEngineStart() => 0;
+        public nint GetMainWinHandleForDialogs() => 0;
+        public void OpenMDFolder() { }
+    }
+
+    /// <summary>
+    /// No power, boot or shell functions here: they are told on the console.
+    /// </summary>
+    class HostSystemFunctions : PlatformDepended.ISystemFunctions
+    {
+        public void Sleep() => Console.WriteLine("[system] sleep");
+        public void PowerOff(bool IsNeedDialog) => Console.WriteLine("[system] power off");
+        public void Hibernate() => Console.WriteLine("[system] hibernate");
+        public void TryRunAceStreamEngine() { }
+        public bool OpenURL(string s) { Console.WriteLine("[system] open " + s); return true; }
+        public void DumpAndroidLogToFile() { }
+        public void CreateShortcut() { }
+        public bool IsSlowCPU() => false;
+        public void ErrorBeep() { }
+        public void SetStartApplicationAfterBoot(bool en) { }
+    }
+
+    class HostDisplayPlatformApi : PriroRel.PlatformDependedCode.FtvDisplayPlatformApi
+    {
+        public override void GetScreenSize(UIC.AppWindows.AppWindow ownerAppWindow, out double WidthDip, out double HeightDip, out double density)
+        {
+            WidthDip = HostPlatform.Width;
+            HeightDip = HostPlatform.Height;
+            density = 1;
+        }
+
+        public override void SetKeepScreenOn(bool enabled) { }
+
+        public override void UpdateDisplayFormat(ref UIC.EDisplayFormat format) => format = UIC.EDisplayFormat.PC;
+    }
+
+    class HostUiSounds : IUiSounds
+    {
+        public override void PlayError() { }
+    }
+
+    /// <summary>
+    /// Font sizes for Device.GetNamedSize, which has no platform service here.
+    /// </summary>
+    class HostFontSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+    {
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Medium => 16, NamedSize.Large => 20,
+            NamedSize.Header => 24, NamedSize.Title => 22, NamedSize.Subtitle => 18, NamedSize.Caption => 12,
+            _ => 14,
+        };
+    }
+
+    /// <summary>
+    /// The OS window: a fixed size, no handles.
+    /// </summary>
+    class HostOsWindowApi : PriroRel.PlatformDependedCode.IFtvOsWindowApi
+    {
+        public event Action<double, double> MySizeChangedEvent;
+        public void OnActive() { }
+        public void OnClose() { }
+        public void AsyncCloseWindow() { }
+        public void SetMenuVisible(bool visible) { }
+        public void SetNativeWindowManager(UIC.AppWindows.IAppWindowHandler manager) { }
+        public IntPtr GetWindowHandle() => IntPtr.Zero;
+        public IntPtr GetVideoParentWindowHandle() => IntPtr.Zero;
+        public UIC.UICRectInt GetPositionAndSize() => new UIC.UICRectInt(0, 0, HostPlatform.Width, HostPlatform.Height);
+    }
+
+    class HostWindowHandler : UIC.AppWindows.IAppWindowHandler
+    {
+    }
+
+    /// <summary>
+    /// The loader: the main page gets this host's window and its fixed size.
+    /// </summary>
+    class HostLoading : PriroRel.MainLifeCycle.FormsLoading
+    {
+        public HostLoading() { MainWindowHandler = new HostWindowHandler(); }
+
+        protected override void StartMainActivity()
+        {
+            base.StartMainActivity();
+            var page = (Microsoft.Maui.Controls.Page)Microsoft.Maui.Controls.Application.Current.Windows[0].Page;
+            page.Layout(new Rect(0, 0, HostPlatform.Width, HostPlatform.Height));
+            HostScreen.Started = true;
+            Console.WriteLine(HostScreen.Print());
+        }
+    }
+}

@@ -1,0 +1,150 @@
+// Part of the stand-in for the MAUI platform on Linux: the renderer, as plain text, and the input
+// that a platform would deliver (keys, taps, the window's close).
+using System.Text;
+using UIC.Actions;
+
+namespace Host
+{
+    static class HostScreen
+    {
+        public static bool Started;
+
+        /// <summary>
+        /// The window's modes, then every visible view that shows text, indented by depth, with
+        /// its selection and focus.
+        /// </summary>
+        public static string Print()
+        {
+            var sb = new StringBuilder("==== screen\n");
+            var w = UIC.AppWindows.AppWindowsManager.MainWindow;
+            if (w != null)
+                sb.AppendLine($"left side: {w.IUIMainApi_GetMenuMode()}  right side: {w.IUIMainApi_VideoPanel_GetMode()}");
+            var page = Application.Current?.Windows.FirstOrDefault()?.Page;
+            if (page != null)
+                Walk(page, 0, sb);
+            sb.Append("====");
+            return sb.ToString();
+        }
+
+        static void Walk(IVisualTreeElement e, int depth, StringBuilder sb)
+        {
+            if (e is VisualElement ve && (!ve.IsVisible || ve.Opacity <= 0))
+                return;
+            string text = TextOf(e);
+            if (!string.IsNullOrWhiteSpace(text))
+            {
+                sb.Append(' ', depth * 2).Append(e.GetType().Name).Append(": ").Append(text.Replace('\n', ' '));
+                if (e is VisualElement v && v.IsFocused)
+                    sb.Append("  <focused>");
+                sb.AppendLine();
+                depth++;
+            }
+            if (e is ItemsView iv && iv.ItemsSource != null)
+            {
+                object selected = (iv as SelectableItemsView)?.SelectedItem;
+                foreach (var item in iv.ItemsSource)
+                    sb.Append(' ', depth * 2).Append(item == selected ? "> " : "- ").AppendLine(item?.ToString());
+            }
+            else if (e is ListView lv && lv.ItemsSource != null)
+            {
+                foreach (var item in lv.ItemsSource)
+                    sb.Append(' ', depth * 2).Append(item == lv.SelectedItem ? "> " : "- ").AppendLine(item?.ToString());
+            }
+            foreach (var c in e.GetVisualChildren())
+                Walk(c, depth, sb);
+        }
+
+        static string TextOf(IVisualTreeElement e) => e switch
+        {
+            Label l => l.Text ?? l.FormattedText?.ToString(),
+            Button b => "[" + b.Text + "]",
+            Entry en => "[" + en.Text + "_]",
+            Editor ed => "[" + ed.Text + "_]",
+            _ => null,
+        };
+
+        /// <summary>
+        /// A key name (a MyKeycode, or a digit), `click TEXT`, or `quit`.
+        /// </summary>
+        public static void Command(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0)
+                return;
+            if (line == "quit")
+            {
+                UIC.LifeCycle.MainLifeCycle._m.DoCloseApplication();
+                return;
+            }
+            if (line.StartsWith("click "))
+            {
+                Console.WriteLine(Click(line.Substring(6).Trim()) ? Print() : "no such view: " + line.Substring(6));
+                return;
+            }
+            if (!TryKey(line, out var key))
+            {
+                Console.WriteLine("unknown key: " + line);
+                return;
+            }
+            var w = UIC.AppWindows.AppWindowsManager.CurrentWindow;
+            w.DispatchKeyEvent(new UIC.Helpers.UICKeyEventArgs(key, true), out _);
+            w.DispatchKeyEvent(new UIC.Helpers.UICKeyEventArgs(key, false), out _);
+            Console.WriteLine(Print());
+        }
+
+        static bool TryKey(string name, out MyKeycode key)
+        {
+            if (name.Length == 1 && char.IsDigit(name[0]))
+                name = "Num" + name;
+            else if (name.Equals("Esc", StringComparison.OrdinalIgnoreCase))
+                name = "Escape";
+            return Enum.TryParse(name, true, out key) && key != MyKeycode.Unknown;
+        }
+
+        /// <summary>
+        /// Taps the first visible view showing that text: a button's click, else the tap gesture
+        /// of it or of the nearest parent that has one.
+        /// </summary>
+        static bool Click(string text)
+        {
+            var page = Application.Current?.Windows.FirstOrDefault()?.Page;
+            var e = page == null ? null : Find(page, text);
+            if (e is Button b)
+            {
+                ((IButtonController)b).SendClicked();
+                return true;
+            }
+            for (var v = e as Element; v != null; v = v.Parent)
+            {
+                if (v is View view)
+                {
+                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if (tap != null)
+                    {
+                        // The platform's tap: MAUI keeps the method that raises Tapped internal.
+                        typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                            ?.Invoke(tap, new object[] { view, null });
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        static IVisualTreeElement Find(IVisualTreeElement e, string text)
+        {
+            if (e is VisualElement ve && !ve.IsVisible)
+                return null;
+            var t = TextOf(e);
+            if (t != null && (t == text || t == "[" + text + "]"))
+                return e;
+            foreach (var c in e.GetVisualChildren())
+            {
+                var r = Find(c, text);
+                if (r != null)
+                    return r;
+            }
+            return null;
+        }
+    }
+}

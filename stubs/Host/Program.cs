@@ -1,0 +1,50 @@
+// The stand-in for the MAUI platform on Linux. MAUI has no platform backend here and the
+// program's own head is WinUI3, so this console program does the platform's part and no more:
+// it runs the UI thread with MAUI's dispatcher over it, fills the platform registries, starts the
+// program through its own MauiProgram / App / life cycle, lays the main page out at a fixed size,
+// prints the screen as text, and delivers the keys, taps and close that it reads from standard input.
+using System.Text;
+using Microsoft.Maui.Dispatching;
+
+namespace Host
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            var loop = new HostUiLoop();
+            DispatcherProvider.SetCurrent(new HostDispatcher(loop));
+            DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, HostFontSizes>();
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
+            UIC.LifeCycle.AppParamsProcessor._m.SetParams(args);
+            TALSALIA.Customization.GlobalCPC.CpcPlatform = TALSALIA.Customization.ECpcPlatform.Windows_WinUI3;
+            TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible = false;
+            TALSALIA.Customization.GlobalCPC.IsLibVlcPossible = true;
+            HostPlatform.PreInit(loop);
+
+            loop.Post(() =>
+            {
+                var app = (IApplication)MauiProgram().Services.GetService(typeof(IApplication));
+                var window = app.CreateWindow(null);
+                window.Created();
+                window.Activated();
+            });
+            var input = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    var l = line;
+                    loop.Post(() => HostScreen.Command(l));
+                }
+                loop.Post(() => HostScreen.Command("quit"));
+            }) { IsBackground = true };
+            input.Start();
+            loop.Run();
+            return 0;
+        }
+
+        static MauiApp MauiProgram() => PriroRel.MauiProgram.CreateMauiApp();
+    }
+}
