@@ -802,7 +802,8 @@ namespace BaseEngine
             sInvalidLicense,
             sInvalidHardwareLicense,
             sNoMoreHwdChanges,
-            sLicenseExpired
+            sLicenseExpired,
+            sIsNotRegistered
         };
 
 

@@ -30,5 +30,10 @@ namespace BaseEngine
         List<DeviceInfo.DeviceInfo> Engine_GetNotNetDevices(bool onlyStarted);
         bool Engine_StartDevices(List<DeviceInfo.DevDllNameID> list);
         GraphDescriptionList Engine_GetGraphDescriptionList();
+        void OnSelectGraph(GraphID id);
+        void OnCloseGraph(GraphID id);
+        void AddNewGraphsIfNeedAndSelectCurrent(GraphDescription[] list, GraphID current);
+        void AddNewGraph(TALSALIA.Engines.ProgEngine.ProgDvbGraph newgr);
+        void DestroyUIPartOfEngineWithoutAPI(bool isStillWorkingInBackground);
     }
 }

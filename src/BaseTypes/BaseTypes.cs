@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PriroRel.PlaybackEngines;
 using System.Windows;
 using BaseEngine;
 using NoPCL;

@@ -21,6 +21,7 @@ public enum ETunerType
 	IPTV         = 0x21,
 	DVB_OVER_IP  = 0x22,
 	OnlineTV     = 0x23,
+	Internet     = OnlineTV,
 	LocalFiles   = 0x31,
 	UNKNOW       = 0x41
 }

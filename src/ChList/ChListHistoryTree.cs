@@ -176,7 +176,7 @@ namespace ChList
 		/// <summary>
 		/// Writing to disk is done by ChannelsHistory, so this tree never saves itself.
 		/// </summary>
-		public override void Save(SortedDictionary<uint, bool> mapDevIDListOrNull)
+		public override void Save(SortedDictionary<uint, bool> mapDevIDListOrNull = null)
 		{
 			// ignore (Lets controll by ChannelsHistory.cs)
 		}

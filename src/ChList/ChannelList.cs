@@ -82,7 +82,7 @@ namespace ChList
 				}
 				if (tree.Parameters.m_FileName == null)
 					tree.New(caption, null, null);
-				else
+				else if (caption != tree.GetTreeCaption())
 					tree.SetTreeCaption(caption);
 				m_Trees.m_TreeList.Add(tree);
 			}
@@ -202,7 +202,7 @@ namespace ChList
 		public void ImportChannelsFromOneProvider(ImportChannelsParams p, bool bSave)
 		{
 			OnAsyncImportChannelBeforeImport?.Invoke(p);
-			if (p.Channels == null) return;
+			if (p.Channels == null || p.m_ScanPoint == null) return;
 			Enhancers.ChannelTreeEnhancer.Process(new DeviceID(p.m_DevID), p.Channels);
 			var group = GetOrCreateDevGroup(p.m_DevID);
 			List<Channel> newChannels = new(), removed = new();
@@ -218,7 +218,7 @@ namespace ChList
 						present.Add(old);
 						if (p.m_Mode != EUpdateChannelsMode.OnlyAddNew)
 						{
-							old.UpdateParametersFromScannedOrImporterChannel(c, true, ELogoSourceOfProvider.IGNORE);
+							old.UpdateParametersFromScannedOrImporterChannel(c, true, p.m_Provider?.GetLogoSourceOfProvider() ?? ELogoSourceOfProvider.None);
 							group.m_bModified = true;
 						}
 						continue;

@@ -141,6 +141,7 @@ namespace ChList
 			}
 			if (m_BeforeAfterCouner == 0)
 			{
+				Info.ResetAfterUpdate();
 				m_History.AfterChanges(m_BeforeAfterSumResult);
 				if (m_BeforeAfterSumResult)
 					Save(null);
@@ -354,7 +355,7 @@ namespace ChList
 		/// With a map, nothing is saved unless at least one of its devices is present in the tree.
 		/// Nothing is saved before a file name has been set.
 		/// </summary>
-		public virtual void Save(SortedDictionary<uint, bool> mapOrNull)
+		public virtual void Save(SortedDictionary<uint, bool> mapOrNull = null)
 		{
 			if (m_NameForSave3 == null) return;
 			lock (_csNodes)

@@ -39,24 +39,30 @@ namespace ChList
 				n.ParentNodes = Nodes;
 		}
 
-		public Node(Channel ch) : this(ch?.m_Caption, EType.Channel, null)
+		/// <summary>A channel entry; its text follows the channel's caption.</summary>
+		public Node(Channel ch) : this(null, EType.Channel, null)
 		{
 			Channel = ch;
 		}
 
 		/// <summary>Copy of a channel or folder entry (without children) that links back to its source.</summary>
-		public Node(Node n) : this(n.Text, n.Type, n._Object)
+		public Node(Node n) : this(n._Text, n.Type, n._Object)
 		{
 			Channel = n.Channel;
 			SourceNode = n.SourceNode ?? n;
 		}
 
-		public string Text { get { return Type == EType.Channel && _Text == null && Channel != null ? Channel.m_Caption : _Text; } }
+		public string Text { get { return _Text == null && Channel != null ? Channel.m_Caption : _Text; } }
 		public void SetText(string s)
 		{
-			_Text = s;
 			if (Type == EType.Channel && Channel != null)
+			{
+				// a renamed channel keeps its name when its source is imported again
 				Channel.m_Caption = s;
+				Channel.SetUserChangedFlag(EUserChangedFlags.Caption, true);
+			}
+			else
+				_Text = s;
 		}
 
 		public Node Parent { get { return ParentNodes?.Owner; } }
@@ -104,10 +110,11 @@ namespace ChList
 		public override ChannelTree ParentChannelTree { get { return Tree; } }
 	}
 
-	/// <summary>Text line shown in an empty list.</summary>
+	/// <summary>Text line shown in an empty list: before any channel was found, or for an empty list or search.</summary>
 	public class EmptyListTextNode : Node
 	{
-		public EmptyListTextNode(string text) : base(text, EType.EmptyListText, null) { }
+		public EmptyListTextNode(bool beforeNewChannels)
+			: base(TALSALIA.Loc.g.GetString(beforeNewChannels ? "ChannelList_EmptyBeforeScan" : "ChannelList_Empty"), EType.EmptyListText, beforeNewChannels) { }
 		public override bool IsLogoPresent() { return false; }
 	}
 }

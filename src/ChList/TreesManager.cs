@@ -26,7 +26,7 @@ namespace ChList
 			if (low == ChListHistoryTree.FILE_NAME.ToLower()) return new ChListHistoryTree();
 			if (low == ChListLastImported.FILE_NAME.ToLower()) return new ChListLastImported();
 			if (low == MostPopularTree.FILE_NAME.ToLower()) return new MostPopularTree();
-			int fav = FavoritesTree.GetIndexByFileName(System.IO.Path.GetFileNameWithoutExtension(low));
+			int fav = low == FavoritesTree.BASE_FILE_NAME.ToLower() ? 0 : FavoritesTree.GetIndexByFileName(System.IO.Path.GetFileNameWithoutExtension(low));
 			if (fav >= 0 && fav < FavoritesTree.BIT_COUNT) return new FavoritesTree(fav);
 			return new ChannelTree();
 		}

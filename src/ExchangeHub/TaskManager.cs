@@ -291,6 +291,7 @@ namespace ExchangeHub
     private bool m_bStarted;
     private bool m_bPaused;
     private NoPCL.Timer m_Timer;
+    private DateTime m_LastVersionCheck = DateTime.MinValue;
 
     public bool bAnyProcessesPresent => m_StateInfoStore.bAnyProcessesPresent;
     public DateTime statusTimeOfLastFinishOrMax => m_StateInfoStore.TimeOfLastFinishOrMax;
@@ -352,8 +353,12 @@ namespace ExchangeHub
           m_Log.WriteLine("CheckAll " + p.GetCaption() + " crash " + e);
         }
       }
-      if (NewVersionNotificator.IsEnabled)
+      // The site is asked for a new version at most once a day, unless the user asks.
+      if (NewVersionNotificator.IsEnabled && (intervalMode == UpdateProviderRequestParams.EIntervalMode.Manual || DateTime.UtcNow - m_LastVersionCheck > TimeSpan.FromDays(1)))
+      {
+        m_LastVersionCheck = DateTime.UtcNow;
         AppUpdate.VersionCheckerCreator._m.Create2(tasks, mode, null);
+      }
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ namespace Providers
 	{
 		protected string m_Caption = "";
 		public bool m_bProviderNameByUser;
+		protected ELogoSourceOfProvider m_LogoSource = ELogoSourceOfProvider.ChannelList;
 
 		public BaseNetProvider(DeviceIDWT dev, ProviderType pt)
 			: base(dev, pt)
@@ -18,6 +19,16 @@ namespace Providers
 		public BaseNetProviderType GetBaseNetProviderType()
 		{
 			return GetProviderType() as BaseNetProviderType;
+		}
+
+		public override ELogoSourceOfProvider GetLogoSourceOfProvider()
+		{
+			return m_LogoSource;
+		}
+
+		public void SetLogoSourceOfProvider(ELogoSourceOfProvider v)
+		{
+			m_LogoSource = v;
 		}
 
 		internal bool HasUserCaption()
@@ -49,6 +60,7 @@ namespace Providers
 			base.Save(ini, key);
 			ini.WriteString(key, "Caption", m_Caption);
 			ini.WriteBool(key, "CaptionByUser", m_bProviderNameByUser);
+			ini.WriteInt(key, "LogoSource", (int)m_LogoSource);
 		}
 
 		internal override void Load(ProvidersConfigFile ini, string key)
@@ -56,6 +68,7 @@ namespace Providers
 			base.Load(ini, key);
 			m_Caption = ini.ReadString(key, "Caption", m_Caption);
 			m_bProviderNameByUser = ini.ReadBool(key, "CaptionByUser", m_bProviderNameByUser);
+			m_LogoSource = (ELogoSourceOfProvider)ini.ReadInt(key, "LogoSource", (int)m_LogoSource);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using NoPCL;
 using System;
 using System.Collections.Generic;
 

@@ -19,7 +19,7 @@ namespace Providers
 	public class CustomListProvider : BaseNetProvider, IAutoUpdateInterface, IUserAgentProperties
 	{
 		protected string _DEFAULT_NAME = "";
-		protected string m_Url = "";
+		public string m_Url = "";
 		public List<XmlTvSource> m_XmlTvLinks = new List<XmlTvSource>();
 		public bool m_bImportXmlTVFromM3u = true;
 		public bool m_bImportChannelsAsRadio;
@@ -30,8 +30,6 @@ namespace Providers
 		public int m_ProxyPort = 8080;
 		public int M3uCodepage = 65001;
 		public ImportParams.EFilter m_Filter = ImportParams.EFilter.All;
-		public ChList.Enhancers.EnhancersSettings EnhancersSettings = new ChList.Enhancers.EnhancersSettings();
-		protected ELogoSourceOfProvider m_LogoSource = ELogoSourceOfProvider.ChannelList;
 
 		public CustomListProvider(DeviceIDWT dev, ProviderType pt)
 			: base(dev, pt)
@@ -89,16 +87,6 @@ namespace Providers
 		protected override int GetUpdateIntervalInMinutes()
 		{
 			return m_IntervalBetweenUpdatesInMinutes > 0 ? m_IntervalBetweenUpdatesInMinutes : int.MaxValue / 2;
-		}
-
-		public ELogoSourceOfProvider GetLogoSourceOfProvider()
-		{
-			return m_LogoSource;
-		}
-
-		public void SetLogoSourceOfProvider(ELogoSourceOfProvider v)
-		{
-			m_LogoSource = v;
 		}
 
 		public void AddEpgSourceUrlIfNew(string url)
@@ -295,8 +283,6 @@ namespace Providers
 			ini.WriteInt(key, "ProxyPort", m_ProxyPort);
 			ini.WriteInt(key, "Codepage", M3uCodepage);
 			ini.WriteInt(key, "Filter", (int)m_Filter);
-			ini.WriteInt(key, "Enhancers", EnhancersSettings.PackedSettings);
-			ini.WriteInt(key, "LogoSource", (int)m_LogoSource);
 			ini.WriteInt(key, "XmlTvCount", m_XmlTvLinks.Count);
 			for (int i = 0; i < m_XmlTvLinks.Count; i++)
 			{
@@ -319,8 +305,6 @@ namespace Providers
 			m_ProxyPort = ini.ReadInt(key, "ProxyPort", m_ProxyPort);
 			M3uCodepage = ini.ReadInt(key, "Codepage", M3uCodepage);
 			m_Filter = (ImportParams.EFilter)ini.ReadInt(key, "Filter", (int)m_Filter);
-			EnhancersSettings.PackedSettings = ini.ReadInt(key, "Enhancers", EnhancersSettings.PackedSettings);
-			m_LogoSource = (ELogoSourceOfProvider)ini.ReadInt(key, "LogoSource", (int)m_LogoSource);
 			int n = ini.ReadInt(key, "XmlTvCount", -1);
 			if (n >= 0)
 			{

@@ -1,3 +1,4 @@
+using NoPCL;
 using System.Collections.Generic;
 using BaseTypes;
 using ChList;

@@ -1,3 +1,4 @@
+using NoPCL;
 using System;
 using System.Collections.Generic;
 using BaseTypes;
@@ -45,6 +46,7 @@ namespace Providers
 		protected ProviderType m_ProviderType;
 		public BaseEngine.ProviderParams ProviderParams = new BaseEngine.ProviderParams();
 		private readonly Dictionary<string, DateTime> m_LastUpdates = new Dictionary<string, DateTime>();
+		public ChList.Enhancers.EnhancersSettings EnhancersSettings = new ChList.Enhancers.EnhancersSettings();
 
 		public Provider(DeviceIDWT dev, ProviderType pt)
 		{
@@ -94,6 +96,22 @@ namespace Providers
 		public virtual AvailableFunctions GetAvailableFunctions()
 		{
 			return AvailableFunctions.None;
+		}
+
+		public virtual ELogoSourceOfProvider GetLogoSourceOfProvider()
+		{
+			return ELogoSourceOfProvider.ChannelList;
+		}
+
+		/// <summary>
+		/// Whether an extra stream of a channel counts for the given use (download: only those the
+		/// source allows to download).
+		/// </summary>
+		public virtual bool IsGoodAdditionLink(BaseEngine.AdditionStreamUrl link, Tools.AdditionStreamUrlManager.EFilter filter)
+		{
+			if (filter == Tools.AdditionStreamUrlManager.EFilter.ForDownload)
+				return link.m_IsDownloadPossible;
+			return true;
 		}
 
 		public virtual ShortProviderID GetShortProviderID()
@@ -237,6 +255,7 @@ namespace Providers
 			ini.WriteBool(key, "DisableSdtParser", ProviderParams.m_bDisableSdtParser);
 			ini.WriteBool(key, "EnableModules", ProviderParams.m_bEnableModules);
 			ini.WriteInt(key, "NetInterface", (int)ProviderParams.m_NetInterface);
+			ini.WriteInt(key, "Enhancers", EnhancersSettings.PackedSettings);
 			foreach (var kv in m_LastUpdates)
 				ini.WriteString(key, "LastUpdate_" + kv.Key, kv.Value.Ticks.ToString());
 		}
@@ -251,6 +270,7 @@ namespace Providers
 			ProviderParams.m_bDisableSdtParser = ini.ReadBool(key, "DisableSdtParser", ProviderParams.m_bDisableSdtParser);
 			ProviderParams.m_bEnableModules = ini.ReadBool(key, "EnableModules", ProviderParams.m_bEnableModules);
 			ProviderParams.m_NetInterface = (uint)ini.ReadInt(key, "NetInterface", (int)ProviderParams.m_NetInterface);
+			EnhancersSettings.PackedSettings = ini.ReadInt(key, "Enhancers", EnhancersSettings.PackedSettings);
 			foreach (string k in new[] { "ch", "guide", "vod" })
 			{
 				long ticks;

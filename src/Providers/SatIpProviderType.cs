@@ -1,9 +1,9 @@
+using NoPCL;
 using System;
 using System.Collections.Generic;
 using BaseTypes;
 using TALSALIA.Customization;
 using Providers.Devices;
-using static Providers.OTTBase;
 
 namespace Providers
 {

@@ -5,6 +5,7 @@ using NoPCL;
 using BaseTypes;
 using Tools;
 using BaseEngine;
+using DeviceInfo = BaseEngine.DeviceInfo;
 using ProvidersEngine;
 using ExchangeHub;
 using Providers.Devices;
@@ -139,6 +140,42 @@ namespace Providers
 
 			ProvidersManager._m.g_Log.WriteLine(string.Format("Loaded {0} tuners {1} losted", m_Tuners.Count, m_LostedTuners.Count));
 			CpcEnginesCustomManager.Current.OnFirstTvSourcesInit(bFileEmpty);
+		}
+
+		public void SaveTree()
+		{
+			SaveTree(null, null);
+		}
+
+		/// <summary>
+		/// The TV sources as a menu: a node a tuner with its providers (a tuner with one provider is
+		/// a leaf); withAll adds an "all" item (at the top and in each tuner of several providers).
+		/// </summary>
+		public MenuTree.Item GetMenuTree(MenuTree.EMode mode, bool withAll)
+		{
+			var root = new MenuTree.Item("", null);
+			var all = new List<Provider>();
+			foreach (ProviderType t in m_Tuners)
+			{
+				List<Provider> provs = t.GetProvidersOfTuner(EGetProvidersType.ScanAndUpdateProviderOnly);
+				if (provs.Count == 0)
+					continue;
+				all.AddRange(provs);
+				if (provs.Count == 1)
+				{
+					root.Nodes.Add(new MenuTree.Item(t.GetCaption(), provs[0]) { Image = MenuTree.EImages.Device_Started });
+					continue;
+				}
+				var node = new MenuTree.Item(t.GetCaption(), null) { Image = MenuTree.EImages.Device_Started };
+				foreach (Provider p in provs)
+					node.Nodes.Add(new MenuTree.Item(p.GetCaption(), p));
+				if (withAll)
+					node.Nodes.Add(new MenuTree.Item(TALSALIA.Loc.g.GetString("All"), new MenuTree.GroupProvidersItemTag(provs)) { IsAll = true });
+				root.Nodes.Add(node);
+			}
+			if (withAll && root.Nodes.Count > 1)
+				root.Nodes.Add(new MenuTree.Item(TALSALIA.Loc.g.GetString("All"), new MenuTree.GroupProvidersItemTag(all)) { IsAll = true });
+			return root;
 		}
 
 		public void SaveTree(NoPCL.PclFolder folder, string shortfname)

@@ -23,6 +23,9 @@ namespace UIC
         /// </summary>
         public static void Init(string defLanguage)
         {
+            var c = TALSALIA.Customization.Manager.Current;
+            if (c != null)
+                defLanguage = c.GetDefault_Localization(defLanguage);
             TALSALIA.Loc.InitWithoutUIC(GetRegion(), defLanguage);
         }
         /// <summary>
@@ -43,6 +46,10 @@ namespace UIC
         public static string GetUpgradeToPro()
         {
             return g.GetUpgradeToProfessional();
+        }
+        public static string GetTunerTypeCaption(BaseTypes.ETunerType type)
+        {
+            return TALSALIA.Loc.GetTunerTypeCaption(type);
         }
         public static string GetM3uLinkHint()
         {

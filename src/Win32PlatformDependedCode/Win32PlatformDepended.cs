@@ -86,9 +86,9 @@ namespace ProgDVBPlatformDependedCode
             return ostr;
         }
 
-        public override AppInfo GetAppInfo()
+        public override UIC.PlatformDepended.AppInfo GetAppInfo()
         {
-            AppInfo ai = base.GetAppInfo();
+            UIC.PlatformDepended.AppInfo ai = base.GetAppInfo();
 
             try
             {
@@ -117,7 +117,7 @@ namespace ProgDVBPlatformDependedCode
         }
     }
 
-    class Win32FileSystem : IFileSystem
+    class Win32FileSystem : TALSALIA.PlatformDepended.IFileSystem
     {
         public Win32FileSystem()
         {
@@ -336,15 +336,15 @@ namespace ProgDVBPlatformDependedCode
         }
     }
 
-    class Win32IProgDVB : IProgDVB
+    class Win32IProgDVB : IMeldaTra
     {
-        public override bool ProgDVB_IsPossibleSwitch()
+        public override bool MeldaTra_IsPossibleSwitch()
         {
             // Switching is offered only when ProgDVBNet.exe sits in the application folder.
             return (MyFolders.GetApplicationPath().FileExists("ProgDVBNet.exe") == true);
         }
 
-        public override void ProgDVB_Switch()
+        public override void MeldaTra_Switch()
         {
             // The app exits only after the switch reports success, so a failed switch leaves this
             // instance running.
@@ -354,7 +354,7 @@ namespace ProgDVBPlatformDependedCode
             }
         }
 
-        public override void ProgDVB_UpdateControlsState()
+        public override void MeldaTra_UpdateControlsState()
         {
         }
 

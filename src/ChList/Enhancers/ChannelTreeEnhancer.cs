@@ -25,7 +25,7 @@ namespace ChList.Enhancers
                 return;
             }
 
-            var dev = ProvidersManager._m.FindProviderForDeviceID(devID);
+            var dev = ProvidersManager._m.FindProviderForDeviceID(devID) as CustomListProvider;
             if (dev == null)
                 return;
             

@@ -12,7 +12,7 @@ namespace ChList.File
 	{
 		const byte TAG_END = 0xFF, TAG_LOGO = 1, TAG_DESCRIPTION = 2, TAG_WEBSITE = 3, TAG_FORMATPACK = 4, TAG_USERAGENT = 5,
 			TAG_REFERER = 6, TAG_CATCHUP_SOURCE = 7, TAG_ALBUM = 8, TAG_GENRES = 9, TAG_PERFORMERS = 10, TAG_LNGIDS = 11, TAG_EXTGENRES = 12,
-			TAG_FAVORITES = 13;
+			TAG_FAVORITES = 13, TAG_EPG_ALIAS = 14, TAG_ADDITION_LINK = 15;
 
 		/// <summary>int byte count (-1 for null) and the UTF-8 bytes.</summary>
 		public static void MyUtf8_LongStringWriter(BinaryWriter bw, string s)
@@ -70,6 +70,11 @@ namespace ChList.File
 			}
 			if (ch.Favorites != 0)
 				Tag(bw, TAG_FAVORITES, ch.Favorites.ToString());
+			if (ch.m_EpgAlias != null && !ch.m_EpgAlias.IsEmpty())
+				Tag(bw, TAG_EPG_ALIAS, ch.m_EpgAlias.PackToString());
+			if (ch.SubStreams != null)
+				foreach (var l in ch.SubStreams.m_AdditionLinks)
+					Tag(bw, TAG_ADDITION_LINK, l.m_ID + "\n" + l.m_Caption + "\n" + l.m_FormatPack + "\n" + l.m_Url);
 			bw.Write(TAG_END);
 		}
 
@@ -96,6 +101,12 @@ namespace ChList.File
 					case TAG_LNGIDS: (ch.OttExtFields ??= new()).LanguageIDs = s; break;
 					case TAG_EXTGENRES: (ch.OttExtFields ??= new()).ExtGenres = s; break;
 					case TAG_FAVORITES: if (uint.TryParse(s, out uint f)) ch.Favorites = f; break;
+					case TAG_EPG_ALIAS: ch.m_EpgAlias = EpgAlias.UnpackFromString(s); break;
+					case TAG_ADDITION_LINK:
+						string[] a = s.Split('\n', 4);
+						if (a.Length == 4)
+							(ch.SubStreams ??= new()).m_AdditionLinks.Add(new AdditionLink { m_ID = ushort.TryParse(a[0], out ushort id) ? id : (ushort)0, m_Caption = a[1], m_FormatPack = a[2], m_Url = a[3] });
+						break;
 				}
 			}
 			return ch;

@@ -111,10 +111,19 @@ namespace ChList.Storage
 					g.Save();
 		}
 
-		/// <summary>Saves the device group that holds the channel; false when the channel is not in the base.</summary>
-		public bool TrySaveSingleChannelFromBase(Channel ch, EQickSaveFields fields, bool bRefreshUi = true)
+		/// <summary>
+		/// Saves the device group that holds the channel (with bSaveNow false it is only marked and
+		/// SaveIfNeed writes it); false when the channel is not in the base.
+		/// </summary>
+		public bool TrySaveSingleChannelFromBase(Channel ch, EQickSaveFields fields, bool bSaveNow = true)
 		{
-			return TrySaveSingleChannelFromBase(ch, ch.m_ID, fields) && (!bRefreshUi || RefreshUiAfterSave());
+			if (bSaveNow)
+				return TrySaveSingleChannelFromBase(ch, ch.m_ID, fields);
+			var g = GetDevGroup(ch.m_ID.m_DevID.All);
+			if (g == null || !g.Channels.Contains(ch))
+				return false;
+			g.m_bModified = true;
+			return true;
 		}
 
 		/// <summary>id is the ID under which the channel is stored (the old one after an ID change).</summary>
@@ -127,8 +136,6 @@ namespace ChList.Storage
 				g.Reindex();
 			return g.Save();
 		}
-
-		protected virtual bool RefreshUiAfterSave() { return true; }
 
 		/// <summary>Takes the PMT data of a scanned channel into the stored one. False when oldID is not in the base.</summary>
 		public bool UpdateChannelIDAfterPmt(ChannelID oldID, Channel0 new_channel, out bool bIdChanged, out bool bNeedSave, out Channel storeCh)

@@ -106,11 +106,10 @@ namespace ChList.Storage
 		{
 			PclFile file = path.OpenFileInfo(shortName);
 			if (!file.IsExists()) return null;
-			Stream stream = null;
 			try
 			{
-				stream = file.OpenExistsStreamForRead();
-				using var br = new BinaryReader(new BufferedStream(stream, 100000));
+				// read whole: the fixed record reader reads and seeks on the stream itself
+				using var br = new BinaryReader(new MemoryStream(file.ReadAllBytes()));
 				if (br.ReadUInt32() != FILE_HEADER) return null;
 				var g = new DevChannelsGroup(br.ReadUInt32(), path);
 				int count = br.ReadInt32();
@@ -126,11 +125,6 @@ namespace ChList.Storage
 			{
 				ChannelList.g_Log.WriteLine("DevChannelsGroup load error " + shortName + " " + e.Message);
 				return null;
-			}
-			finally
-			{
-				stream?.Dispose();
-				file.AfterCloseLastStream();
 			}
 		}
 	}

@@ -141,7 +141,7 @@ namespace EPG.Data
 			lock (ic.NotShiftedEpgEvents.csEvents)
 				foreach (var ev in ic.NotShiftedEpgEvents.Events)
 				{
-					var e = shift == 0 ? ev : ev.Clone();
+					var e = ev.Clone();
 					e.UtcTimeSec += shift;
 					list.Add(e);
 				}

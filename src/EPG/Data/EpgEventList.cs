@@ -50,27 +50,32 @@ namespace EPG.Data
 			return Events.Count - 1;
 		}
 
-		/// <summary>Adds the events, replacing those they overlap; true when anything changed.</summary>
+		/// <summary>
+		/// The events replace the stored ones that overlap their time range; true when the guide
+		/// differs afterwards (times, durations or texts).
+		/// </summary>
 		public bool MergeEvents(List<EpgEvent> list)
 		{
-			bool changed = false;
+			if (list.Count == 0) return false;
+			list.Sort(this);
+			int from = list[0].UtcTimeSec, to = from;
+			foreach (var e in list) to = Math.Max(to, e.UtcEndTimeSec);
 			lock (csEvents)
 			{
-				foreach (var ev in list)
+				List<EpgEvent> removed = new();
+				Events.RemoveAll(e =>
 				{
-					int i = Events.FindIndex(e => e.UtcTimeSec == ev.UtcTimeSec);
-					if (i >= 0)
-					{
-						changed |= Events[i].DurationSec != ev.DurationSec | Events[i].AddAndUpdate(ev);
-						continue;
-					}
-					changed |= Events.RemoveAll(e => e.UtcTimeSec < ev.UtcEndTimeSec && e.UtcEndTimeSec > ev.UtcTimeSec) > 0;
-					Events.Add(ev);
-					changed = true;
-				}
+					bool r = e.UtcTimeSec < to && e.UtcEndTimeSec > from;
+					if (r) removed.Add(e);
+					return r;
+				});
+				bool changed = removed.Count != list.Count;
+				for (int i = 0; !changed && i < list.Count; i++)
+					changed = removed[i].UtcTimeSec != list[i].UtcTimeSec || removed[i].DurationSec != list[i].DurationSec || removed[i].AddAndUpdate(list[i]);
+				Events.AddRange(changed ? list : removed);
 				Events.Sort(this);
+				return changed;
 			}
-			return changed;
 		}
 
 		/// <summary>Drops events that ended before utcFrom.</summary>

@@ -20,6 +20,12 @@ namespace PriroRel.MyViews
 			ColumnSpacing = 0;
 		}
 
+		/// <summary>Measures and arranges the grid again (after its children changed).</summary>
+		public void ForceLayout()
+		{
+			(this as Microsoft.Maui.IView).InvalidateMeasure();
+		}
+
 		public virtual bool IMyFocusable_IsFocusable() => _FormsMyControlHelper.IsFocusable && IsVisible && IsEnabled;
 		public virtual void IMyFocusable_OnFocus(bool hasFocus) => _FormsMyControlHelper.OnFocus(hasFocus);
 		public virtual UICRect IMyFocusable_GetCurrentFocusRectOrBounds() => FrameworkConverter.ToUICRect(Bounds);

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using UIC;
 
-using UCI = UIC.MyNoAndroidControls;
 using static System.Net.WebRequestMethods;
 using System.Runtime.Versioning;
 using TALSALIA.Engines.Settings;
@@ -172,7 +171,7 @@ namespace PriroRel.MyViews
 
 						try
 						{
-							IImage img = bmp.FrameworkBitmap as IImage;
+							Microsoft.Maui.Graphics.IImage img = bmp.FrameworkBitmap as Microsoft.Maui.Graphics.IImage;
 
 							// A picture that fails to draw is skipped, and the remaining pictures
 							// still draw.

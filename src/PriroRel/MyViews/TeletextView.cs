@@ -68,7 +68,7 @@ namespace PriroRel.MyViews
 			int freePsevdo = 0xA500;
 
 			var fx = "Consolas";
-			var font = new Font(fx, 400, FontStyleType.Normal);
+			var font = new Microsoft.Maui.Graphics.Font(fx, 400, FontStyleType.Normal);
 			canvas.Font = font;
 
 			// The starting size is one row out of 25. Before layout the height is zero and nothing

@@ -1,3 +1,4 @@
+using UIC;
 using System;
 using System.Collections.Generic;
 using PriroRel.FtvAppWindows;

@@ -1,3 +1,4 @@
+using UIC;
 using BaseTypes;
 using static TALSALIA.PlatformDepended;
 using TALSALIA.Scheduler;

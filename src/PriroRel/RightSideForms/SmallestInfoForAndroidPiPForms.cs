@@ -1,3 +1,4 @@
+using UIC;
 using System;
 using BaseTypes;
 using static TALSALIA.PlatformDepended;

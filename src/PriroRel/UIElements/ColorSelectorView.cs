@@ -59,7 +59,7 @@ namespace PriroRel.UIElements
             _MainLayout.RowDefinitions.Add(new Microsoft.Maui.Controls.RowDefinition() { Height = GridLength.Auto });
 
             _Label.HorizontalOptions = LayoutOptions.FillAndExpand;
-            GridAdd(_MainLayout, _Label, 0, 0);
+            FrameworkConverter.GridAdd(_MainLayout, _Label, 0, 0);
 
             // This margin is overwritten a few lines below; only the right margin set there takes
             // effect.
@@ -72,7 +72,7 @@ namespace PriroRel.UIElements
             _ColorFrame.WidthRequest = Dimentions.TextBoxShortWidth;
             _ColorFrame.Margin = new Microsoft.Maui.Thickness(0.0, 0.0, Dimentions.LeftRightBorder, 0.0);
 
-            GridAdd(_MainLayout, _ColorFrame, 1, 0);
+            FrameworkConverter.GridAdd(_MainLayout, _ColorFrame, 1, 0);
 
 
             _MainLayout._FormsMyControlHelper.Click += OnClick;

@@ -14,7 +14,6 @@ namespace PriroRel.UIElements
     using ProgSharedRes;
     using PriroRel.MyViews;
     using static PriroRel.UIElements.DivLineView;
-    using Microsoft.Maui.Automation;
 
     
     //==================================================================

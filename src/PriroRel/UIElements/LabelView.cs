@@ -1,3 +1,4 @@
+using ProgSharedRes;
 using System;
 
 using Microsoft.Maui.Controls;

@@ -1,3 +1,4 @@
+using PriroRel.MyViews.CLOLV;
 using PriroRel.MyViews;
 using PriroRel.UIElements.Scaner;
 using UIC.ChannelList;
@@ -226,7 +227,7 @@ namespace PriroRel.UIElements
 		/// <summary>
 		/// Returns null, so no such elements are created by this factory.
 		/// </summary>
-		public virtual UIC.UIElementModels.UIElementBaseModel CreateProgDVBElement(UIC.DialogPanels.BaseDlgPanel context, UIC.UIElementModels.EProgDVBElements el)
+		public virtual UIC.UIElementModels.UIElementBaseModel CreateMeldaTraElement(UIC.DialogPanels.BaseDlgPanel context, UIC.UIElementModels.EMeldaTraElements el)
 		{
 			return null;
 		}

@@ -1,3 +1,4 @@
+using PriroRel.MyViews;
 using static TALSALIA.PlatformDepended;
 using Microsoft.Maui.Controls;
 using NoPCL;
@@ -217,7 +218,7 @@ namespace PriroRel.UIElements
                 };
                 // The keyboard mode is read once, when the view is constructed. A later change of
                 // mode does not add or remove this handler.
-                if (InputTypeManager.RcKeyboardMode == InputTypeManager.EMode.Virtual)
+                if (InputTypeManager.RcKeyboardMode == InputTypeManager.ETextInputType.VirtualKeyboard)
                 {
                     editText.MyFocusChange += (f) => {
                         if (f == false)

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 
 using TALSALIA;
 using TALSALIA.Customization;
+using Providers.IPTV;
 
 namespace Providers.Devices
 {
@@ -162,6 +163,7 @@ namespace Providers.Devices
 
         public static MetaProvider g_XtreamCodes = new MetaProvider("Xtream Codes", ENetProvID.XtreamCodes);
         public static MetaProvider g_SyneNia = new MetaProvider("SyneNia", ENetProvID.SyneNia);
+        public static MetaProvider g_VelrenorTV = new MetaProvider("VelrenorTV", ENetProvID.VelrenorTV);
 
         /// <summary>
         /// Entries added at run time. GetAllList appends them after the device filter runs, so the
@@ -892,6 +894,9 @@ namespace Providers.Devices
 
                 case ENetProvID.TricolorTV:
                     return new TricolorTVProviderType();
+
+                case ENetProvID.VelrenorTV:
+                    return new VelrenorTvProviderType(devID);
 
                 case ENetProvID.LocalFiles_RecordedFiles:
                     return new LocalFiles.RecordedFilesProviderType(devID);

@@ -6,6 +6,7 @@ using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
 using ChList;
+using static TALSALIA.Loc;
 
 namespace Providers.LocalFiles
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BaseTypes;
+using NoPCL;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
 using ExchangeHub;

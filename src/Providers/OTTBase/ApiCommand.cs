@@ -88,6 +88,14 @@ namespace Providers.OTTBase
 		}
 
 		/// <summary>
+		/// Text of an XML element with its entities (&amp;amp; &amp;#1234; ...) decoded.
+		/// </summary>
+		internal static string DecodeFromXml(string s)
+		{
+			return System.Net.WebUtility.HtmlDecode(s ?? "");
+		}
+
+		/// <summary>
 		/// The stored reply used in offline (debug) mode.
 		/// </summary>
 		protected virtual string GetDebugXmlText()

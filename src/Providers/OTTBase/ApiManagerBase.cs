@@ -397,8 +397,7 @@ namespace Providers.OTTBase
 				{
 					using (var req = new HttpRequestMessage(cmd.IsPostRequest() ? HttpMethod.Post : HttpMethod.Get, url))
 					{
-						AddHeaders(req, GetExtHeaders(first));
-						AddHeaders(req, cmd.GetExtHeaders());
+						AddHeaders(req, cmd.GetExtHeaders() ?? GetExtHeaders(first));
 						var ua = GetProviderType() == null ? null : GetProviderType().IUserAgentProperties_Get();
 						if (!string.IsNullOrEmpty(ua))
 							req.Headers.TryAddWithoutValidation("User-Agent", ua);

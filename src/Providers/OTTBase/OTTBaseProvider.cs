@@ -149,12 +149,12 @@ namespace Providers.OTTBase
 
 		public IVodSource ProviderExtApi_GetVodSource()
 		{
-			return IsVodOwner() ? GetOTTBaseProviderType().GetVodSource() : null;
+			return IsVodOwner() ? GetOTTBaseProviderType().ProviderExtApi_GetVodSource() : null;
 		}
 
 		public IVodSource ProviderExtApi_GetSeriesSource()
 		{
-			return IsVodOwner() ? GetOTTBaseProviderType().GetSeriesSource() : null;
+			return IsVodOwner() ? GetOTTBaseProviderType().ProviderExtApi_GetSeriesSource() : null;
 		}
 	}
 }

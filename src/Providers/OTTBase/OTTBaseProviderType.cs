@@ -9,7 +9,7 @@ namespace Providers.OTTBase
 	/// An OTT service source: the account (login, passwords, API server) and its TV provider
 	/// (and VOD provider when the service has a separate one), served by one API manager.
 	/// </summary>
-	public abstract class OTTBaseProviderType : BaseNetProviderType, IUserAgentProperties
+	public abstract class OTTBaseProviderType : BaseNetProviderType, IUserAgentProperties, IVodSourceProviderExtApi
 	{
 		public delegate void AccountInformationReceiverHandler(AccountInformation ai, string error);
 
@@ -74,12 +74,15 @@ namespace Providers.OTTBase
 			return null;
 		}
 
-		public virtual IVodSource GetVodSource()
+		/// <summary>
+		/// The VOD catalogue of the service (null when it has none).
+		/// </summary>
+		public virtual IVodSource ProviderExtApi_GetVodSource()
 		{
 			return null;
 		}
 
-		public virtual IVodSource GetSeriesSource()
+		public virtual IVodSource ProviderExtApi_GetSeriesSource()
 		{
 			return null;
 		}

@@ -59,6 +59,16 @@ namespace Providers.Satellite
 			return string.Equals(id.CableID, CableID, System.StringComparison.OrdinalIgnoreCase);
 		}
 
+		/// <summary>
+		/// Short text for captions: the position ("19.2° E") for DVB-S, else the list ID.
+		/// </summary>
+		public string GetShortName()
+		{
+			if (Type == ETunerType.DVB_S)
+				return SatelliteTunerProvider.GetPositionText(SatPosition);
+			return CableID;
+		}
+
 		public override string ToString()
 		{
 			return GetIDForTransponderListsBase();

@@ -225,6 +225,7 @@ namespace UIC.Actions
             menuActionList.Add(new UIC.Actions.MenuHotKeysActions.SchedulerMenuHotKeyAction());
             menuActionList.Add(new UIC.Actions.MenuHotKeysActions.UicRecordInfoMenuHotKeyAction());
 		    menuActionList.Add(new UIC.Actions.MenuHotKeysActions.UpdateMenuHotKeyAction());//совместно с процедурой определения версии в APP
+            menuActionList.Add(new UIC.MenuModels.TopMenus.UicHelpMenu.OnlineHelpMenuHotKeyAction());
 
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WPF)
                 menuActionList.Add(new UIC.Actions.MenuHotKeysActions.SwitchToProgDVBMenuHotKeyAction());

@@ -16,5 +16,7 @@ namespace UIC.Actions
         LeftDblClick,
         RightButtonDown,
         RightButtonUp,
+        /// <summary>the first finger of a multi-touch is lifted</summary>
+        Pointer1Up,
     }
 }

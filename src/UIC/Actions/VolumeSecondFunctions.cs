@@ -9,7 +9,9 @@ namespace UIC.Actions
     /// </summary>
     public static class VolumeSecondFunctions
     {
-        public static TimeSpan DoubleClickTime = TimeSpan.FromMilliseconds(400);
+        public static TimeSpan DoubleClickTime = TimeSpan.FromMilliseconds(350);
+        /// <summary>closer presses are the auto-repeat of a held key, not a double press</summary>
+        public static TimeSpan RepeatTime = TimeSpan.FromMilliseconds(100);
         static EAction _Last = EAction.None;
         static DateTime _LastTime = DateTime.MinValue;
 
@@ -22,7 +24,8 @@ namespace UIC.Actions
                 return false;
             }
             var now = DateTime.UtcNow;
-            if (_Last == id && now - _LastTime <= DoubleClickTime)
+            var dt = now - _LastTime;
+            if (_Last == id && dt >= RepeatTime && dt <= DoubleClickTime)
             {
                 _Last = EAction.None;
                 Items.VolumeDown.AddDeltaVolume100(id == EAction.VolumeUp ? -Options.VolumeStep : Options.VolumeStep);

@@ -281,8 +281,10 @@ namespace UIC.AppWindows
         /// A negative width asks for the raw per-class size; otherwise each side is capped by the
         /// given display size.
         /// </summary>
-        public static UICSize GetDefaultSizeDIP(MultiAppWindow.EWCID id, UICSize displyaSizeDip)
+        public static UICSize GetDefaultSizeDIP(MultiAppWindow.EWCID id, UICSize displyaSizeDip = null)
         {
+            if (displyaSizeDip == null)
+                displyaSizeDip = new UICSize(-1, -1);
             UICSize test = GetDefaultSizeDIPhelper(id, displyaSizeDip);
             if (displyaSizeDip.Width < 0) return test; // request to get size
             return new UICSize(Math.Min(displyaSizeDip.Width, test.Width), Math.Min(displyaSizeDip.Height, test.Height));

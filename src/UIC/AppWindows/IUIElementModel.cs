@@ -45,6 +45,9 @@ namespace UIC.AppWindows
          OpenStrictByMaskOrFirstItem,
          NoTasks,
          AnyTasks,
+         /// <summary>the scheduler list became empty / got tasks (names used by the scheduler view)</summary>
+         ScheduleTaskRemoved = NoTasks,
+         ScheduleTaskAdded = AnyTasks,
          FavoritesSwitch,
          AdultSwitch,
          RefreshChannelList,

@@ -20,7 +20,7 @@ namespace UIC.AppWindows
     {
         #region EPLMMode
 
-        public enum EPLMMode { Unknow2, MenuOverVideoOrOnlyMenu, VideoRight, VideoTop2, RadioTop, EpgTop }
+        public enum EPLMMode { Unknow2, MenuOverVideoOrOnlyMenu, VideoRight, VideoTop2, RadioTop, EpgTop, None = Unknow2 }
         #endregion
 
         public AppWindow OwnerAppWindow;

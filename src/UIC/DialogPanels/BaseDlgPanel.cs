@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TALSALIA;
 using TALSALIA.Engines.Settings;
 using TALSALIA.Scheduler;
-using cmn;
 using ChList;
 using UIC.AppWindows;
 using UIC.LeftSide;
@@ -241,7 +240,7 @@ namespace UIC.DialogPanels
 			NoClose
 		}
 
-		public virtual EResult DoSelfOK(bool isHardwareKey)
+		public virtual EResult DoSelfOK(bool isHardwareKey = false)
 		{
 			EApplyDialogResult ret = ApplyOptions();
 

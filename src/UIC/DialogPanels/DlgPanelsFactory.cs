@@ -48,7 +48,7 @@ public class DlgPanelsFactory
         public bool bRightOptionsMode;
         public int FocusedItem;
 
-        public CreateParams(ELeftSideMode leftSideMode, DlgPanelInitParams imps, MyBundle state, UIElementModelsViewCreator creator, AppWindow wnd, bool bRightOptionsMode, int focusedItem)
+        public CreateParams(ELeftSideMode leftSideMode, DlgPanelInitParams imps, MyBundle state, UIElementModelsViewCreator creator, AppWindow wnd, bool bRightOptionsMode = false, int focusedItem = 0)
             {
             LeftSideMode = leftSideMode;
             Imps = imps;

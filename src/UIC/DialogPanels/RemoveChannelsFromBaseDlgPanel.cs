@@ -7,25 +7,17 @@ using System.Text;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.AppWindows;
-using UIC.Customization3.Images;
 
 using ChList;
 using ChList.Storage;
-using Options;
 using Providers;
 using UIC.PopupDialogs;
 using UIC.Helpers;
 
 using static TALSALIA.PlatformDepended;
 
-using BaseSignalAbstract;
-using BaseScanner;
-using CUObjects;
 using UIC.ChannelList;
-using UIC.DialogPanels.TV_Sources;
-using UIC.DialogPanels.TVSources.History;
 
-using AASavedData;
 using System.Linq;
 
 using NoPCL;
@@ -35,9 +27,7 @@ using TALSALIA.Customization;
 namespace UIC.DialogPanels
 {
 	using ChList.Tree;
-	using UIC.SpecialImages;
 	using UIC.DialogPanels.ChListDlgPanels;
-	using UIC.DialogPanels.TVSources;
 	using BaseTypes;
 
 	class RemoveChannelsFromBaseDlgPanel : BaseDlgPanel

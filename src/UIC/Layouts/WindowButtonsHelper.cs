@@ -107,7 +107,9 @@ namespace UIC.Layouts
         {
             LeftMenuCaption,
             Toolbar,
-            AppHeader
+            AppHeader,
+            /// <summary>the header of a window (buttons only for the main window)</summary>
+            AppWindow
         }
     }
 }

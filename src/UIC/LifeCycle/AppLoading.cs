@@ -69,6 +69,9 @@ namespace UIC.LifeCycle
 
 		public virtual void PrePrePreInit_InitFileSystem()
 		{
+			// Files, threads, timers and web access of the core; a platform may have set its own.
+			if (NoPCL.API.Owner == null)
+				NoPCLImp.NoPLCImpementation.Init(null);
 			TALSALIA.PlatformDepended.Localization = new UICLocalization();
 		}
 
@@ -217,6 +220,9 @@ namespace UIC.LifeCycle
 					System.Console.WriteLine("Sp.MM.Start");
 					TALSALIA.UicCPCMainManager.Parameters par = new UicCPCMainManager.Parameters();
 					par.m_Dialogs = new TALSALIA.PEWrapper.MyUICDialogsInterface();
+					// The channel base and lists (its constructor sets ChList.ChannelList._m; the
+					// providers engine loads it).
+					par.m_ChannelList = ChList.ChannelList._m ?? new UIC.ChannelList.CpcOwner.UiChannelList(ChList.ChannelList.GetDefaultChannelsPath());
 
 					MainLifeCycle._m.StartApp(par, this);
 

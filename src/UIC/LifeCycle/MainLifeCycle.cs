@@ -83,6 +83,10 @@ namespace UIC.LifeCycle
             ParentControlBC._m.Init(EPG.EpgInstance.MainStorage, OnAskParentControlPasswordShowDialog);
 
             base.OnStart();
+
+            // The playback panels of the main window follow the engine from here on.
+            if (MultiChannel.ProgTVMultiChannelManager._m == null && AppWindowsManager.MainWindow != null)
+                new MultiChannel.ProgTVMultiChannelManager(AppWindowsManager.MainWindow);
             
             PauseResumeUiStateManager.OnAppStart();
 

@@ -67,12 +67,12 @@ namespace UIC.Managers
         }
         /// <summary>
         /// Every key of the app windows passes here: a navigation key means a remote control (or a
-        /// keyboard used like one) is in use.
+        /// keyboard used like one) is in use for this run; the saved choice stays the user's.
         /// </summary>
         public static void OnAnyTouchEvent2(Actions.MyKeycode key)
         {
             if (!_bRcPressent && (Actions.MyKeycodes.IsArrowKey2(key) || Actions.MyKeycodes.IsOKKey(key)))
-                bRcPressent = true;
+                _bRcPressent = true;
         }
         /// <summary>
         /// True when text comes without the on-screen keyboard (hardware keys, remote digits, voice).

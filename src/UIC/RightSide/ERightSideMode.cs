@@ -40,10 +40,15 @@ namespace UIC.RightSide
         MMTV_AppOptions,
         MMTV_SpeedTest,
         /// <summary>
-        /// Names that callers use as well (video, radio and guide layouts, the bare list).
+        /// Other video sizes and states that callers test for; nothing here switches to them.
         /// </summary>
-        Video, Video3, Video4, VideoBigPlus, None, NoneDemo,
-        Radio, RadioOnLeft, RadioOnBottom, RadioOnBottom2,
-        EPG_Grid, EPG_GridLarge, ChannelList,
+        Video, Video3, Video4, VideoBigPlus, None, NoneDemo, ChannelList,
+        /// <summary>
+        /// Other names of the radio and guide layouts: landscape radio beside the list, portrait
+        /// radio above it, the normal and the TV-style grid.
+        /// </summary>
+        Radio = RadioOnRight, RadioOnLeft = RadioOnRight,
+        RadioOnBottom = RadioOnTop2, RadioOnBottom2 = RadioOnTop2,
+        EPG_Grid = EPG_GridNormal, EPG_GridLarge = EPG_GridTV,
     }
 }

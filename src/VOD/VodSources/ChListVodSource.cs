@@ -332,6 +332,13 @@ namespace VOD.VodSources
             // Sorted here with NodeCompare, because the flags returned by this source do not ask
             // for server-side sorting.
             nodes.Sort(NodeCompare);
+            foreach (var n in nodes)
+            {
+                if (n.Type == Node.EType.Channel)
+                    result.Add(new VodNode(n.Channel.m_ID.GetAsString(), new VodChListFilm(n), req.LastItemInPathOrNull));
+                else if (n.Type == Node.EType.Folder || n.Type == Node.EType.Root)
+                    result.Add(new VodNode(n is ChannelTreeRootNode r ? r.Tree.Parameters.m_FileName : n.Text, new VodChListFolder(n, GetDeviceIDForNode(n)), req.LastItemInPathOrNull));
+            }
 
             // Always returns false after calling the owner synchronously with the result list.
             _Owner.IVodSourceOwner_FilesReceived(new FilmsReceiverParams(req.VodPath, result, FilmsReceiverParams.EListStep.LastItemsAppended2));

@@ -7,6 +7,7 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using PriroRel.MyViews.Helpers;
+using static PriroRel.MyViews.MyListView;
 
 
 namespace PriroRel.MyViews.CLOLV

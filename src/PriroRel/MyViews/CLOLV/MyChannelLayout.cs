@@ -277,11 +277,13 @@ internal class MyChannelLayout : Grid, IChannelListContextMenuOwner
         base.OnParentSet();
 
         //platform-specific
+#if WINDOWS
         if (this.Handler.PlatformView is Microsoft.UI.Xaml.Controls.ListView lv)
         {
             lv.FocusVisualPrimaryThickness = new Microsoft.UI.Xaml.Thickness(0);
             lv.FocusVisualSecondaryThickness = new Microsoft.UI.Xaml.Thickness(0);
         }
+#endif
 
     }
 

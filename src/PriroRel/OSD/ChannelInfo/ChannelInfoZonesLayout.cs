@@ -8,7 +8,9 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
+#if WINDOWS
 using WebView = Microsoft.UI.Xaml.Controls.WebView;
+#endif
 
 namespace PriroRel.OSD.ChannelInfo
 {

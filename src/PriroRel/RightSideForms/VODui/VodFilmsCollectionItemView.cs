@@ -1,3 +1,4 @@
+using UIC;
 using PriroRel.MyViews;
 using Microsoft.Maui.Controls;
 using UIC.AppWindows;

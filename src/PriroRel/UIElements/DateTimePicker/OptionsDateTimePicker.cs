@@ -545,11 +545,13 @@ namespace PriroRel.UIElements.DateTimePicker
       _bInited = true;
 
       //  https://learn.microsoft.com/en-us/windows/apps/desktop/modernize/ui/apply-style-to-control
+#if WINDOWS
       Microsoft.UI.Xaml.Style notfocusable = new(typeof(Microsoft.UI.Xaml.Controls.Control));
       notfocusable.Setters.Add(new Microsoft.UI.Xaml.Setter { Property = Microsoft.UI.Xaml.FrameworkElement.FocusVisualPrimaryThicknessProperty, Value = new Microsoft.UI.Xaml.Thickness(0) });
       notfocusable.Setters.Add(new Microsoft.UI.Xaml.Setter { Property = Microsoft.UI.Xaml.FrameworkElement.FocusVisualSecondaryThicknessProperty, Value = new Microsoft.UI.Xaml.Thickness(0) });
 
       (_PickerView.Handler.PlatformView as Microsoft.UI.Xaml.Controls.Control).Style = notfocusable;
+#endif
 
     }
 
@@ -585,11 +587,11 @@ namespace PriroRel.UIElements.DateTimePicker
     {
       if (bDateMode)
       {
-        return (_PickerView as DatePicker).Date;
+        return (_PickerView as DatePicker).Date ?? DateTime.Today;
       }
       else
       {
-        return DateTime.UtcNow.Date + (_PickerView as TimePicker).Time;
+        return DateTime.UtcNow.Date + ((_PickerView as TimePicker).Time ?? TimeSpan.Zero);
       }
     }
 
@@ -635,11 +637,11 @@ namespace PriroRel.UIElements.DateTimePicker
     {
       if (bDateMode)
       {
-        _Model.SetDateTimeValue((_PickerView as Microsoft.Maui.Controls.DatePicker).Date);
+        _Model.SetDateTimeValue((_PickerView as Microsoft.Maui.Controls.DatePicker).Date ?? DateTime.Today);
       }
       else
       {
-        _Model.SetDateTimeValue(DateTime.UtcNow.Date + (_PickerView as Microsoft.Maui.Controls.TimePicker).Time);
+        _Model.SetDateTimeValue(DateTime.UtcNow.Date + ((_PickerView as Microsoft.Maui.Controls.TimePicker).Time ?? TimeSpan.Zero));
       }
     }
 

@@ -44,6 +44,14 @@ namespace Providers.Satellite.Objects
 		}
 
 		/// <summary>
+		/// The port (alias) of a position in this LNB's list, or -1.
+		/// </summary>
+		public int GetAliasForPosition(int position)
+		{
+			return GetLnbPositionsList().IndexOf(position);
+		}
+
+		/// <summary>
 		/// Rebuilds the position ports; a position already present keeps its provider (and its
 		/// channels' link).
 		/// </summary>

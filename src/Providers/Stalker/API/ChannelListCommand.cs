@@ -6,6 +6,7 @@ using System.Linq;
 using Tools;
 using Providers.OTTBase;
 using ExchangeHub;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

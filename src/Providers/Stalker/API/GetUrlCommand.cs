@@ -6,6 +6,7 @@ using Providers.IPTV;
 using Providers.OTTBase;
 using Tools;
 using EPG.Data;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

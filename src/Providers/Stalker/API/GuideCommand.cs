@@ -2,6 +2,7 @@ using EPG.Data;
 using System;
 using System.Collections.Generic;
 using Tools;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

@@ -8,6 +8,7 @@ using Providers.OTTBase;
 using System.Web;
 using BaseTypes;
 using System.Security.Cryptography;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

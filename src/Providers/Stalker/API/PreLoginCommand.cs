@@ -6,6 +6,7 @@ using Tools;
 using System.Xml;
 using Providers.OTTBase;
 using System.Security.Cryptography;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

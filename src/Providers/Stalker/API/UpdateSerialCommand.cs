@@ -4,6 +4,7 @@ using System.IO;
 using Tools;
 using Providers.OTTBase;
 using VOD;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

@@ -5,6 +5,7 @@ using Tools;
 using System.Web;
 using Providers.OTTBase;
 using VOD;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

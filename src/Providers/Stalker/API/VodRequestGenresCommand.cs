@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Web;
 using Tools;
+using NoPCL;
 
 namespace Providers.Stalker.API
 {

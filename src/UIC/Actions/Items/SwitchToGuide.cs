@@ -13,7 +13,13 @@ namespace UIC.Actions.Items
     /// </summary>
     public class SwitchToGuide : BaseItemAction
     {
-        public SwitchToGuide() : base(EAction.Guide, EActionType.Navigation, "guide", "Action_Guide", MyKeycode.Guide) { }
+        /// <summary>the guide key may be another one in a customized build (BaseCustom.GetDefault_GuideKey)</summary>
+        public SwitchToGuide() : base(EAction.Guide, EActionType.Navigation, "guide", "Action_Guide", MyKeycode.Guide)
+        {
+            var c = TALSALIA.Customization.Manager.Current;
+            if (c != null)
+                _BindKey_OS = c.GetDefault_GuideKey();
+        }
 
         public override void Execute(ExecuteParam p)
         {

@@ -29,16 +29,25 @@ namespace UIC.Actions.Items
             TimeSpan step = HybridTimeShift.m_TimeshiftStep;
             if (p.String == "1")
                 step = TimeSpan.FromTicks(step.Ticks * 10);
-            DateTime t = forward ? ts.UtcViewTime + step : ts.UtcViewTime - step;
+            DateTime view = ts.UtcViewTime == DateTime.MinValue ? DateTime.UtcNow : ts.UtcViewTime;
+            DateTime t = forward ? view + step : view - step;
             MoveTo(t, p);
         }
         internal static void MoveTo(DateTime utc, ExecuteParam p)
         {
             var ts = HybridTimeShift._m;
-            if (utc < ts.UtcBeginTime)
-                utc = ts.UtcBeginTime;
-            if (utc > ts.UtcEndTime)
-                utc = ts.UtcEndTime;
+            if (utc == DateTime.MinValue)
+            {
+                PlayError(p);
+                return;
+            }
+            if (ts.UtcEndTime > ts.UtcBeginTime)
+            {
+                if (utc < ts.UtcBeginTime)
+                    utc = ts.UtcBeginTime;
+                if (utc > ts.UtcEndTime)
+                    utc = ts.UtcEndTime;
+            }
             if (!ts.NavChangePosition(utc, 0))
                 PlayError(p);
             CurrentOSD?.ShowTimeshift(false);

@@ -28,7 +28,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 		/// caption, and it updates on folder changes and video-mode changes.
 		/// </summary>
 		public ChannelListPageModel(DlgPanelsFactory.CreateParams p, Boolean bBeforeSearch, IChNodesSource source = null)
-			: base(p: new ContextParams(state: p.State, creator: p.Creator, ownerAppWindow: p.OwnerAppWindow))
+			: base(new ContextParams(p.State, p.Creator, p.OwnerAppWindow))
 		{
 			UILog.Log("ChListPanel. Init bf=" + bBeforeSearch);
 

@@ -31,7 +31,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 
 		private TextBoxModel _Caption;
 
-		private ChannelListStyleProgDVB _ChannelListStyleProgDVB;
+		private ChannelListStyleMeldaTra _ChannelListStyleProgDVB;
 		private ChListStyleForLogos _ChannelListStyleProgTV;
 
 		private BaseModel2 _ShowNumbers;
@@ -79,7 +79,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 				if (!_Tree.Parameters.IsOnlyLocalFiles())
 				{
 					bDrawDivAfterSorting = true;
-					_ChannelListStyleProgDVB = new ChannelListStyleProgDVB(this, _Tree.Parameters);
+					_ChannelListStyleProgDVB = new ChannelListStyleMeldaTra(this, _Tree.Parameters);
 					_ChannelListStyleProgDVB.SetMinWidthID(ESetMinWidthIDParam.TextBoxWidth);
 
 					if ((eCaps & EListCaps.Renumber) != 0)

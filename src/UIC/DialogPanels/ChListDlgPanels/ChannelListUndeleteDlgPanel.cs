@@ -11,7 +11,6 @@ using BaseTypes;
 using NoPCL;
 
 
-using Windows.UI.ViewManagement;
 
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;

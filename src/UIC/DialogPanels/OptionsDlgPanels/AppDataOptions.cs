@@ -181,7 +181,7 @@ public class AppDataOptions : BaseDlgPanel
                 {
                 }
             });
-        }, selectInitFileNameOnly: false);
+        }, false);
         return true;
     }
 
@@ -193,16 +193,16 @@ public class AppDataOptions : BaseDlgPanel
         base.OwnerAppWindow.MouseManager.SetWaitingCursor(isWait);
         if (isWait)
         {
-            this._ProgDVB_ExportButton.SetEnabled(enable: false);
-            this._ProgDVB_ImportButton.SetEnabled(enable: false);
-            this._ProgDVB_ResetButton.SetEnabled(enable: false);
+            this._ProgDVB_ExportButton.SetEnabled(false);
+            this._ProgDVB_ImportButton.SetEnabled(false);
+            this._ProgDVB_ResetButton.SetEnabled(false);
             this._StatusLine.SetNormalText(g.GetString("This process can take time"));
         }
         else
         {
-            this._ProgDVB_ExportButton.SetEnabled(enable: true);
-            this._ProgDVB_ImportButton.SetEnabled(enable: true);
-            this._ProgDVB_ResetButton.SetEnabled(enable: false);
+            this._ProgDVB_ExportButton.SetEnabled(true);
+            this._ProgDVB_ImportButton.SetEnabled(true);
+            this._ProgDVB_ResetButton.SetEnabled(false);
             this._StatusLine.SetNormalText("");
         }
     }
@@ -286,7 +286,7 @@ public class AppDataOptions : BaseDlgPanel
     public static void UseNewConfigFiles()
     {
         Options.BeforeReload();
-        ShortFunctions.LoadAllSettings(forceReload: true);
+        ShortFunctions.LoadAllSettings(true);
         Actions.ActionsManager._m.Reload();
         AppWindows.AppWindowsManager._m.ApplySkinAndTheme();
         Tools.ChLogos.ChannelLogosUserFolder._m.Init2();

@@ -3,7 +3,7 @@ using TALSALIA.Customization;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
 using static TALSALIA.Loc;
-using UIC.ChList;
+using ChList;
 using UIC.DialogPanels;
 using UIC.Helpers;
 using UIC.UIElementModels;

@@ -6,7 +6,6 @@ using ExchangeHub;
 using Providers.Devices;
 using Providers.LocalFiles;
 using UIC.LeftSide;
-using UIC.PlatformDepended.Player;
 
 namespace UIC.DialogPanels.OptionsDlgPanels;
 
@@ -227,7 +226,7 @@ public class DebugOptions : BaseDlgPanel
             else
             {
                 // With no provider or no recordings, an error sound plays and nothing opens.
-                PlatformDepended.API.UiSounds.PlayError();
+                UIC.PlatformDepended.API.UiSounds.PlayError();
             }
         }
         else

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using TALSALIA;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
-using static BaseEngine;
+using BaseEngine;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.NumberUpDownPanel;

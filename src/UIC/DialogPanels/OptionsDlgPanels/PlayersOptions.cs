@@ -61,19 +61,19 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 				// the others.
 				if (!_UseFFmpegH264CheckBoxPanel.IsMoreOne())
 				{
-					_UseFFmpegH264CheckBoxPanel.SetVisible(visible: false);
+					_UseFFmpegH264CheckBoxPanel.SetVisible(false);
 				}
 				if (!_UseFFmpegHighRes.IsMoreOne())
 				{
-					_UseFFmpegHighRes.SetVisible(visible: false);
+					_UseFFmpegHighRes.SetVisible(false);
 				}
 				if (!_UseFFmpegH265.IsMoreOne())
 				{
-					_UseFFmpegH265.SetVisible(visible: false);
+					_UseFFmpegH265.SetVisible(false);
 				}
 				if (!_UseFFmpegMpeg2CheckBoxPanel.IsMoreOne())
 				{
-					_UseFFmpegMpeg2CheckBoxPanel.SetVisible(visible: false);
+					_UseFFmpegMpeg2CheckBoxPanel.SetVisible(false);
 				}
 				UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 			}
@@ -90,12 +90,12 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 				_Ac3PlaybackMode = new Ac3PlaybackMode(this);
 				if (!_Ac3PlaybackMode.IsMoreObe())
 				{
-					_Ac3PlaybackMode.SetVisible(visible: false);
+					_Ac3PlaybackMode.SetVisible(false);
 				}
 			}
 			if (TALSALIA.Customization.GlobalCPC.IsLibVlcPossible)
 			{
-				new LibVlcOptionsHelpler(this, needWMV_HDTV_c: true);
+				new LibVlcOptionsHelpler(this, true);
 			}
 			UIElementModelsViewCreator.Factory.CreateDivLiveView(Creator.RootGroup);
 			bool needDivLine = false;

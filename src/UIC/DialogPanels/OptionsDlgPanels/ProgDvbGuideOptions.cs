@@ -78,7 +78,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 		public void Updater_OnFinish()
 		{
 			_GlobalGuideLinksHelper._StatusLine.SetNormalText(Loc.g.GetString("Completed"));
-			_UpdateButton.SetEnabled(enabled: true);
+			_UpdateButton.SetEnabled(true);
 		}
 
 		/// <summary>

@@ -50,7 +50,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, EMeldaTraElements.PipWindowSize);
 			if (TALSALIA.Customization.GlobalCPC.IsLibVlcPossible)
 			{
-				new LibVlcOptionsHelpler(this, needWMV_HDTV_c: true);
+				new LibVlcOptionsHelpler(this, true);
 			}
 			// Sets the initial enabled state. The arguments are placeholders and are never read.
 			_EnginesComboBox_ValueChanged(-1, "");

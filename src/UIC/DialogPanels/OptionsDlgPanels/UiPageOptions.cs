@@ -63,13 +63,13 @@ namespace UIC.DialogPanels.OptionsDlgPanels
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)
             {
                 _ProgDVBSkinComboxBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.Skin);
-                _ColorScheme = new UIElementModels.ComboBox.ColorScheme(this, isWin: true);
+                _ColorScheme = new UIElementModels.ComboBox.ColorScheme(this, true);
                 var _3DMethodComboBox = UIElementModels.UIElementModelsViewCreator.Factory.CreateMeldaTraElement(this, UIElementModels.EMeldaTraElements.FontSize);
             }
             else
             {
                 _Skin = new UIElementModels.ComboBox.SkinComboBox(this);
-                _ColorScheme = new UIElementModels.ComboBox.ColorScheme(this, isWin:false);
+                _ColorScheme = new UIElementModels.ComboBox.ColorScheme(this, false);
 
                 // Controls for TV use are not built when the OptionsForTV hide flag is set, so
                 // _OsdTransparency and related fields may be null from here on.

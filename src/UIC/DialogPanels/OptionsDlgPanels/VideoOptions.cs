@@ -179,7 +179,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels
 			// This is a bit-flag test: enabled only when the VRC_SupperZoom bit is set in the
 			// caps.
 			bool enabled =
-				(ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_Video_GetRenderSupportedCaps(vrid) &
+				(TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi.OsWrapper.EnAPI_Video_GetRenderSupportedCaps(vrid) &
 					BaseEngine.EVideoRenderCaps.VRC_SupperZoom) == BaseEngine.EVideoRenderCaps.VRC_SupperZoom;
 			if (_DetectVideoSize != null)
 				_DetectVideoSize.SetEnabled(enabled);

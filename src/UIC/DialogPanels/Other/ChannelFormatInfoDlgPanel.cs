@@ -115,7 +115,7 @@ namespace UIC.DialogPanels.Other
         }
         private void UpdateInfo()
         {
-            EPlaybackStatus status = TALSALIA.Engines.GraphStatus.g_CurrentStatus;
+            TALSALIA.Engines.GraphStatus status = TALSALIA.Engines.GraphStatus.g_CurrentStatus;
             TALSALIA.Engines.CurrentChannelStore.UI_GetCurrent_Channel();
             MediaProperties mp = TALSALIA.Engines.Main.CurrentGraph_GetMediaInfo();
             // No media info: video and subtitles are hidden, but audio keeps a bare "A: " prefix

@@ -1,8 +1,6 @@
 using TALSALIA;
 using TALSALIA.Scanner;
 using UIC.Helpers;
-using UIC.List;
-using UIC.MenuModels.UIElements;
 using UIC.UIElementModels;
 using UIC.UIElementModels.List;
 using UIC.UIElementModels.Scanner;
@@ -292,7 +290,7 @@ namespace UIC.DialogPanels.Other
                     OwnerAppWindow.MenuHistory.Clear();
 
                     // On this window class the page is not closed here.
-                    if (OwnerAppWindow.WindowClassID == AppWindows.EAppWindow.AndroidTV1)
+                    if (OwnerAppWindow.WindowClassID == AppWindows.MultiAppWindow.EWCID.Main)
                     {
                         return BaseDlgPanel.EResult.NoClose;
                     }

@@ -1,12 +1,9 @@
 using TALSALIA.Customization;
 using UIC.AppWindows;
-using UIC.List;
-using UIC.Menu;
 using UIC.MenuModels;
 using UIC.UIElementModels.List;
 using UIC.UIElementModels;
 using UIC.UIElementModels.Scanner;
-using UIC.List.ChannelList;
 
 namespace UIC.DialogPanels.Other
 {

@@ -1,6 +1,4 @@
-using UIC.Dialogs;
 using UIC.UIElementModels;
-using UIC.DataHelpers;
 
 using NoPCL;
 
@@ -131,7 +129,7 @@ namespace UIC.DialogPanels.OtherDlgPanels
             {
             }
 
-            return UIC.Dialogs.BaseDlgPanel.EResult.Normal;
+            return BaseDlgPanel.EResult.Normal;
         }
         public override void BeforeDestroy()
         {

@@ -11,6 +11,7 @@ using UIC.RightSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
+using UIC.UIElementModels.DateTimePicker;
 using static TALSALIA.PlatformDepended;
 using NoPCL;
 
@@ -421,7 +422,7 @@ namespace UIC.DialogPanels.OtherDlgPanels
 				PlatformDepended.API.UiSounds.PlayError();
 			}
 
-			return UIC.AppWindows.BaseDlgPanel.EResult.NoClose;
+			return BaseDlgPanel.EResult.NoClose;
 		}
 	}
 
@@ -660,7 +661,7 @@ namespace UIC.DialogPanels.Other
 					return;
 				}
 				_LastVersionOnSiteView.SetVisible(false);
-				List<Task> task = new List<Task>();
+				List<ExchangeHub.Task> task = new List<ExchangeHub.Task>();
 				// Create2 fills the list with the created tasks; the first entry is kept so
 				// BeforeDestroy can abort it. The result arrives through NewVersionFounded.
 				ExchangeHub.AppUpdate.VersionCheckerCreator._m.Create2(task, ExchangeHub.Task.EForceMode.None, NewVersionFounded);

@@ -148,12 +148,12 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 
                 if (need2Update.Count > 0)
                 {
-                    List<Task> tasks = new List<Task>();
+                    List<ExchangeHub.Task> tasks = new List<ExchangeHub.Task>();
                     foreach (var provider in need2Update)
                     {
                         if (String.IsNullOrEmpty(provider.GetAutoUpdateInterface().IAutoUpdateInterface_GetChannelListUrlForDownload()) == false)
                         {
-                            UpdateProviderRequestParams task = new UpdateProviderRequestParams(tasks, Task.EForceMode.ShowError | Task.EForceMode.UpdateIfSame | Task.EForceMode.ShowDialog);
+                            UpdateProviderRequestParams task = new UpdateProviderRequestParams(tasks, ExchangeHub.Task.EForceMode.ShowError | ExchangeHub.Task.EForceMode.UpdateIfSame | ExchangeHub.Task.EForceMode.ShowDialog);
                             task.bNeedEpg = true;
                             task.bNeedChannelList = true;
 

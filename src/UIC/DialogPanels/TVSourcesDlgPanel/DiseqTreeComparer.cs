@@ -47,7 +47,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
                 }
             }
 
-            ChannelList._m.RemoveScanPointsFromBase(scanPoints);
+            ChList.ChannelList._m.RemoveScanPointsFromBase(scanPoints);
 
         }
     }

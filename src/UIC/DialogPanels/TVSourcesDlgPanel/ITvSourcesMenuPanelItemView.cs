@@ -28,7 +28,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
         /// <summary>
         /// Shows progress until the given tasks have finished.
         /// </summary>
-        void IDiseqTreeComparerDialogs_ShowDownloadingProgressForm(List<Task> list);
+        void IDiseqTreeComparerDialogs_ShowDownloadingProgressForm(List<ExchangeHub.Task> list);
     }
 
 

@@ -5,8 +5,6 @@ using Providers.TvSourcesTemplates;
 using System;
 using System.Collections.Generic;
 using Tools;
-using UIC.DataHelpers;
-using UIC.Dialogs;
 using UIC.PopupDialogs;
 using UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB;
 using UIC.UIElementModels;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 
-using UIC.MainApi;
 using UIC.LeftSide;
 using UIC.RightSide;
 using UIC.PopupDialogs;
 using UIC.UIElementModels;
 using UIC.Helpers;
-using UIC.DataHelpers;
-using UIC.Dialogs;
 using UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB;
 
 using Providers;
@@ -169,7 +166,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 							TALSALIA.Loc.g.GetString("Playback_TvSourcesShort"),
 							delegate (object o, System.EventArgs ar)
 							{
-								TALSALIA.PlatformDepended.SystemFunctions.OpenURL(StartUrls.ProgDVB_Com_Update);
+								TALSALIA.PlatformDepended.SystemFunctions.OpenURL(StartUrls.MeldaTra_Com_Update);
 							},
 							false,
 							false);
@@ -212,7 +209,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 													// After the import the panel switches to the
 													// imported source, and AfterCreateLeftPanel opens
 													// its dialog.
-													_DeviceIDForOpen = resTvSourcesTamplate.GetDeviceID();
+													_DeviceIDForOpen = resTvSourcesTamplate.GetDeviceID().m_ID;
                                                 
 												}
 
@@ -282,7 +279,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanel
 
         void V_Click(object sender, System.EventArgs e)
 		{
-			TALSALIA.PlatformDepended.SystemFunctions.OpenURL(StartUrls.ProgDVB_Com_Update);
+			TALSALIA.PlatformDepended.SystemFunctions.OpenURL(StartUrls.MeldaTra_Com_Update);
 		}
 
 

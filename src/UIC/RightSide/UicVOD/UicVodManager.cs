@@ -302,9 +302,9 @@ namespace UIC.RightSide.UicVOD
 					return _VodProcessor.RequestDetails(item, ERequestDetailsTag.ForOpen, TimeSpan.Zero);
 				}
 			}
-			else if(item.Item is VodSources.VodChListFilm) 
+			else if(item.Item is VOD.VodSources.VodChListFilm) 
 			{	// Returned by search - it's channellist.Node
-				VOD.VodSources.VodChListFilm chList = item.Item as VodSources.VodChListFilm;
+				VOD.VodSources.VodChListFilm chList = item.Item as VOD.VodSources.VodChListFilm;
 				Node chNode = chList._Node;
                 // Search results that are not channels fall through to return false.
                 if(chNode.Type == ChList.Node.EType.Channel)

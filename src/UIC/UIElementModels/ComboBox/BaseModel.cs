@@ -108,9 +108,10 @@ namespace UIC.UIElementModels.ComboBox
             PlatformDepended.API.PlatformDialogs.ShowCustomListDlg(list, sel, GetCaption(), (index) =>
             {
                 string v = list[index];
-                if (!IsPossibleForSelection(v))
-                    return;
-                _View.SetValue(v);
+                // An entry that is a command, not a value (e.g. "Import"), is not shown, yet its
+                // OnChanged still runs.
+                if (IsPossibleForSelection(v))
+                    _View.SetValue(v);
                 OnChanged(v);
                 OnChangeEvent?.Invoke(index, v);
             });

@@ -123,7 +123,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
                 string s = "";
                 // Example: if the channel is found in trees "All" and "Sport", the label reads
                 // "All; Sport".
-                foreach (ChannelTree ct in ChannelList._m.GetTreesList())
+                foreach (ChannelTree ct in ChList.ChannelList._m.GetTreesList())
                 {
                     if (ct.FindChannel(this._Channel) != null)
                     {
@@ -285,7 +285,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
             if (this._ChannelCaption != null && this._ChannelCaption.GetValueFromUI() != this._Channel.m_Caption)
             {
                 this._Channel.m_Caption = this._ChannelCaption.GetValueFromUI();
-                this._Channel.SetUserChangedFlag(EUserChangedFlags.Caption);
+                this._Channel.SetUserChangedFlag(EUserChangedFlags.Caption, true);
                 eres |= EApplyDialogResult.Changed;
                 bSetSyncUserFlag = true;
             }
@@ -307,7 +307,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
             }
 
             if (bSetSyncUserFlag)
-                ChannelList._m.OnCaptionUpdate(this._Channel.m_ID);
+                ChList.ChannelList._m.OnCaptionUpdate(this._Channel.m_ID);
 
             return eres;
         }
@@ -373,7 +373,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
                 if(p != null)
                 {
                     ImportChannelsParams ip = new ImportChannelsParams(p, newlist, EUpdateChannelsMode.OnlyAddNew, false);
-                    ChannelList._m.ImportChannelsFromOneProvider(ip, true);
+                    ChList.ChannelList._m.ImportChannelsFromOneProvider(ip, true);
                 }
                 else
                 {
@@ -387,12 +387,12 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
                     foreach(Channel ch in this._AllChannels)
                     {
                         // Each channel is saved separately.
-                        ChannelList._m.TrySaveSingleChannelFromBase(ch, ChList.Storage.ChannelsStorage.EQickSaveFields.All, true);
+                        ChList.ChannelList._m.TrySaveSingleChannelFromBase(ch, ChList.Storage.ChannelsStorage.EQickSaveFields.All, true);
                     }
                 }
                 else
                 {
-                    ChannelList._m.TrySaveSingleChannelFromBase(_Channel, ChList.Storage.ChannelsStorage.EQickSaveFields.All, true);
+                    ChList.ChannelList._m.TrySaveSingleChannelFromBase(_Channel, ChList.Storage.ChannelsStorage.EQickSaveFields.All, true);
                 }
             }
 
@@ -443,7 +443,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
 
             if (Main.Engines.Current.Engine_GetScannerAPI().UpdateChannel(_Channel, ref scan))
             {
-                ((Channel0)_Channel).UpdateParametersFromScannedOrImporterChannel(scan, false);
+                ((Channel0)_Channel).UpdateParametersFromScannedOrImporterChannel(scan, false, ELogoSourceOfProvider.IGNORE);
                 this.FromChannelToUi();
             }
 

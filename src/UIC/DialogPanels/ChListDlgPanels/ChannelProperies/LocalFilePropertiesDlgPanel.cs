@@ -106,7 +106,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
                 if (bDefaultRename)
                 {
                     this._Channel.m_Caption = this._ChannelCaption.GetValueFromUI();
-                    this._Channel.SetUserChangedFlag(EUserChangedFlags.Caption);
+                    this._Channel.SetUserChangedFlag(EUserChangedFlags.Caption, true);
                     eres |= EApplyDialogResult.Changed;
                     bSetSyncUserFlag = true;
                 }

@@ -1,6 +1,7 @@
 using TALSALIA;
 using TALSALIA.Engines.ProgEngine;
 using TALSALIA.Engines.Settings;
+using TALSALIA.Customization;
 using static TALSALIA.Loc;
 using UIC.UIElementModels;
 using UIC.UIElementModels.ComboBox;

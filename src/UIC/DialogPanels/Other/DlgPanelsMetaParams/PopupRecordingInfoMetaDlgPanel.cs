@@ -1,9 +1,7 @@
-using UIC.Lists;
 using BaseTypes;
 using UIC.AppWindows;
 using UIC.MenuModels;
 using UIC.DialogPanels;
-using UIC.MenuModels.UIElements;
 using UIC.DialogPanels.DlgPanelsMetaParams;
 
 namespace UIC.DialogPanels.Other.DlgPanelsMetaParams

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using UIC.AppWindows;
 using UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg;
-using UIC.DialogPanels.TVSourcesDlgPanels.SupportControls;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
@@ -584,7 +583,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.Helpers
 
             // A filter change needs a list reload, which the caller is told through needUpdate.
             if (_ProviderChannelsFilter != null &&
-                (_ProviderChannelsFilter.OnOK()) != UIC.DialogPanels.TVSourcesDlgPanels.SupportControls.EProviderChannelsFilter.NotChanged)
+                (_ProviderChannelsFilter.OnOK()) != EApplyDialogResult.NoChanged)
             {
                 needUpdate = true;
             }

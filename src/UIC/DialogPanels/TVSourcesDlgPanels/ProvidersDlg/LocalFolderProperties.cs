@@ -52,9 +52,9 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
             string strCaptionNew = _CaptionTextBox.GetValueFromUI().TrimEnd();
 
             // Each OnOK call runs even after bChange is already true, so every option is saved.
-            if (_MyMediaCaptionFromTags.OnOK() != EOnOKReturn.None) bChange = true;
-            if (_MyMediaHideExt.OnOK() != EOnOKReturn.None) bChange = true;
-            if (_MyMediaHideNumber.OnOK() != EOnOKReturn.None) bChange = true;
+            if (_MyMediaCaptionFromTags.OnOK() != EApplyDialogResult.NoChanged) bChange = true;
+            if (_MyMediaHideExt.OnOK() != EApplyDialogResult.NoChanged) bChange = true;
+            if (_MyMediaHideNumber.OnOK() != EApplyDialogResult.NoChanged) bChange = true;
 
             if (strCaptionOld != strCaptionNew)
             {

@@ -8,6 +8,7 @@ using UIC.UIElementModels.TextBox;
 using UIC.UIElementModels.CheckBox;
 using Providers;
 using Providers.TvSourcesTemplates;
+using Providers.IPTV;
 using TALSALIA.Customization;
 using static TALSALIA.Loc;
 
@@ -68,7 +69,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
             bool bChanged = false;
             foreach(M3uTemplateUrl cb in _CheckBoxs)
             {
-                if(cb.OnOK() != EOnOKReturn.None)
+                if(cb.OnOK() != EApplyDialogResult.NoChanged)
                 {
                     bChanged = true;
                 }

@@ -1,7 +1,5 @@
 using static TALSALIA.Loc;
-using ProgTV.DPSManager;
 using Providers;
-using Providers.DeviceInfo.Graph;
 using Providers.Devices;
 using Providers.OTTBase;
 using Providers.ProviderExtApi;
@@ -14,7 +12,6 @@ using UIC.DialogPanels.TVSourcesDlgPanels.Helpers;
 using UIC.Helpers;
 using UIC.LeftSide;
 using UIC.RightSide;
-using UIC.RightSide.ChannelsSearch;
 using UIC.UIElementModels;
 using UIC.UIElementModels.CheckBox;
 using UIC.UIElementModels.ComboBox;
@@ -487,7 +484,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 				return;
 			}
 
-			IProvider ip1 = _Provider.GetProviderType();
+			var ip1 = _Provider.GetProviderType();
 			OTTBaseProviderType ProviderType = (OTTBaseProviderType)imps.Provider.GetProviderType();
 			// A new result action is chained onto the current one rather than replacing it; with
 			// none yet, the new one is adopted first.

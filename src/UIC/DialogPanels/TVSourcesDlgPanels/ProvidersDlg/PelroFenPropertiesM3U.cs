@@ -45,11 +45,11 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
             prov._Login = _Login.GetValueFromUI().Trim();
             prov._Password = _Password.GetValueFromUI().Trim();
             // Server and quality are always saved; either change sets the result to true.
-            if(_Server.OnOK() != EOnOKReturn.None)
+            if(_Server.OnOK() != EApplyDialogResult.NoChanged)
             {
                 bChange = true;
             }
-            if (_Quality.OnOK() != EOnOKReturn.None)
+            if (_Quality.OnOK() != EApplyDialogResult.NoChanged)
             {
                 bChange = true;
             }

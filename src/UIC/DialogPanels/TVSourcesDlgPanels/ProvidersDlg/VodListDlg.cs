@@ -1,4 +1,3 @@
-using BaseUtilsNmsp;
 using System.Collections.Generic;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg

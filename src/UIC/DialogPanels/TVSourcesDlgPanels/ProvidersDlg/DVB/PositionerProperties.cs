@@ -29,8 +29,8 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
 
             _Country = new UIC.UIElementModels.ComboBox.UsalsCountrys(this);
             _City = new UIC.UIElementModels.ComboBox.UsalsCity(this, _Country);
-            _Country.Init(Engines.Settings.CpcEnginesOptions.CommonIni.ReadString(INI_KEY, "Country", ""));
-            _City.InitCity(Engines.Settings.CpcEnginesOptions.CommonIni.ReadString(INI_KEY, "City", ""));
+            _Country.Init(TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.ReadString(INI_KEY, "Country", ""));
+            _City.InitCity(TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.ReadString(INI_KEY, "City", ""));
             // Coordinates are passed to the formatter as thousandths: 12.345 degrees becomes
             // 12345.
             _City._Longitude = new UIC.UIElementModels.TextBoxModel(this, creator.RootGroup, Loc.g.GetString("Longitude"), UIC.UIElementModels.ComboBox.UsalsCity.L1000toString((int)(usals.m_Longitude * 1000)), "long");
@@ -75,8 +75,8 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
         public override EApplyDialogResult ApplyOptions()
         {
             // City and country are written every time, even when nothing else changed.
-            Engines.Settings.CpcEnginesOptions.CommonIni.WriteString(INI_KEY, "City", _City.GetUIValue());
-            Engines.Settings.CpcEnginesOptions.CommonIni.WriteString(INI_KEY, "Country", _Country.GetUIValue());
+            TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.WriteString(INI_KEY, "City", _City.GetUIValue());
+            TALSALIA.Engines.Settings.CpcEnginesOptions.CommonIni.WriteString(INI_KEY, "Country", _Country.GetUIValue());
 
             var usals = TALSALIA.Engines.Settings.EnginesSettings.DVBEngine.m_Usals;
             // The text is parsed to four decimals and divided by 10000 to give degrees.
@@ -84,7 +84,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
             double Longitude = MyStrings.SafeToDouble2(_City._Longitude.GetValueFromUI(), 4) / 10000.0;
 
             // The delay control is applied first; its own result also counts as a change.
-            bool bNeedRebuild = (_PositionerDelay.OnOK() != CheckResult.NoChanged);
+            bool bNeedRebuild = (_PositionerDelay.OnOK() != EApplyDialogResult.NoChanged);
             bNeedRebuild |= (usals.m_bEnabled != _Usals.GetValueFromUI());
             bNeedRebuild |= (!IsSame(Latitude, usals.m_Latitude));
             bNeedRebuild |= (!IsSame(Longitude, usals.m_Longitude));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using BaseUtilsNmsp;
 
 namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
 {

@@ -58,7 +58,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.PelroFen
                     if (_Provider._Server != item)
                     {
                         _Provider._Server = item;
-                        return BaseModel.EApplyDialogResult.ChangedNeedRefreshChannel;
+                        return EApplyDialogResult.ChangedNeedRefreshChannel;
                     }
                 }
             }
@@ -140,7 +140,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.PelroFen
                     if (_Provider._Quality != item)
                     {
                         _Provider._Quality = item;
-                        return BaseModel.EApplyDialogResult.ChangedNeedRefreshChannel;
+                        return EApplyDialogResult.ChangedNeedRefreshChannel;
                     }
                 }
             }
