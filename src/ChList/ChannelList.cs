@@ -68,7 +68,13 @@ namespace ChList
 		protected virtual void AfterImportChannels() { }
 		public virtual void OnLogoUpdate(ChannelID id, object tag, string fnameOfNull) { }
 		public void OnCaptionUpdate(ChannelID id) { m_UiChannelTree?.RefreshDataInNodes(null); }
-		public void ResetLogoCache() { _FoldersLogosManager.Clear(); m_UiChannelTree?.RefreshDataInNodes(null); }
+		/// <summary>Logos are looked up again (user folder or URL changed).</summary>
+		public void ResetLogoCache()
+		{
+			_FoldersLogosManager.Clear();
+			foreach (var c in GetAllChannels()) c.m_LogoFileNameCache = null;
+			m_UiChannelTree?.RefreshDataInNodes(null);
+		}
 
 		/// <summary>Adds a tree with a unique file name. With bIfNotPresent, a tree of the same file name makes this a no-op.</summary>
 		public void AddNewTree(ChannelTree tree, string caption, bool bIfNotPresent)

@@ -11,13 +11,14 @@ namespace EPG
 		const string INI_FOLDER = "EPG";
 		public static EpgDataStorage MainStorage;
 		public static EpgChannelsRelations g_Relations = new();
-		static EpgDataStorage.ITimeshiftEpgApi g_TimeshiftApi;
+		static bool g_bReadOnly;
 
 		static NoPCL.PclFolder GetFolder() { return Tools.MyFolders.GetDataPath().OpenOrCreateFolder("EPG"); }
 
+		/// <summary>Reads the guide; a read-only guide is never written back. (api: the time-shift guide of the engine, which keeps it itself.)</summary>
 		public static void Init(EpgDataStorage.ITimeshiftEpgApi api, bool bReadOnly)
 		{
-			g_TimeshiftApi = api;
+			g_bReadOnly = bReadOnly;
 			var ini = TALSALIA.Engines.Settings.CpcEnginesOptions.OsIni;
 			EpgDataStorage.bStoreArchiveMode = ini.ReadBool(INI_FOLDER, "StoreArchive", EpgDataStorage.bStoreArchiveMode);
 			var folder = GetFolder();
@@ -29,7 +30,7 @@ namespace EPG
 
 		public static void Done()
 		{
-			if (MainStorage == null) return;
+			if (MainStorage == null || g_bReadOnly) return;
 			if (MainStorage.IsNeedSave()) MainStorage.SaveAll("Done");
 			g_Relations.Save();
 			SaveConfig();

@@ -109,7 +109,7 @@ namespace PriroRel
             }
         }
 
-        public static void CollectionViewEnsureView(Microsoft.Maui.Controls.CollectionView cw, int index, bool smooth)
+        public static void CollectionViewEnsureView(this Microsoft.Maui.Controls.CollectionView cw, int index, bool smooth)
         {
             cw.ScrollTo(index, -1, ScrollToPosition.MakeVisible, smooth);
         }

@@ -48,7 +48,7 @@ namespace Providers
 			m_Caption = caption ?? "";
 		}
 
-		public void SetUserCaption(string caption, bool save)
+		public void SetUserCaption(string caption, bool save = false)
 		{
 			m_Caption = caption ?? "";
 			if (save)

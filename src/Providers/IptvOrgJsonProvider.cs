@@ -12,6 +12,7 @@ using Providers.IPTV;
 using Providers.IptvOrg;
 using ProvidersEngine;
 using NoPCL;
+using Providers.Devices;
 using Task = ExchangeHub.Task;
 
 namespace Providers

@@ -111,22 +111,21 @@ namespace Providers
 		{
 			var list = new List<Provider>();
 			if (IsNeedSubItemsInTree())
-			{
-				GetProviders(list, type);
-			}
-			else if (m_SingleProvider != null)
-			{
+				base.GetProviders(list, type);
+			else if (m_SingleProvider != null && (type & EGetProvidersType.ScanAndUpdateProviderOnly) != 0)
 				list.Add(m_SingleProvider);
-			}
 			return list;
 		}
 
+		/// <summary>
+		/// The providers of this source: those of its tree (DVB-S), else those it lists itself.
+		/// </summary>
 		public override void GetProviders(List<Provider> list, EGetProvidersType type)
 		{
 			if (IsNeedSubItemsInTree())
 				base.GetProviders(list, type);
-			else if (m_SingleProvider != null && (type & EGetProvidersType.ScanAndUpdateProviderOnly) != 0)
-				list.Add(m_SingleProvider);
+			else
+				list.AddRange(GetProvidersOfTuner(type));
 		}
 
 		public virtual void StartupInitSettingsAndUpdateProvidersIfNeed(List<Provider> UpdatedProviders)

@@ -282,12 +282,20 @@ namespace Providers
 		/// </summary>
 		public static void AddNewProviderTypeBeforeAction(ProviderType pt)
 		{
-			if (pt == null || TvSourcesManager._m.GetTunerForDevice(pt.GetDeviceID()) != null)
+			if (pt == null)
+				return;
+			ProviderType existing = TvSourcesManager._m.GetTunerForDevice(pt.GetDeviceID());
+			if (existing == pt)
 				return;
 			if (g_NewProviderType == pt)
 				g_NewProviderType = null;
 			DisabledProvidersData.RemoveData(pt);
-			TvSourcesManager._m.AddNewNetProviderTuner(pt);
+			// The source may have been made meanwhile from the switched-on list (without the
+			// dialog's settings): the one of the dialog takes its place.
+			if (existing != null)
+				TvSourcesManager._m.ReplaceTuner(existing, pt);
+			else
+				TvSourcesManager._m.AddNewNetProviderTuner(pt);
 		}
 	}
 }

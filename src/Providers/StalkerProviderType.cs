@@ -53,6 +53,16 @@ namespace Providers
 			return new Stalker.API.GuideCommand(m_Api, p);
 		}
 
+		public override VOD.IVodSource ProviderExtApi_GetVodSource()
+		{
+			return new StalkerVodSource(this, false, _VodDeviceID);
+		}
+
+		public override VOD.IVodSource ProviderExtApi_GetSeriesSource()
+		{
+			return new StalkerVodSource(this, true, _SerialsDeviceID);
+		}
+
 		public override bool IsRequestSetup()
 		{
 			return string.IsNullOrEmpty(GetApiServerUrlOrNull()) || string.IsNullOrEmpty(m_Mac);

@@ -29,6 +29,14 @@ namespace Providers
 			return new SyneNia.API.GuideCommand(m_Api, p);
 		}
 
+		/// <summary>
+		/// Hint for the TV sources list: the services this API serves.
+		/// </summary>
+		public static string GetProvidersTextList()
+		{
+			return NetProviders.g_SyneNia.Caption;
+		}
+
 		public override bool IsRequestParentPassword()
 		{
 			return true;

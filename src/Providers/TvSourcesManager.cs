@@ -409,6 +409,19 @@ namespace Providers
 			positioner.ShowDialog(new ProviderType.ShowBasicDialogParams(null, new DialogResultAction(null)));
 		}
 
+		internal void ReplaceTuner(ProviderType old, ProviderType tuner)
+		{
+			int i = m_Tuners.IndexOf(old);
+			if (i < 0)
+				return;
+			if (tuner.DeviceInfo == null)
+				tuner.DeviceInfo = old.DeviceInfo;
+			tuner.SetParent(this);
+			m_Tuners[i] = tuner;
+			SaveTree(null, null);
+			UpdateTreeObjects();
+		}
+
 		public void AddNewNetProviderTuner(ProviderType tuner)
 		{
 			EnabledNetDevicesList.AddNewNetProvider(tuner.DeviceInfo);

@@ -12,7 +12,8 @@ namespace ChList.File
 	{
 		const byte TAG_END = 0xFF, TAG_LOGO = 1, TAG_DESCRIPTION = 2, TAG_WEBSITE = 3, TAG_FORMATPACK = 4, TAG_USERAGENT = 5,
 			TAG_REFERER = 6, TAG_CATCHUP_SOURCE = 7, TAG_ALBUM = 8, TAG_GENRES = 9, TAG_PERFORMERS = 10, TAG_LNGIDS = 11, TAG_EXTGENRES = 12,
-			TAG_FAVORITES = 13, TAG_EPG_ALIAS = 14, TAG_ADDITION_LINK = 15;
+			TAG_FAVORITES = 13, TAG_EPG_ALIAS = 14, TAG_ADDITION_LINK = 15,
+			TAG_FULL_CAPTION = 16, TAG_FULL_FOLDER = 17, TAG_FULL_URL = 18;
 
 		/// <summary>int byte count (-1 for null) and the UTF-8 bytes.</summary>
 		public static void MyUtf8_LongStringWriter(BinaryWriter bw, string s)
@@ -44,6 +45,10 @@ namespace ChList.File
 		public static void Write(BinaryWriter bw, Channel ch)
 		{
 			Channel2FileOld1926.Write(bw, ch);
+			// the fixed record cuts these fields (96 and 32 chars, 1023 bytes): longer ones are kept whole here
+			if (ch.m_Caption != null && ch.m_Caption.Length > 96) Tag(bw, TAG_FULL_CAPTION, ch.m_Caption);
+			if (ch.m_FolderName != null && ch.m_FolderName.Length > 32) Tag(bw, TAG_FULL_FOLDER, ch.m_FolderName);
+			if (ch.m_Url != null && Encoding.UTF8.GetByteCount(ch.m_Url) >= 1024) Tag(bw, TAG_FULL_URL, ch.m_Url);
 			Tag(bw, TAG_LOGO, ch.m__LogoUrl);
 			if (ch.m_TextDescription != null)
 			{
@@ -88,6 +93,9 @@ namespace ChList.File
 				if (ch == null) continue;
 				switch (tag)
 				{
+					case TAG_FULL_CAPTION: ch.m_Caption = s; break;
+					case TAG_FULL_FOLDER: ch.m_FolderName = s; break;
+					case TAG_FULL_URL: ch.m_Url = s; break;
 					case TAG_LOGO: ch.m__LogoUrl = s; break;
 					case TAG_DESCRIPTION: (ch.m_TextDescription ??= new()).m_Description = s; break;
 					case TAG_WEBSITE: (ch.m_TextDescription ??= new()).m_WebSite = s; break;

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
-using Microsoft.Maui.Platform.Compatibility;
 #if WINDOWS
 using Microsoft.UI.Xaml;
 #endif

@@ -37,7 +37,7 @@ namespace PriroRel.MainForm
 
 		private ButtonsPanelForRadio _ButtonsPanelForRadio { get => this.PanelsLayout._ButtonsPanelForRadio; set => this.PanelsLayout._ButtonsPanelForRadio = value; }
 
-		public AppWindows.AppWindow OwnerAppWindow => this.PanelsLayout == null ? null : this.PanelsLayout.OwnerAppWindow;
+		public UIC.AppWindows.AppWindow OwnerAppWindow => this.PanelsLayout == null ? null : this.PanelsLayout.OwnerAppWindow;
 
 		public LeftSideAndOsdLayoutManager(PanelsLayoutManagerForms p)
 		{

@@ -49,6 +49,19 @@ namespace PriroRel.MyViews
 			}
 		}
 
+		/// <summary>A horizontal bar in the volume colours, filled from the left up to fraction (0..1).</summary>
+		protected void DrawHorizontalValue(ICanvas canvas, RectF r, float fraction)
+		{
+			if (r.Width <= 0 || r.Height <= 0)
+				return;
+			canvas.FillColor = ProgSharedRes.MyColors.VolumeBackground ?? Colors.DarkGray;
+			canvas.FillRectangle(r);
+			canvas.FillColor = ProgSharedRes.MyColors.VolumeValueBackground ?? Colors.White;
+			canvas.FillRectangle(r.X, r.Y, r.Width * System.Math.Clamp(fraction, 0f, 1f), r.Height);
+			canvas.StrokeColor = ProgSharedRes.MyColors.VolumeFrame ?? Colors.White;
+			canvas.DrawRectangle(r);
+		}
+
 		protected virtual bool MyTouchEvent(float x, float y, EMyTouchAction action)
 		{
 			switch (action)

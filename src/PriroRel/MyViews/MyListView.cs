@@ -60,6 +60,8 @@ namespace PriroRel.MyViews
 		public readonly FormsMyControlHelper _FormsMyControlHelper;
 		public List<object> _Items = new List<object>();
 		public event Action<ListItemBaseModel> OnItemClick;
+		/// <summary>Gets Left and Right at the list and its focus (the panel around the list).</summary>
+		public IUIKeyEvent UIKeyEvent;
 		readonly BaseListKeyImp _KeyImp;
 		int _Current = -1;
 
@@ -88,6 +90,16 @@ namespace PriroRel.MyViews
 			ItemsSource = _Items;
 			if (current >= 0 && current < _Items.Count)
 				Select(current, ensureVisible);
+		}
+
+		/// <summary>Shows the items under group headers (each group a list of its items).</summary>
+		public void SetGroups(List<object> groups, List<object> allItems, int current)
+		{
+			_Items = allItems ?? new List<object>();
+			_Current = -1;
+			ItemsSource = groups;
+			if (current >= 0 && current < _Items.Count)
+				Select(current, false);
 		}
 
 		public void SelectAndEnsureVisible(int index, EEnsureVisibleMode mode)
@@ -131,6 +143,8 @@ namespace PriroRel.MyViews
 		{
 			ListStateAndBackground.OnFocus(hasFocus);
 			_FormsMyControlHelper.OnFocus(hasFocus);
+			if (hasFocus)
+				UIKeyEvent?.IUIKeyEvent_OnFocus();
 		}
 		public UICRect IMyFocusable_GetCurrentFocusRectOrBounds() => FrameworkConverter.ToUICRect(Bounds);
 		public FormsMyControlHelper IMyFocusable_Get() => _FormsMyControlHelper;
@@ -144,6 +158,17 @@ namespace PriroRel.MyViews
 			{
 				if (!args.bIsDown && _Current >= 0 && _Current < _Items.Count && _Items[_Current] is ListItemBaseModel m)
 					OnItemClickFromItem(m, args.bIsLongPress ? EClickSource.KeyboardLongOK : EClickSource.KeyboardShortOK);
+				return true;
+			}
+			if (UIKeyEvent != null && (args.UpdatedKey == UIC.Actions.MyKeycode.Left || args.UpdatedKey == UIC.Actions.MyKeycode.Right))
+			{
+				if (args.bIsDown)
+				{
+					if (args.UpdatedKey == UIC.Actions.MyKeycode.Left)
+						UIKeyEvent.IUIKeyEvent_OnLeft();
+					else
+						UIKeyEvent.IUIKeyEvent_OnRight();
+				}
 				return true;
 			}
 			return _KeyImp.OnKeyPress(args, _Current, _Items.Count);

@@ -1,11 +1,12 @@
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
 
 namespace PriroRel.MyViews
 {
 	/// <summary>
 	/// Holds one view (an OSD panel) on a gradient background; the OSD manager swaps the content.
 	/// </summary>
-	public class SimpleGradientSingleLayout : ContentView
+	public class SimpleGradientSingleLayout : ContentView, Helpers.IChangeColor
 	{
 		public SimpleGradientSingleLayout(bool fillWidth, bool fillHeight)
 		{
@@ -23,6 +24,17 @@ namespace PriroRel.MyViews
 		public void SetBackgroundType(NativeGradientBackground.EBackgroundType type, bool force = false)
 		{
 			Background = NativeGradientBackground.CreateBrush(type);
+		}
+
+		/// <summary>A plain colour in place of the gradient.</summary>
+		public void MySetBackgroundColor(Color color)
+		{
+			Background = new SolidColorBrush(color ?? Colors.Transparent);
+		}
+
+		public Color GetTempBackgroundColor()
+		{
+			return (Background as SolidColorBrush)?.Color ?? BackgroundColor;
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace PriroRel.OSD
 	/// the playback has a timeshift and the user has not hidden it (the switch is shared by all
 	/// panels), keeps it moving on the OSD timer and hands it the keys first.
 	/// </summary>
-	internal class ChannelInfoTimeShiftModel
+	internal class ChannelInfoTimeShiftModel : UIC.OSD.ChannelInfo.Indicators.IIndicatorPause_OSDChannelInfo_Timeshift
 	{
 		static bool g_bTimeshiftVisible = true;
 		static event Action g_VisibleChanged;
@@ -24,6 +24,7 @@ namespace PriroRel.OSD
 		readonly TimeShiftVisibleState _VisibleState;
 		readonly UIC.OSD.Timeshift.TimeShiftTimeWindow.OnChangedCurrentEpgEventByTimeshiftMovingHandler _OnEpgEventChanged;
 		bool _bErrorState;
+		UIC.OSD.ChannelInfo.Indicators.IIndicatorPause _IndicatorPause;
 
 		public static void DoChangeTimeShiftVisible(bool visible)
 		{
@@ -61,8 +62,22 @@ namespace PriroRel.OSD
 				&& OwnerAppWindow.OSD.TimeShiftTimeWindow.IsTimeshiftPressent
 				&& (state == TimeShiftVisibleState.EVisibleState.Visible || state == TimeShiftVisibleState.EVisibleState.VisibleWithoutKeys);
 			_PanelTimeShiftBar.Model.bEnabled = state != TimeShiftVisibleState.EVisibleState.VisibleWithoutKeys;
-			_PanelTimeShiftBar.IsVisible = v;
+			if (_PanelTimeShiftBar.IsVisible != v)
+			{
+				_PanelTimeShiftBar.IsVisible = v;
+				_IndicatorPause?.Update();
+			}
 		}
+
+		public void SetIndicatorPause(UIC.OSD.ChannelInfo.Indicators.IIndicatorPause ip)
+		{
+			_IndicatorPause = ip;
+		}
+
+		public bool IsTimeShiftVisible() => _PanelTimeShiftBar.IsVisible;
+
+		/// <summary>The pause button of the bar stands for the pause while the bar shows.</summary>
+		public bool IsPauseInTimeShift() => _PanelTimeShiftBar.IsVisible && TALSALIA.Engines.HybridTimeShift._m.IsLastPausedState;
 
 		public void _StateManager_UpdateTimeshiftVisibleAfterErrorChange(bool errorState)
 		{

@@ -1,8 +1,9 @@
+using UIC.TopMenu;
 using System;
 using System.Collections.Generic;
 using UIC;
 using UIC.AppWindows;
-using UIC.Dialogs;
+using PriroRel.UIElements;
 using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.RightSide;

@@ -1,3 +1,4 @@
+using UIC.Actions.Items;
 using TALSALIA.Customization;
 using ProgSharedRes;
 using System;
@@ -16,9 +17,7 @@ using System.Linq;
 using Microsoft.Maui.Controls;
 
 using UIC.Customization;
-using UIC.Dialogs;
 
-using AppMenuAction = UIC.Dialogs.AppMenuAndSettings.AppMenuAction;
 using Microsoft.Maui.Controls;
 using PriroRel.OSD.ChannelInfo;
 using PriroRel.Code;

@@ -1,3 +1,4 @@
+using UIC.Actions.Items;
 using TALSALIA.Customization;
 using ProgSharedRes;
 using System;
@@ -7,11 +8,10 @@ using UIC.OSD;
 using Microsoft.Maui.Controls;
 using static TALSALIA.PlatformDepended;
 using UIC.Managers;
-using static UIC.AppWindows.IUICMainWindow;
 using UIC.Actions;
 using UIC.LeftSide;
 using UIC.Customization;
-using static TALSALIA.PlatformDepended.Sync;
+using static TALSALIA.PlatformDepended;
 using PriroRel.Code;
 using PriroRel.MyViews;
 using PriroRel.MyViews.Helpers;
@@ -96,7 +96,7 @@ namespace PriroRel.OSD
         /// </summary>
         private void OnZoomTouch(Single v)
         {
-            int newV = (int)((Items.ZoomIn.ZoomMax - Items.ZoomIn.ZoomMin) * v + Items.ZoomIn.ZoomMin);
+            int newV = (int)((UIC.Actions.Items.ZoomIn.ZoomMax - UIC.Actions.Items.ZoomIn.ZoomMin) * v + UIC.Actions.Items.ZoomIn.ZoomMin);
 
             // The touch event can still arrive after OnDestroy has cleared the view.
             if (_ZoomView == null) return;
@@ -113,7 +113,7 @@ namespace PriroRel.OSD
                         if (_ZoomView != null)
                         {
                             _ZoomView.Value = newV;
-                            Items.ZoomIn.SetZoom(newV);
+                            UIC.Actions.Items.ZoomIn.SetZoom(newV);
                             UpdateValue();
                         }
 
@@ -160,7 +160,7 @@ namespace PriroRel.OSD
             }
         }
         /// <summary>
-        /// Reads the zoom from Items.ZoomIn and shows it in both the label and the bar; after
+        /// Reads the zoom from UIC.Actions.Items.ZoomIn and shows it in both the label and the bar; after
         /// OnDestroy it does nothing.
         /// </summary>
         public void UpdateValue()
@@ -169,7 +169,7 @@ namespace PriroRel.OSD
             {
                 if (_ZoomView != null)
                 {
-                    var zoom = Items.ZoomIn.GetZoom();
+                    var zoom = UIC.Actions.Items.ZoomIn.GetZoom();
                     if (_Percent != null) _Percent.Text = zoom + "%";
                     _ZoomView.Value = zoom;
 
@@ -206,7 +206,7 @@ namespace PriroRel.OSD
                     if (args.bIsDown) OwnerAppWindow.OSD.IOSDPanelOwner_Close();
                     return true;
                 case MyKeycode.Enter:
-                    if (args.bIsDown) Items.ZoomIn.SetZoom(100);
+                    if (args.bIsDown) UIC.Actions.Items.ZoomIn.SetZoom(100);
                     return true;
 
                 default:
@@ -215,7 +215,7 @@ namespace PriroRel.OSD
         }
         void zoom100_Click()
         {
-            Items.ZoomIn.SetZoom(100);
+            UIC.Actions.Items.ZoomIn.SetZoom(100);
         }
 
     }

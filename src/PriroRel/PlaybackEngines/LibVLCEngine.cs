@@ -118,7 +118,7 @@ namespace PriroRel.PlaybackEngines
         {
 			try
 			{
-				Player?.DestroyMediaPlayer("Engine_Stop");
+				Player?.DestroyMediaPlayer("Engine_Stop", false);
 			}
 			catch (Exception vlex)
 			{

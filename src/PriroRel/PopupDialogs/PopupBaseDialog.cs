@@ -12,8 +12,6 @@ using UIC;
 using UIC.AppWindows;
 using UIC.DialogPanels;
 using UIC.PopupDialogs;
-using IView = UIC.UIElements.IView;
-using MyGridVItem = UIC.UIElements.MyGridVItem;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 using StackOrientation = Microsoft.Maui.Controls.StackOrientation;

@@ -1,3 +1,4 @@
+using UIC.DialogPanels.DlgPanelsMetaParams;
 using PriroRel.MyViews;
 using ProgSharedRes;
 using NoPCL;

@@ -24,7 +24,7 @@ namespace PriroRel.RightSideForms
         FocusableGrid _MainLayout = new FocusableGrid();
         protected CaptionLabel _Caption = new CaptionLabel();
         UICLeftMenuFormsWrapper _UICLeftMenuFormsWrapper;
-        FtvTopMainMenu.WindowHeaderButtons _WindowHeaderButtons;
+        PriroRel.FtvAppWindows.FtvTopMainMenu.WindowHeaderButtons _WindowHeaderButtons;
         View _LastModelView;
         public RightOptionsPanelForms(AppWindow wnd, ELeftSideMode panelMode, DlgPanelInitParams mpip)
             : base((AppWindow)wnd)
@@ -66,7 +66,7 @@ namespace PriroRel.RightSideForms
         }
         protected virtual void AddWindowHeaderButtons()
         {
-            _WindowHeaderButtons = new FtvTopMainMenu.WindowHeaderButtons(true, false, OwnerAppWindow, false);
+            _WindowHeaderButtons = new PriroRel.FtvAppWindows.FtvTopMainMenu.WindowHeaderButtons(true, false, OwnerAppWindow, false);
             if (_WindowHeaderButtons._WindowHeaderButtons != null)
             {
                 FrameworkConverter.GridAdd(_MainLayout, _WindowHeaderButtons._WindowHeaderButtons, 1, 0);

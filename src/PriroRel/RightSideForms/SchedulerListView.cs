@@ -15,6 +15,7 @@ using UIC.Helpers;
 using UIC.LeftSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.List;
+using PriroRel.MyViews.UIEpg;
 using static PriroRel.MyViews.UIEpg.BaseDaysGroupedListView;
 
 namespace PriroRel.RightSideForms
@@ -89,7 +90,7 @@ namespace PriroRel.RightSideForms
             if (_ListView != null)
             {
                 var selIdx = 0;
-                var l = CPCScheduler._m.GetList();
+                var l = TALSALIA.Scheduler.TALSALIAScheduler._m.GetList();
                 // Count is read before the null check below, so a null list would fail here.
                 allTasksCount = l.Count;
                 List<object> dates = new List<object>();

@@ -63,6 +63,7 @@ namespace PriroRel.RightSideForms
 
             // Mouse wheel events are taken from the native WinUI panel; without a native handler,
             // no wheel hook is attached.
+#if WINDOWS
             var wControl = _RootLayout.Handler.PlatformView as Microsoft.Maui.Platform.LayoutPanel;
 			if (wControl != null)
 			{
@@ -79,6 +80,7 @@ namespace PriroRel.RightSideForms
 				};
 
 			}
+#endif
 		}
 			
 

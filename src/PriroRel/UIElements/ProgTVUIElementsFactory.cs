@@ -1,3 +1,4 @@
+using PriroRel.UIEpg;
 using PriroRel.MyViews.CLOLV;
 using PriroRel.MyViews;
 using PriroRel.UIElements.Scaner;

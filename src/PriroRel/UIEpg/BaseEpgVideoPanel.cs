@@ -4,7 +4,7 @@ using UIC.AppWindows;
 
 namespace PriroRel.UIEpg
 {
-  class BaseEpgVideoPanel : RightSideForms.BaseRightSideUiFragmentForms
+  abstract class BaseEpgVideoPanel : RightSideForms.BaseRightSideUiFragmentForms
   {
     public BaseEpgVideoPanel(AppWindow wnd)
       : base(wnd)

@@ -288,7 +288,7 @@ namespace PriroRel.UIEpg
 				return false;
             if (OwnerAppWindow.RightSideManager.RightSideMode == ERightSideMode.EPG_GridTV && !_GridChannelList[rowIndex].IsFolder)
 			{
-				Engines.Main.SetCurrentChannel(new SetChannelParams(_GridChannelList[rowIndex].Node, false));
+				TALSALIA.Engines.Main.SetCurrentChannel(new SetChannelParams(_GridChannelList[rowIndex].Node, false));
 			}
 			else
 			{
@@ -298,7 +298,7 @@ namespace PriroRel.UIEpg
 				{
 					if (_GridChannelList[rowIndex].IsFolder)
 					{
-						Node foundNode = AppWindowChannelListStates.UiChListDetectorCurrentNodeInFolder.FindCurrentNode(_GridChannelList[rowIndex].Node.Nodes, true);
+						Node foundNode = UIC.ChannelList.AppWindowChannelListStates.UiChListDetectorCurrentNodeInFolder.FindCurrentNode(_GridChannelList[rowIndex].Node.Nodes, true);
 						if (foundNode != null)
 						{
 							OwnerAppWindow.ChannelListState.Set2(foundNode, true, false);
@@ -359,7 +359,7 @@ namespace PriroRel.UIEpg
 
         public void DoNow()
 		{
-			ChannelID currentCid = Engines.CurrentChannelStore.UI_GetCurrent_ChannelID(BaseEngine.GraphID.Current());
+			ChannelID currentCid = TALSALIA.Engines.CurrentChannelStore.UI_GetCurrent_ChannelID(BaseEngine.GraphID.Current());
 			int curentRowIndex = _GridChannelList._State.FocusedRowIndex;
 			if (!currentCid.IsEmpty())
 			{
@@ -597,7 +597,7 @@ namespace PriroRel.UIEpg
 			}
 			else if (!_EpgGridMenu.OpenLongPressMenu(this, OwnerAppWindow))
 			{
-				API.UiSounds.PlayError();
+				UIC.PlatformDepended.API.UiSounds.PlayError();
 				return false;
 			}
 			return true;

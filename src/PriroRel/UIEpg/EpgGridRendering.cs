@@ -183,12 +183,12 @@ namespace PriroRel.UIEpg
 					}
 
 					// -- draw logo
-					IImage logo = null;
+					Microsoft.Maui.Graphics.IImage logo = null;
 					// Logos are decoded once per row and cached, including a null result, so a
 					// missing or broken logo is not loaded again on every repaint.
 					if (Row.IsLogoCacheInited)
 					{
-						logo = Row.LogoCache as IImage;
+						logo = Row.LogoCache as Microsoft.Maui.Graphics.IImage;
 					}
 					else
 					{
@@ -199,7 +199,11 @@ namespace PriroRel.UIEpg
 							{
 								// A stream that fails to decode leaves logo as null, and the row
 								// shows its caption only.
+#if WINDOWS
 								logo = new Microsoft.Maui.Graphics.Win2D.W2DImageLoadingService().FromStream(s);
+#else
+								logo = Microsoft.Maui.Graphics.Platform.PlatformImage.FromStream(s);
+#endif
 							}
 							catch { }
 							s.Dispose();
@@ -373,7 +377,7 @@ namespace PriroRel.UIEpg
 		/// Fits the image inside the destination box while keeping its aspect ratio, and centres
 		/// it. Example: a 200x100 logo in a 40x40 box gives 40x20 at y offset 10.
 		/// </summary>
-		private RectF CalcLogoDestHelper(float left, float top, float destWidth, float destHeight, IImage bmp)
+		private RectF CalcLogoDestHelper(float left, float top, float destWidth, float destHeight, Microsoft.Maui.Graphics.IImage bmp)
 		{
 			float aspect_ratio_Source = bmp.Width / bmp.Height;
 

@@ -6,7 +6,6 @@ using BaseTypes;
 using TALSALIA.Customization;
 using TALSALIA.Engines;
 using ChList;
-using static TALSALIA.Loc;
 
 namespace Providers.LocalFiles
 {
@@ -30,7 +29,6 @@ namespace Providers.LocalFiles
 			// Set before any file is parsed so every later TagLib read decodes Latin-1 and ANSI
 			// tag text the same way.
 			TagLib.ByteVector.UseBrokenLatin1Behavior = true;
-			TagLib.ByteVector.DefaultAnsiEncoding = g.DefaultAnsiEncoding();
 			Main.OnAfterChannelOrFileChange += OnSetChannel;
 		}
 

@@ -107,7 +107,10 @@ namespace Providers.OTTBase
 			return null;
 		}
 
-		protected abstract LoginBaseCommand MakeLoginCommand();
+		protected virtual LoginBaseCommand MakeLoginCommand()
+		{
+			return null;
+		}
 
 		protected virtual PreLoginBaseCommand MakePreLoginCommand()
 		{
@@ -119,18 +122,22 @@ namespace Providers.OTTBase
 			return null;
 		}
 
-		protected abstract GetUrlBaseCommand MakeGetUrlCommand(GetUrlBaseParams prms, IGetUrlBaseCommandResult resultApi);
-
-		protected abstract GetSettingsBaseCommand MakeGetSettingsCommand(OTTBaseProvider.OnReceiveSettinsEventHandler proc);
-
-		protected abstract SetSettingsBaseCommand MakeSetSettingsCommand(SessionSettings ss, bool bUpdateListAfterSettings);
-
-		protected virtual OneChannelGuideBaseCommand GetUpdateEpgChannelCommand(ChannelID ID, OTTEvents.EpgChannelUpdatedEventHandler afterFinishEvent)
+		protected virtual GetUrlBaseCommand MakeGetUrlCommand(GetUrlBaseParams prms, IGetUrlBaseCommandResult resultApi)
 		{
 			return null;
 		}
 
-		internal virtual AccountInformationBaseCommand MakeAccountInformationCommand(OTTBaseProviderType.AccountInformationReceiverHandler receiver)
+		protected virtual GetSettingsBaseCommand MakeGetSettingsCommand(OTTBaseProvider.OnReceiveSettinsEventHandler proc)
+		{
+			return null;
+		}
+
+		protected virtual SetSettingsBaseCommand MakeSetSettingsCommand(SessionSettings ss, bool bUpdateListAfterSettings)
+		{
+			return null;
+		}
+
+		protected virtual OneChannelGuideBaseCommand GetUpdateEpgChannelCommand(ChannelID ID, OTTEvents.EpgChannelUpdatedEventHandler afterFinishEvent)
 		{
 			return null;
 		}

@@ -43,25 +43,39 @@ namespace Providers.OTTBase
 		public override bool ApplyResult(string text, out bool repeat)
 		{
 			base.ApplyResult(text, out repeat);
+			SessionSettings ss = ApplyResultHelper(text);
+			ApplyResultIfNeed(ss);
+			return true;
+		}
+
+		/// <summary>
+		/// Parses the reply (the stored one in offline mode); null when it gives no settings.
+		/// </summary>
+		protected SessionSettings ApplyResultHelper(string text)
+		{
 			if (ApiManagerBase.bOfflineMode)
 				text = GetDebugXmlText();
 			else
 				SaveForDebug("GetSettings", text);
 			string err;
 			SessionSettings ss = ParseText(text, out err);
-			if (ss != null && string.IsNullOrEmpty(err))
-			{
-				if (ss != ApiManagerBase.m_SessionSettings)
-					ApiManagerBase.m_SessionSettings.SetSettingsFrom(ss);
-			}
-			else
+			if (ss == null || !string.IsNullOrEmpty(err))
 			{
 				ApiManagerBase.m_Log.WriteLine("GetSettings error: " + err);
-				ss = null;
+				return null;
 			}
+			return ss;
+		}
+
+		/// <summary>
+		/// The settings become the session's and go to the receiver (null: none were got).
+		/// </summary>
+		protected void ApplyResultIfNeed(SessionSettings ss)
+		{
+			if (ss != null && ss != ApiManagerBase.m_SessionSettings)
+				ApiManagerBase.m_SessionSettings.SetSettingsFrom(ss);
 			if (m_Proc != null)
 				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => m_Proc(ss));
-			return true;
 		}
 
 		protected virtual SessionSettings ParseText(string text, out string err)

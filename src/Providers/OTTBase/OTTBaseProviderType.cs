@@ -129,10 +129,15 @@ namespace Providers.OTTBase
 		public virtual bool IsNeedUseHLS() { return false; }
 		public virtual bool IsPossibleRequestAccountInformation() { return false; }
 
+		internal virtual AccountInformationBaseCommand MakeAccountInformationCommand(AccountInformationReceiverHandler receiver)
+		{
+			return null;
+		}
+
 		public void RequestAccountInformation(AccountInformationReceiverHandler receiver)
 		{
 			ApiManagerBase m = Api;
-			AccountInformationBaseCommand cmd = m == null ? null : m.MakeAccountInformationCommand(receiver);
+			AccountInformationBaseCommand cmd = m == null ? null : MakeAccountInformationCommand(receiver);
 			if (cmd == null)
 			{
 				receiver(null, "not supported");

@@ -14,6 +14,7 @@ namespace Providers.OTTBase
 			public string ID = "";
 			public string Addr = "";
 			public string Caption = "";
+			public string test_file_url = "";
 		}
 
 		public class Bitrate

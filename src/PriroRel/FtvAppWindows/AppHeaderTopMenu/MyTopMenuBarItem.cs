@@ -1,6 +1,5 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
-using Microsoft.Maui.Platform.Compatibility;
 using static PriroRel.FrameworkConverter;
 using PriroRel.MyViews;
 using PriroRel.PopupDialogs;

@@ -10,7 +10,6 @@ using UIC.MenuModels.TopMenus;
 using UIC;
 using UIC.UIElementModels;
 using UIC.MenuModels;
-using static PriroRel.ProgSpec;
 using static UIC.MenuModels.MenuSelectionData;
 using Microsoft.Extensions.Primitives;
 using System.Windows.Markup;

@@ -18,18 +18,23 @@ namespace PriroRel.LeftSideForms.CaptionForms
 		readonly AppWindow _Wnd;
 		readonly Grid _ButtonsLayout = new DefaultFrameworkGrid("leftCaptionButtons") { HorizontalOptions = LayoutOptions.Fill };
 		readonly Grid _CaptionLayout;
+		readonly StackLayout _MainLayout = new StackLayout() { Spacing = 0, HorizontalOptions = LayoutOptions.Fill };
 		public readonly ToolBarLayoutBase Layout;
+
+		/// <summary>The whole caption bar (buttons and caption line).</summary>
+		public View MainLayout => _MainLayout;
 
 		public LeftSideCaptionForms(Layout parent, AppWindow wnd, bool withCaptionRow, bool epgGrid, ERightSideMode mode)
 		{
 			_Parent = parent;
 			_Wnd = wnd;
-			parent.Children.Add(_ButtonsLayout);
+			_MainLayout.Children.Add(_ButtonsLayout);
 			if (withCaptionRow)
 			{
 				_CaptionLayout = new DefaultFrameworkGrid("leftCaptionText") { HorizontalOptions = LayoutOptions.Fill };
-				parent.Children.Add(_CaptionLayout);
+				_MainLayout.Children.Add(_CaptionLayout);
 			}
+			parent.Children.Add(_MainLayout);
 			var buttons = new MyGridGroupHor(_ButtonsLayout);
 			switch (mode)
 			{
@@ -60,16 +65,12 @@ namespace PriroRel.LeftSideForms.CaptionForms
 
 		public void SetVisible(bool visible)
 		{
-			_ButtonsLayout.IsVisible = visible;
-			if (_CaptionLayout != null)
-				_CaptionLayout.IsVisible = visible;
+			_MainLayout.IsVisible = visible;
 		}
 
 		public void FromToolBarLayoutBaseOnDestroy()
 		{
-			_Parent.Children.Remove(_ButtonsLayout);
-			if (_CaptionLayout != null)
-				_Parent.Children.Remove(_CaptionLayout);
+			_Parent.Children.Remove(_MainLayout);
 		}
 
 		/// <summary>Back first leaves the search mode; returns true when it did.</summary>

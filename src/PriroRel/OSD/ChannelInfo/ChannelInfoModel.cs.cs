@@ -44,7 +44,7 @@ namespace PriroRel.OSD.ChannelInfo
       _LogoModel = new PriroRel.OSD.GuideInfo.ChannelInfoLogoModel(v.Zones.LogoView);
       _TimeShiftModel = new ChannelInfoTimeShiftModel(_ProgTVViews.Zones.TimeshiftPanelZone
                                                       , _EpgFields.OnChangedCurrentEpgEventByTimeshift,
-                                                       () => TALSALIA.Engines.Main.IsProgEngineWorking(),
+                                                       () => TALSALIA.Engines.Main.IsProgEngineWorking,
                                                       isManualChannelInfo, _ProgTVViews.OwnerAppWindow);
 
       // Indicators are skipped only when OSD buttons sit at the bottom and the layout is
@@ -151,6 +151,13 @@ namespace PriroRel.OSD.ChannelInfo
       _ProgTVViews._CurrentEpgCaption.bForceHide = errorState;
       // In error state the right panel shows only when the next-event frame is needed.
       _ProgTVViews.Zones.bRightPanelVisible = (errorState && _EpgFields.bNeedNextEpgFrame);
+    }
+
+    /// <summary>A tap on the record size switches between the size and the duration of the recording.</summary>
+    public void RecordSize_Click()
+    {
+      UIC.Options.bRecordSizeinBytes = !UIC.Options.bRecordSizeinBytes;
+      OnTimer();
     }
 
     private void ShowTimeshiftClick()

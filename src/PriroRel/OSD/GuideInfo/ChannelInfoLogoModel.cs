@@ -3,7 +3,6 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;
 using ExchangeHub;
 using Tools.ChLogos;
-using static UIC.OSD.LeftPanels.UI_FullChannelsList;
 using UIC.Managers;
 using BaseTypes;
 using TALSALIA.Engines;

@@ -11,7 +11,6 @@ using UIC.Managers;
 using UIC.Customization;
 using PriroRel.MyViews;
 using Microsoft.Maui.Graphics;
-using static UICTools.Graphs.GraphManager;
 using Microsoft.Maui;
 using UIC.LeftSide;
 

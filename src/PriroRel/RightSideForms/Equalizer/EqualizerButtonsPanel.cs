@@ -3,7 +3,6 @@ using BaseEngine;
 using Microsoft.Maui;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;
-using MediaElement = CommunityToolkit.Maui.Views.MediaElement;
 using PriroRel.OSD;
 using PriroRel.PopupDialogs;
 using PriroRel.MyViews;
@@ -19,7 +18,6 @@ using UIC.Managers;
 using UIC.OptionsElements;
 using UIC.RightSide;
 using TALSALIA.Engines;
-using Focusable = PriroRel.MyViews.Focusable;
 
 
 namespace PriroRel.RightSideForms.Equalizer;

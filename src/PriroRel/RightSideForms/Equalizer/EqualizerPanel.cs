@@ -21,7 +21,6 @@ using UIC.Actions;
 using UIC.Managers;
 using UIC.OptionsElements;
 using UIC;
-using Focusable = PriroRel.MyViews.Focusable;
 
 namespace PriroRel.RightSideForms.Equalizer;
 
@@ -39,7 +38,7 @@ internal class EqualizerPanel : IEqualizerIternalApi
 
     EqualizerPanelLayoutBase _EqualizerPanelLayout;
 
-    Timer _Timer = null;
+    System.Timers.Timer _Timer = null;
 
     public AppWindow OwnerAppWindow;
 
@@ -120,7 +119,7 @@ internal class EqualizerPanel : IEqualizerIternalApi
         {
             if (_Timer == null)
             {
-                _Timer = new Timer();
+                _Timer = new System.Timers.Timer();
                 _Timer.Interval = TIMER_WITHOUT_STECTRUM;
                 _Timer.Elapsed += OnTimer;
             }

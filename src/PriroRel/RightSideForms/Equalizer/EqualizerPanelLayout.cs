@@ -272,7 +272,7 @@ namespace PriroRel.RightSideForms.Equalizer
         public EqualizerPanelLayout_TV(EqualizerPanel eqPanel) : base(eqPanel)
         {
             // A Normal size screen lets views take half the screen height, other sizes a third.
-            _EqMaxHeightKoof = eqPanel.OwnerAppWindow.DisplayState.SizeMode == UIC.EScreenSizeMode.Normal ? 0.5 : 1.0 / 3.0;
+            _EqMaxHeightKoof = eqPanel.OwnerAppWindow.DisplayState.SizeMode == UIC.DisplayState.ESizeMode.Normal ? 0.5 : 1.0 / 3.0;
         }
 
         /// <summary>

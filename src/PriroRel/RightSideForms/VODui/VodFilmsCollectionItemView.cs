@@ -107,7 +107,7 @@ namespace PriroRel.RightSideForms.VODui
                 // Shares column 1 with the text and spans two rows, so with End alignment it sits
                 // over the bottom-right corner of the text.
                 this.GridAdd(attrImage, 1);
-                SetRowSpan(attrImage, 2);
+                Grid.SetRowSpan(attrImage, 2);
             }
             _Caption.MaxLines = 3;
 

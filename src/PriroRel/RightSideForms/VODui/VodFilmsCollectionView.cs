@@ -8,7 +8,9 @@ using static TALSALIA.PlatformDepended;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 #if WINDOWS
+#if WINDOWS
 using Microsoft.Maui.Graphics.Win2D;
+#endif
 #endif
 using PriroRel.Code;
 using PriroRel.FtvAppWindows;
@@ -23,6 +25,7 @@ using UIC.PlatformDepended;
 using static UIC.PlatformDepended.API;
 using UIC.UIElementModels;
 using UIC.Actions;
+using UIC.RightSide;
 using UIC.RightSide.UicVOD;
 using VOD;
 using Color = Microsoft.Maui.Graphics.Color;
@@ -424,12 +427,19 @@ namespace PriroRel.RightSideForms.VODui
                 {
                     try
                     {
+#if WINDOWS
                         Microsoft.Maui.Graphics.IImage? img = (new Microsoft.Maui.Graphics.Win2D.W2DImageLoadingService()).FromStream(stream, Microsoft.Maui.Graphics.ImageFormat.Png);
                         if (img != null)
                         {
                             AfterDetectImageSize(img.Width, img.Height);
                             img.Dispose();
                         }
+#else
+                        // A PNG keeps its width and height big-endian at bytes 16..23 (the IHDR chunk).
+                        byte[] h = new byte[24];
+                        if (stream.Read(h, 0, 24) == 24 && h[1] == (byte)'P' && h[2] == (byte)'N' && h[3] == (byte)'G')
+                            AfterDetectImageSize((h[16] << 24) | (h[17] << 16) | (h[18] << 8) | h[19], (h[20] << 24) | (h[21] << 16) | (h[22] << 8) | h[23]);
+#endif
                     }
                     catch
                     {

@@ -14,7 +14,6 @@ using ProgSharedRes;
 using System.Collections.Generic;
 using PriroRel.FtvAppWindows;
 using static Microsoft.Maui.ApplicationModel.Permissions;
-using static UIC.Helpers.UICValidator;
 using static TALSALIA.PlatformDepended;
 using System.Timers;
 

@@ -93,7 +93,7 @@ namespace UIC.UIElementModels.TopButtons
 
 		public override void OnClick()
 		{
-			ActionsManager._m.TryExecuteByKeycode(MenuHotKeysActions.Shortcuts.RecordInfo, true, true);
+			ActionsManager._m.TryExecuteByKeycode(Actions.MenuHotKeysActions.Shortcuts.RecordInfo, true, true);
 		}
 	}
 

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using BaseTypes;
+using ChList.Import;
+using Providers.OTTBase;
+using Tools;
+
+namespace Providers.XtreamCodes
+{
+	/// <summary>
+	/// The live channels of an Xtream Codes panel: player_api.php get_live_categories (group
+	/// names), then get_live_streams; a channel's URL is {server}/live/{login}/{password}/{id}.ts
+	/// with the account filled in when it opens.
+	/// </summary>
+	class XtreamLiveListCommand : ChannelListBaseCommand
+	{
+		private int m_Step;
+		private readonly Dictionary<string, string> m_Categories = new Dictionary<string, string>();
+
+		internal XtreamLiveListCommand(ApiManagerBase manager, OTTBaseProvider ownProvider)
+			: base(manager, ownProvider, null)
+		{
+		}
+
+		private XtreamCodesProviderType Pt
+		{
+			get { return (XtreamCodesProviderType)ApiManagerBase.GetProviderType(); }
+		}
+
+		protected override string MakeUrl()
+		{
+			string server = Pt.ApiServerUrl.TrimEnd('/');
+			if (server.Length == 0)
+				return "";
+			return string.Format("{0}/player_api.php?username={1}&password={2}&action={3}", server,
+				Uri.EscapeDataString(Pt.m_Login), Uri.EscapeDataString(Pt.m_Password), m_Step == 0 ? "get_live_categories" : "get_live_streams");
+		}
+
+		/// <summary>
+		/// The objects of a JSON array reply as name/value maps.
+		/// </summary>
+		private static List<Dictionary<string, string>> ReadObjects(string text)
+		{
+			var res = new List<Dictionary<string, string>>();
+			Dictionary<string, string> cur = null;
+			int depth = 0;
+			var j = new JsonReader(text ?? "");
+			while (j.Read())
+			{
+				switch (j.Token)
+				{
+					case JsonReader.EToken.StartObject:
+						if (++depth == 1)
+							cur = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+						break;
+					case JsonReader.EToken.EndObject:
+						if (--depth == 0 && cur != null)
+						{
+							res.Add(cur);
+							cur = null;
+						}
+						break;
+					case JsonReader.EToken.String:
+					case JsonReader.EToken.NotString:
+						if (depth == 1 && cur != null && j.PropertyName != null)
+							cur[j.PropertyName] = j.Value;
+						break;
+				}
+			}
+			return res;
+		}
+
+		private static string Get(Dictionary<string, string> d, string key)
+		{
+			string v;
+			return d.TryGetValue(key, out v) ? v : "";
+		}
+
+		protected override List<BaseImportedChannel> ParseText(string text, ref bool isrepeat)
+		{
+			try
+			{
+				if (m_Step == 0)
+				{
+					foreach (var d in ReadObjects(text))
+						m_Categories[Get(d, "category_id")] = Get(d, "category_name");
+					m_Step = 1;
+					isrepeat = true;
+					return null;
+				}
+				string server = Pt.ApiServerUrl.TrimEnd('/');
+				var list = new List<BaseImportedChannel>();
+				foreach (var d in ReadObjects(text))
+				{
+					string id = Get(d, "stream_id");
+					if (id.Length == 0)
+						continue;
+					var ch = new BaseImportedChannel();
+					ch.ID = new OttID(EOttIdType.Channel, id);
+					ch.Name = Get(d, "name");
+					ch.IconUrl = Get(d, "stream_icon");
+					ch.TvgID = Get(d, "epg_channel_id");
+					string cat;
+					if (m_Categories.TryGetValue(Get(d, "category_id"), out cat))
+						ch.Group = new BaseImportedGroup(cat);
+					if (Get(d, "tv_archive") == "1")
+						ch.ArchiveRecordTime = TimeSpan.FromDays(Math.Max(1, MyStrings.SafeToInt(Get(d, "tv_archive_duration"))));
+					ch.Url = string.Format("{0}/live/@login@/@password@/{1}.ts", server, id);
+					list.Add(ch);
+				}
+				return list;
+			}
+			catch (Exception ex)
+			{
+				ApiManagerBase.m_Log.WriteLine("Crash in Xtream list parser " + ex.Message);
+				return null;
+			}
+		}
+	}
+}
