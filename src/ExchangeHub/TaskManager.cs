@@ -268,7 +268,7 @@ namespace ExchangeHub
 
   /// <summary>
   /// Runs the background tasks (channel lists, guides, logos, data files, update checks) one after
-  /// another on its own thread, ordered by Task.GetSortIndex, and every CheckPeriod asks the
+  /// another on its own background thread, ordered by Task.GetSortIndex, and every CheckPeriod asks the
   /// providers for the updates that are due.
   /// </summary>
   public class TaskManager
@@ -311,8 +311,8 @@ namespace ExchangeHub
       NoPCL.PclFolder logs = NoPCL.PEMain.st != null ? NoPCL.PEMain.st.InitParameters.LogsPath : MyFolders.GetLogsPath();
       m_Log = new Log(logs, "UI_Tasks.txt", Log.bEnabledLogs);
       m_bStarted = true;
-      NoPCL.Thread th = NoPCL.API.Owner.Thread_Create(WorkerProc, "TaskManager", true);
-      NoPCL.API.Owner.Thread_Start(th);
+      // A background thread, so that a waiting worker never keeps the process alive at exit.
+      new Thread(WorkerProc) { Name = "TaskManager", IsBackground = true, Priority = ThreadPriority.BelowNormal }.Start();
 
       List<Task> tasks = new List<Task>();
       if (p != null && p.IsForceStartUpdateAll)

@@ -89,6 +89,7 @@ namespace Providers
 		public void OnResetConfigs()
 		{
 			DefaultConfig = null;
+			EnabledNetDevicesList.ResetCache();
 		}
 
 		public void LoadTree(NoPCL.PclFolder folder, string shortfname, bool fromUI)

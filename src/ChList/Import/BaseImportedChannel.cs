@@ -56,6 +56,7 @@ namespace ChList.Import
 		public static List<Channel> Convert(List<BaseImportedChannel> list, ConvertParams p)
 		{
 			List<Channel> res = new();
+			HashSet<ulong> used = new();
 			for (int i = 0; i < list.Count; i++)
 			{
 				var it = list[i];
@@ -66,6 +67,9 @@ namespace ChList.Import
 				{
 					id = new ChannelID();
 					id.SetIptvID(it.Name, it.Group?.Name, 0);
+					// the same name twice in one group: the URL tells them apart (as the enhancer's UpdateOnlyUniqChannelID does)
+					if (!used.Add(id.m_TransponderID))
+						id.SetDvbOverIPID(it.Url, 0);
 					id.m_DevID = p.m_DevID.m_ID;
 				}
 				res.Add(it.GetAsEngineChannel(i, id, p));

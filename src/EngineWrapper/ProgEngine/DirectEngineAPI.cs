@@ -364,4 +364,20 @@ namespace EngineWrapper.ProgEngine
         public override bool IsPossible() { return true; }
 
     }
+
+    /// <summary>
+    /// Exports of the native DVB engine library that the managed side calls directly. The library
+    /// is not part of this build (EmptyDirectEngineAPI stands in for the engine), so nothing here
+    /// is reached: only the engine's own callbacks call these.
+    /// </summary>
+    static class DirectEngineAPI
+    {
+        const string LIB = "ProgEngine";
+
+        /// <summary>
+        /// Releases a subtitle bitmap that the engine handed to OnBitmapSubtitles.
+        /// </summary>
+        [DllImport(LIB)]
+        internal static extern void FreeBitmap(IntPtr bmp);
+    }
 }

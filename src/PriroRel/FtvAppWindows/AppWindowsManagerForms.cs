@@ -33,6 +33,7 @@ namespace PriroRel.FtvAppWindows
         [DllImport("user32.dll", SetLastError = true)]
         static extern bool EnableWindow(IntPtr hWnd, bool bEnable);
 
+#if WINDOWS
         public override AppWindow CreateChildAppWindow(MultiAppWindow.EWCID id, bool modal)
         {
             // The id and page are stored in fields because SecondWindow_OnAfterInit reads them
@@ -116,17 +117,32 @@ namespace PriroRel.FtvAppWindows
             //parent has a ZX_Order, it needs a focus
             ActiveWindow(_InitCP.MyAppWindow);
         }
+#else
+        /// <summary>
+        /// Child windows are made only by the Windows head; elsewhere no second window is opened
+        /// and the caller gets null, as from the base manager.
+        /// </summary>
+        public override AppWindow CreateChildAppWindow(MultiAppWindow.EWCID id, bool modal)
+        {
+            return base.CreateChildAppWindow(id, modal);
+        }
+#endif
 
         public override void CloseChildAppWindow2(AppWindow w)
         {
             var w1 = w as AppWindowForms;
             if (w1 != null)
             {
+#if WINDOWS
                 var ownerWindowApi = (w1).OsWindowApi as WinUI3OsWindowApi;
                 if (ownerWindowApi != null)
                 {
                     ownerWindowApi.WinUI3Window.Close();
                 }
+#else
+                // Elsewhere the platform window API of the child closes it.
+                w1.OsWindowApi?.AsyncCloseWindow();
+#endif
             }
         }
 

@@ -1,3 +1,4 @@
+using Settings = TALSALIA.Engines.Settings;
 using LibVLCSharp.Shared;
 using System;
 using System.Collections.Generic;
@@ -213,8 +214,10 @@ namespace PriroRel.PlaybackEngines
 			{
 				// LibVLC renders into this native parent window handle. A failure is only logged,
 				// and playback continues without a bound window.
+#if WINDOWS
 				nint _MeldaTra_VlcParentWindowHandle = ((WinUI3OsWindowApi)((PriroRel.FtvAppWindows.AppWindowForms)AppWindowsManager.MainWindow).OsWindowApi).WinUI3VlcParentWindowHandle;
 				createdPlayer.Hwnd = _MeldaTra_VlcParentWindowHandle;
+#endif
 			}
 			catch (Exception x)
 			{
@@ -531,7 +534,9 @@ namespace PriroRel.PlaybackEngines
 				}
 				try
 				{
+#if WINDOWS
 					((WinUI3OsWindowApi)((PriroRel.FtvAppWindows.AppWindowForms)AppWindowsManager.MainWindow).OsWindowApi).OnDestroyVlc();
+#endif
 				}
 				catch (Exception x)
 				{

@@ -9,6 +9,7 @@ using UIC;
 using UIC.AppWindows;
 using UIC.MultiChannel;
 using UIC.OptionsElements;
+using VideoWindowGeo;
 
 
 
@@ -884,7 +885,7 @@ namespace PriroRel.PlaybackUI
                 _VideoViewPlace.CenterView = _VideoView;
 
 
-                if (GlobalCPC.ScreenShortMode != TALSALIA.Customization.EScreenShortMode.None)
+                if (GlobalCPC.ScreenShortMode != TALSALIA.Customization.GlobalCPC.EScreenShotMode.None)
                 {
                     AddScreenShort();
                 }
@@ -1014,7 +1015,7 @@ namespace PriroRel.PlaybackUI
             _VideoViewPlace.CenterView = _VideoView;
 
 
-            if (GlobalCPC.ScreenShortMode != TALSALIA.Customization.EScreenShortMode.None)
+            if (GlobalCPC.ScreenShortMode != TALSALIA.Customization.GlobalCPC.EScreenShotMode.None)
             {
                 AddScreenShort();
             }

@@ -25,6 +25,14 @@ namespace Providers.Devices
 			}
 		}
 
+		/// <summary>
+		/// The file was replaced (settings import, reset): it is read again.
+		/// </summary>
+		internal static void ResetCache()
+		{
+			g_Ini = null;
+		}
+
 		public static List<DeviceIDWT> ReadNetDeviceList()
 		{
 			var list = new List<DeviceIDWT>();
@@ -41,6 +49,12 @@ namespace Providers.Devices
 				}
 				return list;
 			}
+			return ReadSavedList(n);
+		}
+
+		private static List<DeviceIDWT> ReadSavedList(int n)
+		{
+			var list = new List<DeviceIDWT>();
 			for (int i = 0; i < n; i++)
 			{
 				DeviceIDWT d = DeviceIDWT.Empty();
@@ -92,7 +106,10 @@ namespace Providers.Devices
 		/// </summary>
 		public static bool IsEnabledCustomDeviceInIni(DeviceID id)
 		{
-			return ReadNetDeviceList().Exists(d => d.m_ID.IsSameNetBase2(id));
+			// Not ReadNetDeviceList: its default list asks NetProviders.GetAllList, which asks this.
+			int n = Ini.ReadInt(Section, "Count", -1);
+			List<DeviceIDWT> list = n >= 0 ? ReadSavedList(n) : g_DeviceFilter == null ? null : g_DeviceFilter.IDeviceFilter_GetCustomDeviceListOrNull();
+			return list != null && list.Exists(d => d.m_ID.IsSameNetBase2(id));
 		}
 
 		/// <summary>

@@ -10,6 +10,7 @@ using UIC.MenuModels.TopMenus;
 using UIC;
 using UIC.UIElementModels;
 using UIC.MenuModels;
+using PriroRel.PlatformDependedCode;
 using static UIC.MenuModels.MenuSelectionData;
 using Microsoft.Extensions.Primitives;
 using System.Windows.Markup;

@@ -135,12 +135,29 @@ namespace PriroRel.MyViews.Helpers
 			OnFocus(false);
 		}
 
+		/// <summary>True while the mouse pointer is over the view (see MouseOverHandler).</summary>
+		public bool IsMouseOver { get; private set; }
+
+		/// <summary>
+		/// The mouse-over colour shows while the pointer is over the view, below the pressed and
+		/// focus effects.
+		/// </summary>
+		public void OnMouseOver(bool over)
+		{
+			if (IsMouseOver == over)
+				return;
+			IsMouseOver = over;
+			UpdateEffect();
+		}
+
 		void UpdateEffect()
 		{
 			if (IsPressed && IsPressEffect)
 				SetEffectColor(MyColors.PressedColor);
 			else if (HasFocus && (IsFocusEffect || IsPressEffect || IsFocusable))
 				SetEffectColor(MyColors.FocusedColor);
+			else if (IsMouseOver && MyColors.MouseOverColor != null)
+				SetEffectColor(MyColors.MouseOverColor);
 			else if (_bEffectColorSet)
 			{
 				_bEffectColorSet = false;

@@ -1,3 +1,4 @@
+using Settings = TALSALIA.Engines.Settings;
 using PriroRel.FtvAppWindows;
 using BaseEngine;
 using Microsoft.Maui;

@@ -8,9 +8,9 @@ namespace UIC.UIElementModels.CheckBox
     /// </summary>
     class M3uTemplateUrl : BaseModel
     {
-        TvSourcesTemplates.TvSourcesTemplate.UrlItem _Item;
+        Providers.TvSourcesTemplates.TvSourcesTemplate.UrlItem _Item;
 
-        public M3uTemplateUrl(BaseDlgPanel context, TvSourcesTemplates.TvSourcesTemplate.UrlItem url)
+        public M3uTemplateUrl(BaseDlgPanel context, Providers.TvSourcesTemplates.TvSourcesTemplate.UrlItem url)
             : base(context) {
             _Item = url;
             UpdateValue();

@@ -127,9 +127,17 @@ namespace UIC.UIElementModels.ComboBox
             _View.SetMinWidthID(param);
         }
 
+        bool _bVisible = true;
+
         public override void SetVisible(bool v)
         {
+            _bVisible = v;
             _View.SetVisible(v);
+        }
+
+        public bool IsVisible()
+        {
+            return _bVisible;
         }
 
         public override void SetEnabled(bool en)

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using BaseEngine;
+using TALSALIA.Engines;
+using Xunit;
+
+namespace Tests.Core
+{
+	public class PlaybackTests : IDisposable
+	{
+		// the start: channel base and TV sources engine (as the lists' tests start them), then the engine settings
+		readonly Tests.Lists.ListsEnv _Lists = new Tests.Lists.ListsEnv();
+		readonly CoreTestPlatform _P = new CoreTestPlatform();
+
+		public PlaybackTests()
+		{
+			_P.LoadSettings();
+			TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =
+				new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new EngineWrapper.ProgEngine.EmptyDirectEngineAPI());
+		}
+
+		public void Dispose()
+		{
+			Main.Stop(true);
+			_P.Dispose();
+			_Lists.Dispose();
+		}
+
+		[Fact]
+		public void FilePlaysOnTheNativeEngineAndStopEndsIt()
+		{
+			string file = Path.Combine(_P.Dir, "clip.ts");
+			File.WriteAllBytes(file, new byte[188]);
+			var changes = new System.Collections.Generic.List<string>();
+			Main.OnAfterChannelOrFileChangeHandler h = (g, ch, f, isFile, cur, used) => changes.Add(f + ":" + isFile);
+			Main.OnAfterChannelOrFileChange += h;
+			try
+			{
+				var id = Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false));
+				Assert.False(id.IsInvalid, string.Join(",", _P.Shown));
+				Assert.Equal(EPlaybackEngineType.ProgDvbEngine, Main.EngineMode);
+				Assert.True(Main.IsAnyPlayback());
+				Assert.Equal(file, CurrentChannelStore.CurrentPlaybackChannelParams.Url);
+
+				Main.DnSetChannelOrFile(null, null);
+				Assert.False(Main.IsAnyPlayback());
+				Assert.Equal(new[] { file + ":True", ":False" }, changes);
+			}
+			finally
+			{
+				Main.OnAfterChannelOrFileChange -= h;
+			}
+		}
+
+		[Fact]
+		public void RecordingIsRefusedWhileBillingAnswersUnpaid()
+		{
+			Assert.True(Main.CreatePlaybackWayEngineIfNeed(global::BaseTypes.DeviceID.Empty, null, global::BaseTypes.EPlayerWay.Normal, false, true));
+			// the engine reports its graph: the wrapper makes it, as on the engine's graph-list update
+			var api = TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi;
+			Assert.NotNull(TALSALIA.Engines.ProgEngine.ProgEngineWrapperManager.CreateProgDvbEngineGraph(GraphID.Current(), api.OsWrapper));
+			var graph = Main.GetCurrentGraph();
+			Assert.NotNull(graph);
+
+			string fname = "rec.ts";
+			ERecordResult rr;
+			Assert.Null(TALSALIA.Engines.Record.DoRecord(false, graph, ref fname, TimeSpan.Zero, TALSALIA.Scheduler.ESchedulerCommand.None, "%channel%", out rr, false));
+			Assert.Equal(ERecordResult.ProVersionLimit, rr);
+			Assert.Empty(Directory.GetFiles(_P.Dir, "*.ts"));
+		}
+	}
+}

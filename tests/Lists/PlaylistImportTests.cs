@@ -1,0 +1,87 @@
+using System.IO;
+using System.Linq;
+using BaseTypes;
+using ChList;
+using ChList.Import;
+using NoPCLImp;
+using Xunit;
+
+namespace Tests.Lists
+{
+	public class PlaylistImportTests
+	{
+		[Fact]
+		public void SameNamesInOneGroupStayTwoChannels()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/d.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("d.m3u",
+				"#EXTM3U\n#EXTINF:-1 group-title=\"G\",Same\nhttp://127.0.0.1/a.ts\n#EXTINF:-1 group-title=\"G\",Same\nhttp://127.0.0.1/b.ts\n")), ref err));
+			var all = env.List.GetAllChannels();
+			Assert.Equal(2, all.Count);
+			Assert.Equal(new[] { "http://127.0.0.1/a.ts", "http://127.0.0.1/b.ts" }, all.Select(c => c.m_Url).OrderBy(u => u));
+		}
+
+		[Fact]
+		public void XspfTracksAndFoldersBecomeChannels()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/p.xspf");
+			string xspf = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
+				"<title>My list</title><trackList>" +
+				"<track><location>http://127.0.0.1/1.ts</location><title>One</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>0</vlc:id></extension></track>" +
+				"<track><location>http://127.0.0.1/2.ts</location><title>Two</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>1</vlc:id></extension></track>" +
+				"<track><location>http://127.0.0.1/3.ts</location><title>Three</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>2</vlc:id></extension></track>" +
+				"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:node title=\"Films\"><vlc:item tid=\"1\"/><vlc:item tid=\"2\"/></vlc:node></extension></playlist>\n";
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("p.xspf", xspf)), ref err));
+			var all = env.List.GetAllChannels().OrderBy(c => c.m_IndexInSourceList).ToList();
+			Assert.Equal(new[] { "Two", "Three", "One" }, all.Select(c => c.m_Caption));
+			Assert.Equal(new[] { "Films", "Films", "" }, all.Select(c => c.m_FolderName));
+			Assert.Equal("My list", prov.GetCaption());
+		}
+
+		[Fact]
+		public void W3uStationsGetGroupAndHeaders()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/s.w3u");
+			string w3u = "{\"name\":\"Radio\",\"author\":\"me\",\"groups\":[{\"name\":\"Music\",\"stations\":[" +
+				"{\"name\":\"Jazz\",\"url\":\"http://127.0.0.1/jazz\",\"image\":\"http://127.0.0.1/j.png\",\"userAgent\":\"UA1\",\"referer\":\"http://127.0.0.1/\"}," +
+				"{\"name\":\"Rock\",\"url\":\"http://127.0.0.1/rock\"}]}]}";
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("s.w3u", w3u)), ref err));
+			var all = env.List.GetAllChannels().OrderBy(c => c.m_Caption).ToList();
+			Assert.Equal(new[] { "Jazz", "Rock" }, all.Select(c => c.m_Caption));
+			Assert.All(all, c => Assert.Equal("Music", c.m_FolderName));
+			Assert.Equal("UA1", all[0].Network.m_IptvUserAgent);
+			Assert.Equal("http://127.0.0.1/j.png", all[0].m__LogoUrl);
+		}
+
+		[Fact]
+		public void ExportedPlaylistReadsBackWithGroupsNumbersAndLogos()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/e.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("e.m3u",
+				"#EXTM3U\n#EXTINF:-1 tvg-chno=\"7\" tvg-logo=\"http://127.0.0.1/n.png\" group-title=\"News\",Daily \"News\", late\nhttp://127.0.0.1/n.ts\n" +
+				"#EXTINF:-1 group-title=\"Kids\",Cartoons\nhttp://127.0.0.1/k.ts\n")), ref err));
+			var tree = env.List.FindTreeForProvider(prov);
+			Assert.True(M3uFormat.IsGoodForExportToM3u(tree));
+			string outName = Path.Combine(env.Dir, "out.m3u");
+			Assert.True(M3uFormat.ExportToM3u(tree, outName));
+
+			var list = new System.Collections.Generic.List<BaseImportedChannel>();
+			M3uFormat.Parse(File.ReadAllText(outName), list, new M3uFormat.M3uFileInfo());
+			var n = list.Single(c => c.Url == "http://127.0.0.1/n.ts");
+			Assert.Equal("Daily \"News\", late", n.Name);
+			Assert.Equal("News", n.Group.Name);
+			Assert.Equal(7, n.ChannelNumber);
+			Assert.Equal("http://127.0.0.1/n.png", n.IconUrl);
+			Assert.Equal("Kids", list.Single(c => c.Url == "http://127.0.0.1/k.ts").Group.Name);
+			Assert.False(M3uFormat.IsGoodForExportToM3u(new ChannelTree()));
+		}
+	}
+}

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BaseTypes;
+using NoPCL;
+using NoPCLImp;
+using Providers;
+using Providers.Satellite.Objects;
+using ProvidersEngine;
+
+namespace Tests.Providers
+{
+	/// <summary>
+	/// A fresh data folder with the providers engine started on it the way the start does
+	/// (ProvidersEngineInterface.Init), and a channel base in its Channels folder.
+	/// </summary>
+	internal sealed class ProvidersEnv : IDisposable
+	{
+		public readonly string Dir;
+		public readonly PclFolder Data;
+		public readonly TestDialogs Dialogs = new TestDialogs();
+
+		public ProvidersEnv()
+		{
+			if (API.Owner == null)
+				NoPLCImpementation.Init(null);
+			if (TALSALIA.PlatformDepended.FileSystem == null)
+				TALSALIA.PlatformDepended.FileSystem = new TestFileSystem();
+			if (TALSALIA.Loc.g == null)
+				TALSALIA.Loc.g = new TALSALIA.Loc();
+			Dir = Path.Combine(Path.GetTempPath(), "prov_" + Path.GetRandomFileName());
+			Directory.CreateDirectory(Dir);
+			Data = new PclFolderImp(Dir);
+			TvSourcesManager._m.OnResetConfigs();
+			// It keeps the first data folder of the process (one a run in the program).
+			ProvidersManager.DisabledProvidersData = new DisabledProvidersData();
+			new ChList.ChannelList(Data.OpenOrCreateFolder("Channels"));
+			ProvidersEngineInterface.Init(new InitParameters { ApplicationDataPath = Data, ApplicationRootPath = Data, LogsPath = Data.OpenOrCreateFolder("Logs"), DialogsApi = Dialogs }, null, Path.Combine(Dir, "Logos"));
+		}
+
+		/// <summary>
+		/// The sources as the next start reads them back from the files.
+		/// </summary>
+		public void Reload()
+		{
+			ProvidersEngineInterface.ReloadConfigs();
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(Dir, true); } catch { }
+		}
+	}
+
+	/// <summary>
+	/// The platform's folders (the host hands one in): all under one temp folder of the test run.
+	/// </summary>
+	internal sealed class TestFileSystem : TALSALIA.PlatformDepended.IFileSystem
+	{
+		static readonly string Root = Path.Combine(Path.GetTempPath(), "prov_tests_fs");
+		public override string[] GetRootFolders() { return new[] { Root }; }
+		public override string GetDefaultFolder(EFolderType t) { return Path.Combine(Root, t.ToString()); }
+		public override string GetDefaultLogsFolder() { return Path.Combine(Root, "Logs"); }
+		public override PclFolder GetDefaultAppDataFolder() { return new PclFolderImp(Root); }
+	}
+
+	/// <summary>
+	/// Plays the user in the settings dialog of a source: sets what Fill says, then OK.
+	/// </summary>
+	internal sealed class TestDialogs : IDialogsInterface
+	{
+		public Action<Provider> Fill;
+		public List<Provider> Shown = new List<Provider>();
+
+		public void ProviderPropertiesDlg(ProviderPropertiesDlgParams prms)
+		{
+			Shown.Add(prms.Provider);
+			Fill?.Invoke(prms.Provider);
+			prms.ResultAction.Action(true);
+		}
+
+		public bool ScannerReportDlg(MyDialogOwner parent, List<Channel> new_channel_list, List<Channel> old_channel_list) { return true; }
+		public void LnbSettingDlg(MyDialogOwner owner, Lnb lnb, DialogResultAction result_action) { result_action.Action(false); }
+		public void DiseqPositionerDlg(MyDialogOwner owner, Positioner obj, DialogResultAction result_action) { result_action.Action(false); }
+		public void SwitchSettingsDlg(MyDialogOwner owner, global::Providers.Satellite.Objects.Switch p, DialogResultAction result_action) { result_action.Action(false); }
+		public void AskParentPasswordDlgIfNeed(ProviderType.ShowBasicDialogParams p) { p.ResultAction?.Action(true); }
+	}
+}
+
+namespace Tests.Providers
+{
+	/// <summary>
+	/// A small HTTP server on 127.0.0.1 that answers each request through Answer (null: 404).
+	/// </summary>
+	internal sealed class LoopbackServer : IDisposable
+	{
+		private readonly System.Net.HttpListener m_Listener = new System.Net.HttpListener();
+		public readonly string Root;
+		public readonly List<string> Requests = new List<string>();
+		public Func<System.Net.HttpListenerRequest, string> Answer;
+
+		public LoopbackServer(Func<System.Net.HttpListenerRequest, string> answer)
+		{
+			Answer = answer;
+			var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			Root = "http://127.0.0.1:" + port;
+			m_Listener.Prefixes.Add(Root + "/");
+			m_Listener.Start();
+			new System.Threading.Thread(Serve) { IsBackground = true }.Start();
+		}
+
+		private void Serve()
+		{
+			while (m_Listener.IsListening)
+			{
+				System.Net.HttpListenerContext c;
+				try { c = m_Listener.GetContext(); } catch { return; }
+				string body = null;
+				try
+				{
+					string post = c.Request.HasEntityBody ? new StreamReader(c.Request.InputStream).ReadToEnd() : "";
+					lock (Requests)
+						Requests.Add(c.Request.HttpMethod + " " + c.Request.Url.PathAndQuery + (post.Length > 0 ? " " + post : ""));
+					body = Answer(c.Request);
+				}
+				catch { }
+				byte[] b = System.Text.Encoding.UTF8.GetBytes(body ?? "not found");
+				c.Response.StatusCode = body == null ? 404 : 200;
+				c.Response.ContentLength64 = b.Length;
+				try { c.Response.OutputStream.Write(b, 0, b.Length); c.Response.Close(); } catch { }
+			}
+		}
+
+		public void Dispose()
+		{
+			try { m_Listener.Stop(); m_Listener.Close(); } catch { }
+		}
+	}
+
+	internal static class TaskRunner
+	{
+		/// <summary>
+		/// Runs the tasks one after another as the TaskManager's worker does (Run, OnFinish, then
+		/// the tasks they made); the results in order.
+		/// </summary>
+		public static List<ExchangeHub.Task.EResult> Run(List<ExchangeHub.Task> tasks)
+		{
+			var res = new List<ExchangeHub.Task.EResult>();
+			var queue = new List<ExchangeHub.Task>(tasks);
+			for (int i = 0; i < queue.Count && i < 50; i++)
+			{
+				var made = new List<ExchangeHub.Task>();
+				string error = null;
+				var r = queue[i].Run(made, ref error);
+				queue[i].OnFinish(r, made);
+				res.Add(r);
+				queue.AddRange(made);
+			}
+			return res;
+		}
+	}
+}
