@@ -170,9 +170,8 @@ namespace ChList
 							}
 						}
 						listTemp.Clear();
-						// The first channel of a device only resets max_time, so its own time is
-						// never included in that device's minimum.
-						max_time = int.MaxValue;
+						// The first channel of a device starts that device's minimum.
+						max_time = chan.m_ImportTime;
 						devID = chan.m_ID.m_DevID.All;
 					}
 					else

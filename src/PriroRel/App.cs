@@ -15,6 +15,7 @@ namespace PriroRel
                 UIC.LifeCycle.MainLifeCycle._m = new PriroRel.MainLifeCycle.MainLifeCycleForms();
             }
             AppWindowsManager._m = new FtvAppWindows.AppWindowsManagerForms();
+            UIC.UIElementModels.UIElementModelsViewCreator.Factory = new UIElements.ProgTVUIElementsFactory();
             new UIC.CpcOwnerInUIC(!UIC.PlatformDepended.IFrameworkFunctions.bIsDEBUGVersion);
         }
 

@@ -130,8 +130,9 @@ namespace Host
             base.StartMainActivity();
             var page = (Microsoft.Maui.Controls.Page)Microsoft.Maui.Controls.Application.Current.Windows[0].Page;
             page.Layout(new Rect(0, 0, HostPlatform.Width, HostPlatform.Height));
-            HostScreen.Started = true;
+            HostScreen.Arrange();
             Console.WriteLine(HostScreen.Print());
+            HostScreen.Started.Set();
         }
     }
 }

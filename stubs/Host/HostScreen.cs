@@ -7,7 +7,35 @@ namespace Host
 {
     static class HostScreen
     {
-        public static bool Started;
+        public static readonly ManualResetEventSlim Started = new ManualResetEventSlim();
+
+        /// <summary>
+        /// The platform's layout pass: measure and arrange the page at the window's size.
+        /// </summary>
+        public static void Arrange()
+        {
+            var page = (IView)Application.Current?.Windows.FirstOrDefault()?.Page;
+            if (page != null)
+                Arrange(page, new Rect(0, 0, HostPlatform.Width, HostPlatform.Height));
+        }
+
+        /// <summary>
+        /// With no native handlers nothing lays the children of a layout out: do it down the tree.
+        /// </summary>
+        static void Arrange(IView v, Rect r)
+        {
+            v.Measure(r.Width, r.Height);
+            v.Arrange(r);
+            if (v is ICrossPlatformLayout l)
+            {
+                l.CrossPlatformMeasure(r.Width, r.Height);
+                l.CrossPlatformArrange(new Rect(0, 0, r.Width, r.Height));
+            }
+            if (v is IVisualTreeElement e)
+                foreach (var c in e.GetVisualChildren().OfType<IView>())
+                    if (c.Visibility != Visibility.Collapsed)
+                        Arrange(c, c.Frame);
+        }
 
         /// <summary>
         /// The window's modes, then every visible view that shows text, indented by depth, with
@@ -15,10 +43,12 @@ namespace Host
         /// </summary>
         public static string Print()
         {
+            Arrange();
             var sb = new StringBuilder("==== screen\n");
             var w = UIC.AppWindows.AppWindowsManager.MainWindow;
             if (w != null)
                 sb.AppendLine($"left side: {w.IUIMainApi_GetMenuMode()}  right side: {w.IUIMainApi_VideoPanel_GetMode()}");
+            _Focused = (w as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager?.CurrentFocusRO;
             var page = Application.Current?.Windows.FirstOrDefault()?.Page;
             if (page != null)
                 Walk(page, 0, sb);
@@ -26,16 +56,21 @@ namespace Host
             return sb.ToString();
         }
 
+        static View _Focused;
+
         static void Walk(IVisualTreeElement e, int depth, StringBuilder sb)
         {
-            if (e is VisualElement ve && (!ve.IsVisible || ve.Opacity <= 0))
+            bool tree = Environment.GetEnvironmentVariable("HOST_TREE") != null;
+            if (!tree && e is VisualElement ve && (!ve.IsVisible || ve.Opacity <= 0))
                 return;
             string text = TextOf(e);
+            if (e == _Focused)
+                sb.Append(' ', depth * 2).AppendLine("[focus]");
+            if (tree)
+                sb.Append(' ', depth).Append('.').Append(e.GetType().Name).AppendLine(e is VisualElement vv ? $" {vv.Width}x{vv.Height} {vv.IsVisible}" : "");
             if (!string.IsNullOrWhiteSpace(text))
             {
                 sb.Append(' ', depth * 2).Append(e.GetType().Name).Append(": ").Append(text.Replace('\n', ' '));
-                if (e is VisualElement v && v.IsFocused)
-                    sb.Append("  <focused>");
                 sb.AppendLine();
                 depth++;
             }
@@ -51,7 +86,7 @@ namespace Host
                     sb.Append(' ', depth * 2).Append(item == lv.SelectedItem ? "> " : "- ").AppendLine(item?.ToString());
             }
             foreach (var c in e.GetVisualChildren())
-                Walk(c, depth, sb);
+                Walk(c, tree ? depth + 1 : depth, sb);
         }
 
         static string TextOf(IVisualTreeElement e) => e switch

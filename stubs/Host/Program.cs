@@ -32,6 +32,7 @@ namespace Host
             });
             var input = new Thread(() =>
             {
+                HostScreen.Started.Wait();
                 string line;
                 while ((line = Console.ReadLine()) != null)
                 {

@@ -22,12 +22,7 @@ namespace Tests.Core
 		readonly PlatformDepended.IDefaultPlaybackSettings _Playback = PlatformDepended.DefaultPlaybackSettings;
 		readonly PlatformDepended.IPlatformDeviceInfo _Device = PlatformDepended.PlatformDeviceInfo;
 
-		sealed class Device : PlatformDepended.IPlatformDeviceInfo
-		{
-			public override bool IsAc3PossibleForProgEngine() => true;
-			public override TALSALIA.Engines.ProgEngine.ECodecPossible GetCodecsPossible() => default;
-			public override string GetDeviceModelID() => "test";
-		}
+		readonly PlatformDepended.IAudioPlatformApi _Audio = PlatformDepended.AudioPlatformApi;
 
 		sealed class Files : PlatformDepended.IFileSystem
 		{
@@ -39,12 +34,6 @@ namespace Tests.Core
 			public override string GetRecordDirectoryAndAsk() => Dir;
 		}
 
-		/// <summary>The platform's engine factory: the base one builds the native engine.</summary>
-		sealed class Creator : PlatformDepended.IPlaybackEnginesCreator
-		{
-			public override TALSALIA.Engines.SystemPlayers.BaseUIPlayerImplementation IMediaPlayerPlusOwner_CreatePlayerImplementation(TALSALIA.Engines.SystemPlayers.MediaPlayerPlus.MediaPlayerOwnerForEngine owner) => null;
-		}
-
 		public CoreTestPlatform()
 		{
 			Directory.CreateDirectory(Dir);
@@ -53,8 +42,10 @@ namespace Tests.Core
 			PlatformDepended.Sync = this;
 			PlatformDepended.Dialogs = this;
 			PlatformDepended.FileSystem = new Files { Dir = Dir };
-			PlatformDepended.EnginesCreator = new Creator();
-			PlatformDepended.PlatformDeviceInfo = new Device();
+			// the desktop platform's own engine factory, device and audio (as the Linux host installs them)
+			PlatformDepended.EnginesCreator = new ProgDVBPlatformDependedCode.Win32PlaybackEnginesCreator();
+			PlatformDepended.PlatformDeviceInfo = new Win32PlatformDependedCode.Win32PlatformDeviceInfo();
+			PlatformDepended.AudioPlatformApi = new ProgDVBPlatformDependedCode.Win32AudioPlatformApi();
 			PlatformDepended.DefaultPlaybackSettings = new PlatformDepended.DefImplementation.DefaultPlaybackSettings(
 				global::BaseTypes.EPlayerWay.Normal, global::BaseTypes.EPlayerWay.Normal, global::BaseTypes.EPlayerWay.Normal, false);
 		}
@@ -67,6 +58,7 @@ namespace Tests.Core
 			PlatformDepended.EnginesCreator = _Creator;
 			PlatformDepended.DefaultPlaybackSettings = _Playback;
 			PlatformDepended.PlatformDeviceInfo = _Device;
+			PlatformDepended.AudioPlatformApi = _Audio;
 			try { Directory.Delete(Dir, true); } catch (IOException) { }
 		}
 

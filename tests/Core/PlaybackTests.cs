@@ -53,6 +53,37 @@ namespace Tests.Core
 		}
 
 		[Fact]
+		public void TimeshiftStateFollowsTheFileAndResetsOnStop()
+		{
+			string file = Path.Combine(_P.Dir, "movie.ts");
+			File.WriteAllBytes(file, new byte[188]);
+			var limited = new System.Collections.Generic.List<bool>();
+			HybridTimeShift.OnLimitedDurationChangedHandler h = l => limited.Add(l);
+			HybridTimeShift._m.OnLimitedDurationChanged += h;
+			HybridTimeShift._m.Init();
+			try
+			{
+				Assert.False(HybridTimeShift._m.Enabled);
+				Assert.False(Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false)).IsInvalid);
+				Assert.True(HybridTimeShift._m.Enabled);
+				Assert.True(HybridTimeShift._m.IsFileTimeShiftMode);
+				// the stream tells its length: the time line is limited to it
+				HybridTimeShift._m.OnChannelInformationFromStream(new global::BaseTypes.ChannelID(), false, TimeSpan.FromHours(1));
+				Assert.True(HybridTimeShift._m.IsLimitedDuration);
+
+				Main.DnSetChannelOrFile(null, null);
+				Assert.False(HybridTimeShift._m.Enabled);
+				Assert.False(HybridTimeShift._m.IsLimitedDuration);
+				Assert.Equal(new[] { true, false }, limited);
+			}
+			finally
+			{
+				HybridTimeShift._m.Done();
+				HybridTimeShift._m.OnLimitedDurationChanged -= h;
+			}
+		}
+
+		[Fact]
 		public void RecordingIsRefusedWhileBillingAnswersUnpaid()
 		{
 			Assert.True(Main.CreatePlaybackWayEngineIfNeed(global::BaseTypes.DeviceID.Empty, null, global::BaseTypes.EPlayerWay.Normal, false, true));

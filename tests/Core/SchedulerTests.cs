@@ -56,6 +56,33 @@ namespace Tests.Core
 		}
 
 		[Fact]
+		public void IntervalsOfTheGuideFollowEditsAndRepeats()
+		{
+			Start();
+			var ch = new global::BaseTypes.ChannelID { m_SID = 9 };
+			var other = new global::BaseTypes.ChannelID { m_SID = 10 };
+			var day = DateTime.UtcNow.Date.AddDays(1).AddHours(12);
+			TALSALIAScheduler._m.AddSchedulerItem(new SchedulerItem(day, TimeSpan.FromHours(1), ch, "once", "o.ts"));
+			TALSALIAScheduler._m.AddSchedulerItem(new SchedulerItem(day.AddHours(3), TimeSpan.FromMinutes(30), other, "daily", "d.ts") { m_Period = EPeriod.EveryDay });
+
+			// the guide asks for all intervals of its channels (SchedulerTimeIntervals)
+			var all = TALSALIAScheduler._m.GetIntervals(new List<global::BaseTypes.ChannelID> { ch, other }, DateTime.MinValue, DateTime.MaxValue);
+			var once = all.FindAll(x => x.m_ItemID == 1);
+			Assert.Single(once);
+			Assert.Equal(day, once[0].m_UtcStart);
+			Assert.Equal(day.AddHours(1), once[0].m_UtcEnd);
+			Assert.True(all.FindAll(x => x.m_ItemID == 2).Count > 1);
+
+			// the editor moves the task by an hour
+			var item = TALSALIAScheduler._m.GetList().Find(x => x.m_ID == 1);
+			item.m_UtcStartTime = day.AddHours(1);
+			TALSALIAScheduler._m.SetItemAfterEdit(item);
+			var moved = TALSALIAScheduler._m.GetIntervals(new List<global::BaseTypes.ChannelID> { ch }, DateTime.MinValue, DateTime.MaxValue);
+			Assert.Single(moved);
+			Assert.Equal(day.AddHours(1), moved[0].m_UtcStart);
+		}
+
+		[Fact]
 		public void DueReminderFiresOnceAndCompletes()
 		{
 			Start();
@@ -70,6 +97,23 @@ namespace Tests.Core
 			var list = TALSALIAScheduler._m.GetList();
 			Assert.Equal(EStage.Completed, list.Find(x => x.m_Name == "news").m_Stage);
 			Assert.Equal(EStage.NotYetStarted, list.Find(x => x.m_Name == "later").m_Stage);
+		}
+
+		[Fact]
+		public void DueRecordOfAChannelMissingFromTheBaseEndsAsSetChannelError()
+		{
+			using var lists = new Tests.Lists.ListsEnv();
+			Start();
+			// a record is due 20 s before its start (set the channel, then start the record)
+			var ch = new global::BaseTypes.ChannelID { m_SID = 5 };
+			TALSALIAScheduler._m.AddSchedulerItem(new SchedulerItem(DateTime.UtcNow.AddSeconds(20), TimeSpan.FromMinutes(10), ch, "gone", "gone.ts"));
+			SchedulerProcessor.OnTimer();
+			SchedulerProcessor.OnTimer();
+
+			var item = TALSALIAScheduler._m.GetList()[0];
+			Assert.Equal(EStage.AfterError, item.m_Stage);
+			Assert.Equal(EErrors.SetChannelError, item.m_LastExecuteResult);
+			Assert.Empty(_Ui.Shown);
 		}
 	}
 }

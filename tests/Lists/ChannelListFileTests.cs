@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using BaseTypes;
@@ -38,5 +39,103 @@ namespace Tests.Lists
 			Assert.Equal("http://127.0.0.1/1.png", one.m__LogoUrl);
 			Assert.Equal(new[] { "Kids", "News", "Sport" }, t2.RootNode.Nodes.Select(n => n.Text).OrderBy(s => s));
 		}
-	}
+	
+		[Fact]
+		public void NewChannelsOfALaterImportGoToTheLastImportedList()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/list.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("list.m3u", M3U)), ref err));
+			Assert.Null(TreesManager.GetLastImportedList());
+			// the first import was yesterday
+			uint yesterday = ImportTimeTools.DateTime2ImportTime(DateTime.UtcNow.AddDays(-1));
+			foreach (var c in env.List.GetAllChannels()) c.m_ImportTime = yesterday;
+
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("list.m3u", M3U + "#EXTINF:-1 group-title=\"News\",Four\nhttp://127.0.0.1/4.ts\n")), ref err));
+			var last = TreesManager.GetLastImportedList();
+			Assert.NotNull(last);
+			Assert.Equal(new[] { "Four" }, last.Enums_GetUniqueAllChannels().Select(c => c.m_Caption));
+			// grouped by the import day
+			Assert.Equal(DateTime.Now.ToShortDateString(), last.RootNode.Nodes.Single().Text);
+		}
+
+		[Fact]
+		public void ChannelRecordKeepsLongTextsAndTaggedFields()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/list.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("list.m3u", M3U)), ref err));
+			var ch = env.List.GetAllChannels().Single(c => c.m_Caption == "Two Sport");
+			string caption = new string('c', 120), folder = "Folder " + new string('f', 40), url = "http://127.0.0.1/" + new string('u', 1100);
+			ch.m_Caption = caption;
+			ch.m_FolderName = folder;
+			ch.m_Url = url;
+			ch.m_ChannelNumber = 321;
+			ch.m_EpgShift = TimeSpan.FromHours(-2);
+			(ch.Network ??= new()).m_IptvUserAgent = "UA/1";
+			ch.Network.m_CatchupType = ECatchupType.Flussonic;
+			ch.SetFavorites(3, true);
+			(ch.SubStreams ??= new()).m_AdditionLinks.Add(new AdditionLink { m_ID = 2, m_Caption = "backup", m_Url = "http://127.0.0.1/b" });
+			// as the channel properties dialog saves it
+			Assert.True(env.List.TrySaveSingleChannelFromBase(ch, ChList.Storage.ChannelsStorage.EQickSaveFields.All));
+
+			var back = new ChannelList(env.ChannelsFolder);
+			back.Load(null, true, null);
+			var c2 = back.FindChannel(ch.m_ID);
+			Assert.Equal(caption, c2.m_Caption);
+			Assert.Equal(folder, c2.m_FolderName);
+			Assert.Equal(url, c2.m_Url);
+			Assert.Equal(321, c2.m_ChannelNumber);
+			Assert.Equal(TimeSpan.FromHours(-2), c2.m_EpgShift);
+			Assert.Equal("UA/1", c2.Network.m_IptvUserAgent);
+			Assert.Equal(ECatchupType.Flussonic, c2.Network.m_CatchupType);
+			Assert.Equal(1u << 3, c2.Favorites);
+			Assert.Equal("http://127.0.0.1/b", c2.SubStreams.m_AdditionLinks.Single().m_Url);
+			Assert.Equal(ch.m_EpgAlias.PackToString(), c2.m_EpgAlias.PackToString());
+			Assert.Equal(ch.m_ID.GetAsString(), c2.m_ID.GetAsString());
+		}
+
+		[Fact]
+		public void OrderOfTheListsIsKept()
+		{
+			using var env = new ListsEnv();
+			string err = null;
+			var a = ListsEnv.NewIptvSource("http://127.0.0.1/a.m3u");
+			a.SetCaption("List A");
+			Assert.True(a.ImportFile(new PclFileImp(env.WriteFile("a.m3u", M3U)), ref err));
+			var b = ListsEnv.NewIptvSource("http://127.0.0.1/b.m3u");
+			b.SetCaption("List B");
+			Assert.True(b.ImportFile(new PclFileImp(env.WriteFile("b.m3u", "#EXTM3U\n#EXTINF:-1,Other\nhttp://127.0.0.1/o.ts\n")), ref err));
+			Assert.Equal(new[] { "List A", "List B" }, env.List.GetTreesList().Select(t => t.GetTreeCaption()));
+			env.List.ApplyTreesOrder(new List<ChannelTree> { env.List.FindTreeForProvider(b) });
+
+			var back = new ChannelList(env.ChannelsFolder);
+			back.Load(null, true, null);
+			Assert.Equal(new[] { "List B", "List A" }, back.GetTreesList().Where(t => t.GetType() == typeof(ChannelTree)).Select(t => t.GetTreeCaption()));
+			Assert.True(back.SelectList("List A", true));
+			back.DeleteTree(back.FindTreeForProvider(a));
+			back = new ChannelList(env.ChannelsFolder);
+			back.Load(null, true, null);
+			Assert.Equal(new[] { "List B" }, back.GetTreesList().Where(t => t.GetType() == typeof(ChannelTree)).Select(t => t.GetTreeCaption()));
+		}
+
+		[Fact]
+		public void FirstImportOfASourceIsNotNewAfterRestart()
+		{
+			using var env = new ListsEnv();
+			string err = null;
+			var one = ListsEnv.NewIptvSource("http://127.0.0.1/one.m3u");
+			Assert.True(one.ImportFile(new PclFileImp(env.WriteFile("one.m3u", "#EXTM3U\n#EXTINF:-1,Single\nhttp://127.0.0.1/s.ts\n")), ref err));
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/list.m3u");
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("list.m3u", M3U)), ref err));
+			Assert.Null(TreesManager.GetLastImportedList());
+
+			var back = new ChannelList(env.ChannelsFolder);
+			back.Load(null, true, null);
+			var last = TreesManager.GetLastImportedList();
+			Assert.Empty(last == null ? new List<Channel>() : last.Enums_GetUniqueAllChannels());
+		}
+}
 }

@@ -40,6 +40,10 @@ namespace Tests.Lists
 			Assert.Equal(new[] { "Two", "Three", "One" }, all.Select(c => c.m_Caption));
 			Assert.Equal(new[] { "Films", "Films", "" }, all.Select(c => c.m_FolderName));
 			Assert.Equal("My list", prov.GetCaption());
+			// the tree file stores these generated IDs without SIDs: they are found again after a restart
+			var back = new ChannelList(env.ChannelsFolder);
+			back.Load(null, true, null);
+			Assert.Equal(new[] { "One", "Three", "Two" }, back.FindTreeForProvider(prov).Enums_GetUniqueAllChannels().Select(c => c.m_Caption).OrderBy(c => c));
 		}
 
 		[Fact]
@@ -83,5 +87,18 @@ namespace Tests.Lists
 			Assert.Equal("Kids", list.Single(c => c.Url == "http://127.0.0.1/k.ts").Group.Name);
 			Assert.False(M3uFormat.IsGoodForExportToM3u(new ChannelTree()));
 		}
-	}
+	
+		[Fact]
+		public void HeaderGuideLinkIsTakenAlsoAfterABom()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/bom.m3u");
+			string path = Path.Combine(env.Dir, "bom.m3u");
+			File.WriteAllText(path, "#EXTM3U x-tvg-url=\"http://127.0.0.1/epg.xml.gz\"\r\n#EXTINF:-1 tvg-name=\"Named\",\r\nhttp://127.0.0.1/n.ts\r\n", new System.Text.UTF8Encoding(true));
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(path), ref err));
+			Assert.Equal(new[] { "http://127.0.0.1/epg.xml.gz" }, prov.m_XmlTvLinks.Select(x => x.Url));
+			Assert.Equal("Named", env.List.GetAllChannels().Single().m_Caption);
+		}
+}
 }

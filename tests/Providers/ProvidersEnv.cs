@@ -19,6 +19,7 @@ namespace Tests.Providers
 		public readonly string Dir;
 		public readonly PclFolder Data;
 		public readonly TestDialogs Dialogs = new TestDialogs();
+		private readonly TALSALIA.PlatformDepended.ISync m_OldSync = TALSALIA.PlatformDepended.Sync;
 
 		public ProvidersEnv()
 		{
@@ -26,6 +27,7 @@ namespace Tests.Providers
 				NoPLCImpementation.Init(null);
 			if (TALSALIA.PlatformDepended.FileSystem == null)
 				TALSALIA.PlatformDepended.FileSystem = new TestFileSystem();
+			TALSALIA.PlatformDepended.Sync = UiThread.It;
 			if (TALSALIA.Loc.g == null)
 				TALSALIA.Loc.g = new TALSALIA.Loc();
 			Dir = Path.Combine(Path.GetTempPath(), "prov_" + Path.GetRandomFileName());
@@ -48,7 +50,36 @@ namespace Tests.Providers
 
 		public void Dispose()
 		{
+			TALSALIA.PlatformDepended.Sync = m_OldSync;
 			try { Directory.Delete(Dir, true); } catch { }
+		}
+	}
+
+	/// <summary>
+	/// The platform's UI thread: one thread that runs what is posted to it in order.
+	/// </summary>
+	internal sealed class UiThread : TALSALIA.PlatformDepended.ISync
+	{
+		public static readonly UiThread It = new UiThread();
+		private readonly System.Collections.Concurrent.BlockingCollection<Action> m_Queue = new System.Collections.Concurrent.BlockingCollection<Action>();
+		private readonly System.Threading.Thread m_Thread;
+
+		private UiThread()
+		{
+			m_Thread = new System.Threading.Thread(() => { foreach (Action a in m_Queue.GetConsumingEnumerable()) try { a(); } catch { } }) { IsBackground = true, Name = "test UI" };
+			m_Thread.Start();
+		}
+
+		public void UIRunAsync(Action action) { m_Queue.Add(action); }
+
+		public void UIRunSyncAndWait(Action action)
+		{
+			if (System.Threading.Thread.CurrentThread == m_Thread) { action(); return; }
+			using (var done = new System.Threading.ManualResetEventSlim())
+			{
+				m_Queue.Add(() => { try { action(); } finally { done.Set(); } });
+				done.Wait();
+			}
 		}
 	}
 
@@ -140,6 +171,34 @@ namespace Tests.Providers
 		}
 	}
 
+	/// <summary>
+	/// Takes the stream URL a source gives (as the engine's receiver does).
+	/// </summary>
+	internal sealed class UrlReceiver : global::Providers.OTTBase.IGetUrlBaseCommandResult
+	{
+		public readonly System.Threading.ManualResetEventSlim Done = new System.Threading.ManualResetEventSlim();
+		public string Url;
+
+		public void IGetUrlBaseCommandResult_OnFinish(Provider prov, global::Providers.OTTBase.GetUrlBaseParams prms, string url, global::Providers.OTTBase.EGetUrlBaseCommandResultUpdateFields updateFields)
+		{
+			Url = url;
+			Done.Set();
+		}
+
+		/// <summary>
+		/// The URL the source gives for the channel (at utc for the archive), waiting for the reply.
+		/// </summary>
+		public static string Get(Provider p, Channel ch, DateTime utc)
+		{
+			var r = new UrlReceiver();
+			var prms = new global::Providers.OTTBase.GetUrlBaseParams(new BaseEngine.GraphID(), ch, ch.CloneMe(), utc, EPlayerWay.Normal);
+			if (p.UpdateDynamicUrlBeforeOpenChannel(prms, r, false) && !r.Done.IsSet)
+				return prms.CopyOfChannel.m_Url;
+			Xunit.Assert.True(r.Done.Wait(20000), "no stream URL");
+			return r.Url;
+		}
+	}
+
 	internal static class TaskRunner
 	{
 		/// <summary>
@@ -147,6 +206,13 @@ namespace Tests.Providers
 		/// the tasks they made); the results in order.
 		/// </summary>
 		public static List<ExchangeHub.Task.EResult> Run(List<ExchangeHub.Task> tasks)
+		{
+			var run = System.Threading.Tasks.Task.Run(() => RunAll(tasks));
+			Xunit.Assert.True(run.Wait(30000), "the tasks did not end");
+			return run.Result;
+		}
+
+		private static List<ExchangeHub.Task.EResult> RunAll(List<ExchangeHub.Task> tasks)
 		{
 			var res = new List<ExchangeHub.Task.EResult>();
 			var queue = new List<ExchangeHub.Task>(tasks);

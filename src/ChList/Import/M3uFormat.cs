@@ -60,7 +60,7 @@ namespace ChList.Import
 			string group = null;
 			foreach (string raw in text.Split('\n'))
 			{
-				string line = raw.Trim();
+				string line = raw.Trim().Trim('\uFEFF'); // a UTF-8 BOM is decoded as U+FEFF
 				if (line.Length == 0) continue;
 				if (line.StartsWith("#EXTM3U", StringComparison.OrdinalIgnoreCase))
 				{

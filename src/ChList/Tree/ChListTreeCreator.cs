@@ -20,7 +20,7 @@ namespace ChList.Tree
 				case EGroupType.NetworkName2:
 				case EGroupType.ProviderName: return c.DVB?.m_NetworkName;
 				case EGroupType.Transponder: return Tools.ChannelsInfoExt.GetTransponderCaption(c);
-				case EGroupType.ImportedTime: return c.m_ImportTime == 0 ? null : DateTimeOffset.FromUnixTimeSeconds(c.m_ImportTime).LocalDateTime.ToShortDateString();
+				case EGroupType.ImportedTime: return c.m_ImportTime == 0 ? null : ImportTimeTools.ImportTime2DateTime(c.m_ImportTime).ToLocalTime().ToShortDateString();
 				case EGroupType.HostOrIP: return Uri.TryCreate(c.m_Url, UriKind.Absolute, out Uri u) ? u.Host : null;
 				case EGroupType.Genre: return c.FileMetaData?.m_Genres ?? c.m_FolderName;
 				case EGroupType.Folder: return c.m_FolderName;

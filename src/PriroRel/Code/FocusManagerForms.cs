@@ -200,6 +200,12 @@ namespace PriroRel.Code
 					best = v;
 				}
 			}
+			// Views that have no size yet (nothing laid them out) keep their order in the tree.
+			if (best == null && cur.Width <= 0 && cur.Height <= 0)
+			{
+				int i = all.IndexOf(cur) + (dx + dy > 0 ? 1 : -1);
+				best = i >= 0 && i < all.Count ? all[i] : null;
+			}
 			return best != null && DoRequestFocus(best);
 		}
 

@@ -83,6 +83,7 @@ namespace PriroRel.MainForm
 			_LeftPanelMenuPlace.BackgroundColor = ProgSharedRes.MyColors.Transparent;//для добавления фрейма
 
             VideoPanelsLayout = new VideoPanelsLayoutManagerWithLowChild(this);
+            FrameworkConverter.GridAdd(_RootLayout, _LeftSideAndOsdLayoutManager.LeftMenuAndOsdLayout, 0, RootLayoutLeftMenuAndOsdIndex);
 
 
 			// это нужно всем

@@ -29,7 +29,7 @@ namespace PriroRel.PlatformDependedCode
 
 		/// <summary>
 		/// Fills dest (a menu bar item, flyout or flyout submenu) with the entries of list.
-		/// Dividers become separators; a checked entry gets a check mark before its text; entries
+		/// An entry marked IsDiv gets a separator before it; a checked entry gets a check mark before its text; entries
 		/// with a submenu become submenus, filled at once down to MaxSubMenuDepth.
 		/// </summary>
 		public virtual void ConvertMenus(UicMenuItemList list, IList<IMenuElement> dest, UIC.ChannelList.ChannelListModel modelOrNull, BaseEngine.GraphID graphID)
@@ -48,13 +48,9 @@ namespace PriroRel.PlatformDependedCode
 				if (src == null)
 					continue;
 
-				if (src.IsDiv)
-				{
-					// No separator at the top or two in a row.
-					if (dest.Count > 0 && !(dest[dest.Count - 1] is MenuFlyoutSeparator))
-						dest.Add(new MenuFlyoutSeparator());
-					continue;
-				}
+				// IsDiv puts a separator before the entry (none at the top).
+				if (src.IsDiv && dest.Count > 0)
+					dest.Add(new MenuFlyoutSeparator());
 
 				string text = GetItemText(src);
 
@@ -75,10 +71,6 @@ namespace PriroRel.PlatformDependedCode
 				item.Clicked += (s, e) => OnMenuItemClick(src, index);
 				dest.Add(item);
 			}
-
-			// No separator at the end.
-			if (dest.Count > 0 && dest[dest.Count - 1] is MenuFlyoutSeparator)
-				dest.RemoveAt(dest.Count - 1);
 		}
 
 		public static string GetItemText(UicMenuItem src)

@@ -6,7 +6,7 @@ namespace PriroRel.PlatformDependedCode
 {
 	/// <summary>
 	/// Context menus drawn by the app itself as popup lists (PopupCustomListMenu), so they work
-	/// with keys and remote control and on platforms without native menus. Dividers are left out;
+	/// with keys and remote control and on platforms without native menus. Dividers are not drawn;
 	/// choosing an entry with a submenu opens the submenu as the next popup, any other entry runs.
 	/// The position arguments are not used: the popup places itself.
 	/// </summary>
@@ -27,7 +27,7 @@ namespace PriroRel.PlatformDependedCode
 			for (int i = 0; i < uicMenuList.Count; i++)
 			{
 				var it = uicMenuList[i];
-				if (it == null || it.IsDiv)
+				if (it == null)
 					continue;
 
 				string t = GetItemText(it);

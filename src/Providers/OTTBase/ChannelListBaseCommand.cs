@@ -73,7 +73,9 @@ namespace Providers.OTTBase
 				repeat = true;
 				return true;
 			}
-			if (list == null)
+			// An empty reply (refused account, error object) leaves the channels as they are, as
+			// the playlist and local folder sources do; the import would remove them all.
+			if (list == null || list.Count == 0)
 			{
 				ApiManagerBase.m_Log.WriteLine("ChannelList: nothing parsed");
 			}

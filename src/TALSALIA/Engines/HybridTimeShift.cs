@@ -116,6 +116,7 @@ namespace TALSALIA.Engines
 				_UtcArchiveCorrection = DateTime.MinValue;
 			}
 			SetPaused(false);
+			SetLimited(false);
 			Refresh();
 		}
 

@@ -142,7 +142,7 @@ namespace TALSALIA.Engines
 		/// </summary>
 		public static bool CreatePlaybackWayEngineIfNeed(DeviceID dev, Channel ch, EPlayerWay way, bool isVod, bool force)
 		{
-			return CreateEngineIfNeed(PlaybackEnginesManager.GetEngineTypeByProvider(dev, ch, way, isVod), force);
+			return CreateEngineIfNeed(PlaybackEnginesManager.GetEngineTypeByProvider(dev, ch ?? new Channel(), way, isVod), force);
 		}
 
 		static bool CreateEngineIfNeed(EPlaybackEngineType type, bool force)
@@ -184,7 +184,7 @@ namespace TALSALIA.Engines
 
 		public static void BeforeUseDVBOnCurrentEngine()
 		{
-			CreateEngineIfNeed(PlaybackEnginesManager.GetEngineTypeByProvider(DeviceID.Empty, null, EPlayerWay.Normal, false), false);
+			CreateEngineIfNeed(PlaybackEnginesManager.GetEngineTypeByProvider(DeviceID.Empty, new Channel(), EPlayerWay.Normal, false), false);
 		}
 
 		public static void AddNewGraphsIfNeedAndSelectCurrent(GraphDescription[] list, GraphID current)
@@ -339,7 +339,7 @@ namespace TALSALIA.Engines
 				return GraphID.Invalid();
 
 			EPlaybackEngineType type = isFile
-				? PlaybackEnginesManager.GetPlaybackWayForFile(p.Url, IsAudioFile(p.Url))
+				? PlaybackEnginesManager.IsPossible(PlaybackEnginesManager.GetPlaybackWayForFile(p.Url, IsAudioFile(p.Url)))
 				: PlaybackEnginesManager.GetEngineTypeByProvider(ch.m_ID.m_DevID, ch, p.ForcePlaybackWay, isVod);
 			TryForecastVideoWindowBeforeSetChannel?.Invoke(!isFile && ch.ChannelType == EChannelType.Radio);
 			if (!CreateEngineIfNeed(type, false))

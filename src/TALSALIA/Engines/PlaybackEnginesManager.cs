@@ -107,7 +107,7 @@ namespace TALSALIA.Engines
         /// engine only when that is possible, otherwise to None. Types not named in the switch are
         /// returned as given.
         /// </summary>
-        private static EPlaybackEngineType IsPossible(EPlaybackEngineType mode)
+        internal static EPlaybackEngineType IsPossible(EPlaybackEngineType mode)
         {
             do
             {

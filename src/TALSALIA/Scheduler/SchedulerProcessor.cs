@@ -735,6 +735,7 @@ namespace TALSALIA.Scheduler
 		/// An item run within this time is not run again by a nearby tick.
 		/// </summary>
 		public static readonly TimeSpan EXECUTE_WINDOW_TIME_DOUBLE = TimeSpan.FromMinutes(2);
+		static readonly TimeSpan REPEAT_HORIZON = TimeSpan.FromDays(31);
 
 		public static Tools.Log g_Log;
 		internal static PclFolder _DataPath;
@@ -920,7 +921,9 @@ namespace TALSALIA.Scheduler
 						continue;
 					if (channels != null && !channels.Exists(c => c.CompareIDes(item.m_ChannelID) == 0))
 						continue;
-					item.GetIntervals(res, utcStart, utcEnd);
+					// a repeating item has no last day: its days are listed up to the guide's horizon
+					var end = item.m_Period != EPeriod.Once && utcEnd > DateTime.UtcNow + REPEAT_HORIZON ? DateTime.UtcNow + REPEAT_HORIZON : utcEnd;
+					item.GetIntervals(res, utcStart, end);
 				}
 			}
 			return res;

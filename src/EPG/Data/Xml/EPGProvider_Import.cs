@@ -658,9 +658,8 @@ namespace EPG.Data.Xml
 										break;
 									string stopStr = m_xml.GetAttribute("stop");
 									
-									// The previous programme is stored only when the next one
-									// starts; it is stored again at the end only if a programme
-									// element follows, so the last one is not added.
+									// The previous programme is stored when the next one starts
+									// (the last one after the loop).
 									ApplyCurrentProgram(this._CurrentTvProgramme);
 									this._CurrentTvProgramme = new XmlTVEvent(xmlTvChannel);
 
@@ -708,6 +707,8 @@ namespace EPG.Data.Xml
 						break;
 				}
 			}
+			ApplyCurrentProgram(this._CurrentTvProgramme);
+			this._CurrentTvProgramme = null;
 			// Last step of the 102; the result is built from every channel in the map, including
 			// ones without events.
 			RaiseIncProgress();

@@ -16,7 +16,8 @@ namespace UIC.UIElementModels.TopButtons
 		{
 			_Buttons.Remove(b);
 			_Buttons.Add(b);
-			Update();
+			// The new copy is still being built: only the others are told.
+			Update(b);
 		}
 
 		public void Detach(TopButtonBase b)
@@ -25,13 +26,14 @@ namespace UIC.UIElementModels.TopButtons
 				Update();
 		}
 
-		void Update()
+		void Update(TopButtonBase building = null)
 		{
 			var active = Active;
 			foreach (var b in _Buttons.ToArray())
 			{
 				b.bUsedOtherButton = b != active;
-				b.OnDispacherActiveChanged(b == active);
+				if (b != building)
+					b.OnDispacherActiveChanged(b == active);
 			}
 		}
 	}

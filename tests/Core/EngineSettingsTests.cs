@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using TALSALIA.Engines;
+using TALSALIA.Engines.Settings;
+using Xunit;
+
+namespace Tests.Core
+{
+	public class EngineSettingsTests : IDisposable
+	{
+		readonly CoreTestPlatform _P = new CoreTestPlatform();
+
+		public EngineSettingsTests()
+		{
+			_P.LoadSettings();
+		}
+
+		public void Dispose()
+		{
+			_P.Dispose();
+		}
+
+		[Fact]
+		public void VolumeAndMuteAreKeptInTheSettings()
+		{
+			var seen = new List<Audio.EVolumeChangingSource>();
+			Audio.VolumeManualChangingHandler h = s => seen.Add(s);
+			Audio._m.VolumeManualChanging += h;
+			try
+			{
+				// as the start hands the stored values to the audio control, with a volume step of 5
+				Audio._m.OnStart(CpcEnginesOptions.Volume100, CpcEnginesOptions.Mute, 5);
+				Audio._m.SetFloat100VolumeToIndex(37);
+				Assert.Equal(35, Audio._m.Volume100);
+				Audio._m.bMute = true;
+				Audio._m.bMute = true;
+				Assert.Equal(new[] { Audio.EVolumeChangingSource.Setup, Audio.EVolumeChangingSource.User, Audio.EVolumeChangingSource.User }, seen);
+
+				_P.LoadSettings();
+				Assert.Equal(35, CpcEnginesOptions.Volume100);
+				Assert.True(CpcEnginesOptions.Mute);
+
+				// a volume above zero ends the mute
+				Audio._m.SetFloat100VolumeToIndex(150);
+				Assert.Equal(100, CpcEnginesOptions.Volume100);
+				Assert.False(Audio._m.bMute);
+			}
+			finally
+			{
+				Audio._m.VolumeManualChanging -= h;
+			}
+		}
+
+		[Fact]
+		public void EngineOptionsAreSavedAndLoadedBack()
+		{
+			CpcEnginesOptions.RecordFormat = "%channel%_%date%";
+			CpcEnginesOptions.Localization = "Deutsch.txt";
+			CpcEnginesOptions.Contrast = 12;
+			EnginesSettings.UsedEngine = EnginesSettings.EEngine.LibVLC;
+			EnginesSettings.TimeShift.m_TsBufferSize = 500L << 20;
+			EnginesSettings.TimeShift.m_TsFolder = "buf";
+			EnginesSettings.Save();
+
+			CpcEnginesOptions.Contrast = 0;
+			EnginesSettings.UsedEngine = EnginesSettings.EEngine.ProgDVBEngine;
+			_P.LoadSettings();
+			Assert.Equal("%channel%_%date%", CpcEnginesOptions.RecordFormat);
+			Assert.Equal("Deutsch", CpcEnginesOptions.Localization);
+			Assert.Equal(0, CpcEnginesOptions.Contrast);
+			Assert.Equal(EnginesSettings.EEngine.LibVLC, EnginesSettings.UsedEngine);
+			Assert.Equal(500L << 20, EnginesSettings.TimeShift.m_TsBufferSize);
+			Assert.Equal("buf", EnginesSettings.TimeShift.m_TsFolder);
+			Assert.True(EnginesSettings.TimeShift.IsTimeshiftEnabled);
+		}
+	}
+}
