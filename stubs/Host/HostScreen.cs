@@ -95,6 +95,7 @@ namespace Host
             Button b => "[" + b.Text + "]",
             Entry en => "[" + en.Text + "_]",
             Editor ed => "[" + ed.Text + "_]",
+            PriroRel.MyViews.CheckImageView c => c.Checked ? "[x]" : "[ ]",
             _ => null,
         };
 
@@ -122,8 +123,13 @@ namespace Host
                 return;
             }
             var w = UIC.AppWindows.AppWindowsManager.CurrentWindow;
-            w.DispatchKeyEvent(new UIC.Helpers.UICKeyEventArgs(key, true), out _);
-            w.DispatchKeyEvent(new UIC.Helpers.UICKeyEventArgs(key, false), out _);
+            // As the platform does: a key the window does not take goes to the focused view.
+            foreach (bool down in new[] { true, false })
+            {
+                var args = new UIC.Helpers.UICKeyEventArgs(key, down);
+                if (!w.DispatchKeyEvent(args, out _))
+                    w.DispatchKeyEventBack.MyKeyProcessor2(args);
+            }
             Console.WriteLine(Print());
         }
 
@@ -161,6 +167,17 @@ namespace Host
                             ?.Invoke(tap, new object[] { view, null });
                         return true;
                     }
+                }
+            }
+            // A view of the program's own that takes focus: focus it and press OK on it.
+            var w = UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
+            for (var v = e as Element; v != null && w != null; v = v.Parent)
+            {
+                if (v is View view && w.FocusManager.IsPossibleFocusable(view) && w.FocusManager.DoRequestFocus(view))
+                {
+                    foreach (bool down in new[] { true, false })
+                        w.DispatchKeyEventBack.MyKeyProcessor2(new UIC.Helpers.UICKeyEventArgs(MyKeycode.Enter, down));
+                    return true;
                 }
             }
             return false;

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 namespace UIC.UIElementModels.TopButtons
 {
 	/// <summary>
-	/// Several copies of one button (header, caption panel, OSD toolbar) share a dispatcher: only
-	/// the newest living copy is active, the others count as replaced by another button.
+	/// Several copies of one button (header, caption panel, OSD toolbar) share a dispatcher: the
+	/// newest living copy is the active one and is told so; which copy shows stays with the layouts
+	/// (bUsedOtherButton) and the button's own rules.
 	/// </summary>
 	public class TopButtonDispacher
 	{
