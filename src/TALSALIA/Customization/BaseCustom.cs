@@ -285,7 +285,7 @@ namespace TALSALIA.Customization
 
         public virtual ELeftSideMode GetDevicePropertisPanelID()
         {
-            return ELeftSideMode.Unknow;
+            return ELeftSideMode.None;
         }
 
         public virtual string GetCustomRegistrationStateOrNull()

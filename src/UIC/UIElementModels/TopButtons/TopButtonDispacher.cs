@@ -32,7 +32,6 @@ namespace UIC.UIElementModels.TopButtons
 			var active = Active;
 			foreach (var b in _Buttons.ToArray())
 			{
-				b.bUsedOtherButton = b != active;
 				if (b != building)
 					b.OnDispacherActiveChanged(b == active);
 			}

@@ -1,0 +1,47 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The program as a person starts it: the Linux host, keys on standard input, the screen as text.
+    /// </summary>
+    public class StartTests
+    {
+        static (int exitCode, string output) RunHost(params string[] lines)
+        {
+            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
+            var dir = bin;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
+                dir = dir.Parent;
+            var config = bin.Parent.Name;
+            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", config, "net10.0", "Host.dll");
+            var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { dll, "/data", data })
+                psi.ArgumentList.Add(a);
+            using var p = Process.Start(psi);
+            var err = p.StandardError.ReadToEndAsync();
+            foreach (var l in lines)
+                p.StandardInput.WriteLine(l);
+            p.StandardInput.Close();
+            var output = p.StandardOutput.ReadToEndAsync();
+            Assert.True(p.WaitForExit(90000), "the host did not end");
+            return (p.ExitCode, output.Result + err.Result);
+        }
+
+        [Fact]
+        public void WithNoChannelsTheStartOpensTvSourcesWhereKeysOpenASourceAndQuitEnds()
+        {
+            var (exitCode, output) = RunHost("Down", "Enter", "quit");
+            Assert.True(exitCode == 0, output);
+            var screens = output.Split("==== screen").Skip(1).ToArray();
+            Assert.Equal(3, screens.Length);
+            Assert.Contains("left side: TvSources", screens[0]);
+            string Focused(string screen) => screen.Substring(screen.IndexOf("[focus]"), 120);
+            Assert.NotEqual(Focused(screens[0]), Focused(screens[1]));
+            Assert.Contains("left side: IPTV_Properties", screens[2]);
+            Assert.DoesNotContain("UI thread:", output);
+        }
+    }
+}
