@@ -100,7 +100,7 @@ namespace Host
         };
 
         /// <summary>
-        /// A key name (a MyKeycode, or a digit), `click TEXT`, or `quit`.
+        /// A key name (a MyKeycode, or a digit), `type TEXT`, `click TEXT`, or `quit`.
         /// </summary>
         public static void Command(string line)
         {
@@ -110,6 +110,15 @@ namespace Host
             if (line == "quit")
             {
                 UIC.LifeCycle.MainLifeCycle._m.DoCloseApplication();
+                return;
+            }
+            if (line.StartsWith("type "))
+            {
+                // The keyboard's text goes to the focused text box.
+                var focused = (UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager.CurrentFocusRO;
+                if (focused is InputView input)
+                    input.Text = line.Substring(5);
+                Console.WriteLine(focused is InputView ? Print() : "no text box in focus");
                 return;
             }
             if (line.StartsWith("click "))
