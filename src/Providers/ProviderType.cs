@@ -96,9 +96,11 @@ namespace Providers
 
 		public virtual bool ShowBasicDialog(ShowBasicDialogParams p)
 		{
-			if (m_SingleProvider == null)
+			// A type of several lists (the internet TV catalogue) is set up in the panel of its first one.
+			Provider prov = m_SingleProvider ?? GetProvidersOfTuner(EGetProvidersType.All).Find(x => x != null);
+			if (prov == null)
 				return false;
-			m_SingleProvider.ShowDialog(p);
+			prov.ShowDialog(p);
 			return true;
 		}
 

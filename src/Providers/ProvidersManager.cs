@@ -273,7 +273,9 @@ namespace Providers
 			}
 			var prms = new ProviderType.ShowBasicDialogParams(owner, new MyProviderResultAction(pt, action));
 			prms.BoolParam = true;
-			pt.ShowBasicDialog(prms);
+			// A type with no dialog to show (no list of it here) is not added.
+			if (!pt.ShowBasicDialog(prms))
+				prms.ResultAction.Action(false);
 		}
 
 		/// <summary>

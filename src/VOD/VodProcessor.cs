@@ -114,6 +114,11 @@ namespace VOD
                     if (_CurrentSource==null || _CurrentSource.IVodSource_GetDeviceID2().Compare(startParam.IVodSource_GetDeviceID2()) != 0)
                     {
                         _LastRequest = new VodRequestParams(); 
+                        // The device ID and the favourites follow the source, as in SwitchCurrentSource.
+                        if (_VodFavoritesNodes != null) _VodFavoritesNodes.StopUsing();
+                        CurrentSourceDeviceID = startParam.IVodSource_GetDeviceID2();
+                        _VodFavoritesNodes = VodFavoritesNodesManager._m.Get(CurrentSourceDeviceID);
+                        _VodFavoritesNodes.StartUsing();
                     }
                     _CurrentSource = startParam;
 

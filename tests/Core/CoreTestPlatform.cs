@@ -15,6 +15,7 @@ namespace Tests.Core
 	{
 		public readonly List<string> Shown = new List<string>();
 		public readonly string Dir = Path.Combine(Path.GetTempPath(), "core-" + Path.GetRandomFileName());
+		static readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "core-data-" + Path.GetRandomFileName())).FullName;
 		readonly PlatformDepended.ISync _Sync = PlatformDepended.Sync;
 		readonly PlatformDepended.IDialogs _Dialogs = PlatformDepended.Dialogs;
 		readonly PlatformDepended.IFileSystem _Files = PlatformDepended.FileSystem;
@@ -29,8 +30,9 @@ namespace Tests.Core
 			public string Dir;
 			public override string[] GetRootFolders() => new[] { Dir };
 			public override string GetDefaultFolder(EFolderType t) => Dir;
-			public override string GetDefaultLogsFolder() => Dir;
-			public override NoPCL.PclFolder GetDefaultAppDataFolder() => new PclFolderImp(Dir);
+			public override string GetDefaultLogsFolder() => Root;
+			// the program keeps the data folder it is first given (MyFolders): one for the run
+			public override NoPCL.PclFolder GetDefaultAppDataFolder() => new PclFolderImp(Root);
 			public override string GetRecordDirectoryAndAsk() => Dir;
 		}
 

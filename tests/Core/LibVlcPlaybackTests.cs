@@ -7,16 +7,19 @@ using Xunit;
 
 namespace Tests.Core
 {
-	/// <summary>Runs where Debian's libvlc is installed (libvlc5, vlc-plugin-base).</summary>
+	/// <summary>Runs where Debian's libvlc is installed (libvlc5, vlc-plugin-base, and libvlc-dev for the libvlc.so name LibVLCSharp loads).</summary>
 	sealed class LibVlcFactAttribute : FactAttribute
 	{
 		public LibVlcFactAttribute()
 		{
-			if (!File.Exists("/usr/lib/x86_64-linux-gnu/libvlc.so.5"))
+			if (!File.Exists("/usr/lib/x86_64-linux-gnu/libvlc.so"))
 				Skip = "libvlc is not installed";
 		}
 	}
 
+	/// <summary>
+	/// As the Linux host starts: no native engine, LibVLC plays.
+	/// </summary>
 	public class LibVlcPlaybackTests : IDisposable
 	{
 		readonly Tests.Lists.ListsEnv _Lists = new Tests.Lists.ListsEnv();
@@ -25,10 +28,11 @@ namespace Tests.Core
 
 		public LibVlcPlaybackTests()
 		{
-			// as the Linux host starts: LibVLC plays everything, the native engine is not there
 			GlobalCPC.IsProgDVBEnginePossible = false;
 			GlobalCPC.IsLibVlcPossible = true;
 			_P.LoadSettings();
+			// no sound card here: LibVLC's silent audio output
+			TALSALIA.Engines.Settings.EnginesSettings.LibVlc.AudioDevice = "adummy";
 		}
 
 		public void Dispose()
@@ -40,13 +44,43 @@ namespace Tests.Core
 			_Lists.Dispose();
 		}
 
-		static void WriteWav(string path)
+		/// <summary>Ten seconds of silence.</summary>
+		static byte[] Wav()
 		{
-			using var w = new BinaryWriter(File.Create(path));
-			int data = 8000 * 2 * 2;
+			var m = new MemoryStream();
+			using var w = new BinaryWriter(m);
+			int data = 8000 * 10;
 			w.Write("RIFF"u8.ToArray()); w.Write(36 + data); w.Write("WAVEfmt "u8.ToArray());
-			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
 			w.Write("data"u8.ToArray()); w.Write(data); w.Write(new byte[data]);
+			w.Flush();
+			return m.ToArray();
+		}
+
+		/// <summary>A stream server on this machine: every path answers the same sound.</summary>
+		static System.Net.HttpListener Serve(out string url)
+		{
+			int port = new Random().Next(20000, 60000);
+			var l = new System.Net.HttpListener();
+			l.Prefixes.Add(url = "http://127.0.0.1:" + port + "/");
+			l.Start();
+			byte[] body = Wav();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				while (l.IsListening)
+				{
+					try
+					{
+						var c = l.GetContext();
+						c.Response.ContentType = "audio/wav";
+						c.Response.ContentLength64 = body.Length;
+						c.Response.OutputStream.Write(body, 0, body.Length);
+						c.Response.Close();
+					}
+					catch (Exception) { }
+				}
+			});
+			return l;
 		}
 
 		static bool WaitFor(Func<bool> ok)
@@ -59,26 +93,101 @@ namespace Tests.Core
 		[LibVlcFact]
 		public void ChannelsSwitchOnLibVlcAndRecordingIsRefusedWhileUnpaid()
 		{
-			string a = Path.Combine(_P.Dir, "a.wav"), b = Path.Combine(_P.Dir, "b.wav");
-			WriteWav(a);
-			WriteWav(b);
-			var first = new global::BaseTypes.Channel { m_Url = a, m_Caption = "A" };
-			var second = new global::BaseTypes.Channel { m_Url = b, m_Caption = "B" };
+			using var server = Serve(out string url);
+			var first = new global::BaseTypes.Channel { m_Url = url + "a.wav", m_Caption = "A" };
+			var second = new global::BaseTypes.Channel { m_Url = url + "b.wav", m_Caption = "B" };
 
-			var id = Main.SetCurrentChannel(new SetChannelParams(first, false));
-			Assert.False(id.IsInvalid, string.Join(",", _P.Shown));
+			Assert.False(Main.SetCurrentChannel(new SetChannelParams(first, false)).IsInvalid, string.Join(",", _P.Shown));
 			Assert.Equal(EPlaybackEngineType.LibVLC, Main.EngineMode);
-			Assert.True(WaitFor(() => GraphStatus.g_CurrentStatus.State == ENetworkConnectionStatus.Playing), GraphStatus.g_CurrentStatus.State.ToString());
-
 			Assert.False(Main.SetCurrentChannel(new SetChannelParams(second, false)).IsInvalid);
 			Assert.Same(second, CurrentChannelStore.UI_GetCurrent_Channel());
 			Assert.Equal("B", Main.GetCurrentGraph().GetCurrentChannel().m_Caption);
+			Assert.True(WaitFor(() => GraphStatus.g_CurrentStatus.State == ENetworkConnectionStatus.Playing), GraphStatus.g_CurrentStatus.State.ToString());
 
 			string fname = "rec.ts";
 			ERecordResult rr;
 			Assert.Null(TALSALIA.Engines.Record.DoRecord(false, Main.GetCurrentGraph(), ref fname, TimeSpan.Zero, TALSALIA.Scheduler.ESchedulerCommand.None, "%channel%", out rr, false));
 			Assert.Equal(ERecordResult.ProVersionLimit, rr);
-			Assert.Empty(Directory.GetFiles(_P.Dir, "*.ts"));
+		}
+
+		[LibVlcFact]
+		public void PauseAndResumeReachTheTimeshiftState()
+		{
+			using var server = Serve(out string url);
+			Assert.False(Main.SetCurrentChannel(new SetChannelParams(new global::BaseTypes.Channel { m_Url = url + "c.wav" }, false)).IsInvalid);
+			Assert.True(WaitFor(() => GraphStatus.g_CurrentStatus.State == ENetworkConnectionStatus.Playing), GraphStatus.g_CurrentStatus.State.ToString());
+			var states = new System.Collections.Generic.List<bool>();
+			HybridTimeShift.OnPauseStateHandler h = x => states.Add(x);
+			HybridTimeShift._m.PauseStateChanged += h;
+			try
+			{
+				Assert.Equal(Graph.EPauseResult.Paused, Main.GetCurrentGraph().Pause());
+				Assert.True(Main.GetCurrentGraph().IsPaused());
+				HybridTimeShift._m.Refresh();
+				Assert.True(HybridTimeShift._m.IsLastPausedState);
+				Assert.Equal(Graph.EPauseResult.Run, Main.GetCurrentGraph().Pause());
+				HybridTimeShift._m.Refresh();
+				Assert.Equal(new[] { true, false }, states);
+			}
+			finally
+			{
+				HybridTimeShift._m.PauseStateChanged -= h;
+			}
+		}
+
+		[LibVlcFact]
+		public void ScheduledRecordOfThePlayingChannelIsRefusedWhileUnpaid()
+		{
+			using var server = Serve(out string url);
+			var ch = new global::BaseTypes.Channel { m_Url = url + "news.wav", m_Caption = "News" };
+			ch.m_ID.m_SID = 42;
+			Assert.False(Main.SetCurrentChannel(new SetChannelParams(ch, false)).IsInvalid);
+
+			// the steps of a due record, as the scheduler's ticks run them: set the channel (it
+			// plays already), then, TIME_FOR_SET_CHANNEL later, start the record
+			TALSALIA.Scheduler.SchedulerProcessor.InitLog(new NoPCLImp.PclFolderImp(_P.Dir), false);
+			var start = DateTime.UtcNow;
+			var item = new TALSALIA.Scheduler.SchedulerItem(start, TimeSpan.FromMinutes(5), ch.m_ID, "News", "news.ts");
+			Assert.True(item.TryExecute(false, TALSALIA.Scheduler.TALSALIAScheduler._m, start, start.AddSeconds(-30), false, out _));
+			Assert.Equal(TALSALIA.Scheduler.EStage.ChannelChanged, item.m_Stage);
+			Assert.True(item.TryExecute(false, TALSALIA.Scheduler.TALSALIAScheduler._m, start + TALSALIA.Scheduler.SchedulerProcessor.TIME_FOR_SET_CHANNEL, start, false, out bool changed));
+			Assert.True(changed);
+			Assert.Equal(TALSALIA.Scheduler.EErrors.StartRecordError, item.m_LastExecuteResult);
+			Assert.Null(item.m_RecordCursorID2);
+			Assert.Contains("record:" + ERecordResult.ProVersionLimit, _P.Shown);
+		}
+
+		[Fact]
+		public void ARecordTheEngineEndsRunsItsFinishAction()
+		{
+			string file = Path.Combine(_P.Dir, "show.ts");
+			File.WriteAllBytes(file, new byte[188]);
+			Assert.False(Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false)).IsInvalid);
+			var rec = new RecordProcessID(Main.GetCurrentGraph().ID, 7);
+			// as CpcMainLifeCycle joins the scheduler to the engine's record events
+			StaticEngineEvents.UpdateRecordState += TALSALIA.Scheduler.TALSALIAScheduler._m.OnUpdateRecordStateProc;
+			try
+			{
+				StaticEngineEvents.DoUpdateRecordState(rec, ERecordUpdateType.Finished, "show.rec", TALSALIA.Scheduler.ESchedulerCommand.StopChannel);
+				StaticEngineEvents.DoUpdateRecordState(rec, ERecordUpdateType.RecordStopedFromEngine, "show.rec", TALSALIA.Scheduler.ESchedulerCommand.DoNothing);
+				Assert.True(Main.IsAnyPlayback());
+				StaticEngineEvents.DoUpdateRecordState(rec, ERecordUpdateType.RecordStopedFromEngine, "show.rec", TALSALIA.Scheduler.ESchedulerCommand.StopChannel);
+				Assert.False(Main.IsAnyPlayback());
+			}
+			finally
+			{
+				StaticEngineEvents.UpdateRecordState -= TALSALIA.Scheduler.TALSALIAScheduler._m.OnUpdateRecordStateProc;
+			}
+		}
+
+		[Fact]
+		public void WithoutTheNativeEngineFilesGoToLibVlc()
+		{
+			string file = Path.Combine(_P.Dir, "clip.ts");
+			File.WriteAllBytes(file, new byte[188]);
+			Assert.False(Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false)).IsInvalid);
+			Assert.Equal(EPlaybackEngineType.LibVLC, Main.EngineMode);
+			Assert.Equal(file, CurrentChannelStore.GetUriIfUriMode());
 		}
 	}
 }

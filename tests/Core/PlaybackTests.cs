@@ -26,6 +26,8 @@ namespace Tests.Core
 			_Lists.Dispose();
 		}
 
+		bool NoCrashMarkOnDisk() => new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(_P.Dir, "ProgTV.ini")), false, null).ReadBool("Controls", "NoCrashOnChannel", true);
+
 		[Fact]
 		public void FilePlaysOnTheNativeEngineAndStopEndsIt()
 		{
@@ -41,9 +43,12 @@ namespace Tests.Core
 				Assert.Equal(EPlaybackEngineType.ProgDvbEngine, Main.EngineMode);
 				Assert.True(Main.IsAnyPlayback());
 				Assert.Equal(file, CurrentChannelStore.CurrentPlaybackChannelParams.Url);
+				// a crash now would be seen at the next start (the mark is in the common ini on disk)
+				Assert.False(NoCrashMarkOnDisk());
 
 				Main.DnSetChannelOrFile(null, null);
 				Assert.False(Main.IsAnyPlayback());
+				Assert.True(NoCrashMarkOnDisk());
 				Assert.Equal(new[] { file + ":True", ":False" }, changes);
 			}
 			finally
@@ -80,6 +85,39 @@ namespace Tests.Core
 			{
 				HybridTimeShift._m.Done();
 				HybridTimeShift._m.OnLimitedDurationChanged -= h;
+			}
+		}
+
+		[LibVlcFact]
+		public void TheEngineIsReplacedWhenTheNextPlaybackNeedsAnother()
+		{
+			string file = Path.Combine(_P.Dir, "clip.ts");
+			File.WriteAllBytes(file, new byte[188]);
+			var created = new System.Collections.Generic.List<string>();
+			Main.OnCreatePlaybackEngineHandler h = (ok, t) => created.Add(t + ":" + ok);
+			Main.OnCreatePlaybackEngine += h;
+			bool vlc = TALSALIA.Customization.GlobalCPC.IsLibVlcPossible;
+			var used = TALSALIA.Engines.Settings.EnginesSettings.UsedEngine;
+			TALSALIA.Customization.GlobalCPC.IsLibVlcPossible = true;
+			TALSALIA.Engines.Settings.EnginesSettings.LibVlc.AudioDevice = "adummy";
+			try
+			{
+				// files on the native engine, network channels on LibVLC (the engine option)
+				TALSALIA.Engines.Settings.EnginesSettings.UsedEngine = TALSALIA.Engines.Settings.EnginesSettings.EEngine.LibVLC;
+				Assert.False(Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false)).IsInvalid);
+				var native = Main.Engines.Current;
+				Assert.False(Main.SetCurrentChannel(new SetChannelParams(new global::BaseTypes.Channel { m_Url = "http://127.0.0.1:9/x.ts" }, false)).IsInvalid);
+				Assert.Equal(EPlaybackEngineType.LibVLC, Main.EngineMode);
+				Assert.False(Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false)).IsInvalid);
+				Assert.Equal(EPlaybackEngineType.ProgDvbEngine, Main.EngineMode);
+				Assert.NotSame(native, Main.Engines.Current);
+				Assert.Equal(new[] { "ProgDvbEngine:True", "LibVLC:True", "ProgDvbEngine:True" }, created);
+			}
+			finally
+			{
+				Main.OnCreatePlaybackEngine -= h;
+				TALSALIA.Customization.GlobalCPC.IsLibVlcPossible = vlc;
+				TALSALIA.Engines.Settings.EnginesSettings.UsedEngine = used;
 			}
 		}
 

@@ -100,6 +100,23 @@ namespace Tests.Core
 		}
 
 		[Fact]
+		public void DailyReminderFiresEachDayAndStays()
+		{
+			Start();
+			// first set up days ago: only its time of day counts
+			var item = Reminder(DateTime.UtcNow.AddMinutes(1).AddDays(-3), "daily");
+			item.m_Period = EPeriod.EveryDay;
+			TALSALIAScheduler._m.AddSchedulerItem(item);
+			SchedulerProcessor.OnTimer();
+			SchedulerProcessor.OnTimer();
+
+			Assert.Equal(new[] { "reminder:daily" }, _Ui.Shown);
+			var back = TALSALIAScheduler._m.GetList()[0];
+			Assert.Equal(EStage.NotYetStarted, back.m_Stage);
+			Assert.NotEqual(DateTime.MinValue, back.m_UtcLastExecute);
+		}
+
+		[Fact]
 		public void DueRecordOfAChannelMissingFromTheBaseEndsAsSetChannelError()
 		{
 			using var lists = new Tests.Lists.ListsEnv();

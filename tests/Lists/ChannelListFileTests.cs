@@ -39,7 +39,7 @@ namespace Tests.Lists
 			Assert.Equal("http://127.0.0.1/1.png", one.m__LogoUrl);
 			Assert.Equal(new[] { "Kids", "News", "Sport" }, t2.RootNode.Nodes.Select(n => n.Text).OrderBy(s => s));
 		}
-	
+
 		[Fact]
 		public void NewChannelsOfALaterImportGoToTheLastImportedList()
 		{
@@ -136,6 +136,30 @@ namespace Tests.Lists
 			back.Load(null, true, null);
 			var last = TreesManager.GetLastImportedList();
 			Assert.Empty(last == null ? new List<Channel>() : last.Enums_GetUniqueAllChannels());
+		}
+
+		[Fact]
+		public void ListFileOfTheOlderFormatIsRead()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/list.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("list.m3u", M3U.Replace("#EXTM3U url-tvg=\"http://127.0.0.1/g.xml\"\n", "#EXTM3U\n#EXTINF:-1,Loose\nhttp://127.0.0.1/l.ts\n"))), ref err));
+			var tree = env.List.FindTreeForProvider(prov);
+			tree.Creator_Sort(ChList.Tree.ESortType.Caption);
+			tree.DeleteSelectedOrList(new List<Node> { tree.Enums_GetAllChannelsNodes().Single(n => n.Text == "Two Sport") }, ChannelTree.EDeleteChannelsMode.ToTrush);
+			string Shape(ChannelTree t) { return string.Join(";", t.RootNode.Nodes.Select(n => n.Type == Node.EType.Folder ? n.Text + "[" + string.Join(",", n.Nodes.Select(c => c.Text)) + "]" : n.Text)); }
+
+			// a list written by the older version
+			ChList.File.ChannelsTreeReaderOld.Save(tree, env.ChannelsFolder.OpenFileInfo("old.tree"));
+			var old = new ChannelTree();
+			Assert.True(old.Load("old.tree"));
+			Assert.Equal("Kids[Three];News[One News];Sport[];Loose", Shape(tree));
+			Assert.Equal(Shape(tree), Shape(old));
+			Assert.Equal(tree.GetTreeCaption(), old.GetTreeCaption());
+			Assert.Equal(ChList.Tree.ESortType.Caption, old.Parameters.m_SortType);
+			Assert.True(old.Parameters.IsScanPointPresent(prov.GetShortProviderID()));
+			Assert.Equal(new[] { "Two Sport" }, old.DeletedChannels.GetDeletedChannels().Select(c => c.m_Caption));
 		}
 }
 }

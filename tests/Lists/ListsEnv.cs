@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using BaseTypes;
 using ChList;
@@ -19,6 +18,7 @@ namespace Tests.Lists
 		/// <summary>The data folder of the providers engine, one for the run (its ini files are cached in statics).</summary>
 		static readonly string Root = MakeRoot();
 		public readonly string Dir;
+		public readonly ChannelList List;
 
 		/// <summary>The platform's folders: everything under the run's data folder.</summary>
 		sealed class TestFileSystem : TALSALIA.PlatformDepended.IFileSystem
@@ -35,9 +35,9 @@ namespace Tests.Lists
 			Directory.CreateDirectory(Path.Combine(root, "Logs"));
 			// a start after the first: the enabled-sources list exists (see requests.md, EnabledNetDevicesList)
 			File.WriteAllText(Path.Combine(root, "EnabledDevices.ini"), "[NetDevices]\nCount=0\n");
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(root, true); } catch { } };
 			return root;
 		}
-		public readonly ChannelList List;
 
 		public ListsEnv()
 		{
@@ -87,7 +87,7 @@ namespace Tests.Lists
 
 		public void Dispose()
 		{
-			try { Directory.Delete(Dir, true); } catch { }
+			// the folders go at the end of the run: some statics of the program keep the first folders they saw
 		}
 	}
 }

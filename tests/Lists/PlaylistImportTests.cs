@@ -87,7 +87,7 @@ namespace Tests.Lists
 			Assert.Equal("Kids", list.Single(c => c.Url == "http://127.0.0.1/k.ts").Group.Name);
 			Assert.False(M3uFormat.IsGoodForExportToM3u(new ChannelTree()));
 		}
-	
+
 		[Fact]
 		public void HeaderGuideLinkIsTakenAlsoAfterABom()
 		{

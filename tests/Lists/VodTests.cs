@@ -34,7 +34,9 @@ namespace Tests.Lists
 		}
 
 		/// <summary>A film-list source for the list file, added as the TV sources dialog adds one, opened in the VOD screen.</summary>
-		static VodProcessor Start(string list, out Ui ui)
+		static VodProcessor Start(string list, out Ui ui) { return Open(AddSource(list), out ui); }
+
+		static IVodSource AddSource(string list)
 		{
 			DeviceIDWT dev = VirtualDevID.GetUniqDeviceID(NetProviders.g_VodList.m_BaseDeviceID);
 			ProviderType pt = NetProviders.CreateProviderTypeDeviceID(dev);
@@ -42,8 +44,14 @@ namespace Tests.Lists
 			var prov = (VodListProvider)pt.GetProvidersOfTuner(EGetProvidersType.All)[0];
 			prov.SetUrl(list);
 			TvSourcesManager._m.AddNewNetProviderTuner(pt);
+			return prov.ProviderExtApi_GetVodSource();
+		}
+
+		/// <summary>The VOD screen opened on that source (UicVodManager.StartUsing).</summary>
+		static VodProcessor Open(IVodSource src, out Ui ui)
+		{
 			var vp = new VodProcessor();
-			vp.ConnectUI(ui = new Ui(), prov.ProviderExtApi_GetVodSource());
+			vp.ConnectUI(ui = new Ui(), src);
 			return vp;
 		}
 
@@ -82,14 +90,15 @@ namespace Tests.Lists
 				vp.Stop();
 			}
 		}
-	
+
 		[Fact]
 		public void JsonListGivesFilmsAndSerialsWithSeasons()
 		{
 			using var env = new ListsEnv();
 			string list = env.WriteFile("films.json", "{\"films\":[" +
 				"{\"id\":\"f1\",\"name\":\"Film\",\"url\":\"http://127.0.0.1/f.mp4\",\"poster\":\"http://127.0.0.1/f.jpg\",\"year\":2001,\"description\":\"About\"}," +
-				"{\"name\":\"Serial\",\"seasons\":[{\"name\":\"Season 1\",\"series\":[{\"name\":\"E1\",\"url\":\"http://127.0.0.1/e1.mp4\"},{\"name\":\"E2\",\"url\":\"http://127.0.0.1/e2.mp4\"}]}]}]}");
+				"{\"name\":\"Serial\",\"seasons\":[{\"name\":\"Season 1\",\"series\":[{\"name\":\"E1\",\"url\":\"http://127.0.0.1/e1.mp4\"},{\"name\":\"E2\",\"url\":\"http://127.0.0.1/e2.mp4\"}]}," +
+				"{\"name\":\"Season 2\",\"series\":[{\"name\":\"E3\",\"url\":\"http://127.0.0.1/e3.mp4\"}]}]}]}");
 			var vp = Start(list, out var ui);
 			try
 			{
@@ -102,8 +111,7 @@ namespace Tests.Lists
 
 				Assert.True(vp.DoItem(root[1]));
 				var seasons = ui.Next().SubList;
-				Console.WriteLine("SEASONS " + string.Join("|", seasons.Select(n => n.GetCaption() + ":" + n.Item.GetType().Name)));
-				Assert.Equal("Season 1", seasons.Single().GetCaption());
+				Assert.Equal(new[] { "Season 1", "Season 2" }, seasons.Select(n => n.GetCaption()));
 				Assert.True(vp.DoItem(seasons[0]));
 				Assert.Equal(new[] { "E1", "E2" }, ui.Next().SubList.Select(n => n.GetCaption()));
 			}
@@ -111,6 +119,31 @@ namespace Tests.Lists
 			{
 				vp.Stop();
 			}
+		}
+
+		[Fact]
+		public void FavouriteFilmsAreKeptPerSource()
+		{
+			using var env = new ListsEnv();
+			var a = AddSource(env.WriteFile("a.m3u", "#EXTM3U\n#EXTINF:-1,Film A\nhttp://127.0.0.1/a.mp4\n#EXTINF:-1,Film Z\nhttp://127.0.0.1/z.mp4\n"));
+			var b = AddSource(env.WriteFile("b.m3u", "#EXTM3U\n#EXTINF:-1,Film B\nhttp://127.0.0.1/b.mp4\n"));
+			var vp = Open(a, out var ui);
+			vp.GetVodFavoritesList().Add(ui.Next().SubList[0]);
+			vp.Stop();
+
+			vp = Open(b, out ui);
+			ui.Next();
+			vp.SelectFavoritesList(true);
+			Assert.Empty(ui.Next().SubList);
+			vp.Stop();
+
+			vp = Open(a, out ui);
+			ui.Next();
+			vp.SelectFavoritesList(true);
+			var fav = ui.Next().SubList.Single();
+			Assert.Equal("Film A", fav.GetCaption());
+			Assert.Equal("http://127.0.0.1/a.mp4", ((VodFilm)fav.Item).SingleFile.Url);
+			vp.Stop();
 		}
 }
 }

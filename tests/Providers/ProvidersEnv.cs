@@ -28,11 +28,21 @@ namespace Tests.Providers
 			if (TALSALIA.PlatformDepended.FileSystem == null)
 				TALSALIA.PlatformDepended.FileSystem = new TestFileSystem();
 			TALSALIA.PlatformDepended.Sync = UiThread.It;
+			// The engine's platform API as the host installs it (the native engine's stand-in).
+			if (TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi == null)
+				TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =
+					new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new EngineWrapper.ProgEngine.EmptyDirectEngineAPI());
 			if (TALSALIA.Loc.g == null)
 				TALSALIA.Loc.g = new TALSALIA.Loc();
 			Dir = Path.Combine(Path.GetTempPath(), "prov_" + Path.GetRandomFileName());
 			Directory.CreateDirectory(Dir);
 			Data = new PclFolderImp(Dir);
+			// Another test may have started the TaskManager: it must not run this test's tasks meanwhile.
+			ExchangeHub.TaskManager._m.Pause();
+			// The settings the start reads first (only the first of the run is taken).
+			TALSALIA.Engines.Settings.CpcEnginesOptions.LoadSettingsIfFirstTime(
+				new Tools.NetIniFile(new PclFileImp(Path.Combine(Dir, "os.ini")), true, null),
+				new Tools.NetIniFile(new PclFileImp(Path.Combine(Dir, "common.ini")), true, null));
 			TvSourcesManager._m.OnResetConfigs();
 			// It keeps the first data folder of the process (one a run in the program).
 			ProvidersManager.DisabledProvidersData = new DisabledProvidersData();
@@ -51,6 +61,10 @@ namespace Tests.Providers
 		public void Dispose()
 		{
 			TALSALIA.PlatformDepended.Sync = m_OldSync;
+			// No source of this test is left for later update rounds.
+			ProvidersManager._m.InitFromTvSources(new List<Provider>());
+			ExchangeHub.TaskManager._m.StopAllExludeSave();
+			ExchangeHub.TaskManager._m.Resume();
 			try { Directory.Delete(Dir, true); } catch { }
 		}
 	}

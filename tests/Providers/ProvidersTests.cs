@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BaseTypes;
 using NoPCLImp;
 using Providers;
@@ -9,6 +10,7 @@ using Providers.Devices;
 using Providers.IPTV;
 using Providers.OTTBase;
 using Xunit;
+using MusicFolder = Providers.LocalFiles.MyMusicFolderProvider;
 
 namespace Tests.Providers
 {
@@ -77,6 +79,13 @@ namespace Tests.Providers
 				env.Dialogs.Fill = p =>
 				{
 					(p as BaseNetProvider)?.SetUserCaption(Tag(p));
+					if (p is MusicFolder)
+					{
+						((MusicFolder)p).SetUserCaption(Tag(p), false);
+						((MusicFolder)p).m_Folder = "/media/" + Tag(p);
+					}
+					(p.GetProviderType() as StalkerProviderType)?.IMacProperties_Set("00:1A:79:" + Tag(p).Substring(7));
+					p.ProviderParams.m_UserAgent = "UA " + Tag(p);
 					(p as CustomListProvider)?.SetUrl("http://127.0.0.1:9/" + Tag(p) + ".m3u");
 					var ott = p.GetProviderType() as OTTBaseProviderType;
 					if (ott != null)
@@ -102,12 +111,34 @@ namespace Tests.Providers
 					if (q == null || q == kv.Value) { missing.Add(kv.Value.GetType().Name + " lost"); continue; }
 					if (q.GetType() != kv.Value.GetType()) missing.Add(kv.Value.GetType().Name + " became " + q.GetType().Name);
 					if (kv.Value is BaseNetProvider && ((BaseNetProvider)kv.Value).HasUserCaption() && q.GetCaption() != Tag(q)) missing.Add(q.GetType().Name + " caption " + q.GetCaption());
+					if (env.Dialogs.Shown.Contains(kv.Value) && q.ProviderParams.m_UserAgent != "UA " + Tag(q)) missing.Add(q.GetType().Name + " user agent " + q.ProviderParams.m_UserAgent);
+					if (q is MusicFolder && (((MusicFolder)q).m_Folder != "/media/" + Tag(q) || q.GetCaption() != Tag(q))) missing.Add(q.GetType().Name + " folder " + ((MusicFolder)q).m_Folder);
+					if (q.GetProviderType() is StalkerProviderType && ((StalkerProviderType)q.GetProviderType()).IMacProperties_Get() != "00:1A:79:" + Tag(q).Substring(7)) missing.Add("Stalker mac " + ((StalkerProviderType)q.GetProviderType()).IMacProperties_Get());
 					var ott = q.GetProviderType() as OTTBaseProviderType;
 					if (ott != null && ott.GetTvProvider() == q && (ott.m_Login != Tag(q) || ott.ApiServerUrl != "http://127.0.0.1:9/" + Tag(q))) missing.Add(q.GetType().Name + " account " + ott.m_Login + " " + ott.ApiServerUrl);
 					if (q is CustomListProvider && ((CustomListProvider)kv.Value).m_Url.Length > 0 && ((CustomListProvider)q).m_Url != ((CustomListProvider)kv.Value).m_Url) missing.Add(q.GetType().Name + " url " + ((CustomListProvider)q).m_Url);
 				}
 				Assert.Empty(missing);
 				Assert.True(before.Count >= offered.Count, before.Count + " sources of " + offered.Count);
+			}
+		}
+
+		[Fact]
+		public void TheSourcesListKeepsOfferingKindsThatMayBeAddedMoreThanOnce()
+		{
+			using (var env = new ProvidersEnv())
+			{
+				env.Dialogs.Fill = p => ((CustomListProvider)p).SetUrl("http://127.0.0.1:9/" + env.Dialogs.Shown.Count + ".m3u");
+				for (int i = 0; i < 2; i++)
+				{
+					var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).SingleOrDefault(w => w.m_ID.m_ID.NetProviderID == ENetProvID.IPTV && !w.Enabled);
+					Assert.NotNull(offer);
+					ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
+				}
+				var iptv = ProvidersManager._m.GetProviders().Where(p => p.GetDeviceID().NetProviderID == ENetProvID.IPTV).ToList();
+				Assert.Equal(2, iptv.Select(p => p.GetDeviceID().All).Distinct().Count());
+				// The list shows both as switched on (and still one to add).
+				Assert.Equal(2, DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).Count(w => w.m_ID.m_ID.NetProviderID == ENetProvID.IPTV && w.Enabled));
 			}
 		}
 
@@ -247,10 +278,10 @@ namespace Tests.Providers
 				File.WriteAllText(Path.Combine(music, "a.mp3"), "x");
 				File.WriteAllText(Path.Combine(music, "Live", "b.flac"), "x");
 				File.WriteAllText(Path.Combine(music, "notes.txt"), "x");
-				env.Dialogs.Fill = p => ((global::Providers.LocalFiles.MyMusicFolderProvider)p).m_Folder = music;
+				env.Dialogs.Fill = p => ((MusicFolder)p).m_Folder = music;
 				var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.LocalFiles_MyMusicFolder);
 				ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
-				var p = (global::Providers.LocalFiles.MyMusicFolderProvider)Assert.Single(env.Dialogs.Shown);
+				var p = (MusicFolder)Assert.Single(env.Dialogs.Shown);
 
 				var tasks = new List<ExchangeHub.Task>();
 				p.ScanOrUpdate(null, tasks, false);
@@ -272,7 +303,7 @@ namespace Tests.Providers
 			env.Dialogs.Fill = p => fill((OTTBaseProviderType)p.GetProviderType());
 			var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == kind);
 			ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
-			return (T)Assert.Single(env.Dialogs.Shown).GetProviderType();
+			return (T)env.Dialogs.Shown.Last().GetProviderType();
 		}
 
 		static List<ExchangeHub.Task.EResult> Update(Provider p)
@@ -283,14 +314,16 @@ namespace Tests.Providers
 		}
 
 		/// <summary>
-		/// Stand-in of an Xtream Codes panel: player_api.php with one account, live categories and
-		/// streams.
+		/// Stand-in of an Xtream Codes panel: player_api.php with two accounts, live and film
+		/// categories, streams and film details.
 		/// </summary>
 		static string XtreamPanel(System.Net.HttpListenerRequest r)
 		{
-			if (r.Url.AbsolutePath != "/player_api.php")
+			// (a web server merges doubled slashes)
+			if (r.Url.AbsolutePath.Replace("//", "/") != "/player_api.php")
 				return null;
-			if (Q(r, "username") != "user" || Q(r, "password") != "p&w")
+			var accounts = new Dictionary<string, string> { { "user", "p&w" }, { "vod", "pw" } };
+			if (!accounts.TryGetValue(Q(r, "username"), out string pass) || Q(r, "password") != pass)
 				return "{\"user_info\":{\"auth\":0}}";
 			switch (Q(r, "action"))
 			{
@@ -299,8 +332,75 @@ namespace Tests.Providers
 				case "get_live_streams":
 					return "[{\"num\":1,\"name\":\"One\",\"stream_id\":71,\"stream_icon\":\"\",\"epg_channel_id\":\"one.tv\",\"category_id\":\"3\",\"tv_archive\":1,\"tv_archive_duration\":3},"
 						+ "{\"num\":2,\"name\":\"Two\",\"stream_id\":72,\"category_id\":\"9\",\"tv_archive\":0}]";
+				case "get_vod_categories":
+					return "[{\"category_id\":\"5\",\"category_name\":\"Comedy\"},{\"category_id\":\"6\",\"category_name\":\"Drama\"}]";
+				case "get_vod_streams":
+					var films = new[] { Tuple.Create("301", "Film A", "5", "mkv"), Tuple.Create("302", "Film B", "6", "mp4") };
+					return "[" + string.Join(",", films.Where(f => Q(r, "category_id") == "" || Q(r, "category_id") == f.Item3).Select(f =>
+						"{\"stream_id\":" + f.Item1 + ",\"name\":\"" + f.Item2 + "\",\"category_id\":\"" + f.Item3 + "\",\"container_extension\":\"" + f.Item4 + "\",\"rating\":\"7\"}")) + "]";
+				case "get_vod_info":
+					return Q(r, "vod_id") != "301" ? "{\"info\":[],\"movie_data\":[]}" :
+						"{\"info\":{\"name\":\"Film A\",\"plot\":\"About A\",\"releasedate\":\"2001\",\"duration_secs\":5400},\"movie_data\":{\"stream_id\":301,\"container_extension\":\"mkv\"}}";
 			}
 			return "[]";
+		}
+
+		/// <summary>The VOD screen as the processor sees it: keeps the lists and details that arrive.</summary>
+		sealed class VodUi : VOD.VodProcessor.IVodProcessorUIOwner
+		{
+			public readonly List<VOD.FilmsReceiverParams> Received = new List<VOD.FilmsReceiverParams>();
+			public readonly SemaphoreSlim Got = new SemaphoreSlim(0), Details = new SemaphoreSlim(0);
+			public void IVodProcessorOwner_AfterStarted(string err) { }
+			public void IVodProcessorOwner_BeforeNewRequest(bool beforeNewChannels) { }
+			public void IVodProcessorOwner_FilesReceived(VOD.FilmsReceiverParams p, bool IsFirst) { lock (Received) Received.Add(p); Got.Release(); }
+			public void IVodProcessorOwner_Progress(string progress) { }
+			public void IVodProcessorOwner_FileDetailsReceived(VOD.VodNode vn, ExchangeHub.ApiCommandErrorArgs args, VOD.ERequestDetailsTag tag) { Details.Release(); }
+
+			public List<VOD.VodNode> Next()
+			{
+				Assert.True(Got.Wait(20000), "no list");
+				lock (Received) return Received[Received.Count - 1].SubList;
+			}
+		}
+
+		[Fact]
+		public void XtreamCodesFilmsComeByCategoryWithTheirDetailsAndPlayLinks()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(XtreamPanel))
+			{
+				var pt = AddThroughDialog<XtreamCodesProviderType>(env, ENetProvID.XtreamCodes, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/");
+					t.m_Login = "vod";
+					t.m_Password = "pw";
+				});
+				var source = ProvidersManager._m.GetVodSourceList(false).Single();
+				var vp = new VOD.VodProcessor();
+				var ui = new VodUi();
+				vp.ConnectUI(ui, source);
+				try
+				{
+					Assert.Equal(new[] { "Film A", "Film B" }, ui.Next().Select(n => n.GetCaption()));
+					var genres = source.IVodSource_GetGenres(VOD.VodGenre.ELevel.Category);
+					Assert.Equal(new[] { "Comedy", "Drama" }, genres.Where(g => !g.IsAll).Select(g => g.Caption));
+					vp.DoSelectGenre(genres.Single(g => g.Caption == "Comedy"));
+					var film = Assert.Single(ui.Next());
+					Assert.Equal("Film A", film.GetCaption());
+					Assert.Equal(srv.Root + "/movie/vod/pw/301.mkv", ((VOD.VodFilm)film.Item).SingleFile.Url);
+
+					Assert.True(vp.RequestDetails(film, VOD.ERequestDetailsTag.ForDescription, TimeSpan.Zero));
+					Assert.True(ui.Details.Wait(20000), "no details");
+					var info = ((VOD.VodFilm)film.Item).FilmInfo;
+					Assert.Equal("About A", info.LongDescription);
+					Assert.Equal(2001, info.Year);
+					Assert.Equal(5400, info.DurationSec);
+				}
+				finally
+				{
+					vp.Stop();
+				}
+			}
 		}
 
 		[Fact]
@@ -338,9 +438,9 @@ namespace Tests.Providers
 		/// box's MAC (cookie), every other request must bring it as bearer; genres, channels,
 		/// guide and stream links (made from the cmd the request carries).
 		/// </summary>
-		static string StalkerPortal(System.Net.HttpListenerRequest r, string root)
+		static string StalkerPortal(System.Net.HttpListenerRequest r, string root, string script = "server/load.php")
 		{
-			if (r.Url.AbsolutePath != "/stalker_portal/server/load.php")
+			if (r.Url.AbsolutePath != "/stalker_portal/" + script)
 				return null;
 			string cookie = r.Headers["Cookie"] ?? "";
 			int m = cookie.IndexOf("mac=");
@@ -353,6 +453,8 @@ namespace Tests.Providers
 			switch (Q(r, "type") + "." + Q(r, "action"))
 			{
 				case "stb.get_profile":
+					if (token != "T001A79000001")
+						return "{\"js\":{\"block_msg\":\"Device is not registered\",\"status\":1}}";
 					return "{\"js\":{\"id\":\"5\",\"name\":\"box\",\"status\":0}}";
 				case "itv.get_genres":
 					return "{\"js\":[{\"id\":\"*\",\"title\":\"All\"},{\"id\":\"2\",\"title\":\"News\",\"censored\":0}]}";
@@ -372,15 +474,60 @@ namespace Tests.Providers
 		}
 
 		[Fact]
+		public void AStalkerBoxThePortalRefusesEndsItsUpdatesWithoutChannels()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(null))
+			{
+				srv.Answer = r => StalkerPortal(r, srv.Root);
+				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
+					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:02");
+				});
+				Provider tv = pt.GetTvProvider();
+				// The update tasks end (the TaskManager would otherwise wait for them for ever).
+				Update(tv);
+				Assert.Contains(srv.Requests, q => q.Contains("action=get_profile"));
+				Assert.DoesNotContain(srv.Requests, q => q.Contains("action=get_all_channels"));
+				Assert.Null(ChList.ChannelList._m.FindTreeForProvider(tv));
+				// The next update asks the portal again.
+				int n = srv.Requests.Count(q => q.Contains("action=handshake"));
+				Update(tv);
+				Assert.True(srv.Requests.Count(q => q.Contains("action=handshake")) > n);
+			}
+		}
+
+		[Fact]
+		public void AnOlderPortalIsReachedThroughPortalPhpAndAnAddressWithNoPortalEndsTheUpdate()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(null))
+			{
+				srv.Answer = r => StalkerPortal(r, srv.Root, "portal.php");
+				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
+					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:01");
+				});
+				Update(pt.GetTvProvider());
+				Assert.Contains("GET /stalker_portal/server/load.php?type=stb&action=handshake&prehash=&token&JsHttpRequest=1-xml", srv.Requests);
+				Assert.Equal(2, ChList.ChannelList._m.FindTreeForProvider(pt.GetTvProvider()).Enums_GetUniqueAllChannels().Count);
+
+				var lost = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t => t.SetApiServerUrl(srv.Root + "/nothing/c/"));
+				Update(lost.GetTvProvider());
+				Assert.Contains(srv.Requests, q => q.StartsWith("GET /nothing/portal.php?type=stb&action=handshake"));
+				Assert.Null(ChList.ChannelList._m.FindTreeForProvider(lost.GetTvProvider()));
+			}
+		}
+
+		[Fact]
 		public void StalkerPortalGivesChannelsGuideAndStreamLinksForTheBoxOfTheSource()
 		{
 			using (var env = new ProvidersEnv())
 			using (var srv = new LoopbackServer(null))
 			{
 				srv.Answer = r => StalkerPortal(r, srv.Root);
-				TALSALIA.Engines.Settings.CpcEnginesOptions.LoadSettingsIfFirstTime(
-					new Tools.NetIniFile(new PclFileImp(Path.Combine(env.Dir, "os.ini")), true, null),
-					new Tools.NetIniFile(new PclFileImp(Path.Combine(env.Dir, "common.ini")), true, null));
 				EPG.EpgInstance.Init(null, false);
 				EPG.EpgInstance.MainStorage.ResetBase(null);
 				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
@@ -401,6 +548,81 @@ namespace Tests.Providers
 				Assert.Equal("Morning", cur.GetDefaultCaption(st.MainBaseDefaultLanguage));
 				Assert.Equal("Noon", next.GetDefaultCaption(st.MainBaseDefaultLanguage));
 				Assert.Equal(at.AddMinutes(30), next.UtcTimeAsDT);
+			}
+		}
+
+		/// <summary>
+		/// Stand-in of the Sovok TV XML API: login gives a session id made from the login, the
+		/// settings and streamer list of the account, settings_set changes the account's streamer.
+		/// </summary>
+		sealed class SovokApi
+		{
+			public string Streamer = "2";
+
+			public string Answer(System.Net.HttpListenerRequest r)
+			{
+				string path = r.Url.AbsolutePath;
+				if (path == "/api/xml/login")
+					return Q(r, "login") == "u1" && Q(r, "pass") == "pw" ? "<response><sid>S" + Q(r, "login") + "</sid><sid_name>MW_SSID</sid_name></response>" : "<response><error><message>bad login</message><code>1</code></error></response>";
+				if (Q(r, "MW_SSID") != "Su1")
+					return "<response><error><message>no session</message><code>12</code></error></response>";
+				switch (path)
+				{
+					case "/api/xml/settings":
+						return "<response><settings><streamer>" + Streamer + "</streamer><timezone>3</timezone><buffer>5000</buffer></settings></response>";
+					case "/api/xml/streamers":
+						return "<response><streamers><item><id>1</id><name>EU</name></item><item><id>2</id><name>US</name></item></streamers></response>";
+					case "/api/xml/settings_set":
+						if (Q(r, "query") != "set_settings")
+							return null;
+						if (r.QueryString["streamer"] != null)
+							Streamer = Q(r, "streamer");
+						return "<response><settings><streamer>" + Streamer + "</streamer></settings></response>";
+				}
+				return null;
+			}
+		}
+
+		static SessionSettings RequestSettings(OTTBaseProviderType pt)
+		{
+			SessionSettings got = null;
+			using (var done = new System.Threading.ManualResetEventSlim())
+			{
+				Assert.True(pt.GetProviderExtApi().ProviderExtApi_RequestSettings(ss => { got = ss; done.Set(); }));
+				Assert.True(done.Wait(20000), "no settings");
+			}
+			return got;
+		}
+
+		[Fact]
+		public void SovokAccountSettingsAreReadAndTheChosenServerIsSent()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(null))
+			{
+				var api = new SovokApi();
+				srv.Answer = api.Answer;
+				var pt = AddThroughDialog<SovokTvProviderType>(env, ENetProvID.SovokTV, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/api");
+					t.m_Login = "u1";
+					t.m_Password = "pw";
+				});
+				var ss = RequestSettings(pt);
+				Assert.NotNull(ss);
+				Assert.Equal("2", ss.m_SourceServer);
+				Assert.Equal(new[] { "1|EU", "2|US" }, ss.m_SourceServerValues.Select(x => x.ID + "|" + x.Caption));
+				Assert.Equal(TimeSpan.FromHours(3), ss.m_TimeZone);
+				Assert.Equal(5000, ss.m_HttpCaching);
+
+				// The settings panel's OK with another server chosen.
+				var temp = new SessionSettings();
+				temp.SetSettingsFrom(ss);
+				temp.m_SourceServer = "1";
+				Assert.True(pt.GetProviderExtApi().ProviderExtApi_ChangeServerSettingsIfNeed(temp));
+				Assert.True(SpinWait.SpinUntil(() => api.Streamer == "1" && pt.Api.m_SessionSettings.m_SourceServer == "1", 20000));
+				Assert.Contains(srv.Requests, q => q.StartsWith("GET /api/xml/settings_set?MW_SSID=Su1&query=set_settings&streamer=1"));
+				Assert.Equal("1", RequestSettings(pt).m_SourceServer);
 			}
 		}
 	}

@@ -96,7 +96,7 @@ namespace ChList.Tree
 			return false;
 		}
 
-		/// <summary>Removes the channel nodes whose channel is no longer in the channel base.</summary>
+		/// <summary>Removes the channel nodes whose channel is no longer in the channel base (and the folders left empty by that).</summary>
 		public bool DeleteLostChannels(NodesCollection nodes)
 		{
 			bool changed = false;
@@ -104,7 +104,13 @@ namespace ChList.Tree
 			{
 				Node n = nodes[i];
 				if (n.Type == Node.EType.Folder)
-					changed |= DeleteLostChannels(n.Nodes);
+				{
+					if (DeleteLostChannels(n.Nodes))
+					{
+						changed = true;
+						if (n.Nodes.Count == 0) nodes.RemoveAt(i--);
+					}
+				}
 				else if (n.Type == Node.EType.Channel && (n.Channel == null || ChannelList._m.FindChannel(n.Channel.m_ID) != n.Channel))
 				{
 					nodes.RemoveAt(i--);

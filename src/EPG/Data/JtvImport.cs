@@ -400,9 +400,9 @@ namespace EPG.Data
                         fsPdt.Position = pos; // Устанавливаем позицию
 
                         ushort len = brPdt.ReadUInt16(); // Длина текста
-                        // Records whose text would reach the end of the .pdt are skipped. Example:
-                        // pos 10, len 20 needs 10+2+20 < file length.
-                        if ((len + pos + 2) < PdxLen)
+                        // Records whose text would run past the end of the .pdt are skipped (the last
+                        // title ends at the end of the file). Example: pos 10, len 20 needs 10+2+20 <= file length.
+                        if ((len + pos + 2) <= PdxLen)
                         {
                             string text = null;
 

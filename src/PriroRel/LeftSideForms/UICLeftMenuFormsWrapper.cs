@@ -18,7 +18,7 @@ namespace PriroRel.LeftSideForms
 	public class UICLeftMenuFormsWrapper : UIElementModelsViewCreator.IButtonsControl, UIElementModelsViewCreator.ILeftMenuPageOwnerApi
 	{
 		public readonly ELeftSideMode Mode;
-		readonly DlgPanelInitParams _Imps;
+		DlgPanelInitParams _Imps;
 		readonly bool _bRightOptionsMode;
 		readonly AppWindow _Wnd;
 		public BaseDlgPanel Model;
@@ -111,6 +111,8 @@ namespace PriroRel.LeftSideForms
 
 		public void OnUpdateOfParameter(DlgPanelInitParams imps)
 		{
+			// A rebuilt view (UpdateMenuPanelView) creates its page with the new parameters.
+			_Imps = imps ?? _Imps;
 			Model?.OnUpdateOfParameter(imps);
 		}
 

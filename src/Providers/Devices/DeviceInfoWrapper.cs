@@ -97,12 +97,9 @@ namespace Providers.Devices
 				foreach (NetProviders.MetaProvider meta in all)
 				{
 					bool present = list.Exists(w => w.m_ID.m_ID.CompareDeviceIDDependedFromProvider(meta.m_BaseDeviceID.m_ID));
+					// A kind that may be added more than once stays offered (adding makes a new ID).
 					if (!present || meta.IsMultiInstance())
-					{
-						if (present && list.Exists(w => w.m_ID.m_ID.All == meta.m_BaseDeviceID.m_ID.All))
-							continue;
 						list.Add(new DeviceInfoWrapper(new NetProviders.MetaProvider(meta), false));
-					}
 				}
 			}
 			var enabledOther = EnabledOtherDevicesList.ReadOtherDeviceList(false, false);

@@ -39,7 +39,8 @@ namespace Providers.OTTBase
 		private readonly Queue<ApiCommand> m_FastQueue = new Queue<ApiCommand>();
 		private readonly Queue<ApiCommand> m_SlowQueue = new Queue<ApiCommand>();
 		private ApiCommand m_CurrentFast, m_CurrentSlow;
-		private readonly List<Action> m_AfterLogin = new List<Action>();
+		// What waits for the login, with the command to tell when the login fails.
+		private readonly List<Tuple<Action, ApiCommand>> m_AfterLogin = new List<Tuple<Action, ApiCommand>>();
 		private bool m_bFirstRequest = true;
 
 		public Log m_Log
@@ -186,13 +187,26 @@ namespace Providers.OTTBase
 		internal void CancelLogging()
 		{
 			m_SessionState = ESessionState.None;
-			List<Action> list;
+			List<Tuple<Action, ApiCommand>> list;
 			lock (m_Sync)
 			{
-				list = new List<Action>(m_AfterLogin);
+				list = new List<Tuple<Action, ApiCommand>>(m_AfterLogin);
 				m_AfterLogin.Clear();
 			}
 			m_Log.WriteLine("Login canceled, " + list.Count + " requests dropped");
+			// The dropped requests end with an error, so that the update tasks waiting for them end.
+			foreach (var a in list)
+			{
+				try
+				{
+					if (a.Item2 != null)
+						a.Item2.OnError(new ApiCommandErrorArgs(ApiCommandErrorArgs.EType.NOT_SESSION));
+				}
+				catch (Exception ex)
+				{
+					m_Log.WriteLine("Crash in " + a.Item2.GetApiCommandCaption() + " OnError: " + ex.Message);
+				}
+			}
 		}
 
 		internal void ApplyLoginSession(Session session, string err)
@@ -209,14 +223,14 @@ namespace Providers.OTTBase
 			m_Session2 = session;
 			m_SessionState = ESessionState.Session;
 			m_Log.WriteLine("Login OK");
-			List<Action> list;
+			List<Tuple<Action, ApiCommand>> list;
 			lock (m_Sync)
 			{
-				list = new List<Action>(m_AfterLogin);
+				list = new List<Tuple<Action, ApiCommand>>(m_AfterLogin);
 				m_AfterLogin.Clear();
 			}
-			foreach (Action a in list)
-				a();
+			foreach (var a in list)
+				a.Item1();
 		}
 
 		internal void ApplySettings(SessionSettings ss)
@@ -228,7 +242,7 @@ namespace Providers.OTTBase
 		/// <summary>
 		/// Runs proc now when a session is ready, else after the login it starts.
 		/// </summary>
-		internal void DoWithSession(Action proc)
+		internal void DoWithSession(Action proc, ApiCommand cmd = null)
 		{
 			if (TryLoginIfNeed())
 			{
@@ -236,13 +250,13 @@ namespace Providers.OTTBase
 				return;
 			}
 			lock (m_Sync)
-				m_AfterLogin.Add(proc);
+				m_AfterLogin.Add(Tuple.Create(proc, cmd));
 		}
 
 		internal void PushWithSession(ApiCommand cmd)
 		{
 			if (cmd != null)
-				DoWithSession(() => PushAndStepRouter(cmd));
+				PushAndStepRouter(cmd);
 		}
 
 		/// <summary>
@@ -267,7 +281,7 @@ namespace Providers.OTTBase
 				PushAndStepRouter(cmd);
 			else
 				lock (m_Sync)
-					m_AfterLogin.Add(() => RequestUpdateDynamicUrlBeforeOpenChannel(prms, resultApi, false));
+					m_AfterLogin.Add(Tuple.Create<Action, ApiCommand>(() => RequestUpdateDynamicUrlBeforeOpenChannel(prms, resultApi, false), null));
 			return false;
 		}
 
@@ -279,9 +293,15 @@ namespace Providers.OTTBase
 		// ---- queues ----
 
 		/// <summary>
-		/// Queues a command; the commands of a queue run one after the other.
+		/// Queues a command (after the login it starts when there is no session yet); the commands
+		/// of a queue run one after the other.
 		/// </summary>
 		internal void PushAndStepRouter(ApiCommand cmd)
+		{
+			DoWithSession(() => Enqueue(cmd), cmd);
+		}
+
+		private void Enqueue(ApiCommand cmd)
 		{
 			lock (m_Sync)
 			{
@@ -426,7 +446,9 @@ namespace Providers.OTTBase
 						using (var resp = await g_Http.SendAsync(req))
 						{
 							text = await resp.Content.ReadAsStringAsync();
-							if (!resp.IsSuccessStatusCode && string.IsNullOrEmpty(text))
+							// An HTTP error is an error even with a page in it (the commands look for
+							// its code, e.g. "404" to try the portal's other script path).
+							if (!resp.IsSuccessStatusCode)
 							{
 								FinishWithError(cmd, new ApiCommandErrorArgs(string.Format("HTTP {0}", (int)resp.StatusCode)));
 								return;

@@ -186,6 +186,7 @@ public class LeftSideManager
 		// changed mode or a non-None same mode must pass params.
 		if (mode == LeftSideMode && !imps.ForceLeftPanelReset)
 		{
+			_LastSideInitParams = imps;
 			_UiFragment.OnUpdateOfParameter(imps);
 			res = false;
 		}

@@ -407,6 +407,11 @@ namespace TALSALIA.Engines.SystemPlayers
             }
         }
 
+        public override bool IsPaused()
+        {
+            return _PlayerImp.IsPaused();
+        }
+
         public override DateTime GetUtcStartChannelTime()
         {
             return _UtcStartTime;

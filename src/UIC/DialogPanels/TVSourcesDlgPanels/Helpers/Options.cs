@@ -226,7 +226,8 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.Helpers
         /// </summary>
         public ESetMinWidthIDParam GetMinWidthValue()
         {
-            if (OwnerAppWindow.DisplayState.ScreenWidthDip > 400)
+            // Create is skipped for EdemTV sources: the panel's window is then the current one.
+            if ((OwnerAppWindow ?? AppWindowsManager.CurrentWindow).DisplayState.ScreenWidthDip > 400)
             {
                 return ESetMinWidthIDParam.TextBoxExtraLongWidth;
             }
