@@ -52,7 +52,7 @@ namespace ChList
 			SourceNode = n.SourceNode ?? n;
 		}
 
-		public string Text { get { return _Text == null && Channel != null ? Channel.m_Caption : _Text; } }
+		public virtual string Text { get { return _Text == null && Channel != null ? Channel.m_Caption : _Text; } }
 		public void SetText(string s)
 		{
 			if (Type == EType.Channel && Channel != null)
@@ -108,6 +108,8 @@ namespace ChList
 		public ChannelTree Tree;
 		public ChannelTreeRootNode(ChannelTree tree) : base(null, EType.Root, tree) { Tree = tree; }
 		public override ChannelTree ParentChannelTree { get { return Tree; } }
+		/// <summary>A list's root shows the list's caption.</summary>
+		public override string Text { get { return _Text ?? Tree.GetTreeCaption(); } }
 	}
 
 	/// <summary>Text line shown in an empty list: before any channel was found, or for an empty list or search.</summary>

@@ -31,6 +31,14 @@ namespace ExchangeHub
     internal override Providers.Provider GetProviderForGuide() { return m_Provider; }
     internal override bool IsGuide() { return true; }
 
+    /// <summary>
+    /// A guide on this machine (a path or file:// url) is read in place, as a local channel list is.
+    /// </summary>
+    public override bool TryOfflineUpdate(List<Task> newTasks, ref string error)
+    {
+      return OnDownloaded(API.Owner.File_FromUri(m_Url), newTasks, ref error) == EResult.Success;
+    }
+
     protected override EResult OnDownloaded(PclFile file, List<Task> newTasks, ref string error)
     {
       EPG.Data.EpgImportParams prm = new EPG.Data.EpgImportParams { m_Alias = m_Alias, _ProviderOrNull = m_Provider, m_Url = m_Url };

@@ -41,6 +41,11 @@ namespace ExchangeHub
     public static string g_RootPath;
 
     private readonly HashSet<string> m_Pending = new HashSet<string>();
+    /// <summary>
+    /// Pictures whose download failed in this session: a view that redraws on the failure event
+    /// asks for them again, and they are not fetched again.
+    /// </summary>
+    private readonly HashSet<string> m_Failed = new HashSet<string>();
 
     /// <summary>
     /// True while pictures are being downloaded.
@@ -71,9 +76,13 @@ namespace ExchangeHub
 
       public override void OnFinish(EResult result, List<Task> newTasks)
       {
-        lock (_m.m_Pending)
-          _m.m_Pending.Remove(m_File.GetLongFileName());
         bool ok = result == EResult.Success && m_File.IsExists();
+        lock (_m.m_Pending)
+        {
+          _m.m_Pending.Remove(m_File.GetLongFileName());
+          if (!ok)
+            _m.m_Failed.Add(m_File.GetLongFileName());
+        }
         if (!ok)
           try { m_File.DeleteFile(); } catch { }
         VodLogoUpdateParams p = new VodLogoUpdateParams { Tag = m_Tag, File = m_File, bError = !ok };
@@ -122,7 +131,7 @@ namespace ExchangeHub
       if (string.IsNullOrEmpty(url) || file == null)
         return;
       lock (m_Pending)
-        if (!m_Pending.Add(file.GetLongFileName()))
+        if (m_Failed.Contains(file.GetLongFileName()) || !m_Pending.Add(file.GetLongFileName()))
           return;
       if (!TaskManager._m.AddTasks(new List<Task> { new LogoTask(type, url, file, id, tag ?? vod) }))
         lock (m_Pending)

@@ -6,18 +6,17 @@ namespace ExchangeHub
 {
   /// <summary>
   /// Downloads the channel list of an IAutoUpdateInterface provider into its local file and hands
-  /// it to the provider; an unchanged file is skipped unless the force mode says UpdateIfSame.
+  /// it to the provider; an unchanged file is skipped unless the force mode says UpdateIfSame. The
+  /// provider's update interval decides whether the task is made at all.
   /// </summary>
   public class M3uDownloaderTask : Task
   {
     private readonly IAutoUpdateInterface m_Owner;
-    private readonly bool m_bManual;
 
     public M3uDownloaderTask(IAutoUpdateInterface owner, EForceMode force, string url, bool manual) : base(url)
     {
       m_Owner = owner;
       m_Force = force;
-      m_bManual = manual;
       m_Caption = owner.IAutoUpdateInterface_GetCaption();
     }
 
@@ -26,8 +25,6 @@ namespace ExchangeHub
 
     internal override EResult Run(List<Task> newTasks, ref string error)
     {
-      if (!m_bManual && !m_Owner.IAutoUpdateInterface_IsRequestCheckTime(m_Force))
-        return EResult.SameFile;
       if (IsDownloading())
         return base.Run(newTasks, ref error);
       // A local list is read in place.

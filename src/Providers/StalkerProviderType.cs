@@ -19,6 +19,7 @@ namespace Providers
 		internal DeviceIDWT _VodDeviceID;
 		internal DeviceIDWT _SerialsDeviceID;
 		private readonly StalkerApiManager m_Api;
+		private readonly OTTBaseProvider m_Series;
 
 		public StalkerProviderType(DeviceIDWT devID)
 			: base(devID)
@@ -27,6 +28,16 @@ namespace Providers
 			_VodDeviceID = new DeviceIDWT((ushort)(devID.DllID | 0x4000), ENetProvID.Stalker, devID.m_TunerType);
 			_SerialsDeviceID = new DeviceIDWT((ushort)(devID.DllID | 0x2000), ENetProvID.Stalker, devID.m_TunerType);
 			m_TvProvider = new OTTBaseProvider(devID, this);
+			// The films and series play through the portal too: their channels need a provider.
+			m_VodProvider = new OTTBaseProvider(_VodDeviceID, this);
+			m_Series = new OTTBaseProvider(_SerialsDeviceID, this);
+		}
+
+		public override void GetProviders(System.Collections.Generic.List<Provider> list, EGetProvidersType type)
+		{
+			base.GetProviders(list, type);
+			if ((type & EGetProvidersType.VOD) != 0)
+				list.Add(m_Series);
 		}
 
 		/// <summary>

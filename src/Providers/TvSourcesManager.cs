@@ -289,12 +289,16 @@ namespace Providers
                     }
 					if (!bOk)
 					{
-                        // Net providers are dropped for good rather than kept as lost, so they are
-                        // never written back by SaveTree.
+                        // Net providers are dropped rather than kept as lost, so they are never
+                        // written back by SaveTree; their settings are kept for switching them on again.
                         if (!m_Tuners[i].IsNetProvider())
                         {
                             m_LostedTuners.Add(m_Tuners[i]);
-                        } 
+                        }
+                        else
+                        {
+                            ProvidersManager.DisabledProvidersData.DisableProviderType(m_Tuners[i]);
+                        }
 						m_Tuners.RemoveAt(i--);
 					}
 				}

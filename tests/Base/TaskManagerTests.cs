@@ -1,82 +1,195 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using ExchangeHub;
 using Xunit;
 
 namespace Tests.Base
 {
     public class TaskManagerTests
     {
-        class TestLoc : TALSALIA.Loc { public override string GetString(string s) => s; }
-
         class DownloadTask : ExchangeHub.Task
         {
             public string Text;
-            public DownloadTask(string url) : base(url) { }
+            public DownloadTask(string url, EForceMode force = EForceMode.None) : base(url) { m_Force = force; m_Caption = "dl"; }
+            public EResult? Result;
             protected override EResult OnDownloaded(NoPCL.PclFile file, List<ExchangeHub.Task> newTasks, ref string error)
             {
                 Text = file.ReadAllText();
                 return EResult.Success;
+            }
+            public override void OnFinish(EResult result, List<ExchangeHub.Task> newTasks)
+            {
+                Result = result;
+                base.OnFinish(result, newTasks);
+            }
+        }
+
+        /// <summary>A task without download: records the order it ran in and the state the manager showed meanwhile.</summary>
+        class Step : ExchangeHub.Task
+        {
+            readonly ESortIndex m_Sort;
+            readonly List<string> m_Log;
+            public Step(string name, ESortIndex sort, List<string> log, EForceMode force = EForceMode.None) : base(name)
+            {
+                m_Sort = sort; m_Log = log; m_Caption = name; m_Force = force;
+            }
+            public override ESortIndex GetSortIndex() => m_Sort;
+            public override bool TryOfflineUpdate(List<ExchangeHub.Task> newTasks, ref string ErrorOrNull)
+            {
+                if (m_Caption == "crash")
+                    throw new InvalidOperationException("boom");
+                lock (m_Log)
+                    m_Log.Add(m_Caption + "|" + TaskManager._m.GetStateText() + "|" + TaskManager._m.bAnyProcessesPresent);
+                return true;
+            }
+        }
+
+        /// <summary>Queues the tasks and waits until the manager reports its queue empty.</summary>
+        internal static bool RunAll(List<ExchangeHub.Task> tasks, Action afterAdd = null)
+        {
+            using var done = new ManualResetEvent(false);
+            TaskReportManager.FinishEventHandler h = () => done.Set();
+            TaskReportManager._m.OnFinishEvent += h;
+            try
+            {
+                Assert.True(TaskManager._m.AddTasks(tasks));
+                afterAdd?.Invoke();
+                return done.WaitOne(TimeSpan.FromSeconds(30));
+            }
+            finally
+            {
+                TaskReportManager._m.OnFinishEvent -= h;
             }
         }
 
         [Fact]
         public void QueuedDownloadRunsOnceWithItsUserAgentAndReportsTheEnd()
         {
-            NoPCLImp.NoPLCImpementation.Init(null);
-            TALSALIA.Loc.g ??= new TestLoc();
-            string tmp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(tmp);
-            var dir = NoPCL.API.Owner.Folder_FromPath(tmp);
-            NoPCL.PEMain.st ??= new NoPCL.PEMain { InitParameters = new ProvidersEngine.InitParameters { LogsPath = dir, ApplicationDataPath = dir }, peConfig = new Tools.NetIniFile(dir.OpenFileInfo("pe.ini"), true) };
-
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new HttpListener();
-            server.Prefixes.Add($"http://localhost:{port}/");
-            server.Start();
+            BaseEnv.Start();
             int hits = 0;
-            new Thread(() =>
+            using var server = BaseEnv.Serve(out string root, c =>
             {
-                try
-                {
-                    while (server.IsListening)
-                    {
-                        var c = server.GetContext();
-                        Interlocked.Increment(ref hits);
-                        var b = Encoding.UTF8.GetBytes("ua=" + c.Request.UserAgent);
-                        c.Response.OutputStream.Write(b, 0, b.Length);
-                        c.Response.Close();
-                    }
-                }
-                catch (HttpListenerException) { }
-            }) { IsBackground = true }.Start();
+                Interlocked.Increment(ref hits);
+                BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes("ua=" + c.Request.UserAgent));
+            });
+            string url = root + "list.m3u";
+            var first = new DownloadTask(url) { m_UserAgent = "TestAgent" };
+            var same = new DownloadTask(url);
+            Assert.True(RunAll(new List<ExchangeHub.Task> { first, same }));
+            Assert.Equal("ua=TestAgent", first.Text);
+            Assert.Null(same.Text);
+            Assert.Equal(1, hits);
+        }
 
+        [Fact]
+        public void TasksRunInSortOrderShowTheirStateAndReportErrors()
+        {
+            BaseEnv.Start();
+            using var server = BaseEnv.Serve(out string root, c => c.Response.StatusCode = 404);
+            var log = new List<string>();
+            var errors = new List<string>();
+            TaskReportManager.ErrorEventHandler eh = s => { lock (errors) errors.Add(s); };
+            TaskReportManager._m.OnStart();
+            TaskReportManager._m.OnErrorEvent += eh;
             try
             {
-                ExchangeHub.TaskManager._m.Start(new ExchangeHub.TaskManagerStartParams());
-                using var done = new ManualResetEvent(false);
-                ExchangeHub.TaskReportManager.FinishEventHandler h = () => done.Set();
-                ExchangeHub.TaskReportManager._m.OnFinishEvent += h;
-                string url = $"http://localhost:{port}/list.m3u";
-                var first = new DownloadTask(url) { m_UserAgent = "TestAgent" };
-                var same = new DownloadTask(url);
-                Assert.True(ExchangeHub.TaskManager._m.AddTasks(new List<ExchangeHub.Task> { first, same }));
-                Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
-                ExchangeHub.TaskReportManager._m.OnFinishEvent -= h;
-                Assert.Equal("ua=TestAgent", first.Text);
-                Assert.Null(same.Text);
-                Assert.Equal(1, hits);
+                TaskManager._m.Pause();
+                var tasks = new List<ExchangeHub.Task>
+                {
+                    new Step("logos", ExchangeHub.Task.ESortIndex.Logos, log),
+                    new Step("guide", ExchangeHub.Task.ESortIndex.Guide, log),
+                    new Step("list", ExchangeHub.Task.ESortIndex.ChannelList, log),
+                    new DownloadTask(root + "missing.m3u", ExchangeHub.Task.EForceMode.ShowError),
+                    new Step("crash", ExchangeHub.Task.ESortIndex.Service, log, ExchangeHub.Task.EForceMode.ShowError),
+                    new DownloadTask(root + "quiet.m3u"),
+                };
+                Assert.True(RunAll(tasks, TaskManager._m.Resume));
+
+                // lower sort index first; the running task heads the state text with the queue size
+                Assert.Equal(new[] { "list|list\n[1/6] 0%|True", "guide|guide\n[1/5] 0%|True", "logos|logos\n[1/4] 0%|True" }, log);
+                Assert.False(TaskManager._m.bAnyProcessesPresent);
+                Assert.Null(TaskManager._m.GetStateText());
+                // only the tasks that ask for it report their errors; the quiet one is only logged
+                Assert.Equal(2, errors.Count);
+                Assert.StartsWith("dl: ", errors[0]);
+                Assert.Contains("404", errors[0]);
+                Assert.Equal("crash: boom", errors[1]);
+                Assert.True(TaskReportManager._m.IsAnyReports);
             }
             finally
             {
-                server.Stop();
+                TaskManager._m.Resume();
+                TaskReportManager._m.OnErrorEvent -= eh;
+            }
+        }
+
+        /// <summary>A channel list source as the IPTV and custom list providers are to the list task.</summary>
+        class ListSource : global::Providers.IAutoUpdateInterface
+        {
+            public NoPCL.PclFile Local;
+            public List<string> Seen = new List<string>();
+            public string IAutoUpdateInterface_GetCaption() => "My list";
+            public string IAutoUpdateInterface_GetChannelListUrlForDownload() => null;
+            public string IAutoUpdateInterface_GetChannelListUrlAsUserEnter() => null;
+            public NoPCL.PclFile IAutoUpdateInterface_GetLocalFileName() => Local;
+            public bool IAutoUpdateInterface_ApplyChannelListFile(NoPCL.PclFile f, List<ExchangeHub.Task> newTasks, ExchangeHub.Task.EForceMode fm, bool same, ref string err, M3uDownloaderTask task)
+            {
+                Seen.Add("apply " + f.ReadAllText() + (same ? " same" : ""));
+                return true;
+            }
+            public void IAutoUpdateInterface_ShowOptionsDialogAfterError() { }
+            public void IAutoUpdateInterface_OnSkipSameFile(NoPCL.PclFile localFile) => Seen.Add("skip");
+            public void IAutoUpdateInterface_OnError(M3uDownloaderTask task, ExchangeHub.Task.EResult result) => Seen.Add("error " + result);
+            // as InternetTVProvider / CustomListProvider: a time check only for a list that is there already, unforced
+            public bool IAutoUpdateInterface_IsRequestCheckTime(ExchangeHub.Task.EForceMode force) =>
+                (force & (ExchangeHub.Task.EForceMode.UpdateIfSame | ExchangeHub.Task.EForceMode.ShowNoResult)) == 0 && Local.IsExists();
+            public global::BaseTypes.DeviceID IAutoUpdateInterface_GetProviderDeviceID() => default;
+        }
+
+        [Fact]
+        public void ListUpdateFetchesAMissingListAndSkipsAnUnchangedOneUnlessForced()
+        {
+            string tmp = BaseEnv.Start();
+            string body = "#EXTM3U 1";
+            using var server = BaseEnv.Serve(out string root, c => BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes(body)));
+            var src = new ListSource { Local = NoPCL.API.Owner.File_FromUri(Path.Combine(tmp, "list.m3u")) };
+            string url = root + "tv.m3u";
+            // the periodic update (not manual) of a new source: no local list yet
+            Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.None, url, false) }));
+            Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.None, url, false) }));
+            Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.UpdateIfSame, url, true) }));
+            body = "#EXTM3U 2";
+            Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.None, url, false) }));
+            Assert.Equal(new[] { "apply #EXTM3U 1", "skip", "apply #EXTM3U 1 same", "apply #EXTM3U 2" }, src.Seen);
+            Assert.Equal("#EXTM3U 2", src.Local.ReadAllText());
+        }
+
+        [Fact]
+        public void ExitAbortsTheRunningDownloadAndDropsTheQueue()
+        {
+            BaseEnv.Start();
+            using var asked = new ManualResetEventSlim(false);
+            using var release = new ManualResetEventSlim(false);
+            using var server = BaseEnv.Serve(out string root, c => { asked.Set(); release.Wait(20000); BaseEnv.Write(c.Response, new byte[] { 1 }); });
+            var log = new List<string>();
+            var slow = new DownloadTask(root + "big.xml");
+            try
+            {
+                Assert.True(RunAll(new List<ExchangeHub.Task> { slow, new Step("next", ExchangeHub.Task.ESortIndex.Service, log) }, () =>
+                {
+                    Assert.True(asked.Wait(20000));
+                    TaskManager._m.StopAllExludeSave();
+                }));
+                Assert.Equal(ExchangeHub.Task.EResult.Canceled, slow.Result);
+                Assert.Empty(log);
+            }
+            finally
+            {
+                release.Set();
+                TaskManager._m.Resume();
             }
         }
     }

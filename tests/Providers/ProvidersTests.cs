@@ -143,6 +143,38 @@ namespace Tests.Providers
 		}
 
 		[Fact]
+		public void ASourceSwitchedOffAndOnAgainComesBackWithItsSettings()
+		{
+			using (var env = new ProvidersEnv())
+			{
+				env.Dialogs.Fill = p =>
+				{
+					var t = (XtreamCodesProviderType)p.GetProviderType();
+					if (env.Dialogs.Shown.Count == 1)
+					{
+						t.m_Login = "user";
+						t.SetApiServerUrl("http://127.0.0.1:9/");
+					}
+				};
+				Func<bool, DeviceInfoWrapper> xtream = on => DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.XtreamCodes && w.Enabled == on);
+				ProvidersManager.ShowDialogForAddNewProvider(null, xtream(false), null, null);
+
+				// Switched off in the TV sources list (as TvSourcesDialogState.DisableDevice / SyncDevicesWithEngine do).
+				var list = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true);
+				list.First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.XtreamCodes && w.Enabled).Enabled = false;
+				DeviceInfoWrapper.Set(list);
+				TvSourcesManager._m.LoadTree(null, null, true);
+				Assert.DoesNotContain(ProvidersManager._m.GetProviders(), p => p.GetDeviceID().NetProviderID == ENetProvID.XtreamCodes);
+
+				ProvidersManager.ShowDialogForAddNewProvider(null, xtream(false), null, null);
+				var back = (XtreamCodesProviderType)env.Dialogs.Shown.Last().GetProviderType();
+				Assert.Equal("user", back.m_Login);
+				Assert.Equal("http://127.0.0.1:9/", back.ApiServerUrl);
+			}
+		}
+
+
+		[Fact]
 		public void SettingsCopiedInFromAnotherInstallationAreTakenOnReload()
 		{
 			using (var from = new ProvidersEnv())
@@ -466,6 +498,15 @@ namespace Tests.Providers
 					return "{\"js\":{\"data\":{\"11\":[" +
 						"{\"id\":\"1\",\"ch_id\":\"11\",\"name\":\"Morning\",\"descr\":\"d1\",\"start_timestamp\":" + t0 + ",\"stop_timestamp\":" + (t0 + 3600) + "}," +
 						"{\"id\":\"2\",\"ch_id\":\"11\",\"name\":\"Noon\",\"descr\":\"d2\",\"start_timestamp\":" + (t0 + 3600) + ",\"stop_timestamp\":" + (t0 + 7200) + "}]}}}";
+				case "vod.get_categories":
+					return "{\"js\":[{\"id\":\"*\",\"title\":\"All\",\"alias\":\"*\"},{\"id\":\"10\",\"title\":\"Action\",\"alias\":\"action\"}]}";
+				case "vod.get_ordered_list":
+					// two films of category 10, all on page 1
+					var ids = new[] { 501, 502 }.Where(i => Q(r, "p") == "1" && (Q(r, "category") == "" || Q(r, "category") == "10"));
+					return "{\"js\":{\"total_items\":2,\"max_page_items\":14,\"data\":[" + string.Join(",", ids.Select(i =>
+						"{\"id\":\"" + i + "\",\"name\":\"Film " + i + "\",\"year\":\"1999\",\"description\":\"About " + i + "\",\"cmd\":\"/media/file_" + i + ".mpg\"}")) + "]}}";
+				case "vod.create_link":
+					return Q(r, "cmd").StartsWith("/media/") ? "{\"js\":{\"id\":\"7\",\"cmd\":\"ffmpeg " + root + "/vod" + Q(r, "cmd").Substring(6) + "?play_token=" + token + "\"}}" : "{\"js\":{\"error\":\"bad cmd\"}}";
 				case "itv.create_link":
 					string cmd = Q(r, "cmd");
 					return cmd.StartsWith("ffmpeg http://localhost/") ? "{\"js\":{\"id\":\"9\",\"cmd\":\"ffmpeg " + root + "/live/" + cmd.Substring(24) + "?play_token=" + token + "\"}}" : "{\"js\":{\"error\":\"bad cmd\"}}";
@@ -518,6 +559,42 @@ namespace Tests.Providers
 				Update(lost.GetTvProvider());
 				Assert.Contains(srv.Requests, q => q.StartsWith("GET /nothing/portal.php?type=stb&action=handshake"));
 				Assert.Null(ChList.ChannelList._m.FindTreeForProvider(lost.GetTvProvider()));
+			}
+		}
+
+		[Fact]
+		public void StalkerFilmsComeWithTheirDetailsAndPlayThroughTheirLink()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(null))
+			{
+				srv.Answer = r => StalkerPortal(r, srv.Root);
+				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
+					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:01");
+				});
+				var source = ProvidersManager._m.GetVodSourceList(false).Single();
+				var vp = new VOD.VodProcessor();
+				var ui = new VodUi();
+				vp.ConnectUI(ui, source);
+				try
+				{
+					Assert.True(vp.DoItem(Assert.Single(ui.Next())));
+					var films = ui.Next();
+					Assert.Equal(new[] { "Film 501", "Film 502" }, films.Select(n => n.GetCaption()));
+					Assert.Equal("About 502", ((VOD.VodFilm)films[1].Item).FilmInfo.LongDescription);
+					Assert.Equal(new[] { "Action" }, source.IVodSource_GetGenres(VOD.VodGenre.ELevel.Category).Where(g => !g.IsAll).Select(g => g.Caption));
+					var film = films[0];
+					Assert.Equal("Film 501", film.GetCaption());
+					var ch = ((VOD.VodFilm)film.Item).GetAsEngineChannel2(VOD.VodProcessor.CurrentSourceDeviceID, film, null);
+					Provider p = ProvidersManager._m.FindProviderForDeviceID(ch.m_ID.m_DevID);
+					Assert.Equal(srv.Root + "/vod/file_501.mpg?play_token=T001A79000001", UrlReceiver.Get(p, ch, DateTime.MinValue));
+				}
+				finally
+				{
+					vp.Stop();
+				}
 			}
 		}
 

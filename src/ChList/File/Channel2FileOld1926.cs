@@ -196,7 +196,7 @@ namespace ChList.File
       // channel type is inferred from the video PID alone.
       if (m.m_PMT_PID > 0) ch.Mpeg = m;
       else
-        ch.ChannelType = Channel.IsPidPresent(m.m_VideoPID) ? EChannelType.RadioOrData : EChannelType.TV_data;
+        ch.ChannelType = Channel.IsPidPresent(m.m_VideoPID) ? EChannelType.TV_data : EChannelType.RadioOrData;
       d.m_SymbolRate = br.ReadInt32();
       d.m_DvbModulationPack.Value = br.ReadUInt32();
       d.m_IsVertPol = br.ReadBoolean();

@@ -49,6 +49,12 @@ namespace PriroRel.LeftSideForms
 				_ButtonsPanel.AddButtonsPanelToView(null, Model, Model.GetOKButtonCaptionOrNull(), Model.GetCustomButtonCaptionOrNull(), Model.GetSecondCustomButtonCaptionOrNull());
 				buttonsLayoutOrNull = _ButtonsPanel.ButtonPanelView;
 			}
+			// A channel list goes into its place here: the left side gives it the place as parent.
+			if (IsChannelList() && dbgParent != null)
+			{
+				dbgParent.AddStarChild(_Root);
+				TryAfterRealAddView();
+			}
 			return _Root;
 		}
 

@@ -75,7 +75,8 @@ namespace TALSALIA.Engines
 				}
 			}
 			OnAfterCurrentChannelChangedOrSelectGraph?.Invoke(result, stop ? null : p.Channel);
-			CurrentChannelChanged?.Invoke(stop ? null : p);
+			if (p != null)
+				CurrentChannelChanged?.Invoke(p);
 		}
 
 		static int KeyOf(GraphID id)

@@ -382,9 +382,19 @@ namespace TALSALIA.Engines
 			}
 
 			CurrentChannelStore.OnSetChannel(p, res);
+			AfterChangeGraphOfSystemPlayer(engine, res);
 			OnSetChannelOrFile?.Invoke(ch, isFile ? p.Url : null, p.SetChildChannelMode);
 			OnAfterChannelOrFileChange?.Invoke(res, ch, p.Url, isFile, IsCurrentGraphID(res), true);
 			return res;
+		}
+
+		/// <summary>
+		/// The native engine reports its graph changes itself; a system player's are announced here.
+		/// </summary>
+		static void AfterChangeGraphOfSystemPlayer(IBaseEngine engine, GraphID id)
+		{
+			if (engine is SystemPlayers.SystemPlayerEngineBase)
+				ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi?._BackApi.DoAfterChangeGraph(false, id);
 		}
 
 		static bool IsAudioFile(string fname)
@@ -424,6 +434,7 @@ namespace TALSALIA.Engines
 			}
 			CrashChannelProtection.OnStopChannel();
 			CurrentChannelStore.OnSetChannel(p, p.GraphID);
+			AfterChangeGraphOfSystemPlayer(engine, p.GraphID);
 			OnAfterChannelOrFileChange?.Invoke(p.GraphID, null, null, false, true, engine != null);
 		}
 

@@ -62,6 +62,8 @@ namespace UIC.ChannelList
 			}
 		}
 
+		public override string ToString() => Caption;
+
 		/// <summary>
 		/// The guide's now-playing text (or the channel's description); read once per refresh,
 		/// together with the progress of the current event.

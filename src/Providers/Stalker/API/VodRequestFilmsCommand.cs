@@ -246,7 +246,8 @@ namespace Providers.Stalker.API
         static void AddVodItemIfNeed(List<VodNode> list, string id, ref FilmInfo filmInfo, List<string> series, VodNode serialFolderNode, bool isSerials, string currentStalkerUrl)
         {
             if (string.IsNullOrEmpty(id)) return;
-            if (filmInfo._Caption != null)
+            // (FilmInfo starts with an empty caption: a film is made once a name was read)
+            if (!string.IsNullOrEmpty(filmInfo._Caption))
             {
                 if (isSerials == true)
                 {

@@ -1,0 +1,109 @@
+using System.Diagnostics;
+using System.Text;
+using Xunit;
+
+namespace Tests.UIDialogs
+{
+    /// <summary>
+    /// The dialog panels of DlgPanelsFactory in the running program (the Linux host): the host runs
+    /// with this assembly as its startup hook (PanelsWalkHook.cs), which switches the main window
+    /// to each mode the way the menus do.
+    /// </summary>
+    public class DialogPanelsWalkTests
+    {
+        /// <summary>
+        /// Runs the host with the walk of the given modes; each step waits for a line of the
+        /// output, then types its lines.
+        /// </summary>
+        static (int exitCode, string output) RunHostWalk(string data, string modes, params (string waitFor, Action check, string[] lines)[] steps)
+        {
+            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
+            var dir = bin;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
+                dir = dir.Parent;
+            var config = bin.Parent.Name;
+            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", config, "net10.0", "Host.dll");
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { dll, "/data", data })
+                psi.ArgumentList.Add(a);
+            psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DialogPanelsWalkTests).Assembly.Location;
+            psi.Environment["UIDLG_WALK"] = modes;
+            psi.Environment["UIDLG_REOPEN"] = "1";
+            var output = new StringBuilder();
+            using var p = new Process { StartInfo = psi };
+            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            var until = DateTime.UtcNow.AddSeconds(60);
+            foreach (var (waitFor, check, lines) in steps)
+            {
+                while (DateTime.UtcNow < until && !p.HasExited)
+                {
+                    lock (output)
+                        if (output.ToString().Contains(waitFor))
+                            break;
+                    Thread.Sleep(50);
+                }
+                check?.Invoke();
+                foreach (var l in lines)
+                    p.StandardInput.WriteLine(l);
+            }
+            p.StandardInput.WriteLine("quit");
+            p.StandardInput.Close();
+            Assert.True(p.WaitForExit(60000), "the host did not end");
+            p.WaitForExit();
+            lock (output)
+                return (p.ExitCode, output.ToString());
+        }
+
+        static string Ini(string data) => File.ReadAllText(Path.Combine(data, "ProgTV.ini"));
+
+        [Fact]
+        public void EveryPanelOpensAndAnOptionsPageSavesOnOkOnly()
+        {
+            // Left-side panels: the window shows the mode. Popup panels: a popup opens. The TV
+            // source panels are opened from the TV sources (TvSourcesDialogTests); the ones that
+            // need an object (a channel, tree, record, reminder, film, providers to scan) or the
+            // native engine (registration, tuners) are not here.
+            var panels = new[]
+            {
+                "Options_AppData", "Options_AudioCodecs", "Options_AudioParams", "Options_ChannelList", "Options_Codecs", "Options_Controls",
+                "Options_Controls_Bind", "Options_Debug", "Options_Debug_MediaCodecs", "Options_Modules", "Options_Network", "Options_ParentControl",
+                "Options_Player", "Options_ProgDvbGuide", "Options_ProgDvbOsdOptions", "Options_Record", "Options_ResetAppConfics", "Options_Scanner",
+                "Options_Scheduler", "Options_Subtitles", "Options_Timeshift", "Options_Video3D", "Options_VideoCodecs", "Options_VideoColor",
+                "Options_VideoGeo", "ProgDVB_ChannelList", "ProgDvb_ParentControl", "DebugInfo2", "ChannelList_TvRadio", "ChannelList_Undelete",
+                "ChannelList_RemoveChannelsFromBase", "ChannelsRelationsCommandMenu", "LeftMenuEpgList", "Menu", "PresetupOnFirstStart", "VOD",
+                "WaitingSavingData", "WaitingUpdateOfList", "SchedulerCommandsMenu", "TeletextMenu", "TvSources", "GlobalGuideLinks",
+                "PositionerProperties", "SatPositionsProperties",
+            };
+            var popups = new[]
+            {
+                "AboutMe", "AboutMe_Credits", "AskPassword", "ParentControl", "ChFormatInfo", "DownloadInstaller", "DownloadSkin", "LearnKey",
+                "MessageBox", "NewVersionNotify", "OpenURL", "PurchasesDlg", "Rename", "UpdatingStatus", "SleepTimer", "AccessAuthentication",
+            };
+            var data = Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // the walk ends on the user-interface options: a check box, Cancel; it opens again: the check box, OK
+                var (exitCode, output) = RunHostWalk(data, string.Join(",", panels.Concat(popups).Append("Options_UI")),
+                    ("walk done", null, new[] { "click #RightMenuLabel", "click #Button_Cancel" }),
+                    // Cancel left the option as it was
+                    ("walk reopened", () => Assert.DoesNotContain("RightMenuMode", Ini(data)), new[] { "click #RightMenuLabel", "click #Button_OK" }));
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+                foreach (var m in panels.Append("Options_UI"))
+                    Assert.Contains("walk " + m + ": " + m + "\n", output);
+                foreach (var m in popups)
+                    Assert.Contains("walk " + m + ": popup\n", output);
+                // OK wrote it to the ini file of the data folder
+                Assert.Contains("RightMenuMode=1", Ini(data));
+            }
+            finally
+            {
+                try { Directory.Delete(data, true); } catch (IOException) { }
+            }
+        }
+    }
+}
