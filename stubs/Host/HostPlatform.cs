@@ -26,6 +26,10 @@ namespace Host
             API.AppResources = new ProgDVBPlatformDependedCode.Win32AppResources();
             API.UiSounds = new HostUiSounds();
             API.LibVlc = new CommonAllPlayers.LibVlcPlayer.LibVlcPlatformDepended();
+            API.PlatformDialogs = new PriroRel.PlatformDependedCode.FtvEssentialsPlatformDialogs();
+            API.Clipboard = new PriroRel.PlatformDependedCode.FtvEssentialsClipboardPlatformDepended();
+            API.Menus = new PriroRel.PlatformDependedCode.MyMenuPopupImplementation();
+            PlatformDepended.AppBilling = new UIC.PD.WinLicense.WinLicenseAppBilling();
             PriroRel.FtvPlatformDepended.PlatformUI = new PriroRel.FtvPlatformDepended.IPlatformUI();
             TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =
                 new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new EngineWrapper.ProgEngine.EmptyDirectEngineAPI());

@@ -132,12 +132,13 @@ namespace Host
                 return;
             }
             var w = UIC.AppWindows.AppWindowsManager.CurrentWindow;
-            // As the platform does: a key the window does not take goes to the focused view.
+            // As the platform does: a key the window does not take goes to the focused view, then
+            // to the window's last step.
             foreach (bool down in new[] { true, false })
             {
                 var args = new UIC.Helpers.UICKeyEventArgs(key, down);
-                if (!w.DispatchKeyEvent(args, out _))
-                    w.DispatchKeyEventBack.MyKeyProcessor2(args);
+                if (!w.DispatchKeyEvent(args, out _) && !w.DispatchKeyEventBack.MyKeyProcessor2(args))
+                    w.FinalDispatchNotProcessedKeyEvent(args);
             }
             Console.WriteLine(Print());
         }
