@@ -23,12 +23,15 @@ namespace Providers
 			public Provider Provider;
 			private readonly uint m_DeviceID;
 			private readonly ETunerType m_TunerType;
+			// a list source whose list address changed must be updated too
+			private readonly string m_ListUrl;
 
 			public DetectChangesForUpdateData(Provider p)
 			{
 				Provider = p;
 				m_DeviceID = p.GetDeviceID().All;
 				m_TunerType = p.GetTunerType();
+				m_ListUrl = p.GetAutoUpdateInterface()?.IAutoUpdateInterface_GetChannelListUrlForDownload();
 			}
 
 			public virtual bool IsSameProvider(DetectChangesForUpdateData d)
@@ -38,7 +41,7 @@ namespace Providers
 
 			public virtual bool IsChanged(DetectChangesForUpdateData d)
 			{
-				return d == null || d.m_DeviceID != m_DeviceID || d.m_TunerType != m_TunerType;
+				return d == null || d.m_DeviceID != m_DeviceID || d.m_TunerType != m_TunerType || d.m_ListUrl != m_ListUrl;
 			}
 		}
 

@@ -48,7 +48,11 @@ namespace Tests.UIDialogs
                 }
                 check?.Invoke();
                 foreach (var l in lines)
+                {
                     p.StandardInput.WriteLine(l);
+                    // as a person types: what the program posts to the UI thread runs before the next key
+                    Thread.Sleep(300);
+                }
             }
             p.StandardInput.WriteLine("quit");
             p.StandardInput.Close();
@@ -58,14 +62,14 @@ namespace Tests.UIDialogs
                 return (p.ExitCode, output.ToString());
         }
 
-        static string Ini(string data) => File.ReadAllText(Path.Combine(data, "ProgTV.ini"));
+        static string Ini(string data) => File.Exists(Path.Combine(data, "ProgTV.win.ini")) ? File.ReadAllText(Path.Combine(data, "ProgTV.win.ini")) : "";
 
         [Fact]
-        public void EveryPanelOpensAndAnOptionsPageSavesOnOkOnly()
+        public void EveryPanelOpensAndTheParentalPasswordIsSavedOnOkOnlyAndAskedForBeforeItChanges()
         {
             // Left-side panels: the window shows the mode. Popup panels: a popup opens. The TV
             // source panels are opened from the TV sources (TvSourcesDialogTests); the ones that
-            // need an object (a channel, tree, record, reminder, film, providers to scan) or the
+            // need an object (a channel, tree, record, reminder, film, key binding, providers to scan) or the
             // native engine (registration, tuners) are not here.
             var panels = new[]
             {
@@ -80,25 +84,29 @@ namespace Tests.UIDialogs
             };
             var popups = new[]
             {
-                "AboutMe", "AboutMe_Credits", "AskPassword", "ParentControl", "ChFormatInfo", "DownloadInstaller", "DownloadSkin", "LearnKey",
+                "AboutMe", "AboutMe_Credits", "AskPassword", "ParentControl", "ChFormatInfo", "DownloadInstaller", "DownloadSkin",
                 "MessageBox", "NewVersionNotify", "OpenURL", "PurchasesDlg", "Rename", "UpdatingStatus", "SleepTimer", "AccessAuthentication",
             };
             var data = Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
             try
             {
-                // the walk ends on the user-interface options: a check box, Cancel; it opens again: the check box, OK
-                var (exitCode, output) = RunHostWalk(data, string.Join(",", panels.Concat(popups).Append("Options_UI")),
-                    ("walk done", null, new[] { "click #RightMenuLabel", "click #Button_Cancel" }),
-                    // Cancel left the option as it was
-                    ("walk reopened", () => Assert.DoesNotContain("RightMenuMode", Ini(data)), new[] { "click #RightMenuLabel", "click #Button_OK" }));
+                // the walk ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password
+                var (exitCode, output) = RunHostWalk(data, string.Join(",", panels.Concat(popups).Append("Options_ParentControl")),
+                    ("walk done", null, new[] { "Enter", "type 1234", "click #Button_Cancel" }),
+                    ("walk reopened 1", () => Assert.DoesNotContain("Password", Ini(data)), new[] { "Enter", "type 1234", "click #Button_OK" }),
+                    ("walk reopened 2", () => Assert.Contains("Password=1234", Ini(data)), new[] { "Enter", "type 9999", "Down", "Enter", "type 5555", "click #Button_OK" }));
                 Assert.True(exitCode == 0, output);
                 Assert.DoesNotContain("UI thread:", output);
-                foreach (var m in panels.Append("Options_UI"))
+                foreach (var m in panels.Append("Options_ParentControl"))
                     Assert.Contains("walk " + m + ": " + m + "\n", output);
                 foreach (var m in popups)
                     Assert.Contains("walk " + m + ": popup\n", output);
-                // OK wrote it to the ini file of the data folder
-                Assert.Contains("RightMenuMode=1", Ini(data));
+                // the page asked for the old password only once one was set, and refused the wrong one
+                var third = output.Substring(output.IndexOf("walk reopened 2"));
+                Assert.DoesNotContain("#PC_OldPassword", output.Substring(0, output.IndexOf("walk reopened 2")));
+                Assert.Contains("#PC_OldPassword", third);
+                Assert.Contains("#Password is incorrect. Access denied", third);
+                Assert.Contains("Password=1234", Ini(data));
             }
             finally
             {

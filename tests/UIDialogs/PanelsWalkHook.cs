@@ -8,7 +8,7 @@ using UIC.RightSide;
 /// Loaded into the Linux host's own process (DOTNET_STARTUP_HOOKS=Tests.dll) by
 /// Tests.UIDialogs.DialogPanelsWalkTests: once the program shows its first screen it switches the
 /// main window to each left-side mode named in UIDLG_WALK, on the UI thread, as the menus do, and
-/// prints what opened; with UIDLG_REOPEN the last one is opened again once it is left. Does
+/// prints what opened; with UIDLG_REOPEN the last one is opened again each time it is left. Does
 /// nothing in any other process.
 /// </summary>
 internal class StartupHook
@@ -57,11 +57,14 @@ internal class StartupHook
         Console.WriteLine("walk done");
         if (Environment.GetEnvironmentVariable("UIDLG_REOPEN") == null)
             return;
-        // once the last panel is left (OK or Cancel), it is opened again, as a menu would
+        // each time the last panel is left (OK or Cancel), it is opened again, as a menu would
         var last = Enum.Parse<ELeftSideMode>(modes[modes.Length - 1]);
-        while (AppWindowsManager.MainWindow.IUIMainApi_GetMenuMode() == last)
-            Thread.Sleep(100);
-        TALSALIA.PlatformDepended.Sync.UIRunSyncAndWait(() => AppWindowsManager.MainWindow.IUIMainApi_SwitchMode(last, ERightSideMode.NoChange, new DlgPanelInitParams()));
-        Console.WriteLine("walk reopened");
+        for (int n = 1; ; n++)
+        {
+            while (AppWindowsManager.MainWindow.IUIMainApi_GetMenuMode() == last)
+                Thread.Sleep(100);
+            TALSALIA.PlatformDepended.Sync.UIRunSyncAndWait(() => AppWindowsManager.MainWindow.IUIMainApi_SwitchMode(last, ERightSideMode.NoChange, new DlgPanelInitParams()));
+            Console.WriteLine("walk reopened " + n);
+        }
     }
 }

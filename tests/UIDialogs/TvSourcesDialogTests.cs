@@ -30,6 +30,67 @@ namespace Tests.UIDialogs
             return (p.ExitCode, output.Result + err.Result);
         }
 
+        /// <summary>
+        /// Runs the host with this assembly as its startup hook (PanelsWalkHook.cs, here only for
+        /// the program's own popup dialogs) and types each step's lines as a person does, one at a
+        /// time; after a step its check runs.
+        /// </summary>
+        static (int exitCode, string output) RunHostPaced(string data, params (string[] lines, Action check)[] steps)
+        {
+            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
+            var dir = bin;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
+                dir = dir.Parent;
+            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { dll, "/data", data })
+                psi.ArgumentList.Add(a);
+            psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(TvSourcesDialogTests).Assembly.Location;
+            psi.Environment["UIDLG_WALK"] = "TvSources";
+            var output = new System.Text.StringBuilder();
+            using var p = new Process { StartInfo = psi };
+            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            for (int i = 0; i < 600; i++)
+            {
+                lock (output)
+                    if (output.ToString().Contains("walk done"))
+                        break;
+                Thread.Sleep(50);
+            }
+            Exception failed = null;
+            foreach (var (lines, check) in steps)
+            {
+                foreach (var l in lines)
+                {
+                    p.StandardInput.WriteLine(l);
+                    Thread.Sleep(300);
+                }
+                try { check?.Invoke(); }
+                catch (Exception ex) { failed = ex; break; }
+            }
+            p.StandardInput.WriteLine("quit");
+            p.StandardInput.Close();
+            Assert.True(p.WaitForExit(60000), "the host did not end");
+            p.WaitForExit();
+            if (failed != null)
+                lock (output)
+                    throw new Xunit.Sdk.XunitException(failed.Message + "\n" + output);
+            lock (output)
+                return (p.ExitCode, output.ToString());
+        }
+
+        /// <summary>Waits up to 10 s for the file to hold the text.</summary>
+        static void WaitForText(string file, string text)
+        {
+            for (int i = 0; i < 100 && !(File.Exists(file) && File.ReadAllText(file).Contains(text)); i++)
+                Thread.Sleep(100);
+            Assert.Contains(text, File.Exists(file) ? File.ReadAllText(file) : "");
+        }
+
         static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
 
         static string[] Screens(string output) => output.Split("==== screen").Skip(1).ToArray();
@@ -77,6 +138,62 @@ namespace Tests.UIDialogs
             finally
             {
                 try { Directory.Delete(data, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void AnM3uSourceIsAddedEditedWithCancelAndWithOkAndRemoved()
+        {
+            var data = NewDataFolder();
+            var m3u = Path.Combine(Path.GetTempPath(), "uidlg-" + Guid.NewGuid().ToString("N") + ".m3u");
+            var other = Path.Combine(Path.GetTempPath(), "uidlg-other.m3u");
+            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1,Chan One\nhttp://127.0.0.1:9/one.ts\n#EXTINF:-1,Chan Two\nhttp://127.0.0.1:9/two.ts\n");
+            var m3u2 = Path.ChangeExtension(m3u, ".2.m3u");
+            File.WriteAllText(m3u2, "#EXTM3U\n#EXTINF:-1,Chan Three\nhttp://127.0.0.1:9/three.ts\n");
+            var tree = Path.Combine(data, "DiseqTree.ini");
+            try
+            {
+                var (exitCode, output) = RunHostPaced(data,
+                    // the playlist source: its properties, the URL box's menu, Edit, the URL; OK, then OK of the TV sources
+                    (new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }, () =>
+                    {
+                        WaitForText(tree, "Url=" + m3u);
+                        var chBase = Directory.GetFiles(Path.Combine(data, "Channels"), "ChBase-*.chb");
+                        Assert.Single(chBase);
+                        WaitForText(chBase[0], "Chan Two");
+                    }),
+                    // Settings, TV sources, the source: another URL, Cancel
+                    (new[] { "click #Settings", "click #TV Sources", "Down", "Enter", "Enter", "Enter", "type " + other, "click #Button_Cancel" }, () =>
+                    {
+                        Assert.Contains("Url=" + m3u, File.ReadAllText(tree));
+                        Assert.DoesNotContain(other, File.ReadAllText(tree));
+                    }),
+                    // the source again: the other list, OK, OK of the TV sources
+                    (new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u2, "click #Button_OK", "click #Button_OK" }, () =>
+                    {
+                        WaitForText(tree, "Url=" + m3u2);
+                        WaitForText(Directory.GetFiles(Path.Combine(data, "Channels"), "ChBase-*.chb")[0], "Chan Three");
+                    }),
+                    // the source again: disable it, confirm (the panel goes back to the TV sources); OK of the TV sources
+                    (new[] { "click #Settings", "click #TV Sources", "Down", "Enter", "click #Disable of a source", "Enter" }, () => Thread.Sleep(700)),
+                    (new[] { "click #Button_OK" }, () =>
+                    {
+                        for (int i = 0; i < 50 && File.ReadAllText(tree).Contains("Url="); i++)
+                            Thread.Sleep(100);
+                        Assert.DoesNotContain("Url=", File.ReadAllText(tree));
+                    }));
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+                // the panel of the source showed the URL and the caption made from it
+                Assert.Contains("NativeEntry: [" + m3u + "_]", output);
+                Assert.Contains("NativeEntry: [" + Path.GetFileNameWithoutExtension(m3u) + "_]", output);
+                Assert.Contains("#Do you want to disable of source", output);
+            }
+            finally
+            {
+                try { Directory.Delete(data, true); } catch (IOException) { }
+                File.Delete(m3u);
+                File.Delete(m3u2);
             }
         }
     }

@@ -117,7 +117,10 @@ namespace PriroRel.UIEpg
 
 		private void _CaptionPanel_LastRealWidthChanged(object sender, EventArgs e)
 		{
-			_Rendering.CaptionPanelLayoutWidth = _CaptionPanel.Layout.LastRealWidth;
+			// The tool bar is measured before the grid has its size, and so before _Rendering exists
+			// (Setup); the rendering reads the width from the caption panel when it draws.
+			if (_Rendering != null)
+				_Rendering.CaptionPanelLayoutWidth = _CaptionPanel.Layout.LastRealWidth;
 			_GraphicsView.Invalidate();
 		}
 

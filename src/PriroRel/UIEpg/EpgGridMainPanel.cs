@@ -62,6 +62,7 @@ namespace PriroRel.UIEpg
 
 		public override bool OnMenuButton(MenuEventParams menuEventParams, ref MenuListResult result)
 		{
+			result.MenuMode = EMenuMode.EpgToolsMenu_Grid;
 			result.TrySetCurrentChannelParams(OwnerAppWindow);
 			return true;
 		}

@@ -74,7 +74,7 @@ namespace PriroRel.UIEpg
 			if (Manager.Current.IsHide(BaseCustom.EHideFlags.EpgContextMenu))
 				return true;
 
-			new DlgPanelInitParams(EMenuMode.EpgToolsMenu_List);
+			result.MenuMode = EMenuMode.EpgToolsMenu_List;
 			result.TrySetCurrentChannelParams(OwnerAppWindow);
 			return true;
 		}

@@ -832,14 +832,12 @@ namespace UIC.AppWindows
                 RightSide.ERightSideMode vmode2 = RightSide.ERightSideMode.NoneNone;
                 if (SwitchModeHook(ref leftSideMode2, ref vmode2, new DlgPanelInitParams()))
                 {
-                System.Console.WriteLine("DBGB return at 835");
                     return;
                 }
             }
 
             if (RightSideManager == null)
             {
-                System.Console.WriteLine("DBGB return at 841");
                 return;
             }
 
@@ -847,7 +845,6 @@ namespace UIC.AppWindows
             if (Managers.VoiceManager._m.InProcess)
             {
                 Managers.VoiceManager._m.Stop();
-                System.Console.WriteLine("DBGB return at 848");
                 return;
             }
 
@@ -862,30 +859,25 @@ namespace UIC.AppWindows
             }
             if (EditModeManager.BackPressed())
             {
-                System.Console.WriteLine("DBGB return at 862");
                 return;
             }
             if (AppWindowSearchManager.BackPressed())
             {
-                System.Console.WriteLine("DBGB return at 866");
                 return;
             }
 
             if (PlatformDepended.API.VirtKeyboard.HideKeyboardIfNeed())
             {
-                System.Console.WriteLine("DBGB return at 871");
                 return;
             }
 
             if (!bNoCloseAnyDialogExceptMessageBox && DispatchKeyEventBack.DispatchKeyEvent_TryCloseTopDialog())
             {
-                System.Console.WriteLine("DBGB return at 876");
                 return;
             }
 
             if (ChRightDescriptionPanelManager.OnBackPressed())
             {
-                System.Console.WriteLine("DBGB return at 881");
                 return;
             }
 
@@ -893,7 +885,6 @@ namespace UIC.AppWindows
             {
                 if (DoBackInVideoMode(bt, btn))
                 {
-                System.Console.WriteLine("DBGB return at 888");
                     return;
                 }
             }
@@ -901,7 +892,6 @@ namespace UIC.AppWindows
 
             if (RightSideManager.OnBackPressed2(bt, isHardwareButton))
             {
-                System.Console.WriteLine("DBGB return at 895");
                 return;
             }
 
@@ -910,13 +900,11 @@ namespace UIC.AppWindows
 
             if (LeftSideManager.OnBackPressed(btn, isHardwareButton))
             {
-                System.Console.WriteLine("DBGB return at 903");
                 return;
             }
 
             if (TryBackByMenuHistory(btn))
             {
-                System.Console.WriteLine("DBGB return at 908");
                 return;
             }
 

@@ -19,8 +19,8 @@ namespace UIC.Actions.Items
             _Alias = alias;
             _CaptionKey = captionKey;
             _BindKey_OS = osKey;
-            // Lists, channel switching, the system and the window are at hand with nothing playing.
-            bGoodForNotPlayback = type == EActionType.Navigation || type == EActionType.ChangeChannel || type == EActionType.System || type == EActionType.Window;
+            // Channel switching starts playback, so it is at hand with nothing playing.
+            bGoodForNotPlayback = type == EActionType.ChangeChannel;
         }
         public override EAction GetID() { return _ID; }
         public override EActionType GetActionType() { return _Type; }

@@ -15,7 +15,7 @@ namespace UIC.Actions.MenuHotKeysActions
 
         public override bool Execute()
         {
-            if (Window == null || !TALSALIA.Customization.GlobalCPC.bVODPossible)
+            if (Window == null)
                 return false;
             Window.IUIMainApi_SwitchMode(ELeftSideMode.VOD, ERightSideMode.NoneNone, new DlgPanelInitParams());
             return true;

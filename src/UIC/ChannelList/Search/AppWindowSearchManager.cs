@@ -76,6 +76,9 @@ namespace UIC.ChannelList.Search
             // Mode changes from implementations that are not connected are ignored.
             if (si == SearchingImplementation)
             {
+                // The panels report a closed search as Disabled.
+                if (mode == SearchState.ESearchMode.Disabled)
+                    mode = SearchState.ESearchMode.Unknow;
                 _SearchState.OnModeChange(mode, text);
                 // Unknow means the search UI has closed.
                 if (mode == SearchState.ESearchMode.Unknow)
@@ -87,7 +90,7 @@ namespace UIC.ChannelList.Search
 
         public bool IsSearchModeVisible()
         {
-            return SearchingImplementation != null && (_SearchState.CurrentMode != SearchState.ESearchMode.Unknow);
+            return SearchingImplementation != null && (_SearchState.CurrentMode != SearchState.ESearchMode.Unknow) && (_SearchState.CurrentMode != SearchState.ESearchMode.Disabled);
         }
 
         public void StopSearch()

@@ -1,0 +1,98 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Tests.UIChannels
+{
+    /// <summary>
+    /// The channel list as a person uses it: the Linux host, keys on standard input, the screen as text.
+    /// </summary>
+    public class ChannelListHostTests
+    {
+        /// <summary>
+        /// Starts the host on the data folder (and the file), waits for its first screen, then types
+        /// the lines one at a time, as a person does.
+        /// </summary>
+        static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
+        {
+            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
+            var dir = bin;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
+                dir = dir.Parent;
+            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in file == null ? new[] { dll, "/data", data } : new[] { dll, "/data", data, file })
+                psi.ArgumentList.Add(a);
+            var output = new System.Text.StringBuilder();
+            using var p = new Process { StartInfo = psi };
+            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            for (int i = 0; i < 600; i++)
+            {
+                lock (output)
+                    if (output.ToString().Contains("==== screen"))
+                        break;
+                Thread.Sleep(50);
+            }
+            foreach (var l in lines.Append("quit"))
+            {
+                Thread.Sleep(1200);
+                p.StandardInput.WriteLine(l);
+            }
+            p.StandardInput.Close();
+            Assert.True(p.WaitForExit(60000), "the host did not end");
+            p.WaitForExit();
+            lock (output)
+                return (p.ExitCode, output.ToString());
+        }
+
+        /// <summary>Each text is found in the output after the one before it.</summary>
+        static void InOrder(string output, params string[] texts)
+        {
+            int at = 0;
+            foreach (var t in texts)
+            {
+                int i = output.IndexOf(t, at);
+                Assert.True(i >= 0, "not found after " + at + ": " + t + "\n" + output);
+                at = i + t.Length;
+            }
+        }
+
+        [Fact]
+        public void AnM3uGivenAtStartBecomesAListWhoseFoldersOpenAndWhoseChannelsPlayAndSwitch()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "uich-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            var m3u = Path.Combine(data + "-list.m3u");
+            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 group-title=\"News\",Chan One\nhttp://127.0.0.1:9/one.ts\n" +
+                "#EXTINF:-1 group-title=\"News\",Chan Two\nhttp://127.0.0.1:9/two.ts\n#EXTINF:-1 group-title=\"Music\",Chan Three\nhttp://127.0.0.1:9/three.ts\n");
+
+            // the program offers the file as a list of channels; OK, then OK in the source's properties
+            var (exitCode, output) = RunHost(data, m3u, "Enter", "click #Button_OK");
+            Assert.True(exitCode == 0, output);
+            Assert.DoesNotContain("UI thread:", output);
+            InOrder(output, "#Do you wish use this file like list of channels", "left side: IPTV_Properties", m3u);
+
+            // the next start shows the channel lists (the start option "channel list")
+            if (NoPCL.API.Owner == null)
+                NoPCLImp.NoPLCImpementation.Init(null);
+            new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(data, "ProgTV.ini")), true, null).WriteInt("Controls", "SetLastChannelOnStart", 3);
+            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Enter", "Enter", "F12", "ChannelUp", "F12", "ChannelDown", "F12");
+            Assert.True(exitCode == 0, output);
+            Assert.DoesNotContain("UI thread:", output);
+            InOrder(output,
+                "left side: ChannelList_TvRadio", "- #CustomM3uList",
+                // the list: its folders by group-title
+                "- Music", "- News",
+                // the folder News
+                "LeftMenuCaptionView: News", "- Chan One", "- Chan Two",
+                // Enter played the channel: the video panel and the OSD with its name
+                "right side: Video2", "CaptionLabel: Chan One",
+                "CaptionLabel: Chan Two",
+                "CaptionLabel: Chan One");
+            try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
+        }
+    }
+}
