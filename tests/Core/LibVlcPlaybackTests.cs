@@ -60,7 +60,11 @@ namespace Tests.Core
 		/// <summary>A stream server on this machine: every path answers the same sound.</summary>
 		static System.Net.HttpListener Serve(out string url)
 		{
-			int port = new Random().Next(20000, 60000);
+			// a port the system gives free (a random one may be taken by another socket of the machine)
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
 			var l = new System.Net.HttpListener();
 			l.Prefixes.Add(url = "http://127.0.0.1:" + port + "/");
 			l.Start();

@@ -50,6 +50,8 @@ namespace Tests.Lists
 				new NetIniFile(new PclFileImp(Path.Combine(Dir, "os.ini")), true, null),
 				new NetIniFile(new PclFileImp(Path.Combine(Dir, "common.ini")), true, null));
 			TALSALIA.Loc.InitWithoutUIC("", null);
+			// the guide (events, EpgAliases.txt) lives in the data folder of the run: each test starts with none
+			try { Directory.Delete(Path.Combine(Tools.MyFolders.GetDataPath().GetPath(), "EPG"), true); } catch (DirectoryNotFoundException) { }
 			List = new ChannelList(ChannelsFolder);
 			var data = new PclFolderImp(Root);
 			TvSourcesManager._m.OnResetConfigs();
@@ -88,6 +90,18 @@ namespace Tests.Lists
 		public void Dispose()
 		{
 			// the folders go at the end of the run: some statics of the program keep the first folders they saw
+			StopBackgroundWork();
+		}
+
+		/// <summary>
+		/// No source of the test is left for a later update round (TaskManager.Start/CheckAll), and no task
+		/// of it still runs into the next test.
+		/// </summary>
+		public static void StopBackgroundWork()
+		{
+			ProvidersManager._m.InitFromTvSources(new System.Collections.Generic.List<Provider>());
+			ExchangeHub.TaskManager._m.StopAllExludeSave();
+			Xunit.Assert.True(System.Threading.SpinWait.SpinUntil(() => !ExchangeHub.TaskManager._m.bAnyProcessesPresent, 20000), "a background task did not end");
 		}
 	}
 }

@@ -102,7 +102,9 @@ namespace Tests.Providers
 	/// </summary>
 	internal sealed class TestFileSystem : TALSALIA.PlatformDepended.IFileSystem
 	{
-		static readonly string Root = Path.Combine(Path.GetTempPath(), "prov_tests_fs");
+		// one a run: a fixed name would be shared with every other run on the machine
+		static readonly string Root = Path.Combine(Path.GetTempPath(), "prov_tests_fs_" + Path.GetRandomFileName());
+		static TestFileSystem() { AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(Root, true); } catch { } }; }
 		public override string[] GetRootFolders() { return new[] { Root }; }
 		public override string GetDefaultFolder(EFolderType t) { return Path.Combine(Root, t.ToString()); }
 		public override string GetDefaultLogsFolder() { return Path.Combine(Root, "Logs"); }

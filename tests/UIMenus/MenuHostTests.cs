@@ -91,10 +91,10 @@ namespace Tests.UIMenus
 		/// <summary>
 		/// A playlist given at the start, whose url-tvg names a local XMLTV file, is installed as a
 		/// source; its Update reads the guide; Service → Guide shows the channel list with the
-		/// guide list.
+		/// guide list; a reminder for its channel is set in the scheduler and listed there.
 		/// </summary>
 		[Fact]
-		public void GuideOfALocalXmltvFileOpensFromTheServiceMenuWithItsMenu()
+		public void GuideOfALocalXmltvFileOpensFromTheServiceMenuAndAReminderIsSet()
 		{
 			var data = NewDataDir();
 			var media = Path.Combine(data + "-media");
@@ -108,11 +108,13 @@ namespace Tests.UIMenus
 			var m3u = Path.Combine(media, "list.m3u");
 			File.WriteAllText(m3u, "#EXTM3U url-tvg=\"" + guide + "\"\n#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n");
 
-			var (exitCode, output) = RunHost(data, m3u, "Up", "Enter", "click #Update", "sleep 3", "Home", "Down", "Down", "Down", "Down", "Enter", "Enter", "quit");
+			var (exitCode, output) = RunHost(data, m3u, "Up", "Enter", "click #Update", "sleep 3", "Home", "Down", "Down", "Down", "Down", "Enter", "Enter",
+				"sleep 1", "Down", "sleep 1", "Enter", "sleep 1", "Down", "sleep 1",
+				"Ctrl, K", "Down", "Enter", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "sleep 1", "Right", "quit");
 			Assert.True(exitCode == 0, output);
 			Assert.DoesNotContain("UI thread:", output);
 			var screens = output.Split("==== screen").Skip(1).ToArray();
-			Assert.Equal(11, screens.Length);
+			Assert.Equal(29, screens.Length);
 			// the list is installed as a source with the guide of its url-tvg
 			Assert.Contains("left side: IPTV_Properties", screens[2]);
 			Assert.Contains(guide, screens[2]);
@@ -121,6 +123,16 @@ namespace Tests.UIMenus
 			Assert.Contains("#Action_Guide", screens[9]);
 			Assert.Contains("left side: ChannelList_TvRadio  right side: EPG_List", screens[10]);
 			Assert.Contains("#CustomM3uList", screens[10]);
+			// the list opens; the guide list shows the programmes of its channel
+			Assert.Contains("- One", screens[13]);
+			Assert.True(screens[13].Split('\n').Count(l => l.Contains("EpgEventItemModel")) >= 3, screens[13]);
+			// Scheduler → Set a reminder: the channel picked in the channel selection (list → One), OK
+			Assert.Contains("#Reminder", screens[16]);
+			Assert.Contains("Label: One", screens[26]);
+			Assert.DoesNotContain("#Reminder", screens[27]);
+			Assert.Contains("reminder", File.ReadAllText(Path.Combine(data, "scheduler.dat")));
+			// the scheduler list shows the day of the new task
+			Assert.Contains("EpgEventDayModel", screens[28]);
 		}
 
 		/// <summary>

@@ -396,15 +396,22 @@ namespace PriroRel.PlaybackEngines
 			{
 				return;
 			}
-			try
+			// Off LibVLC's event thread: a native call (aspect ratio, zoom ...) made inside its callback
+			// deadlocks with a Stop and event detach that run at the same time (stop at playback start).
+			Task.Run(() =>
 			{
-				OnPlayStatus();
-				OnPrepared();
-			}
-			catch (Exception x)
-			{
-				Log.WriteLine("VLC.Playing " + x.Message);
-			}
+				if (this._bTerminated)
+					return;
+				try
+				{
+					OnPlayStatus();
+					OnPrepared();
+				}
+				catch (Exception x)
+				{
+					Log.WriteLine("VLC.Playing " + x.Message);
+				}
+			});
 			Task.Run(() =>
 			{
 				// The polling lambda captures this player instance, so after a recreate it keeps

@@ -93,12 +93,8 @@ namespace Providers.OTTBase
             // Fixed at 1, so the step count alone decides whether another request follows.
             int GuideNextDaysAfter = 1;
             m_Step += 1;
-            if (GuideNextDaysAfter == 0 || m_Step >= GetStepCount())
-            {
-                if (m_Task != null)
-                    m_Task.ICustomByProviderTask_OnFinish();
-            }
-            else
+            bool bLast = GuideNextDaysAfter == 0 || m_Step >= GetStepCount();
+            if (!bLast)
                 repeat = true;
 
             if (m_bAborted)
@@ -106,13 +102,23 @@ namespace Providers.OTTBase
 
             // Import happens once, after the last step, with everything gathered from all steps in
             // m_Result.
-            if (m_Result.Count > 0 && !repeat)
+            try
             {
-                BaseTypes.EpgAliasFileID source = ((OTTBase.OTTBaseProviderType)_Provider.GetProviderType()).GetEpgSourceFileID();
-                EPG.EpgInstance.PreImportAndInportItems(m_Result, source.ID, source, _Provider, false);
-                ApiManagerBase.m_Log.WriteLine(string.Format("Guide imported for {0} channels", m_Result.Count));
-                // Frees the collected guide data and sets m_Result to null after import.
-                EPG.Data.EpgDataStorage.DisposeEpgListAndSetNull(ref m_Result);
+                if (m_Result.Count > 0 && !repeat)
+                {
+                    BaseTypes.EpgAliasFileID source = ((OTTBase.OTTBaseProviderType)_Provider.GetProviderType()).GetEpgSourceFileID();
+                    EPG.EpgInstance.PreImportAndInportItems(m_Result, source.ID, source, _Provider, false);
+                    ApiManagerBase.m_Log.WriteLine(string.Format("Guide imported for {0} channels", m_Result.Count));
+                    // Frees the collected guide data and sets m_Result to null after import.
+                    EPG.Data.EpgDataStorage.DisposeEpgListAndSetNull(ref m_Result);
+                }
+            }
+            finally
+            {
+                // The owning task is told the run is over only after the import: its end (and the guide
+                // save that follows it) must find the guide in the storage.
+                if (bLast && m_Task != null)
+                    m_Task.ICustomByProviderTask_OnFinish();
             }
             return true;
         }

@@ -135,7 +135,7 @@ namespace UIC.MenuModels.TopMenus
             {
                 ChListMenuSubsFunctions.ShowChannelPropertiesDialog(list.OwnerAppWindow, node);
             }
-         , (lc & EListCaps.ChannelPropertesDlg) != 0);
+         , (lc & EListCaps.ChannelPropertesDlg) != 0 && node != null);
 
             
             // Edit list and List properties are hidden in guide mode.
