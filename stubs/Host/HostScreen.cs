@@ -165,25 +165,22 @@ namespace Host
                 ((IButtonController)b).SendClicked();
                 return true;
             }
+            // The innermost view that takes the tap: its tap gesture, or a view of the program's
+            // own that takes focus (focus it and press OK on it).
+            var w = UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
             for (var v = e as Element; v != null; v = v.Parent)
             {
-                if (v is View view)
+                if (v is not View view)
+                    continue;
+                var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                if (tap != null)
                 {
-                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-                    if (tap != null)
-                    {
-                        // The platform's tap: MAUI keeps the method that raises Tapped internal.
-                        typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                            ?.Invoke(tap, new object[] { view, null });
-                        return true;
-                    }
+                    // The platform's tap: MAUI keeps the method that raises Tapped internal.
+                    typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        ?.Invoke(tap, new object[] { view, null });
+                    return true;
                 }
-            }
-            // A view of the program's own that takes focus: focus it and press OK on it.
-            var w = UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
-            for (var v = e as Element; v != null && w != null; v = v.Parent)
-            {
-                if (v is View view && w.FocusManager.IsPossibleFocusable(view) && w.FocusManager.DoRequestFocus(view))
+                if (w != null && w.FocusManager.IsPossibleFocusable(view) && w.FocusManager.DoRequestFocus(view))
                 {
                     foreach (bool down in new[] { true, false })
                         w.DispatchKeyEventBack.MyKeyProcessor2(new UIC.Helpers.UICKeyEventArgs(MyKeycode.Enter, down));

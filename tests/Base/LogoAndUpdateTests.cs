@@ -40,7 +40,18 @@ namespace Tests.Base
             var arrived = new List<string>();
             Channel gone = null;
             // as the channel list does: a logo event redraws the item (on the UI thread), which asks for its picture again
-            LogosDownloader.ChLogoUpdateEventHandler ev = (id, tag, fname) => { lock (arrived) arrived.Add(fname ?? "none"); if (fname == null) ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(20); lock (arrived) if (LogosDownloader.g_RootPath != keepRoot) ChannelLogosManager._m.GetImage(gone); }); };
+            LogosDownloader.ChLogoUpdateEventHandler ev = (id, tag, fname) =>
+            {
+                lock (arrived) arrived.Add(fname ?? "none");
+                if (fname == null)
+                    ThreadPool.QueueUserWorkItem(_ =>
+                    {
+                        Thread.Sleep(20);
+                        lock (arrived)
+                            if (LogosDownloader.g_RootPath != keepRoot)
+                                ChannelLogosManager._m.GetImage(gone);
+                    });
+            };
             LogosDownloader.OnUpdateChLogoEvent += ev;
             try
             {
@@ -78,7 +89,7 @@ namespace Tests.Base
         }
 
         [Fact]
-        public void UpdateCheckReadsTheHistoryFileAndTellsOnceOfANewerVersion()
+        public void UpdateCheckReadsTheHistoryFileTellsOnceOfANewerVersionAndReportsNoneWhenAsked()
         {
             BaseEnv.Start();
             using var server = BaseEnv.Serve(out string root, c =>
@@ -104,6 +115,15 @@ namespace Tests.Base
                 Assert.Equal("http://dl.example/setup.exe", told[0].InstallerUrl);
                 Assert.Equal(new[] { "- faster guide" }, told[0].Comments);
                 Assert.True(TaskManager._m.NewVersionNotificator.IsNewVersionAvailable());
+
+                // the Update command (ShowNoResult) on the newest version: "no new version" in the reports
+                init.ApplicationVersion = "2.5.1";
+                TaskReportManager._m.OnStart();
+                var manual = new List<ExchangeHub.Task>();
+                ExchangeHub.AppUpdate.VersionCheckerCreator._m.Create2(manual, ExchangeHub.Task.EForceMode.ShowError | ExchangeHub.Task.EForceMode.ShowNoResult, null);
+                Assert.True(TaskManagerTests.RunAll(manual));
+                Assert.True(TaskReportManager._m.IsAnyReports);
+                Assert.Single(told);
             }
             finally
             {

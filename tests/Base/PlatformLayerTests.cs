@@ -126,9 +126,9 @@ namespace Tests.Base
             Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref plain) >= 2 && Volatile.Read(ref delayed) >= 2, 5000));
             NoPCL.API.Owner.Timer_Destroy(t1);
             NoPCL.API.Owner.Timer_Destroy(t2);
-            Thread.Sleep(60);
+            Thread.Sleep(300);
             int p = Volatile.Read(ref plain), d = Volatile.Read(ref delayed);
-            Thread.Sleep(200);
+            Thread.Sleep(300);
             Assert.Equal(p, Volatile.Read(ref plain));
             Assert.Equal(d, Volatile.Read(ref delayed));
         }

@@ -61,9 +61,8 @@ namespace Tests.Providers
 		public void Dispose()
 		{
 			TALSALIA.PlatformDepended.Sync = m_OldSync;
-			// No source of this test is left for later update rounds.
-			ProvidersManager._m.InitFromTvSources(new List<Provider>());
-			ExchangeHub.TaskManager._m.StopAllExludeSave();
+			// No source of this test is left for later update rounds, no task of it runs on.
+			Tests.Lists.ListsEnv.StopBackgroundWork();
 			ExchangeHub.TaskManager._m.Resume();
 			try { Directory.Delete(Dir, true); } catch { }
 		}

@@ -61,13 +61,14 @@ namespace Tests.UIChannels
         }
 
         [Fact]
-        public void AnM3uGivenAtStartBecomesAListWhoseFoldersOpenAndWhoseChannelsPlayAndSwitch()
+        public void AnM3uGivenAtStartBecomesAListWhoseFoldersOpenAndWhoseChannelsPlayAndSwitchByKeysAndNumbers()
         {
             var data = Path.Combine(Path.GetTempPath(), "uich-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             var m3u = Path.Combine(data + "-list.m3u");
-            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 group-title=\"News\",Chan One\nhttp://127.0.0.1:9/one.ts\n" +
-                "#EXTINF:-1 group-title=\"News\",Chan Two\nhttp://127.0.0.1:9/two.ts\n#EXTINF:-1 group-title=\"Music\",Chan Three\nhttp://127.0.0.1:9/three.ts\n");
+            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 tvg-chno=\"1\" group-title=\"News\",Chan One\nhttp://127.0.0.1:9/one.ts\n" +
+                "#EXTINF:-1 tvg-chno=\"2\" group-title=\"News\",Chan Two\nhttp://127.0.0.1:9/two.ts\n" +
+                "#EXTINF:-1 tvg-chno=\"3\" group-title=\"Music\",Chan Three\nhttp://127.0.0.1:9/three.ts\n");
 
             // the program offers the file as a list of channels; OK, then OK in the source's properties
             var (exitCode, output) = RunHost(data, m3u, "Enter", "click #Button_OK");
@@ -75,11 +76,14 @@ namespace Tests.UIChannels
             Assert.DoesNotContain("UI thread:", output);
             InOrder(output, "#Do you wish use this file like list of channels", "left side: IPTV_Properties", m3u);
 
-            // the next start shows the channel lists (the start option "channel list")
+            // the next start shows the channel lists (the start option "channel list"); the hint on
+            // the first digit was seen already
             if (NoPCL.API.Owner == null)
                 NoPCLImp.NoPLCImpementation.Init(null);
-            new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(data, "ProgTV.ini")), true, null).WriteInt("Controls", "SetLastChannelOnStart", 3);
-            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Enter", "Enter", "F12", "ChannelUp", "F12", "ChannelDown", "F12");
+            var ini = new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(data, "ProgTV.ini")), true, null);
+            ini.WriteInt("Controls", "SetLastChannelOnStart", 3);
+            ini.WriteString("Tooltips", "Disabled", "c");
+            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Enter", "Enter", "F12", "ChannelUp", "F12", "ChannelDown", "F12", "3", "Enter", "F12");
             Assert.True(exitCode == 0, output);
             Assert.DoesNotContain("UI thread:", output);
             InOrder(output,
@@ -87,11 +91,14 @@ namespace Tests.UIChannels
                 // the list: its folders by group-title
                 "- Music", "- News",
                 // the folder News
-                "LeftMenuCaptionView: News", "- Chan One", "- Chan Two",
+                "LeftMenuCaptionView: News", "- 1. Chan One", "- 2. Chan Two",
                 // Enter played the channel: the video panel and the OSD with its name
-                "right side: Video2", "CaptionLabel: Chan One",
-                "CaptionLabel: Chan Two",
-                "CaptionLabel: Chan One");
+                "right side: Video2", "CaptionLabel: 1. Chan One",
+                // channel + and channel -
+                "CaptionLabel: 2. Chan Two",
+                "CaptionLabel: 1. Chan One",
+                // the number 3 finds the channel of the other folder and Enter plays it
+                "- 3. Chan Three", "left side: None  right side: Video2", "CaptionLabel: 3. Chan Three");
             try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
         }
     }

@@ -11,6 +11,16 @@ namespace Tests.UIDialogs
     /// </summary>
     public class DialogPanelsWalkTests
     {
+        /// <summary>The host's answers so far: a screen, or a line saying a command did nothing.</summary>
+        static int Answers(System.Text.StringBuilder output)
+        {
+            lock (output)
+            {
+                var o = output.ToString();
+                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
+            }
+        }
+
         /// <summary>
         /// Runs the host with the walk of the given modes; each step waits for a line of the
         /// output, then types its lines.
@@ -49,9 +59,12 @@ namespace Tests.UIDialogs
                 check?.Invoke();
                 foreach (var l in lines)
                 {
+                    // as a person types: the next key once the screen of this one is shown, so what
+                    // the program posts to the UI thread meanwhile runs before it
+                    int shown = Answers(output);
                     p.StandardInput.WriteLine(l);
-                    // as a person types: what the program posts to the UI thread runs before the next key
-                    Thread.Sleep(300);
+                    for (int i = 0; i < 100 && Answers(output) == shown; i++)
+                        Thread.Sleep(50);
                 }
             }
             p.StandardInput.WriteLine("quit");

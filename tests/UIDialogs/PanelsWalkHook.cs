@@ -25,9 +25,6 @@ internal class StartupHook
         while (AppWindowsManager.MainWindow?.LeftSideManager == null || AppWindowsManager.MainWindow.IUIMainApi_GetMenuMode() == ELeftSideMode.None)
             Thread.Sleep(100);
         Thread.Sleep(500);
-        // the program's own popup dialogs, as the Windows head registers them
-        if (UIC.PlatformDepended.API.PlatformDialogs.GetType() == typeof(UIC.PlatformDepended.IPlatformDialogs))
-            UIC.PlatformDepended.API.PlatformDialogs = new PriroRel.PlatformDependedCode.FtvEssentialsPlatformDialogs();
         foreach (var name in modes)
         {
             var m = Enum.Parse<ELeftSideMode>(name);

@@ -30,10 +30,19 @@ namespace Tests.UIDialogs
             return (p.ExitCode, output.Result + err.Result);
         }
 
+        /// <summary>The host's answers so far: a screen, or a line saying a command did nothing.</summary>
+        static int Answers(System.Text.StringBuilder output)
+        {
+            lock (output)
+            {
+                var o = output.ToString();
+                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
+            }
+        }
+
         /// <summary>
-        /// Runs the host with this assembly as its startup hook (PanelsWalkHook.cs, here only for
-        /// the program's own popup dialogs) and types each step's lines as a person does, one at a
-        /// time; after a step its check runs.
+        /// Runs the host and types each step's lines as a person does, one at a time (what the
+        /// program posts to the UI thread runs before the next key); after a step its check runs.
         /// </summary>
         static (int exitCode, string output) RunHostPaced(string data, params (string[] lines, Action check)[] steps)
         {
@@ -45,8 +54,6 @@ namespace Tests.UIDialogs
             var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             foreach (var a in new[] { dll, "/data", data })
                 psi.ArgumentList.Add(a);
-            psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(TvSourcesDialogTests).Assembly.Location;
-            psi.Environment["UIDLG_WALK"] = "TvSources";
             var output = new System.Text.StringBuilder();
             using var p = new Process { StartInfo = psi };
             p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -57,7 +64,7 @@ namespace Tests.UIDialogs
             for (int i = 0; i < 600; i++)
             {
                 lock (output)
-                    if (output.ToString().Contains("walk done"))
+                    if (output.ToString().Contains("Sp.MA Started"))
                         break;
                 Thread.Sleep(50);
             }
@@ -66,8 +73,12 @@ namespace Tests.UIDialogs
             {
                 foreach (var l in lines)
                 {
+                    // as a person types: the next key once the screen of this one is shown, so what
+                    // the program posts to the UI thread meanwhile runs before it
+                    int shown = Answers(output);
                     p.StandardInput.WriteLine(l);
-                    Thread.Sleep(300);
+                    for (int i = 0; i < 100 && Answers(output) == shown; i++)
+                        Thread.Sleep(50);
                 }
                 try { check?.Invoke(); }
                 catch (Exception ex) { failed = ex; break; }

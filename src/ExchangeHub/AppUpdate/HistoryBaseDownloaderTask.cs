@@ -65,6 +65,9 @@ namespace ExchangeHub
             vp.Comments.Add(l);
         }
       }
+      // A check the user asked for (ShowNoResult) tells also that there is nothing newer.
+      if (text != null && (m_Force & EForceMode.ShowNoResult) != 0 && !(new AppUpdate.VersionInfo(vp.LastVersionOnSite) > TaskManager._m.NewVersionNotificator.GetLastNotInterestingVersion(true)))
+        TaskReportManager._m.AddItem(TaskReport.EType.Result, "", TALSALIA.Loc.g.GetString("Update_NoNewVerion"), null, null);
       m_Ev?.Invoke(vp);
     }
   }
