@@ -83,7 +83,12 @@ namespace Host
             else if (e is ListView lv && lv.ItemsSource != null)
             {
                 foreach (var item in lv.ItemsSource)
+                {
                     sb.Append(' ', depth * 2).Append(item == lv.SelectedItem ? "> " : "- ").AppendLine(item?.ToString());
+                    if (lv.IsGroupingEnabled && item is System.Collections.IEnumerable rows)
+                        foreach (var row in rows)
+                            sb.Append(' ', depth * 2 + 2).Append(row == lv.SelectedItem ? "> " : "- ").AppendLine(row?.ToString());
+                }
             }
             foreach (var c in e.GetVisualChildren())
                 Walk(c, tree ? depth + 1 : depth, sb);
