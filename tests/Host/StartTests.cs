@@ -43,5 +43,15 @@ namespace Tests.Host
             Assert.Contains("left side: IPTV_Properties", screens[2]);
             Assert.DoesNotContain("UI thread:", output);
         }
+
+        [Fact]
+        public void SettingsOptionsListsTheOptionsPagesAndOpensOne()
+        {
+            var (exitCode, output) = RunHost("Home", "Down", "Down", "Down", "Down", "Down", "Enter", "Down", "Enter", "Down", "Enter", "quit");
+            Assert.True(exitCode == 0, output);
+            var screens = output.Split("==== screen");
+            Assert.Contains("#Options_UserInterface", screens[^2]);
+            Assert.Contains("left side: Options_ChannelList", screens[^1]);
+        }
     }
 }

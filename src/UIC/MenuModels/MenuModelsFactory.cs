@@ -15,6 +15,22 @@ namespace UIC.MenuModels
 	/// </summary>
 	public static class MenuModelsFactory
 	{
+		/// <summary>
+		/// The options pages of the options root, each with its page's caption.
+		/// </summary>
+		static readonly (ELeftSideMode, string)[] OptionsPages =
+		{
+			(ELeftSideMode.Options_UI, "Options_UserInterface"), (ELeftSideMode.Options_ChannelList, "Options_ChannelList"),
+			(ELeftSideMode.Options_Controls, "Options_Controls"), (ELeftSideMode.Options_AudioParams, "Options_Audio"),
+			(ELeftSideMode.Options_Subtitles, "Subtitles"), (ELeftSideMode.Options_VideoGeo, "Options_Video"),
+			(ELeftSideMode.Options_VideoColor, "Color"), (ELeftSideMode.Options_VideoCodecs, "Codecs"),
+			(ELeftSideMode.Options_Player, "Options_Playback"), (ELeftSideMode.Options_Timeshift, "Timeshift"),
+			(ELeftSideMode.Options_Record, "Options_Record"), (ELeftSideMode.Options_Scheduler, "Scheduler"),
+			(ELeftSideMode.Options_ProgDvbGuide, "Guide"), (ELeftSideMode.Options_Network, "Network"),
+			(ELeftSideMode.Options_ParentControl, "Parent control"), (ELeftSideMode.Options_AppData, "App data"),
+			(ELeftSideMode.Options_Debug, "Debug and repair"),
+		};
+
 		public static UicMenuItemList CreateMenus3(AppWindow wnd, EMenuMode mode, DlgPanelInitParams imps, out int selected, bool isGuiMenu)
 		{
 			var list = new UicMenuItemList(wnd);
@@ -43,7 +59,9 @@ namespace UIC.MenuModels
 					RootTopMainMenu.Create(list, RootTopMainMenu.ECase.Normal, wnd != AppWindowsManager.MainWindow, wnd.ChannelListState != null);
 					break;
 				case EMenuMode.OptionsRoot:
-					list.AddList(SettingsMenu.Create(wnd));
+					if (!TALSALIA.Customization.Manager.Current.GetOptionsRoot(list, isGuiMenu))
+						foreach (var (page, caption) in OptionsPages)
+							list.AddProcItem(TALSALIA.Loc.g.GetString(caption), () => wnd.IUIMainApi_SwitchMode(page, RightSide.ERightSideMode.NoChange, new DlgPanelInitParams()));
 					break;
 				case EMenuMode.ChannelContext:
 					GenChannelContextMenu.CreateContextMenu(list, imps.GraphID, isBindKey, isGuiMenu);
