@@ -105,7 +105,7 @@ namespace Host
         };
 
         /// <summary>
-        /// A key name (a MyKeycode, or a digit), `type TEXT`, `click TEXT`, or `quit`.
+        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT`, or `quit`.
         /// </summary>
         public static void Command(string line)
         {
@@ -131,6 +131,10 @@ namespace Host
                 Console.WriteLine(Click(line.Substring(6).Trim()) ? Print() : "no such view: " + line.Substring(6));
                 return;
             }
+            // `long KEY`: the key held down, as the platform reports a long press.
+            bool isLong = line.StartsWith("long ");
+            if (isLong)
+                line = line.Substring(5).Trim();
             if (!TryKey(line, out var key))
             {
                 Console.WriteLine("unknown key: " + line);
@@ -141,7 +145,7 @@ namespace Host
             // to the window's last step.
             foreach (bool down in new[] { true, false })
             {
-                var args = new UIC.Helpers.UICKeyEventArgs(key, down);
+                var args = new UIC.Helpers.UICKeyEventArgs(key, down ? 0 : 1, down) { bIsLongPress = isLong && down };
                 if (!w.DispatchKeyEvent(args, out _) && !w.DispatchKeyEventBack.MyKeyProcessor2(args))
                     w.FinalDispatchNotProcessedKeyEvent(args);
             }
