@@ -145,7 +145,7 @@ namespace Host
             // to the window's last step.
             foreach (bool down in new[] { true, false })
             {
-                var args = new UIC.Helpers.UICKeyEventArgs(key, down ? 0 : 1, down) { bIsLongPress = isLong && down };
+                var args = new UIC.Helpers.UICKeyEventArgs(key, isLong && down ? 1 : 0, down) { bIsLongPress = isLong && down };
                 if (!w.DispatchKeyEvent(args, out _) && !w.DispatchKeyEventBack.MyKeyProcessor2(args))
                     w.FinalDispatchNotProcessedKeyEvent(args);
             }
