@@ -39,6 +39,7 @@ namespace Tests.UIDialogs
             psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DialogPanelsWalkTests).Assembly.Location;
             psi.Environment["UIDLG_WALK"] = modes;
             psi.Environment["UIDLG_REOPEN"] = "1";
+            psi.Environment["UIDLG_CHANNELS"] = "1";
             var output = new StringBuilder();
             using var p = new Process { StartInfo = psi };
             p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -81,9 +82,8 @@ namespace Tests.UIDialogs
         public void EveryPanelOpensAndTheParentalPasswordIsSavedOnOkOnlyAndAskedForBeforeItChanges()
         {
             // Left-side panels: the window shows the mode. Popup panels: a popup opens. The TV
-            // source panels are opened from the TV sources (TvSourcesDialogTests); the ones that
-            // need an object (a channel, tree, record, reminder, film, key binding, providers to scan) or the
-            // native engine (registration, tuners) are not here.
+            // source panels are opened from the TV sources (TvSourcesDialogTests); the registration page
+            // needs the native engine, the playback page the desktop app's elements.
             var panels = new[]
             {
                 "Options_AppData", "Options_AudioCodecs", "Options_AudioParams", "Options_ChannelList", "Options_Codecs", "Options_Controls",
@@ -91,7 +91,7 @@ namespace Tests.UIDialogs
                 "Options_Player", "Options_ProgDvbGuide", "Options_ProgDvbOsdOptions", "Options_Record", "Options_ResetAppConfics", "Options_Scanner",
                 "Options_Scheduler", "Options_Subtitles", "Options_Timeshift", "Options_Video3D", "Options_VideoCodecs", "Options_VideoColor",
                 "Options_VideoGeo", "ProgDVB_ChannelList", "ProgDvb_ParentControl", "DebugInfo2", "ChannelList_TvRadio", "ChannelList_Undelete",
-                "ChannelList_RemoveChannelsFromBase", "ChannelsRelationsCommandMenu", "LeftMenuEpgList", "Menu", "PresetupOnFirstStart", "VOD",
+                "ChannelList_RemoveChannelsFromBase", "ChannelsRelationsCommandMenu", "LeftMenuEpgList", "Menu", "PresetupOnFirstStart", "VOD", "VODInfo", // a film's info opens from the VOD page
                 "WaitingSavingData", "WaitingUpdateOfList", "SchedulerCommandsMenu", "TeletextMenu", "TvSources", "GlobalGuideLinks",
                 "PositionerProperties", "SatPositionsProperties",
             };
@@ -100,20 +100,36 @@ namespace Tests.UIDialogs
                 "AboutMe", "AboutMe_Credits", "AskPassword", "ParentControl", "ChFormatInfo", "DownloadInstaller", "DownloadSkin",
                 "MessageBox", "NewVersionNotify", "OpenURL", "PurchasesDlg", "Rename", "UpdatingStatus", "SleepTimer", "AccessAuthentication",
             };
+            // the panels that need an object get what their callers hand in: a channel (node) of the list
+            // imported first, its tree, its provider, a reminder, a record, a film
+            var withObject = new[]
+            {
+                "ChannelProperties", "ChannelProperties.file", "ChannelList_Properties", "ChannelSearching", "IPTV_Tricolor", "Options_UI", "IPTV_GenUrl", "M3U_Template", "DVBTunerProperties", "LnbProperties",
+            };
+            var popupsWithObject = new[] { "LearnKey", "ReminderPropertiesTask", "DoReminder", "RecordingInfoDlg", "RecordingEditDlg" };
+            panels = panels.Concat(withObject).ToArray();
+            popups = popupsWithObject.Concat(popups).ToArray();
             var data = Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
+            var m3u = data + ".m3u";
+            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1,Chan One\nhttp://127.0.0.1:9/one.ts\n");
             try
             {
-                // the walk ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password
-                var (exitCode, output) = RunHostWalk(data, string.Join(",", panels.Concat(popups).Append("Options_ParentControl")),
+                // first a list is imported through the TV sources (M3U source, its URL, OK, OK);
+                // the walk waits for its channel, and ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password
+                var (exitCode, output) = RunHostWalk(data, string.Join(",", panels.Concat(popups).Append("SchedulerTask").Append("Options_ParentControl")),
+                    ("Sp.MA Started", null, new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }),
                     ("walk done", null, new[] { "Enter", "type 1234", "click #Button_Cancel" }),
                     ("walk reopened 1", () => Assert.DoesNotContain("Password", Ini(data)), new[] { "Enter", "type 1234", "click #Button_OK" }),
                     ("walk reopened 2", () => Assert.Contains("Password=1234", Ini(data)), new[] { "Enter", "type 9999", "Down", "Enter", "type 5555", "click #Button_OK" }));
                 Assert.True(exitCode == 0, output);
                 Assert.DoesNotContain("UI thread:", output);
                 foreach (var m in panels.Append("Options_ParentControl"))
-                    Assert.Contains("walk " + m + ": " + m + "\n", output);
+                    Assert.Contains("walk " + m + ": " + m.Split('.')[0] + "\n", output);
                 foreach (var m in popups)
                     Assert.Contains("walk " + m + ": popup\n", output);
+                // unregistered: the scheduler task is refused (its message instead of its panel, no exception)
+                Assert.DoesNotContain("walk SchedulerTask panel: SchedulerRecordTaskPropertiesDlgPanel", output);
+                Assert.DoesNotContain("walk SchedulerTask: FAIL", output);
                 // the page asked for the old password only once one was set, and refused the wrong one
                 var third = output.Substring(output.IndexOf("walk reopened 2"));
                 Assert.DoesNotContain("#PC_OldPassword", output.Substring(0, output.IndexOf("walk reopened 2")));
@@ -124,6 +140,7 @@ namespace Tests.UIDialogs
             finally
             {
                 try { Directory.Delete(data, true); } catch (IOException) { }
+                File.Delete(m3u);
             }
         }
     }

@@ -230,6 +230,7 @@ namespace UIC.Actions
             if (TALSALIA.Customization.GlobalCPC.CpcPlatform == TALSALIA.Customization.ECpcPlatform.Windows_WPF)
                 menuActionList.Add(new UIC.Actions.MenuHotKeysActions.SwitchToProgDVBMenuHotKeyAction());
             menuActionList.Add(new UIC.Actions.MenuHotKeysActions.VodMenuHotKeyAction());
+            menuActionList.Add(new UIC.MenuModels.TopMenus.UicEditTopMenu.RenameMenuHotKeyAction());
 
             if (TALSALIA.Customization.GlobalUI.bPossibleAutoFitAppWindow)
             {

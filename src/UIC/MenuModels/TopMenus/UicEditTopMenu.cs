@@ -162,5 +162,28 @@ namespace UIC.MenuModels.TopMenus
             });
         }
 
+        /// <summary>Renames the current node of the channel list through the rename panel.</summary>
+        public class RenameMenuHotKeyAction : Actions.MenuHotKeysActions.BaseMenuHotKeyAction
+        {
+            public RenameMenuHotKeyAction() : base(TALSALIA.Loc.g.GetString("Rename"), Actions.MenuHotKeysActions.Shortcuts.Rename) { }
+
+            public override bool Execute()
+            {
+                var wnd = Window;
+                Node node = wnd?.ChannelListState?.CurrentNode;
+                ChannelTree tree = node?.ParentChannelTree;
+                if (tree == null)
+                    return false;
+                var imps = new DlgPanelInitParams { Caption = node.Text, ObjectParam = node };
+                imps.RenameEvent = (newName, tag) =>
+                {
+                    if (tree.OnRename(node, newName))
+                        wnd.IUIMainApi_SendSimpleCommand(AppWindows.EUICSimpleCommands.RefreshChannelList);
+                };
+                wnd.RaisePopupDlgPanel(ELeftSideMode.Rename, imps);
+                return true;
+            }
+        }
+
     }
 }

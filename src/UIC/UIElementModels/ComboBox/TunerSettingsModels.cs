@@ -466,7 +466,8 @@ namespace UIC.UIElementModels.ComboBox
 			// The first LNB position drives the shown satellite. An empty list gives position 0.
 			_CurrentID = new Providers.Satellite.CTransponderListID(ETunerType.DVB_S, _SelectedPositionsList.Count > 0 ? _SelectedPositionsList[0] : 0);
 
-			SetValue(GetValue());
+			if (_View != null) // none yet when the Lnb constructor runs this before CreateView
+				SetValue(GetValue());
 		}
 		protected override string GetValue()
 		{
