@@ -38,8 +38,8 @@ namespace Tests.UIChannels
             }
             foreach (var l in lines.Append("quit"))
             {
-                // the next line once the host has answered the last one (its screen), and the
-                // program's queued work has run
+                // the next line once the host has answered this one (its screen) and the program's
+                // queued work has run (a panel that a click opens takes the keys after its opening)
                 int len;
                 lock (output)
                     len = output.Length;
@@ -51,7 +51,7 @@ namespace Tests.UIChannels
                         if (output.Length > len && output.ToString().TrimEnd().EndsWith("===="))
                             break;
                 }
-                Thread.Sleep(200);
+                Thread.Sleep(l.StartsWith("click") ? 800 : 200);
             }
             p.StandardInput.Close();
             Assert.True(p.WaitForExit(60000), "the host did not end");

@@ -66,10 +66,10 @@ namespace ChList.Import
 				else
 				{
 					id = new ChannelID();
-					id.SetIptvID(it.Name, it.Group?.Name, 0);
+					id.SetIptvID(it.Name, it.Group?.Name, Channel.EMPTY_SID_VALUE);
 					// the same name twice in one group: the URL tells them apart (as the enhancer's UpdateOnlyUniqChannelID does)
 					if (!used.Add(id.m_TransponderID))
-						id.SetDvbOverIPID(it.Url, 0);
+						id.SetDvbOverIPID(it.Url, Channel.EMPTY_SID_VALUE);
 					id.m_DevID = p.m_DevID.m_ID;
 				}
 				res.Add(it.GetAsEngineChannel(i, id, p));

@@ -29,6 +29,8 @@ namespace PriroRel.PopupDialogs
 			}
 			if (focusedBeforeDialog != null && d.OwnerAppWindow is FtvAppWindows.AppWindowForms w && w.FocusManager != null)
 				w.FocusManager.DoAsyncRequestFocus(focusedBeforeDialog);
+			else if (d.OwnerAppWindow is FtvAppWindows.AppWindowForms w2 && w2.FocusManager != null)
+				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => { if (!w2.FocusManager.IsReallyFocused()) w2.FocusManager.FindFocus(w2.Content); });
 		}
 
 		static PopupBaseDialog[] Snapshot()

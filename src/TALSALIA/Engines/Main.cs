@@ -382,6 +382,7 @@ namespace TALSALIA.Engines
 			}
 
 			CurrentChannelStore.OnSetChannel(p, res);
+			Storage.RemoteControlPosition.OnSetChListPosition(p);
 			AfterChangeGraphOfSystemPlayer(engine, res);
 			OnSetChannelOrFile?.Invoke(ch, isFile ? p.Url : null, p.SetChildChannelMode);
 			OnAfterChannelOrFileChange?.Invoke(res, ch, p.Url, isFile, IsCurrentGraphID(res), true);
@@ -434,6 +435,7 @@ namespace TALSALIA.Engines
 			}
 			CrashChannelProtection.OnStopChannel();
 			CurrentChannelStore.OnSetChannel(p, p.GraphID);
+			Storage.RemoteControlPosition.OnSetChListPosition(p);
 			AfterChangeGraphOfSystemPlayer(engine, p.GraphID);
 			OnAfterChannelOrFileChange?.Invoke(p.GraphID, null, null, false, true, engine != null);
 		}

@@ -126,7 +126,7 @@ namespace TALSALIA.UI
                 var p = new UIC.DialogPanels.DlgPanelInitParams();
                 p.Caption = "";
                 p.DialogText = w2;
-                p.PopupOKEvent = null;
+                p.PopupOKEvent = onOk;
                 w.RaisePopupDlgPanel(UIC.LeftSide.ELeftSideMode.MessageBox, p);
             }
         }

@@ -146,6 +146,9 @@ namespace UIC.MultiChannel
                 try
                 {
                   LeftSide.ELeftSideMode leftMode = OwnerAppWindow.IUIMainApi_GetMenuMode();
+                  // No left panel yet (a channel restored at start): nothing to keep on the left.
+                  if (leftMode == LeftSide.ELeftSideMode.Unknow)
+                    leftMode = LeftSide.ELeftSideMode.None;
                   DialogPanels.DlgPanelInitParams dlgInitParams = OwnerAppWindow.LeftSideManager.CurrentMenuPanelParam;
 
                   // In the Scheduler and ChannelsRelations views the left menu is hidden for every

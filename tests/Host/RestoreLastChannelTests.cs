@@ -1,0 +1,122 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// A later start plays the channel that played last (the default start option "last channel").
+    /// </summary>
+    public class RestoreLastChannelTests
+    {
+        /// <summary>
+        /// Starts the host on the data folder (and the file), waits for its first screen, then types
+        /// the lines one at a time, each after the screen of the one before.
+        /// </summary>
+        static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
+        {
+            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
+            var dir = bin;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
+                dir = dir.Parent;
+            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in file == null ? new[] { dll, "/data", data } : new[] { dll, "/data", data, file })
+                psi.ArgumentList.Add(a);
+            var output = new System.Text.StringBuilder();
+            using var p = new Process { StartInfo = psi };
+            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            p.Start();
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            int Screens() { lock (output) return output.ToString().Split("==== screen").Length - 1; }
+            void WaitScreens(int n) { for (int i = 0; i < 400 && Screens() < n; i++) Thread.Sleep(50); }
+            WaitScreens(1);
+            foreach (var l in lines)
+            {
+                int n = Screens();
+                p.StandardInput.WriteLine(l);
+                WaitScreens(n + 1);
+                Thread.Sleep(150);
+            }
+            p.StandardInput.WriteLine("quit");
+            p.StandardInput.Close();
+            Assert.True(p.WaitForExit(60000), "the host did not end");
+            p.WaitForExit();
+            lock (output)
+                return (p.ExitCode, output.ToString());
+        }
+
+        /// <summary>A stream server on this machine: every path answers ten seconds of silence (WAV).</summary>
+        static System.Net.HttpListener Serve(out string url)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var l = new System.Net.HttpListener();
+            l.Prefixes.Add(url = "http://127.0.0.1:" + port + "/");
+            l.Start();
+            var m = new MemoryStream();
+            var w = new BinaryWriter(m);
+            int size = 8000 * 10;
+            w.Write("RIFF"u8.ToArray()); w.Write(36 + size); w.Write("WAVEfmt "u8.ToArray());
+            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+            w.Write("data"u8.ToArray()); w.Write(size); w.Write(new byte[size]);
+            byte[] body = m.ToArray();
+            Task.Run(() =>
+            {
+                while (l.IsListening)
+                {
+                    try
+                    {
+                        var c = l.GetContext();
+                        c.Response.ContentType = "audio/wav";
+                        c.Response.ContentLength64 = body.Length;
+                        c.Response.OutputStream.Write(body, 0, body.Length);
+                        c.Response.Close();
+                    }
+                    catch (Exception) { }
+                }
+            });
+            return l;
+        }
+
+        [Fact]
+        public void TheChannelPlayedFromTheListPlaysAgainAtTheNextStart()
+        {
+            using var server = Serve(out string url);
+            var data = Path.Combine(Path.GetTempPath(), "restore-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            // no sound card here: LibVLC's silent audio output
+            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
+            var m3u = data + "-list.m3u";
+            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 tvg-chno=\"1\" group-title=\"News\",Chan One\n" + url + "one.wav\n" +
+                "#EXTINF:-1 tvg-chno=\"2\" group-title=\"Music\",Chan Two\n" + url + "two.wav\n");
+            try
+            {
+                // run 1: the file given at start becomes a list of channels
+                var (exitCode, output) = RunHost(data, m3u, "Enter", "click #Button_OK");
+                Assert.True(exitCode == 0, output);
+                Assert.Contains("left side: IPTV_Properties", output);
+
+                // run 2: main menu > channel list > the list > the folder Music > its channel
+                (exitCode, output) = RunHost(data, null, "Down", "Down", "Enter", "Down", "Enter", "Enter", "Enter", "Enter", "Enter");
+                Assert.True(exitCode == 0, output);
+                var last = output.Split("==== screen")[^1];
+                Assert.True(last.Contains("right side: Video2") || last.Contains("right side: Radio"), output);
+
+                // run 3: no keys; the first screen plays that channel (beside it, its folder)
+                (exitCode, output) = RunHost(data, null);
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+                var first = output.Split("==== screen")[1];
+                Assert.True((first.Contains("right side: Video2") || first.Contains("right side: Radio")) && first.Contains("- 2. Chan Two") && !first.Contains("Chan One"), output);
+            }
+            finally
+            {
+                try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
+            }
+        }
+    }
+}
