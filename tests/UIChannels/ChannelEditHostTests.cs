@@ -10,7 +10,7 @@ namespace Tests.UIChannels
     {
         /// <summary>
         /// Starts the host on the data folder (and the file), waits for its first screen, then types
-        /// the lines one at a time, as a person does.
+        /// the lines one at a time, each once the screen answering the one before is printed.
         /// </summary>
         static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
         {
@@ -58,18 +58,6 @@ namespace Tests.UIChannels
             p.WaitForExit();
             lock (output)
                 return (p.ExitCode, output.ToString());
-        }
-
-        /// <summary>Each text is found in the output after the one before it.</summary>
-        static void InOrder(string output, params string[] texts)
-        {
-            int at = 0;
-            foreach (var t in texts)
-            {
-                int i = output.IndexOf(t, at);
-                Assert.True(i >= 0, "not found after " + at + ": " + t + "\n" + output);
-                at = i + t.Length;
-            }
         }
 
         /// <summary>The part of the output after the last occurrence of the text.</summary>

@@ -37,6 +37,8 @@ namespace UIC.ChannelList.CpcOwner
 		protected override void AfterImportChannels()
 		{
 			TALSALIA.Engines.Storage.RemoteControlPosition.ResetAfterUpdateOfChannelList();
+			// the first list becomes current once an import made one (as Load does at the start)
+			TALSALIA.PlatformDepended.Sync.UIRunAsync(() => { if (GetCurrentTree() == null) SelectByFileNameOrFirst(null); });
 		}
 
 		public override ChList.ChannelTree GetCurrentTree()
