@@ -109,30 +109,30 @@ namespace Tests.UIMenus
 			File.WriteAllText(m3u, "#EXTM3U url-tvg=\"" + guide + "\"\n#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n");
 
 			var (exitCode, output) = RunHost(data, m3u, "Up", "Enter", "click #Update", "sleep 3", "Home", "Down", "Down", "Down", "Down", "Enter", "Enter",
-				"sleep 1", "Down", "sleep 1", "Enter", "sleep 1", "Down", "sleep 1",
+				"sleep 1", "Down", "sleep 1", "Down", "sleep 1",
 				"Ctrl, K", "Down", "Enter", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "sleep 1", "Right", "quit");
 			Assert.True(exitCode == 0, output);
 			Assert.DoesNotContain("UI thread:", output);
 			var screens = output.Split("==== screen").Skip(1).ToArray();
-			Assert.Equal(29, screens.Length);
+			Assert.Equal(28, screens.Length);
 			// the list is installed as a source with the guide of its url-tvg
 			Assert.Contains("left side: IPTV_Properties", screens[2]);
 			Assert.Contains(guide, screens[2]);
 			Assert.Contains(Directory.GetFiles(Path.Combine(data, "EPG")), f => Path.GetFileName(f).StartsWith("Epg-") && f.EndsWith(".dat"));
-			// Service → Guide
+			// Service → Guide: the current list (set by the import) beside the guide list
 			Assert.Contains("#Action_Guide", screens[9]);
 			Assert.Contains("left side: ChannelList_TvRadio  right side: EPG_List", screens[10]);
-			Assert.Contains("#CustomM3uList", screens[10]);
-			// the list opens; the guide list shows the programmes of its channel
-			Assert.Contains("- One", screens[13]);
-			Assert.True(screens[13].Split('\n').Count(l => l.Contains("EpgEventItemModel")) >= 3, screens[13]);
+			Assert.Contains("#CustomM3uList", screens[11]);
+			// the guide list shows the programmes of the list's channel
+			Assert.Contains("- One", screens[12]);
+			Assert.True(screens[12].Split('\n').Count(l => l.Contains("EpgEventItemModel")) >= 3, screens[12]);
 			// Scheduler → Set a reminder: the channel picked in the channel selection (list → One), OK
-			Assert.Contains("#Reminder", screens[16]);
-			Assert.Contains("Label: One", screens[26]);
-			Assert.DoesNotContain("#Reminder", screens[27]);
+			Assert.Contains("#Reminder", screens[15]);
+			Assert.Contains("Label: One", screens[25]);
+			Assert.DoesNotContain("#Reminder", screens[26]);
 			Assert.Contains("reminder", File.ReadAllText(Path.Combine(data, "scheduler.dat")));
 			// the scheduler list shows the day of the new task
-			Assert.Contains("EpgEventDayModel", screens[28]);
+			Assert.Contains("EpgEventDayModel", screens[27]);
 		}
 
 		/// <summary>
