@@ -115,8 +115,9 @@ namespace Tests.UIDialogs
             try
             {
                 // first a list is imported through the TV sources (M3U source, its URL, OK, OK);
-                // the walk waits for its channel, and ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password
-                var (exitCode, output) = RunHostWalk(data, string.Join(",", panels.Concat(popups).Append("SchedulerTask").Append("Options_ParentControl")),
+                // the walk waits for its channel, and ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password.
+                // The popups come first: one gives its editor the focus 200 ms after it shows, and the panels after it take it back
+                var (exitCode, output) = RunHostWalk(data, string.Join(",", popups.Concat(panels).Append("SchedulerTask").Append("Options_ParentControl")),
                     ("Sp.MA Started", null, new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }),
                     ("walk done", null, new[] { "Enter", "type 1234", "click #Button_Cancel" }),
                     ("walk reopened 1", () => Assert.DoesNotContain("Password", Ini(data)), new[] { "Enter", "type 1234", "click #Button_OK" }),
