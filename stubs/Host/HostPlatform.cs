@@ -32,8 +32,9 @@ namespace Host
             PlatformDepended.AppBilling = new UIC.PD.WinLicense.WinLicenseAppBilling();
             PriroRel.FtvPlatformDepended.PlatformUI = new PriroRel.FtvPlatformDepended.IPlatformUI();
             TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =
-                new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new EngineWrapper.ProgEngine.EmptyDirectEngineAPI());
+                new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new HostLicenceEngineAPI());
             PriroRel.FtvAppWindows.AppWindowForms.OsWindowApiCreator = (handler, wnd, cp) => new HostOsWindowApi();
+            UIC.AppWindows.AppWindowsManager.InitWindowBase += (wnd, handler) => wnd.PlatformDependedWindowApi = new HostAppMainWindow();
             PriroRel.MainLifeCycle.FormsLoading.Create = () => new HostLoading();
         }
     }
@@ -123,6 +124,21 @@ namespace Host
     }
 
     /// <summary>
+    /// The OS side of the main window: keeps the window mode it is given (normal, full screen,
+    /// TV window, ...) and prints it.
+    /// </summary>
+    class HostAppMainWindow : UIC.PlatformDepended.IAppMainWindow
+    {
+        UIC.PlatformDepended.EAppMainWindowFullScreenMode _Mode = UIC.PlatformDepended.EAppMainWindowFullScreenMode.Normal;
+        public override UIC.PlatformDepended.EAppMainWindowFullScreenMode IAppMainWindow_GetFullscreenMode() => _Mode;
+        public override void IAppMainWindow_SetFullscreenMode(UIC.PlatformDepended.EAppMainWindowFullScreenMode state)
+        {
+            _Mode = state;
+            Console.WriteLine("window mode: " + state);
+        }
+    }
+
+    /// <summary>
     /// The loader: the main page gets this host's window and its fixed size.
     /// </summary>
     class HostLoading : PriroRel.MainLifeCycle.FormsLoading
@@ -132,6 +148,9 @@ namespace Host
         protected override void StartMainActivity()
         {
             base.StartMainActivity();
+            // as the platform's window handler does once its window exists
+            UIC.AppWindows.AppWindowsManager.RaiseInitWindowBase(UIC.AppWindows.AppWindowsManager.MainWindow, MainWindowHandler);
+            UIC.AppWindows.AppWindowsManager.RaiseInitWindowTopMenu(UIC.AppWindows.AppWindowsManager.MainWindow, MainWindowHandler);
             var page = (Microsoft.Maui.Controls.Page)Microsoft.Maui.Controls.Application.Current.Windows[0].Page;
             page.Layout(new Rect(0, 0, HostPlatform.Width, HostPlatform.Height));
             HostScreen.Arrange();

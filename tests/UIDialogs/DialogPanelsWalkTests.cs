@@ -82,15 +82,15 @@ namespace Tests.UIDialogs
         public void EveryPanelOpensAndTheParentalPasswordIsSavedOnOkOnlyAndAskedForBeforeItChanges()
         {
             // Left-side panels: the window shows the mode. Popup panels: a popup opens. The TV
-            // source panels are opened from the TV sources (TvSourcesDialogTests); the registration page
-            // needs the native engine, the playback page the desktop app's elements.
+            // source panels are opened from the TV sources (TvSourcesDialogTests); the registration page shows
+            // the unregistered state of the host's engine stand-in; the ProgDVB playback page needs the desktop app's elements.
             var panels = new[]
             {
                 "Options_AppData", "Options_AudioCodecs", "Options_AudioParams", "Options_ChannelList", "Options_Codecs", "Options_Controls",
                 "Options_Controls_Bind", "Options_Debug", "Options_Debug_MediaCodecs", "Options_Modules", "Options_Network", "Options_ParentControl",
                 "Options_Player", "Options_ProgDvbGuide", "Options_ProgDvbOsdOptions", "Options_Record", "Options_ResetAppConfics", "Options_Scanner",
                 "Options_Scheduler", "Options_Subtitles", "Options_Timeshift", "Options_Video3D", "Options_VideoCodecs", "Options_VideoColor",
-                "Options_VideoGeo", "ProgDVB_ChannelList", "ProgDvb_ParentControl", "DebugInfo2", "ChannelList_TvRadio", "ChannelList_Undelete",
+                "Options_VideoGeo", "ProgDVB_ChannelList", "ProgDvb_ParentControl", "DebugInfo2", "AppRegistration", "ChannelList_TvRadio", "ChannelList_Undelete",
                 "ChannelList_RemoveChannelsFromBase", "ChannelsRelationsCommandMenu", "LeftMenuEpgList", "Menu", "PresetupOnFirstStart", "VOD", "VODInfo", // a film's info opens from the VOD page
                 "WaitingSavingData", "WaitingUpdateOfList", "SchedulerCommandsMenu", "TeletextMenu", "TvSources", "GlobalGuideLinks",
                 "PositionerProperties", "SatPositionsProperties",
