@@ -74,19 +74,16 @@ namespace Providers
 
 		public override string[] GetApiServerUrlCasesOrNull()
 		{
-			if (string.IsNullOrEmpty(g_DefaultRootHostList))
-				return null;
-			var list = new List<string>();
-			foreach (string l in g_DefaultRootHostList.Split('\n'))
-			{
-				int i = l.IndexOf('|');
-				if (l.Trim().Length > 0)
-					list.Add((i >= 0 ? l.Substring(i + 1) : l).Trim());
-			}
-			return list.ToArray();
+			return HostListPart(true);
 		}
 
 		public override string[] GetApiServerNamesCasesOrNull()
+		{
+			return HostListPart(false);
+		}
+
+		/// <summary>The URLs (after '|') or the names (before it) of the lines of g_DefaultRootHostList.</summary>
+		private static string[] HostListPart(bool url)
 		{
 			if (string.IsNullOrEmpty(g_DefaultRootHostList))
 				return null;
@@ -95,7 +92,7 @@ namespace Providers
 			{
 				int i = l.IndexOf('|');
 				if (l.Trim().Length > 0)
-					list.Add((i >= 0 ? l.Substring(0, i) : l).Trim());
+					list.Add((i < 0 ? l : url ? l.Substring(i + 1) : l.Substring(0, i)).Trim());
 			}
 			return list.ToArray();
 		}

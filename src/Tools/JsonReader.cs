@@ -71,6 +71,41 @@ namespace Tools
                 Add(EToken.Undefined, null);
         }
 
+        /// <summary>
+        /// The top-level objects of a reply (an array of objects, or one object) as name/value maps of
+        /// their plain values; of a repeated name (or an array of values) the first value is kept.
+        /// </summary>
+        public static List<Dictionary<string, string>> ReadObjects(string text)
+        {
+            var res = new List<Dictionary<string, string>>();
+            Dictionary<string, string> cur = null;
+            int depth = 0;
+            var j = new JsonReader(text ?? "");
+            while (j.Read())
+            {
+                switch (j.Token)
+                {
+                    case EToken.StartObject:
+                        if (++depth == 1)
+                            cur = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                        break;
+                    case EToken.EndObject:
+                        if (--depth == 0 && cur != null)
+                        {
+                            res.Add(cur);
+                            cur = null;
+                        }
+                        break;
+                    case EToken.String:
+                    case EToken.NotString:
+                        if (depth == 1 && cur != null && j.PropertyName != null && !cur.ContainsKey(j.PropertyName))
+                            cur[j.PropertyName] = j.Value;
+                        break;
+                }
+            }
+            return res;
+        }
+
         private void Add(EToken t, string v)
         {
             m_Items.Add(new Item { Token = t, Value = v });

@@ -101,6 +101,7 @@ namespace Tests.Base
             {
                 init.m_HistoryFileUri = root + "history.txt";
                 init.ApplicationVersion = "2.4.0";
+                init.LastVersionOnSiteCfgPrefix = TALSALIA.Customization.GlobalUI.LastVersionOnSiteCfgPrefix;
                 TALSALIA.PlatformDepended.Sync = new BaseEnv.RunAtOnce();
                 TaskManager._m.NewVersionNotificator.Init(vp => { lock (told) told.Add(vp); });
                 // the periodic check's way: the result goes to the notificator
@@ -115,6 +116,11 @@ namespace Tests.Base
                 Assert.Equal("http://dl.example/setup.exe", told[0].InstallerUrl);
                 Assert.Equal(new[] { "- faster guide" }, told[0].Comments);
                 Assert.True(TaskManager._m.NewVersionNotificator.IsNewVersionAvailable());
+                // a later start (the same ini) is not told again of the version told about
+                var later = new ExchangeHub.AppUpdate.NewVersionNotificator();
+                later.Init(vp => { lock (told) told.Add(vp); });
+                later.AfterReceiveNewVersionData(told[0]);
+                Assert.Single(told);
 
                 // the Update command (ShowNoResult) on the newest version: "no new version" in the reports
                 init.ApplicationVersion = "2.5.1";

@@ -130,6 +130,9 @@ namespace Tests.Base
                 TimeFormat.b24HTimeMode2 = false;
                 Assert.Equal(local.ToString("h:mm tt", System.Globalization.CultureInfo.InvariantCulture), TimeFormat.ShortTimeStringUtc(utc));
                 Assert.Equal(TimeFormat.ShortTimeStringUtc(utc), TimeFormat.ShortTimeStringUtc(local));
+                // the time since the event began (OSD) is a span: no clock form in the 12-hour mode
+                bool sameDay = true;
+                Assert.Contains("[+0:12:30]", UIC.OSD.ChannelInfo.ChannelInfoFunctions.GetEpgText(utc, utc.AddSeconds(-750), "News", ref sameDay));
 
                 // spans (durations, time shift) are not cut at a day and keep their sign
                 Assert.Equal("26:03:04", TimeFormat.LongTimeStringLocal(new TimeSpan(26, 3, 4)));

@@ -9,7 +9,13 @@ namespace ExchangeHub.AppUpdate
   {
     private HistoryBaseDownloaderTask.NewVersionEventHandler m_Handler;
     private VersionParams m_Last = new VersionParams();
-    private string m_Notified;
+    // The version the user was told about, kept in the engine's ini under the platform's prefix
+    // (InitParameters.LastVersionOnSiteCfgPrefix), so that a later start does not tell of it again.
+    private string m_Notified
+    {
+      get { return NoPCL.PEMain.st?.peConfig.ReadString("Update", NoPCL.PEMain.st.InitParameters.LastVersionOnSiteCfgPrefix + "LastVersionOnSite", ""); }
+      set { NoPCL.PEMain.st?.peConfig.WriteString("Update", NoPCL.PEMain.st.InitParameters.LastVersionOnSiteCfgPrefix + "LastVersionOnSite", value); }
+    }
 
     public void Init(HistoryBaseDownloaderTask.NewVersionEventHandler handler)
     {

@@ -154,7 +154,7 @@ namespace PriroRel.RightSideForms
             public SchedulerItem _Item;
 
             public string Time { get => Tools.TimeFormat.LongTimeStringLocal(_Item.m_UtcStartTime.ToLocalTime().TimeOfDay); }
-            public string Duration { get => Tools.TimeFormat.LongTimeStringLocal(_Item.m_Duration); }
+            public string Duration { get => Tools.TimeFormat.LongTimeStringLocal24(_Item.m_Duration); }
 
             public string Caption
             {

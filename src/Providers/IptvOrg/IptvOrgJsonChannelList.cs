@@ -14,37 +14,6 @@ namespace Providers.IptvOrg
 	/// </summary>
 	public class IptvOrgJsonChannelList
 	{
-		private static List<Dictionary<string, string>> ReadObjects(string text)
-		{
-			var res = new List<Dictionary<string, string>>();
-			Dictionary<string, string> cur = null;
-			int depth = 0;
-			var j = new JsonReader(text ?? "");
-			while (j.Read())
-			{
-				switch (j.Token)
-				{
-					case JsonReader.EToken.StartObject:
-						if (++depth == 1)
-							cur = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-						break;
-					case JsonReader.EToken.EndObject:
-						if (--depth == 0 && cur != null)
-						{
-							res.Add(cur);
-							cur = null;
-						}
-						break;
-					case JsonReader.EToken.String:
-					case JsonReader.EToken.NotString:
-						if (depth == 1 && cur != null && j.PropertyName != null && !cur.ContainsKey(j.PropertyName))
-							cur[j.PropertyName] = j.Value;
-						break;
-				}
-			}
-			return res;
-		}
-
 		private static string Get(Dictionary<string, string> d, string key)
 		{
 			string v;
@@ -58,7 +27,7 @@ namespace Providers.IptvOrg
 			List<Dictionary<string, string>> items;
 			try
 			{
-				items = ReadObjects(file.ReadAllText());
+				items = JsonReader.ReadObjects(file.ReadAllText());
 			}
 			catch (Exception ex)
 			{

@@ -1,6 +1,4 @@
-using System.Xml;
 using Providers.OTTBase;
-using Tools;
 
 namespace Providers.KartinaTV
 {
@@ -22,32 +20,6 @@ namespace Providers.KartinaTV
 		protected override void SetProviderType(OTTBaseProviderType prov)
 		{
 			g_ProviderType = (KartinaTvProviderType)prov;
-		}
-
-		/// <summary>
-		/// Reads an &lt;error&gt; block (message, code) and returns its message.
-		/// </summary>
-		internal string ErrorXmlHelper(XmlReader reader)
-		{
-			string err = "error";
-			do
-			{
-				if (reader.IsStartElement())
-				{
-					switch (CfgString.ToLower(reader.Name))
-					{
-						case "message":
-							err = reader.ReadString();
-							m_Log.WriteLine("Message: " + err);
-							break;
-						case "code":
-							m_Log.WriteLine("Code: " + reader.ReadString());
-							break;
-					}
-				}
-			}
-			while (reader.Read());
-			return err;
 		}
 
 		protected override LoginBaseCommand MakeLoginCommand()

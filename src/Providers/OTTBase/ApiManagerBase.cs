@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
+using System.Xml;
 using BaseTypes;
 using ExchangeHub;
 using NoPCL;
@@ -25,7 +26,8 @@ namespace Providers.OTTBase
 			Session
 		}
 
-		private static readonly HttpClient g_Http = new HttpClient() { Timeout = TimeSpan.FromSeconds(60) };
+		// Each request takes the proxy of the network options as it is then (as every download of the program does).
+		private static HttpClient NewHttp() { return new HttpClient(new HttpClientHandler() { Proxy = NoPCLImp.ProxySettings.Get() }) { Timeout = TimeSpan.FromSeconds(60) }; }
 		private static Log g_Log;
 
 		public Session m_Session2;
@@ -101,6 +103,32 @@ namespace Providers.OTTBase
 		{
 			var pt = GetProviderType();
 			return pt == null ? "" : pt.ApiServerUrl;
+		}
+
+		/// <summary>
+		/// Reads an &lt;error&gt; block of an XML reply: its message (and code) to the log; returns the message.
+		/// </summary>
+		internal string ErrorXmlHelper(XmlReader reader)
+		{
+			string err = "error";
+			do
+			{
+				if (reader.IsStartElement())
+				{
+					switch (CfgString.ToLower(reader.Name))
+					{
+						case "message":
+							err = reader.ReadString();
+							m_Log.WriteLine("Message: " + err);
+							break;
+						case "code":
+							m_Log.WriteLine("Code: " + reader.ReadString());
+							break;
+					}
+				}
+			}
+			while (reader.Read());
+			return err;
 		}
 
 		internal virtual Dictionary<string, string> GetExtHeaders(bool veryFirstRequest)
@@ -443,7 +471,8 @@ namespace Providers.OTTBase
 							}
 							req.Content = new StringContent(sb.ToString(), Encoding.UTF8, cmd.GetPostRequestContextType());
 						}
-						using (var resp = await g_Http.SendAsync(req))
+						using (var http = NewHttp())
+						using (var resp = await http.SendAsync(req))
 						{
 							text = await resp.Content.ReadAsStringAsync();
 							// An HTTP error is an error even with a page in it (the commands look for

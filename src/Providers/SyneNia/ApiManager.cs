@@ -1,6 +1,4 @@
-using System.Xml;
 using Providers.OTTBase;
-using Tools;
 
 namespace Providers.SyneNia
 {
@@ -20,32 +18,6 @@ namespace Providers.SyneNia
 		public override OTTBaseProviderType GetProviderType()
 		{
 			return m_ProviderType;
-		}
-
-		/// <summary>
-		/// Reads an &lt;error&gt; block: its message (and code) to the log; returns the message.
-		/// </summary>
-		internal string ErrorXmlHelper(XmlReader reader)
-		{
-			string err = "error";
-			do
-			{
-				if (reader.IsStartElement())
-				{
-					switch (CfgString.ToLower(reader.Name))
-					{
-						case "message":
-							err = reader.ReadString();
-							m_Log.WriteLine("Message: " + err);
-							break;
-						case "code":
-							m_Log.WriteLine("Code: " + reader.ReadString());
-							break;
-					}
-				}
-			}
-			while (reader.Read());
-			return err;
 		}
 
 		protected override LoginBaseCommand MakeLoginCommand()

@@ -11,7 +11,6 @@ namespace Providers.Tricolor
 	/// </summary>
 	public class TricolorPutCommand
 	{
-		private static readonly HttpClient g_Http = new HttpClient() { Timeout = TimeSpan.FromSeconds(15) };
 		public string LastErrorText = "";
 
 		public void PostSwitchChannel(string url, GetUrlBaseParams prms, IGetUrlBaseCommandResult resultApi, TricolorTVProvider prov)
@@ -26,7 +25,8 @@ namespace Providers.Tricolor
 					using (var req = new HttpRequestMessage(HttpMethod.Put, url))
 					{
 						req.Content = new StringContent("{\"id\":\"" + id.Replace("\"", "") + "\"}", Encoding.UTF8, "application/json");
-						using (var resp = await g_Http.SendAsync(req))
+						using (var http = new HttpClient(new HttpClientHandler() { Proxy = NoPCLImp.ProxySettings.Get() }) { Timeout = TimeSpan.FromSeconds(15) })
+						using (var resp = await http.SendAsync(req))
 						{
 							if (resp.IsSuccessStatusCode)
 							{

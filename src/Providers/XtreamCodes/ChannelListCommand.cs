@@ -60,32 +60,11 @@ namespace Providers.XtreamCodes
 			string server = Pt.ApiServerUrl.TrimEnd('/');
 			try
 			{
-				Dictionary<string, string> cur = null;
-				int depth = 0;
-				var j = new JsonReader(text ?? "");
-				while (j.Read())
+				foreach (var d in JsonReader.ReadObjects(text))
 				{
-					switch (j.Token)
-					{
-						case JsonReader.EToken.StartObject:
-							if (++depth == 1)
-								cur = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-							break;
-						case JsonReader.EToken.EndObject:
-							if (--depth == 0 && cur != null)
-							{
-								VodNode n = MakeNode(cur, server);
-								if (n != null)
-									nodes.Add(n);
-								cur = null;
-							}
-							break;
-						case JsonReader.EToken.String:
-						case JsonReader.EToken.NotString:
-							if (depth == 1 && cur != null && j.PropertyName != null && !cur.ContainsKey(j.PropertyName))
-								cur[j.PropertyName] = j.Value;
-							break;
-					}
+					VodNode n = MakeNode(d, server);
+					if (n != null)
+						nodes.Add(n);
 				}
 			}
 			catch (Exception ex)

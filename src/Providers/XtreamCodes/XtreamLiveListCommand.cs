@@ -36,40 +36,6 @@ namespace Providers.XtreamCodes
 				Uri.EscapeDataString(Pt.m_Login), Uri.EscapeDataString(Pt.m_Password), m_Step == 0 ? "get_live_categories" : "get_live_streams");
 		}
 
-		/// <summary>
-		/// The objects of a JSON array reply as name/value maps.
-		/// </summary>
-		private static List<Dictionary<string, string>> ReadObjects(string text)
-		{
-			var res = new List<Dictionary<string, string>>();
-			Dictionary<string, string> cur = null;
-			int depth = 0;
-			var j = new JsonReader(text ?? "");
-			while (j.Read())
-			{
-				switch (j.Token)
-				{
-					case JsonReader.EToken.StartObject:
-						if (++depth == 1)
-							cur = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-						break;
-					case JsonReader.EToken.EndObject:
-						if (--depth == 0 && cur != null)
-						{
-							res.Add(cur);
-							cur = null;
-						}
-						break;
-					case JsonReader.EToken.String:
-					case JsonReader.EToken.NotString:
-						if (depth == 1 && cur != null && j.PropertyName != null)
-							cur[j.PropertyName] = j.Value;
-						break;
-				}
-			}
-			return res;
-		}
-
 		private static string Get(Dictionary<string, string> d, string key)
 		{
 			string v;
@@ -82,7 +48,7 @@ namespace Providers.XtreamCodes
 			{
 				if (m_Step == 0)
 				{
-					foreach (var d in ReadObjects(text))
+					foreach (var d in JsonReader.ReadObjects(text))
 						m_Categories[Get(d, "category_id")] = Get(d, "category_name");
 					m_Step = 1;
 					isrepeat = true;
@@ -90,7 +56,7 @@ namespace Providers.XtreamCodes
 				}
 				string server = Pt.ApiServerUrl.TrimEnd('/');
 				var list = new List<BaseImportedChannel>();
-				foreach (var d in ReadObjects(text))
+				foreach (var d in JsonReader.ReadObjects(text))
 				{
 					string id = Get(d, "stream_id");
 					if (id.Length == 0)

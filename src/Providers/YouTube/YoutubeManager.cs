@@ -13,7 +13,8 @@ namespace Providers.YouTube
 	/// </summary>
 	public static class YoutubeManager
 	{
-		private static readonly HttpClient g_Http = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
+		// The feed is read through the proxy of the network options as it is then.
+		private static string GetFeed(string feed) { using (var http = new HttpClient(new HttpClientHandler() { Proxy = NoPCLImp.ProxySettings.Get() }) { Timeout = TimeSpan.FromSeconds(30) }) return http.GetStringAsync(feed).GetAwaiter().GetResult(); }
 		public static string g_FeedsUrl = "https://www.youtube.com/feeds/videos.xml";
 
 		public static bool IsYoutubeSupported()
@@ -84,12 +85,12 @@ namespace Providers.YouTube
 			string feed = GetFeedUrl(link);
 			if (feed == null)
 				return false;
-			System.Threading.Tasks.Task.Run(async () =>
+			System.Threading.Tasks.Task.Run(() =>
 			{
 				List<YoutubeVideo> list;
 				try
 				{
-					list = ParseFeed(await g_Http.GetStringAsync(feed));
+					list = ParseFeed(GetFeed(feed));
 				}
 				catch (Exception ex)
 				{
@@ -111,7 +112,7 @@ namespace Providers.YouTube
 				return null;
 			try
 			{
-				return ParseFeed(g_Http.GetStringAsync(feed).GetAwaiter().GetResult());
+				return ParseFeed(GetFeed(feed));
 			}
 			catch (Exception ex)
 			{

@@ -19,8 +19,9 @@ namespace UIC.Actions.MenuHotKeysActions
             ExchangeHub.AppUpdate.VersionCheckerCreator._m.Create2(tasks, ExchangeHub.Task.EForceMode.ShowError | ExchangeHub.Task.EForceMode.ShowNoResult, null);
             if (tasks.Count == 0)
                 return false;
-            ExchangeHub.TaskManager._m.AddTasks(tasks);
+            // The panel shows the errors of the check (offline: the site not reached): it opens before the check is queued.
             Window?.IUIMainApi_SwitchMode(ELeftSideMode.UpdatingStatus, ERightSideMode.NoChange, new DlgPanelInitParams());
+            ExchangeHub.TaskManager._m.AddTasks(tasks);
             return true;
         }
     }

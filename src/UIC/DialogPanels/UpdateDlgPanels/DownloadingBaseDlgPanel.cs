@@ -49,7 +49,7 @@ namespace UIC.DialogPanels.UpdateDlgPanels
             string error = null;
             try
             {
-                using (var client = new HttpClient())
+                using (var client = new HttpClient(new HttpClientHandler() { Proxy = NoPCLImp.ProxySettings.Get() }))
                 using (var resp = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                 {
                     resp.EnsureSuccessStatusCode();

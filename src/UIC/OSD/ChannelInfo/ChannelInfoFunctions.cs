@@ -166,7 +166,7 @@ namespace UIC.OSD.ChannelInfo
                 if (DateTime.MinValue == utcTime || (evUtcTime - utcTime) > TimeSpan.FromSeconds(1))
                     return Tools.TimeFormat.ShortTimeStringUtc(evUtcTime) + " " + caption;
                 else
-                    return String.Format("{0} [+{1}] {2}", Tools.TimeFormat.ShortTimeStringUtc(evUtcTime), Tools.TimeFormat.LongTimeStringLocal(utcTime - evUtcTime), caption);
+                    return String.Format("{0} [+{1}] {2}", Tools.TimeFormat.ShortTimeStringUtc(evUtcTime), Tools.TimeFormat.LongTimeStringLocal24(utcTime - evUtcTime), caption);
             }
             return "";
         }

@@ -3,27 +3,32 @@ namespace UIC.UIElementModels.ComboBox
     using static TALSALIA.Loc;
     using System.Collections.Generic;
     using UIC.DialogPanels;
+    using UIC.DialogPanels.OptionsDlgPanels;
     using UIC.Managers;
 
     /// <summary>
     /// How text is typed with a remote control (InputTypeManager.RcKeyboardMode); voice input is
     /// offered only where the platform has it.
     /// </summary>
-    internal class InputTextType : BaseModel
+    internal class InputTextType : OptionsListComboBox<InputTypeManager.ETextInputType>
     {
-        List<InputTypeManager.ETextInputType> _Modes = new List<InputTypeManager.ETextInputType> {
-            InputTypeManager.ETextInputType.VirtualKeyboard, InputTypeManager.ETextInputType.HardwareKeyboard,
-            InputTypeManager.ETextInputType.TextByRcNumbers };
-
         public InputTextType(BaseDlgPanel context)
-            : base(context)
+            : base(context, null, "Controls_TextInput", Modes())
         {
-            if (PlatformDepended.API.VoiceToText.IsPossible())
-                _Modes.Add(InputTypeManager.ETextInputType.Voice);
             CreateView(context);
         }
 
-        static string GetModeCaption(InputTypeManager.ETextInputType m)
+        static List<InputTypeManager.ETextInputType> Modes()
+        {
+            var l = new List<InputTypeManager.ETextInputType> {
+                InputTypeManager.ETextInputType.VirtualKeyboard, InputTypeManager.ETextInputType.HardwareKeyboard,
+                InputTypeManager.ETextInputType.TextByRcNumbers };
+            if (PlatformDepended.API.VoiceToText.IsPossible())
+                l.Add(InputTypeManager.ETextInputType.Voice);
+            return l;
+        }
+
+        protected override string ToCaption(InputTypeManager.ETextInputType m)
         {
             switch (m)
             {
@@ -40,40 +45,15 @@ namespace UIC.UIElementModels.ComboBox
             }
         }
 
-        protected override string GetValue()
-        { return GetModeCaption(InputTypeManager.RcKeyboardMode); }
-
-        protected override string GetValueName()
-        { return "Controls_TextInput"; }
+        protected override InputTypeManager.ETextInputType Current { get { return InputTypeManager.RcKeyboardMode; } }
 
         protected override string GetCaption()
         { return g.GetString("Text input"); }
 
-        public override EApplyDialogResult OnOK()
+        protected override EApplyDialogResult Store(InputTypeManager.ETextInputType m)
         {
-            string v = GetValueFromUI();
-            foreach (var m in _Modes)
-            {
-                if (v == GetModeCaption(m))
-                {
-                    if (InputTypeManager.RcKeyboardMode == m)
-                        break;
-                    InputTypeManager.RcKeyboardMode = m;
-                    return EApplyDialogResult.Changed;
-                }
-            }
-            return EApplyDialogResult.NoChanged;
-        }
-
-        public override void OpenPopupMenuHelper(string currentValue, List<string> list, ref int current)
-        {
-            foreach (var m in _Modes)
-            {
-                string c = GetModeCaption(m);
-                if (c == currentValue)
-                    current = list.Count;
-                list.Add(c);
-            }
+            InputTypeManager.RcKeyboardMode = m;
+            return EApplyDialogResult.Changed;
         }
     }
 }

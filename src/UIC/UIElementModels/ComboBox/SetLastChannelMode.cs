@@ -1,26 +1,24 @@
 namespace UIC.UIElementModels.ComboBox
 {
     using static TALSALIA.Loc;
-    using System.Collections.Generic;
     using UIC.DialogPanels;
+    using UIC.DialogPanels.OptionsDlgPanels;
 
     /// <summary>
     /// What the application shows on start: nothing, the last channel, the first channel of the
     /// list or the channel list (Options.SetLastChannelOnStartMode).
     /// </summary>
-    internal class SetLastChannelMode : BaseModel
+    internal class SetLastChannelMode : OptionsListComboBox<Options.ESetLastChannelMode>
     {
-        Options.ESetLastChannelMode[] _Modes = new Options.ESetLastChannelMode[] {
-            Options.ESetLastChannelMode.None, Options.ESetLastChannelMode.SetLastChannel,
-            Options.ESetLastChannelMode.SetFirstChannelInList, Options.ESetLastChannelMode.ChannelList };
-
         public SetLastChannelMode(BaseDlgPanel context)
-            : base(context)
+            : base(context, null, "Controls_SetLastChannel", new Options.ESetLastChannelMode[] {
+                Options.ESetLastChannelMode.None, Options.ESetLastChannelMode.SetLastChannel,
+                Options.ESetLastChannelMode.SetFirstChannelInList, Options.ESetLastChannelMode.ChannelList })
         {
             CreateView(context);
         }
 
-        static string GetModeCaption(Options.ESetLastChannelMode m)
+        protected override string ToCaption(Options.ESetLastChannelMode m)
         {
             switch (m)
             {
@@ -35,40 +33,15 @@ namespace UIC.UIElementModels.ComboBox
             }
         }
 
-        protected override string GetValue()
-        { return GetModeCaption(Options.SetLastChannelOnStartMode); }
-
-        protected override string GetValueName()
-        { return "Controls_SetLastChannel"; }
+        protected override Options.ESetLastChannelMode Current { get { return Options.SetLastChannelOnStartMode; } }
 
         protected override string GetCaption()
         { return g.GetString("On start"); }
 
-        public override EApplyDialogResult OnOK()
+        protected override EApplyDialogResult Store(Options.ESetLastChannelMode m)
         {
-            string v = GetValueFromUI();
-            foreach (var m in _Modes)
-            {
-                if (v == GetModeCaption(m))
-                {
-                    if (Options.SetLastChannelOnStartMode == m)
-                        break;
-                    Options.SetLastChannelOnStartMode = m;
-                    return EApplyDialogResult.Changed;
-                }
-            }
-            return EApplyDialogResult.NoChanged;
-        }
-
-        public override void OpenPopupMenuHelper(string currentValue, List<string> list, ref int current)
-        {
-            foreach (var m in _Modes)
-            {
-                string c = GetModeCaption(m);
-                if (c == currentValue)
-                    current = list.Count;
-                list.Add(c);
-            }
+            Options.SetLastChannelOnStartMode = m;
+            return EApplyDialogResult.Changed;
         }
     }
 }

@@ -61,7 +61,7 @@ namespace VOD.VodSources.VODList
 			string url = m_Provider.Url;
 			if (Uri.TryCreate(url, UriKind.Absolute, out Uri u) && (u.Scheme == "http" || u.Scheme == "https"))
 			{
-				using var http = new System.Net.Http.HttpClient();
+				using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler() { Proxy = NoPCLImp.ProxySettings.Get() });
 				return http.GetStringAsync(u).Result;
 			}
 			return System.IO.File.ReadAllText(u != null && u.IsFile ? u.LocalPath : url);
