@@ -227,9 +227,13 @@ namespace Providers
 			if (local_file == null)
 				local_file = IAutoUpdateInterface_GetLocalFileName();
 			string err = null;
+			int links = m_XmlTvLinks.Count;
 			bool ok = ImportFile(local_file, ref err);
 			if (!ok)
 				errorOrNull = err;
+			// guide links the list brings (url-tvg) were unknown when this update's guide tasks were made
+			for (int i = links; i < m_XmlTvLinks.Count; i++)
+				newTasks.Add(new GuideDownloaderTask(m_XmlTvLinks[i], this, fm, m_XmlTvLinks[i].GetAlias(), (fm & Task.EForceMode.UpdateIfSame) != 0, "guide", false));
 			return ok;
 		}
 

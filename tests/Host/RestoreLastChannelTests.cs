@@ -12,7 +12,10 @@ namespace Tests.Host
         /// Starts the host on the data folder (and the file), waits for its first screen, then types
         /// the lines one at a time, each after the screen of the one before.
         /// </summary>
-        static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
+        static (int exitCode, string output) RunHost(string data, string file, params string[] lines) => RunHost(data, file, null, lines);
+
+        /// <summary>the same, and before it quits it waits (at most 10 s) until the condition holds</summary>
+        static (int exitCode, string output) RunHost(string data, string file, Func<bool> beforeQuit, params string[] lines)
         {
             var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
             var dir = bin;
@@ -39,6 +42,8 @@ namespace Tests.Host
                 WaitScreens(n + 1);
                 Thread.Sleep(150);
             }
+            for (int i = 0; i < 200 && beforeQuit?.Invoke() == false; i++)
+                Thread.Sleep(50);
             p.StandardInput.WriteLine("quit");
             p.StandardInput.Close();
             Assert.True(p.WaitForExit(60000), "the host did not end");
@@ -47,8 +52,8 @@ namespace Tests.Host
                 return (p.ExitCode, output.ToString());
         }
 
-        /// <summary>A stream server on this machine: every path answers ten seconds of silence (WAV).</summary>
-        static System.Net.HttpListener Serve(out string url)
+        /// <summary>A stream server on this machine: every path answers ten seconds of silence (WAV); the paths asked for are kept.</summary>
+        static System.Net.HttpListener Serve(out string url, List<string> requested)
         {
             var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             probe.Start();
@@ -71,6 +76,8 @@ namespace Tests.Host
                     try
                     {
                         var c = l.GetContext();
+                        lock (requested)
+                            requested.Add(c.Request.Url.AbsolutePath);
                         c.Response.ContentType = "audio/wav";
                         c.Response.ContentLength64 = body.Length;
                         c.Response.OutputStream.Write(body, 0, body.Length);
@@ -85,7 +92,8 @@ namespace Tests.Host
         [Fact]
         public void TheChannelPlayedFromTheListPlaysAgainAtTheNextStart()
         {
-            using var server = Serve(out string url);
+            var requested = new List<string>();
+            using var server = Serve(out string url, requested);
             var data = Path.Combine(Path.GetTempPath(), "restore-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             // no sound card here: LibVLC's silent audio output
@@ -106,12 +114,17 @@ namespace Tests.Host
                 var last = output.Split("==== screen")[^1];
                 Assert.True(last.Contains("right side: Video2") || last.Contains("right side: Radio"), output);
 
-                // run 3: no keys; the first screen plays that channel (beside it, its folder)
-                (exitCode, output) = RunHost(data, null);
+                // run 3: no keys; the first screen plays, and it is that channel's stream that is asked for
+                lock (requested)
+                    requested.Clear();
+                bool Asked() { lock (requested) return requested.Count > 0; }
+                (exitCode, output) = RunHost(data, null, Asked);
                 Assert.True(exitCode == 0, output);
                 Assert.DoesNotContain("UI thread:", output);
                 var first = output.Split("==== screen")[1];
-                Assert.True((first.Contains("right side: Video2") || first.Contains("right side: Radio")) && first.Contains("- 2. Chan Two") && !first.Contains("Chan One"), output);
+                Assert.True(first.Contains("right side: Video2") || first.Contains("right side: Radio"), output);
+                lock (requested)
+                    Assert.Equal("/two.wav", Assert.Single(requested.Distinct()));
             }
             finally
             {

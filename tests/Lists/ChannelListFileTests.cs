@@ -139,6 +139,28 @@ namespace Tests.Lists
 		}
 
 		[Fact]
+		public void PlaylistChannelStaysTvAfterTwoRestarts()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/list.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("list.m3u", "#EXTM3U\n#EXTINF:-1,Chan\nhttp://127.0.0.1/c.ts\n")), ref err));
+			var list = env.List;
+			// the import, the first start (the base is saved again at exit), the second start
+			for (int start = 0; start < 3; start++)
+			{
+				if (start > 0)
+				{
+					list.Save(new SaveParameters());
+					list = new ChannelList(env.ChannelsFolder);
+					Assert.True(list.Load(null, true, null));
+				}
+				// what PlaybackChannelTypeDetector reads: ChannelType == Radio plays as radio
+				Assert.Equal(EChannelType.Tv, list.GetAllChannels().Single().ChannelType);
+			}
+		}
+
+		[Fact]
 		public void ListFileOfTheOlderFormatIsRead()
 		{
 			using var env = new ListsEnv();

@@ -85,26 +85,38 @@ namespace Tests.UIChannels
             ini.WriteInt("Controls", "SetLastChannelOnStart", 3);
             ini.WriteString("Tooltips", "Disabled", "c");
 
-            // the list, the folder News; a long OK on Chan One: favourite, then rename; Chan Two: delete
+            // the list, the folder News; a long OK on Chan One: favourite, then rename; Chan Two: delete,
+            // then a long OK on the row that keeps the focus opens its menu again
             (exitCode, output) = RunHost(data, null, "Enter", "Down", "Enter", "F12",
                 "long Enter", "click #Favorite", "click #ChannelListCaption_Favorites",
                 "long Enter", "click #Rename", "Enter", "type Chan Renamed", "click #Button_OK", "Back",
-                "Down", "long Enter", "click #Delete", "Enter", "F12");
+                "Down", "long Enter", "click #Delete", "Enter", "long Enter", "Back", "F12");
             Assert.True(exitCode == 0, output);
             Assert.DoesNotContain("UI thread:", output);
             Assert.Contains("#ChannelListCaption_Favorites\nCheckImageView: [x]", output.Replace("\r", ""));
             Assert.Contains("NativeEntry: [Chan One_]", output);
+            Assert.Contains("left side: Menu", After(output, "#Confirmation_Delete"));
             var last = After(output, "LeftMenuCaptionView: News");
             Assert.Contains("- 1. Chan Renamed", last);
             Assert.DoesNotContain("Chan Two", last);
 
-            // after a restart: the favourites list is there; all channels of the list: the new name, Chan Two stays deleted
-            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Down", "Enter", "F12");
+            // after a restart: the favourites list is there; all channels of the list: the new name, Chan Two stays deleted;
+            // the back arrow twice (Up, Enter, Enter) to the list of lists, where with nothing playing "3" finds Chan Three
+            // and Enter plays it
+            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Down", "Enter", "F12", "Up", "Enter", "Enter", "3", "Enter", "F12");
             Assert.True(exitCode == 0, output);
             Assert.Contains("- #ChannelListCaption_Favorites", output);
             last = After(output, "LeftMenuCaptionView: #All channels");
             Assert.Contains("Chan Renamed", last);
             Assert.DoesNotContain("Chan Two", last);
+            // from the list (the last time it shows) on: the list of lists, the found channel, its playback
+            var up = After(output, "LeftMenuCaptionView: #CustomM3uList");
+            var before = output.Substring(0, output.Length - up.Length);
+            Assert.DoesNotContain("right side: Video2", before);
+            Assert.DoesNotContain("right side: Radio", before);
+            int root = up.IndexOf("- #ChannelListCaption_Favorites"), found = up.IndexOf("- 3. Chan Three");
+            Assert.True(root > 0 && found > root, up);
+            Assert.Contains("CaptionLabel: 3. Chan Three", up.Substring(found));
             try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
         }
     }

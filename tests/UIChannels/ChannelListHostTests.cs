@@ -76,14 +76,13 @@ namespace Tests.UIChannels
             Assert.DoesNotContain("UI thread:", output);
             InOrder(output, "#Do you wish use this file like list of channels", "left side: IPTV_Properties", m3u);
 
-            // the next start shows the channel lists (the start option "channel list"); the hint on
-            // the first digit was seen already
+            // the next start shows the channel lists (the start option "channel list")
             if (NoPCL.API.Owner == null)
                 NoPCLImp.NoPLCImpementation.Init(null);
             var ini = new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(data, "ProgTV.ini")), true, null);
             ini.WriteInt("Controls", "SetLastChannelOnStart", 3);
-            ini.WriteString("Tooltips", "Disabled", "c");
-            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Enter", "Enter", "F12", "ChannelUp", "F12", "ChannelDown", "F12", "3", "Enter", "F12");
+            (exitCode, output) = RunHost(data, null, "Enter", "Down", "Enter", "Up", "Enter", "Down", "Down", "Enter",
+                "Enter", "F12", "ChannelUp", "F12", "ChannelDown", "F12", "3", "Enter", "Enter", "F12");
             Assert.True(exitCode == 0, output);
             Assert.DoesNotContain("UI thread:", output);
             InOrder(output,
@@ -92,13 +91,17 @@ namespace Tests.UIChannels
                 "- Music", "- News",
                 // the folder News
                 "LeftMenuCaptionView: News", "- 1. Chan One", "- 2. Chan Two",
+                // the back arrow (Up from the first row, Enter) goes up to the list; Down, Down, Enter: News again
+                "LeftMenuCaptionView: #CustomM3uList", "- Music", "LeftMenuCaptionView: News",
                 // Enter played the channel: the video panel and the OSD with its name
                 "right side: Video2", "CaptionLabel: 1. Chan One",
                 // channel + and channel -
                 "CaptionLabel: 2. Chan Two",
                 "CaptionLabel: 1. Chan One",
-                // the number 3 finds the channel of the other folder and Enter plays it
-                "- 3. Chan Three", "left side: None  right side: Video2", "CaptionLabel: 3. Chan Three");
+                // the first digit shows the hint; after its OK the number 3 has found the channel of the
+                // other folder and Enter plays it
+                "#Playback_AskSearchByNumber", "- 3. Chan Three", "left side: None  right side: Video2", "CaptionLabel: 3. Chan Three");
+            Assert.DoesNotContain("left side: Menu", output);
             try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
         }
     }

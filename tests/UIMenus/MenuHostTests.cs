@@ -125,7 +125,7 @@ namespace Tests.UIMenus
 			Assert.Contains("#CustomM3uList", screens[11]);
 			// the guide list shows the programmes of the list's channel
 			Assert.Contains("- One", screens[12]);
-			Assert.True(screens[12].Split('\n').Count(l => l.Contains("EpgEventItemModel")) >= 3, screens[12]);
+			Assert.True(screens[12].Split('\n').Count(l => l.Contains(")  show ")) >= 3, screens[12]);
 			// Scheduler → Set a reminder: the channel picked in the channel selection (list → One), OK
 			Assert.Contains("#Reminder", screens[15]);
 			Assert.Contains("Label: One", screens[25]);

@@ -36,7 +36,8 @@ namespace ChList.File
       ChannelsFileTools.UnicodeMyStringWriter(bw, ch.m_Caption, 96);
       ChannelsFileTools.UnicodeMyStringWriter(bw, ch.m_FolderName, 32);
       ChannelsFileTools.UnicodeMyStringWriter(bw, d.m_NetworkName, 32);
-      bw.Write(m.m_VideoPID);
+      // with no Mpeg block the type lives in ChannelType: Read takes it back from the video PID
+      bw.Write(ch.Mpeg == null && ch.ChannelType == EChannelType.Tv ? Tools.ItvFunctions.FAKE_VIDEO_PID : m.m_VideoPID);
       bw.Write(n.m_ItvCodePage);
       bw.Write(m.m_PCR_PID);
       bw.Write(m.m_PMT_PID);

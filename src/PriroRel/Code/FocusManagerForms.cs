@@ -17,7 +17,7 @@ namespace PriroRel.Code
 	public class FocusManagerForms
 	{
 		readonly AppWindowForms _Owner;
-		View _CurrentFocus;
+		View _CurrentFocus, _PreviousFocus;
 		public readonly object csCurrentFocus = new object();
 
 		public FocusManagerForms(AppWindowForms owner)
@@ -53,6 +53,7 @@ namespace PriroRel.Code
 				old = _CurrentFocus;
 				if (old == v)
 					return true;
+				_PreviousFocus = old;
 				_CurrentFocus = v;
 			}
 			(old as IMyFocusable)?.IMyFocusable_OnFocus(false);
@@ -125,6 +126,13 @@ namespace PriroRel.Code
 			else if (findNew)
 				FindFocus(SearchRoot());
 		}
+
+		/// <summary>True when the view is still in the window and can take the focus.</summary>
+		public bool IsShown(View v) => v != null && IsInside(v, _Owner.Content) && IsPossibleFocusable(v);
+
+		/// <summary>Back to the view focused before the current one while it is still shown (e.g. one that took the
+		/// focus while a popup was open).</summary>
+		public bool FocusPrevious() => IsShown(_PreviousFocus) && DoRequestFocus(_PreviousFocus);
 
 		/// <summary>Focuses the first focusable view under root.</summary>
 		public bool FindFocus(View root)

@@ -41,6 +41,9 @@ namespace PriroRel.LeftSideForms
 			Model = DlgPanelsFactory.Create(new DlgPanelsFactory.CreateParams(Mode, _Imps, state, creator, _Wnd, _bRightOptionsMode, 0), _Imps);
 			if (Model == null)
 				return null;
+			// a list page whose list view is not placed yet (the guide in place of the menu) gives it here
+			if (Model.GetViewObjectForListMode() is View listView && listView.Parent == null)
+				_Items.Children.Add(listView);
 			_Root = BaseDlgPanel.IsListModeDialog(Mode) || BaseDlgPanel.IsNeedFillToParent(Mode)
 				? _Items : new ScrollView() { Content = _Items, Orientation = ScrollOrientation.Vertical };
 			if (Model.IsNeedButtons())

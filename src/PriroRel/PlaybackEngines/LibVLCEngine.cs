@@ -5,7 +5,7 @@ using LibVLCSharp.Shared;
 namespace PriroRel.PlaybackEngines
 {
 	/// <summary>
-	/// VLC engine whose LibVLC instance is created lazily, at the first channel or native renderer
+	/// VLC engine whose LibVLC instance is created lazily, at the first channel, file or native renderer
 	/// init, and disposed on Stop.
 	/// </summary>
 	class LibVLCEngine : TALSALIA.Engines.SystemPlayers.SystemPlayerEngineBase
@@ -82,7 +82,7 @@ namespace PriroRel.PlaybackEngines
 			}
 		}
 
-		private void EnsureVlcEngine()
+		internal void EnsureVlcEngine()
 		{
 			if (_LibVLC == null)
 				InitVlcEngine();

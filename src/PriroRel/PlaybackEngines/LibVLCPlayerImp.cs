@@ -350,6 +350,11 @@ namespace PriroRel.PlaybackEngines
 			{
 				return;
 			}
+			// Off LibVLC's event thread, as in _MediaPlayer_Playing: LibVLC must not be called from its own event.
+			Task.Run(() =>
+			{
+			if (this._bTerminated)
+				return;
 			try
 			{
 				if (!this._bStillNoOnVideoChange)
@@ -369,6 +374,7 @@ namespace PriroRel.PlaybackEngines
 			{
 				Log.WriteLine("VLC.Vout " + x.Message);
 			}
+			});
 		}
 
 		void _MediaPlayer_EncounteredError(object sender, EventArgs e)
@@ -742,6 +748,7 @@ namespace PriroRel.PlaybackEngines
 
 			try
 			{
+				((LibVLCEngine)this.SystemPlayerImpOwner).EnsureVlcEngine(); // a file comes through Engine_PlaybackFile, not Engine_SetChannel
 				InitMediaPlayer();
 			}
 			catch (Exception x)

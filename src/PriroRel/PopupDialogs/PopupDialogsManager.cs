@@ -27,10 +27,19 @@ namespace PriroRel.PopupDialogs
 				if (!_Dialogs.Remove(d))
 					return;
 			}
-			if (focusedBeforeDialog != null && d.OwnerAppWindow is FtvAppWindows.AppWindowForms w && w.FocusManager != null)
-				w.FocusManager.DoAsyncRequestFocus(focusedBeforeDialog);
-			else if (d.OwnerAppWindow is FtvAppWindows.AppWindowForms w2 && w2.FocusManager != null)
-				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => { if (!w2.FocusManager.IsReallyFocused()) w2.FocusManager.FindFocus(w2.Content); });
+			// The focus goes to the view that had it when the dialog took it (one may have taken it while the dialog
+			// was open, e.g. the number search box), else to the one focused before the dialog; when neither is
+			// shown any more (the panel behind was replaced), the left panel takes it, as a right panel hands it back.
+			if (d.OwnerAppWindow is FtvAppWindows.AppWindowForms w && w.FocusManager != null)
+				TALSALIA.PlatformDepended.Sync.UIRunAsync(() =>
+				{
+					if (!w.FocusManager.IsReallyFocused() && w.FocusManager.FocusPrevious())
+						return;
+					if (w.FocusManager.IsShown(focusedBeforeDialog))
+						w.FocusManager.DoRequestFocus(focusedBeforeDialog);
+					else if (!w.FocusManager.IsReallyFocused() && !w.IUIMainApi_SendSimpleCommand(UIC.AppWindows.EUICSimpleCommands.BackFocusToMenuPanel))
+						w.FocusManager.FindFocus(w.Content);
+				});
 		}
 
 		static PopupBaseDialog[] Snapshot()

@@ -33,7 +33,7 @@ namespace PriroRel.UIElements
 			_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
 			_MainLayout._FormsMyControlHelper.IsFocusEffect = true;
 			_MainLayout._FormsMyControlHelper.bLeftToBack = false;
-			_MainLayout._FormsMyControlHelper.MyKeyPress += (object s, UIC.Helpers.UICKeyEventArgs a, ref bool handled) => handled = _Model.row_KeyPress2(a);
+			_MainLayout._FormsMyControlHelper.MyKeyPress += (object s, UIC.Helpers.UICKeyEventArgs a, ref bool handled) => handled = _Model.row_KeyPress2(a) || TypeDigit(a);
 			_MainLayout._FormsMyControlHelper.FocusChanged += f => _Model.OnFocus(f);
 			foreach (var b in new[] { _Left, _Right })
 			{
@@ -52,7 +52,23 @@ namespace PriroRel.UIElements
 			group.AddChild(_MainLayout);
 		}
 
-		public void SetCaption(string s) => _Caption.Text = s;
+		public void SetCaption(string s) => _Caption.Text = s ?? (_Typed = "") + _Value;
+
+		/// <summary>Set (from "") while the row shows its value as its text: the model gives no caption.</summary>
+		string _Typed;
+
+		/// <summary>
+		/// Digits typed on a row that shows its value as its text (the teletext page box) are its text,
+		/// handed to the model as a text box hands on what is typed; a full number starts anew.
+		/// </summary>
+		bool TypeDigit(UIC.Helpers.UICKeyEventArgs a)
+		{
+			if (_Typed == null || a.UpdatedKey < UIC.Actions.MyKeycode.Num0 || a.UpdatedKey > UIC.Actions.MyKeycode.Num9)
+				return false;
+			if (a.bIsDown)
+				_Model.OnTextChanged(_Caption.Text = _Typed = (_Typed.Length < _Model.MaxValue.ToString().Length ? _Typed : "") + (a.UpdatedKey - UIC.Actions.MyKeycode.Num0));
+			return true;
+		}
 		public void SetToolTip(string s) => ToolTipProperties.SetText(_MainLayout, s);
 
 		/// <summary>The caption shows the value, so it is renewed with it.</summary>

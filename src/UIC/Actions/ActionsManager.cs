@@ -231,6 +231,8 @@ namespace UIC.Actions
                 menuActionList.Add(new UIC.Actions.MenuHotKeysActions.SwitchToProgDVBMenuHotKeyAction());
             menuActionList.Add(new UIC.Actions.MenuHotKeysActions.VodMenuHotKeyAction());
             menuActionList.Add(new UIC.MenuModels.TopMenus.UicEditTopMenu.RenameMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.UndoMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.RedoMenuHotKeyAction());
 
             if (TALSALIA.Customization.GlobalUI.bPossibleAutoFitAppWindow)
             {

@@ -27,8 +27,6 @@ namespace UIC.AppWindows
         Cancel,
         Custom,
         SecondCustom,
-        /// <summary>the back key or button, mapped to OK or Cancel by the panel</summary>
-        Back,
     }
 
     /// <summary>

@@ -27,12 +27,12 @@ namespace UIC.AppWindows
 		protected virtual bool OnDialogButton(ELeftSideDialogButton btn, bool isHardwareKey)
 			{ return false; }
 		/// <summary>
-		/// Maps Back to Cancel or Ok per IsCancelBackButton; any other button becomes Unknow, so
-		/// subclasses only see Ok, Cancel or Unknow here.
+		/// Maps a back press (Unknow: no dialog button, as the back key, the back arrow and Left-as-back pass it) to
+		/// Cancel or OK per IsCancelBackButton; a dialog button, which its panel has already offered, becomes Unknow.
 		/// </summary>
 		public virtual bool OnBackPressed(ELeftSideDialogButton btn, bool isHardwareKey)
 			{
-				if (btn == ELeftSideDialogButton.Back)
+				if (btn == ELeftSideDialogButton.Unknow)
 				{
 					btn = IsCancelBackButton() ? ELeftSideDialogButton.Cancel : ELeftSideDialogButton.OK;
 				}

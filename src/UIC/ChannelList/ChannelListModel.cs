@@ -816,6 +816,7 @@ namespace UIC.ChannelList
 						Thread.Sleep(100);
 					TALSALIA.PlatformDepended.Sync.UIRunAsync(() =>
 					{
+						if (_bClosing) return; // the list was closed meanwhile: its node is no more the OSD's
 						try
 						{
 							_View.SetSpecialItemMark(marketIndex);

@@ -68,12 +68,12 @@ namespace UIC.Teletext
 		}
 
 		/// <summary>
-		/// Hands the last read page to the view, padded with blanks to at least minLength cells
-		/// (a whole blank page before anything arrived).
+		/// Hands the last read page to the view, padded with blanks to at least minLength cells;
+		/// a page not received (yet) is a whole blank page, so no cell of the last one stays.
 		/// </summary>
 		public void UpdateLastPage(int minLength)
 		{
-			string s = _PageText ?? "";
+			string s = _PageText ?? new string(' ', Rows * Columns);
 			if (s.Length < minLength)
 				s = s.PadRight(minLength);
 			m_LastPage = s;

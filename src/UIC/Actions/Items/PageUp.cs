@@ -19,14 +19,19 @@ namespace UIC.Actions.Items
         {
             SendKey(MyKeycode.PageUp);
         }
-        /// <summary>passes a key press (down and up) to the current window</summary>
+        /// <summary>passes a key press (down and up) to the current window as a platform does: the window,
+        /// then the focused view, then the window's last step (Back → IUIMainApi_Back)</summary>
         internal static void SendKey(MyKeycode k)
         {
             var w = ActionsWindow;
             if (w == null)
                 return;
-            w.DispatchKeyEvent(new Helpers.UICKeyEventArgs(k, true), out bool _);
-            w.DispatchKeyEvent(new Helpers.UICKeyEventArgs(k, false), out bool _);
+            foreach (bool down in new[] { true, false })
+            {
+                var a = new Helpers.UICKeyEventArgs(k, down);
+                if (!w.DispatchKeyEvent(a, out bool _) && !w.DispatchKeyEventBack.MyKeyProcessor2(a))
+                    w.FinalDispatchNotProcessedKeyEvent(a);
+            }
         }
     }
 }

@@ -18,9 +18,15 @@ namespace UIC.Actions.Items
         public override void Execute(ExecuteParam p)
         {
             var w = ActionsWindow;
-            if (w == null)
+            if (w == null || !global::ChList.ChListHistoryTree.IsNeedHistoryTree())
+            {
+                PlayError(p);
                 return;
-            w.IUIMainApi_SwitchMode(ELeftSideMode.Menu, ERightSideMode.NoChange, new DlgPanelInitParams(EMenuMode.HistoryContext));
+            }
+            // the history list (HistoryContext is the menu of that list, not the list)
+            global::ChList.ChListHistoryTree.CreateHistoryIfNeed();
+            global::ChList.ChListHistoryTree.Select();
+            MenuModels.MenuPanelFunctions.ShowTvChannelList(w);
         }
     }
 }

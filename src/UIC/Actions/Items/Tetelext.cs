@@ -26,7 +26,7 @@ namespace UIC.Actions.Items
             if (w.IUIMainApi_VideoPanel_GetMode() == ERightSideMode.Teletext)
                 w.IUIMainApi_SwitchMode(ELeftSideMode.None, MultiChannel.PlaybackChannelTypeDetector.GetPlaybackVideoPanelModeOrNone(), new DlgPanelInitParams());
             else
-                w.IUIMainApi_SwitchMode(ELeftSideMode.None, ERightSideMode.Teletext, new DlgPanelInitParams());
+                w.IUIMainApi_SwitchMode(ELeftSideMode.TeletextMenu, ERightSideMode.Teletext, new DlgPanelInitParams());
         }
     }
 }

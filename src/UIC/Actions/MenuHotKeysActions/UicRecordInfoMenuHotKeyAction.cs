@@ -7,7 +7,7 @@ using UIC.RightSide;
 namespace UIC.Actions.MenuHotKeysActions
 {
     /// <summary>
-    /// Shows the running record (else the record parameters of the current graph).
+    /// Shows the running record (nothing runs: the error sound, as the record indicator shows only while recording).
     /// </summary>
     public class UicRecordInfoMenuHotKeyAction : BaseMenuHotKeyAction
     {
@@ -16,14 +16,8 @@ namespace UIC.Actions.MenuHotKeysActions
         public override bool Execute()
         {
             var list = TALSALIA.Engines.MultiChannel.RecordIdCollection._m.GetStatusAll();
-            if (list.Count == 0)
-            {
-                var g = TALSALIA.Engines.Main.GetCurrentGraph();
-                if (g == null || Window == null)
-                    return false;
-                Window.RaisePopupDlgPanel(ELeftSideMode.RecordingInfoDlg, new DlgPanelInitParams { ObjectParam = g });
-                return true;
-            }
+            if (list.Count == 0) // the record info panel needs a running record
+                return false;
             ShowRecordParamsDialog(list[0].m_RecordProcessID);
             return true;
         }

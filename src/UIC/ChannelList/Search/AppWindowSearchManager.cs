@@ -173,7 +173,7 @@ namespace UIC.ChannelList.Search
 
         /// <summary>
         /// Channel search is allowed when the pending video mode is playback, or when there is no
-        /// video and the left side is a channel list.
+        /// video (also Unknow: nothing shown on the right yet, as after the start) and the left side is a channel list.
         /// </summary>
         public bool IsGoodLeftAndRightModesForChannelsSearch()
         {
@@ -183,6 +183,7 @@ namespace UIC.ChannelList.Search
             }
 
             if ((OwnerAppWindow.LeftSideManager.FutureVideoModeInSetMenuMode == RightSide.ERightSideMode.NoneNone ||
+                 OwnerAppWindow.LeftSideManager.FutureVideoModeInSetMenuMode == RightSide.ERightSideMode.Unknow ||
                  OwnerAppWindow.LeftSideManager.FutureVideoModeInSetMenuMode == RightSide.ERightSideMode.NoneExt2) &&
                 UIC.LeftSide.LeftSideMode.IsChannelList(OwnerAppWindow.LeftSideManager.LeftSideMode))
             {

@@ -13,6 +13,7 @@ public class EpgEventItemModel: UIElementModels.List.ListItemBaseModel
     public EpgListModel _ListModel; // чтобы можно было узнать режим
     public EPG.Data.EpgChannel EpgChannel; // для отображения принадлежности в режиме одного поиска для всех каналов
     public override string GetTextForWidth() => Caption;
+    public override string ToString() => Caption;
 
     /// <summary>colour of the mark right of the event (reminder, record, archive), for binding</summary>
     public Microsoft.Maui.Graphics.Color RightMarkColor => ProgSharedRes.MyColors.GetEpgRightMarkColor(this);
