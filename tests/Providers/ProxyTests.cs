@@ -58,6 +58,7 @@ namespace Tests.Providers
 			using (var env = new ProvidersEnv())
 			{
 				var setup = TALSALIA.Engines.Settings.EnginesSettings.Other.m_Proxy;
+				var cache = VOD.VodCache._m;
 				VOD.VodProcessor vp = null;
 				try
 				{
@@ -87,6 +88,7 @@ namespace Tests.Providers
 				{
 					vp?.Stop();
 					setup.m_bEnabled = false;
+					VOD.VodCache._m = cache;
 					proxy.Stop();
 				}
 			}
