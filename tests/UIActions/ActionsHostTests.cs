@@ -129,6 +129,11 @@ namespace Tests.UIActions
                 // undo takes the sort of the list back, redo makes it again
                 Assert.Contains("undo=False redo=True", After(output, "hot Undo "));
                 Assert.Contains("undo=True redo=False", After(output, "hot Redo "));
+                // the list's clipboard: Cut and Paste move the channel, Copy and Paste add a copy after the focused one, Delete (confirmed) takes the focused one
+                Assert.Contains(": Chan One,Chan Two;", After(output, "clip Cut:"));
+                Assert.Contains(": Chan Two,Chan One;", After(output, "clip Paste after two:"));
+                Assert.Contains("clip Paste after two: Chan Two,Chan Two,Chan One;", output);
+                Assert.Contains(": Chan Two,Chan One;", After(output, "clip Delete:"));
             }
             finally
             {

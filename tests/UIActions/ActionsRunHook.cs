@@ -63,10 +63,25 @@ namespace Tests.UIActions
                 Thread.Sleep(100);
         }
 
+        /// <summary>runs the hot key with that node focused; prints the channels of the tree after it</summary>
+        static void Clip(string name, MyKeycode key, global::ChList.Node focus, global::ChList.ChannelTree t, bool confirm = false)
+        {
+            var w = AppWindowsManager.MainWindow;
+            Ui(() => w.ChannelListState.Set2(focus, true));
+            Ui(() => ActionsManager._m.TryExecuteByKeycode(key, true, true));
+            if (confirm) // OK of the question
+                Ui(() => (PriroRel.PopupDialogs.PopupDialogsManager.TopDialogOrNull()?.GetType().GetField("_UIEContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(PriroRel.PopupDialogs.PopupDialogsManager.TopDialogOrNull()) as UIC.PopupDialogs.MessageBox)?.DoSelfOK(false));
+            Ui(() => PriroRel.PopupDialogs.PopupDialogsManager.CloseAll());
+            var chs = new List<global::BaseTypes.Channel>();
+            global::ChList.Tree.ChListTreeInfo.Enums_GetAllChannelsNotUnique(chs, t.RootNode.Nodes);
+            Console.WriteLine("clip " + name + ": " + string.Join(",", chs.Select(c => c.m_Caption)) + ";");
+        }
+
         static void Run()
         {
             for (int i = 0; i < 600 && Channel(1) == null; i++)
                 Thread.Sleep(100);
+            var listTree = global::ChList.ChannelList._m.GetCurrentTree();
             Ui(() => PriroRel.PopupDialogs.PopupDialogsManager.CloseAll());
             Play(Channel(0));
             Play(Channel(1));
@@ -119,6 +134,15 @@ namespace Tests.UIActions
                 Console.WriteLine("hot " + f.Name + " " + m?.GetType().Name + ": " + r + " undo=" + tree.m_History.IsPossibleUndo() + " redo=" + tree.m_History.IsPossibleRedo());
                 Ui(() => PriroRel.PopupDialogs.PopupDialogsManager.CloseAll());
             }
+            // the list's clipboard keys on the imported list (out of the edit mode SelectAll left on)
+            Ui(() => { var em = AppWindowsManager.MainWindow.EditModeManager; em.Enable(false); em.SelectedNodesBeforeClosed = null; global::ChList.ChannelList._m.SelectList(listTree.Parameters.m_FileName); });
+            var one = listTree.Enums_GetFirstChannelNode();
+            var two = listTree.GetGlobalNextNode(one);
+            Clip("Cut", UIC.Actions.MenuHotKeysActions.Shortcuts.Cut, one, listTree);
+            Clip("Paste after two", UIC.Actions.MenuHotKeysActions.Shortcuts.Paste, two, listTree);
+            Clip("Copy", UIC.Actions.MenuHotKeysActions.Shortcuts.Copy, two, listTree);
+            Clip("Paste after two", UIC.Actions.MenuHotKeysActions.Shortcuts.Paste, two, listTree);
+            Clip("Delete", UIC.Actions.MenuHotKeysActions.Shortcuts.Delete, two, listTree, true);
             Console.WriteLine("act done");
         }
     }

@@ -233,6 +233,11 @@ namespace UIC.Actions
             menuActionList.Add(new UIC.MenuModels.TopMenus.UicEditTopMenu.RenameMenuHotKeyAction());
             menuActionList.Add(new UIC.Actions.MenuHotKeysActions.UndoMenuHotKeyAction());
             menuActionList.Add(new UIC.Actions.MenuHotKeysActions.RedoMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.CopyMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.CutMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.PasteMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.DeleteMenuHotKeyAction());
+            menuActionList.Add(new UIC.Actions.MenuHotKeysActions.SelectAllMenuHotKeyAction());
 
             if (TALSALIA.Customization.GlobalUI.bPossibleAutoFitAppWindow)
             {

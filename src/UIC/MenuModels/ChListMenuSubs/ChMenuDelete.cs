@@ -31,15 +31,21 @@ namespace UIC.MenuModels.ChListMenuSubs
 			var wnd = list.OwnerAppWindow;
 			list.AddProcItem(TALSALIA.Loc.g.GetString("Delete"), () =>
 			{
-				MessageBox.ShowMessageBox(TALSALIA.Loc.g.GetString("Caption_Confirmation"), TALSALIA.Loc.g.GetString("Confirmation_Delete"), () =>
-				{
-					tree.DeleteSelectedOrList(nodes, ChannelTree.EDeleteChannelsMode.ToTrush);
-					tree.Save(null);
-					wnd.IUIMainApi_SendSimpleCommand(AppWindows.EUICSimpleCommands.RefreshChannelList);
-				}, wnd);
+				DeleteWithConfirmation(wnd, tree, nodes);
 				if (pageMode)
 					MenuPanelFunctions.LeftMenuItemTvRadioBack(wnd);
 			});
+		}
+
+		/// <summary>also the Delete hot key's (DeleteMenuHotKeyAction)</summary>
+		public static void DeleteWithConfirmation(AppWindows.AppWindow wnd, ChannelTree tree, List<Node> nodes)
+		{
+			MessageBox.ShowMessageBox(TALSALIA.Loc.g.GetString("Caption_Confirmation"), TALSALIA.Loc.g.GetString("Confirmation_Delete"), () =>
+			{
+				tree.DeleteSelectedOrList(nodes, ChannelTree.EDeleteChannelsMode.ToTrush);
+				tree.Save(null);
+				wnd.IUIMainApi_SendSimpleCommand(AppWindows.EUICSimpleCommands.RefreshChannelList);
+			}, wnd);
 		}
 	}
 }
