@@ -117,6 +117,9 @@ namespace Tests.UIChannels
             int root = up.IndexOf("- #ChannelListCaption_Favorites"), found = up.IndexOf("- 3. Chan Three");
             Assert.True(root > 0 && found > root, up);
             Assert.Contains("CaptionLabel: 3. Chan Three", up.Substring(found));
+            // on the TV panel: the playlist channel is still TV at the second restart after the import
+            Assert.Contains("right side: Video2", up.Substring(found));
+            Assert.DoesNotContain("right side: Radio", up);
             try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
         }
     }
