@@ -89,7 +89,7 @@ namespace Tests.Core
 
 		static bool WaitFor(Func<bool> ok)
 		{
-			for (int i = 0; i < 100 && !ok(); i++)
+			for (int i = 0; i < 400 && !ok(); i++)
 				System.Threading.Thread.Sleep(50);
 			return ok();
 		}

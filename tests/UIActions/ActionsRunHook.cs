@@ -67,8 +67,8 @@ namespace Tests.UIActions
         static void Clip(string name, MyKeycode key, global::ChList.Node focus, global::ChList.ChannelTree t, bool confirm = false)
         {
             var w = AppWindowsManager.MainWindow;
-            Ui(() => w.ChannelListState.Set2(focus, true));
-            Ui(() => ActionsManager._m.TryExecuteByKeycode(key, true, true));
+            // in one turn of the UI thread, so that nothing the list posted meanwhile moves the focus
+            Ui(() => { w.ChannelListState.Set2(focus, true); ActionsManager._m.TryExecuteByKeycode(key, true, true); });
             if (confirm) // OK of the question
                 Ui(() => (PriroRel.PopupDialogs.PopupDialogsManager.TopDialogOrNull()?.GetType().GetField("_UIEContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(PriroRel.PopupDialogs.PopupDialogsManager.TopDialogOrNull()) as UIC.PopupDialogs.MessageBox)?.DoSelfOK(false));
             Ui(() => PriroRel.PopupDialogs.PopupDialogsManager.CloseAll());

@@ -139,7 +139,7 @@ namespace Tests.UIEpg
 				// the playlist given at the start is taken as a source (OK in its properties): the guide of its url-tvg is read
 				var epg = Path.Combine(data, "EPG");
 				var (exitCode, output, s) = RunHost(data, m3u, null,
-					("Up", null), ("Enter", x => x.Contains("left side: IPTV_Properties")),
+					("Up", null), ("Enter", x => x.Contains("left side: IPTV_Properties") && x.Contains("/guide.xml")),
 					("click #Button_OK", _ => Directory.Exists(epg) && Directory.GetFiles(epg, "Epg-*.dat").Length > 0));
 				Assert.True(exitCode == 0, output);
 				Assert.True(served > 0, output);
