@@ -10,16 +10,8 @@ namespace Tests.Host
     {
         static (int exitCode, string output) RunHost(params string[] lines)
         {
-            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-            var dir = bin;
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-                dir = dir.Parent;
-            var config = bin.Parent.Name;
-            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", config, "net10.0", "Host.dll");
             var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { dll, "/data", data })
-                psi.ArgumentList.Add(a);
+            var psi = HostProcess.StartInfo("/data", data);
             using var p = Process.Start(psi);
             var err = p.StandardError.ReadToEndAsync();
             foreach (var l in lines)

@@ -22,13 +22,7 @@ namespace Tests.Teletext
 			Directory.CreateDirectory(data);
 			var file = Path.Combine(data, "clip.ts");
 			File.WriteAllBytes(file, new byte[188]);
-			var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-			var dir = bin;
-			while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-				dir = dir.Parent;
-			var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-			foreach (var a in new[] { Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll"), "/data", data })
-				psi.ArgumentList.Add(a);
+			var psi = HostProcess.StartInfo("/data", data);
 			psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(TeletextHostTests).Assembly.Location;
 			psi.Environment["TXT_HOST"] = file;
 			var output = new StringBuilder();

@@ -14,14 +14,7 @@ namespace Tests.UIChannels
         /// </summary>
         static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
         {
-            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-            var dir = bin;
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-                dir = dir.Parent;
-            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in file == null ? new[] { dll, "/data", data } : new[] { dll, "/data", data, file })
-                psi.ArgumentList.Add(a);
+            var psi = HostProcess.StartInfo(file == null ? new[] { "/data", data } : new[] { "/data", data, file });
             var output = new System.Text.StringBuilder();
             using var p = new Process { StartInfo = psi };
             p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };

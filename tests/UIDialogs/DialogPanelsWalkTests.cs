@@ -27,15 +27,7 @@ namespace Tests.UIDialogs
         /// </summary>
         static (int exitCode, string output) RunHostWalk(string data, string modes, params (string waitFor, Action check, string[] lines)[] steps)
         {
-            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-            var dir = bin;
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-                dir = dir.Parent;
-            var config = bin.Parent.Name;
-            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", config, "net10.0", "Host.dll");
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { dll, "/data", data })
-                psi.ArgumentList.Add(a);
+            var psi = HostProcess.StartInfo("/data", data);
             psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DialogPanelsWalkTests).Assembly.Location;
             psi.Environment["UIDLG_WALK"] = modes;
             psi.Environment["UIDLG_REOPEN"] = "1";

@@ -11,15 +11,7 @@ namespace Tests.UIDialogs
     {
         static (int exitCode, string output) RunHost(string data, IEnumerable<string> lines)
         {
-            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-            var dir = bin;
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-                dir = dir.Parent;
-            var config = bin.Parent.Name;
-            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", config, "net10.0", "Host.dll");
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { dll, "/data", data })
-                psi.ArgumentList.Add(a);
+            var psi = HostProcess.StartInfo("/data", data);
             using var p = Process.Start(psi);
             var err = p.StandardError.ReadToEndAsync();
             var output = p.StandardOutput.ReadToEndAsync();
@@ -46,14 +38,7 @@ namespace Tests.UIDialogs
         /// </summary>
         static (int exitCode, string output) RunHostPaced(string data, params (string[] lines, Action check)[] steps)
         {
-            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-            var dir = bin;
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-                dir = dir.Parent;
-            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { dll, "/data", data })
-                psi.ArgumentList.Add(a);
+            var psi = HostProcess.StartInfo("/data", data);
             var output = new System.Text.StringBuilder();
             using var p = new Process { StartInfo = psi };
             p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };

@@ -32,14 +32,7 @@ namespace Tests.UIEpg
 		/// </summary>
 		static (int exitCode, string output, string[] screens) RunHost(string data, string file, string walk, params (string line, Func<string, bool> until)[] steps)
 		{
-			var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-			var dir = bin;
-			while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-				dir = dir.Parent;
-			var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
-			var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-			foreach (var a in file == null ? new[] { dll, "/data", data } : new[] { dll, "/data", data, file })
-				psi.ArgumentList.Add(a);
+			var psi = HostProcess.StartInfo(file == null ? new[] { "/data", data } : new[] { "/data", data, file });
 			if (walk != null)
 			{
 				psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(GuideHostTests).Assembly.Location;

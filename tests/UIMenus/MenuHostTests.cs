@@ -11,15 +11,7 @@ namespace Tests.UIMenus
 	{
 		static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
 		{
-			var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-			var dir = bin;
-			while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-				dir = dir.Parent;
-			var config = bin.Parent.Name;
-			var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", config, "net10.0", "Host.dll");
-			var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-			foreach (var a in new[] { dll, "/data", data })
-				psi.ArgumentList.Add(a);
+			var psi = HostProcess.StartInfo("/data", data);
 			if (file != null)
 				psi.ArgumentList.Add(file);
 			using var p = Process.Start(psi);

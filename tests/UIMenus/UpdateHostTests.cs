@@ -15,14 +15,7 @@ namespace Tests.UIMenus
 		/// </summary>
 		static (int exitCode, string output) RunHost(string data, params string[] lines)
 		{
-			var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-			var dir = bin;
-			while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-				dir = dir.Parent;
-			var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
-			var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-			foreach (var a in new[] { dll, "/data", data })
-				psi.ArgumentList.Add(a);
+			var psi = HostProcess.StartInfo("/data", data);
 			using var p = Process.Start(psi);
 			var err = p.StandardError.ReadToEndAsync();
 			var output = new StringBuilder();

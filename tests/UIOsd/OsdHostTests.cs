@@ -55,14 +55,7 @@ namespace Tests.UIOsd
         /// </summary>
         static (int exitCode, string output) RunHost(string data, string file, string hookFile, params string[] lines)
         {
-            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
-            var dir = bin;
-            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
-                dir = dir.Parent;
-            var dll = Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll");
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { dll, "/data", data, file })
-                psi.ArgumentList.Add(a);
+            var psi = HostProcess.StartInfo("/data", data, file);
             psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(OsdHostTests).Assembly.Location;
             psi.Environment["UIOSD_RUN"] = hookFile;
             var output = new System.Text.StringBuilder();

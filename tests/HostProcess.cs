@@ -1,0 +1,24 @@
+using System.Diagnostics;
+
+namespace Tests
+{
+    /// <summary>
+    /// The Linux host of the program (stubs/Host, built beside the tests), started with `dotnet`
+    /// and the given launch parameters, its input and output redirected.
+    /// </summary>
+    static class HostProcess
+    {
+        public static ProcessStartInfo StartInfo(params string[] args)
+        {
+            var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
+            var dir = bin;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "Host")))
+                dir = dir.Parent;
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            psi.ArgumentList.Add(Path.Combine(dir.FullName, "stubs", "Host", "bin", bin.Parent.Name, "net10.0", "Host.dll"));
+            foreach (var a in args)
+                psi.ArgumentList.Add(a);
+            return psi;
+        }
+    }
+}
