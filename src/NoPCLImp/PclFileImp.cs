@@ -7,7 +7,8 @@ namespace NoPCLImp
 {
   /// <summary>
   /// A file given by its full path. Text writes go through SaveTextProc when a platform installs
-  /// one; temporary files live in one folder that ClearTempIfPossibleForSomeOSs empties.
+  /// one; temporary files live in a folder of this process's own, which ClearTempIfPossibleForSomeOSs
+  /// empties, so that one copy of the program never deletes another copy's files.
   /// </summary>
   public class PclFileImp : PclFile
   {
@@ -23,7 +24,7 @@ namespace NoPCLImp
       FileName = fileName;
     }
 
-    private static string TempFolder => Path.Combine(Path.GetTempPath(), "PclTemp");
+    private static string TempFolder => Path.Combine(Path.GetTempPath(), "PclTemp", Environment.ProcessId.ToString());
 
     public static PclFile GetTempFileName()
     {
@@ -53,6 +54,7 @@ namespace NoPCLImp
         if (Directory.Exists(TempFolder))
           foreach (string f in Directory.GetFiles(TempFolder))
             try { File.Delete(f); } catch { }
+        Directory.Delete(TempFolder);
       }
       catch
       {
