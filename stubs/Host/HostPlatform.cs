@@ -27,6 +27,7 @@ namespace Host
             API.UiSounds = new HostUiSounds();
             API.LibVlc = new CommonAllPlayers.LibVlcPlayer.LibVlcPlatformDepended();
             API.PlatformDialogs = new PriroRel.PlatformDependedCode.FtvEssentialsPlatformDialogs();
+            HostFilePicker.Install();
             API.Clipboard = new PriroRel.PlatformDependedCode.FtvEssentialsClipboardPlatformDepended();
             API.Menus = new PriroRel.PlatformDependedCode.MyMenuPopupImplementation();
             PlatformDepended.AppBilling = new UIC.PD.WinLicense.WinLicenseAppBilling();

@@ -105,7 +105,8 @@ namespace Host
         };
 
         /// <summary>
-        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT`, or `quit`.
+        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT`, `pick [PATH]`
+        /// (the file picker's answer), or `quit`.
         /// </summary>
         public static void Command(string line)
         {
@@ -124,6 +125,15 @@ namespace Host
                 if (focused is InputView input)
                     input.Text = line.Substring(5);
                 Console.WriteLine(focused is InputView ? Print() : "no text box in focus");
+                return;
+            }
+            if (line == "pick" || line.StartsWith("pick "))
+            {
+                // the screen once the choice has been handed on
+                if (HostFilePicker.Answer(line.Substring(4)))
+                    TALSALIA.PlatformDepended.Sync.UIRunAsync(() => Console.WriteLine(Print()));
+                else
+                    Console.WriteLine("no file picker open");
                 return;
             }
             if (line.StartsWith("click "))
