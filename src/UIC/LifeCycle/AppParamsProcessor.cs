@@ -57,7 +57,9 @@ namespace UIC.LifeCycle
 		/// <returns>true - если открылся (или нет файла), false - если ошибка открытия</returns>
 		public bool TryPlay(AppWindow w, ref EStartupWay startupWay)
 		{
-			return UIC.Managers.OpenFilesManager.TryPlay(w, _UrlOrFileName, ref startupWay);
+			// TryPlay leaves a .tvst template (and no name) to the template import
+			return UIC.Managers.OpenFilesManager.TryPlay(w, _UrlOrFileName, ref startupWay)
+				|| new OpenFilesManager().TryDoTVST(w, _UrlOrFileName, ref startupWay);
 		}
 	}
 }

@@ -91,13 +91,18 @@ namespace UIC.Managers
             if (fnames.Count == 0)
                 return false;
 
-            // Only the first name decides the kind: an XSPF or M3U opens as an IPTV list, and PLS
-            // as a playlist. Otherwise several names become a playlist and a single name plays
-            // directly.
+            // Only the first name decides the kind: a .tvst installs its template, an XSPF or M3U
+            // opens as an IPTV list, and PLS as a playlist. Otherwise several names become a
+            // playlist and a single name plays directly.
             string fname = fnames[0];
             string ext = Path.GetExtension(fname).ToLower();
 
-            if (XspfImport.IsXspf(NoPCL.API.Owner.File_FromUri(fname)))
+            if (ext == ".tvst")
+            {
+                var way = EStartupWay.None;
+                return new OpenFilesManager().TryDoTVST(AppWindowsManager.CurrentWindow, "file://" + fname, ref way);
+            }
+            else if (XspfImport.IsXspf(NoPCL.API.Owner.File_FromUri(fname)))
             {
                 ProvidersManager._m.SetIptvUrlOrNewIptvProvider(parent, fname);
             }
@@ -335,6 +340,8 @@ namespace UIC.Managers
 
             DlgPanelInitParams o = new DlgPanelInitParams();
             o.DeviceID = templ == null ? BaseTypes.DeviceID.Empty : templ.GetDeviceID().m_ID;
+            // TV sources may show already (a first start): built again, with the new template
+            o.ForceLeftPanelReset = true;
             w.IUIMainApi_SwitchMode(ELeftSideMode.TvSources, ERightSideMode.NoneExtOrRadio, o);
             startupWay = EStartupWay.None;
             return true;
