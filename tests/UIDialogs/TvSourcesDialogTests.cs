@@ -28,7 +28,7 @@ namespace Tests.UIDialogs
             lock (output)
             {
                 var o = output.ToString();
-                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
+                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key", "no file picker open" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
             }
         }
 
@@ -36,9 +36,13 @@ namespace Tests.UIDialogs
         /// Runs the host and types each step's lines as a person does, one at a time (what the
         /// program posts to the UI thread runs before the next key); after a step its check runs.
         /// </summary>
-        static (int exitCode, string output) RunHostPaced(string data, params (string[] lines, Action check)[] steps)
+        internal static (int exitCode, string output) RunHostPaced(string data, params (string[] lines, Action check)[] steps) =>
+            RunHostPaced(new[] { "/data", data }, steps);
+
+        /// <summary>the same, with these launch parameters</summary>
+        internal static (int exitCode, string output) RunHostPaced(string[] args, params (string[] lines, Action check)[] steps)
         {
-            var psi = HostProcess.StartInfo("/data", data);
+            var psi = HostProcess.StartInfo(args);
             var output = new System.Text.StringBuilder();
             using var p = new Process { StartInfo = psi };
             p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -80,14 +84,14 @@ namespace Tests.UIDialogs
         }
 
         /// <summary>Waits up to 10 s for the file to hold the text.</summary>
-        static void WaitForText(string file, string text)
+        internal static void WaitForText(string file, string text)
         {
             for (int i = 0; i < 100 && !(File.Exists(file) && File.ReadAllText(file).Contains(text)); i++)
                 Thread.Sleep(100);
             Assert.Contains(text, File.Exists(file) ? File.ReadAllText(file) : "");
         }
 
-        static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
+        internal static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
 
         static string[] Screens(string output) => output.Split("==== screen").Skip(1).ToArray();
 

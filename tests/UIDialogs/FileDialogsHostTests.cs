@@ -1,0 +1,143 @@
+using System.IO.Compression;
+using Xunit;
+using static Tests.UIDialogs.TvSourcesDialogTests;
+
+namespace Tests.UIDialogs
+{
+    /// <summary>
+    /// Files and folders chosen through the platform's dialogs, on the Linux host: its file picker
+    /// answers `pick PATH` (`pick` alone cancels), and a file to create or a folder is typed into
+    /// the program's own text popup.
+    /// </summary>
+    public class FileDialogsHostTests
+    {
+        static readonly string[] InstallList = { "Enter", "click #Button_OK" };
+
+        /// <summary>A fresh data folder (no sound card: LibVLC's silent output) and an M3U of two channels beside it.</summary>
+        static (string data, string m3u) NewData()
+        {
+            var data = NewDataFolder();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
+            var m3u = data + "-list.m3u";
+            File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 group-title=\"News\",Channel One\nhttp://127.0.0.1:9/one.ts\n" +
+                "#EXTINF:-1 group-title=\"Music\",Channel Two\nhttp://127.0.0.1:9/two.ts\n");
+            return (data, m3u);
+        }
+
+        /// <summary>Waits up to 20 s until one file of the folder (or below it) holds the text.</summary>
+        static void WaitForTextInFolder(string folder, string text)
+        {
+            bool Found() => Directory.Exists(folder) && Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
+                .Any(f => File.ReadAllText(f, System.Text.Encoding.Latin1).Contains(text));
+            for (int i = 0; i < 200 && !Found(); i++)
+                Thread.Sleep(100);
+            Assert.True(Found(), text + " not in " + folder);
+        }
+
+        [Fact]
+        public void SavePlaylistWritesTheCurrentListAsM3uAtThePathGivenAndCancelWritesNothing()
+        {
+            var (data, m3u) = NewData();
+            var saved = data + "-saved.m3u";
+            var (exitCode, output) = RunHostPaced(new[] { "/data", data, m3u },
+                (InstallList, null),
+                (new[] { "click #File", "click #Save playlist", "click #Button_Cancel" }, () => Assert.False(File.Exists(saved))),
+                (new[] { "click #File", "click #Save playlist", "click #Rename", "type " + saved, "Enter" },
+                    () => WaitForText(saved, "#EXTINF:-1 group-title=\"News\",Channel One\nhttp://127.0.0.1:9/one.ts\n")));
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("#EXTINF:-1 group-title=\"Music\",Channel Two\nhttp://127.0.0.1:9/two.ts\n", File.ReadAllText(saved));
+            Assert.DoesNotContain("UI thread:", output);
+        }
+
+        [Fact]
+        public void OpenFilePlaysTheChosenFileAndLocalFolderOpensItsFilesAsAList()
+        {
+            var (data, _) = NewData();
+            var media = data + "-media";
+            Directory.CreateDirectory(media);
+            foreach (var name in new[] { "a.wav", "b.wav" })
+            {
+                using var w = new BinaryWriter(File.Create(Path.Combine(media, name)));
+                int size = 8000;
+                w.Write("RIFF"u8.ToArray()); w.Write(36 + size); w.Write("WAVEfmt "u8.ToArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+                w.Write("data"u8.ToArray()); w.Write(size); w.Write(new byte[size]);
+            }
+            var (exitCode, output) = RunHostPaced(data,
+                (new[] { "Escape", "click #File", "click #OpenChannel", "pick", "click #OpenChannel", "pick " + Path.Combine(media, "a.wav") }, null));
+            Assert.True(exitCode == 0, output);
+            // after each opening of the picker: the screen of the click, then the one of the answer
+            var opened = output.Split("file picker open");
+            Assert.Contains("right side: NoneExt2", opened[1].Split("==== screen")[2]);
+            Assert.Matches("right side: (Video2|Radio)", opened[2].Split("==== screen")[2]);
+            Assert.DoesNotContain("UI thread:", output);
+
+            (exitCode, output) = RunHostPaced(NewData().data,
+                (new[] { "Escape", "click #File", "click #Local folder", "click #Rename", "type " + media, "Enter", "Enter" }, null));
+            Assert.True(exitCode == 0, output);
+            var list = output.Split("==== screen").Last(s => s.Contains("#Playlist")).Replace("\r", "");
+            Assert.Contains("- a\n", list);
+            Assert.Contains("- b\n", list);
+            Assert.DoesNotContain("UI thread:", output);
+        }
+
+        [Fact]
+        public void AppDataExportWritesAZipThatImportReadsIntoAFreshDataFolder()
+        {
+            var (data, m3u) = NewData();
+            var zip = data + "-export.zip";
+            bool Exported()
+            {
+                try { using var z = ZipFile.OpenRead(zip); return z.GetEntry("Channels/Lists.txt") != null; }
+                catch (IOException) { return false; }
+            }
+            var appData = new[] { "click #Settings", "click #Options", "click #App data" };
+            var (exitCode, output) = RunHostPaced(new[] { "/data", data, m3u }, (InstallList, null),
+                (appData.Concat(new[] { "click #ExportImport_Export", "click #Rename", "type " + zip, "Enter" }).ToArray(), () =>
+                {
+                    for (int i = 0; i < 200 && !Exported(); i++)
+                        Thread.Sleep(100);
+                }));
+            Assert.True(exitCode == 0 && Exported(), output);
+
+            var fresh = NewDataFolder();
+            (exitCode, output) = RunHostPaced(fresh,
+                (new[] { "Escape" }.Concat(appData).Concat(new[] { "click #ExportImport_Import", "pick " + zip }).ToArray(),
+                    () => WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One")));
+            Assert.True(exitCode == 0, output);
+            Assert.Equal(File.ReadAllText(Path.Combine(data, "Channels", "Lists.txt")), File.ReadAllText(Path.Combine(fresh, "Channels", "Lists.txt")));
+        }
+
+        [Fact]
+        public void ATemplateImportedInTvSourcesOrGivenAtTheStartInstallsItsSources()
+        {
+            var (data, m3u) = NewData();
+            var tvst = data + "-t.tvst";
+            File.WriteAllText(tvst, "[Template]\nID=77\nCaption=My Template\n[Url0]\nCaption=List One\nUrl=" + m3u + "\n");
+            var (exitCode, output) = RunHostPaced(data,
+                (new[] { "click #ExportImport_Import", "pick " + tvst, "Down", "click #Button_OK" },
+                    () => WaitForTextInFolder(Path.Combine(data, "Channels"), "Channel One")));
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("[x]\nFocusableCaptionLabel: My Template", output.Replace("\r", ""));
+
+            var fresh = NewDataFolder();
+            (exitCode, output) = RunHostPaced(new[] { "/data", fresh, "file://" + tvst },
+                (new[] { "Down", "click #Button_OK" }, () => WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One")));
+            Assert.True(exitCode == 0, output);
+            Assert.True(File.Exists(Path.Combine(fresh, "TvSourcesTemplates", Path.GetFileName(tvst))), output);
+        }
+
+        [Fact]
+        public void AFolderBoxTakesTheFolderTypedInItsPopupAndOkSavesIt()
+        {
+            var data = NewDataFolder();
+            var logos = data + "-logos";
+            var (exitCode, output) = RunHostPaced(data,
+                (new[] { "Escape", "click #Settings", "click #Options", "click #Options_ChannelList", "click #More options",
+                    "click #User logos path", "click #Rename", "type " + logos, "Enter", "click #Button_OK" },
+                    () => WaitForText(Path.Combine(data, "ProgTV.win.ini"), "UserLogosPath=" + logos)));
+            Assert.True(exitCode == 0, output);
+        }
+    }
+}
