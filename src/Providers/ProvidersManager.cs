@@ -130,9 +130,9 @@ namespace Providers
 		}
 
 		/// <summary>
-		/// VOD catalogues of the sources; withSeries adds the series catalogues too.
+		/// VOD catalogues of the sources, each followed by its series catalogue unless onlyFilms.
 		/// </summary>
-		public List<IVodSource> GetVodSourceList(bool withSeries)
+		public List<IVodSource> GetVodSourceList(bool onlyFilms)
 		{
 			var list = new List<IVodSource>();
 			foreach (Provider p in m_Providers)
@@ -143,7 +143,7 @@ namespace Providers
 				IVodSource s = api.ProviderExtApi_GetVodSource();
 				if (s != null)
 					list.Add(s);
-				if (withSeries)
+				if (!onlyFilms)
 				{
 					s = api.ProviderExtApi_GetSeriesSource();
 					if (s != null)

@@ -52,8 +52,8 @@ namespace VOD
 		public bool IsReadySerialsInfo() { return Has(VodBaseItem.EPresentFlags.Serials); }
 		/// <summary>The data to open the entry has arrived (folders need nothing more).</summary>
 		public bool IsDataReady2() { return !IsFakeNodeForFutureFilm && (Item is VodFolderBase && !(Item is VodSerialFolder) || Has(VodBaseItem.EPresentFlags.ReadyForOpen) || IsReadySerialsInfo()); }
-		/// <summary>Serials (and films without files yet) get their children through a details request.</summary>
-		public bool IsUseDetailRequestForUpdate() { return Item is VodSerialFolder; }
+		/// <summary>A serial gets its seasons through a details request; a season comes with its episodes.</summary>
+		public bool IsUseDetailRequestForUpdate() { return Item is VodSerialFolder && !(Parent?.Item is VodSerialFolder); }
 
 		public int GetChildFilmCount()
 		{

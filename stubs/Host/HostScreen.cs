@@ -78,7 +78,7 @@ namespace Host
             {
                 object selected = (iv as SelectableItemsView)?.SelectedItem;
                 foreach (var item in iv.ItemsSource)
-                    sb.Append(' ', depth * 2).Append(item == selected ? "> " : "- ").AppendLine(item?.ToString());
+                    sb.Append(' ', depth * 2).Append(item == selected ? "> " : "- ").AppendLine(ItemText(item));
             }
             else if (e is ListView lv && lv.ItemsSource != null)
             {
@@ -93,6 +93,9 @@ namespace Host
             foreach (var c in e.GetVisualChildren())
                 Walk(c, tree ? depth + 1 : depth, sb);
         }
+
+        /// <summary>An item of a list: its model's Caption where it has one (as its template shows), else its text.</summary>
+        static string ItemText(object item) => item?.GetType().GetProperty("Caption")?.GetValue(item) as string ?? item?.ToString();
 
         static string TextOf(IVisualTreeElement e) => e switch
         {

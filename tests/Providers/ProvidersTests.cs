@@ -407,7 +407,7 @@ namespace Tests.Providers
 					t.m_Login = "vod";
 					t.m_Password = "pw";
 				});
-				var source = ProvidersManager._m.GetVodSourceList(false).Single();
+				var source = ProvidersManager._m.GetVodSourceList(false).First();
 				var vp = new VOD.VodProcessor();
 				var ui = new VodUi();
 				vp.ConnectUI(ui, source);
@@ -574,7 +574,7 @@ namespace Tests.Providers
 					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
 					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:01");
 				});
-				var source = ProvidersManager._m.GetVodSourceList(false).Single();
+				var source = ProvidersManager._m.GetVodSourceList(false).First();
 				var vp = new VOD.VodProcessor();
 				var ui = new VodUi();
 				vp.ConnectUI(ui, source);

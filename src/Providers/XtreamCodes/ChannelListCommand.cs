@@ -95,7 +95,7 @@ namespace Providers.XtreamCodes
 				if (sid.Length == 0)
 					return null;
 				var folder = new VodSerialFolder() { FilmInfo = info };
-				folder.PresentFlags = VodBaseItem.EPresentFlags.Caption | VodBaseItem.EPresentFlags.SmallLogoUrl | VodBaseItem.EPresentFlags.Serials;
+				folder.PresentFlags = VodBaseItem.EPresentFlags.Caption | VodBaseItem.EPresentFlags.SmallLogoUrl;
 				return new VodNode(sid, folder, null);
 			}
 			string id = Get(d, "stream_id");
