@@ -163,8 +163,9 @@ namespace UIC.MenuModels
 				case EMenuMode.VodMenu:
 					{
 						var owner = imps.ObjectParam as RightSide.UicVOD.VodMenu.IVodContextMenuOwner;
+						// by keys: the film of the channel parameters (the focused or the playing one)
 						RightSide.UicVOD.VodMenu.Create(list, !isGuiMenu, owner, isGuiMenu ? RightSide.UicVOD.VodMenu.EMenuType.Other : RightSide.UicVOD.VodMenu.EMenuType.OpenByRCKey,
-							owner != null ? owner.IVodContextMenuOwner_GetCurrentItem() : null);
+							owner != null ? owner.IVodContextMenuOwner_GetCurrentItem() : (imps.ObjectParam as TALSALIA.Engines.SetChannelParams)?.VodNode);
 					}
 					break;
 				case EMenuMode.RESERVED_FOR_SUBLIST_IN_PARAM2:

@@ -13,7 +13,11 @@ namespace UIC.Actions.Items
     /// </summary>
     public class ContextMenu : BaseItemAction
     {
-        public ContextMenu() : base(EAction.ContextMenu, EActionType.Navigation, "menu", "Action_Menu", MyKeycode.Menu) { }
+        public ContextMenu() : base(EAction.ContextMenu, EActionType.Navigation, "menu", "Action_Menu", MyKeycode.Menu)
+        {
+            // the menu of a page (VOD, lists) is at hand with nothing playing
+            bGoodForNotPlayback = true;
+        }
 
         public override void Execute(ExecuteParam p)
         {

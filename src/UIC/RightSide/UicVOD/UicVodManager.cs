@@ -92,14 +92,14 @@ namespace UIC.RightSide.UicVOD
 
 		/// <summary>
 		/// Leaving both VOD and VODInfo stops the processor and drops the instance unless the
-		/// NotDestroyVodProcessorWhenCloseVodUI flag is set. Switching between those two modes
-		/// keeps it alive.
+		/// NotDestroyVodProcessorWhenCloseVodUI flag is set. Switching between those two modes,
+		/// or to the menu (the VOD menu by keys takes the page's place), keeps it alive.
 		/// </summary>
 		public static void OnLeftMenuMode(ELeftSideMode m)
 		{
 			if(_m != null)
 			{
-				if(m != ELeftSideMode.VOD && m != ELeftSideMode.VODInfo)
+				if(m != ELeftSideMode.VOD && m != ELeftSideMode.VODInfo && m != ELeftSideMode.Menu)
 				{
 					if(!Manager.Current.IsUicFlag(BaseCustom.EUicFlag.NotDestroyVodProcessorWhenCloseVodUI))
 					{

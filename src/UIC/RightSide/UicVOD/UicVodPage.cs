@@ -162,7 +162,15 @@ namespace UIC.RightSide.UicVOD
             if (_VodCollectionModel == null)
                 return false;
 
-            _VodCollectionModel.IVodCollectionModelView_GetFocusIndex();
+            // The menu by keys takes the page's place: the focused film goes to it as the playing
+            // one does, its details asked for first as the long press does.
+            VodNode item = GetCurrentOfFirst();
+            if (item?.Item is VodFilm)
+            {
+                if (!item.IsReadyDescription())
+                    UicVodManager._m.VodProcessor.RequestDetails(item, ERequestDetailsTag.None, TimeSpan.Zero);
+                result.SetChannelParams = new TALSALIA.Engines.SetChannelParams(new DeviceIDWT { m_ID = VodProcessor.CurrentSourceDeviceID }, item);
+            }
 
             result.MenuMode = EMenuMode.VodMenu;
             return true;
