@@ -370,6 +370,14 @@ namespace Tests.Providers
 					var films = new[] { Tuple.Create("301", "Film A", "5", "mkv"), Tuple.Create("302", "Film B", "6", "mp4") };
 					return "[" + string.Join(",", films.Where(f => Q(r, "category_id") == "" || Q(r, "category_id") == f.Item3).Select(f =>
 						"{\"stream_id\":" + f.Item1 + ",\"name\":\"" + f.Item2 + "\",\"category_id\":\"" + f.Item3 + "\",\"container_extension\":\"" + f.Item4 + "\",\"rating\":\"7\"}")) + "]";
+				case "get_series_categories":
+					return "[{\"category_id\":\"8\",\"category_name\":\"Sitcoms\"}]";
+				case "get_series":
+					return "[{\"series_id\":\"901\",\"name\":\"Serial One\",\"category_id\":\"8\"}]";
+				case "get_series_info":
+					return Q(r, "series_id") != "901" ? "{}" : "{\"seasons\":[{\"season_number\":1,\"id\":11}],\"info\":{\"name\":\"Serial One\",\"cast\":\"Cast X\"}," +
+						"\"episodes\":{\"1\":[{\"id\":\"5001\",\"episode_num\":1,\"title\":\"Pilot\",\"container_extension\":\"mkv\",\"season\":1},{\"id\":\"5002\",\"episode_num\":2,\"title\":\"Second\",\"container_extension\":\"mkv\",\"season\":1}]," +
+						"\"2\":[{\"id\":\"5003\",\"episode_num\":1,\"title\":\"Return\",\"container_extension\":\"mp4\",\"season\":2}]}}";
 				case "get_vod_info":
 					return Q(r, "vod_id") != "301" ? "{\"info\":[],\"movie_data\":[]}" :
 						"{\"info\":{\"name\":\"Film A\",\"plot\":\"About A\",\"releasedate\":\"2001\",\"duration_secs\":5400},\"movie_data\":{\"stream_id\":301,\"container_extension\":\"mkv\"}}";
@@ -427,6 +435,51 @@ namespace Tests.Providers
 					Assert.Equal("About A", info.LongDescription);
 					Assert.Equal(2001, info.Year);
 					Assert.Equal(5400, info.DurationSec);
+				}
+				finally
+				{
+					vp.Stop();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The account's series catalogue stands beside its films in the VOD sources; a serial opens its
+		/// seasons (one request for its info), a season its episodes, each with its play link.
+		/// </summary>
+		[Fact]
+		public void XtreamCodesSeriesShowTheirSeasonsAndEpisodes()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(XtreamPanel))
+			{
+				AddThroughDialog<XtreamCodesProviderType>(env, ENetProvID.XtreamCodes, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/");
+					t.m_Login = "vod";
+					t.m_Password = "pw";
+				});
+				var sources = ProvidersManager._m.GetVodSourceList(false);
+				Assert.Equal(2, sources.Count);
+				var vp = new VOD.VodProcessor();
+				var ui = new VodUi();
+				vp.ConnectUI(ui, sources[1]);
+				try
+				{
+					var serial = Assert.Single(ui.Next());
+					Assert.Equal("Serial One", serial.GetCaption());
+					// the serial's info arrives as its details; the page then opens it again (UicVodPage.IVodProcessorOwner_FileDetailsReceived)
+					Assert.True(vp.DoItem(serial));
+					Assert.True(ui.Details.Wait(20000), "no serial info");
+					Assert.True(vp.DoItem(serial));
+					var seasons = ui.Next();
+					Assert.Equal(new[] { "1", "2" }, seasons.Select(n => n.GetCaption()));
+					Assert.Equal("Cast X", serial.FilmInfo_Get().Actors);
+					Assert.True(vp.DoItem(seasons[0]));
+					var episodes = ui.Next();
+					Assert.Equal(new[] { "Pilot", "Second" }, episodes.Select(n => n.GetCaption()));
+					Assert.EndsWith("/series/vod/pw/5002.mkv", ((VOD.VodFilm)episodes[1].Item).SingleFile.Url);
+					Assert.Single(srv.Requests, q => q.Contains("action=get_series_info"));
 				}
 				finally
 				{
