@@ -136,57 +136,6 @@ namespace Tests.Providers
 namespace Tests.Providers
 {
 	/// <summary>
-	/// A small HTTP server on 127.0.0.1 that answers each request through Answer (null: 404).
-	/// </summary>
-	internal sealed class LoopbackServer : IDisposable
-	{
-		private readonly System.Net.HttpListener m_Listener = new System.Net.HttpListener();
-		public readonly string Root;
-		public readonly List<string> Requests = new List<string>();
-		public Func<System.Net.HttpListenerRequest, string> Answer;
-
-		public LoopbackServer(Func<System.Net.HttpListenerRequest, string> answer)
-		{
-			Answer = answer;
-			var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			Root = "http://127.0.0.1:" + port;
-			m_Listener.Prefixes.Add(Root + "/");
-			m_Listener.Start();
-			new System.Threading.Thread(Serve) { IsBackground = true }.Start();
-		}
-
-		private void Serve()
-		{
-			while (m_Listener.IsListening)
-			{
-				System.Net.HttpListenerContext c;
-				try { c = m_Listener.GetContext(); } catch { return; }
-				string body = null;
-				try
-				{
-					string post = c.Request.HasEntityBody ? new StreamReader(c.Request.InputStream).ReadToEnd() : "";
-					lock (Requests)
-						Requests.Add(c.Request.HttpMethod + " " + c.Request.Url.PathAndQuery + (post.Length > 0 ? " " + post : ""));
-					body = Answer(c.Request);
-				}
-				catch { }
-				byte[] b = System.Text.Encoding.UTF8.GetBytes(body ?? "not found");
-				c.Response.StatusCode = body == null ? 404 : 200;
-				c.Response.ContentLength64 = b.Length;
-				try { c.Response.OutputStream.Write(b, 0, b.Length); c.Response.Close(); } catch { }
-			}
-		}
-
-		public void Dispose()
-		{
-			try { m_Listener.Stop(); m_Listener.Close(); } catch { }
-		}
-	}
-
-	/// <summary>
 	/// Takes the stream URL a source gives (as the engine's receiver does).
 	/// </summary>
 	internal sealed class UrlReceiver : global::Providers.OTTBase.IGetUrlBaseCommandResult

@@ -215,10 +215,8 @@ namespace Tests.Providers
 		public void PlaylistIsDownloadedOverHttpIntoTheChannelTreeOfItsSource()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			using (var srv = new ServedFolder("tv.m3u", "#EXTM3U url-tvg=\"{ROOT}/guide.xml\"\n#EXTINF:-1 group-title=\"News\",One\n{ROOT}/s/1.ts\n#EXTINF:-1,Two\n{ROOT}/s/2.ts\n"))
 			{
-				srv.Answer = r => r.Url.AbsolutePath != "/tv.m3u" ? null :
-					"#EXTM3U url-tvg=\"" + srv.Root + "/guide.xml\"\n#EXTINF:-1 group-title=\"News\",One\n" + srv.Root + "/s/1.ts\n#EXTINF:-1,Two\n" + srv.Root + "/s/2.ts\n";
 				string url = srv.Root + "/tv.m3u";
 				Assert.True(ProvidersManager._m.SetIptvUrlOrNewIptvProvider(null, url));
 				var p = (CustomListProvider)ProvidersManager._m.FindTvSourceNodeForUrlOrEmpty(url);
@@ -231,11 +229,9 @@ namespace Tests.Providers
 				Assert.Contains(p.m_XmlTvLinks, x => x.Url == srv.Root + "/guide.xml");
 
 				// The host fails: the update reports the error and the channels stay.
-				var answer = srv.Answer;
-				srv.Answer = r => null;
+				File.Move(Path.Combine(srv.Dir, "tv.m3u"), Path.Combine(srv.Dir, "gone.m3u"));
 				Assert.Equal(ExchangeHub.Task.EResult.Error, TaskRunner.Run(Update(p))[0]);
 				Assert.Equal(2, TreeChannels(p).Count);
-				srv.Answer = answer;
 
 				// The same playlist again gives the same source, not a second one.
 				int n = ProvidersManager._m.GetProviders().Count;
@@ -328,7 +324,6 @@ namespace Tests.Providers
 
 	public class OttSourceTests
 	{
-		static string Q(System.Net.HttpListenerRequest r, string k) { return r.QueryString[k] ?? ""; }
 
 		static T AddThroughDialog<T>(ProvidersEnv env, ENetProvID kind, Action<OTTBaseProviderType> fill) where T : OTTBaseProviderType
 		{
@@ -346,36 +341,13 @@ namespace Tests.Providers
 		}
 
 		/// <summary>
-		/// Stand-in of an Xtream Codes panel: player_api.php with two accounts, live and film
-		/// categories, streams and film details.
+		/// The folder of an Xtream-like panel: two accounts, a live channel of the News category with
+		/// catch-up and one without category, a film of Comedy (with its details) and one of Drama.
 		/// </summary>
-		static string XtreamPanel(System.Net.HttpListenerRequest r)
-		{
-			// (a web server merges doubled slashes)
-			if (r.Url.AbsolutePath.Replace("//", "/") != "/player_api.php")
-				return null;
-			var accounts = new Dictionary<string, string> { { "user", "p&w" }, { "vod", "pw" } };
-			if (!accounts.TryGetValue(Q(r, "username"), out string pass) || Q(r, "password") != pass)
-				return "{\"user_info\":{\"auth\":0}}";
-			switch (Q(r, "action"))
-			{
-				case "get_live_categories":
-					return "[{\"category_id\":\"3\",\"category_name\":\"News\",\"parent_id\":0}]";
-				case "get_live_streams":
-					return "[{\"num\":1,\"name\":\"One\",\"stream_id\":71,\"stream_icon\":\"\",\"epg_channel_id\":\"one.tv\",\"category_id\":\"3\",\"tv_archive\":1,\"tv_archive_duration\":3},"
-						+ "{\"num\":2,\"name\":\"Two\",\"stream_id\":72,\"category_id\":\"9\",\"tv_archive\":0}]";
-				case "get_vod_categories":
-					return "[{\"category_id\":\"5\",\"category_name\":\"Comedy\"},{\"category_id\":\"6\",\"category_name\":\"Drama\"}]";
-				case "get_vod_streams":
-					var films = new[] { Tuple.Create("301", "Film A", "5", "mkv"), Tuple.Create("302", "Film B", "6", "mp4") };
-					return "[" + string.Join(",", films.Where(f => Q(r, "category_id") == "" || Q(r, "category_id") == f.Item3).Select(f =>
-						"{\"stream_id\":" + f.Item1 + ",\"name\":\"" + f.Item2 + "\",\"category_id\":\"" + f.Item3 + "\",\"container_extension\":\"" + f.Item4 + "\",\"rating\":\"7\"}")) + "]";
-				case "get_vod_info":
-					return Q(r, "vod_id") != "301" ? "{\"info\":[],\"movie_data\":[]}" :
-						"{\"info\":{\"name\":\"Film A\",\"plot\":\"About A\",\"releasedate\":\"2001\",\"duration_secs\":5400},\"movie_data\":{\"stream_id\":301,\"container_extension\":\"mkv\"}}";
-			}
-			return "[]";
-		}
+		static ServedFolder XtreamPanel() => new ServedFolder(
+			"accounts.txt", "user p&w\nvod pw\n",
+			"tv.m3u", "#EXTM3U\n#EXTINF:-1 tvg-id=\"one.tv\" group-title=\"News\" catchup-days=\"3\",One\n{ROOT}/one.ts\n#EXTINF:-1,Two\n{ROOT}/two.ts\n",
+			"vod/Comedy/Film A.mkv", "", "vod/Comedy/Film A.txt", "plot=About A\nyear=2001\nduration=5400\n", "vod/Drama/Film B.mp4", "");
 
 		/// <summary>The VOD screen as the processor sees it: keeps the lists and details that arrive.</summary>
 		sealed class VodUi : VOD.VodProcessor.IVodProcessorUIOwner
@@ -399,7 +371,7 @@ namespace Tests.Providers
 		public void XtreamCodesFilmsComeByCategoryWithTheirDetailsAndPlayLinks()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(XtreamPanel))
+			using (var srv = XtreamPanel())
 			{
 				var pt = AddThroughDialog<XtreamCodesProviderType>(env, ENetProvID.XtreamCodes, t =>
 				{
@@ -419,7 +391,7 @@ namespace Tests.Providers
 					vp.DoSelectGenre(genres.Single(g => g.Caption == "Comedy"));
 					var film = Assert.Single(ui.Next());
 					Assert.Equal("Film A", film.GetCaption());
-					Assert.Equal(srv.Root + "/movie/vod/pw/301.mkv", ((VOD.VodFilm)film.Item).SingleFile.Url);
+					Assert.Equal(srv.Root + "/movie/vod/pw/1.mkv", ((VOD.VodFilm)film.Item).SingleFile.Url);
 
 					Assert.True(vp.RequestDetails(film, VOD.ERequestDetailsTag.ForDescription, TimeSpan.Zero));
 					Assert.True(ui.Details.Wait(20000), "no details");
@@ -439,7 +411,7 @@ namespace Tests.Providers
 		public void XtreamCodesLiveListAndStreamUrlsComeFromThePanelOfTheServerSetting()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(XtreamPanel))
+			using (var srv = XtreamPanel())
 			{
 				var pt = AddThroughDialog<XtreamCodesProviderType>(env, ENetProvID.XtreamCodes, t =>
 				{
@@ -453,7 +425,7 @@ namespace Tests.Providers
 
 				var channels = ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().OrderBy(c => c.m_Caption).ToList();
 				Assert.Equal(new[] { "One|News", "Two|" }, channels.Select(c => c.m_Caption + "|" + c.m_FolderName));
-				Assert.Equal(srv.Root + "/live/user/p&w/71.ts", UrlReceiver.Get(tv, channels[0], DateTime.MinValue));
+				Assert.Equal(srv.Root + "/live/user/p&w/1.ts", UrlReceiver.Get(tv, channels[0], DateTime.MinValue));
 				var start = new DateTime(2024, 5, 6, 7, 8, 0, DateTimeKind.Utc);
 				Assert.StartsWith(srv.Root + "/timeshift/user/p&w/", UrlReceiver.Get(tv, channels[0], start));
 
@@ -466,61 +438,34 @@ namespace Tests.Providers
 		}
 
 		/// <summary>
-		/// Stand-in of a Ministra portal at /stalker_portal/: a handshake gives a token made from the
-		/// box's MAC (cookie), every other request must bring it as bearer; genres, channels,
-		/// guide and stream links (made from the cmd the request carries).
+		/// The folder of a Stalker-like portal at /stalker_portal/ (its script: server/load.php, or
+		/// portal.php for an older one): one box registered, channels One (News, with a guide of two
+		/// events from half an hour ago) and Two, films 501 and 502 of Action.
 		/// </summary>
-		static string StalkerPortal(System.Net.HttpListenerRequest r, string root, string script = "server/load.php")
+		static ServedFolder StalkerPortal(string script = "server/load.php") => StalkerPortal(script, GuideStart());
+
+		static DateTime GuideStart()
 		{
-			if (r.Url.AbsolutePath != "/stalker_portal/" + script)
-				return null;
-			string cookie = r.Headers["Cookie"] ?? "";
-			int m = cookie.IndexOf("mac=");
-			string token = "T" + (m < 0 ? "" : Uri.UnescapeDataString(cookie.Substring(m + 4).Split(';')[0]).Replace(":", ""));
-			if (Q(r, "action") == "handshake")
-				return "{\"js\":{\"token\":\"" + token + "\"}}";
-			if (r.Headers["Authorization"] != "Bearer " + token)
-				return "{\"js\":{\"error\":\"Authorization failed.\"}}";
-			long t0 = (long)(new DateTime(2024, 5, 6, 7, 0, 0, DateTimeKind.Utc) - DateTime.UnixEpoch).TotalSeconds;
-			switch (Q(r, "type") + "." + Q(r, "action"))
-			{
-				case "stb.get_profile":
-					if (token != "T001A79000001")
-						return "{\"js\":{\"block_msg\":\"Device is not registered\",\"status\":1}}";
-					return "{\"js\":{\"id\":\"5\",\"name\":\"box\",\"status\":0}}";
-				case "itv.get_genres":
-					return "{\"js\":[{\"id\":\"*\",\"title\":\"All\"},{\"id\":\"2\",\"title\":\"News\",\"censored\":0}]}";
-				case "itv.get_all_channels":
-					return "{\"js\":{\"total_items\":2,\"data\":[" +
-						"{\"id\":\"11\",\"name\":\"One\",\"number\":\"1\",\"tv_genre_id\":\"2\",\"logo\":\"\",\"cmds\":[{\"id\":\"91\",\"url\":\"ffmpeg http://localhost/ch/11\"}]}," +
-						"{\"id\":\"12\",\"name\":\"Two\",\"number\":\"2\",\"tv_genre_id\":\"7\",\"logo\":\"\",\"cmds\":[{\"id\":\"92\",\"url\":\"ffmpeg http://localhost/ch/12\"}]}]}}";
-				case "itv.get_epg_info":
-					return "{\"js\":{\"data\":{\"11\":[" +
-						"{\"id\":\"1\",\"ch_id\":\"11\",\"name\":\"Morning\",\"descr\":\"d1\",\"start_timestamp\":" + t0 + ",\"stop_timestamp\":" + (t0 + 3600) + "}," +
-						"{\"id\":\"2\",\"ch_id\":\"11\",\"name\":\"Noon\",\"descr\":\"d2\",\"start_timestamp\":" + (t0 + 3600) + ",\"stop_timestamp\":" + (t0 + 7200) + "}]}}}";
-				case "vod.get_categories":
-					return "{\"js\":[{\"id\":\"*\",\"title\":\"All\",\"alias\":\"*\"},{\"id\":\"10\",\"title\":\"Action\",\"alias\":\"action\"}]}";
-				case "vod.get_ordered_list":
-					// two films of category 10, all on page 1
-					var ids = new[] { 501, 502 }.Where(i => Q(r, "p") == "1" && (Q(r, "category") == "" || Q(r, "category") == "10"));
-					return "{\"js\":{\"total_items\":2,\"max_page_items\":14,\"data\":[" + string.Join(",", ids.Select(i =>
-						"{\"id\":\"" + i + "\",\"name\":\"Film " + i + "\",\"year\":\"1999\",\"description\":\"About " + i + "\",\"cmd\":\"/media/file_" + i + ".mpg\"}")) + "]}}";
-				case "vod.create_link":
-					return Q(r, "cmd").StartsWith("/media/") ? "{\"js\":{\"id\":\"7\",\"cmd\":\"ffmpeg " + root + "/vod" + Q(r, "cmd").Substring(6) + "?play_token=" + token + "\"}}" : "{\"js\":{\"error\":\"bad cmd\"}}";
-				case "itv.create_link":
-					string cmd = Q(r, "cmd");
-					return cmd.StartsWith("ffmpeg http://localhost/") ? "{\"js\":{\"id\":\"9\",\"cmd\":\"ffmpeg " + root + "/live/" + cmd.Substring(24) + "?play_token=" + token + "\"}}" : "{\"js\":{\"error\":\"bad cmd\"}}";
-			}
-			return "{\"js\":[]}";
+			var t = DateTime.UtcNow.AddMinutes(-30);
+			return t.AddTicks(-(t.Ticks % TimeSpan.TicksPerSecond));
+		}
+
+		static ServedFolder StalkerPortal(string script, DateTime t0)
+		{
+			string T(DateTime t) => t.ToString("yyyyMMddHHmmss") + " +0000";
+			return new ServedFolder("stalker_portal/" + script, "", "accounts.txt", "00:1A:79:00:00:01\n",
+				"tv.m3u", "#EXTM3U\n#EXTINF:-1 tvg-id=\"one\" group-title=\"News\",One\n{ROOT}/one.ts\n#EXTINF:-1,Two\n{ROOT}/two.ts\n",
+				"guide.xml", "<tv><programme start=\"" + T(t0) + "\" stop=\"" + T(t0.AddHours(1)) + "\" channel=\"one\"><title>Morning</title><desc>d1</desc></programme>" +
+					"<programme start=\"" + T(t0.AddHours(1)) + "\" stop=\"" + T(t0.AddHours(2)) + "\" channel=\"one\"><title>Noon</title><desc>d2</desc></programme></tv>",
+				"vod/Action/Film501.mpg", "", "vod/Action/Film502.mpg", "", "vod/Action/Film502.txt", "plot=About 502\nyear=1999\n");
 		}
 
 		[Fact]
 		public void AStalkerBoxThePortalRefusesEndsItsUpdatesWithoutChannels()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			using (var srv = StalkerPortal())
 			{
-				srv.Answer = r => StalkerPortal(r, srv.Root);
 				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
 				{
 					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
@@ -543,9 +488,8 @@ namespace Tests.Providers
 		public void AnOlderPortalIsReachedThroughPortalPhpAndAnAddressWithNoPortalEndsTheUpdate()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			using (var srv = StalkerPortal("portal.php"))
 			{
-				srv.Answer = r => StalkerPortal(r, srv.Root, "portal.php");
 				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
 				{
 					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
@@ -566,9 +510,8 @@ namespace Tests.Providers
 		public void StalkerFilmsComeWithTheirDetailsAndPlayThroughTheirLink()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			using (var srv = StalkerPortal())
 			{
-				srv.Answer = r => StalkerPortal(r, srv.Root);
 				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
 				{
 					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
@@ -582,14 +525,14 @@ namespace Tests.Providers
 				{
 					Assert.True(vp.DoItem(Assert.Single(ui.Next())));
 					var films = ui.Next();
-					Assert.Equal(new[] { "Film 501", "Film 502" }, films.Select(n => n.GetCaption()));
+					Assert.Equal(new[] { "Film501", "Film502" }, films.Select(n => n.GetCaption()));
 					Assert.Equal("About 502", ((VOD.VodFilm)films[1].Item).FilmInfo.LongDescription);
 					Assert.Equal(new[] { "Action" }, source.IVodSource_GetGenres(VOD.VodGenre.ELevel.Category).Where(g => !g.IsAll).Select(g => g.Caption));
 					var film = films[0];
-					Assert.Equal("Film 501", film.GetCaption());
+					Assert.Equal("Film501", film.GetCaption());
 					var ch = ((VOD.VodFilm)film.Item).GetAsEngineChannel2(VOD.VodProcessor.CurrentSourceDeviceID, film, null);
 					Provider p = ProvidersManager._m.FindProviderForDeviceID(ch.m_ID.m_DevID);
-					Assert.Equal(srv.Root + "/vod/file_501.mpg?play_token=T001A79000001", UrlReceiver.Get(p, ch, DateTime.MinValue));
+					Assert.Equal(srv.Root + "/vod/Action/Film501.mpg?play_token=T001A79000001", UrlReceiver.Get(p, ch, DateTime.MinValue));
 				}
 				finally
 				{
@@ -601,10 +544,10 @@ namespace Tests.Providers
 		[Fact]
 		public void StalkerPortalGivesChannelsGuideAndStreamLinksForTheBoxOfTheSource()
 		{
+			var t0 = GuideStart();
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			using (var srv = StalkerPortal("server/load.php", t0))
 			{
-				srv.Answer = r => StalkerPortal(r, srv.Root);
 				EPG.EpgInstance.Init(null, false);
 				EPG.EpgInstance.MainStorage.ResetBase(null);
 				var pt = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
@@ -617,46 +560,14 @@ namespace Tests.Providers
 
 				var channels = ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().OrderBy(c => c.m_Caption).ToList();
 				Assert.Equal(new[] { "One|News", "Two|" }, channels.Select(c => c.m_Caption + "|" + c.m_FolderName));
-				Assert.Equal(srv.Root + "/live/ch/11?play_token=T001A79000001", UrlReceiver.Get(tv, channels[0], DateTime.MinValue));
+				Assert.Equal(srv.Root + "/one.ts?play_token=T001A79000001", UrlReceiver.Get(tv, channels[0], DateTime.MinValue));
 
 				var st = EPG.EpgInstance.MainStorage;
-				var at = new DateTime(2024, 5, 6, 7, 30, 0, DateTimeKind.Utc);
+				var at = t0.AddMinutes(30);
 				st.GetCurrentAndNextEvents(st.FindGlobal(channels[0].m_ID), at, out var cur, out var next, out var after);
 				Assert.Equal("Morning", cur.GetDefaultCaption(st.MainBaseDefaultLanguage));
 				Assert.Equal("Noon", next.GetDefaultCaption(st.MainBaseDefaultLanguage));
 				Assert.Equal(at.AddMinutes(30), next.UtcTimeAsDT);
-			}
-		}
-
-		/// <summary>
-		/// Stand-in of the Sovok TV XML API: login gives a session id made from the login, the
-		/// settings and streamer list of the account, settings_set changes the account's streamer.
-		/// </summary>
-		sealed class SovokApi
-		{
-			public string Streamer = "2";
-
-			public string Answer(System.Net.HttpListenerRequest r)
-			{
-				string path = r.Url.AbsolutePath;
-				if (path == "/api/xml/login")
-					return Q(r, "login") == "u1" && Q(r, "pass") == "pw" ? "<response><sid>S" + Q(r, "login") + "</sid><sid_name>MW_SSID</sid_name></response>" : "<response><error><message>bad login</message><code>1</code></error></response>";
-				if (Q(r, "MW_SSID") != "Su1")
-					return "<response><error><message>no session</message><code>12</code></error></response>";
-				switch (path)
-				{
-					case "/api/xml/settings":
-						return "<response><settings><streamer>" + Streamer + "</streamer><timezone>3</timezone><buffer>5000</buffer></settings></response>";
-					case "/api/xml/streamers":
-						return "<response><streamers><item><id>1</id><name>EU</name></item><item><id>2</id><name>US</name></item></streamers></response>";
-					case "/api/xml/settings_set":
-						if (Q(r, "query") != "set_settings")
-							return null;
-						if (r.QueryString["streamer"] != null)
-							Streamer = Q(r, "streamer");
-						return "<response><settings><streamer>" + Streamer + "</streamer></settings></response>";
-				}
-				return null;
 			}
 		}
 
@@ -675,10 +586,9 @@ namespace Tests.Providers
 		public void SovokAccountSettingsAreReadAndTheChosenServerIsSent()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			// the account, its settings and the streaming servers to choose from
+			using (var srv = new ServedFolder("accounts.txt", "u1 pw\n", "settings.txt", "streamer=2\ntimezone=3\nbuffer=5000\n", "streamers.txt", "1 EU\n2 US\n"))
 			{
-				var api = new SovokApi();
-				srv.Answer = api.Answer;
 				var pt = AddThroughDialog<SovokTvProviderType>(env, ENetProvID.SovokTV, t =>
 				{
 					t.SetApiServerUrl(srv.Root + "/api");
@@ -697,8 +607,8 @@ namespace Tests.Providers
 				temp.SetSettingsFrom(ss);
 				temp.m_SourceServer = "1";
 				Assert.True(pt.GetProviderExtApi().ProviderExtApi_ChangeServerSettingsIfNeed(temp));
-				Assert.True(SpinWait.SpinUntil(() => api.Streamer == "1" && pt.Api.m_SessionSettings.m_SourceServer == "1", 20000));
-				Assert.Contains(srv.Requests, q => q.StartsWith("GET /api/xml/settings_set?MW_SSID=Su1&query=set_settings&streamer=1"));
+				Assert.True(SpinWait.SpinUntil(() => pt.Api.m_SessionSettings.m_SourceServer == "1", 20000));
+				Assert.Contains(srv.Requests, q => q.StartsWith("GET /api/xml/settings_set?MW_SSID=") && q.EndsWith("&query=set_settings&streamer=1"));
 				Assert.Equal("1", RequestSettings(pt).m_SourceServer);
 			}
 		}

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using BaseTypes;
 using Providers;
@@ -29,32 +27,8 @@ namespace Tests.Providers
 		[Fact]
 		public void AFilmListAtAnAddressIsFetchedThroughTheProxyOfTheNetworkOptions()
 		{
-			// The proxy: answers every request with the film list, keeping the request lines.
-			var proxy = new TcpListener(System.Net.IPAddress.Loopback, 0);
-			proxy.Start();
-			var requests = new List<string>();
-			new Thread(() =>
-			{
-				try
-				{
-					while (true)
-						using (var c = proxy.AcceptTcpClient())
-						{
-							var s = c.GetStream();
-							var head = new StringBuilder();
-							int b;
-							while (!head.ToString().EndsWith("\r\n\r\n") && (b = s.ReadByte()) >= 0)
-								head.Append((char)b);
-							lock (requests)
-								requests.Add(head.ToString().Split("\r\n")[0]);
-							byte[] body = Encoding.UTF8.GetBytes("#EXTM3U\n#EXTINF:-1,Film A\nhttp://127.0.0.1/a.mp4\n");
-							byte[] resp = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
-							s.Write(resp, 0, resp.Length);
-							s.Write(body, 0, body.Length);
-						}
-				}
-				catch { }
-			}) { IsBackground = true }.Start();
+			// The proxy: the stand-in servers, which hold the film list
+			using var proxy = new ServedFolder("list.m3u", "#EXTM3U\n#EXTINF:-1,Film A\nhttp://127.0.0.1/a.mp4\n");
 			using (var env = new ProvidersEnv())
 			{
 				var setup = TALSALIA.Engines.Settings.EnginesSettings.Other.m_Proxy;
@@ -65,7 +39,7 @@ namespace Tests.Providers
 					// as the network options page sets it
 					setup.m_bEnabled = true;
 					setup.m_Host = "127.0.0.1";
-					setup.m_Port = ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port;
+					setup.m_Port = new Uri(proxy.Root).Port;
 					// as after a start: no film list of an earlier source with the same ID in the cache
 					VOD.VodCache._m = new VOD.VodCache();
 					DeviceIDWT dev = VirtualDevID.GetUniqDeviceID(NetProviders.g_VodList.m_BaseDeviceID);
@@ -81,15 +55,14 @@ namespace Tests.Providers
 					Assert.True(ui.Got.Wait(20000), "no list");
 					lock (ui.Received)
 						Assert.Equal(new[] { "Film A" }, ui.Received[0].SubList.Select(n => n.GetCaption()));
-					lock (requests)
-						Assert.Equal("GET http://films.invalid/list.m3u HTTP/1.1", Assert.Single(requests));
+					lock (proxy.Requests)
+						Assert.Equal("GET http://films.invalid/list.m3u", Assert.Single(proxy.Requests));
 				}
 				finally
 				{
 					vp?.Stop();
 					setup.m_bEnabled = false;
 					VOD.VodCache._m = cache;
-					proxy.Stop();
 				}
 			}
 		}
