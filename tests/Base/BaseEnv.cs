@@ -1,15 +1,12 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using TALSALIA.Engines.Settings;
 
 namespace Tests.Base
 {
     /// <summary>
     /// What the start sets up for this part (NoPCL implementation, providers engine config, the two
-    /// ini files of the engine options), under a fresh temp folder; and a loopback HTTP server.
+    /// ini files of the engine options), under a fresh temp folder.
     /// </summary>
     static class BaseEnv
     {
@@ -43,46 +40,6 @@ namespace Tests.Base
             ExchangeHub.TaskManager._m.Start(new ExchangeHub.TaskManagerStartParams());
             ExchangeHub.TaskManager._m.Resume();
             return tmp;
-        }
-
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// Serves every request with handler on http://localhost:port/ until the listener is stopped.
-        /// </summary>
-        public static HttpListener Serve(out string root, Action<HttpListenerContext> handler)
-        {
-            int port = FreePort();
-            root = $"http://localhost:{port}/";
-            var server = new HttpListener();
-            server.Prefixes.Add(root);
-            server.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (server.IsListening)
-                    {
-                        var c = server.GetContext();
-                        try { handler(c); } catch (Exception) { c.Response.StatusCode = 500; }
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-            return server;
-        }
-
-        public static void Write(HttpListenerResponse r, byte[] b)
-        {
-            r.OutputStream.Write(b, 0, b.Length);
         }
     }
 }

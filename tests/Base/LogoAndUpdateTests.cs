@@ -23,15 +23,10 @@ namespace Tests.Base
         public void ChannelLogosComeFromTheUserFolderElseAreDownloadedOnceIntoTheCache()
         {
             string tmp = BaseEnv.Start();
-            var hits = new List<string>();
-            using var server = BaseEnv.Serve(out string root, c =>
-            {
-                lock (hits) hits.Add(c.Request.Url.PathAndQuery);
-                if (c.Request.Url.AbsolutePath == "/gone.png")
-                    c.Response.StatusCode = 404;
-                else
-                    BaseEnv.Write(c.Response, Encoding.ASCII.GetBytes("PNG1"));
-            });
+            // the logo host: sport.png (gone.png is not there)
+            using var server = new ServedFolder("sport.png", "PNG1");
+            string root = server.Root + "/";
+            var hits = server.Requests;
             string user = Directory.CreateDirectory(Path.Combine(tmp, "MyLogos")).FullName;
             File.WriteAllText(Path.Combine(user, "BBC One.png"), "png");
             File.WriteAllText(Path.Combine(user, "notes.txt"), "");
@@ -78,7 +73,8 @@ namespace Tests.Base
                 Assert.Contains("none", arrived);
                 Assert.Null(ChannelLogosManager._m.GetImage(gone));
                 // one download a picture: asked again while pending, fresh or failed, it is not fetched again
-                Assert.Equal(new[] { "/gone.png", "/sport.png?s=1" }, hits.ToArray().OrderBy(h => h));
+                lock (hits)
+                    Assert.Equal(new[] { "GET /gone.png", "GET /sport.png?s=1" }, hits.ToArray().OrderBy(h => h));
             }
             finally
             {
@@ -92,14 +88,13 @@ namespace Tests.Base
         public void UpdateCheckReadsTheHistoryFileTellsOnceOfANewerVersionAndReportsNoneWhenAsked()
         {
             BaseEnv.Start();
-            using var server = BaseEnv.Serve(out string root, c =>
-                BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes("History\r\n\r\n2.5.1 (01.12.2026)\r\nhttp://dl.example/setup.exe\r\n- faster guide\r\n\r\n2.4.0\r\n- old\r\n")));
+            using var server = new ServedFolder("history.txt", "History\r\n\r\n2.5.1 (01.12.2026)\r\nhttp://dl.example/setup.exe\r\n- faster guide\r\n\r\n2.4.0\r\n- old\r\n");
             var init = NoPCL.PEMain.st.InitParameters;
             var keep = (init.m_HistoryFileUri, init.ApplicationVersion, TALSALIA.PlatformDepended.Sync);
             var told = new List<ExchangeHub.AppUpdate.VersionParams>();
             try
             {
-                init.m_HistoryFileUri = root + "history.txt";
+                init.m_HistoryFileUri = server.Root + "/history.txt";
                 init.ApplicationVersion = "2.4.0";
                 init.LastVersionOnSiteCfgPrefix = TALSALIA.Customization.GlobalUI.LastVersionOnSiteCfgPrefix;
                 TALSALIA.PlatformDepended.Sync = new BaseEnv.RunAtOnce();

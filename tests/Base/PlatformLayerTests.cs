@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using TALSALIA.Engines.Settings;
@@ -17,23 +15,12 @@ namespace Tests.Base
         public void DownloadUnpacksGzipAndSendsGlobalHeadersAndUrlCredentials()
         {
             string tmp = BaseEnv.Start();
-            var seen = new List<string>();
-            using var server = BaseEnv.Serve(out string root, c =>
-            {
-                if (c.Request.Headers["Authorization"] == null)
-                {
-                    c.Response.StatusCode = 401;
-                    c.Response.AddHeader("WWW-Authenticate", "Basic realm=\"tv\"");
-                    return;
-                }
-                lock (seen)
-                    seen.Add(c.Request.UserAgent + "|" + c.Request.Headers["X-Box"] + "|" + Encoding.UTF8.GetString(Convert.FromBase64String(c.Request.Headers["Authorization"].Substring(6))));
-                var ms = new MemoryStream();
-                using (var gz = new GZipStream(ms, CompressionMode.Compress, true))
-                    gz.Write(Encoding.UTF8.GetBytes("#EXTM3U"));
-                c.Response.AddHeader("Content-Encoding", "gzip");
-                BaseEnv.Write(c.Response, ms.ToArray());
-            });
+            // a list behind a login (private/), stored packed
+            using var server = new ServedFolder("accounts.txt", "user pw\n");
+            var gz = new MemoryStream();
+            using (var z = new GZipStream(gz, CompressionMode.Compress, true))
+                z.Write(Encoding.UTF8.GetBytes("#EXTM3U"));
+            server.Put("private/list.m3u.gz", gz.ToArray());
             ExchangeHub.TaskManager.g_CustomUserAgent = "GlobalAgent";
             ExchangeHub.TaskManager.g_CustomHeaders = new Dictionary<string, string> { ["X-Box"] = "b1" };
             var wc = NoPCL.API.Owner.WebClient_Create();
@@ -41,9 +28,10 @@ namespace Tests.Base
             {
                 // as a list url given at the start is fetched (OpenFilesManager)
                 var file = NoPCL.API.Owner.File_FromUri(Path.Combine(tmp, "got.m3u"));
-                wc.DownloadFile(root.Replace("http://", "http://user:pw@") + "list.m3u", file, null);
+                wc.DownloadFile(server.Root.Replace("http://", "http://user:pw@") + "/private/list.m3u", file, null);
                 Assert.Equal("#EXTM3U", file.ReadAllText());
-                Assert.Equal(new[] { "GlobalAgent|b1|user:pw" }, seen);
+                var got = server.Server.Received.Last();
+                Assert.Equal("GlobalAgent|b1|user:pw", got.Header("User-Agent") + "|" + got.Header("X-Box") + "|" + Login(got.Header("Authorization")));
             }
             finally
             {
@@ -57,38 +45,9 @@ namespace Tests.Base
         public void ProxyFromTheNetworkOptionsCarriesTheRequestsWithItsLogin()
         {
             string tmp = BaseEnv.Start();
-            // a recording proxy: asks for a login first, then answers for the origin server
-            var proxy = new TcpListener(IPAddress.Loopback, 0);
-            proxy.Start();
-            int port = ((IPEndPoint)proxy.LocalEndpoint).Port;
-            var requests = new List<string>();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        using var c = proxy.AcceptTcpClient();
-                        var s = c.GetStream();
-                        var head = new StringBuilder();
-                        var b = new byte[1];
-                        while (!head.ToString().EndsWith("\r\n\r\n") && s.Read(b, 0, 1) == 1)
-                            head.Append((char)b[0]);
-                        string h = head.ToString();
-                        int a = h.IndexOf("Proxy-Authorization: Basic ", StringComparison.OrdinalIgnoreCase);
-                        string auth = a < 0 ? "" : Encoding.UTF8.GetString(Convert.FromBase64String(h.Substring(a + 27, h.IndexOf('\r', a) - a - 27)));
-                        lock (requests)
-                            requests.Add(h.Substring(0, h.IndexOf('\r')) + "|" + auth);
-                        string reply = auth == ""
-                            ? "HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"p\"\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"
-                            : "HTTP/1.1 200 OK\r\nContent-Length: 7\r\nConnection: close\r\n\r\n#EXTM3U";
-                        var r = Encoding.ASCII.GetBytes(reply);
-                        s.Write(r, 0, r.Length);
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-
+            // a proxy that asks for a login (the stand-in servers with their proxy accounts)
+            using var proxy = new ServedFolder("proxy.txt", "viewer se cret\n", "list.m3u", "#EXTM3U");
+            int port = new Uri(proxy.Root).Port;
             var px = EnginesSettings.Other.m_Proxy;
             try
             {
@@ -106,14 +65,16 @@ namespace Tests.Base
                 wc.DownloadFile("http://tv.invalid/list.m3u", file, null);
                 NoPCL.API.Owner.WebClient_Destroy(wc);
                 Assert.Equal("#EXTM3U", file.ReadAllText());
-                Assert.Equal("GET http://tv.invalid/list.m3u HTTP/1.1|viewer:se cret", requests[requests.Count - 1]);
+                var last = proxy.Server.Received.Last();
+                Assert.Equal("http://tv.invalid/list.m3u|viewer:se cret", last.Target + "|" + Login(last.Header("Proxy-Authorization")));
             }
             finally
             {
                 px.m_bEnabled = false;
-                proxy.Stop();
             }
         }
+
+        static string Login(string basic) => basic.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))) : "";
 
         [Fact]
         public void TimersFireUntilDestroyed()

@@ -69,26 +69,22 @@ namespace Tests.Base
         public void QueuedDownloadRunsOnceWithItsUserAgentAndReportsTheEnd()
         {
             BaseEnv.Start();
-            int hits = 0;
-            using var server = BaseEnv.Serve(out string root, c =>
-            {
-                Interlocked.Increment(ref hits);
-                BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes("ua=" + c.Request.UserAgent));
-            });
-            string url = root + "list.m3u";
+            using var server = new ServedFolder("list.m3u", "#EXTM3U");
+            string url = server.Root + "/list.m3u";
             var first = new DownloadTask(url) { m_UserAgent = "TestAgent" };
             var same = new DownloadTask(url);
             Assert.True(RunAll(new List<ExchangeHub.Task> { first, same }));
-            Assert.Equal("ua=TestAgent", first.Text);
+            Assert.Equal("#EXTM3U", first.Text);
             Assert.Null(same.Text);
-            Assert.Equal(1, hits);
+            Assert.Equal("TestAgent", Assert.Single(server.Server.Received).Header("User-Agent"));
         }
 
         [Fact]
         public void TasksRunInSortOrderShowTheirStateAndReportErrors()
         {
             BaseEnv.Start();
-            using var server = BaseEnv.Serve(out string root, c => c.Response.StatusCode = 404);
+            using var server = new ServedFolder();
+            string root = server.Root + "/";
             var log = new List<string>();
             var errors = new List<string>();
             TaskReportManager.ErrorEventHandler eh = s => { lock (errors) errors.Add(s); };
@@ -153,15 +149,14 @@ namespace Tests.Base
         public void ListUpdateFetchesAMissingListAndSkipsAnUnchangedOneUnlessForced()
         {
             string tmp = BaseEnv.Start();
-            string body = "#EXTM3U 1";
-            using var server = BaseEnv.Serve(out string root, c => BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes(body)));
+            using var server = new ServedFolder("tv.m3u", "#EXTM3U 1");
             var src = new ListSource { Local = NoPCL.API.Owner.File_FromUri(Path.Combine(tmp, "list.m3u")) };
-            string url = root + "tv.m3u";
+            string url = server.Root + "/tv.m3u";
             // the periodic update (not manual) of a new source: no local list yet
             Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.None, url, false) }));
             Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.None, url, false) }));
             Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.UpdateIfSame, url, true) }));
-            body = "#EXTM3U 2";
+            server.Put("tv.m3u", "#EXTM3U 2");
             Assert.True(RunAll(new List<ExchangeHub.Task> { new M3uDownloaderTask(src, ExchangeHub.Task.EForceMode.None, url, false) }));
             Assert.Equal(new[] { "apply #EXTM3U 1", "skip", "apply #EXTM3U 1 same", "apply #EXTM3U 2" }, src.Seen);
             Assert.Equal("#EXTM3U 2", src.Local.ReadAllText());
@@ -173,7 +168,14 @@ namespace Tests.Base
             BaseEnv.Start();
             using var asked = new ManualResetEventSlim(false);
             using var release = new ManualResetEventSlim(false);
-            using var server = BaseEnv.Serve(out string root, c => { asked.Set(); release.Wait(20000); BaseEnv.Write(c.Response, new byte[] { 1 }); });
+            // a host that takes the request and does not answer
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try { using var c = silent.AcceptTcpClient(); c.GetStream().ReadByte(); asked.Set(); release.Wait(20000); } catch { }
+            });
+            string root = "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/";
             var log = new List<string>();
             var slow = new DownloadTask(root + "big.xml");
             try
@@ -189,6 +191,7 @@ namespace Tests.Base
             finally
             {
                 release.Set();
+                silent.Stop();
                 TaskManager._m.Resume();
             }
         }

@@ -44,47 +44,14 @@ namespace Tests.Core
 			_Lists.Dispose();
 		}
 
-		/// <summary>Ten seconds of silence.</summary>
-		static byte[] Wav()
+		/// <summary>A stream server on this machine: the paths asked for answer ten seconds of silence.</summary>
+		static ServedFolder Serve(out string url, params string[] paths)
 		{
-			var m = new MemoryStream();
-			using var w = new BinaryWriter(m);
-			int data = 8000 * 10;
-			w.Write("RIFF"u8.ToArray()); w.Write(36 + data); w.Write("WAVEfmt "u8.ToArray());
-			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-			w.Write("data"u8.ToArray()); w.Write(data); w.Write(new byte[data]);
-			w.Flush();
-			return m.ToArray();
-		}
-
-		/// <summary>A stream server on this machine: every path answers the same sound.</summary>
-		static System.Net.HttpListener Serve(out string url)
-		{
-			// a port the system gives free (a random one may be taken by another socket of the machine)
-			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			var l = new System.Net.HttpListener();
-			l.Prefixes.Add(url = "http://127.0.0.1:" + port + "/");
-			l.Start();
-			byte[] body = Wav();
-			System.Threading.Tasks.Task.Run(() =>
-			{
-				while (l.IsListening)
-				{
-					try
-					{
-						var c = l.GetContext();
-						c.Response.ContentType = "audio/wav";
-						c.Response.ContentLength64 = body.Length;
-						c.Response.OutputStream.Write(body, 0, body.Length);
-						c.Response.Close();
-					}
-					catch (Exception) { }
-				}
-			});
-			return l;
+			var server = new ServedFolder();
+			foreach (var p in paths)
+				server.Put(p, ServedFolder.Wav(10));
+			url = server.Root + "/";
+			return server;
 		}
 
 		static bool WaitFor(Func<bool> ok)
@@ -97,7 +64,7 @@ namespace Tests.Core
 		[LibVlcFact]
 		public void ChannelsSwitchOnLibVlcAndRecordingIsRefusedWhileUnpaid()
 		{
-			using var server = Serve(out string url);
+			using var server = Serve(out string url, "a.wav", "b.wav");
 			var first = new global::BaseTypes.Channel { m_Url = url + "a.wav", m_Caption = "A" };
 			var second = new global::BaseTypes.Channel { m_Url = url + "b.wav", m_Caption = "B" };
 
@@ -117,7 +84,7 @@ namespace Tests.Core
 		[LibVlcFact]
 		public void PauseAndResumeReachTheTimeshiftState()
 		{
-			using var server = Serve(out string url);
+			using var server = Serve(out string url, "c.wav");
 			Assert.False(Main.SetCurrentChannel(new SetChannelParams(new global::BaseTypes.Channel { m_Url = url + "c.wav" }, false)).IsInvalid);
 			Assert.True(WaitFor(() => GraphStatus.g_CurrentStatus.State == ENetworkConnectionStatus.Playing), GraphStatus.g_CurrentStatus.State.ToString());
 			var states = new System.Collections.Generic.List<bool>();
@@ -142,7 +109,7 @@ namespace Tests.Core
 		[LibVlcFact]
 		public void ScheduledRecordOfThePlayingChannelIsRefusedWhileUnpaid()
 		{
-			using var server = Serve(out string url);
+			using var server = Serve(out string url, "news.wav");
 			var ch = new global::BaseTypes.Channel { m_Url = url + "news.wav", m_Caption = "News" };
 			ch.m_ID.m_SID = 42;
 			Assert.False(Main.SetCurrentChannel(new SetChannelParams(ch, false)).IsInvalid);

@@ -45,48 +45,14 @@ namespace Tests.Host
                 return (p.ExitCode, output.ToString());
         }
 
-        /// <summary>A stream server on this machine: every path answers ten seconds of silence (WAV); the paths asked for are kept.</summary>
-        static System.Net.HttpListener Serve(out string url, List<string> requested)
-        {
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var l = new System.Net.HttpListener();
-            l.Prefixes.Add(url = "http://127.0.0.1:" + port + "/");
-            l.Start();
-            var m = new MemoryStream();
-            var w = new BinaryWriter(m);
-            int size = 8000 * 10;
-            w.Write("RIFF"u8.ToArray()); w.Write(36 + size); w.Write("WAVEfmt "u8.ToArray());
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-            w.Write("data"u8.ToArray()); w.Write(size); w.Write(new byte[size]);
-            byte[] body = m.ToArray();
-            Task.Run(() =>
-            {
-                while (l.IsListening)
-                {
-                    try
-                    {
-                        var c = l.GetContext();
-                        lock (requested)
-                            requested.Add(c.Request.Url.AbsolutePath);
-                        c.Response.ContentType = "audio/wav";
-                        c.Response.ContentLength64 = body.Length;
-                        c.Response.OutputStream.Write(body, 0, body.Length);
-                        c.Response.Close();
-                    }
-                    catch (Exception) { }
-                }
-            });
-            return l;
-        }
-
         [Fact]
         public void TheChannelPlayedFromTheListPlaysAgainAtTheNextStart()
         {
-            var requested = new List<string>();
-            using var server = Serve(out string url, requested);
+            using var server = new ServedFolder();
+            server.Put("one.wav", ServedFolder.Wav(10));
+            server.Put("two.wav", ServedFolder.Wav(10));
+            string url = server.Root + "/";
+            var requested = server.Requests;
             var data = Path.Combine(Path.GetTempPath(), "restore-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             // no sound card here: LibVLC's silent audio output
@@ -117,7 +83,7 @@ namespace Tests.Host
                 var first = output.Split("==== screen")[1];
                 Assert.True(first.Contains("right side: Video2") || first.Contains("right side: Radio"), output);
                 lock (requested)
-                    Assert.Equal("/two.wav", Assert.Single(requested.Distinct()));
+                    Assert.Equal("GET /two.wav", Assert.Single(requested.Distinct()));
             }
             finally
             {

@@ -1,6 +1,4 @@
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
@@ -90,42 +88,12 @@ namespace Tests.UIEpg
 			var xml = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<tv>\n<channel id=\"one.id\"><display-name>One</display-name></channel>\n");
 			for (int i = 0; i < 3; i++)
 				xml.Append($"<programme start=\"{T(start.AddHours(i))}\" stop=\"{T(start.AddHours(i + 1))}\" channel=\"one.id\"><title lang=\"en\">show {i}</title><desc lang=\"en\">about show {i}</desc></programme>\n");
-			var body = Encoding.UTF8.GetBytes(xml.Append("</tv>\n").ToString());
-
-			// the guide server: any request gets the XMLTV file
-			var server = new TcpListener(IPAddress.Loopback, 0);
-			server.Start();
-			int served = 0;
-			_ = Task.Run(() =>
-			{
-				try
-				{
-					while (true)
-					{
-						using var c = server.AcceptTcpClient();
-						c.ReceiveTimeout = 5000;
-						var s = c.GetStream();
-						var head = new StringBuilder();
-						var buf = new byte[4096];
-						while (!head.ToString().Contains("\r\n\r\n"))
-						{
-							int n = s.Read(buf, 0, buf.Length);
-							if (n <= 0)
-								break;
-							head.Append(Encoding.ASCII.GetString(buf, 0, n));
-						}
-						var h = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
-						s.Write(h, 0, h.Length);
-						s.Write(body, 0, body.Length);
-						Interlocked.Increment(ref served);
-					}
-				}
-				catch { } // the listener stopped
-			});
+			// the guide server
+			using var server = new ServedFolder("guide.xml", xml.Append("</tv>\n").ToString());
 			var data = Path.Combine(Path.GetTempPath(), "uiepg-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(data);
 			var m3u = data + "-list.m3u";
-			File.WriteAllText(m3u, $"#EXTM3U url-tvg=\"http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}/guide.xml\"\n" +
+			File.WriteAllText(m3u, $"#EXTM3U url-tvg=\"{server.Root}/guide.xml\"\n" +
 				"#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n#EXTINF:-1,Two\nhttp://127.0.0.1:9/2.ts\n");
 			try
 			{
@@ -135,7 +103,7 @@ namespace Tests.UIEpg
 					("Up", null), ("Enter", x => x.Contains("left side: IPTV_Properties") && x.Contains("/guide.xml")),
 					("click #Button_OK", _ => Directory.Exists(epg) && Directory.GetFiles(epg, "Epg-*.dat").Length > 0));
 				Assert.True(exitCode == 0, output);
-				Assert.True(served > 0, output);
+				Assert.True(server.Asked("GET /guide.xml"), output);
 				Assert.Contains("/guide.xml", s[1]);
 
 				// the next start shows the channel lists (hint on the first digit seen already)
@@ -197,7 +165,6 @@ namespace Tests.UIEpg
 			}
 			finally
 			{
-				server.Stop();
 				try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
 			}
 		}

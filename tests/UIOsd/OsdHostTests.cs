@@ -9,46 +9,6 @@ namespace Tests.UIOsd
     /// </summary>
     public class OsdHostTests
     {
-        /// <summary>A video of `seconds` (16x16, 5 frames a second) in YUV4MPEG2, which LibVLC plays.</summary>
-        static byte[] Video(int seconds)
-        {
-            var m = new MemoryStream();
-            m.Write("YUV4MPEG2 W16 H16 F5:1 Ip A1:1 C420jpeg\n"u8);
-            for (int i = 0; i < seconds * 5; i++)
-            {
-                m.Write("FRAME\n"u8);
-                m.Write(Enumerable.Repeat((byte)(i * 7), 256).Concat(Enumerable.Repeat((byte)128, 128)).ToArray());
-            }
-            return m.ToArray();
-        }
-
-        /// <summary>A stream server on this machine: every path answers the video.</summary>
-        static System.Net.HttpListener Serve(byte[] body, out string url)
-        {
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var l = new System.Net.HttpListener();
-            l.Prefixes.Add(url = "http://127.0.0.1:" + port + "/");
-            l.Start();
-            Task.Run(() =>
-            {
-                while (l.IsListening)
-                {
-                    try
-                    {
-                        var c = l.GetContext();
-                        c.Response.ContentLength64 = body.Length;
-                        c.Response.OutputStream.Write(body, 0, body.Length);
-                        c.Response.Close();
-                    }
-                    catch (Exception) { }
-                }
-            });
-            return l;
-        }
-
         /// <summary>
         /// Starts the host with the hook on the data folder and the file, types the lines one at a
         /// time (each after the screen of the one before), waits for the hook's end, then quits.
@@ -88,8 +48,11 @@ namespace Tests.UIOsd
         [Fact]
         public void TheOsdShowsTheChannelAfterASwitchTheVolumeAndMuteAndThePauseOfAFile()
         {
-            var video = Video(80);
-            using var server = Serve(video, out string url);
+            var video = ServedFolder.Video(80);
+            using var server = new ServedFolder();
+            server.Put("one.y4m", video);
+            server.Put("two.y4m", video);
+            string url = server.Root + "/";
             var data = Path.Combine(Path.GetTempPath(), "uiosd-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             // no sound card here: LibVLC's silent audio output
