@@ -14,6 +14,7 @@ namespace Servers
                 return 2;
             }
             using var server = Server.Start(args[0], args.Length > 1 ? int.Parse(args[1]) : 0);
+            server.Log = Console.Out;
             Console.WriteLine("serving " + Path.GetFullPath(args[0]) + " at " + server.Root + "/ (also as an HTTP proxy)");
             Thread.Sleep(Timeout.Infinite);
             return 0;

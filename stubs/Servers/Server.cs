@@ -49,6 +49,8 @@ namespace Servers
         public readonly string Root;
         public readonly List<string> Requests = new List<string>();
         public readonly List<Request> Received = new List<Request>();
+        /// <summary>Where each request line and its answer's status are written (the console program's output).</summary>
+        public TextWriter Log;
         private readonly TcpListener m_Listener;
         private readonly Kartina m_Kartina = new Kartina();
 
@@ -99,6 +101,7 @@ namespace Servers
             {
                 r = Response.Text(e.Message, "text/plain", 500);
             }
+            Log?.WriteLine(q.Method + " " + q.Target + " -> " + r.Status);
             Write(s, q, r);
         }
 
