@@ -97,7 +97,8 @@ namespace Tests.UICshell
 		[Fact]
 		public void AFilmListAddedInTvSourcesListsItsFilmsAfterARestart()
 		{
-			using var server = Tests.Base.BaseEnv.Serve(out string root, c => Tests.Base.BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes(Films)));
+			using var server = new ServedFolder("films.json", Films);
+			string root = server.Root + "/";
 			var data = NewDataDir();
 			AddVodList(data, root + "films.json");
 			Assert.Contains("Url=" + root + "films.json", File.ReadAllText(Path.Combine(data, "DiseqTree.ini")));
