@@ -184,7 +184,32 @@ namespace Providers
 				foreach (Channel ch in list)
 					ch.ChannelType = EChannelType.Radio;
 			}
+			// the source's Archive API: every channel has an archive of that kind
+			if (list != null && m_CatchupType != ECatchupType.None)
+			{
+				foreach (Channel ch in list)
+				{
+					if (ch.ArchiveRecordTime == TimeSpan.Zero)
+						ch.ArchiveRecordTime = BaseImportedChannel.DEFAULT_ARCHIVE_SIZE;
+					ch.Network.m_CatchupType = m_CatchupType;
+				}
+			}
 			return list;
+		}
+
+		/// <summary>
+		/// A start time in the past plays the channel's archive: its URL made by the source's
+		/// Archive API, else by the kind the playlist gives the channel; else the live URL.
+		/// </summary>
+		public override bool UpdateDynamicUrlBeforeOpenChannel(OTTBase.GetUrlBaseParams prms, OTTBase.IGetUrlBaseCommandResult resultApi, bool forceNewSession)
+		{
+			Channel ch = prms.OriginalChannel;
+			ECatchupType type = m_CatchupType != ECatchupType.None ? m_CatchupType : ch.Network?.m_CatchupType ?? ECatchupType.None;
+			if (prms.UtcStartTime == DateTime.MinValue || prms.UtcStartTime >= DateTime.UtcNow || type == ECatchupType.None)
+				return base.UpdateDynamicUrlBeforeOpenChannel(prms, resultApi, forceNewSession);
+			prms.CopyOfChannel.m_Url = IPTV.CatchupUrlGenerator.Gen(ch.m_Url, ch, type, prms.UtcStartTime, null);
+			resultApi?.IGetUrlBaseCommandResult_OnFinish(this, prms, prms.CopyOfChannel.m_Url, OTTBase.EGetUrlBaseCommandResultUpdateFields.Url);
+			return true;
 		}
 
 		/// <summary>

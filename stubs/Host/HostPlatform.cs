@@ -29,6 +29,7 @@ namespace Host
             API.PlatformDialogs = new PriroRel.PlatformDependedCode.FtvEssentialsPlatformDialogs();
             API.Clipboard = new PriroRel.PlatformDependedCode.FtvEssentialsClipboardPlatformDepended();
             API.Menus = new PriroRel.PlatformDependedCode.MyMenuPopupImplementation();
+            API.AudioVisualizationFactory = new PriroRel.AudioVisualizationItems.AudioVisualizationFactory();
             PlatformDepended.AppBilling = new UIC.PD.WinLicense.WinLicenseAppBilling();
             PriroRel.FtvPlatformDepended.PlatformUI = new PriroRel.FtvPlatformDepended.IPlatformUI();
             TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =

@@ -29,6 +29,9 @@ namespace ChList.Import
 		public int Bitrate;
 		public int ChannelNumber;
 		public TimeSpan ArchiveRecordTime = TimeSpan.Zero;
+		public ECatchupType CatchupType = ECatchupType.None;
+		/// <summary>The archive URL (or the part appended to the live URL) with its time fields, as the playlist gives it.</summary>
+		public string CatchupSource;
 
 		public virtual Channel GetAsEngineChannel(int index, ChannelID chID, ConvertParams p)
 		{
@@ -45,6 +48,12 @@ namespace ChList.Import
 				ch.m_OriginalChannelNumberOrFilePositionInSeconds = (ushort)ChannelNumber;
 			}
 			if (ArchiveRecordTime > TimeSpan.Zero) ch.ArchiveRecordTime = ArchiveRecordTime;
+			if (CatchupType != ECatchupType.None)
+			{
+				ch.Network ??= new Channel.NetworkChannelBlock();
+				ch.Network.m_CatchupType = CatchupType;
+				ch.Network.m_CatchupSource = CatchupSource ?? "";
+			}
 			if (IsAdult) ch.SetFlag(EChFlags.AdultChannel, true);
 			if (p.m_EpgFileID.ID != null)
 				ch.m_EpgAlias = new EpgAlias(p.m_EpgFileID, Name, TvgID ?? "");

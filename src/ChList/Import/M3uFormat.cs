@@ -15,6 +15,7 @@ namespace ChList.Import
 		{
 			public string TvgUrl = "";
 			public string CatchupType = "";
+			public string CatchupSource = "";
 			public int TvgShiftHours;
 		}
 
@@ -66,6 +67,7 @@ namespace ChList.Import
 				{
 					info.TvgUrl = GetAttr(line, "url-tvg") ?? GetAttr(line, "x-tvg-url") ?? info.TvgUrl;
 					info.CatchupType = GetAttr(line, "catchup") ?? info.CatchupType;
+					info.CatchupSource = GetAttr(line, "catchup-source") ?? info.CatchupSource;
 					int.TryParse(GetAttr(line, "tvg-shift"), out info.TvgShiftHours);
 				}
 				else if (line.StartsWith("#EXTINF", StringComparison.OrdinalIgnoreCase))
@@ -77,6 +79,11 @@ namespace ChList.Import
 					if (int.TryParse(GetAttr(line, "tvg-chno"), out int no)) cur.ChannelNumber = no;
 					if (int.TryParse(GetAttr(line, "catchup-days") ?? GetAttr(line, "tvg-rec"), out int days) && days > 0)
 						cur.ArchiveRecordTime = TimeSpan.FromDays(days);
+					// the archive kind and URL template of the channel, else of the whole list
+					cur.CatchupType = GetCatchupType(GetAttr(line, "catchup") ?? info.CatchupType);
+					cur.CatchupSource = GetAttr(line, "catchup-source") ?? info.CatchupSource;
+					if (cur.CatchupType != ECatchupType.None && cur.ArchiveRecordTime == TimeSpan.Zero)
+						cur.ArchiveRecordTime = BaseImportedChannel.DEFAULT_ARCHIVE_SIZE;
 					if (string.IsNullOrEmpty(cur.Name)) cur.Name = GetAttr(line, "tvg-name") ?? "";
 				}
 				else if (line.StartsWith("#EXTGRP:", StringComparison.OrdinalIgnoreCase))
@@ -92,6 +99,19 @@ namespace ChList.Import
 					list.Add(cur);
 					cur = null;
 				}
+			}
+		}
+
+		/// <summary>The archive kind of a catchup attribute ("default" and "append" take their URL from catchup-source).</summary>
+		public static ECatchupType GetCatchupType(string catchup)
+		{
+			switch ((catchup ?? "").Trim().ToLowerInvariant())
+			{
+				case "": return ECatchupType.None;
+				case "flussonic": case "flussonic-hls": case "fs": return ECatchupType.Flussonic;
+				case "flussonic-ts": return ECatchupType.Flussonic_TS;
+				case "xc": return ECatchupType.XtreamCodes;
+				default: return ECatchupType.Shift;
 			}
 		}
 

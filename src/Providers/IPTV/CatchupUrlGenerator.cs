@@ -27,6 +27,9 @@ namespace Providers.IPTV
 			long dur = (long)(duration ?? (DateTime.UtcNow - utcStart)).TotalSeconds;
 			if (dur <= 0)
 				dur = 3600;
+			string source = ch?.Network?.m_CatchupSource;
+			if (!string.IsNullOrEmpty(source) && type != ECatchupType.XtreamCodes)
+				return FromSource(source.Contains("://") ? source : url + source, utcStart, start, dur);
 			switch (type)
 			{
 				case ECatchupType.Shift:
@@ -65,6 +68,24 @@ namespace Providers.IPTV
 				}
 			}
 			return url;
+		}
+
+		/// <summary>
+		/// The playlist's catchup-source with its time fields filled: {utc} or ${start} (start),
+		/// {lutc}, {now} or ${timestamp} (now), {utcend} or ${end}, {duration}, {offset} (seconds
+		/// before now), {Y} {m} {d} {H} {M} {S} (the start's UTC date and time).
+		/// </summary>
+		static string FromSource(string source, DateTime utcStart, long start, long dur)
+		{
+			long now = Unix(DateTime.UtcNow);
+			var sb = new System.Text.StringBuilder(source.Replace("${", "{"));
+			sb.Replace("{utc}", start.ToString()).Replace("{start}", start.ToString())
+				.Replace("{lutc}", now.ToString()).Replace("{now}", now.ToString()).Replace("{timestamp}", now.ToString())
+				.Replace("{utcend}", (start + dur).ToString()).Replace("{end}", (start + dur).ToString())
+				.Replace("{duration}", dur.ToString()).Replace("{offset}", (now - start).ToString())
+				.Replace("{Y}", utcStart.ToString("yyyy")).Replace("{m}", utcStart.ToString("MM")).Replace("{d}", utcStart.ToString("dd"))
+				.Replace("{H}", utcStart.ToString("HH")).Replace("{M}", utcStart.ToString("mm")).Replace("{S}", utcStart.ToString("ss"));
+			return sb.ToString();
 		}
 	}
 }

@@ -361,11 +361,12 @@ namespace TALSALIA.Engines
 				{
 					var f = new BaseEngineSetChannelParams(p.SetChildChannelMode);
 					f.GraphID = p.GraphID;
-					f.Channel = ch;
+					// the engine plays a copy: the source may give it another URL (archive, session)
+					f.Channel = ch.CloneMe();
 					f.UtcStartTime = p.utcTime;
 					f.FileStartPosition = p.FileStartPosition;
 					f.ForcePlaybackWay = p.ForcePlaybackWay;
-					f.ProviderParams = GetProviderParams(p.GraphID, ch, p.utcTime, p.ForcePlaybackWay);
+					f.ProviderParams = GetProviderParams(p.GraphID, ch, f.Channel, p.utcTime, p.ForcePlaybackWay);
 					res = engine.Engine_SetChannel(f);
 					p.IsChannelChanged = f.IsChannelChanged;
 				}
@@ -408,13 +409,13 @@ namespace TALSALIA.Engines
 		/// The provider of the channel's device prepares what the engine needs to reach it (session,
 		/// dynamic URL); a channel of no provider is played from its own URL.
 		/// </summary>
-		static List<ProviderParams> GetProviderParams(GraphID graphID, Channel ch, DateTime utc, EPlayerWay way)
+		static List<ProviderParams> GetProviderParams(GraphID graphID, Channel ch, Channel copy, DateTime utc, EPlayerWay way)
 		{
 			var list = new List<ProviderParams>();
 			var prov = Providers.ProvidersManager._m == null ? null : Providers.ProvidersManager._m.FindProviderForDeviceID(ch.m_ID.m_DevID);
 			if (prov == null)
 				return list;
-			var op = new Providers.OTTBase.GetUrlBaseParams(graphID, ch, ch, utc, way);
+			var op = new Providers.OTTBase.GetUrlBaseParams(graphID, ch, copy, utc, way);
 			prov.UpdateDynamicUrlBeforeOpenChannel(op, new Providers.OTTBase.GetUrlBaseCommandResultImpl(), false);
 			if (prov.ProviderParams != null)
 				list.Add(prov.ProviderParams.Clone());

@@ -35,6 +35,7 @@ namespace UIC.OSD.ChannelInfo
 		public virtual void AfterInit()
 		{
 			_RecordInfo = new ChannelInfoRecordInfoModel(_Views, _State, this);
+			MediaPropertiesState.MediaPropertiesChanged += mp => TALSALIA.PlatformDepended.Sync.UIRunAsync(UpdateFormatOrError);
 			OnSetChannel();
 		}
 
@@ -57,6 +58,9 @@ namespace UIC.OSD.ChannelInfo
 			if (!_bWorking)
 				return;
 			UpdateErrorState(false);
+			// the engine reports properties only when they change: a channel with the same format as
+			// the one before gets its line from here
+			TALSALIA.PlatformDepended.Sync.UIRunAsync(() => { UpdateFormatOrError(); if (_bWorking) _Views.RefreshGraphChart(); });
 			if (_RecordInfo != null && _RecordInfo.IsRecordingState)
 				_RecordInfo.SetRecordSize();
 			if (IsTimeShiftControlNoTrackingMode())
@@ -80,9 +84,43 @@ namespace UIC.OSD.ChannelInfo
 					_Views.SetNetworkStateOrHintTextOrHideIfEmpty(ChannelInfoFunctions.GetErrorHintStr() ?? "");
 				}
 				UiUpdateViewsOnErrorState(err);
+				UpdateFormatOrError();
 				UpdateTimeShiftSize();
 				UpdateTimeshiftVisibleAfterErrorChange?.Invoke(err);
 			});
+		}
+
+		/// <summary>
+		/// The format line: the playing stream's transport, video and audio formats, or the
+		/// playback error; a tap on it opens the stream info page. The traffic graph beside it
+		/// shows while there is no error.
+		/// </summary>
+		void UpdateFormatOrError()
+		{
+			if (!_bWorking)
+				return;
+			var status = TALSALIA.Engines.GraphStatus.g_CurrentStatus;
+			bool err = status != null && status.IsError;
+			string txt = err ? status.GetNetworkConnectionStatusAsText() : GetFormatText(MediaPropertiesState.GetMediaInfo());
+			_Views.SetChFormatOrErrorText(txt, txt);
+			_Views.SetChFormatOrErrorVisible(TALSALIA.Engines.CurrentChannelStore.UI_GetCurrent_Channel() != null || err);
+			_Views.SetVisibleGraphChart(!err);
+		}
+
+		static string GetFormatText(BaseEngine.MediaProperties mp)
+		{
+			if (mp == null)
+				return "";
+			var l = new System.Collections.Generic.List<string>();
+			if (!string.IsNullOrEmpty(mp.m_Transport))
+				l.Add(mp.m_Transport);
+			string v = mp.m_VideoPid > 0 ? TALSALIA.Helpers.GetChannelDescription.GetVideoMaxFormatInfo(mp) : "";
+			if (v != "")
+				l.Add("V: " + v);
+			string a = TALSALIA.Helpers.GetChannelDescription.GetAudioMaxFormatInfo(mp);
+			if (a != "")
+				l.Add("A: " + a);
+			return string.Join(", ", l);
 		}
 
 		protected virtual bool IsTimeShiftControlNoTrackingMode()
