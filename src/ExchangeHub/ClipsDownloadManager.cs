@@ -27,12 +27,28 @@ namespace ExchangeHub
 
       protected override PclFile GetDownloadFile() { return m_File; }
 
+      private string m_Error;
+
+      internal override EResult Run(List<Task> newTasks, ref string error)
+      {
+        EResult r = base.Run(newTasks, ref error);
+        m_Error = error;
+        return r;
+      }
+
+      /// <summary>
+      /// A failed download is told to the user (its file goes); a finished one is reported.
+      /// </summary>
       public override void OnFinish(EResult result, List<Task> newTasks)
       {
         lock (_m.m_InProcess)
           _m.m_InProcess.Remove(m_Key);
         if (result != EResult.Success)
+        {
           try { m_File.DeleteFile(); } catch { }
+          if (result == EResult.Error)
+            TALSALIA.PlatformDepended.Dialogs?.ErrorMessageBox(GetUICaption() + "\n" + m_Url + (string.IsNullOrEmpty(m_Error) ? "" : "\n" + m_Error));
+        }
         else
           TaskReportManager._m.AddItem(TaskReport.EType.Result, GetUICaption(), m_File.GetLongFileName(), m_File, null);
         base.OnFinish(result, newTasks);
@@ -75,6 +91,7 @@ namespace ExchangeHub
         ext = "." + ext;
       string fname = Tools.MyFileFunctions.GenUniqFileName(Path.Combine(folder.GetPath(), (string.IsNullOrEmpty(name) ? "clip" : name) + ext));
       TaskManager._m.AddTasks(new List<Task> { new ClipTask(key, API.Owner.File_FromUri(fname), ch.m_Caption, key) });
+      TALSALIA.PlatformDepended.Dialogs?.OnClipDownload(key);
       return true;
     }
 

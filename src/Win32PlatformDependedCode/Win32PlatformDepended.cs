@@ -286,7 +286,9 @@ namespace ProgDVBPlatformDependedCode
 
         private string GetDefaultRecordFolder()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos), SubFolderName);
+            // no videos folder (a system without one): the record folder under the program's data
+            string videos = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
+            return videos == "" ? "" : Path.Combine(videos, SubFolderName);
         }
 
         public override string GetDefaultScreenshotFolder()

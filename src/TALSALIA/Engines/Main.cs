@@ -385,6 +385,8 @@ namespace TALSALIA.Engines
 			CurrentChannelStore.OnSetChannel(p, res);
 			Storage.RemoteControlPosition.OnSetChListPosition(p);
 			AfterChangeGraphOfSystemPlayer(engine, res);
+			if (!isFile)
+				Record.StartBackgroundRecordIfNeed(res, p);
 			OnSetChannelOrFile?.Invoke(ch, isFile ? p.Url : null, p.SetChildChannelMode);
 			OnAfterChannelOrFileChange?.Invoke(res, ch, p.Url, isFile, IsCurrentGraphID(res), true);
 			return res;

@@ -140,35 +140,28 @@ namespace TALSALIA.Engines
         }
 
         /// <summary>
-        /// Only graphs described as BackgroundRecord start recording; others are left alone.
+        /// Only graphs described as BackgroundRecord start recording; others are left alone. An
+        /// engine of one graph (a system player) describes it as its channel graph: there the graph
+        /// that played a background record request records. The start goes through DoRecord, so
+        /// the licence check holds, and a failed start is shown.
         /// </summary>
         internal static void StartBackgroundRecordIfNeed(GraphID graphID, SetChannelParams prms)
         {
 
             var graphInfo = Engines.MultiChannel.GraphDescriptionListStorage._m.GetDescription(graphID);
-            if (graphInfo != null && graphInfo.m_Type == GraphDescription.EType.BackgroundRecord)
+            if (graphInfo != null && (graphInfo.m_Type == GraphDescription.EType.BackgroundRecord
+                || (prms.SetChildChannelMode == ESetChildChannelMode.BackgroundRecord && GraphDescriptionListStorage._m.MaxGraphCount <= 1)))
             {
-                // Stays empty when the graph has no channel, and StartRecord is then called with
-                // an empty name.
                 string nowFileName = "";
                 var graph = Engines.Main.GetGraph(graphInfo.m_GraphID);
                 if (graph != null)
                 {
-                    var ch = graph.GetCurrentChannel();
-                    if (ch != null)
-                    {
-                        Tools.RecordFileNameGenerator.EpgParams epgParams = null;
-                        if (ch != null)
-                        {
-                            epgParams = EPG.EpgInstance.GetEpgItemForRecord(ch.m_ID, ChannelTime.UtcNow());
-                        }
-                        nowFileName = RecordFileNameGenerator._m.Make(Engines.Settings.CpcEnginesOptions.RecordFormat, ch, epgParams, System.DateTime.Now);
-                    }
-                    var ok = ERecordResult.OK;
-                    string error = "";
-                    // Result and returned name are ignored, so a failed start goes unreported
-                    // here.
-                    graph.StartRecord(nowFileName, out error, ref ok, true, EnginesSettings.Record.m_AndroidMediaStoreMode, prms.RecordClipDuration, 0);
+                    var id = DoRecord(false, graph, ref nowFileName, prms.RecordClipDuration, ESchedulerCommand.None, Engines.Settings.CpcEnginesOptions.RecordFormat, out ERecordResult rr, false);
+                    // the licence refusal has shown its own message
+                    if (rr != ERecordResult.OK && rr != ERecordResult.ProVersionLimit)
+                        PlatformDepended.Dialogs?.ShowRecordErrorMessage(rr, nowFileName);
+                    if (id != null)
+                        RecordIdCollection._m.Add(id);
                 }
             }
         }
