@@ -192,5 +192,30 @@ namespace Tests.Base
                 TaskManager._m.Resume();
             }
         }
+
+        [Fact]
+        public void AClipDownloadLandsInTheFolderAndAFailedOneIsToldToTheUser()
+        {
+            BaseEnv.Start();
+            using var platform = new Tests.Core.CoreTestPlatform();
+            using var server = BaseEnv.Serve(out string root, c =>
+            {
+                if (c.Request.Url.AbsolutePath.Contains("missing"))
+                    c.Response.StatusCode = 404;
+                else
+                    BaseEnv.Write(c.Response, new byte[] { 1, 2, 3 });
+            });
+            var folder = NoPCL.API.Owner.Folder_FromPath(platform.Dir);
+            var good = new global::BaseTypes.Channel { m_Caption = "Good", m_Url = root + "good.mp4" };
+            var bad = new global::BaseTypes.Channel { m_Caption = "Bad", m_Url = root + "missing.mp4" };
+            Assert.True(ClipsDownloadManager._m.DownloadClip(good, good.m_Url, ".mp4", folder));
+            Assert.True(ClipsDownloadManager._m.DownloadClip(bad, bad.m_Url, ".mp4", folder));
+            for (int i = 0; i < 600 && (ClipsDownloadManager._m.IsClipAleadyInProcess(good, "") || ClipsDownloadManager._m.IsClipAleadyInProcess(bad, "")); i++)
+                Thread.Sleep(50);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(platform.Dir, "Good.mp4")));
+            Assert.False(File.Exists(Path.Combine(platform.Dir, "Bad.mp4")));
+            lock (platform.Shown)
+                Assert.Contains(platform.Shown, m => m.StartsWith("error:Bad\n" + bad.m_Url) && m.Contains("404"));
+        }
     }
 }

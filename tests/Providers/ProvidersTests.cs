@@ -265,6 +265,48 @@ namespace Tests.Providers
 		}
 	}
 
+	public class PlaylistArchiveTests
+	{
+		[Fact]
+		public void APastEventOfAPlaylistChannelPlaysTheArchiveUrlOfItsCatchupAndLiveStaysLive()
+		{
+			using (var env = new ProvidersEnv())
+			{
+				string file = Path.Combine(env.Dir, "archive.m3u");
+				File.WriteAllText(file, "#EXTM3U\n" +
+					"#EXTINF:-1 catchup=\"shift\" catchup-days=\"3\",Shift\nhttp://127.0.0.1:9/s.ts\n" +
+					"#EXTINF:-1 catchup=\"default\" catchup-source=\"http://127.0.0.1:9/arc/{Y}{m}{d}/${start}.ts\",Source\nhttp://127.0.0.1:9/l.ts\n" +
+					"#EXTINF:-1,None\nhttp://127.0.0.1:9/n.ts\n");
+				ProvidersManager._m.SetIptvUrlOrNewIptvProvider(null, file);
+				var p = (CustomListProvider)ProvidersManager._m.FindTvSourceNodeForUrlOrEmpty(file);
+				var update = new List<ExchangeHub.Task>();
+				p.ScanOrUpdate(null, update, false);
+				TaskRunner.Run(update);
+				var chs = ChList.ChannelList._m.FindTreeForProvider(p).Enums_GetUniqueAllChannels().ToDictionary(c => c.m_Caption);
+
+				var start = DateTime.UtcNow.AddHours(-2);
+				start = new DateTime(start.Year, start.Month, start.Day, start.Hour, 0, 0, DateTimeKind.Utc);
+				long unix = (long)(start - DateTime.UnixEpoch).TotalSeconds;
+				Assert.StartsWith("http://127.0.0.1:9/s.ts?utc=" + unix + "&lutc=", UrlReceiver.Get(p, chs["Shift"], start));
+				Assert.Equal("http://127.0.0.1:9/arc/" + start.ToString("yyyyMMdd") + "/" + unix + ".ts", UrlReceiver.Get(p, chs["Source"], start));
+				// the guide offers the archive only where the channel keeps one
+				Assert.Equal(TimeSpan.FromDays(3), chs["Shift"].ArchiveRecordTime);
+				Assert.Equal(TimeSpan.Zero, chs["None"].ArchiveRecordTime);
+				// live (no start time), and a channel with no archive: the source gives no other URL
+				foreach (var (ch, utc) in new[] { (chs["Shift"], DateTime.MinValue), (chs["None"], start) })
+				{
+					var prms = new GetUrlBaseParams(new BaseEngine.GraphID(), ch, ch.CloneMe(), utc, EPlayerWay.Normal);
+					Assert.False(p.UpdateDynamicUrlBeforeOpenChannel(prms, null, false));
+					Assert.Equal(ch.m_Url, prms.CopyOfChannel.m_Url);
+				}
+
+				// a channel with no catchup of its own: the source's Archive API
+				p.m_CatchupType = ECatchupType.Planeta_tc;
+				Assert.Equal("http://127.0.0.1:9/n.ts?timeshift=" + unix, UrlReceiver.Get(p, chs["None"], start));
+			}
+		}
+	}
+
 	public class TvSourcesTemplateTests
 	{
 		[Fact]

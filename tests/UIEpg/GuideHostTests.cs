@@ -126,7 +126,7 @@ namespace Tests.UIEpg
 			Directory.CreateDirectory(data);
 			var m3u = data + "-list.m3u";
 			File.WriteAllText(m3u, $"#EXTM3U url-tvg=\"http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}/guide.xml\"\n" +
-				"#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n#EXTINF:-1,Two\nhttp://127.0.0.1:9/2.ts\n");
+				"#EXTINF:-1 tvg-id=\"one.id\" catchup=\"shift\",One\nhttp://127.0.0.1:9/1.ts\n#EXTINF:-1,Two\nhttp://127.0.0.1:9/2.ts\n");
 			try
 			{
 				// the playlist given at the start is taken as a source (OK in its properties): the guide of its url-tvg is read
@@ -167,7 +167,10 @@ namespace Tests.UIEpg
 					// 15: the guide menu: style grid with TV; the grid shows the focused event, now, then the next
 					("Menu", x => x.Contains("#EpgGridStyle")), ("click #EpgGridStyle", x => x.Contains("#Epg_Grid+TV")),
 					("click #Epg_Grid+TV", x => x.Contains("right side: EPG_GridLarge") && x.Contains("show 0 about show 0")),
-					("Right", x => x.Contains("show 1 about show 1")));
+					("Right", x => x.Contains("show 1 about show 1")),
+					// 19: the event now is in One's archive (catchup): its background record is refused while unregistered
+					("Left", x => x.Contains("show 0 about show 0")), ("Menu", x => x.Contains("#Options_Record")),
+					("click #Options_Record", x => x.Contains("#ThisFunctionNotSupportedInThisVersion")));
 				Assert.True(exitCode == 0, output);
 				Assert.DoesNotContain("UI thread:", output);
 				Assert.Contains("left side: None  right side: Video2", s[1]);
@@ -181,6 +184,7 @@ namespace Tests.UIEpg
 				Assert.DoesNotContain("#Reminder", s[14]);
 				Assert.Contains("show 0 about show 0", s[17]);
 				Assert.Contains("show 1 about show 1", s[18]);
+				Assert.Contains("#ThisFunctionNotSupportedInThisVersion", s[21]);
 				var tasks = File.ReadAllText(Path.Combine(data, "scheduler.dat"));
 				Assert.Contains("reminder", tasks);
 				Assert.Contains("Name=show 1 about show 1", tasks);

@@ -109,6 +109,8 @@ namespace Tests.UIOsd
                 string Line(string step) => output.Split('\n').FirstOrDefault(l => l.StartsWith("osd " + step + ":"))?.Trim() ?? "";
                 Assert.True(Line("channel").StartsWith("osd channel: TvChannelInfo") && Line("channel").Contains("| 1. Chan One"), output);
                 Assert.True(Line("channel+").StartsWith("osd channel+: TvChannelInfo") && Line("channel+").Contains("| 2. Chan Two"), output);
+                Assert.True(Line("channel+").Contains("| V: 16x16 5 fps"), output);
+                Assert.True(Line("format").Contains("#Information") && Line("format").Contains("| V: 16x16 5 fps"), output);
                 var level = output.Split('\n').First(l => l.StartsWith("osd level ")).Substring(10).Trim();
                 Assert.True(Line("volume").StartsWith("osd volume: Volume") && Line("volume").EndsWith("| volume " + level), output);
                 Assert.True(Line("mute").StartsWith("osd mute: Volume") && Line("mute").EndsWith("| volume " + level + " muted"), output);

@@ -68,6 +68,17 @@ namespace Tests.UIOsd
                 Texts(c, texts);
         }
 
+        /// <summary>Taps (as the platform does) the OSD label whose text starts with text.</summary>
+        static void Tap(UIC.OSD.OSDManager osd, string text)
+        {
+            var root = (Element)osd.GetType().GetField("_InfoParentView", Any).GetValue(osd);
+            var l = Descendants(root).OfType<Label>().First(x => x.IsVisible && (x.Text ?? "").StartsWith(text));
+            typeof(TapGestureRecognizer).GetMethod("SendTapped", Any).Invoke(l.GestureRecognizers.OfType<TapGestureRecognizer>().First(), new object[] { l, null });
+        }
+
+        static IEnumerable<Element> Descendants(Element e) =>
+            new[] { e }.Concat(((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(Descendants));
+
         static void Step(string name, Action action, Func<string, bool> until)
         {
             Ui(action);
@@ -98,11 +109,21 @@ namespace Tests.UIOsd
             Step("play", () => ActionsManager._m.Execute(EAction.TogglePause), s => s.StartsWith("TvChannelInfo") && !ts.IsLastPausedState);
             Console.WriteLine("osd paused " + ts.IsLastPausedState);
             Step("channel", () => TALSALIA.Engines.Main.SetCurrentChannel(new TALSALIA.Engines.SetChannelParams(Channel(0), false)), s => s.Contains(Channel(0).Channel.m_Caption));
-            Step("channel+", () => ActionsManager._m.Execute(EAction.ChannelPlus), s => s.Contains(Channel(1).Channel.m_Caption));
+            // the format line of the stream (the same format as the channel before)
+            Step("channel+", () => ActionsManager._m.Execute(EAction.ChannelPlus), s => s.Contains(Channel(1).Channel.m_Caption) && s.Contains("V: 16x16"));
             Step("volume", () => ActionsManager._m.Execute(EAction.VolumeUp), s => s.Contains("volume " + audio.Volume100));
             Console.WriteLine("osd level " + audio.Volume100);
             Step("mute", () => ActionsManager._m.Execute(EAction.Mute), s => s.Contains("muted"));
             Step("info", () => ActionsManager._m.Execute(EAction.ChannelInfo), s => s.StartsWith("TvChannelInfo_WithToolbar") && s.Contains(Channel(1).Channel.m_Caption));
+            // a tap on the format line opens the stream info page
+            Ui(() => Tap(AppWindowsManager.MainWindow.OSD, "V: "));
+            var page = new List<string>();
+            for (int i = 0; i < 150 && !page.Contains("#Information"); i++)
+            {
+                Thread.Sleep(100);
+                Ui(() => { page.Clear(); if (PriroRel.PopupDialogs.PopupDialogsManager.TopDialogOrNull() is Element top) Texts(top, page); });
+            }
+            Console.WriteLine("osd format: " + string.Join(" | ", page));
             Console.WriteLine("osd done");
         }
     }
