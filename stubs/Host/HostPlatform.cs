@@ -32,7 +32,8 @@ namespace Host
             PlatformDepended.AppBilling = new UIC.PD.WinLicense.WinLicenseAppBilling();
             PriroRel.FtvPlatformDepended.PlatformUI = new PriroRel.FtvPlatformDepended.IPlatformUI();
             TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi =
-                new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new HostLicenceEngineAPI());
+                new TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp(new HostEngineAPI());
+            EngineWrapper.ProgEngine.DirectEngineApiBackApi.Owner = new TALSALIA.Engines.ProgEngine.DirectEngineApiBackApiOwner();
             PriroRel.FtvAppWindows.AppWindowForms.OsWindowApiCreator = (handler, wnd, cp) => new HostOsWindowApi();
             UIC.AppWindows.AppWindowsManager.InitWindowBase += (wnd, handler) => wnd.PlatformDependedWindowApi = new HostAppMainWindow();
             PriroRel.MainLifeCycle.FormsLoading.Create = () => new HostLoading();

@@ -19,7 +19,8 @@ namespace Host
 
             UIC.LifeCycle.AppParamsProcessor._m.SetParams(args);
             TALSALIA.Customization.GlobalCPC.CpcPlatform = TALSALIA.Customization.ECpcPlatform.Windows_WinUI3;
-            TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible = false;
+            TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible = true;
+            TALSALIA.Customization.GlobalCPC.IsDVB = true;
             TALSALIA.Customization.GlobalCPC.IsLibVlcPossible = true;
             HostPlatform.PreInit(loop);
 

@@ -116,7 +116,7 @@ namespace Providers.Devices
 		}
 
 		/// <summary>
-		/// Saves which sources are switched on.
+		/// Saves which sources are switched on, and has the engine start the switched-on device modules.
 		/// </summary>
 		public static void Set(List<DeviceInfoWrapper> list)
 		{
@@ -133,6 +133,7 @@ namespace Providers.Devices
 			}
 			EnabledNetDevicesList.SaveNetDeviceList(net);
 			EnabledOtherDevicesList.SaveEnabledDeviceList(other);
+			TvSourcesManager._m.StartNotNetworkDevices2(other.ConvertAll(d => d.m_DllNameID));
 		}
 	}
 }

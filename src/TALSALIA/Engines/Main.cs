@@ -184,7 +184,7 @@ namespace TALSALIA.Engines
 
 		public static void BeforeUseDVBOnCurrentEngine()
 		{
-			CreateEngineIfNeed(PlaybackEnginesManager.GetEngineTypeByProvider(DeviceID.Empty, new Channel(), EPlayerWay.Normal, false), false);
+			CreateEngineIfNeed(PlaybackEnginesManager.IsPossible(EPlaybackEngineType.ProgDvbEngine), false);
 		}
 
 		public static void AddNewGraphsIfNeedAndSelectCurrent(GraphDescription[] list, GraphID current)

@@ -31,6 +31,9 @@ namespace Providers.Satellite.Objects
 			return pos.Count > 0 ? Satellite.TranspondersBase.MuxTablesManager._m.GetSatelliteName(pos[0], true) : "LNB";
 		}
 
+		/// <summary>
+		/// The positions received, as pairs: position, then its alias (e.g. {130, 0, 192, 1}).
+		/// </summary>
 		public List<int> GetLnbPositionsList()
 		{
 			var list = new List<int>();
@@ -38,29 +41,39 @@ namespace Providers.Satellite.Objects
 			{
 				var sp = GetPort(i) as SatellitePosition;
 				if (sp != null)
+				{
 					list.Add(sp.Position);
+					list.Add(sp.Alias);
+				}
 			}
 			return list;
 		}
 
 		/// <summary>
-		/// The port (alias) of a position in this LNB's list, or -1.
+		/// The alias of a position of this LNB, or -1 when it does not receive it.
 		/// </summary>
 		public int GetAliasForPosition(int position)
 		{
-			return GetLnbPositionsList().IndexOf(position);
+			var list = GetLnbPositionsList();
+			for (int i = 0; i + 1 < list.Count; i += 2)
+				if (list[i] == position)
+					return list[i + 1];
+			return -1;
 		}
 
 		/// <summary>
-		/// Rebuilds the position ports; a position already present keeps its provider (and its
-		/// channels' link).
+		/// Rebuilds the position ports from pairs (position, alias); a pair with a negative alias is
+		/// not received. A position already present keeps its provider (and its channels' link).
 		/// </summary>
 		public void SetPositionsList(List<int> positions)
 		{
 			var old = new List<TvSourceItem>(m_TvSourceItems);
 			m_TvSourceItems.Clear();
-			foreach (int pos in positions)
+			for (int n = 0; n + 1 < positions.Count; n += 2)
 			{
+				int pos = positions[n], alias = positions[n + 1];
+				if (alias < 0)
+					continue;
 				SatellitePosition sp = null;
 				for (int i = 0; i < old.Count; i++)
 				{
@@ -72,17 +85,23 @@ namespace Providers.Satellite.Objects
 						break;
 					}
 				}
-				m_TvSourceItems.Add(sp ?? new SatellitePosition(this, pos));
+				sp = sp ?? new SatellitePosition(this, pos);
+				sp.Alias = alias;
+				m_TvSourceItems.Add(sp);
 			}
 		}
 
 		/// <summary>
-		/// Makes pos the first (main) position of the list and applies the list.
+		/// Makes pos the first (main) position of the pairs (alias 0 when there are none) and applies them.
 		/// </summary>
 		public void SetFirstPosition(List<int> positions, int pos)
 		{
-			if (positions.Count == 0)
+			if (positions.Count < 2)
+			{
+				positions.Clear();
 				positions.Add(pos);
+				positions.Add(0);
+			}
 			else
 				positions[0] = pos;
 			SetPositionsList(positions);

@@ -8,6 +8,10 @@ namespace Providers.Satellite.Objects
 	public class SatellitePosition : TVSourceSatelliteItem
 	{
 		public readonly int Position;
+		/// <summary>
+		/// The number the user gave this position of the LNB (0, 1, ...).
+		/// </summary>
+		public int Alias;
 		private SatelliteTunerProvider m_Provider;
 
 		public SatellitePosition(TvSourceItem parent, int position) : base(parent)
@@ -30,8 +34,7 @@ namespace Providers.Satellite.Objects
 			if (m_Provider == null)
 			{
 				ProviderType pt = GetTuner();
-				int alias = m_Parent != null ? m_Parent.FindObject(this) : 0;
-				m_Provider = new SatelliteTunerProvider(pt, this, Position, alias);
+				m_Provider = new SatelliteTunerProvider(pt, this, Position, Alias);
 				m_Provider.UpdateProviderParamsFromTree();
 			}
 			return m_Provider;
@@ -65,11 +68,13 @@ namespace Providers.Satellite.Objects
 		{
 			ini.WriteInt(key, "ID", (int)GetID());
 			ini.WriteInt(key, "Position", Position);
+			ini.WriteInt(key, "Alias", Alias);
 			GetProvider().Save(ini, key);
 		}
 
 		internal override void Load(ProvidersConfigFile ini, string key)
 		{
+			Alias = ini.ReadInt(key, "Alias", 0);
 			GetProvider().Load(ini, key);
 		}
 	}
