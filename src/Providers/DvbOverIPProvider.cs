@@ -20,6 +20,14 @@ namespace Providers
 		}
 
 		/// <summary>
+		/// The streams of the playlist are the transponders to scan: the list is named by its url.
+		/// </summary>
+		public override Satellite.CTransponderListID GetTransponderListID()
+		{
+			return new Satellite.CTransponderListID(ETunerType.IPTV, GetChannelListM3uUrl());
+		}
+
+		/// <summary>
 		/// True when no other DVB over IP source is in the TV sources.
 		/// </summary>
 		public bool IsOnlyOneProviderTypeWithSameNetBase()

@@ -47,6 +47,7 @@ namespace Host
 
         public override bool EnAPI_Scanner_ScanTransponder(TransponderInfo tr)
         {
+            Console.WriteLine("[engine] transponder " + (string.IsNullOrEmpty(tr.m_Url) ? tr.m_Frequency.ToString() : tr.m_Url) + ": no signal");
             DirectEngineApiBackApi.OnAfterScanTransponder(0);
             return true;
         }

@@ -24,6 +24,7 @@ namespace TALSALIA.Scanner
 		readonly AutoResetEvent _ScanDone = new AutoResetEvent(false);
 		volatile int _Index;
 		volatile bool _bStop;
+		volatile bool _bLoading;
 		DateTime _UtcStart = DateTime.MinValue;
 		Thread _Thread;
 
@@ -37,9 +38,9 @@ namespace TALSALIA.Scanner
 		public Channel GetChannel(int i) { lock (_Channels) return _Channels[i]; }
 		public int CurrentTransponderIndex => _Index;
 		/// <summary>
-		/// Transponders still to scan; 0 once the scan has ended.
+		/// Transponders still to scan (at least 1 while the list is read); 0 once the scan has ended.
 		/// </summary>
-		public int CurrentTransponderCount => _bStop ? 0 : Math.Max(0, _Transponders.Count - _Index);
+		public int CurrentTransponderCount => _bStop ? 0 : Math.Max(_bLoading ? 1 : 0, _Transponders.Count - _Index);
 		public TransponderInfo CurrentTransponderInfo
 		{
 			get
@@ -69,16 +70,10 @@ namespace TALSALIA.Scanner
 			_Transponders.Clear();
 			if (_Params.m_TransponderList != null)
 				_Transponders.AddRange(_Params.m_TransponderList);
-			else
-			{
-				var id = Provider.GetTransponderListID();
-				if (id != null)
-					Providers.Satellite.TranspondersBase.MuxTablesManager._m.LoadTranspondersList(
-						new Providers.Satellite.TranspondersBase.LoadTranspondersListParams(Provider.GetDeviceID(), id, _Transponders));
-			}
 			_Owner.IScannerProcessorOwner_UpdateTranspondersCount(_Transponders.Count);
 			if (!_Api.Create(Provider.ProviderParams, EScannerMode.Normal))
 				return false;
+			_bLoading = _Params.m_TransponderList == null;
 			_Api.AfterScanTransponder += OnAfterScanTransponder;
 			_UtcStart = DateTime.UtcNow;
 			_Thread = new Thread(ScanProc) { IsBackground = true, Name = "Scanner" };
@@ -91,8 +86,32 @@ namespace TALSALIA.Scanner
 			_ScanDone.Set();
 		}
 
+		/// <summary>
+		/// The provider's transponder list (a playlist of a url is fetched), read on the worker.
+		/// </summary>
+		void LoadTransponders()
+		{
+			var list = new List<TransponderInfo>();
+			try
+			{
+				var id = Provider.GetTransponderListID();
+				if (id != null)
+					Providers.Satellite.TranspondersBase.MuxTablesManager._m.LoadTranspondersList(
+						new Providers.Satellite.TranspondersBase.LoadTranspondersListParams(Provider.GetDeviceID(), id, list));
+			}
+			catch (Exception ex)
+			{
+				Log.WriteLine("Scanner transponders " + ex.Message);
+			}
+			_Transponders.AddRange(list);
+			_bLoading = false;
+			PlatformDepended.Sync.UIRunAsync(() => _Owner.IScannerProcessorOwner_UpdateTranspondersCount(list.Count));
+		}
+
 		void ScanProc()
 		{
+			if (_bLoading)
+				LoadTransponders();
 			for (; _Index < _Transponders.Count && !_bStop; _Index++)
 			{
 				var tr = _Transponders[_Index];

@@ -87,6 +87,11 @@ namespace Providers.Satellite.TranspondersBase
 		{
 			if (p.m_ResultList == null || p.m_ID == null)
 				return;
+			if (p.m_TunerType == ETunerType.IPTV)
+			{
+				LoadTranspondersFromPlaylist(p);
+				return;
+			}
 			string id = p.m_ID.GetIDForTransponderListsBase();
 			PclFolder user = GetTranspondersPath2(p.m_TunerType, true);
 			PclFolder app = GetTranspondersPath2(p.m_TunerType, false);
@@ -121,6 +126,38 @@ namespace Providers.Satellite.TranspondersBase
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// An IPTV list is a playlist, one transponder a stream: a named one of the Transponders
+		/// folder, or the playlist at a url (a DVB over IP source's), fetched into its local copy first
+		/// (the last copy stays when the fetch fails).
+		/// </summary>
+		void LoadTranspondersFromPlaylist(LoadTranspondersListParams p)
+		{
+			string url = IPTV.M3uLocalCopes.GetRemoteUrl(p.m_ID);
+			bool named = url.IndexOf("://", StringComparison.Ordinal) < 0 && !Path.IsPathRooted(url);
+			PclFile file = named ? GetM3uFileForID(url) : IPTV.M3uLocalCopes.GetLocalFileNameIncludeLocalFiles(url);
+			if (IPTV.M3uLocalCopes.IsRemoteUrl(url))
+			{
+				try
+				{
+					using (var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler() { Proxy = NoPCLImp.ProxySettings.Get() }) { Timeout = TimeSpan.FromSeconds(30) })
+						file.WriteAllBytes(http.GetByteArrayAsync(url).GetAwaiter().GetResult());
+				}
+				catch (Exception ex)
+				{
+					ProvidersManager._m.g_Log.WriteLine("Transponders playlist " + url + ": " + ex.Message);
+				}
+			}
+			if (file == null || !file.IsExists())
+				return;
+			var list = new List<ChList.Import.BaseImportedChannel>();
+			p.m_M3uFileInfo = new ChList.Import.M3uFormat.M3uFileInfo();
+			byte[] data = file.ReadAllBytes();
+			ChList.Import.M3uFormat.Parse(ChList.Import.CodepageDetector.GetBytesArrayEncoding(data, Encoding.UTF8).GetString(data), list, p.m_M3uFileInfo);
+			foreach (var c in list)
+				p.m_ResultList.Add(new TransponderInfo() { m_Url = c.Url, m_ChName = c.Name });
 		}
 
 		/// <summary>
