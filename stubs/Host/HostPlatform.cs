@@ -15,6 +15,7 @@ namespace Host
             PlatformDepended.Sync = loop;
             PlatformDepended.DefaultPlaybackSettings = new PlatformDepended.DefImplementation.DefaultPlaybackSettings(
                 BaseTypes.EPlayerWay.LibVLC, BaseTypes.EPlayerWay.LibVLC, BaseTypes.EPlayerWay.LibVLC, false);
+            TALSALIA.Customization.CpcEnginesCustomManager.Current = new HostEnginesCustom();
             PlatformDepended.Application = new HostApplicationFunctions(loop);
             PlatformDepended.SystemFunctions = new HostSystemFunctions();
             PlatformDepended.Dialogs = new PriroRel.PlatformDependedCode.FtvCPCDialogs();
@@ -38,6 +39,15 @@ namespace Host
             UIC.AppWindows.AppWindowsManager.InitWindowBase += (wnd, handler) => wnd.PlatformDependedWindowApi = new HostAppMainWindow();
             PriroRel.MainLifeCycle.FormsLoading.Create = () => new HostLoading();
         }
+    }
+
+    /// <summary>
+    /// Streams play with LibVLC here (the native engine's stand-in plays nothing), so LibVLC is the
+    /// default playback engine; the native engine stays possible for its devices and scans.
+    /// </summary>
+    class HostEnginesCustom : TALSALIA.Customization.CpcEnginesBaseCustom
+    {
+        public override TALSALIA.Engines.Settings.EnginesSettings.EEngine GetDefault_Engine() => TALSALIA.Engines.Settings.EnginesSettings.EEngine.LibVLC;
     }
 
     class HostApplicationFunctions : PlatformDepended.IApplicationFunctions

@@ -110,7 +110,7 @@ namespace Tests.UIDialogs
                 // the walk waits for its channel, and ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password.
                 // The popups come first: one gives its editor the focus 200 ms after it shows, and the panels after it take it back
                 var (exitCode, output) = RunHostWalk(data, string.Join(",", popups.Concat(panels).Append("SchedulerTask").Append("Options_ParentControl")),
-                    ("Sp.MA Started", null, new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }),
+                    ("Sp.MA Started", null, new[] { "Down", "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }),
                     ("walk done", null, new[] { "Enter", "type 1234", "click #Button_Cancel" }),
                     ("walk reopened 1", () => Assert.DoesNotContain("Password", Ini(data)), new[] { "Enter", "type 1234", "click #Button_OK" }),
                     ("walk reopened 2", () => Assert.Contains("Password=1234", Ini(data)), new[] { "Enter", "type 9999", "Down", "Enter", "type 5555", "click #Button_OK" }));

@@ -99,10 +99,10 @@ namespace Tests.UIDialogs
             // Row of the source in the list (a fresh start) and the panel its settings open in.
             var rows = new (int row, string mode)[]
             {
-                (1, "IPTV_Properties"), (2, "InternetTVProperties"), (4, "IPTV_IptvOrg"), (5, "OTTProperties"), (6, "XtreamCustom"),
-                (7, "IPTV_VodList"), (8, "IPTV_VodFilesFolder"), (9, "OTTProperties"), (10, "IPTV_Properties"), (13, "IPTV_PelroFen"),
-                (20, "LocalFolderProperties"), (23, "BlindSearchParams"), (24, "YoutubeProviderProperties"), (25, "DVB_OverIP"),
-                (26, "Sat2IpProperties"), (27, "ProgMediaClientProperties"),
+                (2, "IPTV_Properties"), (3, "InternetTVProperties"), (5, "IPTV_IptvOrg"), (6, "OTTProperties"), (7, "XtreamCustom"),
+                (8, "IPTV_VodList"), (9, "IPTV_VodFilesFolder"), (10, "OTTProperties"), (11, "IPTV_Properties"), (14, "IPTV_PelroFen"),
+                (21, "LocalFolderProperties"), (24, "BlindSearchParams"), (25, "YoutubeProviderProperties"), (26, "DVB_OverIP"),
+                (27, "Sat2IpProperties"), (28, "ProgMediaClientProperties"),
             };
             var lines = new List<string>();
             foreach (var r in rows)
@@ -151,7 +151,7 @@ namespace Tests.UIDialogs
             {
                 var (exitCode, output) = RunHostPaced(data,
                     // the playlist source: its properties, the URL box's menu, Edit, the URL; OK, then OK of the TV sources
-                    (new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }, () =>
+                    (new[] { "Down", "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }, () =>
                     {
                         WaitForText(tree, "Url=" + m3u);
                         var chBase = Directory.GetFiles(Path.Combine(data, "Channels"), "ChBase-*.chb");
@@ -159,19 +159,19 @@ namespace Tests.UIDialogs
                         WaitForText(chBase[0], "Chan Two");
                     }),
                     // Settings, TV sources, the source: another URL, Cancel
-                    (new[] { "click #Settings", "click #TV Sources", "Down", "Enter", "Enter", "Enter", "type " + other, "click #Button_Cancel" }, () =>
+                    (new[] { "click #Settings", "click #TV Sources", "Down", "Down", "Enter", "Enter", "Enter", "type " + other, "click #Button_Cancel" }, () =>
                     {
                         Assert.Contains("Url=" + m3u, File.ReadAllText(tree));
                         Assert.DoesNotContain(other, File.ReadAllText(tree));
                     }),
                     // the source again: the other list, OK, OK of the TV sources
-                    (new[] { "Down", "Enter", "Enter", "Enter", "type " + m3u2, "click #Button_OK", "click #Button_OK" }, () =>
+                    (new[] { "Down", "Down", "Enter", "Enter", "Enter", "type " + m3u2, "click #Button_OK", "click #Button_OK" }, () =>
                     {
                         WaitForText(tree, "Url=" + m3u2);
                         WaitForText(Directory.GetFiles(Path.Combine(data, "Channels"), "ChBase-*.chb")[0], "Chan Three");
                     }),
                     // the source again: disable it, confirm (the panel goes back to the TV sources); OK of the TV sources
-                    (new[] { "click #Settings", "click #TV Sources", "Down", "Enter", "click #Disable of a source", "Enter" }, () => Thread.Sleep(700)),
+                    (new[] { "click #Settings", "click #TV Sources", "Down", "Down", "Enter", "click #Disable of a source", "Enter" }, () => Thread.Sleep(700)),
                     (new[] { "click #Button_OK" }, () =>
                     {
                         for (int i = 0; i < 50 && File.ReadAllText(tree).Contains("Url="); i++)

@@ -100,7 +100,7 @@ namespace Tests.UIMenus
 			var m3u = Path.Combine(media, "list.m3u");
 			File.WriteAllText(m3u, "#EXTM3U url-tvg=\"" + guide + "\"\n#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n");
 
-			var (exitCode, output) = RunHost(data, m3u, "Up", "Enter", "click #Update", "sleep 3", "Home", "Down", "Down", "Down", "Down", "Enter", "Enter",
+			var (exitCode, output) = RunHost(data, m3u, "Up", "Enter", "click #Update", "sleep 3", "Home", "Down", "Down", "Down", "Down", "Enter", "click #Action_Guide",
 				"sleep 1", "Down", "sleep 1", "Down", "sleep 1",
 				"Ctrl, K", "Down", "Enter", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "sleep 1", "Right", "quit");
 			Assert.True(exitCode == 0, output);
