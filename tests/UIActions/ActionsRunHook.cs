@@ -94,8 +94,9 @@ namespace Tests.UIActions
                     list.Add((BaseAction)Activator.CreateInstance(t));
                     Console.WriteLine("act added " + t.Name);
                 }
-            // the marks of the playing channel first, while a channel plays (Stop comes early in the list)
-            foreach (var a in list.OrderBy(a => a.GetID() switch { EAction.ToggleDislike => 0, EAction.FavoriteStateSwitch => 1, EAction.ToggleAdult => 2, _ => 3 }).ToList())
+            // the marks of the playing channel first, while a channel plays (Stop comes early in the list);
+            // the teletext page last, so the window-mode actions before it start from the list
+            foreach (var a in list.OrderBy(a => a.GetID() switch { EAction.ToggleDislike => 0, EAction.FavoriteStateSwitch => 1, EAction.ToggleAdult => 2, EAction.Teletext => 4, _ => 3 }).ToList())
             {
                 var key = (MyKeycode)(0x7000 | (0x400 + k++));
                 string r;
