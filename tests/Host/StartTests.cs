@@ -25,14 +25,14 @@ namespace Tests.Host
         [Fact]
         public void WithNoChannelsTheStartOpensTvSourcesWhereKeysOpenASourceAndQuitEnds()
         {
-            var (exitCode, output) = RunHost("Down", "Enter", "quit");
+            var (exitCode, output) = RunHost("Down", "Down", "Enter", "quit");
             Assert.True(exitCode == 0, output);
             var screens = output.Split("==== screen").Skip(1).ToArray();
-            Assert.Equal(3, screens.Length);
+            Assert.Equal(4, screens.Length);
             Assert.Contains("left side: TvSources", screens[0]);
             string Focused(string screen) => screen.Substring(screen.IndexOf("[focus]"), 120);
             Assert.NotEqual(Focused(screens[0]), Focused(screens[1]));
-            Assert.Contains("left side: IPTV_Properties", screens[2]);
+            Assert.Contains("left side: IPTV_Properties", screens[3]);
             Assert.DoesNotContain("UI thread:", output);
         }
 
