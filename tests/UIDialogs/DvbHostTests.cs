@@ -297,12 +297,8 @@ namespace Tests.UIDialogs
         [Fact]
         public void ADvbOverIpScanFetchesItsPlaylistAndProbesItsStreams()
         {
-            int served = 0;
-            using var server = Base.BaseEnv.Serve(out string root, c =>
-            {
-                Interlocked.Increment(ref served);
-                Base.BaseEnv.Write(c.Response, Encoding.UTF8.GetBytes("#EXTM3U\n#EXTINF:-1,Mux 1\nudp://@239.1.1.1:1234\n#EXTINF:-1,Mux 2\nudp://@239.1.1.2:1234\n"));
-            });
+            using var server = new ServedFolder("dvb.m3u", "#EXTM3U\n#EXTINF:-1,Mux 1\nudp://@239.1.1.1:1234\n#EXTINF:-1,Mux 2\nudp://@239.1.1.2:1234\n");
+            string root = server.Root + "/";
             var data = NewDataFolder();
             try
             {
@@ -314,7 +310,7 @@ namespace Tests.UIDialogs
                 s.Send("click #Button_Scan");
                 s.Until(Report);
                 var output = s.Quit();
-                Assert.True(served > 0, output);
+                Assert.True(server.Asked("GET /dvb.m3u"), output);
                 Assert.Contains("[engine] transponder udp://@239.1.1.1:1234: no signal", output);
                 Assert.Contains("[engine] transponder udp://@239.1.1.2:1234: no signal", output);
             }
