@@ -258,11 +258,12 @@ namespace Tools
         }
 
         /// <summary>
-        /// True when the text is no network url, so it names a file.
+        /// True when the text is no network url, so it names a file (a channel's marker of a URL
+        /// its source gives later, or of no URL, names none).
         /// </summary>
         public static bool IsLocalFile(string s)
         {
-            return !string.IsNullOrEmpty(s) && !IsUrlStrict(s);
+            return !string.IsNullOrEmpty(s) && !IsUrlStrict(s) && BaseTypes.Channel.IsReadableUrl(s);
         }
 
         /// <summary>

@@ -479,7 +479,7 @@ namespace Providers.OTTBase
 							// its code, e.g. "404" to try the portal's other script path).
 							if (!resp.IsSuccessStatusCode)
 							{
-								FinishWithError(cmd, new ApiCommandErrorArgs(string.Format("HTTP {0}", (int)resp.StatusCode)));
+								FinishWithError(cmd, new ApiCommandErrorArgs(string.Format("HTTP {0} {1}", (int)resp.StatusCode, resp.ReasonPhrase)));
 								return;
 							}
 						}
@@ -586,8 +586,16 @@ namespace Providers.OTTBase
 			GetSettingsBaseCommand cmd = MakeGetSettingsCommand(proc);
 			if (cmd == null)
 			{
-				proc(m_SessionSettings);
-				return false;
+				// The service has no settings request: the login is what is asked for, and the
+				// settings are the session's (a refused login shows through OnLoginError).
+				if (TryLoginIfNeed())
+				{
+					proc(m_SessionSettings);
+					return false;
+				}
+				lock (m_Sync)
+					m_AfterLogin.Add(Tuple.Create<Action, ApiCommand>(() => TALSALIA.PlatformDepended.Sync.UIRunAsync(() => proc(m_SessionSettings)), null));
+				return true;
 			}
 			PushWithSession(cmd);
 			return true;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using BaseTypes;
+using NoPCL;
 using Providers.ProviderExtApi;
+using ProvidersEngine;
 using VOD;
 
 namespace Providers.OTTBase
@@ -102,9 +104,13 @@ namespace Providers.OTTBase
 			get { return GetApiServerUrlOrNull() ?? GetDefaultApiServerUrl(); }
 		}
 
+		/// <summary>
+		/// The server the user gave; null when none is given and the service has its own (a source
+		/// whose server only the user knows answers "" while new, so its page asks for it).
+		/// </summary>
 		public virtual string GetApiServerUrlOrNull()
 		{
-			return string.IsNullOrEmpty(m_ApiServerUrl) ? null : m_ApiServerUrl;
+			return string.IsNullOrEmpty(m_ApiServerUrl) ? (string.IsNullOrEmpty(GetDefaultApiServerUrl()) ? "" : null) : m_ApiServerUrl;
 		}
 
 		public virtual string[] GetApiServerUrlCasesOrNull()
@@ -146,9 +152,18 @@ namespace Providers.OTTBase
 			m.PushWithSession(cmd);
 		}
 
+		/// <summary>
+		/// The service refused the account: its page shows the service's message (opened for it,
+		/// or the open one takes it).
+		/// </summary>
 		internal virtual void OnLoginError(string err)
 		{
 			ProvidersManager._m.g_Log.WriteLine(GetCaption() + ": login error " + err);
+			if (m_TvProvider == null || PEMain.st == null || PEMain.st.Dialogs == null)
+				return;
+			var p = new ProviderPropertiesDlgParams(new ShowBasicDialogParams(null, null), m_TvProvider);
+			p.ErrorText = string.IsNullOrEmpty(err) ? "error" : err;
+			TALSALIA.PlatformDepended.Sync.UIRunAsync(() => PEMain.st.Dialogs.ProviderPropertiesDlg(p));
 		}
 
 		public void Save()

@@ -36,6 +36,17 @@ namespace Providers.XtreamCodes
 				Uri.EscapeDataString(Pt.m_Login), Uri.EscapeDataString(Pt.m_Password), m_Step == 0 ? "get_live_categories" : "get_live_streams");
 		}
 
+		/// <summary>
+		/// The panel has no login request: its refusal of the list (HTTP 401, 403) is the login error.
+		/// </summary>
+		public override void OnError(ExchangeHub.ApiCommandErrorArgs args)
+		{
+			base.OnError(args);
+			string e = args == null ? null : args.ErrorText;
+			if (e != null && (e.StartsWith("HTTP 401") || e.StartsWith("HTTP 403")))
+				Pt.OnLoginError(e);
+		}
+
 		private static string Get(Dictionary<string, string> d, string key)
 		{
 			string v;

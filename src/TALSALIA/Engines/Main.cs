@@ -365,7 +365,7 @@ namespace TALSALIA.Engines
 					f.UtcStartTime = p.utcTime;
 					f.FileStartPosition = p.FileStartPosition;
 					f.ForcePlaybackWay = p.ForcePlaybackWay;
-					f.ProviderParams = GetProviderParams(p.GraphID, ch, p.utcTime, p.ForcePlaybackWay);
+					f.ProviderParams = GetProviderParams(f, p.ForcePlaybackWay);
 					res = engine.Engine_SetChannel(f);
 					p.IsChannelChanged = f.IsChannelChanged;
 				}
@@ -406,19 +406,81 @@ namespace TALSALIA.Engines
 
 		/// <summary>
 		/// The provider of the channel's device prepares what the engine needs to reach it (session,
-		/// dynamic URL); a channel of no provider is played from its own URL.
+		/// dynamic URL) in a copy of the channel, which the engine plays (the stored channel keeps its
+		/// URL); a URL the source gives later is played when it comes. A channel of no provider is
+		/// played from its own URL.
 		/// </summary>
-		static List<ProviderParams> GetProviderParams(GraphID graphID, Channel ch, DateTime utc, EPlayerWay way)
+		static List<ProviderParams> GetProviderParams(BaseEngineSetChannelParams f, EPlayerWay way)
 		{
 			var list = new List<ProviderParams>();
+			Channel ch = f.Channel;
 			var prov = Providers.ProvidersManager._m == null ? null : Providers.ProvidersManager._m.FindProviderForDeviceID(ch.m_ID.m_DevID);
 			if (prov == null)
 				return list;
-			var op = new Providers.OTTBase.GetUrlBaseParams(graphID, ch, ch, utc, way);
-			prov.UpdateDynamicUrlBeforeOpenChannel(op, new Providers.OTTBase.GetUrlBaseCommandResultImpl(), false);
+			f.Channel = ch.CloneMe();
+			var op = new Providers.OTTBase.GetUrlBaseParams(f.GraphID, ch, f.Channel, f.UtcStartTime, way);
+			var later = new PlayUrlWhenGiven(f, ch);
+			prov.UpdateDynamicUrlBeforeOpenChannel(op, later, false);
+			// (a source that gives its URLs, or a URL it gives later, may answer after the call)
+			if ((prov.GetAvailableFunctions() & Providers.AvailableFunctions.DynamicUrl) != 0 || f.Channel.m_Url == Channel.CHANNEL_DELAYED_URL)
+				later.Wait();
 			if (prov.ProviderParams != null)
 				list.Add(prov.ProviderParams.Clone());
 			return list;
+		}
+
+		/// <summary>
+		/// Takes the stream URL a source gives after the engine has started: until then the engine has
+		/// the channel's "URL comes later" marker; then it plays the URL, if the channel is still the
+		/// one of its graph.
+		/// </summary>
+		class PlayUrlWhenGiven : Providers.OTTBase.IGetUrlBaseCommandResult
+		{
+			readonly BaseEngineSetChannelParams m_Set;
+			readonly Channel m_Stored;
+			bool m_Given, m_Waiting;
+
+			public PlayUrlWhenGiven(BaseEngineSetChannelParams set, Channel stored)
+			{
+				m_Set = set;
+				m_Stored = stored;
+			}
+
+			public void Wait()
+			{
+				lock (this)
+				{
+					if (m_Given)
+						return;
+					m_Waiting = true;
+					m_Set.Channel.m_Url = Channel.CHANNEL_DELAYED_URL;
+				}
+			}
+
+			public void IGetUrlBaseCommandResult_OnFinish(Providers.Provider prov, Providers.OTTBase.GetUrlBaseParams prms, string url, Providers.OTTBase.EGetUrlBaseCommandResultUpdateFields updateFields)
+			{
+				bool play;
+				lock (this)
+				{
+					m_Given = true;
+					if (url != null)
+						prms.CopyOfChannel.m_Url = url;
+					play = m_Waiting && url != null;
+				}
+				if (play)
+					PlatformDepended.Sync.UIRunAsync(() =>
+					{
+						if (_bClosing || CurrentChannelStore.UI_GetCurrent_Channel(m_Set.GraphID) != m_Stored)
+							return;
+						try
+						{
+							var engine = Engines.GetEngineByIDOrCurrent(m_Set.GraphID);
+							if (engine != null)
+								AfterChangeGraphOfSystemPlayer(engine, engine.Engine_SetChannel(m_Set));
+						}
+						catch (Exception ex) { Log.WriteLine("SetCurrentChannel later URL " + ex.Message); }
+					});
+			}
 		}
 
 		static void StopPlayback(SetChannelParams p)

@@ -35,7 +35,8 @@ namespace TALSALIA.PEWrapper
 			if (_prov != null)
 			{
 				var bd = _prov.GetOTTBaseProviderType().IsBusyByDialog;
-				if (bd)
+				// (an error for the open panel goes to it)
+				if (bd && p.ErrorText == null)
 				{
 					return;
 				}
@@ -119,7 +120,7 @@ namespace TALSALIA.PEWrapper
 				}
 				else if (_prov is XtreamCodesProvider)
 				{
-					mpm = ELeftSideMode.XtreamCustom;
+					mpm = Customization.Manager.Current.GetDefault_BoolValue(Customization.BaseCustom.EBool.CustomTVSources) ? ELeftSideMode.IPTV_XtreamCodes : ELeftSideMode.Xtream_IptvOrgPrototype_IPTV_Xtream;
 				}
 				else if (_prov is OTTBaseProvider)
 				{

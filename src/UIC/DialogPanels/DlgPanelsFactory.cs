@@ -215,6 +215,7 @@ public class DlgPanelsFactory
                 return new InternetTVProperties(cp.cp, cp.Imps);
 
             case ELeftSideMode.OTTProperties:
+            case ELeftSideMode.Xtream_IptvOrgPrototype_IPTV_Xtream:
                 return new OttProperties(cp.cp, cp.Imps);
 
             case ELeftSideMode.IPTV_GenUrl:
@@ -227,6 +228,7 @@ public class DlgPanelsFactory
                 return new ProgMediaClientProperties(cp.cp, cp.Imps);
 
             case ELeftSideMode.XtreamCustom:
+            case ELeftSideMode.IPTV_XtreamCodes:
                 return new XtreamCustomProperties(cp.cp, cp.Imps);
 
             case ELeftSideMode.Sat2IpProperties:

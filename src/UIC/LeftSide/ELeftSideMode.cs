@@ -256,6 +256,11 @@ namespace UIC.LeftSide
         /// The last value used is 0x349; the next panel would take 0x34A.
         /// </summary>
         MMTV_ChannelNumberPopup = 0x349,
+        /// <summary>
+        /// Xtream Codes source pages: the custom one (its hosts preset), the one where the user gives the panel's server.
+        /// </summary>
+        IPTV_XtreamCodes = 0x34A,
+        Xtream_IptvOrgPrototype_IPTV_Xtream = 0x34B,
     }
 
     /// <summary>
