@@ -212,7 +212,7 @@ namespace Providers
 			return GetChannelListM3uUrl();
 		}
 
-		public string IAutoUpdateInterface_GetChannelListUrlAsUserEnter()
+		public virtual string IAutoUpdateInterface_GetChannelListUrlAsUserEnter()
 		{
 			return m_Url;
 		}
@@ -237,9 +237,12 @@ namespace Providers
 			return ok;
 		}
 
+		/// <summary>
+		/// The list could not be had: a message, whose OK opens the source's settings.
+		/// </summary>
 		public void IAutoUpdateInterface_ShowOptionsDialogAfterError()
 		{
-			ShowDialog(new ProviderType.ShowBasicDialogParams(null, new DialogResultAction(null)));
+			TALSALIA.CpcApi2.AsyncShowProviderLoginErrorMessageBox(this);
 		}
 
 		public void IAutoUpdateInterface_OnSkipSameFile(PclFile localFile)

@@ -24,6 +24,26 @@ namespace Providers
 			return string.Format("{0}:{1}/", host, m_Port);
 		}
 
+		/// <summary>
+		/// The server's address (the host alone would name a local file).
+		/// </summary>
+		public override string IAutoUpdateInterface_GetChannelListUrlAsUserEnter()
+		{
+			return GetChannelListM3uUrl();
+		}
+
+		/// <summary>
+		/// The password goes with the request as the URL's user information (HTTP authentication).
+		/// </summary>
+		public override string IAutoUpdateInterface_GetChannelListUrlForDownload()
+		{
+			string url = GetChannelListM3uUrl();
+			int i = url.IndexOf("://");
+			if (string.IsNullOrEmpty(m_Password) || i < 0)
+				return url;
+			return url.Substring(0, i + 3) + ":" + System.Uri.EscapeDataString(m_Password) + "@" + url.Substring(i + 3);
+		}
+
 		internal override void Save(ProvidersConfigFile ini, string key)
 		{
 			base.Save(ini, key);

@@ -36,7 +36,8 @@ namespace Providers.OTTBase
 		public override void OnError(ApiCommandErrorArgs args)
 		{
 			base.OnError(args);
-			if (m_Proc != null)
+			// (no session: the login was refused, and its page shows why through OnLoginError)
+			if (m_Proc != null && (args == null || args.Type != ApiCommandErrorArgs.EType.NOT_SESSION))
 				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => m_Proc(null));
 		}
 

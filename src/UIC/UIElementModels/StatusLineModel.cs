@@ -14,6 +14,8 @@ namespace UIC.UIElementModels
     {
         private ILabelView _View;
         private bool _onErrorUsed;
+        // An error of the update round stays shown at its end.
+        private bool _bErrorShown;
         public StatusLineModel(BaseDlgPanel context, IGroup group) : base(context)
         {
             _View = UIElementModelsViewCreator.Factory.CreateStatusLineView(group, this);
@@ -41,6 +43,7 @@ namespace UIC.UIElementModels
         public void UpdateProvider(Provider prov, NoPCL.SimpleEventHandler afterUpdate)
         {
             List<ExchangeHub.Task> list = new List<ExchangeHub.Task>();
+            _bErrorShown = false;
             prov.ScanOrUpdate(null, list, false);
             // The flag keeps the shared handlers from being attached twice across repeated
             // updates.
@@ -83,7 +86,8 @@ namespace UIC.UIElementModels
 
         private void _m_OnFinishEvent()
         {
-            SetNormalText(TALSALIA.Loc.g.GetString("Completed"));
+            if (!_bErrorShown)
+                SetNormalText(TALSALIA.Loc.g.GetString("Completed"));
         }
 
         public void Hide()
@@ -92,12 +96,14 @@ namespace UIC.UIElementModels
         }
         public void SetNormalText(string t)
         {
+            _bErrorShown = false;
             _View.SetVisible(true);
             _View.SetText(t);
             _View.SetErrorColor(false);
         }
         public void SetErrorText(string t)
         {
+            _bErrorShown = true;
             _View.SetVisible(true);
             _View.SetText(t);
             _View.SetErrorColor(true);
