@@ -117,10 +117,14 @@ namespace Tests.Providers
 	{
 		public Action<Provider> Fill;
 		public List<Provider> Shown = new List<Provider>();
+		/// <summary>The error texts the pages were opened with.</summary>
+		public List<string> Errors = new List<string>();
 
 		public void ProviderPropertiesDlg(ProviderPropertiesDlgParams prms)
 		{
 			Shown.Add(prms.Provider);
+			if (prms.ErrorText != null)
+				Errors.Add(prms.ErrorText);
 			Fill?.Invoke(prms.Provider);
 			prms.ResultAction.Action(true);
 		}
@@ -144,6 +148,8 @@ namespace Tests.Providers
 		public readonly string Root;
 		public readonly List<string> Requests = new List<string>();
 		public Func<System.Net.HttpListenerRequest, string> Answer;
+		/// <summary>The status of a request Answer gives no body for.</summary>
+		public int StatusOfNoAnswer = 404;
 
 		public LoopbackServer(Func<System.Net.HttpListenerRequest, string> answer)
 		{
@@ -174,7 +180,7 @@ namespace Tests.Providers
 				}
 				catch { }
 				byte[] b = System.Text.Encoding.UTF8.GetBytes(body ?? "not found");
-				c.Response.StatusCode = body == null ? 404 : 200;
+				c.Response.StatusCode = body == null ? StatusOfNoAnswer : 200;
 				c.Response.ContentLength64 = b.Length;
 				try { c.Response.OutputStream.Write(b, 0, b.Length); c.Response.Close(); } catch { }
 			}

@@ -326,9 +326,56 @@ namespace Tests.Providers
 		}
 	}
 
+	public class MediaClientTests
+	{
+		[Fact]
+		public void TheMediaServerClientSendsItsPasswordAndKeepsItsListCopyAmongTheCopies()
+		{
+			using (var env = new ProvidersEnv())
+			{
+				string password = null;
+				var server = Tests.Base.BaseEnv.Serve(out string root, c =>
+				{
+					password = (c.User?.Identity as System.Net.HttpListenerBasicIdentity)?.Password;
+					Tests.Base.BaseEnv.Write(c.Response, System.Text.Encoding.UTF8.GetBytes("#EXTM3U\n#EXTINF:-1,Server One\nhttp://127.0.0.1:9/one.ts\n"));
+				});
+				server.AuthenticationSchemes = System.Net.AuthenticationSchemes.Basic;
+				try
+				{
+					var uri = new Uri(root);
+					env.Dialogs.Fill = p =>
+					{
+						var m = (ProgMediaClientProvider)p;
+						m.m_Url = uri.Host;
+						m.m_Port = uri.Port;
+						m.m_Password = "secret";
+					};
+					var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.MediaClient);
+					ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
+					var client = (ProgMediaClientProvider)Assert.Single(env.Dialogs.Shown);
+
+					var tasks = new List<ExchangeHub.Task>();
+					client.ScanOrUpdate(null, tasks, false);
+					Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Run(tasks)[0]);
+					Assert.Equal("secret", password);
+					Assert.Equal(new[] { "Server One" }, ChList.ChannelList._m.FindTreeForProvider(client).Enums_GetUniqueAllChannels().Select(c => c.m_Caption));
+					// the copy of the list is kept among the copies, not as a file named as the host in the working folder
+					string copy = client.IAutoUpdateInterface_GetLocalFileName().GetLongFileName();
+					Assert.True(global::Providers.IPTV.M3uLocalCopes.IsLocalCopy(Path.GetFileName(copy)), copy);
+					Assert.True(File.Exists(copy));
+					Assert.False(File.Exists(uri.Host));
+				}
+				finally
+				{
+					server.Stop();
+				}
+			}
+		}
+	}
+
 	public class OttSourceTests
 	{
-		static string Q(System.Net.HttpListenerRequest r, string k) { return r.QueryString[k] ?? ""; }
+		internal static string Q(System.Net.HttpListenerRequest r, string k) { return r.QueryString[k] ?? ""; }
 
 		static T AddThroughDialog<T>(ProvidersEnv env, ENetProvID kind, Action<OTTBaseProviderType> fill) where T : OTTBaseProviderType
 		{
@@ -349,7 +396,7 @@ namespace Tests.Providers
 		/// Stand-in of an Xtream Codes panel: player_api.php with two accounts, live and film
 		/// categories, streams and film details.
 		/// </summary>
-		static string XtreamPanel(System.Net.HttpListenerRequest r)
+		internal static string XtreamPanel(System.Net.HttpListenerRequest r)
 		{
 			// (a web server merges doubled slashes)
 			if (r.Url.AbsolutePath.Replace("//", "/") != "/player_api.php")
@@ -470,7 +517,7 @@ namespace Tests.Providers
 		/// box's MAC (cookie), every other request must bring it as bearer; genres, channels,
 		/// guide and stream links (made from the cmd the request carries).
 		/// </summary>
-		static string StalkerPortal(System.Net.HttpListenerRequest r, string root, string script = "server/load.php")
+		internal static string StalkerPortal(System.Net.HttpListenerRequest r, string root, string script = "server/load.php")
 		{
 			if (r.Url.AbsolutePath != "/stalker_portal/" + script)
 				return null;
@@ -669,6 +716,30 @@ namespace Tests.Providers
 				Assert.True(done.Wait(20000), "no settings");
 			}
 			return got;
+		}
+
+		[Fact]
+		public void AWrongSovokPasswordOpensTheSourcePageWithTheServicesMessage()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new LoopbackServer(null))
+			{
+				srv.Answer = new SovokApi().Answer;
+				var pt = AddThroughDialog<SovokTvProviderType>(env, ENetProvID.SovokTV, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/api");
+					t.m_Login = "u1";
+					t.m_Password = "wrong";
+				});
+				bool received = false;
+				// the page's Login: the service has a settings request, which waits for the login
+				Assert.True(pt.GetProviderExtApi().ProviderExtApi_RequestSettings(ss => received = true));
+				Assert.True(SpinWait.SpinUntil(() => env.Dialogs.Errors.Contains("bad login"), 20000), string.Join("\n", srv.Requests));
+				UiThread.It.UIRunSyncAndWait(() => { });
+				// no settings come over the message
+				Assert.False(received);
+				Assert.DoesNotContain(srv.Requests, q => q.Contains("/api/xml/settings"));
+			}
 		}
 
 		[Fact]

@@ -1,0 +1,242 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Tests.Providers
+{
+    /// <summary>
+    /// TV source accounts on the running program (the Linux host): the server, login and password
+    /// typed into the source's page, the service's refusal, and its channels playing.
+    /// </summary>
+    public class AccountHostTests
+    {
+        /// <summary>
+        /// The host on a data folder, each line typed after the answer to the one before.
+        /// </summary>
+        sealed class HostRun : IDisposable
+        {
+            readonly Process m_Process;
+            readonly System.Text.StringBuilder m_Output = new System.Text.StringBuilder();
+
+            public HostRun(string data)
+            {
+                m_Process = new Process { StartInfo = HostProcess.StartInfo("/data", data) };
+                m_Process.OutputDataReceived += (s, e) => { lock (m_Output) m_Output.AppendLine(e.Data); };
+                m_Process.ErrorDataReceived += (s, e) => { lock (m_Output) m_Output.AppendLine(e.Data); };
+                m_Process.Start();
+                m_Process.BeginOutputReadLine();
+                m_Process.BeginErrorReadLine();
+                SpinWait.SpinUntil(() => Output.Contains("Sp.MA Started"), 60000);
+            }
+
+            public string Output { get { lock (m_Output) return m_Output.ToString(); } }
+
+            public string Last => Output.Split("==== screen")[^1];
+
+            int Answers()
+            {
+                var o = Output;
+                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
+            }
+
+            public void Type(params string[] lines)
+            {
+                foreach (var l in lines)
+                {
+                    int n = Answers();
+                    m_Process.StandardInput.WriteLine(l);
+                    SpinWait.SpinUntil(() => Answers() > n, 10000);
+                }
+            }
+
+            /// <summary>Until the screen shows the text (a key makes the host show it again).</summary>
+            public void WaitFor(string text, string key = "Up")
+            {
+                for (int i = 0; i < 60 && !Last.Contains(text); i++)
+                {
+                    Thread.Sleep(500);
+                    Type(key);
+                }
+                Assert.True(Last.Contains(text), text + " not shown:\n" + Output);
+            }
+
+            public void Dispose()
+            {
+                try
+                {
+                    m_Process.StandardInput.WriteLine("quit");
+                    if (!m_Process.WaitForExit(60000))
+                        m_Process.Kill(true);
+                }
+                catch (Exception) { }
+                m_Process.Dispose();
+            }
+        }
+
+        static string NewData()
+        {
+            var d = Path.Combine(Path.GetTempPath(), "account-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(d);
+            // no sound card here: LibVLC's silent audio output
+            File.WriteAllText(Path.Combine(d, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
+            return d;
+        }
+
+        /// <summary>The row of the source in the TV sources of a fresh start, then the keys on its page.</summary>
+        static string[] Source(int row, params string[] then) => Enumerable.Repeat("Down", row).Concat(then).ToArray();
+
+        /// <summary>The main menu, the channel list, the source's list, its folder, its first channel.</summary>
+        static readonly string[] PlayFirstChannel = { "Down", "Down", "Enter", "Down", "Enter", "Enter", "Enter", "Enter", "Enter" };
+
+        static void WaitAsked(LoopbackServer srv, string what)
+        {
+            Func<bool> asked = () => { lock (srv.Requests) return srv.Requests.Any(q => q.Contains(what)); };
+            SpinWait.SpinUntil(asked, 30000);
+            lock (srv.Requests)
+                Assert.True(asked(), what + " not asked:\n" + string.Join("\n", srv.Requests));
+        }
+
+        static void Delete(string data)
+        {
+            try { Directory.Delete(data, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void AnXtreamAccountTypedIntoItsPageGivesChannelsThatPlayAndAWrongPasswordShowsTheRefusal()
+        {
+            using var srv = new LoopbackServer(null);
+            srv.Answer = r => OttSourceTests.Q(r, "password") == "bad" ? null : OttSourceTests.XtreamPanel(r);
+            srv.StatusOfNoAnswer = 401;
+            string[] Account(string password) => Source(6, "Enter", "Enter", "type user", "Down", "Enter", "type " + password, "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK");
+            var data = NewData();
+            try
+            {
+                using (var h = new HostRun(data))
+                {
+                    h.Type(Account("bad"));
+                    // the panel refuses the account: its page opens with the refusal
+                    h.WaitFor("HTTP 401");
+                    Assert.Contains("left side: Xtream_IptvOrgPrototype_IPTV_Xtream", h.Last);
+                }
+                Delete(data);
+                data = NewData();
+                using (var h = new HostRun(data))
+                {
+                    h.Type(Account("p&w"));
+                    WaitAsked(srv, "GET /player_api.php?username=user&password=p%26w&action=get_live_streams");
+                    Thread.Sleep(1000);
+                    h.Type(PlayFirstChannel);
+                    WaitAsked(srv, "GET /live/user/p&w/71.ts");
+                }
+            }
+            finally
+            {
+                Delete(data);
+            }
+        }
+
+        [Fact]
+        public void LoginOnAStalkerPageReachesThePortalWhichRefusesAnUnknownBoxAndGivesTheChannelsOfAKnownOne()
+        {
+            using var srv = new LoopbackServer(null);
+            srv.Answer = r => OttSourceTests.StalkerPortal(r, srv.Root);
+            var data = NewData();
+            try
+            {
+                using var h = new HostRun(data);
+                // the MAC, the portal's address, Login
+                h.Type(Source(5, "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:02", "Down", "Down", "Down", "Down", "Enter",
+                    "type " + srv.Root + "/stalker_portal/c/", "click #Button_Login"));
+                WaitAsked(srv, "action=get_profile");
+                h.WaitFor("Device is not registered");
+                Assert.Contains("left side: OTTProperties", h.Last);
+                // the known box
+                h.Type("click MAC", "Enter", "type 00:1A:79:00:00:01", "click #Button_Login");
+                h.WaitFor("#state_Connected");
+                h.Type("click #Button_OK", "click #Button_OK");
+                WaitAsked(srv, "action=get_all_channels");
+            }
+            finally
+            {
+                Delete(data);
+            }
+        }
+
+        /// <summary>
+        /// Stand-in of a Kartina-like XML API under /kapi: login u1/pw gives a session, the channel
+        /// list has one group of two channels, get_url gives a channel's stream.
+        /// </summary>
+        static string KartinaApi(System.Net.HttpListenerRequest r, string root)
+        {
+            string Q(string k) => OttSourceTests.Q(r, k);
+            if (r.Url.AbsolutePath == "/kapi/xml/login")
+                return Q("login") == "u1" && Q("pass") == "pw" ? "<response><sid>S1</sid><sid_name>SID</sid_name></response>" : "<response><error><message>Wrong password</message></error></response>";
+            if (Q("SID") != "S1")
+                return "<response><error><message>No session</message></error></response>";
+            switch (r.Url.AbsolutePath)
+            {
+                case "/kapi/xml/channel_list":
+                    return "<response><groups><item><name>Films</name><channels>" +
+                        "<item><id>101</id><name>K One</name><is_video>1</is_video></item><item><id>102</id><name>K Two</name><is_video>1</is_video></item>" +
+                        "</channels></item></groups></response>";
+                case "/kapi/xml/get_url":
+                    return "<response><url>http/ts://" + root.Substring(7) + "/stream/k" + Q("cid") + ".ts :flags</url></response>";
+            }
+            return r.Url.AbsolutePath.StartsWith("/kapi/") ? "<response></response>" : null;
+        }
+
+        [Fact]
+        public void AKartinaChannelPlaysThroughItsGetUrlAnswerAndAgainAtTheNextStart()
+        {
+            using var srv = new LoopbackServer(null);
+            srv.Answer = r => KartinaApi(r, srv.Root);
+            var data = NewData();
+            try
+            {
+                using (var h = new HostRun(data))
+                {
+                    h.Type(Source(12, "Enter", "Enter", "type u1", "Down", "Enter", "type pw", "Down", "Down", "Enter", "type " + srv.Root + "/kapi", "click #Button_Login"));
+                    h.WaitFor("#state_Connected");
+                    h.Type("click #Button_OK", "click #Button_OK");
+                    WaitAsked(srv, "GET /kapi/xml/channel_list?SID=S1");
+                    Thread.Sleep(1000);
+                    h.Type(PlayFirstChannel);
+                    WaitAsked(srv, "GET /kapi/xml/get_url?cid=101&SID=S1");
+                    WaitAsked(srv, "GET /stream/k101.ts");
+                }
+                lock (srv.Requests)
+                    srv.Requests.Clear();
+                // the next start plays the last channel: a new session, its URL asked for again
+                using (var h = new HostRun(data))
+                {
+                    WaitAsked(srv, "GET /kapi/xml/get_url?cid=101&SID=S1");
+                    WaitAsked(srv, "GET /stream/k101.ts");
+                    h.WaitFor("right side: Video2");
+                }
+            }
+            finally
+            {
+                Delete(data);
+            }
+        }
+
+        [Fact]
+        public void APlaylistUpdateAgainstA404EndsWithTheDownloadError()
+        {
+            using var srv = new LoopbackServer(null);
+            var data = NewData();
+            try
+            {
+                using var h = new HostRun(data);
+                // the playlist source: its URL, Update
+                h.Type("Down", "Enter", "Enter", "Enter", "type " + srv.Root + "/missing.m3u", "click #Update");
+                WaitAsked(srv, "GET /missing.m3u");
+                h.WaitFor("(404)");
+                Assert.DoesNotContain("#Completed", h.Last);
+            }
+            finally
+            {
+                Delete(data);
+            }
+        }
+    }
+}
