@@ -8,6 +8,12 @@ namespace Tests
     /// </summary>
     static class HostProcess
     {
+        /// <summary>
+        /// The first name declared for a left side's mode, as the host prints it (.NET names a value
+        /// that several names share by any of them).
+        /// </summary>
+        public static string ModeName(Enum mode) => mode.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).First(f => f.GetValue(null).Equals(mode)).Name;
+
         public static ProcessStartInfo StartInfo(params string[] args)
         {
             var bin = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));

@@ -41,13 +41,19 @@ namespace Host
         /// The window's modes, then every visible view that shows text, indented by depth, with
         /// its selection and focus.
         /// </summary>
+        /// <summary>
+        /// The first name declared for the left side's mode: .NET names a value that several names share
+        /// by any of them, and which one changes as the enum grows.
+        /// </summary>
+        static string Name(Enum mode) => mode.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).First(f => f.GetValue(null).Equals(mode)).Name;
+
         public static string Print()
         {
             Arrange();
             var sb = new StringBuilder("==== screen\n");
             var w = UIC.AppWindows.AppWindowsManager.MainWindow;
             if (w != null)
-                sb.AppendLine($"left side: {w.IUIMainApi_GetMenuMode()}  right side: {w.IUIMainApi_VideoPanel_GetMode()}");
+                sb.AppendLine($"left side: {Name(w.IUIMainApi_GetMenuMode())}  right side: {w.IUIMainApi_VideoPanel_GetMode()}");
             _Focused = (w as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager?.CurrentFocusRO;
             var page = Application.Current?.Windows.FirstOrDefault()?.Page;
             if (page != null)

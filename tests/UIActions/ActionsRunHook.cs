@@ -38,7 +38,7 @@ namespace Tests.UIActions
             var panel = popup?.GetType().GetField("_UIEContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(popup);
             var texts = (popup as Microsoft.Maui.Controls.Element)?.GetVisualTreeDescendants().OfType<Microsoft.Maui.Controls.Label>().Select(l => l.Text) ?? [];
             return "mute=" + TALSALIA.Engines.Audio._m.bMute + " vol=" + TALSALIA.Engines.Audio._m.Volume100
-                + " wnd=" + w.PlatformDependedWindowApi.IAppMainWindow_GetFullscreenMode() + " left=" + w.IUIMainApi_GetMenuMode() + " right=" + w.IUIMainApi_VideoPanel_GetMode()
+                + " wnd=" + w.PlatformDependedWindowApi.IAppMainWindow_GetFullscreenMode() + " left=" + Tests.HostProcess.ModeName(w.IUIMainApi_GetMenuMode()) + " right=" + w.IUIMainApi_VideoPanel_GetMode()
                 + " bright=" + UIC.Managers.VideoColorsController.GetBrightnessColorParameter()?.GetValue() + " zoom=" + UIC.Actions.Items.ZoomIn.GetZoom() + " ratio=" + ch?.m_Ratio.X + ":" + ch?.m_Ratio.Y + " lb=" + ch?.m_LetterBox
                 + " fav=" + ch?.Favorites + " adult=" + ch?.IsFlag(global::BaseTypes.EChFlags.AdultChannel)
                 + " dislike=" + (ch != null && TALSALIA.Engines.Storage.ChannelsCountersManager.IsDislikeChannel(ch))

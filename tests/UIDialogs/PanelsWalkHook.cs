@@ -99,7 +99,7 @@ internal class StartupHook
                     }
                     w.IUIMainApi_SwitchMode(m, ERightSideMode.NoChange, imps);
                     var popup = PriroRel.PopupDialogs.PopupDialogsManager.TopDialogOrNull();
-                    result = popup != null ? "popup" : w.IUIMainApi_GetMenuMode().ToString();
+                    result = popup != null ? "popup" : Tests.HostProcess.ModeName(w.IUIMainApi_GetMenuMode());
                     if (popup != null) // which panel the popup shows
                         Console.WriteLine("walk " + name + " panel: " + popup.GetType().GetField("_UIEContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(popup)?.GetType().Name);
                     PriroRel.PopupDialogs.PopupDialogsManager.CloseAll();

@@ -99,7 +99,7 @@ namespace Tests.UIDialogs
             // Row of the source in the list (a fresh start) and the panel its settings open in.
             var rows = new (int row, string mode)[]
             {
-                (1, "IPTV_Properties"), (2, "InternetTVProperties"), (4, "IPTV_IptvOrg"), (5, "OTTProperties"), (6, "XtreamCustom"),
+                (1, "IPTV_Properties"), (2, "InternetTVProperties"), (4, "IPTV_IptvOrg"), (5, "OTTProperties"), (6, "Xtream_IptvOrgPrototype_IPTV_Xtream"),
                 (7, "IPTV_VodList"), (8, "IPTV_VodFilesFolder"), (9, "OTTProperties"), (10, "IPTV_Properties"), (13, "IPTV_PelroFen"),
                 (20, "LocalFolderProperties"), (23, "BlindSearchParams"), (24, "YoutubeProviderProperties"), (25, "DVB_OverIP"),
                 (26, "Sat2IpProperties"), (27, "ProgMediaClientProperties"),

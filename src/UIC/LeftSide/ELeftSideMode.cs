@@ -23,11 +23,6 @@ namespace UIC.LeftSide
         /// In a mode request: keep the left side as it is.
         /// </summary>
         NoChange = 3,
-        /// <summary>
-        /// Mask for LeftSideMode.IsOptionsOrMenu: the channel list bit, which options pages lack
-        /// and the other panels (0x3xx) share.
-        /// </summary>
-        __ChannelList_OR_Options = 0x100,
         
         // Список каналов tv/radio, 
         // HiddenEncrypted, Scrambled, Odd, Ghost,
@@ -39,6 +34,11 @@ namespace UIC.LeftSide
         TvChannels_teletext_zero = ChannelList_TvRadio,
         RadioChannels_teletext_zero = ChannelList_TvRadio,
         OtherSources = ChannelList_TvRadio,
+        /// <summary>
+        /// Mask for LeftSideMode.IsOptionsOrMenu: the channel list bit, which options pages lack
+        /// and the other panels (0x3xx) share.
+        /// </summary>
+        __ChannelList_OR_Options = 0x100,
 
 
         /// <summary>
