@@ -34,8 +34,9 @@ namespace Providers.OTTBase
         public override void OnError(ApiCommandErrorArgs args)
         {
             base.OnError(args);
-            // A failed sign-in resets the login state so that a new attempt can start.
-            ApiManagerBase.CancelLogging();
+            // A failed sign-in (the service's refusal, e.g. HTTP 401) is shown and resets the login
+            // state so that a new attempt can start.
+            ApiManagerBase.ApplyLoginSession(null, args == null ? "" : args.GetSomeText());
         }
 
         public override bool ApplyResult(string text, out bool repeat)
