@@ -95,6 +95,15 @@ namespace Tests.Providers
                 Assert.True(asked(), what + " not asked:\n" + string.Join("\n", srv.Requests));
         }
 
+        /// <summary>Until the channel base of the data folder holds the channel.</summary>
+        static void WaitForChannel(string data, string name)
+        {
+            var dir = Path.Combine(data, "Channels");
+            Func<bool> has = () => Directory.Exists(dir) && Directory.GetFiles(dir, "ChBase-*.chb").Any(f => { try { return File.ReadAllText(f).Contains(name); } catch (IOException) { return false; } });
+            SpinWait.SpinUntil(has, 30000);
+            Assert.True(has(), name + " not in the channel base");
+        }
+
         static void Delete(string data)
         {
             try { Directory.Delete(data, true); } catch (IOException) { }
@@ -123,7 +132,7 @@ namespace Tests.Providers
                 {
                     h.Type(Account("p&w"));
                     WaitAsked(srv, "GET /player_api.php?username=user&password=p%26w&action=get_live_streams");
-                    Thread.Sleep(1000);
+                    WaitForChannel(data, "Two");
                     h.Type(PlayFirstChannel);
                     WaitAsked(srv, "GET /live/user/p&w/71.ts");
                 }
@@ -198,7 +207,7 @@ namespace Tests.Providers
                     h.WaitFor("#state_Connected");
                     h.Type("click #Button_OK", "click #Button_OK");
                     WaitAsked(srv, "GET /kapi/xml/channel_list?SID=S1");
-                    Thread.Sleep(1000);
+                    WaitForChannel(data, "K Two");
                     h.Type(PlayFirstChannel);
                     WaitAsked(srv, "GET /kapi/xml/get_url?cid=101&SID=S1");
                     WaitAsked(srv, "GET /stream/k101.ts");
