@@ -117,10 +117,14 @@ namespace Tests.Providers
 	{
 		public Action<Provider> Fill;
 		public List<Provider> Shown = new List<Provider>();
+		/// <summary>The error texts the pages were opened with.</summary>
+		public List<string> Errors = new List<string>();
 
 		public void ProviderPropertiesDlg(ProviderPropertiesDlgParams prms)
 		{
 			Shown.Add(prms.Provider);
+			if (prms.ErrorText != null)
+				Errors.Add(prms.ErrorText);
 			Fill?.Invoke(prms.Provider);
 			prms.ResultAction.Action(true);
 		}

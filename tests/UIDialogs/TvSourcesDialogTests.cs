@@ -103,7 +103,7 @@ namespace Tests.UIDialogs
             // Row of the source in the list (a fresh start) and the panel its settings open in.
             var rows = new (int row, string mode)[]
             {
-                (2, "IPTV_Properties"), (3, "InternetTVProperties"), (5, "IPTV_IptvOrg"), (6, "OTTProperties"), (7, "XtreamCustom"),
+                (2, "IPTV_Properties"), (3, "InternetTVProperties"), (5, "IPTV_IptvOrg"), (6, "OTTProperties"), (7, "Xtream_IptvOrgPrototype_IPTV_Xtream"),
                 (8, "IPTV_VodList"), (9, "IPTV_VodFilesFolder"), (10, "OTTProperties"), (11, "IPTV_Properties"), (14, "IPTV_PelroFen"),
                 (21, "LocalFolderProperties"), (24, "BlindSearchParams"), (25, "YoutubeProviderProperties"), (26, "DVB_OverIP"),
                 (27, "Sat2IpProperties"), (28, "ProgMediaClientProperties"),
