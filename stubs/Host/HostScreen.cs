@@ -101,11 +101,16 @@ namespace Host
             Entry en => "[" + en.Text + "_]",
             Editor ed => "[" + ed.Text + "_]",
             PriroRel.MyViews.CheckImageView c => c.Checked ? "[x]" : "[ ]",
+            // A view that shows only an image and takes a click: by the name the program gives it
+            // (a tool bar button's model), else by its class.
+            View v when v is PriroRel.MyViews.ImageButtonView || (v is Image && v.GestureRecognizers.Count > 0)
+                => "<" + (string.IsNullOrEmpty(v.AutomationId) ? v.GetType().Name : v.AutomationId) + ">",
             _ => null,
         };
 
         /// <summary>
-        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT`, or `quit`.
+        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT` (or an image
+        /// view's NAME), or `quit`.
         /// </summary>
         public static void Command(string line)
         {
@@ -174,6 +179,12 @@ namespace Host
                 ((IButtonController)b).SendClicked();
                 return true;
             }
+            if (e is PriroRel.MyViews.ImageButtonView ib)
+            {
+                // The pointer's click, as the platform's renderer gives it.
+                ib._FormsMyControlHelper.CallClick2();
+                return true;
+            }
             // The innermost view that takes the tap: its tap gesture, or a view of the program's
             // own that takes focus (focus it and press OK on it).
             var w = UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
@@ -204,7 +215,7 @@ namespace Host
             if (e is VisualElement ve && !ve.IsVisible)
                 return null;
             var t = TextOf(e);
-            if (t != null && (t == text || t == "[" + text + "]"))
+            if (t != null && (t == text || t == "[" + text + "]" || t == "<" + text + ">"))
                 return e;
             foreach (var c in e.GetVisualChildren())
             {

@@ -45,6 +45,9 @@ namespace PriroRel.LeftSideForms.CaptionForms
 				case ERightSideMode.EPG_List:
 					Layout = new UIC.RightSide.UicEpg.EpgListButtonsAndSearchLayout(this, buttons, wnd);
 					break;
+				case ERightSideMode.VOD_Info:
+					Layout = new UIC.RightSide.UicVOD.VodLeftSideCaptionLayout(this, buttons, wnd);
+					break;
 				case ERightSideMode.Scheduler:
 					Layout = new UIC.RightSide.Scheduler.SchedulerToolbarLayout(this, buttons, wnd);
 					break;

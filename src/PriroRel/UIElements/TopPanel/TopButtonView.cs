@@ -19,6 +19,7 @@ namespace PriroRel.UIElements.TopPanel
 		public TopButtonView(IGroup group, TopButtonBase model)
 		{
 			_Model = model;
+			_Button.AutomationId = model.GetType().Name;
 			_Button.VerticalOptions = LayoutOptions.Center;
 			_Button._FormsMyControlHelper.Click += () => _Model.OnClick();
 			if (_Model.IsNeedLongClick())
