@@ -1,0 +1,118 @@
+using System.Diagnostics;
+using System.Text;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// A running copy of the program on the Linux host: each line is sent once the screen shows
+    /// what the step before waited for.
+    /// </summary>
+    sealed class HostSession : IDisposable
+    {
+        readonly Process _Process;
+        readonly StringBuilder _Output = new StringBuilder();
+        int _Mark;
+
+        public HostSession(string data, params string[] args)
+        {
+            var psi = HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray());
+            _Process = Process.Start(psi);
+            _Process.OutputDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
+            _Process.ErrorDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
+            _Process.BeginOutputReadLine();
+            _Process.BeginErrorReadLine();
+        }
+
+        public string Output { get { lock (_Output) return _Output.ToString(); } }
+
+        /// <summary>
+        /// Waits until the output since the last send shows text; returns that output. The host
+        /// prints the screen after each input only: where the program changes it by itself, poke
+        /// (a key with no effect there) is sent every two seconds.
+        /// </summary>
+        public string WaitFor(string text, string poke = null)
+        {
+            for (int i = 0; i < 1200; i++)
+            {
+                string o = Output.Substring(_Mark);
+                if (o.Contains(text))
+                    return o;
+                if (_Process.HasExited)
+                    break;
+                if (poke != null && i % 20 == 19)
+                    _Process.StandardInput.WriteLine(poke);
+                Thread.Sleep(100);
+            }
+            throw new Xunit.Sdk.XunitException("not shown: " + text + "\n" + Output);
+        }
+
+        public void Send(string line)
+        {
+            _Mark = Output.Length;
+            _Process.StandardInput.WriteLine(line);
+        }
+
+        /// <summary>Closes the program through its own close path; returns its exit code.</summary>
+        public int Quit()
+        {
+            Send("quit");
+            _Process.StandardInput.Close();
+            Assert.True(_Process.WaitForExit(90000), "the host did not end");
+            _Process.WaitForExit();
+            return _Process.ExitCode;
+        }
+
+        public void Dispose()
+        {
+            if (!_Process.HasExited)
+                _Process.Kill();
+            _Process.Dispose();
+        }
+
+        public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+    }
+
+    /// <summary>
+    /// Jobs of the start that reach past the first screen: the tool bar's image buttons, About,
+    /// a second launch, the registration page and a local file's tags.
+    /// </summary>
+    public class HostSessionTests
+    {
+        /// <summary>
+        /// The VOD page of a films-in-folder source: its tool bar's info button opens the film's
+        /// info on the right, and its search button opens the search box, which filters the films.
+        /// </summary>
+        [Fact]
+        public void VodToolBarInfoAndSearchButtonsAreClickedByName()
+        {
+            var data = HostSession.NewDataDir();
+            var films = data + "-films";
+            Directory.CreateDirectory(films);
+            foreach (var f in new[] { "Film One.mp4", "Film Two.mkv" })
+                File.WriteAllText(Path.Combine(films, f), "");
+            using (var h = new HostSession(data))
+            {
+                h.WaitFor("#FilesInFolder");
+                h.Send("click #FilesInFolder");
+                h.WaitFor("#Button_OK");
+                h.Send("click #Button_OK");
+                Assert.Equal(0, h.Quit());
+            }
+            var ini = Path.Combine(data, "DiseqTree.ini");
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("Folder=\r\n", "Folder=" + films + "\r\n"));
+
+            using var h2 = new HostSession(data);
+            h2.WaitFor("====");
+            h2.Send("Ctrl, Shift, V");
+            Assert.Contains("<TopButtonVodInfo>", h2.WaitFor("FocusableCaptionLabel: 2", "Focus"));
+            h2.Send("click TopButtonVodInfo");
+            Assert.Contains("Film One", h2.WaitFor("right side: VOD_Info"));
+            h2.Send("click TopButtonSearch");
+            h2.WaitFor("NativeEntry: [_]");
+            h2.Send("type Two");
+            h2.WaitFor("FocusableCaptionLabel: 1");
+            Assert.Equal(0, h2.Quit());
+        }
+    }
+}
