@@ -42,6 +42,15 @@ namespace ExchangeHub
         m_Items.Clear();
     }
 
+    /// <summary>
+    /// The reports of one type, oldest first.
+    /// </summary>
+    public List<TaskReport> GetReports(TaskReport.EType type)
+    {
+      lock (m_Items)
+        return m_Items.FindAll(r => r.Type == type);
+    }
+
     public void AddItem(TaskReport.EType type, string caption, string text, object tag, object tag2)
     {
       lock (m_Items)

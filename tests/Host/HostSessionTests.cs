@@ -80,6 +80,52 @@ namespace Tests.Host
     public class HostSessionTests
     {
         /// <summary>
+        /// The program knows its own version: Help → Update, with an older version in the history
+        /// file on the update site (reached through the proxy of the network options), says there
+        /// is no new version.
+        /// </summary>
+        [Fact]
+        public void UpdateCheckWithAnOlderVersionOnTheSiteSaysThereIsNoNewVersion()
+        {
+            // the proxy: answers every request with the history file, keeping the request lines
+            var proxy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            proxy.Start();
+            var requests = new List<string>();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                        using (var c = proxy.AcceptTcpClient())
+                        {
+                            var r = new StreamReader(c.GetStream());
+                            lock (requests)
+                                requests.Add(r.ReadLine());
+                            while (r.ReadLine() is string l && l.Length > 0) { }
+                            byte[] body = Encoding.UTF8.GetBytes("History\r\n\r\n0.9 (01.12.2025)\r\n- old\r\n");
+                            c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n").Concat(body).ToArray());
+                        }
+                }
+                catch { }
+            }) { IsBackground = true }.Start();
+            var data = HostSession.NewDataDir();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[Proxy]\r\nEnabled=1\r\nHost=127.0.0.1\r\nPort=" + ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port + "\r\n");
+            using var h = new HostSession(data);
+            h.WaitFor("====");
+            h.Send("Home");
+            h.WaitFor("#Help");
+            h.Send("click #Help");
+            h.WaitFor("#Update");
+            h.Send("click #Update");
+            h.WaitFor("#Finished #Update_NoNewVerion", "Focus");
+            Assert.Equal(0, h.Quit());
+            proxy.Stop();
+            lock (requests)
+                Assert.Contains(requests, r => r.StartsWith("GET http://") && r.EndsWith(".txt HTTP/1.1"));
+        }
+
+        /// <summary>
         /// The VOD page of a films-in-folder source: its tool bar's info button opens the film's
         /// info on the right, and its search button opens the search box, which filters the films.
         /// </summary>

@@ -16,6 +16,7 @@ namespace PriroRel.MainLifeCycle
         public void PrePreInit()
         {
             PrePrePreInit_InitFileSystem();
+            UIC.Helpers.AppVersion.Init(typeof(FormsLoading).Assembly);
             PrePreInit(UIC.PlatformDepended.API.AppResources.GetAppInfo());
         }
 

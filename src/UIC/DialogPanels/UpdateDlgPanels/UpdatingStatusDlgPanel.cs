@@ -5,8 +5,8 @@ using UIC.UIElementModels;
 namespace UIC.DialogPanels.UpdateDlgPanels
 {
     /// <summary>
-    /// Shows what the TaskManager is doing (the running task and its progress, once a second) and
-    /// the errors the tasks report while the panel is open.
+    /// Shows what the TaskManager is doing (the running task and its progress, once a second),
+    /// the errors the tasks report while the panel is open, and once they finish their results.
     /// </summary>
     public class UpdatingStatusDlgPanel : BaseDlgPanel
     {
@@ -15,6 +15,7 @@ namespace UIC.DialogPanels.UpdateDlgPanels
         System.Threading.Timer _Timer;
         readonly object _Lock = new object();
         string _ErrorText = "";
+        readonly DateTime _Opened = DateTime.UtcNow;
 
         public UpdatingStatusDlgPanel(ContextParams cp, DlgPanelInitParams imps) : base(cp)
         {
@@ -55,8 +56,15 @@ namespace UIC.DialogPanels.UpdateDlgPanels
         void UpdateInfo()
         {
             string s = TaskManager._m.GetStateText();
-            if (string.IsNullOrEmpty(s))
-                s = TaskManager._m.bAnyProcessesPresent ? TALSALIA.Loc.g.GetString("Please wait updating process") : TALSALIA.Loc.g.GetString("Finished");
+            if (string.IsNullOrEmpty(s) && TaskManager._m.bAnyProcessesPresent)
+                s = TALSALIA.Loc.g.GetString("Please wait updating process");
+            else if (string.IsNullOrEmpty(s))
+            {
+                s = TALSALIA.Loc.g.GetString("Finished");
+                foreach (var r in TaskReportManager._m.GetReports(TaskReport.EType.Result))
+                    if (r.UtcTime >= _Opened)
+                        s += "\n" + (string.IsNullOrEmpty(r.Caption) ? r.Text : r.Caption + ": " + r.Text);
+            }
             _State.SetText(s);
         }
 
