@@ -179,12 +179,6 @@ namespace Host
                 ((IButtonController)b).SendClicked();
                 return true;
             }
-            if (e is PriroRel.MyViews.ImageButtonView ib)
-            {
-                // The pointer's click, as the platform's renderer gives it.
-                ib._FormsMyControlHelper.CallClick2();
-                return true;
-            }
             // The innermost view that takes the tap: its tap gesture, or a view of the program's
             // own that takes focus (focus it and press OK on it).
             var w = UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
@@ -204,6 +198,13 @@ namespace Host
                 {
                     foreach (bool down in new[] { true, false })
                         w.DispatchKeyEventBack.MyKeyProcessor2(new UIC.Helpers.UICKeyEventArgs(MyKeycode.Enter, down));
+                    return true;
+                }
+                if (view is PriroRel.IMyFocusable f && f.IMyFocusable_Get() is { IsClickable: true } helper)
+                {
+                    // A view that takes clicks but not focus: the pointer's click, as the
+                    // platform's renderer gives it.
+                    helper.CallClick2();
                     return true;
                 }
             }

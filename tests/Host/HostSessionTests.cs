@@ -126,6 +126,40 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// Help → About: Credits shows the components' licences; the registration label (an
+        /// unregistered licence with no trial days left) opens the registration page, which
+        /// refuses a made-up key.
+        /// </summary>
+        [Fact]
+        public void AboutShowsCreditsAndItsRegistrationPageRefusesAMadeUpKey()
+        {
+            using var h = new HostSession(HostSession.NewDataDir());
+            h.WaitFor("====");
+            h.Send("Home");
+            h.WaitFor("#Help");
+            h.Send("click #Help");
+            h.WaitFor("#AboutMe");
+            h.Send("click #AboutMe");
+            h.WaitFor("#Credits");
+            h.Send("click #Credits");
+            h.WaitFor("LibVLCSharp - LGPL");
+            h.Send("Back");
+            h.WaitFor("FocusableCaptionLabel: #Registration_Trial");
+            h.Send("click #Registration_Trial");
+            h.WaitFor("left side: AppRegistration");
+            foreach (var text in new[] { "Tester", "tester@example.org", "MADE-UP-KEY-123" })
+            {
+                h.Send("click _");
+                h.WaitFor("====");
+                h.Send("type " + text);
+                h.WaitFor(text);
+            }
+            h.Send("click #Activation");
+            h.WaitFor("#Registration_Invalid_Key");
+            Assert.Equal(0, h.Quit());
+        }
+
+        /// <summary>
         /// The VOD page of a films-in-folder source: its tool bar's info button opens the film's
         /// info on the right, and its search button opens the search box, which filters the films.
         /// </summary>

@@ -108,9 +108,9 @@ namespace Tests.UIActions
                 Assert.Contains("#Show confirmation dialog on exit", After(output, "act Exit:"));
                 Assert.Contains("[system] sleep", output);
                 Assert.Contains("[system] power off", output);
-                // recording is refused while unregistered: no record starts, the download asks for the full version
+                // recording is refused while unregistered: no record starts, the download asks for a valid licence
                 Assert.Contains("records=0", After(output, "act StartRecord:"));
-                Assert.Contains("records=0 text= #Caption_Confirmation |#ThisFunctionNotSupportedInThisVersion", After(output, "act DownloadVOD:"));
+                Assert.Contains("records=0 text= #Caption_Error |#Registration_Invalid_or_expired_license", After(output, "act DownloadVOD:"));
 
                 // menu hot keys: their panels open; the record info needs a running record
                 Assert.Contains("popup=PopupOpenURLDlgPanel", After(output, "hot OpenURL "));

@@ -158,8 +158,8 @@ namespace Tests.UIEpg
 					// 7: OK on the next (future) event: its short menu
 					("Down", null), ("Enter", x => x.Contains("#Set a reminder")),
 					// 9: a planned record is refused while unregistered
-					("click #Planned record", x => x.Contains("#ThisFunctionNotSupportedInThisVersion")),
-					("Escape", x => !x.Contains("#ThisFunctionNotSupportedInThisVersion")),
+					("click #Planned record", x => x.Contains("#Registration_Invalid_or_expired_license")),
+					("Escape", x => !x.Contains("#Registration_Invalid_or_expired_license")),
 					// 11: a reminder for it: the reminder panel on its channel, OK
 					("Enter", x => x.Contains("#Set a reminder")),
 					("click #Set a reminder", x => x.Contains("#Reminder") && x.Contains("Label: One")),
@@ -176,7 +176,7 @@ namespace Tests.UIEpg
 				Assert.Equal(3, s[2].Split('\n').Count(l => l.StartsWith("- ") && l.Contains("(01:00)  show ")));
 				Assert.Contains("CaptionLabel:  show 0 ", s[5]);
 				Assert.Contains("#Planned record", s[8]);
-				Assert.Contains("#ThisFunctionNotSupportedInThisVersion", s[9]);
+				Assert.Contains("#Registration_Invalid_or_expired_license", s[9]);
 				Assert.Contains("Label: One", s[12]);
 				Assert.DoesNotContain("#Reminder", s[14]);
 				Assert.Contains("show 0 about show 0", s[17]);

@@ -73,8 +73,8 @@ namespace Tests.UIMenus
 			// Ctrl+K: the scheduler
 			Assert.Contains("left side: SchedulerCommandsMenu  right side: Scheduler", screens[17]);
 			Assert.Contains("#Scheduler_new_task", screens[17]);
-			// the recording editor is refused (licence): the upgrade question, no editor
-			Assert.Contains("#ThisFunctionNotSupportedInThisVersion", screens[18]);
+			// the recording editor is refused (licence): the licence message, no editor
+			Assert.Contains("#Registration_Invalid_or_expired_license", screens[18]);
 			Assert.DoesNotContain("#Time", screens[18]);
 		}
 
