@@ -229,7 +229,8 @@ namespace ChList
 						}
 						continue;
 					}
-					if (c.m_ImportTime == 0) c.m_ImportTime = now;
+					// a local file's import time is its file's time, which the tag reader sets (0: not read yet)
+					if (c.m_ImportTime == 0 && c.m_TunerType != ETunerType.LocalFiles) c.m_ImportTime = now;
 					group.Add(c);
 					present.Add(c);
 					newChannels.Add(c);

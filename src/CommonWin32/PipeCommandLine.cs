@@ -26,13 +26,32 @@ namespace CommonWin32
         private static String GetPipeName()
         {
             // Built from the install folder, for example "c:\apps\tv" gives "c__apps_tv_cm", so
-            // copies installed in different folders do not collide.
-            return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location).Replace(':', '_').Replace('\\', '_').ToLower() + "_cm";
+            // copies installed in different folders do not collide; a copy started on a data
+            // folder of its own (/data DIR) is a program of its own too.
+            string folder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string data = UIC.LifeCycle.AppParamsProcessor._m.ForceDataFolder;
+            if (!string.IsNullOrEmpty(data))
+                folder += "|" + Path.GetFullPath(data);
+            if (OperatingSystem.IsWindows())
+                return folder.Replace(':', '_').Replace('\\', '_').ToLower() + "_cm";
+            // Elsewhere a pipe is a socket file named after the pipe: a short name of the folder.
+            return "tv_" + Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(folder)), 0, 8) + "_cm";
+        }
+
+        /// <summary>
+        /// Where the pipe of that name is seen in the file system.
+        /// </summary>
+        private static String GetPipePath(string name)
+        {
+            return OperatingSystem.IsWindows() ? @"\\.\pipe\" + name : Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + name);
         }
 
         public static String GetCommandLine()
         {
             string[] args = Win32AppPath.GetCommandLineArgsWithoutApp();
+            // "/data DIR" chose this copy (the pipe's name): it is no command for the running one.
+            if (args.Length >= 2 && (args[0].ToLower() == "/data" || args[0].ToLower() == "-data"))
+                args = args[2..];
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < args.Length; i++)
             {
@@ -56,23 +75,31 @@ namespace CommonWin32
             {
                 string strName = GetPipeName();
 
-                if (System.IO.File.Exists(@"\\.\pipe\" + strName))
+                if (System.IO.File.Exists(GetPipePath(strName)))
                 {
-                    // if is runing, send command line to server
-                    using (var pc = new NamedPipeClientStream(strName))
+                    try
                     {
-                        // Times out after 10 ms; a timeout throws, and the catch then also tells
-                        // the caller to exit.
-                        pc.Connect(10);
-
-                        using (var quote = new StreamWriter(pc))
+                        // if is runing, send command line to server
+                        using (var pc = new NamedPipeClientStream(strName))
                         {
-                            string str = GetCommandLine();
-                            quote.WriteLine(str);
-                        }
-                    }
+                            // Times out after 10 ms; a timeout throws, and the catch then also tells
+                            // the caller to exit.
+                            pc.Connect(10);
 
-                    return true; // true - stop runing
+                            using (var quote = new StreamWriter(pc))
+                            {
+                                string str = GetCommandLine();
+                                quote.WriteLine(str);
+                            }
+                        }
+
+                        return true; // true - stop runing
+                    }
+                    catch when (!OperatingSystem.IsWindows())
+                    {
+                        // A socket file that no copy listens on (its copy ended without closing it).
+                        System.IO.File.Delete(GetPipePath(strName));
+                    }
                 }
 
                 bool ok;
@@ -109,7 +136,8 @@ namespace CommonWin32
 
                 // Allows one instance at a time and connects asynchronously, so startup is not
                 // blocked waiting for a client.
-                _Pipe = new NamedPipeServerStream(strName, PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+                // (Messages are a Windows pipe's mode; the lines are read the same way from a byte stream.)
+                _Pipe = new NamedPipeServerStream(strName, PipeDirection.InOut, 1, OperatingSystem.IsWindows() ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 _StreamReader = new StreamReader(_Pipe);
                 _AsyncResult = _Pipe.BeginWaitForConnection(Connected, null);
             }

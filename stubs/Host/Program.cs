@@ -2,7 +2,8 @@
 // program's own head is WinUI3, so this console program does the platform's part and no more:
 // it runs the UI thread with MAUI's dispatcher over it, fills the platform registries, starts the
 // program through its own MauiProgram / App / life cycle, lays the main page out at a fixed size,
-// prints the screen as text, and delivers the keys, taps and close that it reads from standard input.
+// prints the screen as text, and delivers the keys, taps and close that it reads from standard input,
+// and a second launch's arguments that reach it through the program's pipe.
 using System.Text;
 using Microsoft.Maui.Dispatching;
 
@@ -18,6 +19,10 @@ namespace Host
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
             UIC.LifeCycle.AppParamsProcessor._m.SetParams(args);
+            // As the Windows head: a second launch hands its arguments to the running copy and ends.
+            if (CommonWin32.PipeCommandLine.TrySendCommandLineAndInit())
+                return 0;
+            CommonWin32.PipeCommandLine.ReceiveCommand += OnReceiveCommandLine;
             TALSALIA.Customization.GlobalCPC.CpcPlatform = TALSALIA.Customization.ECpcPlatform.Windows_WinUI3;
             TALSALIA.Customization.GlobalCPC.IsProgDVBEnginePossible = false;
             TALSALIA.Customization.GlobalCPC.IsLibVlcPossible = true;
@@ -43,7 +48,24 @@ namespace Host
             }) { IsBackground = true };
             input.Start();
             loop.Run();
+            CommonWin32.PipeCommandLine.Done();
             return 0;
+        }
+
+        /// <summary>
+        /// A second launch's arguments (from the pipe's thread), run as the head runs them, then
+        /// the screen; none only brings the window to the front.
+        /// </summary>
+        static void OnReceiveCommandLine(string[] args)
+        {
+            TALSALIA.PlatformDepended.Sync.UIRunAsync(() =>
+            {
+                if (args == null || args.Length == 0)
+                    UIC.AppWindows.AppWindowsManager.MainWindow.PlatformDependedWindowApi.IAppMainWindow_ForegroundMainWindow();
+                else
+                    UIC.Actions.ActionsManager._m.ExecuteCommandLine(new TALSALIA.PEWrapper.DialogOwner(null), args, true);
+                Console.WriteLine(HostScreen.Print());
+            });
         }
 
         static MauiApp MauiProgram() => PriroRel.MauiProgram.CreateMauiApp();

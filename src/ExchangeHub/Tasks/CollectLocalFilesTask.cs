@@ -82,6 +82,7 @@ class CollectLocalFilesTask : Task
                                                         EUpdateChannelsMode.UpdateWithoutDialog,
                                                         false);
                 ChannelList._m.ImportChannelsFromOneProvider(importParams, true);
+                Providers.LocalFiles.FileMetaDataReaderManager.AfterImport(ChannelList._m.GetDevGroup(_Owner.GetShortProviderID().m_DeviceID.All));
 
                 if (m_bNeedSetChannel)
                 {

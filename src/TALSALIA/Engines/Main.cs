@@ -84,6 +84,7 @@ namespace TALSALIA.Engines
 				MultiChannel.GraphDescriptionListStorage._m.InitEvents();
 			MultiChannel.RecordIdCollection._m.InitEvents();
 			Storage.ChannelsHistory._m.InitEvents();
+			Providers.LocalFiles.FileMetaDataReaderManager.Init();
 			GraphPlaybackInfo.StartTimer();
 		}
 
@@ -121,6 +122,7 @@ namespace TALSALIA.Engines
 				MultiChannel.GraphDescriptionListStorage._m.DoneEvents();
 			MultiChannel.RecordIdCollection._m.DoneEvents();
 			Storage.ChannelsHistory._m.DoneEvents();
+			Providers.LocalFiles.FileMetaDataReaderManager.Done();
 			ProgEngine.ProgEngineWrapperManager.Done();
 		}
 

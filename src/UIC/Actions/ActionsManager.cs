@@ -369,7 +369,8 @@ namespace UIC.Actions
                 // nor a file.
                 if (f.Length > 1)
                 {
-                    if (f[0] == '-' || f[0] == '/')
+                    // A path that names a file or folder is no switch (a Linux path starts with '/').
+                    if ((f[0] == '-' || f[0] == '/') && !File.Exists(f) && !Directory.Exists(f))
                     {
                         // "-name:value" splits at the first colon: "/ch:12:3" gives alias "ch" and
                         // parameter "12:3". Unknown aliases are skipped silently.
