@@ -160,6 +160,45 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A second launch on the same data folder with a file hands the file to the running copy,
+        /// which plays it, and ends.
+        /// </summary>
+        [Fact]
+        public void ASecondLaunchWithAFilePlaysItInTheFirstCopy()
+        {
+            var data = HostSession.NewDataDir();
+            var song = WriteMp3(data + "-song.mp3");
+            using var h = new HostSession(data);
+            h.WaitFor("left side: TvSources");
+            using (var second = Process.Start(HostProcess.StartInfo("/data", data, song)))
+            {
+                Assert.True(second.WaitForExit(60000), "the second launch did not end");
+                Assert.Equal(0, second.ExitCode);
+                Assert.DoesNotContain("==== screen", second.StandardOutput.ReadToEnd());
+            }
+            Assert.Contains("right side: Video2", h.WaitFor("CaptionLabel: " + Path.GetFileName(song), "Focus"));
+            Assert.Equal(0, h.Quit());
+        }
+
+        /// <summary>An MP3 file of silent frames, with its tags when given (title, album, genre, performer).</summary>
+        internal static string WriteMp3(string path, params string[] tags)
+        {
+            var frame = new byte[417];
+            frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x90;
+            File.WriteAllBytes(path, Enumerable.Repeat(frame, 40).SelectMany(f => f).ToArray());
+            if (tags.Length == 4)
+                using (var f = TagLib.File.Create(path))
+                {
+                    f.Tag.Title = tags[0];
+                    f.Tag.Album = tags[1];
+                    f.Tag.Genres = new[] { tags[2] };
+                    f.Tag.Performers = new[] { tags[3] };
+                    f.Save();
+                }
+            return path;
+        }
+
+        /// <summary>
         /// The VOD page of a films-in-folder source: its tool bar's info button opens the film's
         /// info on the right, and its search button opens the search box, which filters the films.
         /// </summary>
