@@ -110,12 +110,16 @@ namespace Host
             Entry en => "[" + en.Text + "_]",
             Editor ed => "[" + ed.Text + "_]",
             PriroRel.MyViews.CheckImageView c => c.Checked ? "[x]" : "[ ]",
+            // A view that shows only an image and takes a click: by the name the program gives it
+            // (a tool bar button's model), else by its class.
+            View v when v is PriroRel.MyViews.ImageButtonView || (v is Image && v.GestureRecognizers.Count > 0)
+                => "<" + (string.IsNullOrEmpty(v.AutomationId) ? v.GetType().Name : v.AutomationId) + ">",
             _ => null,
         };
 
         /// <summary>
-        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT`, `pick [PATH]`
-        /// (the file picker's answer), or `quit`.
+        /// A key name (a MyKeycode, or a digit), `long KEY`, `type TEXT`, `click TEXT` (or an image
+        /// view's NAME), `pick [PATH]` (the file picker's answer), or `quit`.
         /// </summary>
         public static void Command(string line)
         {
@@ -214,6 +218,13 @@ namespace Host
                         w.DispatchKeyEventBack.MyKeyProcessor2(new UIC.Helpers.UICKeyEventArgs(MyKeycode.Enter, down));
                     return true;
                 }
+                if (view is PriroRel.IMyFocusable f && f.IMyFocusable_Get() is { IsClickable: true } helper)
+                {
+                    // A view that takes clicks but not focus: the pointer's click, as the
+                    // platform's renderer gives it.
+                    helper.CallClick2();
+                    return true;
+                }
             }
             return false;
         }
@@ -223,7 +234,7 @@ namespace Host
             if (e is VisualElement ve && !ve.IsVisible)
                 return null;
             var t = TextOf(e);
-            if (t != null && (t == text || t == "[" + text + "]"))
+            if (t != null && (t == text || t == "[" + text + "]" || t == "<" + text + ">"))
                 return e;
             foreach (var c in e.GetVisualChildren())
             {

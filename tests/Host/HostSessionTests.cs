@@ -1,0 +1,237 @@
+using System.Diagnostics;
+using System.Text;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// A running copy of the program on the Linux host: each line is sent once the screen shows
+    /// what the step before waited for.
+    /// </summary>
+    sealed class HostSession : IDisposable
+    {
+        readonly Process _Process;
+        readonly StringBuilder _Output = new StringBuilder();
+        int _Mark;
+
+        public HostSession(string data, params string[] args)
+        {
+            var psi = HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray());
+            _Process = Process.Start(psi);
+            _Process.OutputDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
+            _Process.ErrorDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
+            _Process.BeginOutputReadLine();
+            _Process.BeginErrorReadLine();
+        }
+
+        public string Output { get { lock (_Output) return _Output.ToString(); } }
+
+        /// <summary>
+        /// Waits until the output since the last send shows text; returns that output. The host
+        /// prints the screen after each input only: where the program changes it by itself, poke
+        /// (a key with no effect there) is sent every two seconds.
+        /// </summary>
+        public string WaitFor(string text, string poke = null)
+        {
+            for (int i = 0; i < 1200; i++)
+            {
+                string o = Output.Substring(_Mark);
+                if (o.Contains(text))
+                    return o;
+                if (_Process.HasExited)
+                    break;
+                if (poke != null && i % 20 == 19)
+                    _Process.StandardInput.WriteLine(poke);
+                Thread.Sleep(100);
+            }
+            throw new Xunit.Sdk.XunitException("not shown: " + text + "\n" + Output);
+        }
+
+        public void Send(string line)
+        {
+            _Mark = Output.Length;
+            _Process.StandardInput.WriteLine(line);
+        }
+
+        /// <summary>Closes the program through its own close path; returns its exit code.</summary>
+        public int Quit()
+        {
+            Send("quit");
+            _Process.StandardInput.Close();
+            Assert.True(_Process.WaitForExit(90000), "the host did not end");
+            _Process.WaitForExit();
+            return _Process.ExitCode;
+        }
+
+        public void Dispose()
+        {
+            if (!_Process.HasExited)
+                _Process.Kill();
+            _Process.Dispose();
+        }
+
+        public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+    }
+
+    /// <summary>
+    /// Jobs of the start that reach past the first screen: the tool bar's image buttons, About,
+    /// a second launch, the registration page and a local file's tags.
+    /// </summary>
+    public class HostSessionTests
+    {
+        /// <summary>
+        /// The program knows its own version: Help → Update, with an older version in the history
+        /// file on the update site (reached through the proxy of the network options), says there
+        /// is no new version.
+        /// </summary>
+        [Fact]
+        public void UpdateCheckWithAnOlderVersionOnTheSiteSaysThereIsNoNewVersion()
+        {
+            // the proxy: answers every request with the history file, keeping the request lines
+            var proxy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            proxy.Start();
+            var requests = new List<string>();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                        using (var c = proxy.AcceptTcpClient())
+                        {
+                            var r = new StreamReader(c.GetStream());
+                            lock (requests)
+                                requests.Add(r.ReadLine());
+                            while (r.ReadLine() is string l && l.Length > 0) { }
+                            byte[] body = Encoding.UTF8.GetBytes("History\r\n\r\n0.9 (01.12.2025)\r\n- old\r\n");
+                            c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n").Concat(body).ToArray());
+                        }
+                }
+                catch { }
+            }) { IsBackground = true }.Start();
+            var data = HostSession.NewDataDir();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[Proxy]\r\nEnabled=1\r\nHost=127.0.0.1\r\nPort=" + ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port + "\r\n");
+            using var h = new HostSession(data);
+            h.WaitFor("====");
+            h.Send("Home");
+            h.WaitFor("#Help");
+            h.Send("click #Help");
+            h.WaitFor("#Update");
+            h.Send("click #Update");
+            h.WaitFor("#Finished #Update_NoNewVerion", "Focus");
+            Assert.Equal(0, h.Quit());
+            proxy.Stop();
+            lock (requests)
+                Assert.Contains(requests, r => r.StartsWith("GET http://") && r.EndsWith(".txt HTTP/1.1"));
+        }
+
+        /// <summary>
+        /// Help → About: Credits shows the components' licences; the registration label (an
+        /// unregistered licence with no trial days left) opens the registration page, which
+        /// refuses a made-up key.
+        /// </summary>
+        [Fact]
+        public void AboutShowsCreditsAndItsRegistrationPageRefusesAMadeUpKey()
+        {
+            using var h = new HostSession(HostSession.NewDataDir());
+            h.WaitFor("====");
+            h.Send("Home");
+            h.WaitFor("#Help");
+            h.Send("click #Help");
+            h.WaitFor("#AboutMe");
+            h.Send("click #AboutMe");
+            h.WaitFor("#Credits");
+            h.Send("click #Credits");
+            h.WaitFor("LibVLCSharp - LGPL");
+            h.Send("Back");
+            h.WaitFor("FocusableCaptionLabel: #Registration_Trial");
+            h.Send("click #Registration_Trial");
+            h.WaitFor("left side: AppRegistration");
+            foreach (var text in new[] { "Tester", "tester@example.org", "MADE-UP-KEY-123" })
+            {
+                h.Send("click _");
+                h.WaitFor("====");
+                h.Send("type " + text);
+                h.WaitFor(text);
+            }
+            h.Send("click #Activation");
+            h.WaitFor("#Registration_Invalid_Key");
+            Assert.Equal(0, h.Quit());
+        }
+
+        /// <summary>
+        /// A second launch on the same data folder with a file hands the file to the running copy,
+        /// which plays it, and ends.
+        /// </summary>
+        [Fact]
+        public void ASecondLaunchWithAFilePlaysItInTheFirstCopy()
+        {
+            var data = HostSession.NewDataDir();
+            var song = WriteMp3(data + "-song.mp3");
+            using var h = new HostSession(data);
+            h.WaitFor("left side: TvSources");
+            using (var second = Process.Start(HostProcess.StartInfo("/data", data, song)))
+            {
+                Assert.True(second.WaitForExit(60000), "the second launch did not end");
+                Assert.Equal(0, second.ExitCode);
+                Assert.DoesNotContain("==== screen", second.StandardOutput.ReadToEnd());
+            }
+            Assert.Contains("right side: Video2", h.WaitFor("CaptionLabel: " + Path.GetFileName(song), "Focus"));
+            Assert.Equal(0, h.Quit());
+        }
+
+        /// <summary>An MP3 file of silent frames, with its tags when given (title, album, genre, performer).</summary>
+        internal static string WriteMp3(string path, params string[] tags)
+        {
+            var frame = new byte[417];
+            frame[0] = 0xFF; frame[1] = 0xFB; frame[2] = 0x90;
+            File.WriteAllBytes(path, Enumerable.Repeat(frame, 40).SelectMany(f => f).ToArray());
+            if (tags.Length == 4)
+                using (var f = TagLib.File.Create(path))
+                {
+                    f.Tag.Title = tags[0];
+                    f.Tag.Album = tags[1];
+                    f.Tag.Genres = new[] { tags[2] };
+                    f.Tag.Performers = new[] { tags[3] };
+                    f.Save();
+                }
+            return path;
+        }
+
+        /// <summary>
+        /// The VOD page of a films-in-folder source: its tool bar's info button opens the film's
+        /// info on the right, and its search button opens the search box, which filters the films.
+        /// </summary>
+        [Fact]
+        public void VodToolBarInfoAndSearchButtonsAreClickedByName()
+        {
+            var data = HostSession.NewDataDir();
+            var films = data + "-films";
+            Directory.CreateDirectory(films);
+            foreach (var f in new[] { "Film One.mp4", "Film Two.mkv" })
+                File.WriteAllText(Path.Combine(films, f), "");
+            using (var h = new HostSession(data))
+            {
+                h.WaitFor("#FilesInFolder");
+                h.Send("click #FilesInFolder");
+                h.WaitFor("#Button_OK");
+                h.Send("click #Button_OK");
+                Assert.Equal(0, h.Quit());
+            }
+            var ini = Path.Combine(data, "DiseqTree.ini");
+            File.WriteAllText(ini, File.ReadAllText(ini).Replace("Folder=\r\n", "Folder=" + films + "\r\n"));
+
+            using var h2 = new HostSession(data);
+            h2.WaitFor("====");
+            h2.Send("Ctrl, Shift, V");
+            Assert.Contains("<TopButtonVodInfo>", h2.WaitFor("FocusableCaptionLabel: 2", "Focus"));
+            h2.Send("click TopButtonVodInfo");
+            Assert.Contains("Film One", h2.WaitFor("right side: VOD_Info"));
+            h2.Send("click TopButtonSearch");
+            h2.WaitFor("NativeEntry: [_]");
+            h2.Send("type Two");
+            h2.WaitFor("FocusableCaptionLabel: 1");
+            Assert.Equal(0, h2.Quit());
+        }
+    }
+}
