@@ -87,30 +87,11 @@ namespace Tests.Host
         [Fact]
         public void UpdateCheckWithAnOlderVersionOnTheSiteSaysThereIsNoNewVersion()
         {
-            // the proxy: answers every request with the history file, keeping the request lines
-            var proxy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            proxy.Start();
-            var requests = new List<string>();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                        using (var c = proxy.AcceptTcpClient())
-                        {
-                            var r = new StreamReader(c.GetStream());
-                            lock (requests)
-                                requests.Add(r.ReadLine());
-                            while (r.ReadLine() is string l && l.Length > 0) { }
-                            byte[] body = Encoding.UTF8.GetBytes("History\r\n\r\n0.9 (01.12.2025)\r\n- old\r\n");
-                            c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n").Concat(body).ToArray());
-                        }
-                }
-                catch { }
-            }) { IsBackground = true }.Start();
+            // the stand-in servers as the proxy: the update site's history file by its path
+            using var srv = new ServedFolder("xtv.std.txt", "History\r\n\r\n0.9 (01.12.2025)\r\n- old\r\n");
             var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[Proxy]\r\nEnabled=1\r\nHost=127.0.0.1\r\nPort=" + ((System.Net.IPEndPoint)proxy.LocalEndpoint).Port + "\r\n");
+            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[Proxy]\r\nEnabled=1\r\nHost=127.0.0.1\r\nPort=" + new Uri(srv.Root).Port + "\r\n");
             using var h = new HostSession(data);
             h.WaitFor("====");
             h.Send("Home");
@@ -120,9 +101,8 @@ namespace Tests.Host
             h.Send("click #Update");
             h.WaitFor("#Finished #Update_NoNewVerion", "Focus");
             Assert.Equal(0, h.Quit());
-            proxy.Stop();
-            lock (requests)
-                Assert.Contains(requests, r => r.StartsWith("GET http://") && r.EndsWith(".txt HTTP/1.1"));
+            lock (srv.Requests)
+                Assert.Contains(srv.Requests, r => r.StartsWith("GET http://") && r.EndsWith("/xtv.std.txt"));
         }
 
         /// <summary>
