@@ -160,6 +160,13 @@ namespace EPG.Data
 
 		public void AfterImport() { OnAfterImport?.Invoke(this); }
 
+		/// <summary>The events of the channel were changed in place: its group is written at the next save.</summary>
+		public void SetModified(ChannelID id)
+		{
+			var g = GetGroup(id.m_DevID.All, false);
+			if (g != null) g.m_bModified = true;
+		}
+
 		/// <summary>One event from the engine (EIT of the running stream).</summary>
 		public void AddNewEvent(NewEpgEventParams p, EpgEvent ev)
 		{

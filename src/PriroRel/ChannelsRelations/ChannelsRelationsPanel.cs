@@ -9,13 +9,15 @@ using UIC.DialogPanels;
 using UIC.LeftSide;
 using UIC.UIElementModels;
 using UIC.UIElementModels.List;
+using static TALSALIA.PlatformDepended;
 
 namespace PriroRel.ChannelsRelations
 {
 	/// <summary>
-	/// The channels of the current list with the guide source each takes its programme from and
-	/// its guide time shift (the commands to set them are in the left menu). A click opens the
-	/// channel's properties to change them.
+	/// The channels of the source (else of the current list) with the guide channel each takes its
+	/// programme from, or in time offset mode its guide time shift; the commands of the left menu
+	/// (ChannelsRelationsCommandDlgPanel) set them. A click opens the channel's properties to
+	/// change them.
 	/// </summary>
 	internal class ChannelsRelationsPanel : RightSideForms.BaseRightSideUiFragmentForms
 	{
@@ -23,9 +25,12 @@ namespace PriroRel.ChannelsRelations
 		{
 			public readonly Node Node;
 
-			public RelationItem(ListStateAndBackground own, IListItemBaseModelClickReceiver cr, Node n) : base(own, cr)
+			readonly ChannelsRelationsPanel _Panel;
+
+			public RelationItem(ListStateAndBackground own, IListItemBaseModelClickReceiver cr, Node n, ChannelsRelationsPanel panel) : base(own, cr)
 			{
 				Node = n;
+				_Panel = panel;
 			}
 
 			public string Caption => Node.Text;
@@ -34,13 +39,15 @@ namespace PriroRel.ChannelsRelations
 				get
 				{
 					var ch = Node.Channel;
-					string alias = EpgInstance.g_Relations.GetShortAlias(ch.m_EpgAlias);
-					return ch.m_EpgShiftRaw != 0 ? alias + "  " + ch.m_EpgShift.TotalHours.ToString("+0.#;-0.#") + "h" : alias;
+					if (_Panel._TimeOffsetMode)
+						return (ch.m_EpgShift < System.TimeSpan.Zero ? "-" : "") + ch.m_EpgShift.ToString(@"h\:mm");
+					return EpgInstance.g_Relations.GetShortAlias(ch.m_EpgAlias);
 				}
 			}
 
 			public void Refresh() => OnPropertyChanged(null);
 			public override string GetTextForWidth() => Caption;
+			public override string ToString() => Caption + "  " + Relation;
 			public override bool IsSame(ListItemBaseModel p) => p is RelationItem r && r.Node == Node;
 		}
 
@@ -63,14 +70,17 @@ namespace PriroRel.ChannelsRelations
 		}
 
 		MyListView _ListView;
+		readonly Providers.Provider _Provider;
+		bool _TimeOffsetMode;
 
 		public ChannelsRelationsPanel(AppWindow wnd, DlgPanelInitParams imps) : base(wnd)
 		{
+			_Provider = imps?.Provider;
 		}
 
 		public override View CreateView(MyBundle state)
 		{
-			_ListView = new MyListView(OwnerAppWindow) { HasUnevenRows = true, ItemTemplate = new DataTemplate(typeof(RelationCell)), VerticalOptions = LayoutOptions.Fill };
+			_ListView = new MyListView(OwnerAppWindow) { HasUnevenRows = true, ItemTemplate = new DataTemplate(typeof(RelationCell)), VerticalOptions = LayoutOptions.FillAndExpand };
 			_ListView.OnItemClick += OnItemClick;
 			Refresh();
 			return _ListView;
@@ -79,12 +89,32 @@ namespace PriroRel.ChannelsRelations
 		void Refresh()
 		{
 			var items = new List<object>();
-			var nodes = OwnerAppWindow.ChannelListState?.GetCurrentItems(out Node cur);
+			var tree = ChannelList._m?.FindTreeForProvider(_Provider);
+			var nodes = tree != null ? tree.Enums_GetAllChannelsNodes() : OwnerAppWindow.ChannelListState?.GetCurrentItems(out Node cur);
 			if (nodes != null)
 				foreach (var n in nodes)
 					if (n.Type == Node.EType.Channel && n.Channel != null)
-						items.Add(new RelationItem(_ListView.ListStateAndBackground, _ListView, n));
+						items.Add(new RelationItem(_ListView.ListStateAndBackground, _ListView, n, this));
 			_ListView.SetItems(items, items.Count > 0 ? 0 : -1, false, true);
+			// the left menu shows the auto set and offset for all commands only when there are channels
+			Sync.UIRunAsync(() => OwnerAppWindow.IUIMainApi_SendSimpleCommand(items.Count > 0 ? EUICSimpleCommands.AnyTasks : EUICSimpleCommands.NoTasks));
+		}
+
+		List<BaseTypes.Channel> Channels()
+		{
+			var res = new List<BaseTypes.Channel>();
+			foreach (var o in _ListView._Items)
+				if (o is RelationItem r)
+					res.Add(r.Node.Channel);
+			return res;
+		}
+
+		/// <summary>The guides are read again, for the channels whose relation changed to take their events.</summary>
+		static void UpdateGuides()
+		{
+			var up = new ExchangeHub.UpdateProviderRequestParams(ExchangeHub.Task.EForceMode.UpdateIfSame) { IntervalMode = ExchangeHub.UpdateProviderRequestParams.EIntervalMode.Manual };
+			ExchangeHub.TaskManager._m.GetGlobalGuideLinks(up);
+			ExchangeHub.TaskManager._m.AddTasks(up.Result);
 		}
 
 		void OnItemClick(ListItemBaseModel item)
@@ -97,10 +127,39 @@ namespace PriroRel.ChannelsRelations
 
 		public override bool SendSimpleCommand(EUICSimpleCommands cmd)
 		{
-			if (_ListView != null)
-				foreach (var o in _ListView._Items)
-					(o as RelationItem)?.Refresh();
-			return base.SendSimpleCommand(cmd);
+			if (_ListView == null)
+				return base.SendSimpleCommand(cmd);
+			bool handled = true;
+			switch (cmd)
+			{
+				case EUICSimpleCommands.Relation_StrictAutoSet:
+				case EUICSimpleCommands.Relation_NotStrictAutoSet:
+					if (EpgInstance.g_Relations.AutoSet(Channels(), cmd == EUICSimpleCommands.Relation_StrictAutoSet) > 0)
+						UpdateGuides();
+					break;
+				case EUICSimpleCommands.Relation_Reset:
+					EpgInstance.g_Relations.Reset(Channels());
+					UpdateGuides();
+					break;
+				case EUICSimpleCommands.Relation_OffsetForAll:
+					// the offset of the focused channel (set in its properties) goes to all
+					int i = _ListView.IBaseListKeyImpOwner_GetCurrentItemIndex();
+					if (i >= 0 && i < _ListView._Items.Count && _ListView._Items[i] is RelationItem r)
+						EpgChannelsRelations.SetShiftForAll(Channels(), r.Node.Channel.m_EpgShift);
+					break;
+				case EUICSimpleCommands.Relation_TimeOffset:
+					_TimeOffsetMode = true;
+					break;
+				case EUICSimpleCommands.Relation_RelationsMode:
+					_TimeOffsetMode = false;
+					break;
+				default:
+					handled = false;
+					break;
+			}
+			foreach (var o in _ListView._Items)
+				(o as RelationItem)?.Refresh();
+			return handled || base.SendSimpleCommand(cmd);
 		}
 	}
 }
