@@ -30,7 +30,7 @@ namespace Tests.UIEpg
 		/// focus. Returns each step's last screen. `walk`: the left-side mode that the tests' startup
 		/// hook (tests/UIDialogs/PanelsWalkHook.cs) opens once a channel list is there.
 		/// </summary>
-		static (int exitCode, string output, string[] screens) RunHost(string data, string file, string walk, params (string line, Func<string, bool> until)[] steps)
+		internal static (int exitCode, string output, string[] screens) RunHost(string data, string file, string walk, params (string line, Func<string, bool> until)[] steps)
 		{
 			var psi = HostProcess.StartInfo(file == null ? new[] { "/data", data } : new[] { "/data", data, file });
 			if (walk != null)
