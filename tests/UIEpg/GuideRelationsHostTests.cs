@@ -22,9 +22,9 @@ namespace Tests.UIEpg
 			foreach (var (id, name) in guide)
 				for (int i = 0; i < 3; i++)
 					xml.Append($"<programme start=\"{T(start.AddHours(i))}\" stop=\"{T(start.AddHours(i + 1))}\" channel=\"{id}\"><title lang=\"en\">{name} show {i}</title></programme>\n");
-			var body = Encoding.UTF8.GetBytes(xml.Append("</tv>\n").ToString());
-			int served = 0;
-			using var server = Tests.Base.BaseEnv.Serve(out string root, c => { Tests.Base.BaseEnv.Write(c.Response, body); Interlocked.Increment(ref served); });
+			using var server = new ServedFolder("guide.xml", xml.Append("</tv>\n").ToString());
+			string root = server.Root + "/";
+			int Served() { lock (server.Requests) return server.Requests.Count; }
 			var data = Path.Combine(Path.GetTempPath(), "relations-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(data);
 			var m3u = data + "-list.m3u";
@@ -48,7 +48,7 @@ namespace Tests.UIEpg
 					("click #Relation reset", x => !x.Contains("guide::")),
 					("click #Not strict auto set", x => x.Contains("Kids TV  guide::kids::Kids")),
 					// the guide is read again for the new relations
-					("F11", _ => { before = served; return true; }), ("F11", _ => served > before),
+					("F11", _ => { before = Served(); return true; }), ("F11", _ => Served() > before),
 					("click #Time offset table", x => x.Contains("Kids TV  0:00")),
 					("click #Offset for all", null),
 					("click #Relations table", x => x.Contains("Kids TV  guide::kids::Kids")));
