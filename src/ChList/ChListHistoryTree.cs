@@ -111,7 +111,7 @@ namespace ChList
 		{
 			EListCaps listCaps = base.Info_GetCaps(n, isMask, out groups);
 			groups = null;
-			listCaps &= ~(EListCaps.Sortable | EListCaps.Renumber | EListCaps.RecordList | EListCaps.GuideDatesList | EListCaps.AddTreeMenu | EListCaps.RenameChannel | EListCaps.FavoritesMenu);
+			listCaps &= ~(EListCaps.Sortable | EListCaps.GroupBy | EListCaps.Renumber | EListCaps.RecordList | EListCaps.GuideDatesList | EListCaps.AddTreeMenu | EListCaps.RenameChannel | EListCaps.FavoritesMenu);
 			return listCaps;
 		}
 

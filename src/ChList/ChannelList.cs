@@ -102,6 +102,8 @@ namespace ChList
 			UpdateUiBeforeDelete(tree);
 			lock (m_Trees)
 				if (!m_Trees.m_TreeList.Remove(tree)) return;
+			if (GetCurrentTree() == tree)
+				SelectByFileNameOrFirst(null);
 			if (tree.Parameters.m_FileName != null)
 				CurrentPath.DeleteFile(tree.Parameters.m_FileName);
 			SaveOnlyChannelListPlaces();

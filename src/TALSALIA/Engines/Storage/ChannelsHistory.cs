@@ -552,6 +552,8 @@ namespace TALSALIA.Engines.Storage
                         UpdateLastChannel(itm);
 
                         PushToBack(itm);
+                        // the list of history follows playback (and comes back after Clear)
+                        ChList.ChListHistoryTree.CreateHistoryIfNeed();
                     }
                     break;
             }
