@@ -45,9 +45,10 @@ namespace ChList
 			ChannelList._m.GetUiChannelTreeIfCurrent(this)?.TotalRecreate();
 		}
 
-		/// <summary>Creates or removes the list as the option says.</summary>
+		/// <summary>Creates or removes the list as the option says, and keeps the option.</summary>
 		public static void RefreshMostPopularListState()
 		{
+			ChListOptions._m.Save();
 			var tree = TreesManager.GetMostPopularList();
 			if (!ChListOptions._m.m_bShowMostPopularChannels)
 			{

@@ -114,6 +114,7 @@ namespace TALSALIA.Engines
 		public static void OnExit()
 		{
 			_bClosing = true;
+			Storage.ChannelsCountersManager.OnExit();
 			GraphPlaybackInfo.StopTimer();
 			CrashChannelProtection.OnAppExit();
 			DestroyEngine();
@@ -345,6 +346,8 @@ namespace TALSALIA.Engines
 			if (!CreateEngineIfNeed(type, false))
 				return GraphID.Invalid();
 
+			// counted while the old channel is still the current one: its position and skips are kept
+			Storage.ChannelsCountersManager.OnSetChannel(ch, p.SetChildChannelMode);
 			CrashChannelProtection.OnChannelStart();
 			CurrentChannelStore.BeforeSetChannel(p);
 
