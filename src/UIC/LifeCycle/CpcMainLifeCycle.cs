@@ -16,6 +16,7 @@ namespace UIC.LifeCycle
 		public virtual void OnStart()
 		{
 			TALSALIA.Engines.Storage.ChannelsHistory._m.OnStart(Options.CommonIni);
+			StaticEngineEvents.PlaybackFinished += OnPlaybackFinishedProc;
 		}
 
 		#region OnPause/OnResume
@@ -56,6 +57,41 @@ namespace UIC.LifeCycle
 		public virtual void OnStop()
 		{
 			TALSALIA.Engines.Storage.ChannelsHistory._m.OnExit(Options.CommonIni);
+		}
+
+		static readonly Random _Random = new Random();
+
+		/// <summary>
+		/// The end of a file of a file list (a list that offers Repeat): the next file plays, or
+		/// another one at random with Shuffle; after the last file the list starts over only with
+		/// Repeat.
+		/// </summary>
+		static void OnPlaybackFinishedProc(BaseEngine.GraphID graphID)
+		{
+			var ch = CurrentChannelStore.UI_GetCurrent_Channel();
+			var tree = ChList.ChannelList._m?.GetCurrentTree();
+			if (ch == null || tree == null || Main.IsClosing)
+				return;
+			ChList.Tree.EGroupType[] groups;
+			if ((tree.Info_GetCaps(null, false, out groups) & ChList.EListCaps.Repeat) == 0)
+				return;
+			var files = tree.Enums_GetAllChannelsNodes();
+			int i = files.IndexOf(tree.FindChannel(ch));
+			if (i < 0)
+				return;
+			ChList.Node next;
+			if (Options.bRandomNextChannelforLocals && files.Count > 1)
+			{
+				files.RemoveAt(i);
+				next = files[_Random.Next(files.Count)];
+			}
+			else if (i + 1 < files.Count)
+				next = files[i + 1];
+			else if (Options.bRepeatAfterFinishOfList)
+				next = files[0];
+			else
+				return;
+			Main.SetCurrentChannel(new SetChannelParams(next, false));
 		}
 
 		/// <summary>
