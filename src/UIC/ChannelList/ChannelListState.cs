@@ -725,6 +725,24 @@ namespace UIC.ChannelList
                   return false;
               return true;
           }
+          /// <summary>
+          /// When the open folder is no longer in the tree (its folders were made again), the list's
+          /// top is shown.
+          /// </summary>
+          public void LeaveFolderIfGone(ChannelTree tree)
+          {
+              if (Level != ELevel.Folder || _CurrentFolder == null)
+                  return;
+              Node n = _CurrentFolder;
+              while (n.Parent != null && n.Index >= 0)
+                  n = n.Parent;
+              if (n == tree.RootNode)
+                  return;
+              _CurrentFolder = tree.RootNode;
+              _CurrentNode = tree.RootNode.Nodes.Count > 0 ? tree.RootNode.Nodes[0] : null;
+              Level = ELevel.List;
+              DoSelectedChannelChanged(false);
+          }
           public bool DoRoot()
           {
               if (!IsPossibleListOfTree())

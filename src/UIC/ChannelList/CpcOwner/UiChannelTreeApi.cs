@@ -45,12 +45,18 @@ namespace UIC.ChannelList.CpcOwner
 			TotalRecreate();
 
 
+			// the list opens at its own top: not in the other list's "All channels" nor in its folder
+			var state = AppWindows.AppWindowsManager.MainWindow?.ChannelListState;
+			if (state != null && state.IsAllChannels)
+				state.SetAllChannelsMode(false);
 			if (tree.RootNode.Nodes.Count > 0 &&
 				AppWindows.AppWindowsManager.MainWindow != null &&
 				TALSALIA.Customization.GlobalCPC.CpcPlatform != TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB)
 			{
 				AppWindows.AppWindowsManager.MainWindow.ChannelListState.Set2(tree.RootNode.Nodes[0], false, false);
 			}
+			else if (state != null)
+				state.SetListForEmptyRoot(tree.RootNode);
 
 			if (m_SourceTree != null && m_SourceTree.m_SavedState != null)
 			{
@@ -87,8 +93,14 @@ namespace UIC.ChannelList.CpcOwner
 		{
 		}
 
+		/// <summary>
+		/// The tree's nodes were made again (regrouped, refilled): the list leaves a folder that no
+		/// longer stands in it (a search's filtered copy leaves the folder as it is).
+		/// </summary>
 		public void TotalRecreate()
 		{
+			if (m_SourceTree != null && m_OrigenalSourceTree == null)
+				AppWindows.AppWindowsManager.MainWindow?.ChannelListState.LeaveFolderIfGone(m_SourceTree);
 		}
 
 		public void RefreshDataInNodes(ChList.Node node)
