@@ -193,5 +193,31 @@ namespace Tests.Core
 			Assert.Equal(EPlaybackEngineType.LibVLC, Main.EngineMode);
 			Assert.Equal(file, CurrentChannelStore.GetUriIfUriMode());
 		}
-	}
+	
+		[LibVlcFact]
+		public void ChannelsPlayedCountAndTheMostPopularListShowsTheMostPlayedFirst()
+		{
+			using var server = Serve(out string url);
+			var prov = Tests.Lists.ListsEnv.NewIptvSource(url + "e.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new NoPCLImp.PclFileImp(_Lists.WriteFile("e.m3u", "#EXTM3U\n#EXTINF:-1,Alpha\n" + url + "a.wav\n#EXTINF:-1,Bravo\n" + url + "b.wav\n#EXTINF:-1,Golf\n" + url + "g.wav\n")), ref err), err);
+			var tree = _Lists.List.FindTreeForProvider(prov);
+			ChList.Node Ch(string caption) => System.Linq.Enumerable.Single(tree.Enums_GetAllChannelsNodes(), n => n.Text == caption);
+
+			// Golf once, Alpha twice, Bravo never
+			foreach (var caption in new[] { "Alpha", "Golf", "Alpha" })
+				Assert.False(Main.SetCurrentChannel(new SetChannelParams(Ch(caption).Channel, false)).IsInvalid, string.Join(",", _P.Shown));
+			ChList.ChListOptions._m.m_bShowMostPopularChannels = true;
+			try
+			{
+				ChList.MostPopularTree.RefreshMostPopularListState();
+				var popular = ChList.TreesManager.GetMostPopularList();
+				Assert.Equal(new[] { "Alpha", "Golf" }, System.Linq.Enumerable.Select(popular.Enums_GetAllChannelsNodes(), n => n.Text));
+			}
+			finally
+			{
+				ChList.ChListOptions._m.m_bShowMostPopularChannels = false;
+			}
+		}
+}
 }

@@ -379,7 +379,10 @@ namespace UIC.ChannelList
           private int GetCountOfGoodNodes(out Node first)
           {
               first = null;
-              ChannelTree tree = ChList.ChannelList._m.GetCurrentTree();
+              // a search in all lists counts what it found there, as its rows show
+              ChannelTree tree = IsGlobalSearching
+                  ? GlobalSearchState.CollectAllNodesFromAllTrees(Level == ELevel.Root, _SearchText == null ? null : _SearchText.ToLower())
+                  : ChList.ChannelList._m.GetCurrentTree();
               if (tree != null)
                   return tree.Info_CountOfChannelsMax2(ref first);
               return 0;
