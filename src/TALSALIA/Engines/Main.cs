@@ -115,6 +115,7 @@ namespace TALSALIA.Engines
 		public static void OnExit()
 		{
 			_bClosing = true;
+			Storage.ChannelsCountersManager.OnExit();
 			GraphPlaybackInfo.StopTimer();
 			CrashChannelProtection.OnAppExit();
 			DestroyEngine();
@@ -347,6 +348,8 @@ namespace TALSALIA.Engines
 			if (!CreateEngineIfNeed(type, false))
 				return GraphID.Invalid();
 
+			// counted while the old channel is still the current one: its position and skips are kept
+			Storage.ChannelsCountersManager.OnSetChannel(ch, p.SetChildChannelMode);
 			CrashChannelProtection.OnChannelStart();
 			CurrentChannelStore.BeforeSetChannel(p);
 

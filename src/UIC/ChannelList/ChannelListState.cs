@@ -379,7 +379,10 @@ namespace UIC.ChannelList
           private int GetCountOfGoodNodes(out Node first)
           {
               first = null;
-              ChannelTree tree = ChList.ChannelList._m.GetCurrentTree();
+              // a search in all lists counts what it found there, as its rows show
+              ChannelTree tree = IsGlobalSearching
+                  ? GlobalSearchState.CollectAllNodesFromAllTrees(Level == ELevel.Root, _SearchText == null ? null : _SearchText.ToLower())
+                  : ChList.ChannelList._m.GetCurrentTree();
               if (tree != null)
                   return tree.Info_CountOfChannelsMax2(ref first);
               return 0;
@@ -724,6 +727,24 @@ namespace UIC.ChannelList
               if (!IsPossibleListOfTree())
                   return false;
               return true;
+          }
+          /// <summary>
+          /// When the open folder is no longer in the tree (its folders were made again), the list's
+          /// top is shown.
+          /// </summary>
+          public void LeaveFolderIfGone(ChannelTree tree)
+          {
+              if (Level != ELevel.Folder || _CurrentFolder == null)
+                  return;
+              Node n = _CurrentFolder;
+              while (n.Parent != null && n.Index >= 0)
+                  n = n.Parent;
+              if (n == tree.RootNode)
+                  return;
+              _CurrentFolder = tree.RootNode;
+              _CurrentNode = tree.RootNode.Nodes.Count > 0 ? tree.RootNode.Nodes[0] : null;
+              Level = ELevel.List;
+              DoSelectedChannelChanged(false);
           }
           public bool DoRoot()
           {
