@@ -4,8 +4,10 @@
 // file with the catch-up part that the program adds (".../timeshift_abs/START.ts" after the channel's path,
 // "NAME-START-DURATION.ext" for "NAME.ext", or "utc=" and the like in the query, which files leave aside).
 // A file stored as FILE.gz is sent packed (Content-Encoding: gzip). Files under private/ ask for an account of
-// accounts.txt (HTTP Basic); when the folder holds proxy.txt ("LOGIN PASSWORD" lines), a proxy's request
-// must bring one of those (Proxy-Authorization, else 407).
+// accounts.txt (HTTP Basic); when the folder holds password.txt, every request asks for that password (HTTP
+// Basic, any login) as a media server does, whose list is at its address (a folder's address gives its
+// index.m3u); when the folder holds proxy.txt ("LOGIN PASSWORD" lines), a proxy's request must bring one of
+// those (Proxy-Authorization, else 407).
 using System.Text.RegularExpressions;
 
 namespace Servers
@@ -14,7 +16,8 @@ namespace Servers
     {
         public static Response Answer(Request q, Folder f)
         {
-            string file = f.FileOf(q.Path) ?? Archive(q.Path, f);
+            // (a folder's address gives its index.m3u: a media server's list at its address)
+            string file = f.FileOf(q.Path.EndsWith("/") ? q.Path + "index.m3u" : q.Path) ?? Archive(q.Path, f);
             if (file == null && f.FileOf(q.Path + ".gz") is string gz)
             {
                 var r = new Response { ContentType = TypeOf(q.Path), FilePath = gz };
@@ -30,7 +33,11 @@ namespace Servers
             string proxy = Path.Combine(f.Dir, "proxy.txt");
             if (q.IsProxied && File.Exists(proxy) && !File.ReadAllLines(proxy).Contains(Basic(q.Header("Proxy-Authorization"))))
                 return Challenge(407, "Proxy-Authenticate");
-            if (q.Path.StartsWith("/private/") && !(Basic(q.Header("Authorization")).Split(' ', 2) is var a && a.Length == 2 && f.IsAccount(a[0], a[1])))
+            var a = Basic(q.Header("Authorization")).Split(' ', 2);
+            if (q.Path.StartsWith("/private/") && !(a.Length == 2 && f.IsAccount(a[0], a[1])))
+                return Challenge(401, "WWW-Authenticate");
+            string password = Path.Combine(f.Dir, "password.txt");
+            if (File.Exists(password) && !(a.Length == 2 && a[1] == File.ReadAllText(password).Trim()))
                 return Challenge(401, "WWW-Authenticate");
             return null;
         }

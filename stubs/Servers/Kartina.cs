@@ -54,7 +54,8 @@ namespace Servers
                 case "get_url":
                 case "archive_next2":
                     var ch = channels.FirstOrDefault(c => c.Id.ToString() == q.Q("cid"));
-                    return ch == null ? Error("Channel not found", 17) : Xml("<url>" + E(ch.Url) + "</url>");
+                    // (a stream in the API's form "http/ts://host/path", followed by its options)
+                    return ch == null ? Error("Channel not found", 17) : Xml("<url>" + E(System.Text.RegularExpressions.Regex.Replace(ch.Url, "^http://", "http/ts://")) + " :http-caching=1000</url>");
                 case "vod_geturl":
                     var film = f.Films("vod").FirstOrDefault(v => v.Id.ToString() == q.Q("fileid"));
                     return film == null ? Error("File not found", 17) : Xml("<url>" + E(f.UrlOf(film.File)) + "</url>");

@@ -87,7 +87,7 @@ namespace Tests.Providers
         /// <summary>The main menu, the channel list, the source's list, its folder, its first channel.</summary>
         static readonly string[] PlayFirstChannel = { "Down", "Down", "Enter", "Down", "Enter", "Enter", "Enter", "Enter", "Enter" };
 
-        static void WaitAsked(LoopbackServer srv, string what)
+        static void WaitAsked(ServedFolder srv, string what)
         {
             Func<bool> asked = () => { lock (srv.Requests) return srv.Requests.Any(q => q.Contains(what)); };
             SpinWait.SpinUntil(asked, 30000);
@@ -112,10 +112,8 @@ namespace Tests.Providers
         [Fact]
         public void AnXtreamAccountTypedIntoItsPageGivesChannelsThatPlayAndAWrongPasswordShowsTheRefusal()
         {
-            using var srv = new LoopbackServer(null);
-            srv.Answer = r => OttSourceTests.Q(r, "password") == "bad" ? null : OttSourceTests.XtreamPanel(r);
-            srv.StatusOfNoAnswer = 401;
-            string[] Account(string password) => Source(6, "Enter", "Enter", "type user", "Down", "Enter", "type " + password, "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK");
+            using var srv = OttSourceTests.XtreamPanel();
+            string[] Account(string password) => Source(7, "Enter", "Enter", "type user", "Down", "Enter", "type " + password, "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK");
             var data = NewData();
             try
             {
@@ -123,7 +121,7 @@ namespace Tests.Providers
                 {
                     h.Type(Account("bad"));
                     // the panel refuses the account: its page opens with the refusal
-                    h.WaitFor("HTTP 401");
+                    h.WaitFor("Login refused (auth 0)");
                     Assert.Contains("left side: Xtream_IptvOrgPrototype_IPTV_Xtream", h.Last);
                 }
                 Delete(data);
@@ -134,7 +132,7 @@ namespace Tests.Providers
                     WaitAsked(srv, "GET /player_api.php?username=user&password=p%26w&action=get_live_streams");
                     WaitForChannel(data, "Two");
                     h.Type(PlayFirstChannel);
-                    WaitAsked(srv, "GET /live/user/p&w/71.ts");
+                    WaitAsked(srv, "GET /live/user/p&w/1.ts");
                 }
             }
             finally
@@ -146,14 +144,13 @@ namespace Tests.Providers
         [Fact]
         public void LoginOnAStalkerPageReachesThePortalWhichRefusesAnUnknownBoxAndGivesTheChannelsOfAKnownOne()
         {
-            using var srv = new LoopbackServer(null);
-            srv.Answer = r => OttSourceTests.StalkerPortal(r, srv.Root);
+            using var srv = OttSourceTests.StalkerPortal();
             var data = NewData();
             try
             {
                 using var h = new HostRun(data);
                 // the MAC, the portal's address, Login
-                h.Type(Source(5, "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:02", "Down", "Down", "Down", "Down", "Enter",
+                h.Type(Source(6, "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:02", "Down", "Down", "Down", "Down", "Enter",
                     "type " + srv.Root + "/stalker_portal/c/", "click #Button_Login"));
                 WaitAsked(srv, "action=get_profile");
                 h.WaitFor("Device is not registered");
@@ -170,55 +167,33 @@ namespace Tests.Providers
             }
         }
 
-        /// <summary>
-        /// Stand-in of a Kartina-like XML API under /kapi: login u1/pw gives a session, the channel
-        /// list has one group of two channels, get_url gives a channel's stream.
-        /// </summary>
-        static string KartinaApi(System.Net.HttpListenerRequest r, string root)
-        {
-            string Q(string k) => OttSourceTests.Q(r, k);
-            if (r.Url.AbsolutePath == "/kapi/xml/login")
-                return Q("login") == "u1" && Q("pass") == "pw" ? "<response><sid>S1</sid><sid_name>SID</sid_name></response>" : "<response><error><message>Wrong password</message></error></response>";
-            if (Q("SID") != "S1")
-                return "<response><error><message>No session</message></error></response>";
-            switch (r.Url.AbsolutePath)
-            {
-                case "/kapi/xml/channel_list":
-                    return "<response><groups><item><name>Films</name><channels>" +
-                        "<item><id>101</id><name>K One</name><is_video>1</is_video></item><item><id>102</id><name>K Two</name><is_video>1</is_video></item>" +
-                        "</channels></item></groups></response>";
-                case "/kapi/xml/get_url":
-                    return "<response><url>http/ts://" + root.Substring(7) + "/stream/k" + Q("cid") + ".ts :flags</url></response>";
-            }
-            return r.Url.AbsolutePath.StartsWith("/kapi/") ? "<response></response>" : null;
-        }
-
         [Fact]
         public void AKartinaChannelPlaysThroughItsGetUrlAnswerAndAgainAtTheNextStart()
         {
-            using var srv = new LoopbackServer(null);
-            srv.Answer = r => KartinaApi(r, srv.Root);
+            // a Kartina-like API under /kapi: the account u1/pw, one group of two channels
+            using var srv = new ServedFolder("accounts.txt", "u1 pw\n",
+                "tv.m3u", "#EXTM3U\n#EXTINF:-1 group-title=\"Films\",K One\n{ROOT}/stream/k1.ts\n#EXTINF:-1 group-title=\"Films\",K Two\n{ROOT}/stream/k2.ts\n");
             var data = NewData();
             try
             {
                 using (var h = new HostRun(data))
                 {
-                    h.Type(Source(12, "Enter", "Enter", "type u1", "Down", "Enter", "type pw", "Down", "Down", "Enter", "type " + srv.Root + "/kapi", "click #Button_Login"));
+                    h.Type(Source(13, "Enter", "Enter", "type u1", "Down", "Enter", "type pw", "Down", "Down", "Enter", "type " + srv.Root + "/kapi", "click #Button_Login"));
                     h.WaitFor("#state_Connected");
                     h.Type("click #Button_OK", "click #Button_OK");
-                    WaitAsked(srv, "GET /kapi/xml/channel_list?SID=S1");
+                    WaitAsked(srv, "GET /kapi/xml/channel_list?MW_SSID=");
                     WaitForChannel(data, "K Two");
                     h.Type(PlayFirstChannel);
-                    WaitAsked(srv, "GET /kapi/xml/get_url?cid=101&SID=S1");
-                    WaitAsked(srv, "GET /stream/k101.ts");
+                    WaitAsked(srv, "GET /kapi/xml/get_url?cid=1&MW_SSID=");
+                    WaitAsked(srv, "GET /stream/k1.ts");
                 }
                 lock (srv.Requests)
                     srv.Requests.Clear();
                 // the next start plays the last channel: a new session, its URL asked for again
                 using (var h = new HostRun(data))
                 {
-                    WaitAsked(srv, "GET /kapi/xml/get_url?cid=101&SID=S1");
-                    WaitAsked(srv, "GET /stream/k101.ts");
+                    WaitAsked(srv, "GET /kapi/xml/get_url?cid=1&MW_SSID=");
+                    WaitAsked(srv, "GET /stream/k1.ts");
                     h.WaitFor("right side: Video2");
                 }
             }
@@ -231,13 +206,13 @@ namespace Tests.Providers
         [Fact]
         public void APlaylistUpdateAgainstA404EndsWithTheDownloadError()
         {
-            using var srv = new LoopbackServer(null);
+            using var srv = new ServedFolder();
             var data = NewData();
             try
             {
                 using var h = new HostRun(data);
                 // the playlist source: its URL, Update
-                h.Type("Down", "Enter", "Enter", "Enter", "type " + srv.Root + "/missing.m3u", "click #Update");
+                h.Type("Down", "Down", "Enter", "Enter", "Enter", "type " + srv.Root + "/missing.m3u", "click #Update");
                 WaitAsked(srv, "GET /missing.m3u");
                 h.WaitFor("(404)");
                 Assert.DoesNotContain("#Completed", h.Last);

@@ -370,43 +370,30 @@ namespace Tests.Providers
 		public void TheMediaServerClientSendsItsPasswordAndKeepsItsListCopyAmongTheCopies()
 		{
 			using (var env = new ProvidersEnv())
+			// the server's list at its address, behind its password
+			using (var srv = new ServedFolder("password.txt", "secret", "index.m3u", "#EXTM3U\n#EXTINF:-1,Server One\nhttp://127.0.0.1:9/one.ts\n"))
 			{
-				string password = null;
-				var server = Tests.Base.BaseEnv.Serve(out string root, c =>
+				var uri = new Uri(srv.Root);
+				env.Dialogs.Fill = p =>
 				{
-					password = (c.User?.Identity as System.Net.HttpListenerBasicIdentity)?.Password;
-					Tests.Base.BaseEnv.Write(c.Response, System.Text.Encoding.UTF8.GetBytes("#EXTM3U\n#EXTINF:-1,Server One\nhttp://127.0.0.1:9/one.ts\n"));
-				});
-				server.AuthenticationSchemes = System.Net.AuthenticationSchemes.Basic;
-				try
-				{
-					var uri = new Uri(root);
-					env.Dialogs.Fill = p =>
-					{
-						var m = (ProgMediaClientProvider)p;
-						m.m_Url = uri.Host;
-						m.m_Port = uri.Port;
-						m.m_Password = "secret";
-					};
-					var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.MediaClient);
-					ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
-					var client = (ProgMediaClientProvider)Assert.Single(env.Dialogs.Shown);
+					var m = (ProgMediaClientProvider)p;
+					m.m_Url = uri.Host;
+					m.m_Port = uri.Port;
+					m.m_Password = "secret";
+				};
+				var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.MediaClient);
+				ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
+				var client = (ProgMediaClientProvider)Assert.Single(env.Dialogs.Shown);
 
-					var tasks = new List<ExchangeHub.Task>();
-					client.ScanOrUpdate(null, tasks, false);
-					Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Run(tasks)[0]);
-					Assert.Equal("secret", password);
-					Assert.Equal(new[] { "Server One" }, ChList.ChannelList._m.FindTreeForProvider(client).Enums_GetUniqueAllChannels().Select(c => c.m_Caption));
-					// the copy of the list is kept among the copies, not as a file named as the host in the working folder
-					string copy = client.IAutoUpdateInterface_GetLocalFileName().GetLongFileName();
-					Assert.True(global::Providers.IPTV.M3uLocalCopes.IsLocalCopy(Path.GetFileName(copy)), copy);
-					Assert.True(File.Exists(copy));
-					Assert.False(File.Exists(uri.Host));
-				}
-				finally
-				{
-					server.Stop();
-				}
+				var tasks = new List<ExchangeHub.Task>();
+				client.ScanOrUpdate(null, tasks, false);
+				Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Run(tasks)[0]);
+				Assert.Equal(new[] { "Server One" }, ChList.ChannelList._m.FindTreeForProvider(client).Enums_GetUniqueAllChannels().Select(c => c.m_Caption));
+				// the copy of the list is kept among the copies, not as a file named as the host in the working folder
+				string copy = client.IAutoUpdateInterface_GetLocalFileName().GetLongFileName();
+				Assert.True(global::Providers.IPTV.M3uLocalCopes.IsLocalCopy(Path.GetFileName(copy)), copy);
+				Assert.True(File.Exists(copy));
+				Assert.False(File.Exists(uri.Host));
 			}
 		}
 	}
@@ -565,11 +552,16 @@ namespace Tests.Providers
 				var start = new DateTime(2024, 5, 6, 7, 8, 0, DateTimeKind.Utc);
 				Assert.StartsWith(srv.Root + "/timeshift/user/p&w/", UrlReceiver.Get(tv, channels[0], start));
 
-				// A refused account gives no list: the channels stay as they were.
+				// A refused account gives no list: the channels stay as they were, and its page shows the
+				// refusal, the panel's answer (auth 0) or the web server's (HTTP 401, under private/).
 				pt.m_Password = "old";
 				Update(tv);
-				Assert.Contains("GET /player_api.php?username=user&password=old&action=get_live_streams", srv.Requests);
+				Assert.Contains("GET /player_api.php?username=user&password=old&action=get_live_categories", srv.Requests);
 				Assert.Equal(2, ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().Count);
+				pt.SetApiServerUrl(srv.Root + "/private/");
+				Update(tv);
+				UiThread.It.UIRunSyncAndWait(() => { });
+				Assert.Equal(new[] { "Login refused (auth 0)", "HTTP 401 Unauthorized" }, env.Dialogs.Errors);
 			}
 		}
 
@@ -722,9 +714,8 @@ namespace Tests.Providers
 		public void AWrongSovokPasswordOpensTheSourcePageWithTheServicesMessage()
 		{
 			using (var env = new ProvidersEnv())
-			using (var srv = new LoopbackServer(null))
+			using (var srv = new ServedFolder("accounts.txt", "u1 pw\n"))
 			{
-				srv.Answer = new SovokApi().Answer;
 				var pt = AddThroughDialog<SovokTvProviderType>(env, ENetProvID.SovokTV, t =>
 				{
 					t.SetApiServerUrl(srv.Root + "/api");
@@ -734,7 +725,7 @@ namespace Tests.Providers
 				bool received = false;
 				// the page's Login: the service has a settings request, which waits for the login
 				Assert.True(pt.GetProviderExtApi().ProviderExtApi_RequestSettings(ss => received = true));
-				Assert.True(SpinWait.SpinUntil(() => env.Dialogs.Errors.Contains("bad login"), 20000), string.Join("\n", srv.Requests));
+				Assert.True(SpinWait.SpinUntil(() => env.Dialogs.Errors.Contains("Incorrect login or password"), 20000), string.Join("\n", srv.Requests));
 				UiThread.It.UIRunSyncAndWait(() => { });
 				// no settings come over the message
 				Assert.False(received);

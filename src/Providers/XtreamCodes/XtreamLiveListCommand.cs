@@ -37,7 +37,8 @@ namespace Providers.XtreamCodes
 		}
 
 		/// <summary>
-		/// The panel has no login request: its refusal of the list (HTTP 401, 403) is the login error.
+		/// The panel has no login request: its refusal of the list (HTTP 401, 403, or the answer
+		/// {"user_info":{"auth":0}}, see IsRefusal) is the login error.
 		/// </summary>
 		public override void OnError(ExchangeHub.ApiCommandErrorArgs args)
 		{
@@ -45,6 +46,18 @@ namespace Providers.XtreamCodes
 			string e = args == null ? null : args.ErrorText;
 			if (e != null && (e.StartsWith("HTTP 401") || e.StartsWith("HTTP 403")))
 				Pt.OnLoginError(e);
+		}
+
+		/// <summary>
+		/// The panel's answer to an unknown login or a wrong password: {"user_info":{"auth":0}}.
+		/// </summary>
+		private static bool IsRefusal(string text)
+		{
+			var j = new JsonReader(text);
+			while (j.Read())
+				if (j.Token == JsonReader.EToken.NotString && j.PropertyName == "auth")
+					return j.Value == "0";
+			return false;
 		}
 
 		private static string Get(Dictionary<string, string> d, string key)
@@ -57,6 +70,11 @@ namespace Providers.XtreamCodes
 		{
 			try
 			{
+				if (IsRefusal(text))
+				{
+					Pt.OnLoginError("Login refused (auth 0)");
+					return null;
+				}
 				if (m_Step == 0)
 				{
 					foreach (var d in JsonReader.ReadObjects(text))
