@@ -110,30 +110,24 @@ namespace Tests.Providers
         }
 
         [Fact]
-        public void AnXtreamAccountTypedIntoItsPageGivesChannelsThatPlayAndAWrongPasswordShowsTheRefusal()
+        public void AWrongXtreamPasswordShowsTheRefusalOnItsPageWhereTheMendedOneGivesChannelsThatPlay()
         {
             using var srv = OttSourceTests.XtreamPanel();
-            string[] Account(string password) => Source(7, "Enter", "Enter", "type user", "Down", "Enter", "type " + password, "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK");
             var data = NewData();
             try
             {
-                using (var h = new HostRun(data))
-                {
-                    h.Type(Account("bad"));
-                    // the panel refuses the account: its page opens with the refusal
-                    h.WaitFor("Login refused (auth 0)");
-                    Assert.Contains("left side: Xtream_IptvOrgPrototype_IPTV_Xtream", h.Last);
-                }
-                Delete(data);
-                data = NewData();
-                using (var h = new HostRun(data))
-                {
-                    h.Type(Account("p&w"));
-                    WaitAsked(srv, "GET /player_api.php?username=user&password=p%26w&action=get_live_streams");
-                    WaitForChannel(data, "Two");
-                    h.Type(PlayFirstChannel);
-                    WaitAsked(srv, "GET /live/user/p&w/1.ts");
-                }
+                using var h = new HostRun(data);
+                h.Type(Source(7, "Enter", "Enter", "type user", "Down", "Enter", "type bad", "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK"));
+                // the panel refuses the account: its page opens with the refusal
+                h.WaitFor("Login refused (auth 0)");
+                Assert.Contains("left side: Xtream_IptvOrgPrototype_IPTV_Xtream", h.Last);
+                // the password mended on that page, then its Update
+                h.Type("Down", "Enter", "type p&w", "click #Update");
+                WaitAsked(srv, "GET /player_api.php?username=user&password=p%26w&action=get_live_streams");
+                WaitForChannel(data, "Two");
+                h.Type("click #Button_OK", "click #Button_OK");
+                h.Type(PlayFirstChannel);
+                WaitAsked(srv, "GET /live/user/p&w/1.ts");
             }
             finally
             {

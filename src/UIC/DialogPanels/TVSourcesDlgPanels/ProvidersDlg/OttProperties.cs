@@ -745,6 +745,12 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 			return true;
 		}
 
+		public override bool DoSecondCustomButton()
+		{
+			DoUpdate();
+			return true;
+		}
+
 		public override BaseDlgPanel.EResult DoSelfOK(bool isHardwareKey)
 		{
 			if (ApplyOptions() == EApplyDialogResult.Error)
