@@ -75,7 +75,6 @@ namespace Tests.UIEpg
 			}
 			finally
 			{
-				server.Stop();
 				try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
 			}
 		}
