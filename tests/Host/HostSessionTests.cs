@@ -156,6 +156,11 @@ namespace Tests.Host
                 Assert.Equal(0, second.ExitCode);
                 Assert.DoesNotContain("==== screen", second.StandardOutput.ReadToEnd());
             }
+            // the file plays; the TV sources of the first start give way to the channel list
+            h.WaitFor("left side: ChannelList_TvRadio  right side: Video2", "Focus");
+            h.Send("Back");
+            h.WaitFor("left side: None");
+            h.Send("Enter");
             Assert.Contains("right side: Video2", h.WaitFor("CaptionLabel: " + Path.GetFileName(song), "Focus"));
             Assert.Equal(0, h.Quit());
         }
