@@ -145,7 +145,7 @@ namespace Tests.UIDialogs
                 OpenTuner(s);
                 // the DiSEqC device: a switch is refused while unregistered
                 s.Send("click #None");
-                Assert.Contains("#ThisFunctionNotSupportedInThisVersion", s.Send("click #Switch_10"));
+                Assert.Contains("#Registration_Invalid_or_expired_license", s.Send("click #Switch_10"));
                 s.Quit();
                 Assert.DoesNotContain("SwitchType", File.ReadAllText(Path.Combine(data, "DiseqTree.ini")));
 

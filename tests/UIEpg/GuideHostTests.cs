@@ -138,7 +138,7 @@ namespace Tests.UIEpg
 					("Right", x => x.Contains("show 1 about show 1")),
 					// 19: the event now is in One's archive (catchup): its background record is refused while unregistered
 					("Left", x => x.Contains("show 0 about show 0")), ("Menu", x => x.Contains("#Options_Record")),
-					("click #Options_Record", x => x.Contains("#ThisFunctionNotSupportedInThisVersion")));
+					("click #Options_Record", x => x.Contains("#Registration_Invalid_or_expired_license")));
 				Assert.True(exitCode == 0, output);
 				Assert.DoesNotContain("UI thread:", output);
 				Assert.Contains("left side: None  right side: Video2", s[1]);
@@ -152,7 +152,7 @@ namespace Tests.UIEpg
 				Assert.DoesNotContain("#Reminder", s[14]);
 				Assert.Contains("show 0 about show 0", s[17]);
 				Assert.Contains("show 1 about show 1", s[18]);
-				Assert.Contains("#ThisFunctionNotSupportedInThisVersion", s[21]);
+				Assert.Contains("#Registration_Invalid_or_expired_license", s[21]);
 				var tasks = File.ReadAllText(Path.Combine(data, "scheduler.dat"));
 				Assert.Contains("reminder", tasks);
 				Assert.Contains("Name=show 1 about show 1", tasks);
