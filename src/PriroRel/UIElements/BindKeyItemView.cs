@@ -22,6 +22,7 @@ namespace PriroRel.UIElements
 			_MainLayout.ColumnSpacing = Dimentions.TextEditLeft;
 			_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Star });
 			_MainLayout.GridAdd(_Caption, 0, 0);
+			SetCaption(action.GetCaption());
 			for (int i = 0; i < _Values.Length; i++)
 			{
 				_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = Dimentions.TextBoxShortWidth });
