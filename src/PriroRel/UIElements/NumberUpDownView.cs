@@ -10,15 +10,17 @@ using UIC.UIElementModels.NumberUpDownPanel;
 namespace PriroRel.UIElements
 {
 	/// <summary>
-	/// A number option: minus and plus arrows around the caption, which shows the value. Left and
-	/// Right change it when the row is active (OK toggles that, unless the model keeps it always
-	/// active); the arrows light up while it is.
+	/// A number option: minus and plus arrows around the caption and the value beside it (a model
+	/// with no caption shows the value as the caption). Left and Right change it when the row is
+	/// active (OK toggles that, unless the model keeps it always active); the arrows light up while
+	/// it is. Typed digits give a new value.
 	/// </summary>
 	public class NumberUpDownView : INumberUpDownPanelView
 	{
 		readonly BaseModel _Model;
 		readonly FocusableGrid _MainLayout = new FocusableGrid(true);
 		readonly CaptionLabel _Caption = new CaptionLabel() { HorizontalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.Fill };
+		readonly CaptionLabel _ValueLabel = new CaptionLabel() { VerticalOptions = LayoutOptions.Center };
 		readonly ImageButtonView _Left = new ImageButtonView(false);
 		readonly ImageButtonView _Right = new ImageButtonView(false);
 		int _Value;
@@ -30,6 +32,7 @@ namespace PriroRel.UIElements
 			_MainLayout.ColumnSpacing = Dimentions.TextEditLeft;
 			_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
 			_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Star });
+			_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
 			_MainLayout.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
 			_MainLayout._FormsMyControlHelper.IsFocusEffect = true;
 			_MainLayout._FormsMyControlHelper.bLeftToBack = false;
@@ -47,26 +50,49 @@ namespace PriroRel.UIElements
 			_Right._FormsMyControlHelper.Click += () => _Model.Right_Click(this, System.EventArgs.Empty);
 			_MainLayout.GridAdd(_Left, 0, 0);
 			_MainLayout.GridAdd(_Caption, 1, 0);
-			_MainLayout.GridAdd(_Right, 2, 0);
+			_MainLayout.GridAdd(_ValueLabel, 2, 0);
+			_MainLayout.GridAdd(_Right, 3, 0);
 			OnChangeActive(false);
 			group.AddChild(_MainLayout);
 		}
 
-		public void SetCaption(string s) => _Caption.Text = s ?? (_Typed = "") + _Value;
+		public void SetCaption(string s)
+		{
+			_Typed = "";
+			_CaptionIsValue = s == null;
+			_Caption.Text = s ?? "" + _Value;
+			_ValueLabel.Text = s == null ? "" : "" + _Value;
+		}
 
-		/// <summary>Set (from "") while the row shows its value as its text: the model gives no caption.</summary>
-		string _Typed;
+		/// <summary>The digits typed since the value was last set from elsewhere.</summary>
+		string _Typed = "";
+		/// <summary>The model gives no caption: the row shows its value as its text (the teletext page box).</summary>
+		bool _CaptionIsValue;
 
 		/// <summary>
-		/// Digits typed on a row that shows its value as its text (the teletext page box) are its text,
-		/// handed to the model as a text box hands on what is typed; a full number starts anew.
+		/// Digits typed on a row that shows its value as its text are its text, handed to the model as
+		/// a text box hands on what is typed; on other rows they are the new value, which the model
+		/// takes once it is within its range. A number longer than the maximum's starts anew.
 		/// </summary>
 		bool TypeDigit(UIC.Helpers.UICKeyEventArgs a)
 		{
-			if (_Typed == null || a.UpdatedKey < UIC.Actions.MyKeycode.Num0 || a.UpdatedKey > UIC.Actions.MyKeycode.Num9)
+			if (a.UpdatedKey < UIC.Actions.MyKeycode.Num0 || a.UpdatedKey > UIC.Actions.MyKeycode.Num9)
 				return false;
-			if (a.bIsDown)
-				_Model.OnTextChanged(_Caption.Text = _Typed = (_Typed.Length < _Model.MaxValue.ToString().Length ? _Typed : "") + (a.UpdatedKey - UIC.Actions.MyKeycode.Num0));
+			if (!a.bIsDown)
+				return true;
+			string d = "" + (a.UpdatedKey - UIC.Actions.MyKeycode.Num0);
+			string t = (_Typed.Length < _Model.MaxValue.ToString().Length ? _Typed : "") + d;
+			if (_CaptionIsValue)
+			{
+				_Model.OnTextChanged(_Caption.Text = _Typed = t);
+				return true;
+			}
+			if (long.Parse(t) > _Model.MaxValue)
+				t = d;
+			_Value = int.Parse(t);
+			if (_Value >= _Model.MinValue)
+				_Model.SetValueAndOnChange(_Value);
+			_ValueLabel.Text = _Typed = t;
 			return true;
 		}
 		public void SetToolTip(string s) => ToolTipProperties.SetText(_MainLayout, s);
