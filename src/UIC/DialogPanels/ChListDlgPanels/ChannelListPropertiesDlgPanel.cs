@@ -423,8 +423,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 				_Tree.Parameters.m_GroupType = grType;
 
 
-				// Only one rebuild kind runs here, so a resort together with a group change
-				// performs only the regroup.
+				// Only one rebuild kind runs here; a regroup sorts by the sort chosen with it.
 				switch (eRes)
 				{
 					case EChangeResult.None:
@@ -435,6 +434,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 						break;
 
 					case EChangeResult.Regroup:
+						_TreeParams.m_SortType = _SortBy.GetUIMode();
 						_Tree.Creator_Regroup(grType);
 						break;
 
