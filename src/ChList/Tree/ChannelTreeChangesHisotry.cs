@@ -20,12 +20,27 @@ namespace ChList.Tree
 			return res;
 		}
 
+		/// <summary>A top-level folder that stays keeps its node (the one a list shows), with the restored channels in it.</summary>
 		void Restore(NodesCollection state)
 		{
 			lock (m_Tree.csNodes)
 			{
+				Dictionary<string, Node> folders = new();
+				foreach (Node n in m_Tree.RootNode.Nodes)
+					if (n.Type == Node.EType.Folder && n.Text != null)
+						folders.TryAdd(n.Text, n);
 				m_Tree.RootNode.Nodes.Clear();
-				m_Tree.RootNode.Nodes.AddRange(Copy(state));
+				foreach (Node n in Copy(state))
+				{
+					if (n.Type == Node.EType.Folder && n.Text != null && folders.Remove(n.Text, out Node old))
+					{
+						old.Nodes.Clear();
+						old.Nodes.AddRange(n.Nodes);
+						m_Tree.RootNode.Nodes.Add(old);
+					}
+					else
+						m_Tree.RootNode.Nodes.Add(n);
+				}
 			}
 			m_Tree.Save(null);
 			ChannelList._m.GetUiChannelTreeIfCurrent(m_Tree)?.TotalRecreate();

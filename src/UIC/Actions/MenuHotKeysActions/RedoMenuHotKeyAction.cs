@@ -13,6 +13,7 @@ namespace UIC.Actions.MenuHotKeysActions
             if (tree == null || !tree.m_History.IsPossibleRedo())
                 return false;
             tree.m_History.Redo();
+            Window?.IUIMainApi_SendSimpleCommand(AppWindows.EUICSimpleCommands.RefreshChannelList);
             return true;
         }
     }

@@ -14,6 +14,7 @@ namespace UIC.Actions.MenuHotKeysActions
             if (tree == null || !tree.m_History.IsPossibleUndo())
                 return false;
             tree.m_History.Undo();
+            Window?.IUIMainApi_SendSimpleCommand(AppWindows.EUICSimpleCommands.RefreshChannelList);
             return true;
         }
         /// <summary>the tree of the Edit menu (RootTopMainMenu.CreateEdit)</summary>
