@@ -70,11 +70,15 @@ namespace ChList
 
 		public bool IsAdultChannel(ChannelID id) { return m_AdultChannels.Contains(id); }
 
+		/// <summary>The list and the channel's own flag (EChFlags.AdultChannel) are one state: both change, and both are saved.</summary>
 		public void SetChannelAdultChannelState(Channel ch, bool adult, bool save)
 		{
 			if (adult) m_AdultChannels.Add(ch.m_ID);
 			else m_AdultChannels.Remove(ch.m_ID);
-			if (save) Save();
+			ch.SetFlag(EChFlags.AdultChannel, adult);
+			if (!save) return;
+			Save();
+			(ChannelList._m as Storage.ChannelsStorage)?.TrySaveSingleChannelFromBase(ch, Storage.ChannelsStorage.EQickSaveFields.BaseTag, true);
 		}
 	}
 }

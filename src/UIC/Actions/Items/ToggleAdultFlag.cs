@@ -7,7 +7,7 @@ using UIC.LeftSide;
 namespace UIC.Actions.Items
 {
     /// <summary>
-    /// Marks the channel as adult or not (EChFlags.AdultChannel) and saves it. With parental
+    /// Marks the channel as adult or not (the parental list and EChFlags.AdultChannel) and saves it. With parental
     /// control on, the parental password is asked first, as in the channel properties.
     /// </summary>
     public class ToggleAdultFlag : BaseItemAction
@@ -40,10 +40,9 @@ namespace UIC.Actions.Items
         static bool Switch(global::ChList.Node node)
         {
             var ch = node.Channel;
-            ch.SetFlag(BaseTypes.EChFlags.AdultChannel, !ch.IsFlag(BaseTypes.EChFlags.AdultChannel));
+            var pc = global::ChList.ChListOptions.g_ParentControl;
+            pc.SetChannelAdultChannelState(ch, !(ch.IsFlag(BaseTypes.EChFlags.AdultChannel) || pc.IsAdultChannel(ch.m_ID)), true);
             global::ChList.ChannelList._m.m_UiChannelTree?.RefreshDataInNodes(node);
-            if (global::ChList.ChannelList._m is global::ChList.Storage.ChannelsStorage st)
-                return st.TrySaveSingleChannelFromBase(ch, global::ChList.Storage.ChannelsStorage.EQickSaveFields.BaseTag, true);
             return true;
         }
     }

@@ -21,7 +21,7 @@ namespace UIC.MenuModels.ChListMenuSubs
 						channels.Add(n.Channel);
 			if (channels.Count == 0)
 				return;
-			bool all = channels.TrueForAll(c => ChListOptions.g_ParentControl.IsAdultChannel(c.m_ID));
+			bool all = channels.TrueForAll(IsAdult);
 			var wnd = list.OwnerAppWindow;
 			list.AddProcItem(TALSALIA.Loc.g.GetString("Adult channel"), () => SetAdult(wnd, channels, !all)).SetChecked(all);
 		}
@@ -30,7 +30,13 @@ namespace UIC.MenuModels.ChListMenuSubs
 		{
 			if (node == null || node.Type != Node.EType.Channel)
 				return;
-			SetAdult(wnd, new List<Channel> { node.Channel }, !ChListOptions.g_ParentControl.IsAdultChannel(node.Channel.m_ID));
+			SetAdult(wnd, new List<Channel> { node.Channel }, !IsAdult(node.Channel));
+		}
+
+		/// <summary>marked in the parental list or by the channel's flag, as the playback check reads it</summary>
+		static bool IsAdult(Channel c)
+		{
+			return c.IsFlag(EChFlags.AdultChannel) || ChListOptions.g_ParentControl.IsAdultChannel(c.m_ID);
 		}
 
 		static void SetAdult(AppWindow wnd, List<Channel> channels, bool adult)
