@@ -900,8 +900,8 @@ namespace ChList
 		/// Each node gets a key. A top-level node gets index * 10^5, and a child gets parentIndex *
 		/// 10^5 + index + 1. For example, child 2 of folder 3 gives 300003. The minimum and maximum
 		/// keys then locate the entry before the deleted range or, failing that, the one after it.
-		/// The keys assume fewer than 10^5 entries per level. A node with no parent gives no
-		/// selection.
+		/// The keys assume fewer than 10^5 entries per level. A node with no parent, or no longer
+		/// in the tree, gives no selection.
 		/// </summary>
 		private Node FindNewSelectionAfterDeleteList(List<Node> tmp_list)
 		{
@@ -913,7 +913,8 @@ namespace ChList
 			long ima = Int64.MaxValue;
 			for (int i = 0; i < tmp_list.Count; i++)
 			{
-				if (tmp_list[i].Parent == null)
+				// a node no longer in the tree (its folder rebuilt since) has index -1 and no key
+				if (tmp_list[i].Parent == null || tmp_list[i].Index < 0 || (!tmp_list[i].IsTopLevel && tmp_list[i].Parent.Index < 0))
 					return null;
 				long v = tmp_list[i].Index;
 				if (tmp_list[i].IsTopLevel)

@@ -144,6 +144,18 @@ namespace Tests.Lists
 			Assert.All(tree.RootNode.Nodes, n => Assert.Equal(Node.EType.Channel, n.Type));
 		}
 
+		/// <summary>A selection whose folder was rebuilt since (a regroup, an update) is no longer in the tree: its delete throws nothing.</summary>
+		[Fact]
+		public void DeleteOfASelectionWhoseFolderWasRebuilt()
+		{
+			using var env = new ListsEnv();
+			var tree = Import(env, out _);
+			var selected = tree.RootNode.Nodes.Single(n => n.Text == "News").Nodes.ToList();
+			tree.Creator_Regroup(tree.Parameters.m_GroupType);
+			tree.DeleteSelectedOrList(selected, ChannelTree.EDeleteChannelsMode.ToTrush);
+			Assert.Equal(3, Captions(tree).Length);
+		}
+
 		[Fact]
 		public void RenameAndRenumberSurviveAnUpdateOfTheSource()
 		{
