@@ -144,6 +144,22 @@ namespace Tests.Lists
 			Assert.All(tree.RootNode.Nodes, n => Assert.Equal(Node.EType.Channel, n.Type));
 		}
 
+		/// <summary>Undo and Redo keep the node of a folder that stays (the one a list shows) and put the restored channels in it.</summary>
+		[Fact]
+		public void UndoKeepsTheShownFolderNode()
+		{
+			using var env = new ListsEnv();
+			var tree = Import(env, out _);
+			var news = tree.RootNode.Nodes.Single(n => n.Text == "News");
+			tree.DeleteSelectedOrList(new List<Node> { Ch(tree, "Bravo") }, ChannelTree.EDeleteChannelsMode.ToTrush);
+			Assert.Equal(new[] { "Alpha" }, news.Nodes.Select(n => n.Text));
+			tree.m_History.Undo();
+			Assert.Same(news, tree.RootNode.Nodes.Single(n => n.Text == "News"));
+			Assert.Equal(new[] { "Alpha", "Bravo" }, news.Nodes.Select(n => n.Text));
+			tree.m_History.Redo();
+			Assert.Equal(new[] { "Alpha" }, news.Nodes.Select(n => n.Text));
+		}
+
 		/// <summary>A selection whose folder was rebuilt since (a regroup, an update) is no longer in the tree: its delete throws nothing.</summary>
 		[Fact]
 		public void DeleteOfASelectionWhoseFolderWasRebuilt()

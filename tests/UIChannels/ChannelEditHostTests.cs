@@ -12,7 +12,7 @@ namespace Tests.UIChannels
         /// Starts the host on the data folder (and the file), waits for its first screen, then types
         /// the lines one at a time, each once the screen answering the one before is printed.
         /// </summary>
-        static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
+        internal static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
         {
             var psi = HostProcess.StartInfo(file == null ? new[] { "/data", data } : new[] { "/data", data, file });
             var output = new System.Text.StringBuilder();

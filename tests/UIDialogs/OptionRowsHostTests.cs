@@ -1,0 +1,38 @@
+using Xunit;
+using static Tests.UIChannels.ChannelEditHostTests;
+
+namespace Tests.UIDialogs
+{
+    /// <summary>Rows of the options pages on the Linux host: number rows and the key binding rows.</summary>
+    public class OptionRowsHostTests
+    {
+        /// <summary>Job 108: the proxy port row shows the port and takes it typed; it is kept after a restart.</summary>
+        [Fact]
+        public void TheProxyPortIsShownAndSetByTyping()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "uiopt-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            var (exitCode, output) = RunHost(data, null, "Home", "click #Settings", "click #Options", "click #Network", "click #Proxy",
+                "click #Port", "3", "1", "2", "8", "click #Button_OK");
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("CaptionLabel: #Port\nCaptionLabel: 8080\n", output.Replace("\r", ""));
+            (exitCode, output) = RunHost(data, null, "Home", "click #Settings", "click #Options", "click #Network");
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("CaptionLabel: #Port\nCaptionLabel: 3128\n", output.Replace("\r", ""));
+            try { Directory.Delete(data, true); } catch { }
+        }
+
+        /// <summary>Job 102: each row of the key binding page names its action beside its keys.</summary>
+        [Fact]
+        public void EachBindRowNamesItsAction()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "uiopt-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            var (exitCode, output) = RunHost(data, null, "Home", "click #Settings", "click #Options", "click #Options_Controls", "click #Options_Bind_Keys");
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("left side: Options_Controls_Bind", output);
+            Assert.Contains("CaptionLabel: #Action_Guide\nDescriptionLabel: Guide\n", output.Replace("\r", ""));
+            try { Directory.Delete(data, true); } catch { }
+        }
+    }
+}
