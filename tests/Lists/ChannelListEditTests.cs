@@ -144,6 +144,19 @@ namespace Tests.Lists
 			Assert.All(tree.RootNode.Nodes, n => Assert.Equal(Node.EType.Channel, n.Type));
 		}
 
+		/// <summary>The adult mark is one state: the parental list and the channel's flag change together.</summary>
+		[Fact]
+		public void AdultMarkSetsTheParentalListAndTheChannelsFlag()
+		{
+			using var env = new ListsEnv();
+			var ch = Ch(Import(env, out _), "Alpha").Channel;
+			var pc = new ParentControl();
+			pc.SetChannelAdultChannelState(ch, true, false);
+			Assert.True(pc.IsAdultChannel(ch.m_ID) && ch.IsFlag(EChFlags.AdultChannel));
+			pc.SetChannelAdultChannelState(ch, false, false);
+			Assert.False(pc.IsAdultChannel(ch.m_ID) || ch.IsFlag(EChFlags.AdultChannel));
+		}
+
 		/// <summary>Undo and Redo keep the node of a folder that stays (the one a list shows) and put the restored channels in it.</summary>
 		[Fact]
 		public void UndoKeepsTheShownFolderNode()
