@@ -144,6 +144,47 @@ namespace Tests.Lists
 			Assert.All(tree.RootNode.Nodes, n => Assert.Equal(Node.EType.Channel, n.Type));
 		}
 
+		/// <summary>The adult mark is one state: the parental list and the channel's flag change together.</summary>
+		[Fact]
+		public void AdultMarkSetsTheParentalListAndTheChannelsFlag()
+		{
+			using var env = new ListsEnv();
+			var ch = Ch(Import(env, out _), "Alpha").Channel;
+			var pc = new ParentControl();
+			pc.SetChannelAdultChannelState(ch, true, false);
+			Assert.True(pc.IsAdultChannel(ch.m_ID) && ch.IsFlag(EChFlags.AdultChannel));
+			pc.SetChannelAdultChannelState(ch, false, false);
+			Assert.False(pc.IsAdultChannel(ch.m_ID) || ch.IsFlag(EChFlags.AdultChannel));
+		}
+
+		/// <summary>Undo and Redo keep the node of a folder that stays (the one a list shows) and put the restored channels in it.</summary>
+		[Fact]
+		public void UndoKeepsTheShownFolderNode()
+		{
+			using var env = new ListsEnv();
+			var tree = Import(env, out _);
+			var news = tree.RootNode.Nodes.Single(n => n.Text == "News");
+			tree.DeleteSelectedOrList(new List<Node> { Ch(tree, "Bravo") }, ChannelTree.EDeleteChannelsMode.ToTrush);
+			Assert.Equal(new[] { "Alpha" }, news.Nodes.Select(n => n.Text));
+			tree.m_History.Undo();
+			Assert.Same(news, tree.RootNode.Nodes.Single(n => n.Text == "News"));
+			Assert.Equal(new[] { "Alpha", "Bravo" }, news.Nodes.Select(n => n.Text));
+			tree.m_History.Redo();
+			Assert.Equal(new[] { "Alpha" }, news.Nodes.Select(n => n.Text));
+		}
+
+		/// <summary>A selection whose folder was rebuilt since (a regroup, an update) is no longer in the tree: its delete throws nothing.</summary>
+		[Fact]
+		public void DeleteOfASelectionWhoseFolderWasRebuilt()
+		{
+			using var env = new ListsEnv();
+			var tree = Import(env, out _);
+			var selected = tree.RootNode.Nodes.Single(n => n.Text == "News").Nodes.ToList();
+			tree.Creator_Regroup(tree.Parameters.m_GroupType);
+			tree.DeleteSelectedOrList(selected, ChannelTree.EDeleteChannelsMode.ToTrush);
+			Assert.Equal(3, Captions(tree).Length);
+		}
+
 		[Fact]
 		public void RenameAndRenumberSurviveAnUpdateOfTheSource()
 		{
