@@ -75,7 +75,7 @@ namespace Tests.Host
 
     /// <summary>
     /// Jobs of the start that reach past the first screen: the tool bar's image buttons, About,
-    /// a second launch, the registration page and a local file's tags.
+    /// a second launch, two copies at once, the registration page and a local file's tags.
     /// </summary>
     public class HostSessionTests
     {
@@ -158,6 +158,59 @@ namespace Tests.Host
             }
             Assert.Contains("right side: Video2", h.WaitFor("CaptionLabel: " + Path.GetFileName(song), "Focus"));
             Assert.Equal(0, h.Quit());
+        }
+
+        /// <summary>
+        /// Two copies at once, each on its own data folder, each updating its playlist source: the
+        /// copy that exits while the other's download is under way leaves that download whole.
+        /// </summary>
+        [Fact]
+        public void TwoCopiesAtOnceBothImportTheirListsThoughOneExitsDuringTheOthersDownload()
+        {
+            // the first copy's playlist host: takes the request, answers once the second copy has ended
+            using var asked = new ManualResetEventSlim();
+            using var release = new ManualResetEventSlim();
+            var held = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            held.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                using var c = held.AcceptTcpClient();
+                var s = c.GetStream();
+                for (int n = 0; n < 4 && s.ReadByte() is int b && b >= 0; n = b == '\r' || b == '\n' ? n + 1 : 0) { }
+                asked.Set();
+                release.Wait();
+                var body = "#EXTM3U\n#EXTINF:-1,A One\nhttp://127.0.0.1:9/1.ts\n";
+                s.Write(Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: audio/x-mpegurl\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
+            });
+            using var srv = new ServedFolder("b.m3u", "#EXTM3U\n#EXTINF:-1,B One\nhttp://127.0.0.1:9/1.ts\n");
+            void Update(HostSession h, string url)
+            {
+                h.WaitFor("left side: TvSources");
+                // the playlist source's properties: its URL, Update
+                foreach (var line in new[] { "Down", "Down", "Enter", "Enter", "Enter", "type " + url, "click #Update" })
+                {
+                    h.Send(line);
+                    h.WaitFor("\n====\n");
+                }
+            }
+            using var a = new HostSession(HostSession.NewDataDir());
+            using var b = new HostSession(HostSession.NewDataDir());
+            try
+            {
+                Update(a, "http://127.0.0.1:" + ((System.Net.IPEndPoint)held.LocalEndpoint).Port + "/a.m3u");
+                Assert.True(asked.Wait(60000), "the first copy's playlist was not asked for");
+                Update(b, srv.Root + "/b.m3u");
+                b.WaitFor("#Completed", "Up");
+                Assert.Equal(0, b.Quit());
+                release.Set();
+                a.WaitFor("#Completed", "Up");
+                Assert.Equal(0, a.Quit());
+            }
+            finally
+            {
+                release.Set();
+                held.Stop();
+            }
         }
 
         /// <summary>An MP3 file of silent frames, with its tags when given (title, album, genre, performer).</summary>
