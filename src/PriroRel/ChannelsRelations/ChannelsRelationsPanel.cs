@@ -89,13 +89,21 @@ namespace PriroRel.ChannelsRelations
 		void Refresh()
 		{
 			var items = new List<object>();
+			Node cur = null;
 			var tree = ChannelList._m?.FindTreeForProvider(_Provider);
-			var nodes = tree != null ? tree.Enums_GetAllChannelsNodes() : OwnerAppWindow.ChannelListState?.GetCurrentItems(out Node cur);
+			var nodes = tree != null ? tree.Enums_GetAllChannelsNodes() : OwnerAppWindow.ChannelListState?.GetCurrentItems(out cur);
+			cur ??= OwnerAppWindow.ChannelListState?.CurrentNode;
+			// the channel current in the channel list is the focused row (the one offset for all takes)
+			int focused = 0;
 			if (nodes != null)
 				foreach (var n in nodes)
 					if (n.Type == Node.EType.Channel && n.Channel != null)
+					{
+						if (cur?.Channel != null && n.Channel.m_ID.CompareIDes(cur.Channel.m_ID) == 0)
+							focused = items.Count;
 						items.Add(new RelationItem(_ListView.ListStateAndBackground, _ListView, n, this));
-			_ListView.SetItems(items, items.Count > 0 ? 0 : -1, false, true);
+					}
+			_ListView.SetItems(items, items.Count > 0 ? focused : -1, false, true);
 			// the left menu shows the auto set and offset for all commands only when there are channels
 			Sync.UIRunAsync(() => OwnerAppWindow.IUIMainApi_SendSimpleCommand(items.Count > 0 ? EUICSimpleCommands.AnyTasks : EUICSimpleCommands.NoTasks));
 		}
@@ -142,7 +150,7 @@ namespace PriroRel.ChannelsRelations
 					UpdateGuides();
 					break;
 				case EUICSimpleCommands.Relation_OffsetForAll:
-					// the offset of the focused channel (set in its properties) goes to all
+					// the offset of the focused channel (the channel list's current one, or the row clicked to set it in its properties) goes to all
 					int i = _ListView.IBaseListKeyImpOwner_GetCurrentItemIndex();
 					if (i >= 0 && i < _ListView._Items.Count && _ListView._Items[i] is RelationItem r)
 						EpgChannelsRelations.SetShiftForAll(Channels(), r.Node.Channel.m_EpgShift);
