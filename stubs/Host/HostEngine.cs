@@ -2,9 +2,14 @@
 // registration answers of HostLicenceEngineAPI it has one satellite tuner module, which it starts
 // when asked and keeps started in its config folder (as an engine keeps its devices), accepts the
 // device commands (DiSEqC, positioner) and has a scanner with no signal: each transponder ends at
-// once (told through the engine's back API, unlocked) and no channel is found.
+// once (told through the engine's back API, unlocked) and no channel is found. It keeps one playback
+// graph (ID 1) for the channel it is given, decoding nothing: it reports that graph in its graph list
+// and tells the program of each change through the back API's after-change-graph event, raised on the
+// UI thread call it asks for (as the engine does); stop and close drop the graph.
+using BaseEngine;
 using BaseTypes;
 using EngineWrapper.ProgEngine;
+using TALSALIA.Engines.ProgEngine;
 
 namespace Host
 {
@@ -43,6 +48,70 @@ namespace Host
             if (_StartedFile != null)
                 File.WriteAllText(_StartedFile, devices ?? "");
             return true;
+        }
+
+        GraphID _Graph = GraphID.Invalid();
+        string _Channel;
+        bool _GraphChanged;
+
+        public override GraphID EnAPI_SetChannel(GraphID graphID, string chParams, string provParams, string extFields, long utcStartTime, ESetChildChannelMode setmode, int forcePlaybackMode, int IDOfSetChannelOperation, out bool isChannelChanged)
+        {
+            isChannelChanged = false;
+            // one graph: none for a background channel or a test
+            if (setmode == ESetChildChannelMode.BackgroundRecord || setmode == ESetChildChannelMode.Background2 || setmode == ESetChildChannelMode.OnlyTestForChild)
+                return GraphID.Invalid();
+            isChannelChanged = _Channel != chParams;
+            _Channel = chParams;
+            SetGraph(new GraphID(1));
+            return _Graph;
+        }
+
+        public override void EnAPI_StopChannel(GraphID graphID) => SetGraph(GraphID.Invalid());
+
+        public override bool EnAPI_Graph_Close(GraphID graphID)
+        {
+            SetGraph(GraphID.Invalid());
+            return true;
+        }
+
+        public override void EnAPI_Stop() => _Graph = GraphID.Invalid();
+
+        /// <summary>
+        /// The playing channel as the engine tells it: its ID (the program gives its device and
+        /// transponder in hex, the engine answers in decimal) and its name.
+        /// </summary>
+        public override string EnAPI_Graph_GetChannel(GraphID graphID) => _Graph.IsGood ?
+            string.Format("sid{0}||dev{1}||tri{2}||cap{3}", Field("sid"), Convert.ToUInt32(Field("dev"), 16), Convert.ToUInt64(Field("tri"), 16), Field("cap")) : null;
+
+        /// <summary>
+        /// A field of the channel as the program gives it (a key and its value, "||" between fields).
+        /// </summary>
+        string Field(string key) => _Channel.Split("||").FirstOrDefault(f => f.StartsWith(key))?.Substring(key.Length) ?? "";
+
+        /// <summary>
+        /// "mx", "ct" and "cu", then each graph's fields up to "ed": the channel's ID, name and type.
+        /// </summary>
+        public override string EnAPI_GraphsGetList()
+        {
+            if (_Graph.IsInvalid)
+                return "";
+            return string.Format("mx1||ct1||cu{0}||id{0}||dv{1}||si{2}||tr{3}||nm{4}||tp{5}||ed", _Graph.UnsafeID, Convert.ToUInt32(Field("dev"), 16),
+                Field("sid"), Convert.ToUInt64(Field("tri"), 16), Field("cap"), (int)GraphDescription.EType.DsChannel);
+        }
+
+        void SetGraph(GraphID id)
+        {
+            _Graph = id;
+            _GraphChanged = true;
+            DirectEngineApiBackApi.UiCall(true);
+        }
+
+        public override void EnAPI_UIThreadCall()
+        {
+            if (!_GraphChanged)
+                return;
+            _GraphChanged = false;
+            DirectEngineApiBackApi.OnGraphEvent(DirectEngineApiBackApiOwner.GE_AfterChangeGraph, _Graph.IsGood ? _Graph.UnsafeID : 0, 0);
         }
 
         public override bool EnAPI_Scanner_ScanTransponder(TransponderInfo tr)

@@ -110,6 +110,8 @@ namespace Host
             Entry en => "[" + en.Text + "_]",
             Editor ed => "[" + ed.Text + "_]",
             PriroRel.MyViews.CheckImageView c => c.Checked ? "[x]" : "[ ]",
+            // The radio view's audio visualisation only draws: printed by its class (its style).
+            PriroRel.AudioVisualizationItems.AudioVisualizationBaseItem => "(drawing)",
             // A view that shows only an image and takes a click: by the name the program gives it
             // (a tool bar button's model), else by its class.
             View v when v is PriroRel.MyViews.ImageButtonView || (v is Image && v.GestureRecognizers.Count > 0)

@@ -5,7 +5,8 @@ namespace Tests.UIOsd
 {
     /// <summary>
     /// The OSD of the running program (Linux host, LibVLC): channel info after a channel switch,
-    /// the volume panel after a volume change and mute, the pause state of a file.
+    /// the volume panel after a volume change and mute, the pause state of a file; on the native
+    /// engine's stand-in, the radio OSD's visualisation styles.
     /// </summary>
     public class OsdHostTests
     {
@@ -89,6 +90,63 @@ namespace Tests.UIOsd
             finally
             {
                 try { Directory.Delete(data, true); File.Delete(m3u); File.Delete(clip); } catch { }
+            }
+        }
+
+        /// <summary>
+        /// From the first start: the music folder source (its folder typed in), the native engine and
+        /// touch controls chosen in the options; its file plays as radio, and the radio OSD's
+        /// visualisation button lists "disabled" and the styles. A chosen style is shown in the radio
+        /// view, another takes its place, "disabled" takes it away.
+        /// </summary>
+        [Fact]
+        public void TheRadioViewShowsTheVisualisationStyleChosenFromItsOsd()
+        {
+            var data = Tests.Host.HostSession.NewDataDir();
+            var music = data + "-music";
+            Directory.CreateDirectory(music);
+            Tests.Host.HostSessionTests.WriteMp3(Path.Combine(music, "song.mp3"));
+            try
+            {
+                using var h = new Tests.Host.HostSession(data);
+                h.WaitFor("left side: TvSources");
+                string Step(string line, string until, string poke = null)
+                {
+                    h.Send(line);
+                    return h.WaitFor(until, poke);
+                }
+                Step("click #My Music folder", "left side: LocalFolderProperties");
+                Step("click _", "====");
+                Step("type " + music, music + "_]");
+                Step("click #Button_OK", "left side: TvSources");
+                Step("click #Button_OK", "#Action_ChannelList");
+                Step("click #Settings", "#Options");
+                Step("click #Options", "#Options_Playback");
+                Step("click #Options_Playback", "left side: Options_Player");
+                Step("click #Engine", "CaptionLabel: ProgDVB Engine");
+                Step("click ProgDVB Engine", "Label: ProgDVB Engine");
+                Step("click #Button_OK", "#Options_Controls");
+                Step("click #Options_Controls", "#More options");
+                Step("click #More options", "#UseTouchControlLabel");
+                Step("click #UseTouchControlLabel", "#UseTouchControlLabel\nCheckImageView: [x]");
+                Step("click #Button_OK", "#Options_Controls");
+                Step("Home", "#Action_ChannelList");
+                Step("click #Action_ChannelList", "#My Music folder");
+                Step("click #My Music folder", "- song");
+                Assert.Contains("right side: Radio", Step("Enter", "<IndicatorToggleSpectr>", "Shift"));
+                Assert.Contains("CaptionLabel: #Subtitles_Disabled\nCaptionLabel: Modern waveform\nCaptionLabel: Mirror equalizer\nCaptionLabel: Circular spectrum\n" +
+                    "CaptionLabel: Digital rain\nCaptionLabel: DNA helix\nCaptionLabel: High density neon wave\nCaptionLabel: Neon fountain\n", Step("click IndicatorToggleSpectr", "Neon fountain"));
+                Step("click Neon fountain", "AudioVisualizationItem_NeonFountain: (drawing)");
+                Step("click IndicatorToggleSpectr", "Mirror equalizer");
+                Assert.DoesNotContain("NeonFountain", Step("click Mirror equalizer", "AudioVisualizationItem_MirrorEqualizer: (drawing)").Split("==== screen")[^1]);
+                Step("click IndicatorToggleSpectr", "#Subtitles_Disabled");
+                Assert.DoesNotContain("AudioVisualizationItem", Step("click #Subtitles_Disabled", "\n====\n").Split("==== screen")[^1]);
+                Assert.Equal(0, h.Quit());
+                Assert.DoesNotContain("UI thread:", h.Output);
+            }
+            finally
+            {
+                try { Directory.Delete(data, true); Directory.Delete(music, true); } catch { }
             }
         }
     }

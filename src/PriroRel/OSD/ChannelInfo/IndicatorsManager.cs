@@ -26,6 +26,8 @@ namespace PriroRel.OSD.ChannelInfo
 		public void CreateButton(StackLayout parent, bool smallButtonMode)
 		{
 			_Button = new MyViews.ImageButtonView(false);
+			// Named by its indicator, as a tool bar button is by its model.
+			_Button.AutomationId = _Owner.GetType().Name;
 			// Starts hidden until the owner's first visibility update calls
 			// UpdateLogoImageAndVisible.
 			_Button.IsVisible = false;
