@@ -40,9 +40,19 @@ namespace Tests
         readonly StringBuilder _Output = new StringBuilder();
         int _Mark;
 
-        public HostSession(string data, params string[] args)
+        /// <summary>The end of a screen that the host prints.</summary>
+        public const string ScreenEnd = "\n====\n";
+
+        public HostSession(string data, params string[] args) : this(null, data, args) { }
+
+        /// <summary>The same, with this assembly as the host's startup hook and the variables that tell it what to do.</summary>
+        public HostSession(IDictionary<string, string> hook, string data, params string[] args)
         {
             var psi = HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray());
+            foreach (var v in hook ?? new Dictionary<string, string>())
+                psi.Environment[v.Key] = v.Value;
+            if (hook != null)
+                psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(HostSession).Assembly.Location;
             _Process = Process.Start(psi);
             _Process.OutputDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
             _Process.ErrorDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
@@ -52,17 +62,31 @@ namespace Tests
 
         public string Output { get { lock (_Output) return _Output.ToString(); } }
 
+        /// <summary>The last whole screen printed, or "".</summary>
+        public string LastScreen
+        {
+            get
+            {
+                string o = Output;
+                int end = o.LastIndexOf(ScreenEnd), start = end < 0 ? -1 : o.LastIndexOf("==== screen", end);
+                return start < 0 ? "" : o.Substring(start, end + ScreenEnd.Length - start);
+            }
+        }
+
         /// <summary>
         /// Waits until the output since the last send shows text; returns that output. The host
         /// prints the screen after each input only: where the program changes it by itself, poke
         /// (a key with no effect there) is sent every two seconds.
         /// </summary>
-        public string WaitFor(string text, string poke = null)
+        public string WaitFor(string text, string poke = null) => WaitFor(o => o.Contains(text), poke, text);
+
+        /// <summary>The same until shown holds for that output (or for the program's files or a server's requests).</summary>
+        public string WaitFor(Func<string, bool> shown, string poke = null, string text = "the state waited for")
         {
             for (int i = 0; i < 1200; i++)
             {
                 string o = Output.Substring(_Mark);
-                if (o.Contains(text))
+                if (shown(o))
                     return o;
                 if (_Process.HasExited)
                     break;
@@ -77,6 +101,51 @@ namespace Tests
         {
             _Mark = Output.Length;
             _Process.StandardInput.WriteLine(line);
+        }
+
+        /// <summary>Sends the line, then waits for text (with the poke) as WaitFor does; returns the output since the line.</summary>
+        public string Send(string line, string text, string poke = null)
+        {
+            Send(line);
+            return WaitFor(text, poke);
+        }
+
+        /// <summary>Sends the line, then waits until the last screen after it shows the state (with the poke); returns that screen.</summary>
+        public string Send(string line, Func<string, bool> screen, string poke = null)
+        {
+            Send(line);
+            WaitFor(o => o.Contains(ScreenEnd) && screen(LastScreen), poke);
+            return LastScreen;
+        }
+
+        /// <summary>
+        /// Sends each step's line once the step before has shown its text and the rest of that screen (the
+        /// screen is printed on input only: F11, which only prints it, is typed meanwhile); returns the
+        /// output of each step.
+        /// </summary>
+        public string[] Steps(params (string line, string until)[] steps) => steps.Select(s =>
+        {
+            Send(s.line);
+            return WaitFor(o => o.IndexOf(s.until) is int i && i >= 0 && o.IndexOf(ScreenEnd, i) >= 0, "F11", s.until);
+        }).ToArray();
+
+        /// <summary>
+        /// Starts the host on the data folder (and the file), runs the steps from its first screen on, quits.
+        /// Returns the exit code, the output and that of each step.
+        /// </summary>
+        public static (int exitCode, string output, string[] steps) Run(string data, string file, params (string line, string until)[] steps)
+        {
+            using var h = new HostSession(data, file == null ? new string[0] : new[] { file });
+            h.WaitFor(ScreenEnd);
+            var seen = h.Steps(steps);
+            return (h.Quit(), h.Output, seen);
+        }
+
+        /// <summary>The same with lines that wait for the screen answering them.</summary>
+        public static (int exitCode, string output) Run(string data, string file, params string[] lines)
+        {
+            var (exitCode, output, _) = Run(data, file, lines.Select(l => (l, ScreenEnd)).ToArray());
+            return (exitCode, output);
         }
 
         /// <summary>Closes the program through its own close path; returns its exit code.</summary>

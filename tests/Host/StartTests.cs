@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Xunit;
 
 namespace Tests.Host
@@ -8,24 +7,10 @@ namespace Tests.Host
     /// </summary>
     public class StartTests
     {
-        static (int exitCode, string output) RunHost(params string[] lines)
-        {
-            var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
-            var psi = HostProcess.StartInfo("/data", data);
-            using var p = Process.Start(psi);
-            var err = p.StandardError.ReadToEndAsync();
-            foreach (var l in lines)
-                p.StandardInput.WriteLine(l);
-            p.StandardInput.Close();
-            var output = p.StandardOutput.ReadToEndAsync();
-            Assert.True(p.WaitForExit(90000), "the host did not end");
-            return (p.ExitCode, output.Result + err.Result);
-        }
-
         [Fact]
         public void WithNoChannelsTheStartOpensTvSourcesWhereKeysOpenASourceAndQuitEnds()
         {
-            var (exitCode, output) = RunHost("Down", "Down", "Enter", "quit");
+            var (exitCode, output) = HostSession.Run(HostSession.NewDataDir(), null, "Down", "Down", "Enter");
             Assert.True(exitCode == 0, output);
             var screens = output.Split("==== screen").Skip(1).ToArray();
             Assert.Equal(4, screens.Length);
@@ -39,7 +24,7 @@ namespace Tests.Host
         [Fact]
         public void SettingsOptionsListsTheOptionsPagesAndOpensOne()
         {
-            var (exitCode, output) = RunHost("Home", "Down", "Down", "Down", "Down", "Down", "Enter", "Down", "Enter", "Down", "Enter", "quit");
+            var (exitCode, output) = HostSession.Run(HostSession.NewDataDir(), null, "Home", "Down", "Down", "Down", "Down", "Down", "Enter", "Down", "Enter", "Down", "Enter");
             Assert.True(exitCode == 0, output);
             var screens = output.Split("==== screen");
             Assert.Contains("#Options_UserInterface", screens[^2]);

@@ -1,6 +1,4 @@
-using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using System.Text;
 using TALSALIA.Engines;
 using UIC.Teletext;
 using Xunit;
@@ -22,36 +20,19 @@ namespace Tests.Teletext
 			Directory.CreateDirectory(data);
 			var file = Path.Combine(data, "clip.ts");
 			File.WriteAllBytes(file, new byte[188]);
-			var psi = HostProcess.StartInfo("/data", data);
-			psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(TeletextHostTests).Assembly.Location;
-			psi.Environment["TXT_HOST"] = file;
-			var output = new StringBuilder();
-			using var p = new Process { StartInfo = psi };
-			p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-			p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-			p.Start();
-			p.BeginOutputReadLine();
-			p.BeginErrorReadLine();
-			var until = DateTime.UtcNow.AddSeconds(60);
-			string Out() { lock (output) return output.ToString(); }
+			using var h = new HostSession(new Dictionary<string, string> { ["TXT_HOST"] = file }, data);
 			// each key once the line that shows the state before it is out
-			foreach (var (waitFor, lines) in new[] {
-				("txt open", new[] { "Up" }), // the screen is laid out: the panel starts
-				("txt page 100/0: Index 301", new[] { "3", "0", "1" }), // typed on the page number box, which has the focus
-				("txt page 301/1: one", new[] { "click #Teletext_Subpage 1" }),
-				("txt page 301/2: two", new[] { "click #M3u Codepage" }),
-				("CaptionLabel: Turkish", new[] { "click German" }), // the code page list: the engine decodes in it
-				("txt closed", new[] { "quit" }) })
-			{
-				while (DateTime.UtcNow < until && !p.HasExited && !Out().Contains(waitFor))
-					Thread.Sleep(50);
-				foreach (var line in lines)
-					p.StandardInput.WriteLine(line);
-			}
-			p.StandardInput.Close();
-			Assert.True(p.WaitForExit(60000), "the host did not end");
-			p.WaitForExit();
-			var o = Out();
+			h.WaitFor("txt open");
+			h.Send("Up"); // the screen is laid out: the panel starts
+			h.WaitFor(_ => h.Output.Contains("txt page 100/0: Index 301"));
+			foreach (var digit in new[] { "3", "0" }) // typed on the page number box, which has the focus
+				h.Send(digit, HostSession.ScreenEnd);
+			h.Send("1", "txt page 301/1: one");
+			h.Send("click #Teletext_Subpage 1", "txt page 301/2: two");
+			h.Send("click #M3u Codepage", "CaptionLabel: Turkish");
+			h.Send("click German", "txt closed"); // the code page list: the engine decodes in it
+			h.Quit();
+			var o = h.Output;
 			try { Directory.Delete(data, true); } catch (IOException) { }
 			Assert.Contains("txt open: left=TeletextMenu right=Teletext", o);
 			Assert.Contains("txt page 100/0: Index 301 parser=True codepage=0", o);

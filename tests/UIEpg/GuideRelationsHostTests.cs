@@ -24,58 +24,51 @@ namespace Tests.UIEpg
 					xml.Append($"<programme start=\"{T(start.AddHours(i))}\" stop=\"{T(start.AddHours(i + 1))}\" channel=\"{id}\"><title lang=\"en\">{name} show {i}</title></programme>\n");
 			using var server = new ServedFolder("guide.xml", xml.Append("</tv>\n").ToString());
 			string root = server.Root + "/";
-			int Served() { lock (server.Requests) return server.Requests.Count; }
-			var data = Path.Combine(Path.GetTempPath(), "relations-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(data);
-			var m3u = data + "-list.m3u";
-			File.WriteAllText(m3u, $"#EXTM3U url-tvg=\"{root}guide.xml\"\n#EXTINF:-1,Sport 1 HD\nhttp://127.0.0.1:9/1.ts\n" +
-				"#EXTINF:-1,Music-Box\nhttp://127.0.0.1:9/2.ts\n#EXTINF:-1,Kids TV\nhttp://127.0.0.1:9/3.ts\n");
+			// the playlist is taken as a source: its guide is read (no channel matches it by name yet)
+			var (data, m3u, output) = ImportedList.Import($"#EXTM3U url-tvg=\"{root}guide.xml\"\n#EXTINF:-1,Sport 1 HD\nhttp://127.0.0.1:9/1.ts\n" +
+				"#EXTINF:-1,Music-Box\nhttp://127.0.0.1:9/2.ts\n#EXTINF:-1,Kids TV\nhttp://127.0.0.1:9/3.ts\n",
+				read: d => File.Exists(Path.Combine(d, "EPG", "EpgAliases.txt")) && File.ReadAllText(Path.Combine(d, "EPG", "EpgAliases.txt")).Contains("guide::"));
+			// the events of a guide channel, once stored for the channel related to it
+			bool Stored(string text)
+			{
+				try { return Directory.GetFiles(Path.Combine(data, "EPG"), "Epg-*.dat").Any(f => File.ReadAllText(f).Contains(text)); }
+				catch (IOException) { return false; }
+			}
 			try
 			{
-				// the playlist is taken as a source: its guide is read (no channel matches it by name yet)
-				var epg = Path.Combine(data, "EPG");
-				var (exitCode, output, s) = GuideHostTests.RunHost(data, m3u, null,
-					("Up", null), ("Enter", x => x.Contains("left side: IPTV_Properties")),
-					("click #Button_OK", _ => Directory.Exists(epg) && Directory.GetFiles(epg, "Epg-*.dat").Length > 0));
-				Assert.True(exitCode == 0, output);
-
 				// Settings → the source → Relations: the commands
-				int before = 0;
-				(exitCode, output, s) = GuideHostTests.RunHost(data, null, null,
-					("click #Settings", x => x.Contains("#CustomM3uList")), ("click #CustomM3uList", x => x.Contains("#Relations channels with guide channels")),
-					("click #Relations channels with guide channels", x => x.Contains("#Strict auto set")),
-					("click #Strict auto set", x => x.Contains("Music-Box  guide::music.box::Music Box")),
-					("click #Relation reset", x => !x.Contains("guide::")),
-					("click #Not strict auto set", x => x.Contains("Kids TV  guide::kids::Kids")),
+				using (var h = new HostSession(data))
+				{
+					h.WaitFor(HostSession.ScreenEnd);
+					h.Send("click #Settings", x => x.Contains("#CustomM3uList"), "F11");
+					h.Send("click #CustomM3uList", x => x.Contains("#Relations channels with guide channels"), "F11");
+					Assert.Contains("Sport 1 HD  00", h.Send("click #Relations channels with guide channels", x => x.Contains("#Strict auto set"), "F11"));
+					Assert.Contains("Sport 1 HD  00", h.Send("click #Strict auto set", x => x.Contains("Music-Box  guide::music.box::Music Box"), "F11"));
+					Assert.Contains("Sport 1 HD  \n", h.Send("click #Relation reset", x => !x.Contains("guide::"), "F11").Replace("\r", ""));
+					Assert.Contains("Sport 1 HD  guide::sport.one::Sport 1", h.Send("click #Not strict auto set", x => x.Contains("Kids TV  guide::kids::Kids"), "F11"));
 					// the guide is read again for the new relations
-					("F11", _ => { before = Served(); return true; }), ("F11", _ => Served() > before),
-					("click #Time offset table", x => x.Contains("Kids TV  0:00")),
-					("click #Offset for all", null),
-					("click #Relations table", x => x.Contains("Kids TV  guide::kids::Kids")));
-				Assert.True(exitCode == 0, output);
-				Assert.DoesNotContain("UI thread:", output);
-				Assert.Contains("Sport 1 HD  00", s[2]);
-				Assert.Contains("Sport 1 HD  00", s[3]);
-				Assert.Contains("Sport 1 HD  \n", s[4].Replace("\r", ""));
-				Assert.Contains("Sport 1 HD  guide::sport.one::Sport 1", s[5]);
-				Assert.Contains("#Offset for all", s[8]);
-				Assert.Contains("Music-Box  0:00", s[9]);
+					h.WaitFor(_ => Stored("Sport 1 show"));
+					Assert.Contains("#Offset for all", h.Send("click #Time offset table", x => x.Contains("Kids TV  0:00"), "F11"));
+					Assert.Contains("Music-Box  0:00", h.Send("click #Offset for all", HostSession.ScreenEnd));
+					h.Send("click #Relations table", x => x.Contains("Kids TV  guide::kids::Kids"), "F11");
+					Assert.True(h.Quit() == 0, h.Output);
+					Assert.DoesNotContain("UI thread:", h.Output);
+				}
 
 				// after a restart the first channel plays with the events of its guide channel
-				if (NoPCL.API.Owner == null)
-					NoPCLImp.NoPLCImpementation.Init(null);
-				var ini = new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(data, "ProgTV.ini")), true, null);
-				ini.WriteInt("Controls", "SetLastChannelOnStart", 3);
-				ini.WriteString("Tooltips", "Disabled", "c");
-				(exitCode, output, s) = GuideHostTests.RunHost(data, null, null,
-					("Enter", x => x.Contains("- Sport 1 HD")), ("Enter", x => x.Contains("Sport 1 show 1")));
-				Assert.True(exitCode == 0, output);
-				Assert.Contains("CaptionLabel: Sport 1 HD", s[1]);
-				Assert.Contains("Sport 1 show 1", s[1]);
+				ImportedList.ChannelListsAtStart(data, "c");
+				using (var h = new HostSession(data))
+				{
+					h.WaitFor(HostSession.ScreenEnd);
+					h.Send("Enter", "- Sport 1 HD", "F11");
+					var playing = h.Send("Enter", x => x.Contains("Sport 1 show 1"), "F11");
+					Assert.Contains("CaptionLabel: Sport 1 HD", playing);
+					Assert.True(h.Quit() == 0, h.Output);
+				}
 			}
 			finally
 			{
-				try { Directory.Delete(data, true); File.Delete(m3u); } catch { }
+				ImportedList.Delete(data);
 			}
 		}
 	}

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Text;
 using Xunit;
 
@@ -9,37 +8,6 @@ namespace Tests.UIMenus
 	/// </summary>
 	public class MenuHostTests
 	{
-		static (int exitCode, string output) RunHost(string data, string file, params string[] lines)
-		{
-			var psi = HostProcess.StartInfo("/data", data);
-			if (file != null)
-				psi.ArgumentList.Add(file);
-			using var p = Process.Start(psi);
-			var err = p.StandardError.ReadToEndAsync();
-			var output = new StringBuilder();
-			p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-			p.BeginOutputReadLine();
-			foreach (var l in lines)
-			{
-				// "sleep N": once the program shows its first screen, the test waits N seconds
-				// (background tasks of the program run meanwhile)
-				if (l.StartsWith("sleep "))
-				{
-					for (int i = 0; i < 600 && !output.ToString().Contains("===="); i++)
-						Thread.Sleep(100);
-					Thread.Sleep(int.Parse(l.Substring(6)) * 1000);
-				}
-				else
-					p.StandardInput.WriteLine(l);
-			}
-			p.StandardInput.Close();
-			Assert.True(p.WaitForExit(90000), "the host did not end");
-			p.WaitForExit();
-			return (p.ExitCode, output + err.Result);
-		}
-
-		static string NewDataDir() => Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
-
 		/// <summary>
 		/// Home opens the main menu, Enter a submenu and Back returns; Help → About shows its panel,
 		/// which Back closes; F1 runs the online help; Ctrl+K opens the scheduler, whose new
@@ -48,8 +16,8 @@ namespace Tests.UIMenus
 		[Fact]
 		public void MainMenuSubmenusHelpHotKeysAndSchedulerWork()
 		{
-			var (exitCode, output) = RunHost(NewDataDir(), null, "Home", "Enter", "Back", "Down", "Down", "Down", "Down", "Down", "Down", "Enter",
-				"Down", "Down", "Down", "Enter", "Back", "F1", "Ctrl, K", "Enter", "quit");
+			var (exitCode, output) = HostSession.Run(HostSession.NewDataDir(), null, "Home", "Enter", "Back", "Down", "Down", "Down", "Down", "Down", "Down", "Enter",
+				"Down", "Down", "Down", "Enter", "Back", "F1", "Ctrl, K", "Enter");
 			Assert.True(exitCode == 0, output);
 			Assert.DoesNotContain("UI thread:", output);
 			var screens = output.Split("==== screen").Skip(1).ToArray();
@@ -88,7 +56,7 @@ namespace Tests.UIMenus
 		[Fact]
 		public void GuideOfALocalXmltvFileOpensFromTheServiceMenuAndAReminderIsSet()
 		{
-			var data = NewDataDir();
+			var data = HostSession.NewDataDir();
 			var media = Path.Combine(data + "-media");
 			Directory.CreateDirectory(media);
 			var start = DateTime.UtcNow.AddMinutes(-30);
@@ -100,31 +68,31 @@ namespace Tests.UIMenus
 			var m3u = Path.Combine(media, "list.m3u");
 			File.WriteAllText(m3u, "#EXTM3U url-tvg=\"" + guide + "\"\n#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n");
 
-			var (exitCode, output) = RunHost(data, m3u, "Up", "Enter", "click #Update", "sleep 3", "Home", "Down", "Down", "Down", "Down", "Enter", "click #Action_Guide",
-				"sleep 1", "Down", "sleep 1", "Down", "sleep 1",
-				"Ctrl, K", "Down", "Enter", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "Down", "Down", "Enter", "sleep 1", "Right", "quit");
-			Assert.True(exitCode == 0, output);
-			Assert.DoesNotContain("UI thread:", output);
-			var screens = output.Split("==== screen").Skip(1).ToArray();
-			Assert.Equal(28, screens.Length);
+			using var h = new HostSession(data, m3u);
+			h.WaitFor(HostSession.ScreenEnd);
+			var s = h.Steps(("Up", HostSession.ScreenEnd), ("Enter", guide), ("click #Update", HostSession.ScreenEnd));
 			// the list is installed as a source with the guide of its url-tvg
-			Assert.Contains("left side: IPTV_Properties", screens[2]);
-			Assert.Contains(guide, screens[2]);
-			Assert.Contains(Directory.GetFiles(Path.Combine(data, "EPG")), f => Path.GetFileName(f).StartsWith("Epg-") && f.EndsWith(".dat"));
-			// Service → Guide: the current list (set by the import) beside the guide list
-			Assert.Contains("#Action_Guide", screens[9]);
-			Assert.Contains("left side: ChannelList_TvRadio  right side: EPG_List", screens[10]);
-			Assert.Contains("#CustomM3uList", screens[11]);
-			// the guide list shows the programmes of the list's channel
-			Assert.Contains("- One", screens[12]);
-			Assert.True(screens[12].Split('\n').Count(l => l.Contains(")  show ")) >= 3, screens[12]);
+			Assert.Contains("left side: IPTV_Properties", s[1]);
+			var epg = Path.Combine(data, "EPG");
+			h.WaitFor(_ => Directory.Exists(epg) && Directory.GetFiles(epg).Any(f => Path.GetFileName(f).StartsWith("Epg-") && f.EndsWith(".dat")));
+			// Service → Guide: the current list (set by the import) beside the guide list, which shows the programmes of the list's channel
+			s = h.Steps(("Home", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd),
+				("Enter", "#Action_Guide"), ("click #Action_Guide", "left side: ChannelList_TvRadio  right side: EPG_List"), ("Down", "#CustomM3uList"), ("Down", ")  show 2"));
+			Assert.Contains("- One", s[^1]);
+			Assert.True(s[^1].Split('\n').Count(l => l.Contains(")  show ")) >= 3, s[^1]);
 			// Scheduler → Set a reminder: the channel picked in the channel selection (list → One), OK
-			Assert.Contains("#Reminder", screens[15]);
-			Assert.Contains("Label: One", screens[25]);
-			Assert.DoesNotContain("#Reminder", screens[26]);
-			Assert.Contains("reminder", File.ReadAllText(Path.Combine(data, "scheduler.dat")));
+			const string row = "PriroRel.PopupDialogs.PopupChannelSelectionDlg+ListItemModel";
+			s = h.Steps(("Ctrl, K", "#Set a reminder"), ("Down", HostSession.ScreenEnd), ("Enter", "[focus]\nFocusableCaptionLabel: #Channel"),
+				("Enter", "[focus]\n> " + row), ("Enter", "- " + row + "\n> " + row), ("Enter", "Label: One"),
+				("Down", "[focus]\nTextButtonView: #Button_OK"), ("Enter", HostSession.ScreenEnd));
+			Assert.Contains("#Reminder", s[2]);
+			Assert.Contains("Label: One", s[^2]);
+			Assert.DoesNotContain("#Reminder", s[^1]);
 			// the scheduler list shows the day of the new task
-			Assert.Contains("EpgEventDayModel", screens[27]);
+			h.Send("Right", "EpgEventDayModel", "F11");
+			Assert.True(h.Quit() == 0, h.Output);
+			Assert.DoesNotContain("UI thread:", h.Output);
+			Assert.Contains("reminder", File.ReadAllText(Path.Combine(data, "scheduler.dat")));
 		}
 
 		/// <summary>
@@ -135,28 +103,26 @@ namespace Tests.UIMenus
 		[Fact]
 		public void VodPageShowsTheFilmsOfALocalFolderAndPlaysOne()
 		{
-			var data = NewDataDir();
+			var data = HostSession.NewDataDir();
 			var films = data + "-films";
 			Directory.CreateDirectory(films);
 			foreach (var f in new[] { "Film One.mp4", "Film Two.mkv", "notes.txt" })
 				File.WriteAllText(Path.Combine(films, f), "");
-			var (exitCode, output) = RunHost(data, null, "click #FilesInFolder", "click #Button_OK", "quit");
+			var (exitCode, output) = HostSession.Run(data, null, "click #FilesInFolder", "click #Button_OK");
 			Assert.True(exitCode == 0, output);
 			var ini = Path.Combine(data, "DiseqTree.ini");
 			var text = File.ReadAllText(ini);
 			Assert.Contains("Folder=\r\n", text);
 			File.WriteAllText(ini, text.Replace("Folder=\r\n", "Folder=" + films + "\r\n"));
 
-			(exitCode, output) = RunHost(data, null, "Ctrl, Shift, V", "sleep 2", "Down", "Enter", "quit");
+			string[] s;
+			(exitCode, output, s) = HostSession.Run(data, null, ("Ctrl, Shift, V", "left side: VOD"), ("F11", "FocusableCaptionLabel: 2"), ("Down", HostSession.ScreenEnd), ("Enter", "right side: Video2"));
 			Assert.True(exitCode == 0, output);
 			Assert.DoesNotContain("UI thread:", output);
-			var screens = output.Split("==== screen").Skip(1).ToArray();
-			Assert.Equal(4, screens.Length);
-			Assert.Contains("left side: VOD", screens[1]);
 			// the two films (not the text file), the count under them
-			Assert.Equal(2, screens[2].Split('\n').Count(l => l.TrimStart().StartsWith("> ") || l.TrimStart().StartsWith("- ")));
-			Assert.Contains("FocusableCaptionLabel: 2", screens[2]);
-			Assert.Contains("right side: Video2", screens[3]);
+			var page = s[2].Split("==== screen")[^1];
+			Assert.Equal(2, page.Split('\n').Count(l => l.TrimStart().StartsWith("> ") || l.TrimStart().StartsWith("- ")));
+			Assert.Contains("FocusableCaptionLabel: 2", page);
 		}
 	}
 }

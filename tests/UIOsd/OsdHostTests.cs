@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Xunit;
 
 namespace Tests.UIOsd
@@ -9,42 +8,6 @@ namespace Tests.UIOsd
     /// </summary>
     public class OsdHostTests
     {
-        /// <summary>
-        /// Starts the host with the hook on the data folder and the file, types the lines one at a
-        /// time (each after the screen of the one before), waits for the hook's end, then quits.
-        /// </summary>
-        static (int exitCode, string output) RunHost(string data, string file, string hookFile, params string[] lines)
-        {
-            var psi = HostProcess.StartInfo("/data", data, file);
-            psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(OsdHostTests).Assembly.Location;
-            psi.Environment["UIOSD_RUN"] = hookFile;
-            var output = new System.Text.StringBuilder();
-            using var p = new Process { StartInfo = psi };
-            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            p.Start();
-            p.BeginOutputReadLine();
-            p.BeginErrorReadLine();
-            string Out() { lock (output) return output.ToString(); }
-            int Screens() => Out().Split("==== screen").Length - 1;
-            void WaitScreens(int n) { for (int i = 0; i < 400 && Screens() < n; i++) Thread.Sleep(50); }
-            WaitScreens(1);
-            foreach (var l in lines)
-            {
-                int n = Screens();
-                p.StandardInput.WriteLine(l);
-                WaitScreens(n + 1);
-                Thread.Sleep(150);
-            }
-            for (int i = 0; i < 1800 && !Out().Contains("osd done"); i++)
-                Thread.Sleep(50);
-            p.StandardInput.WriteLine("quit");
-            p.StandardInput.Close();
-            Assert.True(p.WaitForExit(60000), "the host did not end");
-            p.WaitForExit();
-            return (p.ExitCode, Out());
-        }
-
         [Fact]
         public void TheOsdShowsTheChannelAfterASwitchTheVolumeAndMuteAndThePauseOfAFile()
         {
@@ -53,7 +16,7 @@ namespace Tests.UIOsd
             server.Put("one.y4m", video);
             server.Put("two.y4m", video);
             string url = server.Root + "/";
-            var data = Path.Combine(Path.GetTempPath(), "uiosd-" + Guid.NewGuid().ToString("N"));
+            var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
             // no sound card here: LibVLC's silent audio output
             File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
@@ -67,8 +30,11 @@ namespace Tests.UIOsd
             try
             {
                 // the list given at start is imported (the question answered OK); the hook then plays
-                var (exitCode, output) = RunHost(data, m3u, clip, "Enter");
-                Assert.True(exitCode == 0, output);
+                using var h = new HostSession(new Dictionary<string, string> { ["UIOSD_RUN"] = clip }, data, m3u);
+                h.WaitFor("#Do you wish use this file like list of channels");
+                h.Send("Enter", "osd done");
+                Assert.True(h.Quit() == 0, h.Output);
+                var output = h.Output;
                 string Line(string step) => output.Split('\n').FirstOrDefault(l => l.StartsWith("osd " + step + ":"))?.Trim() ?? "";
                 Assert.True(Line("channel").StartsWith("osd channel: TvChannelInfo") && Line("channel").Contains("| 1. Chan One"), output);
                 Assert.True(Line("channel+").StartsWith("osd channel+: TvChannelInfo") && Line("channel+").Contains("| 2. Chan Two"), output);
