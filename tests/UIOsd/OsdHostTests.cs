@@ -68,13 +68,13 @@ namespace Tests.UIOsd
         [Fact]
         public void TheRadioViewShowsTheVisualisationStyleChosenFromItsOsd()
         {
-            var data = Tests.Host.HostSession.NewDataDir();
+            var data = HostSession.NewDataDir();
             var music = data + "-music";
             Directory.CreateDirectory(music);
             Tests.Host.HostSessionTests.WriteMp3(Path.Combine(music, "song.mp3"));
             try
             {
-                using var h = new Tests.Host.HostSession(data);
+                using var h = new HostSession(data);
                 h.WaitFor("left side: TvSources");
                 string Step(string line, string until, string poke = null)
                 {
