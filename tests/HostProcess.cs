@@ -38,11 +38,13 @@ namespace Tests
     {
         readonly Process _Process;
         readonly StringBuilder _Output = new StringBuilder();
-        int _Mark;
+        int _Mark, _Asked;
 
-        public HostSession(string data, params string[] args)
+        public HostSession(string data, params string[] args) : this(HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray())) { }
+
+        /// <summary>The host as given (e.g. with a startup hook in its environment).</summary>
+        public HostSession(ProcessStartInfo psi)
         {
-            var psi = HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray());
             _Process = Process.Start(psi);
             _Process.OutputDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
             _Process.ErrorDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
@@ -50,7 +52,18 @@ namespace Tests
             _Process.BeginErrorReadLine();
         }
 
+        /// <summary>The host on the data folder, once the program has started.</summary>
+        public static HostSession Start(string data, params string[] args)
+        {
+            var h = new HostSession(data, args);
+            h.WaitFor("Sp.MA Started");
+            return h;
+        }
+
         public string Output { get { lock (_Output) return _Output.ToString(); } }
+
+        /// <summary>The last screen printed so far.</summary>
+        public string LastScreen => Output.Split("==== screen")[^1];
 
         /// <summary>
         /// Waits until the output since the last send shows text; returns that output. The host
@@ -62,12 +75,18 @@ namespace Tests
             for (int i = 0; i < 1200; i++)
             {
                 string o = Output.Substring(_Mark);
-                if (o.Contains(text))
+                // once the screen that shows it is printed whole, and each line sent (pokes too) answered,
+                // so that no answer is left to be taken for the next line's
+                if (o.Contains(text) && o.LastIndexOf("==== screen") <= o.LastIndexOf("\n====\n")
+                    && new[] { "==== screen", "no such view", "no text box in focus", "unknown key", "no file picker open" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length) >= _Asked)
                     return o;
                 if (_Process.HasExited)
                     break;
                 if (poke != null && i % 20 == 19)
+                {
                     _Process.StandardInput.WriteLine(poke);
+                    _Asked++;
+                }
                 Thread.Sleep(100);
             }
             throw new Xunit.Sdk.XunitException("not shown: " + text + "\n" + Output);
@@ -76,7 +95,24 @@ namespace Tests
         public void Send(string line)
         {
             _Mark = Output.Length;
+            _Asked = 1;
             _Process.StandardInput.WriteLine(line);
+        }
+
+        /// <summary>Sends the line, then waits until the output shows until (as WaitFor does); returns that output.</summary>
+        public string Send(string line, string until, string poke = null)
+        {
+            Send(line);
+            return WaitFor(until, poke);
+        }
+
+        /// <summary>Sends each line once the screen answering the one before is printed; returns the output since the last.</summary>
+        public string SendEach(params string[] lines)
+        {
+            string o = null;
+            foreach (var l in lines)
+                o = Send(l, "====");
+            return o;
         }
 
         /// <summary>Closes the program through its own close path; returns its exit code.</summary>
@@ -87,6 +123,14 @@ namespace Tests
             Assert.True(_Process.WaitForExit(90000), "the host did not end");
             _Process.WaitForExit();
             return _Process.ExitCode;
+        }
+
+        /// <summary>Quits; the program must end with exit code 0 and no exception on its UI thread. Returns the output.</summary>
+        public string QuitClean()
+        {
+            Assert.True(Quit() == 0, Output);
+            Assert.DoesNotContain("UI thread:", Output);
+            return Output;
         }
 
         public void Dispose()

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Xunit;
 
 namespace Tests.Providers
@@ -9,69 +8,6 @@ namespace Tests.Providers
     /// </summary>
     public class AccountHostTests
     {
-        /// <summary>
-        /// The host on a data folder, each line typed after the answer to the one before.
-        /// </summary>
-        sealed class HostRun : IDisposable
-        {
-            readonly Process m_Process;
-            readonly System.Text.StringBuilder m_Output = new System.Text.StringBuilder();
-
-            public HostRun(string data)
-            {
-                m_Process = new Process { StartInfo = HostProcess.StartInfo("/data", data) };
-                m_Process.OutputDataReceived += (s, e) => { lock (m_Output) m_Output.AppendLine(e.Data); };
-                m_Process.ErrorDataReceived += (s, e) => { lock (m_Output) m_Output.AppendLine(e.Data); };
-                m_Process.Start();
-                m_Process.BeginOutputReadLine();
-                m_Process.BeginErrorReadLine();
-                SpinWait.SpinUntil(() => Output.Contains("Sp.MA Started"), 60000);
-            }
-
-            public string Output { get { lock (m_Output) return m_Output.ToString(); } }
-
-            public string Last => Output.Split("==== screen")[^1];
-
-            int Answers()
-            {
-                var o = Output;
-                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
-            }
-
-            public void Type(params string[] lines)
-            {
-                foreach (var l in lines)
-                {
-                    int n = Answers();
-                    m_Process.StandardInput.WriteLine(l);
-                    SpinWait.SpinUntil(() => Answers() > n, 10000);
-                }
-            }
-
-            /// <summary>Until the screen shows the text (a key makes the host show it again).</summary>
-            public void WaitFor(string text, string key = "Up")
-            {
-                for (int i = 0; i < 60 && !Last.Contains(text); i++)
-                {
-                    Thread.Sleep(500);
-                    Type(key);
-                }
-                Assert.True(Last.Contains(text), text + " not shown:\n" + Output);
-            }
-
-            public void Dispose()
-            {
-                try
-                {
-                    m_Process.StandardInput.WriteLine("quit");
-                    if (!m_Process.WaitForExit(60000))
-                        m_Process.Kill(true);
-                }
-                catch (Exception) { }
-                m_Process.Dispose();
-            }
-        }
-
         static string NewData()
         {
             var d = Path.Combine(Path.GetTempPath(), "account-" + Guid.NewGuid().ToString("N"));
@@ -116,18 +52,20 @@ namespace Tests.Providers
             var data = NewData();
             try
             {
-                using var h = new HostRun(data);
-                h.Type(Source(7, "Enter", "Enter", "type user", "Down", "Enter", "type bad", "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK"));
+                using var h = HostSession.Start(data);
+                h.SendEach(Source(7, "Enter", "Enter", "type user", "Down", "Enter", "type bad", "Down", "Enter", "type " + srv.Root, "click #Button_OK", "click #Button_OK"));
                 // the panel refuses the account: its page opens with the refusal
-                h.WaitFor("Login refused (auth 0)");
-                Assert.Contains("left side: Xtream_IptvOrgPrototype_IPTV_Xtream", h.Last);
+                h.WaitFor("Login refused (auth 0)", "Shift");
+                Assert.Contains("left side: Xtream_IptvOrgPrototype_IPTV_Xtream", h.LastScreen);
                 // the password mended on that page, then its Update
-                h.Type("Down", "Enter", "type p&w", "click #Update");
+                h.SendEach("Down", "Enter", "type p&w", "click #Update");
                 WaitAsked(srv, "GET /player_api.php?username=user&password=p%26w&action=get_live_streams");
                 WaitForChannel(data, "Two");
-                h.Type("click #Button_OK", "click #Button_OK");
-                h.Type(PlayFirstChannel);
+                // the page's OK (it opened by itself: no TV sources behind it)
+                h.SendEach("click #Button_OK");
+                h.SendEach(PlayFirstChannel);
                 WaitAsked(srv, "GET /live/user/p&w/1.ts");
+                h.Quit();
             }
             finally
             {
@@ -142,18 +80,19 @@ namespace Tests.Providers
             var data = NewData();
             try
             {
-                using var h = new HostRun(data);
+                using var h = HostSession.Start(data);
                 // the MAC, the portal's address, Login
-                h.Type(Source(6, "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:02", "Down", "Down", "Down", "Down", "Enter",
+                h.SendEach(Source(6, "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:02", "Down", "Down", "Down", "Down", "Enter",
                     "type " + srv.Root + "/stalker_portal/c/", "click #Button_Login"));
                 WaitAsked(srv, "action=get_profile");
-                h.WaitFor("Device is not registered");
-                Assert.Contains("left side: OTTProperties", h.Last);
+                h.WaitFor("Device is not registered", "Shift");
+                Assert.Contains("left side: OTTProperties", h.LastScreen);
                 // the known box
-                h.Type("click MAC", "Enter", "type 00:1A:79:00:00:01", "click #Button_Login");
-                h.WaitFor("#state_Connected");
-                h.Type("click #Button_OK", "click #Button_OK");
+                h.SendEach("click MAC", "Enter", "type 00:1A:79:00:00:01", "click #Button_Login");
+                h.WaitFor("#state_Connected", "Shift");
+                h.SendEach("click #Button_OK", "click #Button_OK");
                 WaitAsked(srv, "action=get_all_channels");
+                h.Quit();
             }
             finally
             {
@@ -170,25 +109,27 @@ namespace Tests.Providers
             var data = NewData();
             try
             {
-                using (var h = new HostRun(data))
+                using (var h = HostSession.Start(data))
                 {
-                    h.Type(Source(13, "Enter", "Enter", "type u1", "Down", "Enter", "type pw", "Down", "Down", "Enter", "type " + srv.Root + "/kapi", "click #Button_Login"));
-                    h.WaitFor("#state_Connected");
-                    h.Type("click #Button_OK", "click #Button_OK");
+                    h.SendEach(Source(13, "Enter", "Enter", "type u1", "Down", "Enter", "type pw", "Down", "Down", "Enter", "type " + srv.Root + "/kapi", "click #Button_Login"));
+                    h.WaitFor("#state_Connected", "Shift");
+                    h.SendEach("click #Button_OK", "click #Button_OK");
                     WaitAsked(srv, "GET /kapi/xml/channel_list?MW_SSID=");
                     WaitForChannel(data, "K Two");
-                    h.Type(PlayFirstChannel);
+                    h.SendEach(PlayFirstChannel);
                     WaitAsked(srv, "GET /kapi/xml/get_url?cid=1&MW_SSID=");
                     WaitAsked(srv, "GET /stream/k1.ts");
+                    h.Quit();
                 }
                 lock (srv.Requests)
                     srv.Requests.Clear();
                 // the next start plays the last channel: a new session, its URL asked for again
-                using (var h = new HostRun(data))
+                using (var h = HostSession.Start(data))
                 {
                     WaitAsked(srv, "GET /kapi/xml/get_url?cid=1&MW_SSID=");
                     WaitAsked(srv, "GET /stream/k1.ts");
-                    h.WaitFor("right side: Video2");
+                    h.WaitFor("right side: Video2", "Shift");
+                    h.Quit();
                 }
             }
             finally
@@ -204,12 +145,13 @@ namespace Tests.Providers
             var data = NewData();
             try
             {
-                using var h = new HostRun(data);
+                using var h = HostSession.Start(data);
                 // the playlist source: its URL, Update
-                h.Type("Down", "Down", "Enter", "Enter", "Enter", "type " + srv.Root + "/missing.m3u", "click #Update");
+                h.SendEach("Down", "Down", "Enter", "Enter", "Enter", "type " + srv.Root + "/missing.m3u", "click #Update");
                 WaitAsked(srv, "GET /missing.m3u");
-                h.WaitFor("(404)");
-                Assert.DoesNotContain("#Completed", h.Last);
+                h.WaitFor("(404)", "Shift");
+                Assert.DoesNotContain("#Completed", h.LastScreen);
+                h.Quit();
             }
             finally
             {

@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.Text;
 using Xunit;
 
 namespace Tests.UIActions
@@ -10,41 +8,6 @@ namespace Tests.UIActions
     /// </summary>
     public class ActionsHostTests
     {
-        /// <summary>
-        /// Runs the host on the data folder and the list file with the hook; each step waits for a
-        /// text of the output (bounded), then types its line.
-        /// </summary>
-        static (int exitCode, string output) RunHost(string data, string file, params (string waitFor, string line)[] steps)
-        {
-            var psi = HostProcess.StartInfo("/data", data, file);
-            psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(ActionsHostTests).Assembly.Location;
-            psi.Environment["UIACT_RUN"] = "1";
-            var output = new StringBuilder();
-            using var p = new Process { StartInfo = psi };
-            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            p.Start();
-            p.BeginOutputReadLine();
-            p.BeginErrorReadLine();
-            var until = DateTime.UtcNow.AddSeconds(120);
-            foreach (var (waitFor, line) in steps)
-            {
-                while (DateTime.UtcNow < until && !p.HasExited)
-                {
-                    lock (output)
-                        if (output.ToString().Contains(waitFor))
-                            break;
-                    Thread.Sleep(50);
-                }
-                p.StandardInput.WriteLine(line);
-            }
-            p.StandardInput.Close();
-            Assert.True(p.WaitForExit(60000), "the host did not end");
-            p.WaitForExit();
-            lock (output)
-                return (p.ExitCode, output.ToString());
-        }
-
         /// <summary>The state printed after the action (or hot key) of that name.</summary>
         static string After(string output, string prefix)
         {
@@ -63,10 +26,15 @@ namespace Tests.UIActions
             try
             {
                 // the list given at start: the question OK, the source's properties OK; the hook then plays both channels and runs the actions
-                var (exitCode, output) = RunHost(data, m3u, ("==== screen", "Enter"), ("left side: IPTV_Properties", "click #Button_OK"), ("act done", "quit"));
-                Assert.True(exitCode == 0, output);
+                var psi = HostProcess.StartInfo("/data", data, m3u);
+                psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(ActionsHostTests).Assembly.Location;
+                psi.Environment["UIACT_RUN"] = "1";
+                using var h = new HostSession(psi);
+                h.WaitFor("==== screen");
+                h.Send("Enter", "left side: IPTV_Properties");
+                h.Send("click #Button_OK", "act done");
+                var output = h.QuitClean();
                 Assert.Contains("act done", output);
-                Assert.DoesNotContain("UI thread:", output);
                 Assert.DoesNotContain(": FAIL", output);
                 // every action was found by its key and run
                 Assert.DoesNotContain(": notrun", output);

@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.Text;
 using Xunit;
 
 namespace Tests.UIDialogs
@@ -11,63 +9,6 @@ namespace Tests.UIDialogs
     /// </summary>
     public class DialogPanelsWalkTests
     {
-        /// <summary>The host's answers so far: a screen, or a line saying a command did nothing.</summary>
-        static int Answers(System.Text.StringBuilder output)
-        {
-            lock (output)
-            {
-                var o = output.ToString();
-                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
-            }
-        }
-
-        /// <summary>
-        /// Runs the host with the walk of the given modes; each step waits for a line of the
-        /// output, then types its lines.
-        /// </summary>
-        static (int exitCode, string output) RunHostWalk(string data, string modes, params (string waitFor, Action check, string[] lines)[] steps)
-        {
-            var psi = HostProcess.StartInfo("/data", data);
-            psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DialogPanelsWalkTests).Assembly.Location;
-            psi.Environment["UIDLG_WALK"] = modes;
-            psi.Environment["UIDLG_REOPEN"] = "1";
-            psi.Environment["UIDLG_CHANNELS"] = "1";
-            var output = new StringBuilder();
-            using var p = new Process { StartInfo = psi };
-            p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            p.Start();
-            p.BeginOutputReadLine();
-            p.BeginErrorReadLine();
-            var until = DateTime.UtcNow.AddSeconds(60);
-            foreach (var (waitFor, check, lines) in steps)
-            {
-                while (DateTime.UtcNow < until && !p.HasExited)
-                {
-                    lock (output)
-                        if (output.ToString().Contains(waitFor))
-                            break;
-                    Thread.Sleep(50);
-                }
-                check?.Invoke();
-                foreach (var l in lines)
-                {
-                    // as a person types: the next key once the screen of this one is shown, so what
-                    // the program posts to the UI thread meanwhile runs before it
-                    int shown = Answers(output);
-                    p.StandardInput.WriteLine(l);
-                    for (int i = 0; i < 100 && Answers(output) == shown; i++)
-                        Thread.Sleep(50);
-                }
-            }
-            p.StandardInput.WriteLine("quit");
-            p.StandardInput.Close();
-            Assert.True(p.WaitForExit(60000), "the host did not end");
-            p.WaitForExit();
-            lock (output)
-                return (p.ExitCode, output.ToString());
-        }
-
         static string Ini(string data) => File.Exists(Path.Combine(data, "ProgTV.win.ini")) ? File.ReadAllText(Path.Combine(data, "ProgTV.win.ini")) : "";
 
         [Fact]
@@ -109,13 +50,23 @@ namespace Tests.UIDialogs
                 // first a list is imported through the TV sources (M3U source, its URL, OK, OK);
                 // the walk waits for its channel, and ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password.
                 // The popups come first: one gives its editor the focus 200 ms after it shows, and the panels after it take it back
-                var (exitCode, output) = RunHostWalk(data, string.Join(",", popups.Concat(panels).Append("SchedulerTask").Append("Options_ParentControl")),
-                    ("Sp.MA Started", null, new[] { "Down", "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK" }),
-                    ("walk done", null, new[] { "Enter", "type 1234", "click #Button_Cancel" }),
-                    ("walk reopened 1", () => Assert.DoesNotContain("Password", Ini(data)), new[] { "Enter", "type 1234", "click #Button_OK" }),
-                    ("walk reopened 2", () => Assert.Contains("Password=1234", Ini(data)), new[] { "Enter", "type 9999", "Down", "Enter", "type 5555", "click #Button_OK" }));
-                Assert.True(exitCode == 0, output);
-                Assert.DoesNotContain("UI thread:", output);
+                var psi = HostProcess.StartInfo("/data", data);
+                psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DialogPanelsWalkTests).Assembly.Location;
+                psi.Environment["UIDLG_WALK"] = string.Join(",", popups.Concat(panels).Append("SchedulerTask").Append("Options_ParentControl"));
+                psi.Environment["UIDLG_REOPEN"] = "1";
+                psi.Environment["UIDLG_CHANNELS"] = "1";
+                using var h = new HostSession(psi);
+                h.WaitFor("Sp.MA Started");
+                h.SendEach("Down", "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK");
+                h.WaitFor("walk done");
+                h.SendEach("Enter", "type 1234", "click #Button_Cancel");
+                h.WaitFor("walk reopened 1");
+                Assert.DoesNotContain("Password", Ini(data));
+                h.SendEach("Enter", "type 1234", "click #Button_OK");
+                h.WaitFor("walk reopened 2");
+                Assert.Contains("Password=1234", Ini(data));
+                h.SendEach("Enter", "type 9999", "Down", "Enter", "type 5555", "click #Button_OK");
+                var output = h.QuitClean();
                 foreach (var m in panels.Append("Options_ParentControl"))
                     Assert.Contains("walk " + m + ": " + m.Split('.')[0] + "\n", output);
                 foreach (var m in popups)

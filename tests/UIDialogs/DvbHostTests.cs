@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -13,73 +11,6 @@ namespace Tests.UIDialogs
     public class DvbHostTests
     {
         const string Tuner = "DVB-S tuner (host stand-in)", Report = "#Scanner_ReportHeader_NoChannels";
-
-        /// <summary>
-        /// The host at work: a line is typed once the answer to the one before is printed.
-        /// </summary>
-        sealed class Session
-        {
-            readonly Process _P;
-            readonly StringBuilder _Out = new();
-
-            public Session(string data)
-            {
-                _P = new Process { StartInfo = HostProcess.StartInfo("/data", data) };
-                _P.OutputDataReceived += (s, e) => { lock (_Out) _Out.AppendLine(e.Data); };
-                _P.ErrorDataReceived += (s, e) => { lock (_Out) _Out.AppendLine(e.Data); };
-                _P.Start();
-                _P.BeginOutputReadLine();
-                _P.BeginErrorReadLine();
-                for (int i = 0; i < 600 && !Output.Contains("Sp.MA Started"); i++)
-                    Thread.Sleep(50);
-            }
-
-            public string Output { get { lock (_Out) return _Out.ToString(); } }
-
-            public string Screen => Output.Split("==== screen")[^1];
-
-            int Answers()
-            {
-                var o = Output;
-                return new[] { "==== screen", "no text box in focus", "no such view", "unknown key" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length);
-            }
-
-            /// <summary>Types the line and returns the screen then shown.</summary>
-            public string Send(string line)
-            {
-                int shown = Answers();
-                _P.StandardInput.WriteLine(line);
-                for (int i = 0; i < 400 && Answers() == shown; i++)
-                    Thread.Sleep(50);
-                return Screen;
-            }
-
-            /// <summary>
-            /// What the program shows on its own (a page it opens, the scanner's report) is printed
-            /// with the next key: a key that does nothing (Shift) is pressed until the screen has the text.
-            /// </summary>
-            public string Until(string text)
-            {
-                for (int i = 0; i < 200 && !Screen.Contains(text); i++)
-                {
-                    Thread.Sleep(50);
-                    Send("Shift");
-                }
-                Assert.True(Screen.Contains(text), text + " not shown:\n" + Output);
-                return Screen;
-            }
-
-            public string Quit()
-            {
-                _P.StandardInput.WriteLine("quit");
-                _P.StandardInput.Close();
-                Assert.True(_P.WaitForExit(60000), "the host did not end");
-                _P.WaitForExit();
-                Assert.True(_P.ExitCode == 0, Output);
-                Assert.DoesNotContain("UI thread:", Output);
-                return Output;
-            }
-        }
 
         static string NewDataFolder(bool satellites = false)
         {
@@ -114,11 +45,11 @@ namespace Tests.UIDialogs
         }
 
         /// <summary>The tuner's page, from the TV sources of the start (the first Enter switches the tuner on).</summary>
-        static string OpenTuner(Session s)
+        static string OpenTuner(HostSession s)
         {
-            if (s.Send("Shift").Contains("left side: TvSources"))
-                s.Send("Enter");
-            return s.Until("left side: DVBTunerProperties");
+            if (s.Send("Shift", "====").Contains("left side: TvSources"))
+                s.Send("Enter", "====");
+            return s.WaitFor("left side: DVBTunerProperties", "Shift");
         }
 
         /// <summary>
@@ -140,26 +71,24 @@ namespace Tests.UIDialogs
             var data = NewDataFolder();
             try
             {
-                var s = new Session(data);
-                Assert.Contains(Tuner, s.Screen);
+                var s = HostSession.Start(data);
+                Assert.Contains(Tuner, s.LastScreen);
                 OpenTuner(s);
                 // the DiSEqC device: a switch is refused while unregistered
-                s.Send("click #None");
-                Assert.Contains("#Registration_Invalid_or_expired_license", s.Send("click #Switch_10"));
-                s.Quit();
+                s.Send("click #None", "====");
+                Assert.Contains("#Registration_Invalid_or_expired_license", s.Send("click #Switch_10", "===="));
+                s.QuitClean();
                 Assert.DoesNotContain("SwitchType", File.ReadAllText(Path.Combine(data, "DiseqTree.ini")));
 
-                s = new Session(data);
+                s = HostSession.Start(data);
                 OpenTuner(s);
-                s.Send("click 9750_");
-                s.Send("type 9751");
-                s.Send("click #Button_OK");
+                s.SendEach("click 9750_", "type 9751", "click #Button_OK");
                 WaitForTree(data, "LOF1=9751000");
-                s.Quit();
+                s.QuitClean();
 
-                s = new Session(data);
+                s = HostSession.Start(data);
                 Assert.Contains("NativeEntry: [9751_]", OpenTuner(s));
-                s.Quit();
+                s.QuitClean();
             }
             finally { Delete(data); }
         }
@@ -170,33 +99,29 @@ namespace Tests.UIDialogs
             var data = NewDataFolder(true);
             try
             {
-                var s = new Session(data);
+                var s = HostSession.Start(data);
                 OpenTuner(s);
-                Assert.Contains("Test Sat B", s.Send("click #Satellite positions"));
+                Assert.Contains("Test Sat B", s.Send("click #Satellite positions", "===="));
                 // the first satellite gets alias 0, then 1
-                s.Send("Enter");
-                s.Send("Right");
-                Assert.Contains("13.0° E :Test Sat A", s.Send("click #Button_OK"));
-                s.Send("click #Button_OK");
+                s.SendEach("Enter", "Right");
+                Assert.Contains("13.0° E :Test Sat A", s.Send("click #Button_OK", "===="));
+                s.Send("click #Button_OK", "====");
                 WaitForTree(data, "Alias=1");
-                s.Quit();
+                s.QuitClean();
 
                 PutDeviceAboveTheLnb(data, "ID=4\nPortCount=4\nSwitchType=1");
-                s = new Session(data);
+                s = HostSession.Start(data);
                 Assert.Contains("Label: #Switch_10", OpenTuner(s));
-                Assert.Contains("left side: LnbProperties", s.Send("click #1 13.0° E :Test Sat A"));
-                s.Send("click 9750_");
-                s.Send("type 9760");
-                s.Send("click #Button_OK");
-                s.Send("click #Button_OK");
+                Assert.Contains("left side: LnbProperties", s.Send("click #1 13.0° E :Test Sat A", "===="));
+                s.SendEach("click 9750_", "type 9760", "click #Button_OK", "click #Button_OK");
                 WaitForTree(data, "LOF1=9760000");
-                s.Quit();
+                s.QuitClean();
 
-                s = new Session(data);
+                s = HostSession.Start(data);
                 OpenTuner(s);
-                Assert.Contains("NativeEntry: [9760_]", s.Send("click #1 13.0° E :Test Sat A"));
-                Assert.Contains("Test Sat A\nCaptionLabel: 1\n", s.Send("click #Satellite positions"));
-                s.Quit();
+                Assert.Contains("NativeEntry: [9760_]", s.Send("click #1 13.0° E :Test Sat A", "===="));
+                Assert.Contains("Test Sat A\nCaptionLabel: 1\n", s.Send("click #Satellite positions", "===="));
+                s.QuitClean();
             }
             finally { Delete(data); }
         }
@@ -207,30 +132,25 @@ namespace Tests.UIDialogs
             var data = NewDataFolder();
             try
             {
-                var s = new Session(data);
+                var s = HostSession.Start(data);
                 OpenTuner(s);
-                s.Send("click #Button_OK");
+                s.Send("click #Button_OK", "====");
                 WaitForTree(data, "LOF1=");
-                s.Quit();
+                s.QuitClean();
 
                 PutDeviceAboveTheLnb(data, "ID=5\nPortCount=1");
-                s = new Session(data);
+                s = HostSession.Start(data);
                 Assert.Contains("Label: #Positioner", OpenTuner(s));
-                Assert.Contains("left side: PositionerProperties", s.Send("click #UI Options"));
-                s.Send("click USALS");
-                s.Send("click 0_");
-                s.Send("type 37.6");
-                s.Send("click 0_");
-                s.Send("type 55.75");
-                s.Send("click #Button_OK");
-                s.Quit();
+                Assert.Contains("left side: PositionerProperties", s.Send("click #UI Options", "===="));
+                s.SendEach("click USALS", "click 0_", "type 37.6", "click 0_", "type 55.75", "click #Button_OK");
+                s.QuitClean();
 
-                s = new Session(data);
+                s = HostSession.Start(data);
                 OpenTuner(s);
-                var page = s.Send("click #UI Options");
+                var page = s.Send("click #UI Options", "====");
                 Assert.Contains("NativeEntry: [37.600_]", page);
                 Assert.Contains("NativeEntry: [55.750_]", page);
-                s.Quit();
+                s.QuitClean();
             }
             finally { Delete(data); }
         }
@@ -241,14 +161,11 @@ namespace Tests.UIDialogs
             var data = NewDataFolder(true);
             try
             {
-                var s = new Session(data);
+                var s = HostSession.Start(data);
                 OpenTuner(s);
-                s.Send("click #Satellite positions");
-                s.Send("Enter");
-                s.Send("click #Button_OK");
-                s.Send("click #Button_Scan");
-                s.Until(Report);
-                var output = s.Quit();
+                s.SendEach("click #Satellite positions", "Enter", "click #Button_OK", "click #Button_Scan");
+                s.WaitFor(Report, "Shift");
+                var output = s.QuitClean();
                 Assert.Contains("[engine] transponder 10719000: no signal", output);
                 Assert.Contains("[engine] transponder 11034000: no signal", output);
             }
@@ -261,15 +178,10 @@ namespace Tests.UIDialogs
             var data = NewDataFolder(true);
             try
             {
-                var s = new Session(data);
-                s.Send("click Sat>IP");
-                s.Send("click _");
-                s.Send("type 127.0.0.1");
-                s.Send("click #None");
-                s.Send("click 019.2° E : Test Sat B");
-                s.Send("click #Button_Scan");
-                s.Until(Report);
-                Assert.Contains("[engine] transponder satip://127.0.0.1/?src=1&freq=11229&", s.Quit());
+                var s = HostSession.Start(data);
+                s.SendEach("click Sat>IP", "click _", "type 127.0.0.1", "click #None", "click 019.2° E : Test Sat B", "click #Button_Scan");
+                s.WaitFor(Report, "Shift");
+                Assert.Contains("[engine] transponder satip://127.0.0.1/?src=1&freq=11229&", s.QuitClean());
             }
             finally { Delete(data); }
         }
@@ -280,13 +192,10 @@ namespace Tests.UIDialogs
             var data = NewDataFolder();
             try
             {
-                var s = new Session(data);
-                s.Send("click #IPTV blind search");
-                s.Send("click 233.3.1.55_");
-                s.Send("type 233.3.1.3");
-                s.Send("click #Button_Scan");
-                s.Until(Report);
-                var output = s.Quit();
+                var s = HostSession.Start(data);
+                s.SendEach("click #IPTV blind search", "click 233.3.1.55_", "type 233.3.1.3", "click #Button_Scan");
+                s.WaitFor(Report, "Shift");
+                var output = s.QuitClean();
                 foreach (var a in new[] { "1", "2", "3" })
                     Assert.Contains("[engine] transponder udp://@233.3.1." + a + ":1234: no signal", output);
                 Assert.DoesNotContain("udp://@233.3.1.4:", output);
@@ -302,14 +211,10 @@ namespace Tests.UIDialogs
             var data = NewDataFolder();
             try
             {
-                var s = new Session(data);
-                s.Send("click DVB Over IP");
-                s.Send("Enter");
-                s.Send("click #Edit");
-                s.Send("type " + root + "dvb.m3u");
-                s.Send("click #Button_Scan");
-                s.Until(Report);
-                var output = s.Quit();
+                var s = HostSession.Start(data);
+                s.SendEach("click DVB Over IP", "Enter", "click #Edit", "type " + root + "dvb.m3u", "click #Button_Scan");
+                s.WaitFor(Report, "Shift");
+                var output = s.QuitClean();
                 Assert.True(server.Asked("GET /dvb.m3u"), output);
                 Assert.Contains("[engine] transponder udp://@239.1.1.1:1234: no signal", output);
                 Assert.Contains("[engine] transponder udp://@239.1.1.2:1234: no signal", output);

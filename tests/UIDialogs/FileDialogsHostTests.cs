@@ -16,7 +16,7 @@ namespace Tests.UIDialogs
         /// <summary>A fresh data folder (no sound card: LibVLC's silent output) and an M3U of two channels beside it.</summary>
         static (string data, string m3u) NewData()
         {
-            var data = NewDataFolder();
+            var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
             File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
             var m3u = data + "-list.m3u";
@@ -40,14 +40,14 @@ namespace Tests.UIDialogs
         {
             var (data, m3u) = NewData();
             var saved = data + "-saved.m3u";
-            var (exitCode, output) = RunHostPaced(new[] { "/data", data, m3u },
-                (InstallList, null),
-                (new[] { "click #File", "click #Save playlist", "click #Button_Cancel" }, () => Assert.False(File.Exists(saved))),
-                (new[] { "click #File", "click #Save playlist", "click #Rename", "type " + saved, "Enter" },
-                    () => WaitForText(saved, "#EXTINF:-1 group-title=\"News\",Channel One\nhttp://127.0.0.1:9/one.ts\n")));
-            Assert.True(exitCode == 0, output);
+            using var h = HostSession.Start(data, m3u);
+            h.SendEach(InstallList);
+            h.SendEach("click #File", "click #Save playlist", "click #Button_Cancel");
+            Assert.False(File.Exists(saved));
+            h.SendEach("click #Save playlist", "click #Rename", "type " + saved, "Enter");
+            WaitForText(saved, "#EXTINF:-1 group-title=\"News\",Channel One\nhttp://127.0.0.1:9/one.ts\n");
+            h.QuitClean();
             Assert.Contains("#EXTINF:-1 group-title=\"Music\",Channel Two\nhttp://127.0.0.1:9/two.ts\n", File.ReadAllText(saved));
-            Assert.DoesNotContain("UI thread:", output);
         }
 
         [Fact]
@@ -64,22 +64,26 @@ namespace Tests.UIDialogs
                 w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
                 w.Write("data"u8.ToArray()); w.Write(size); w.Write(new byte[size]);
             }
-            var (exitCode, output) = RunHostPaced(data,
-                (new[] { "Escape", "click #File", "click #OpenChannel", "pick", "click #OpenChannel", "pick " + Path.Combine(media, "a.wav") }, null));
-            Assert.True(exitCode == 0, output);
-            // after each opening of the picker: the screen of the click, then the one of the answer
-            var opened = output.Split("file picker open");
-            Assert.Contains("right side: NoneExt2", opened[1].Split("==== screen")[2]);
-            Assert.Matches("right side: (Video2|Radio)", opened[2].Split("==== screen")[2]);
-            Assert.DoesNotContain("UI thread:", output);
+            using (var h = HostSession.Start(data))
+            {
+                // after each opening of the picker (the screen of the click), the screen of the answer
+                h.SendEach("Escape", "click #File");
+                foreach (var (pick, mode) in new[] { ("pick", "right side: NoneExt2"), ("pick " + Path.Combine(media, "a.wav"), "right side: (Video2|Radio)") })
+                {
+                    h.Send("click #OpenChannel", "file picker open");
+                    h.WaitFor("====");
+                    Assert.Matches(mode, h.Send(pick, "===="));
+                }
+                h.QuitClean();
+            }
 
-            (exitCode, output) = RunHostPaced(NewData().data,
-                (new[] { "Escape", "click #File", "click #Local folder", "click #Rename", "type " + media, "Enter", "Enter" }, null));
-            Assert.True(exitCode == 0, output);
-            var list = output.Split("==== screen").Last(s => s.Contains("#Playlist")).Replace("\r", "");
-            Assert.Contains("- a\n", list);
-            Assert.Contains("- b\n", list);
-            Assert.DoesNotContain("UI thread:", output);
+            using (var h = HostSession.Start(NewData().data))
+            {
+                h.SendEach("Escape", "click #File", "click #Local folder", "click #Rename", "type " + media, "Enter", "Enter");
+                var list = h.QuitClean().Split("==== screen").Last(s => s.Contains("#Playlist")).Replace("\r", "");
+                Assert.Contains("- a\n", list);
+                Assert.Contains("- b\n", list);
+            }
         }
 
         [Fact]
@@ -93,19 +97,22 @@ namespace Tests.UIDialogs
                 catch (IOException) { return false; }
             }
             var appData = new[] { "click #Settings", "click #Options", "click #App data" };
-            var (exitCode, output) = RunHostPaced(new[] { "/data", data, m3u }, (InstallList, null),
-                (appData.Concat(new[] { "click #ExportImport_Export", "click #Rename", "type " + zip, "Enter" }).ToArray(), () =>
-                {
-                    for (int i = 0; i < 200 && !Exported(); i++)
-                        Thread.Sleep(100);
-                }));
-            Assert.True(exitCode == 0 && Exported(), output);
+            using (var h = HostSession.Start(data, m3u))
+            {
+                h.SendEach(InstallList.Concat(appData).Concat(new[] { "click #ExportImport_Export", "click #Rename", "type " + zip, "Enter" }).ToArray());
+                for (int i = 0; i < 200 && !Exported(); i++)
+                    Thread.Sleep(100);
+                h.QuitClean();
+                Assert.True(Exported(), h.Output);
+            }
 
-            var fresh = NewDataFolder();
-            (exitCode, output) = RunHostPaced(fresh,
-                (new[] { "Escape" }.Concat(appData).Concat(new[] { "click #ExportImport_Import", "pick " + zip }).ToArray(),
-                    () => WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One")));
-            Assert.True(exitCode == 0, output);
+            var fresh = HostSession.NewDataDir();
+            using (var h = HostSession.Start(fresh))
+            {
+                h.SendEach(new[] { "Escape" }.Concat(appData).Concat(new[] { "click #ExportImport_Import", "pick " + zip }).ToArray());
+                WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One");
+                h.QuitClean();
+            }
             Assert.Equal(File.ReadAllText(Path.Combine(data, "Channels", "Lists.txt")), File.ReadAllText(Path.Combine(fresh, "Channels", "Lists.txt")));
         }
 
@@ -115,29 +122,33 @@ namespace Tests.UIDialogs
             var (data, m3u) = NewData();
             var tvst = data + "-t.tvst";
             File.WriteAllText(tvst, "[Template]\nID=77\nCaption=My Template\n[Url0]\nCaption=List One\nUrl=" + m3u + "\n");
-            var (exitCode, output) = RunHostPaced(data,
-                (new[] { "click #ExportImport_Import", "pick " + tvst, "Down", "click #Button_OK" },
-                    () => WaitForTextInFolder(Path.Combine(data, "Channels"), "Channel One")));
-            Assert.True(exitCode == 0, output);
-            Assert.Contains("[x]\nFocusableCaptionLabel: My Template", output.Replace("\r", ""));
+            using (var h = HostSession.Start(data))
+            {
+                h.SendEach("click #ExportImport_Import", "pick " + tvst, "Down", "click #Button_OK");
+                WaitForTextInFolder(Path.Combine(data, "Channels"), "Channel One");
+                Assert.Contains("[x]\nFocusableCaptionLabel: My Template", h.QuitClean().Replace("\r", ""));
+            }
 
-            var fresh = NewDataFolder();
-            (exitCode, output) = RunHostPaced(new[] { "/data", fresh, "file://" + tvst },
-                (new[] { "Down", "click #Button_OK" }, () => WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One")));
-            Assert.True(exitCode == 0, output);
-            Assert.True(File.Exists(Path.Combine(fresh, "TvSourcesTemplates", Path.GetFileName(tvst))), output);
+            var fresh = HostSession.NewDataDir();
+            using (var h = HostSession.Start(fresh, "file://" + tvst))
+            {
+                h.SendEach("Down", "click #Button_OK");
+                WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One");
+                h.QuitClean();
+                Assert.True(File.Exists(Path.Combine(fresh, "TvSourcesTemplates", Path.GetFileName(tvst))), h.Output);
+            }
         }
 
         [Fact]
         public void AFolderBoxTakesTheFolderTypedInItsPopupAndOkSavesIt()
         {
-            var data = NewDataFolder();
+            var data = HostSession.NewDataDir();
             var logos = data + "-logos";
-            var (exitCode, output) = RunHostPaced(data,
-                (new[] { "Escape", "click #Settings", "click #Options", "click #Options_ChannelList", "click #More options",
-                    "click #User logos path", "click #Rename", "type " + logos, "Enter", "click #Button_OK" },
-                    () => WaitForText(Path.Combine(data, "ProgTV.win.ini"), "UserLogosPath=" + logos)));
-            Assert.True(exitCode == 0, output);
+            using var h = HostSession.Start(data);
+            h.SendEach("Escape", "click #Settings", "click #Options", "click #Options_ChannelList", "click #More options",
+                "click #User logos path", "click #Rename", "type " + logos, "Enter", "click #Button_OK");
+            WaitForText(Path.Combine(data, "ProgTV.win.ini"), "UserLogosPath=" + logos);
+            h.QuitClean();
         }
     }
 }
