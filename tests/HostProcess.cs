@@ -40,11 +40,19 @@ namespace Tests
         readonly StringBuilder _Output = new StringBuilder();
         int _Mark, _Asked;
 
-        public HostSession(string data, params string[] args) : this(HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray())) { }
+        /// <summary>The end of a screen that the host prints.</summary>
+        public const string ScreenEnd = "\n====\n";
 
-        /// <summary>The host as given (e.g. with a startup hook in its environment).</summary>
-        public HostSession(ProcessStartInfo psi)
+        public HostSession(string data, params string[] args) : this(null, data, args) { }
+
+        /// <summary>The same, with this assembly as the host's startup hook and the variables that tell it what to do.</summary>
+        public HostSession(IDictionary<string, string> hook, string data, params string[] args)
         {
+            var psi = HostProcess.StartInfo(new[] { "/data", data }.Concat(args).ToArray());
+            foreach (var v in hook ?? new Dictionary<string, string>())
+                psi.Environment[v.Key] = v.Value;
+            if (hook != null)
+                psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(HostSession).Assembly.Location;
             _Process = Process.Start(psi);
             _Process.OutputDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
             _Process.ErrorDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
@@ -62,22 +70,33 @@ namespace Tests
 
         public string Output { get { lock (_Output) return _Output.ToString(); } }
 
-        /// <summary>The last screen printed so far.</summary>
-        public string LastScreen => Output.Split("==== screen")[^1];
+        /// <summary>The last whole screen printed, or "".</summary>
+        public string LastScreen
+        {
+            get
+            {
+                string o = Output;
+                int end = o.LastIndexOf(ScreenEnd), start = end < 0 ? -1 : o.LastIndexOf("==== screen", end);
+                return start < 0 ? "" : o.Substring(start, end + ScreenEnd.Length - start);
+            }
+        }
 
         /// <summary>
         /// Waits until the output since the last send shows text; returns that output. The host
         /// prints the screen after each input only: where the program changes it by itself, poke
         /// (a key with no effect there) is sent every two seconds.
         /// </summary>
-        public string WaitFor(string text, string poke = null)
+        public string WaitFor(string text, string poke = null) => WaitFor(o => o.Contains(text), poke, text);
+
+        /// <summary>The same until shown holds for that output (or for the program's files or a server's requests).</summary>
+        public string WaitFor(Func<string, bool> shown, string poke = null, string text = "the state waited for")
         {
             for (int i = 0; i < 1200; i++)
             {
                 string o = Output.Substring(_Mark);
                 // once the screen that shows it is printed whole, and each line sent (pokes too) answered,
                 // so that no answer is left to be taken for the next line's
-                if (o.Contains(text) && o.LastIndexOf("==== screen") <= o.LastIndexOf("\n====\n")
+                if (shown(o) && o.LastIndexOf("==== screen") <= o.LastIndexOf(ScreenEnd)
                     && new[] { "==== screen", "no such view", "no text box in focus", "unknown key", "no file picker open" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length) >= _Asked)
                     return o;
                 if (_Process.HasExited)
@@ -99,11 +118,11 @@ namespace Tests
             _Process.StandardInput.WriteLine(line);
         }
 
-        /// <summary>Sends the line, then waits until the output shows until (as WaitFor does); returns that output.</summary>
-        public string Send(string line, string until, string poke = null)
+        /// <summary>Sends the line, then waits for text (with the poke) as WaitFor does; returns the output since the line.</summary>
+        public string Send(string line, string text, string poke = null)
         {
             Send(line);
-            return WaitFor(until, poke);
+            return WaitFor(text, poke);
         }
 
         /// <summary>Sends each line once the screen answering the one before is printed; returns the output since the last.</summary>
@@ -111,7 +130,7 @@ namespace Tests
         {
             string o = null;
             foreach (var l in lines)
-                o = Send(l, "====");
+                o = Send(l, ScreenEnd);
             return o;
         }
 

@@ -26,10 +26,7 @@ namespace Tests.UIActions
             try
             {
                 // the list given at start: the question OK, the source's properties OK; the hook then plays both channels and runs the actions
-                var psi = HostProcess.StartInfo("/data", data, m3u);
-                psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(ActionsHostTests).Assembly.Location;
-                psi.Environment["UIACT_RUN"] = "1";
-                using var h = new HostSession(psi);
+                using var h = new HostSession(new Dictionary<string, string> { ["UIACT_RUN"] = "1" }, data, m3u);
                 h.WaitFor("==== screen");
                 h.Send("Enter", "left side: IPTV_Properties");
                 h.Send("click #Button_OK", "act done");

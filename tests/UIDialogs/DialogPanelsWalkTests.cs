@@ -50,12 +50,12 @@ namespace Tests.UIDialogs
                 // first a list is imported through the TV sources (M3U source, its URL, OK, OK);
                 // the walk waits for its channel, and ends on the parental-control page: a new password, Cancel; again: OK; again: a wrong old password.
                 // The popups come first: one gives its editor the focus 200 ms after it shows, and the panels after it take it back
-                var psi = HostProcess.StartInfo("/data", data);
-                psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(DialogPanelsWalkTests).Assembly.Location;
-                psi.Environment["UIDLG_WALK"] = string.Join(",", popups.Concat(panels).Append("SchedulerTask").Append("Options_ParentControl"));
-                psi.Environment["UIDLG_REOPEN"] = "1";
-                psi.Environment["UIDLG_CHANNELS"] = "1";
-                using var h = new HostSession(psi);
+                using var h = new HostSession(new Dictionary<string, string>
+                {
+                    ["UIDLG_WALK"] = string.Join(",", popups.Concat(panels).Append("SchedulerTask").Append("Options_ParentControl")),
+                    ["UIDLG_REOPEN"] = "1",
+                    ["UIDLG_CHANNELS"] = "1",
+                }, data);
                 h.WaitFor("Sp.MA Started");
                 h.SendEach("Down", "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK");
                 h.WaitFor("walk done");
