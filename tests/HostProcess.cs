@@ -38,7 +38,7 @@ namespace Tests
     {
         readonly Process _Process;
         readonly StringBuilder _Output = new StringBuilder();
-        int _Mark;
+        int _Mark, _Asked;
 
         /// <summary>The end of a screen that the host prints.</summary>
         public const string ScreenEnd = "\n====\n";
@@ -58,6 +58,14 @@ namespace Tests
             _Process.ErrorDataReceived += (s, e) => { lock (_Output) _Output.AppendLine(e.Data); };
             _Process.BeginOutputReadLine();
             _Process.BeginErrorReadLine();
+        }
+
+        /// <summary>The host on the data folder, once the program has started.</summary>
+        public static HostSession Start(string data, params string[] args)
+        {
+            var h = new HostSession(data, args);
+            h.WaitFor("Sp.MA Started");
+            return h;
         }
 
         public string Output { get { lock (_Output) return _Output.ToString(); } }
@@ -86,12 +94,18 @@ namespace Tests
             for (int i = 0; i < 1200; i++)
             {
                 string o = Output.Substring(_Mark);
-                if (shown(o))
+                // once the screen that shows it is printed whole, and each line sent (pokes too) answered,
+                // so that no answer is left to be taken for the next line's
+                if (shown(o) && o.LastIndexOf("==== screen") <= o.LastIndexOf(ScreenEnd)
+                    && new[] { "==== screen", "no such view", "no text box in focus", "unknown key", "no file picker open" }.Sum(a => (o.Length - o.Replace(a, "").Length) / a.Length) >= _Asked)
                     return o;
                 if (_Process.HasExited)
                     break;
                 if (poke != null && i % 20 == 19)
+                {
                     _Process.StandardInput.WriteLine(poke);
+                    _Asked++;
+                }
                 Thread.Sleep(100);
             }
             throw new Xunit.Sdk.XunitException("not shown: " + text + "\n" + Output);
@@ -100,6 +114,7 @@ namespace Tests
         public void Send(string line)
         {
             _Mark = Output.Length;
+            _Asked = 1;
             _Process.StandardInput.WriteLine(line);
         }
 
@@ -148,6 +163,15 @@ namespace Tests
             return (exitCode, output);
         }
 
+        /// <summary>Sends each line once the screen answering the one before is printed; returns the output since the last.</summary>
+        public string SendEach(params string[] lines)
+        {
+            string o = null;
+            foreach (var l in lines)
+                o = Send(l, ScreenEnd);
+            return o;
+        }
+
         /// <summary>Closes the program through its own close path; returns its exit code.</summary>
         public int Quit()
         {
@@ -156,6 +180,14 @@ namespace Tests
             Assert.True(_Process.WaitForExit(90000), "the host did not end");
             _Process.WaitForExit();
             return _Process.ExitCode;
+        }
+
+        /// <summary>Quits; the program must end with exit code 0 and no exception on its UI thread. Returns the output.</summary>
+        public string QuitClean()
+        {
+            Assert.True(Quit() == 0, Output);
+            Assert.DoesNotContain("UI thread:", Output);
+            return Output;
         }
 
         public void Dispose()

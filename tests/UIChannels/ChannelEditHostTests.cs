@@ -7,9 +7,6 @@ namespace Tests.UIChannels
     /// </summary>
     public class ChannelEditHostTests
     {
-        /// <summary>HostSession.Run, as OptionRowsHostTests calls it.</summary>
-        internal static (int exitCode, string output) RunHost(string data, string file, params string[] lines) => HostSession.Run(data, file, lines);
-
         /// <summary>The part of the output after the last occurrence of the text.</summary>
         static string After(string output, string text)
         {

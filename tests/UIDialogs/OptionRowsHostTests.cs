@@ -1,5 +1,5 @@
 using Xunit;
-using static Tests.UIChannels.ChannelEditHostTests;
+using static Tests.HostSession;
 
 namespace Tests.UIDialogs
 {
@@ -12,11 +12,11 @@ namespace Tests.UIDialogs
         {
             var data = Path.Combine(Path.GetTempPath(), "uiopt-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            var (exitCode, output) = RunHost(data, null, "Home", "click #Settings", "click #Options", "click #Network", "click #Proxy",
+            var (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options", "click #Network", "click #Proxy",
                 "click #Port", "3", "1", "2", "8", "click #Button_OK");
             Assert.True(exitCode == 0, output);
             Assert.Contains("CaptionLabel: #Port\nCaptionLabel: 8080\n", output.Replace("\r", ""));
-            (exitCode, output) = RunHost(data, null, "Home", "click #Settings", "click #Options", "click #Network");
+            (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options", "click #Network");
             Assert.True(exitCode == 0, output);
             Assert.Contains("CaptionLabel: #Port\nCaptionLabel: 3128\n", output.Replace("\r", ""));
             try { Directory.Delete(data, true); } catch { }
@@ -28,7 +28,7 @@ namespace Tests.UIDialogs
         {
             var data = Path.Combine(Path.GetTempPath(), "uiopt-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            var (exitCode, output) = RunHost(data, null, "Home", "click #Settings", "click #Options", "click #Options_Controls", "click #Options_Bind_Keys");
+            var (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options", "click #Options_Controls", "click #Options_Bind_Keys");
             Assert.True(exitCode == 0, output);
             Assert.Contains("left side: Options_Controls_Bind", output);
             Assert.Contains("CaptionLabel: #Action_Guide\nDescriptionLabel: Guide\n", output.Replace("\r", ""));
