@@ -65,6 +65,40 @@ namespace Tests.UIEpg
 					Assert.Contains("CaptionLabel: Sport 1 HD", playing);
 					Assert.True(h.Quit() == 0, h.Output);
 				}
+
+				// from the channels back to the main menu → Settings → the source → Relations, in the time offset table: its rows
+				string OffsetTable(HostSession h)
+				{
+					h.Send("click <TopButtonBackButton>", x => x.Contains("#ChannelList_LastImported"), "F11");
+					h.Send("click <TopButtonBackButton>", x => x.Contains("#Settings"), "F11");
+					h.Send("click #Settings", x => x.Contains("#CustomM3uList"), "F11");
+					h.Send("click #CustomM3uList", x => x.Contains("#Relations channels with guide channels"), "F11");
+					h.Send("click #Relations channels with guide channels", x => x.Contains("#Time offset table"), "F11");
+					return h.Send("click #Time offset table", x => x.Contains("#Relations table"), "F11");
+				}
+				// the channels at the start: the first one's guide offset set to 1:00 in its Properties, then Offset for all gives it to every channel
+				using (var h = new HostSession(data))
+				{
+					h.WaitFor("- Kids TV");
+					h.Send("long Enter", x => x.Contains("#Properties"), "F11");
+					h.Send("click #Properties", x => x.Contains("#Guide time offset"), "F11");
+					h.Send("click #Guide time offset", x => x.Contains("ListItemModel2"), "F11");
+					h.SendEach(Enumerable.Repeat("Down", 21).ToArray());
+					h.Send("Enter", x => x.Contains("Label: 1:00") && !x.Contains("ListItemModel2"), "F11");
+					h.Send("click #Button_OK", x => x.Contains("left side: Menu"), "F11");
+					h.Send("Escape", x => x.Contains("- Kids TV"), "F11");
+					Assert.Contains("Sport 1 HD  1:00", OffsetTable(h));
+					Assert.Contains("Kids TV  1:00", h.Send("click #Offset for all", x => x.Contains("Music-Box  1:00"), "F11"));
+					h.QuitClean();
+				}
+				// kept after a restart
+				using (var h = new HostSession(data))
+				{
+					h.WaitFor("- Kids TV");
+					var rows = OffsetTable(h);
+					Assert.All(new[] { "Sport 1 HD", "Music-Box", "Kids TV" }, c => Assert.Contains(c + "  1:00", rows));
+					h.QuitClean();
+				}
 			}
 			finally
 			{
