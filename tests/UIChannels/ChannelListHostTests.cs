@@ -129,6 +129,37 @@ namespace Tests.UIChannels
             }
         }
 
+        [Fact]
+        public void AGroupingAndASortChosenInOneOkOfTheListPropertiesShowTheGroupsWithTheirChannelsSorted()
+        {
+            // two folders whose channels stand out of name order in the source
+            var (data, m3u, _) = ImportedList.Make("#EXTM3U\n#EXTINF:-1 group-title=\"News\",Zulu\nhttp://127.0.0.1:9/1.ts\n#EXTINF:-1 group-title=\"News\",Alpha\nhttp://127.0.0.1:9/2.ts\n" +
+                "#EXTINF:-1 group-title=\"Sport\",Yankee\nhttp://127.0.0.1:9/3.ts\n#EXTINF:-1 group-title=\"Sport\",Bravo\nhttp://127.0.0.1:9/4.ts\n");
+            try
+            {
+                // the list's properties (its menu): no grouping, OK; the list shows its channels as in the source;
+                // the properties again: grouping by folder and sort by name, in one OK; the list shows its folders
+                var (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "- News"), ("Menu", "#Properties"), ("click #Properties", "left side: ChannelList_Properties"),
+                    ("click #GroupBy", "#GroupBy_None"), ("click #GroupBy_None", "Label: #GroupBy_None"), ("click #Button_OK", "left side: Menu"), ("Back", "- Zulu\n- Alpha\n- Yankee\n- Bravo"),
+                    ("Menu", "#Properties"), ("click #Properties", "left side: ChannelList_Properties"), ("click #GroupBy", "#GroupBy_None"), ("click #Folder", "Label: #Folder"),
+                    ("click #Sort By", "#SortBy_Name"), ("click #SortBy_Name", "Label: #SortBy_Name"), ("click #Button_OK", "left side: Menu"), ("Back", "- News\n- Sport"));
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+
+                // the next start: each folder's channels by name (Up from the first row, Enter goes up to the list)
+                (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "- News"), ("Enter", "LeftMenuCaptionView: News"), ("Up", HostSession.ScreenEnd), ("Enter", "LeftMenuCaptionView: #CustomM3uList"),
+                    ("Down", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd), ("Enter", "LeftMenuCaptionView: Sport"));
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+                InOrder(steps[1], "LeftMenuCaptionView: News", "- Alpha\n- Zulu\n");
+                InOrder(steps[^1], "LeftMenuCaptionView: Sport", "- Bravo\n- Yankee\n");
+            }
+            finally
+            {
+                ImportedList.Delete(data);
+            }
+        }
+
         /// <summary>One second of a tone.</summary>
         static byte[] Wav(int hz)
         {
