@@ -76,39 +76,33 @@ namespace Tests.UIOsd
             {
                 using var h = new HostSession(data);
                 h.WaitFor("left side: TvSources");
-                string Step(string line, string until, string poke = null)
-                {
-                    h.Send(line);
-                    return h.WaitFor(until, poke);
-                }
-                Step("click #My Music folder", "left side: LocalFolderProperties");
-                Step("click _", "====");
-                Step("type " + music, music + "_]");
-                Step("click #Button_OK", "left side: TvSources");
-                Step("click #Button_OK", "#Action_ChannelList");
-                Step("click #Settings", "#Options");
-                Step("click #Options", "#Options_Playback");
-                Step("click #Options_Playback", "left side: Options_Player");
-                Step("click #Engine", "CaptionLabel: ProgDVB Engine");
-                Step("click ProgDVB Engine", "Label: ProgDVB Engine");
-                Step("click #Button_OK", "#Options_Controls");
-                Step("click #Options_Controls", "#More options");
-                Step("click #More options", "#UseTouchControlLabel");
-                Step("click #UseTouchControlLabel", "#UseTouchControlLabel\nCheckImageView: [x]");
-                Step("click #Button_OK", "#Options_Controls");
-                Step("Home", "#Action_ChannelList");
-                Step("click #Action_ChannelList", "#My Music folder");
-                Step("click #My Music folder", "- song");
-                Assert.Contains("right side: Radio", Step("Enter", "<IndicatorToggleSpectr>", "Shift"));
+                h.Send("click #My Music folder", "left side: LocalFolderProperties");
+                h.Send("click _", "====");
+                h.Send("type " + music, music + "_]");
+                h.Send("click #Button_OK", "left side: TvSources");
+                h.Send("click #Button_OK", "#Action_ChannelList");
+                h.Send("click #Settings", "#Options");
+                h.Send("click #Options", "#Options_Playback");
+                h.Send("click #Options_Playback", "left side: Options_Player");
+                h.Send("click #Engine", "CaptionLabel: ProgDVB Engine");
+                h.Send("click ProgDVB Engine", "Label: ProgDVB Engine");
+                h.Send("click #Button_OK", "#Options_Controls");
+                h.Send("click #Options_Controls", "#More options");
+                h.Send("click #More options", "#UseTouchControlLabel");
+                h.Send("click #UseTouchControlLabel", "#UseTouchControlLabel\nCheckImageView: [x]");
+                h.Send("click #Button_OK", "#Options_Controls");
+                h.Send("Home", "#Action_ChannelList");
+                h.Send("click #Action_ChannelList", "#My Music folder");
+                h.Send("click #My Music folder", "- song");
+                Assert.Contains("right side: Radio", h.Send("Enter", "<IndicatorToggleSpectr>", "Shift"));
                 Assert.Contains("CaptionLabel: #Subtitles_Disabled\nCaptionLabel: Modern waveform\nCaptionLabel: Mirror equalizer\nCaptionLabel: Circular spectrum\n" +
-                    "CaptionLabel: Digital rain\nCaptionLabel: DNA helix\nCaptionLabel: High density neon wave\nCaptionLabel: Neon fountain\n", Step("click IndicatorToggleSpectr", "Neon fountain"));
-                Step("click Neon fountain", "AudioVisualizationItem_NeonFountain: (drawing)");
-                Step("click IndicatorToggleSpectr", "Mirror equalizer");
-                Assert.DoesNotContain("NeonFountain", Step("click Mirror equalizer", "AudioVisualizationItem_MirrorEqualizer: (drawing)").Split("==== screen")[^1]);
-                Step("click IndicatorToggleSpectr", "#Subtitles_Disabled");
-                Assert.DoesNotContain("AudioVisualizationItem", Step("click #Subtitles_Disabled", "\n====\n").Split("==== screen")[^1]);
-                Assert.Equal(0, h.Quit());
-                Assert.DoesNotContain("UI thread:", h.Output);
+                    "CaptionLabel: Digital rain\nCaptionLabel: DNA helix\nCaptionLabel: High density neon wave\nCaptionLabel: Neon fountain\n", h.Send("click IndicatorToggleSpectr", "Neon fountain"));
+                h.Send("click Neon fountain", "AudioVisualizationItem_NeonFountain: (drawing)");
+                h.Send("click IndicatorToggleSpectr", "Mirror equalizer");
+                Assert.DoesNotContain("NeonFountain", h.Send("click Mirror equalizer", "AudioVisualizationItem_MirrorEqualizer: (drawing)").Split("==== screen")[^1]);
+                h.Send("click IndicatorToggleSpectr", "#Subtitles_Disabled");
+                Assert.DoesNotContain("AudioVisualizationItem", h.Send("click #Subtitles_Disabled", "\n====\n").Split("==== screen")[^1]);
+                h.QuitClean();
             }
             finally
             {
