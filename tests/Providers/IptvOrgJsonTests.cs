@@ -19,7 +19,7 @@ namespace Tests.Providers
 		{
 			using (var env = new ProvidersEnv())
 			{
-				var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.IptvOrgJson);
+				var offer = ProvidersEnv.Offer(ENetProvID.IptvOrgJson);
 				ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
 				var p = ProvidersManager._m.GetProviders().OfType<IptvOrgJsonProvider>().Single();
 				var file = Path.Combine(env.Dir, "channels.json");

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BaseTypes;
 using NoPCL;
 using NoPCLImp;
 using Providers;
+using Providers.Devices;
 using Providers.Satellite.Objects;
 using ProvidersEngine;
 
@@ -16,6 +18,10 @@ namespace Tests.Providers
 	/// </summary>
 	internal sealed class ProvidersEnv : IDisposable
 	{
+		/// <summary>The TV sources' offer of a source of this kind, as the add-source page lists it.</summary>
+		public static DeviceInfoWrapper Offer(ENetProvID kind) =>
+			DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == kind);
+
 		public readonly string Dir;
 		public readonly PclFolder Data;
 		public readonly TestDialogs Dialogs = new TestDialogs();
@@ -169,6 +175,14 @@ namespace Tests.Providers
 
 	internal static class TaskRunner
 	{
+		/// <summary>The source's update (ScanOrUpdate's tasks), run; the results in order.</summary>
+		public static List<ExchangeHub.Task.EResult> Update(Provider p)
+		{
+			var tasks = new List<ExchangeHub.Task>();
+			p.ScanOrUpdate(null, tasks, false);
+			return Run(tasks);
+		}
+
 		/// <summary>
 		/// Runs the tasks one after another as the TaskManager's worker does (Run, OnFinish, then
 		/// the tasks they made); the results in order.

@@ -197,13 +197,6 @@ namespace Tests.Providers
 
 	public class IptvSourceTests
 	{
-		static List<ExchangeHub.Task> Update(Provider p)
-		{
-			var tasks = new List<ExchangeHub.Task>();
-			p.ScanOrUpdate(null, tasks, false);
-			return tasks;
-		}
-
 		static List<string> TreeChannels(Provider p)
 		{
 			var tree = ChList.ChannelList._m.FindTreeForProvider(p);
@@ -222,7 +215,7 @@ namespace Tests.Providers
 				var p = (CustomListProvider)ProvidersManager._m.FindTvSourceNodeForUrlOrEmpty(url);
 				Assert.NotNull(p);
 
-				var results = TaskRunner.Run(Update(p));
+				var results = TaskRunner.Update(p);
 				Assert.Equal(ExchangeHub.Task.EResult.Success, results[0]);
 				Assert.Contains("GET /tv.m3u", srv.Requests);
 				Assert.Equal(new[] { "One|" + srv.Root + "/s/1.ts", "Two|" + srv.Root + "/s/2.ts" }, TreeChannels(p));
@@ -230,7 +223,7 @@ namespace Tests.Providers
 
 				// The host fails: the update reports the error and the channels stay.
 				File.Move(Path.Combine(srv.Dir, "tv.m3u"), Path.Combine(srv.Dir, "gone.m3u"));
-				Assert.Equal(ExchangeHub.Task.EResult.Error, TaskRunner.Run(Update(p))[0]);
+				Assert.Equal(ExchangeHub.Task.EResult.Error, TaskRunner.Update(p)[0]);
 				Assert.Equal(2, TreeChannels(p).Count);
 
 				// The same playlist again gives the same source, not a second one.
@@ -255,7 +248,7 @@ namespace Tests.Providers
 				var p = (CustomListProvider)ProvidersManager._m.FindTvSourceNodeForUrlOrEmpty(file);
 				Assert.Same(empty, p);
 				Assert.Equal(n, ProvidersManager._m.GetProviders().Count);
-				Assert.Equal(new[] { ExchangeHub.Task.EResult.Success }, TaskRunner.Run(Update(p)).Take(1));
+				Assert.Equal(new[] { ExchangeHub.Task.EResult.Success }, TaskRunner.Update(p).Take(1));
 				Assert.Equal(new[] { "Local One|http://127.0.0.1:9/a.ts" }, TreeChannels(p));
 			}
 		}
@@ -275,9 +268,7 @@ namespace Tests.Providers
 					"#EXTINF:-1,None\nhttp://127.0.0.1:9/n.ts\n");
 				ProvidersManager._m.SetIptvUrlOrNewIptvProvider(null, file);
 				var p = (CustomListProvider)ProvidersManager._m.FindTvSourceNodeForUrlOrEmpty(file);
-				var update = new List<ExchangeHub.Task>();
-				p.ScanOrUpdate(null, update, false);
-				TaskRunner.Run(update);
+				TaskRunner.Update(p);
 				var chs = ChList.ChannelList._m.FindTreeForProvider(p).Enums_GetUniqueAllChannels().ToDictionary(c => c.m_Caption);
 
 				var start = DateTime.UtcNow.AddHours(-2);
@@ -349,13 +340,11 @@ namespace Tests.Providers
 				File.WriteAllText(Path.Combine(music, "Live", "b.flac"), "x");
 				File.WriteAllText(Path.Combine(music, "notes.txt"), "x");
 				env.Dialogs.Fill = p => ((MusicFolder)p).m_Folder = music;
-				var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.LocalFiles_MyMusicFolder);
+				var offer = ProvidersEnv.Offer(ENetProvID.LocalFiles_MyMusicFolder);
 				ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
 				var p = (MusicFolder)Assert.Single(env.Dialogs.Shown);
 
-				var tasks = new List<ExchangeHub.Task>();
-				p.ScanOrUpdate(null, tasks, false);
-				Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Run(tasks)[0]);
+				Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Update(p)[0]);
 				var channels = ChList.ChannelList._m.FindTreeForProvider(p).Enums_GetUniqueAllChannels().OrderBy(c => c.m_Caption).ToList();
 				Assert.Equal(new[] { "a||a.mp3", "b|Live|Live/b.flac" }, channels.Select(c => c.m_Caption + "|" + c.m_FolderName + "|" + c.m_Url));
 				Assert.Equal(Path.Combine(music, "Live", "b.flac"), p.RestoreFileName(channels[1]));
@@ -381,13 +370,11 @@ namespace Tests.Providers
 					m.m_Port = uri.Port;
 					m.m_Password = "secret";
 				};
-				var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == ENetProvID.MediaClient);
+				var offer = ProvidersEnv.Offer(ENetProvID.MediaClient);
 				ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
 				var client = (ProgMediaClientProvider)Assert.Single(env.Dialogs.Shown);
 
-				var tasks = new List<ExchangeHub.Task>();
-				client.ScanOrUpdate(null, tasks, false);
-				Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Run(tasks)[0]);
+				Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Update(client)[0]);
 				Assert.Equal(new[] { "Server One" }, ChList.ChannelList._m.FindTreeForProvider(client).Enums_GetUniqueAllChannels().Select(c => c.m_Caption));
 				// the copy of the list is kept among the copies, not as a file named as the host in the working folder
 				string copy = client.IAutoUpdateInterface_GetLocalFileName().GetLongFileName();
@@ -404,16 +391,9 @@ namespace Tests.Providers
 		static T AddThroughDialog<T>(ProvidersEnv env, ENetProvID kind, Action<OTTBaseProviderType> fill) where T : OTTBaseProviderType
 		{
 			env.Dialogs.Fill = p => fill((OTTBaseProviderType)p.GetProviderType());
-			var offer = DeviceInfoWrapper.GetDeviceList(DeviceInfoWrapper.EGetParams.extCanBeEmpty, true).First(w => w.m_ID.m_ID.NetProviderID == kind);
+			var offer = ProvidersEnv.Offer(kind);
 			ProvidersManager.ShowDialogForAddNewProvider(null, offer, null, null);
 			return (T)env.Dialogs.Shown.Last().GetProviderType();
-		}
-
-		static List<ExchangeHub.Task.EResult> Update(Provider p)
-		{
-			var tasks = new List<ExchangeHub.Task>();
-			p.ScanOrUpdate(null, tasks, false);
-			return TaskRunner.Run(tasks);
 		}
 
 		/// <summary>
@@ -543,7 +523,7 @@ namespace Tests.Providers
 					t.m_Password = "p&w";
 				});
 				Provider tv = pt.GetTvProvider();
-				Assert.All(Update(tv), r => Assert.Equal(ExchangeHub.Task.EResult.Success, r));
+				Assert.All(TaskRunner.Update(tv), r => Assert.Equal(ExchangeHub.Task.EResult.Success, r));
 				Assert.Contains("GET /player_api.php?username=user&password=p%26w&action=get_live_streams", srv.Requests);
 
 				var channels = ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().OrderBy(c => c.m_Caption).ToList();
@@ -555,11 +535,11 @@ namespace Tests.Providers
 				// A refused account gives no list: the channels stay as they were, and its page shows the
 				// refusal, the panel's answer (auth 0) or the web server's (HTTP 401, under private/).
 				pt.m_Password = "old";
-				Update(tv);
+				TaskRunner.Update(tv);
 				Assert.Contains("GET /player_api.php?username=user&password=old&action=get_live_categories", srv.Requests);
 				Assert.Equal(2, ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().Count);
 				pt.SetApiServerUrl(srv.Root + "/private/");
-				Update(tv);
+				TaskRunner.Update(tv);
 				UiThread.It.UIRunSyncAndWait(() => { });
 				Assert.Equal(new[] { "Login refused (auth 0)", "HTTP 401 Unauthorized" }, env.Dialogs.Errors);
 			}
@@ -601,13 +581,13 @@ namespace Tests.Providers
 				});
 				Provider tv = pt.GetTvProvider();
 				// The update tasks end (the TaskManager would otherwise wait for them for ever).
-				Update(tv);
+				TaskRunner.Update(tv);
 				Assert.Contains(srv.Requests, q => q.Contains("action=get_profile"));
 				Assert.DoesNotContain(srv.Requests, q => q.Contains("action=get_all_channels"));
 				Assert.Null(ChList.ChannelList._m.FindTreeForProvider(tv));
 				// The next update asks the portal again.
 				int n = srv.Requests.Count(q => q.Contains("action=handshake"));
-				Update(tv);
+				TaskRunner.Update(tv);
 				Assert.True(srv.Requests.Count(q => q.Contains("action=handshake")) > n);
 			}
 		}
@@ -623,12 +603,12 @@ namespace Tests.Providers
 					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
 					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:01");
 				});
-				Update(pt.GetTvProvider());
+				TaskRunner.Update(pt.GetTvProvider());
 				Assert.Contains("GET /stalker_portal/server/load.php?type=stb&action=handshake&prehash=&token&JsHttpRequest=1-xml", srv.Requests);
 				Assert.Equal(2, ChList.ChannelList._m.FindTreeForProvider(pt.GetTvProvider()).Enums_GetUniqueAllChannels().Count);
 
 				var lost = AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t => t.SetApiServerUrl(srv.Root + "/nothing/c/"));
-				Update(lost.GetTvProvider());
+				TaskRunner.Update(lost.GetTvProvider());
 				Assert.Contains(srv.Requests, q => q.StartsWith("GET /nothing/portal.php?type=stb&action=handshake"));
 				Assert.Null(ChList.ChannelList._m.FindTreeForProvider(lost.GetTvProvider()));
 			}
@@ -684,7 +664,7 @@ namespace Tests.Providers
 					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:01");
 				});
 				Provider tv = pt.GetTvProvider();
-				Assert.All(Update(tv), r => Assert.Equal(ExchangeHub.Task.EResult.Success, r));
+				Assert.All(TaskRunner.Update(tv), r => Assert.Equal(ExchangeHub.Task.EResult.Success, r));
 
 				var channels = ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().OrderBy(c => c.m_Caption).ToList();
 				Assert.Equal(new[] { "One|News", "Two|" }, channels.Select(c => c.m_Caption + "|" + c.m_FolderName));
