@@ -52,6 +52,8 @@ namespace Host
 
         GraphID _Graph = GraphID.Invalid();
         string _Channel;
+        /// <summary>The playing channel's ID (the program gives its device and transponder in hex, the engine answers in decimal) and name.</summary>
+        (string sid, uint dev, ulong tri, string cap) _ID;
         bool _GraphChanged;
 
         public override GraphID EnAPI_SetChannel(GraphID graphID, string chParams, string provParams, string extFields, long utcStartTime, ESetChildChannelMode setmode, int forcePlaybackMode, int IDOfSetChannelOperation, out bool isChannelChanged)
@@ -62,6 +64,7 @@ namespace Host
                 return GraphID.Invalid();
             isChannelChanged = _Channel != chParams;
             _Channel = chParams;
+            _ID = (Field("sid"), Convert.ToUInt32(Field("dev"), 16), Convert.ToUInt64(Field("tri"), 16), Field("cap"));
             SetGraph(new GraphID(1));
             return _Graph;
         }
@@ -77,11 +80,10 @@ namespace Host
         public override void EnAPI_Stop() => _Graph = GraphID.Invalid();
 
         /// <summary>
-        /// The playing channel as the engine tells it: its ID (the program gives its device and
-        /// transponder in hex, the engine answers in decimal) and its name.
+        /// The playing channel as the engine tells it: its ID and its name.
         /// </summary>
         public override string EnAPI_Graph_GetChannel(GraphID graphID) => _Graph.IsGood ?
-            string.Format("sid{0}||dev{1}||tri{2}||cap{3}", Field("sid"), Convert.ToUInt32(Field("dev"), 16), Convert.ToUInt64(Field("tri"), 16), Field("cap")) : null;
+            string.Format("sid{0}||dev{1}||tri{2}||cap{3}", _ID.sid, _ID.dev, _ID.tri, _ID.cap) : null;
 
         /// <summary>
         /// A field of the channel as the program gives it (a key and its value, "||" between fields).
@@ -95,8 +97,8 @@ namespace Host
         {
             if (_Graph.IsInvalid)
                 return "";
-            return string.Format("mx1||ct1||cu{0}||id{0}||dv{1}||si{2}||tr{3}||nm{4}||tp{5}||ed", _Graph.UnsafeID, Convert.ToUInt32(Field("dev"), 16),
-                Field("sid"), Convert.ToUInt64(Field("tri"), 16), Field("cap"), (int)GraphDescription.EType.DsChannel);
+            return string.Format("mx1||ct1||cu{0}||id{0}||dv{1}||si{2}||tr{3}||nm{4}||tp{5}||ed", _Graph.UnsafeID, _ID.dev,
+                _ID.sid, _ID.tri, _ID.cap, (int)GraphDescription.EType.DsChannel);
         }
 
         void SetGraph(GraphID id)

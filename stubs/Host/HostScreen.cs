@@ -38,15 +38,15 @@ namespace Host
         }
 
         /// <summary>
-        /// The window's modes, then every visible view that shows text, indented by depth, with
-        /// its selection and focus.
-        /// </summary>
-        /// <summary>
         /// The first name declared for the left side's mode: .NET names a value that several names share
         /// by any of them, and which one changes as the enum grows.
         /// </summary>
         static string Name(Enum mode) => mode.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).First(f => f.GetValue(null).Equals(mode)).Name;
 
+        /// <summary>
+        /// The window's modes, then every visible view that shows text, indented by depth, with
+        /// its selection and focus.
+        /// </summary>
         public static string Print()
         {
             Arrange();
