@@ -540,7 +540,8 @@ namespace Tests.Providers
 				Assert.Equal(2, ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().Count);
 				pt.SetApiServerUrl(srv.Root + "/private/");
 				TaskRunner.Update(tv);
-				UiThread.It.UIRunSyncAndWait(() => { });
+				// (the web server's refusal reaches the page from the API's thread, after the update's task)
+				SpinWait.SpinUntil(() => env.Dialogs.Errors.Count >= 2, 20000);
 				Assert.Equal(new[] { "Login refused (auth 0)", "HTTP 401 Unauthorized" }, env.Dialogs.Errors);
 			}
 		}
