@@ -198,5 +198,14 @@ namespace Tests
         }
 
         public static string NewDataDir() => Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>A new data folder whose playback is heard nowhere (no sound card here: LibVLC's silent audio output), then the lines given for ProgTV.win.ini.</summary>
+        public static string NewSilentDataDir(string winIni = "")
+        {
+            var data = NewDataDir();
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n" + winIni);
+            return data;
+        }
     }
 }

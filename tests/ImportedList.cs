@@ -22,9 +22,7 @@ namespace Tests
         /// <summary>The same, without the settings of the next starts.</summary>
         public static (string data, string m3u, string output) Import(string list, string winIni = "", Func<string, bool> read = null)
         {
-            var data = HostSession.NewDataDir();
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n" + winIni);
+            var data = HostSession.NewSilentDataDir(winIni);
             var m3u = data + "-list.m3u";
             File.WriteAllText(m3u, list);
             string output;

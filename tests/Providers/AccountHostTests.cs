@@ -8,15 +8,6 @@ namespace Tests.Providers
     /// </summary>
     public class AccountHostTests
     {
-        static string NewData()
-        {
-            var d = Path.Combine(Path.GetTempPath(), "account-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(d);
-            // no sound card here: LibVLC's silent audio output
-            File.WriteAllText(Path.Combine(d, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
-            return d;
-        }
-
         /// <summary>The row of the source in the TV sources of a fresh start, then the keys on its page.</summary>
         static string[] Source(int row, params string[] then) => Enumerable.Repeat("Down", row).Concat(then).ToArray();
 
@@ -49,7 +40,7 @@ namespace Tests.Providers
         public void AWrongXtreamPasswordShowsTheRefusalOnItsPageWhereTheMendedOneGivesChannelsThatPlay()
         {
             using var srv = OttSourceTests.XtreamPanel();
-            var data = NewData();
+            var data = HostSession.NewSilentDataDir();
             try
             {
                 using var h = HostSession.Start(data);
@@ -77,7 +68,7 @@ namespace Tests.Providers
         public void LoginOnAStalkerPageReachesThePortalWhichRefusesAnUnknownBoxAndGivesTheChannelsOfAKnownOne()
         {
             using var srv = OttSourceTests.StalkerPortal();
-            var data = NewData();
+            var data = HostSession.NewSilentDataDir();
             try
             {
                 using var h = HostSession.Start(data);
@@ -106,7 +97,7 @@ namespace Tests.Providers
             // a Kartina-like API under /kapi: the account u1/pw, one group of two channels
             using var srv = new ServedFolder("accounts.txt", "u1 pw\n",
                 "tv.m3u", "#EXTM3U\n#EXTINF:-1 group-title=\"Films\",K One\n{ROOT}/stream/k1.ts\n#EXTINF:-1 group-title=\"Films\",K Two\n{ROOT}/stream/k2.ts\n");
-            var data = NewData();
+            var data = HostSession.NewSilentDataDir();
             try
             {
                 using (var h = HostSession.Start(data))
@@ -142,7 +133,7 @@ namespace Tests.Providers
         public void APlaylistUpdateAgainstA404EndsWithTheDownloadError()
         {
             using var srv = new ServedFolder();
-            var data = NewData();
+            var data = HostSession.NewSilentDataDir();
             try
             {
                 using var h = HostSession.Start(data);

@@ -16,7 +16,7 @@ namespace Tests.Teletext
 		[Fact]
 		public void TheTeletextActionOpensThePagesTheEngineReceivedAndKeysTurnThem()
 		{
-			var data = Path.Combine(Path.GetTempPath(), "txt-host-" + Guid.NewGuid().ToString("N"));
+			var data = HostSession.NewDataDir();
 			Directory.CreateDirectory(data);
 			var file = Path.Combine(data, "clip.ts");
 			File.WriteAllBytes(file, new byte[188]);

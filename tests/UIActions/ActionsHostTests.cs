@@ -19,7 +19,7 @@ namespace Tests.UIActions
         [Fact]
         public void EveryActionAndMenuHotKeyRunsAsABoundKeyDoesAndDoesWhatItsNameSays()
         {
-            var data = Path.Combine(Path.GetTempPath(), "uiact-" + Guid.NewGuid().ToString("N"));
+            var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
             var m3u = data + "-list.m3u";
             File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 tvg-chno=\"1\",Chan One\nhttp://127.0.0.1:9/one.ts\n#EXTINF:-1 tvg-chno=\"2\",Chan Two\nhttp://127.0.0.1:9/two.ts\n");

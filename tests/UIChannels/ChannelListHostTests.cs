@@ -178,11 +178,9 @@ namespace Tests.UIChannels
         [Fact]
         public void AFileListPlaysOnToTheNextFileAndStartsOverAfterTheLastWithRepeat()
         {
-            var data = HostSession.NewDataDir();
+            var data = HostSession.NewSilentDataDir();
             var music = data + "-music";
-            Directory.CreateDirectory(data);
             Directory.CreateDirectory(music);
-            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
             foreach (var (name, hz) in new[] { ("a1", 300), ("b2", 400), ("c3", 500) })
                 File.WriteAllBytes(Path.Combine(music, name + ".wav"), Wav(hz));
             try

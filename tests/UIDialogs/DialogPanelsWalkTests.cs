@@ -42,7 +42,7 @@ namespace Tests.UIDialogs
             var popupsWithObject = new[] { "LearnKey", "ReminderPropertiesTask", "DoReminder", "RecordingInfoDlg", "RecordingEditDlg" };
             panels = panels.Concat(withObject).ToArray();
             popups = popupsWithObject.Concat(popups).ToArray();
-            var data = Path.Combine(Path.GetTempPath(), "uidlg-test-" + Guid.NewGuid().ToString("N"));
+            var data = HostSession.NewDataDir();
             var m3u = data + ".m3u";
             File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1,Chan One\nhttp://127.0.0.1:9/one.ts\n");
             try

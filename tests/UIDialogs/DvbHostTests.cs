@@ -14,7 +14,7 @@ namespace Tests.UIDialogs
 
         static string NewDataFolder(bool satellites = false)
         {
-            var data = Path.Combine(Path.GetTempPath(), "uidvb-test-" + Guid.NewGuid().ToString("N"));
+            var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
             if (satellites)
             {

@@ -16,9 +16,7 @@ namespace Tests.UIDialogs
         /// <summary>A fresh data folder (no sound card: LibVLC's silent output) and an M3U of two channels beside it.</summary>
         static (string data, string m3u) NewData()
         {
-            var data = HostSession.NewDataDir();
-            Directory.CreateDirectory(data);
-            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
+            var data = HostSession.NewSilentDataDir();
             var m3u = data + "-list.m3u";
             File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 group-title=\"News\",Channel One\nhttp://127.0.0.1:9/one.ts\n" +
                 "#EXTINF:-1 group-title=\"Music\",Channel Two\nhttp://127.0.0.1:9/two.ts\n");

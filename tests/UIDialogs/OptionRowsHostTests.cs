@@ -10,7 +10,7 @@ namespace Tests.UIDialogs
         [Fact]
         public void TheProxyPortIsShownAndSetByTyping()
         {
-            var data = Path.Combine(Path.GetTempPath(), "uiopt-" + Guid.NewGuid().ToString("N"));
+            var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
             var (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options", "click #Network", "click #Proxy",
                 "click #Port", "3", "1", "2", "8", "click #Button_OK");
@@ -26,7 +26,7 @@ namespace Tests.UIDialogs
         [Fact]
         public void EachBindRowNamesItsAction()
         {
-            var data = Path.Combine(Path.GetTempPath(), "uiopt-" + Guid.NewGuid().ToString("N"));
+            var data = HostSession.NewDataDir();
             Directory.CreateDirectory(data);
             var (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options", "click #Options_Controls", "click #Options_Bind_Keys");
             Assert.True(exitCode == 0, output);

@@ -17,10 +17,7 @@ namespace Tests.UIOsd
             server.Put("one.y4m", video);
             server.Put("two.y4m", video);
             string url = server.Root + "/";
-            var data = HostSession.NewDataDir();
-            Directory.CreateDirectory(data);
-            // no sound card here: LibVLC's silent audio output
-            File.WriteAllText(Path.Combine(data, "ProgTV.win.ini"), "[LibVLC]\nAudioDevice=adummy\n");
+            var data = HostSession.NewSilentDataDir();
             // the shortest time the channel info stays (the pause step waits for it to hide)
             File.WriteAllText(Path.Combine(data, "ProgTV.ini"), "[UI]\nChannelInfoWindowDelay=2000\n");
             var m3u = data + "-list.m3u";
