@@ -138,17 +138,31 @@ namespace Host
 
     /// <summary>
     /// The OS side of the main window: keeps the window mode it is given (normal, full screen,
-    /// TV window, ...) and prints it.
+    /// TV window, ...), always on top and minimized, and prints them. As the Windows head's window,
+    /// it takes the topmost option when it is made and again on a mode switch, and stores the
+    /// topmost it is given in that option; bringing it to the front restores it.
     /// </summary>
     class HostAppMainWindow : UIC.PlatformDepended.IAppMainWindow
     {
         UIC.PlatformDepended.EAppMainWindowFullScreenMode _Mode = UIC.PlatformDepended.EAppMainWindowFullScreenMode.Normal;
+        bool _Topmost = UIC.OptionsElements.TopMostOptions.bTopmost, _Minimized;
         public override UIC.PlatformDepended.EAppMainWindowFullScreenMode IAppMainWindow_GetFullscreenMode() => _Mode;
         public override void IAppMainWindow_SetFullscreenMode(UIC.PlatformDepended.EAppMainWindowFullScreenMode state)
         {
             _Mode = state;
-            Console.WriteLine("window mode: " + state);
+            _Topmost = UIC.OptionsElements.TopMostOptions.bTopmost;
+            Print();
         }
+        public override bool IAppMainWindow_GetTopmost() => _Topmost;
+        public override void IAppMainWindow_SetTopmost(bool en)
+        {
+            _Topmost = en;
+            UIC.OptionsElements.TopMostOptions.bTopmost = en;
+            Print();
+        }
+        public override void IAppMainWindow_DoMinimization() { _Minimized = true; Print(); }
+        public override void IAppMainWindow_ForegroundMainWindow() { _Minimized = false; Print(); }
+        void Print() => Console.WriteLine("window mode: " + _Mode + (_Topmost ? ", topmost" : "") + (_Minimized ? ", minimized" : ""));
     }
 
     /// <summary>

@@ -124,5 +124,26 @@ namespace Tests.UIMenus
 			Assert.Equal(2, page.Split('\n').Count(l => l.TrimStart().StartsWith("> ") || l.TrimStart().StartsWith("- ")));
 			Assert.Contains("FocusableCaptionLabel: 2", page);
 		}
+
+		/// <summary>
+		/// View → Topmost puts the window on top and saves it; after a restart the View menu shows it checked.
+		/// </summary>
+		[Fact]
+		public void TopmostOfTheViewMenuIsSavedAndComesBackAfterARestart()
+		{
+			var data = HostSession.NewDataDir();
+			using (var h = HostSession.Start(data))
+			{
+				Assert.Contains("#Topmost\nCheckImageView: [ ]", h.SendEach("Home", "click #View"));
+				h.Send("click #Topmost", "window mode: Normal, topmost");
+				h.QuitClean();
+			}
+			Assert.Contains("Topmost=1", File.ReadAllText(Path.Combine(data, "ProgTV.win.ini")));
+			using (var h = HostSession.Start(data))
+			{
+				Assert.Contains("#Topmost\nCheckImageView: [x]", h.SendEach("Home", "click #View"));
+				h.QuitClean();
+			}
+		}
 	}
 }
