@@ -197,7 +197,7 @@ namespace UIC.UIElementModels.Folder
 
         public override EApplyDialogResult OnOK()
         {
-            if (ChList.ChListOptions.UserLogosPath != GetValueFromUI())
+            if (GetValue() != GetValueFromUI())
             {
                 return EApplyDialogResult.ChangedNeedRefreshChannel;
             }
