@@ -6,7 +6,8 @@
 // A file stored as FILE.gz is sent packed (Content-Encoding: gzip). Files under private/ ask for an account of
 // accounts.txt (HTTP Basic); when the folder holds password.txt, every request asks for that password (HTTP
 // Basic, any login) as a media server does, whose list is at its address (a folder's address gives its
-// index.m3u); when the folder holds proxy.txt ("LOGIN PASSWORD" lines), a proxy's request must bring one of
+// index.m3u) and names its addresses ({ROOT}) with the login and password it was asked with, so that its
+// channels play; when the folder holds proxy.txt ("LOGIN PASSWORD" lines), a proxy's request must bring one of
 // those (Proxy-Authorization, else 407).
 using System.Text.RegularExpressions;
 
@@ -24,6 +25,9 @@ namespace Servers
                 r.Headers["Content-Encoding"] = "gzip";
                 return r;
             }
+            // a media server's list (and any text it serves) names its addresses with the authorization it was asked with
+            if (File.Exists(Path.Combine(f.Dir, "password.txt")) && Basic(q.Header("Authorization")).Split(' ', 2) is { Length: 2 } a)
+                f = new Folder(f.Dir, f.Root.Replace("://", "://" + Uri.EscapeDataString(a[0]) + ":" + Uri.EscapeDataString(a[1]) + "@"));
             return file == null ? Response.Fail(404) : Serve(file, f);
         }
 

@@ -130,6 +130,34 @@ namespace Tests.Providers
         }
 
         [Fact]
+        public void AMediaServerClientChannelOfTheListGotWithThePasswordPlays()
+        {
+            // the media server: its list at its address, behind its password, naming its own addresses
+            using var srv = new ServedFolder("password.txt", "secret", "index.m3u", "#EXTM3U\n#EXTINF:-1 group-title=\"Music\",Two\n{ROOT}/two.wav\n");
+            srv.Put("two.wav", ServedFolder.Wav(10));
+            var text = new StringWriter();
+            var log = srv.Server.Log = TextWriter.Synchronized(text);
+            Func<bool> played = () => { lock (log) return text.ToString().Contains("GET /two.wav -> 200"); };
+            var data = HostSession.NewSilentDataDir();
+            try
+            {
+                using var h = HostSession.Start(data);
+                h.SendEach(Source(28, "Enter", "Enter", "type 127.0.0.1", "Down", "Enter", "type " + new Uri(srv.Root).Port, "Down", "Enter", "type secret",
+                    "click #Button_OK", "click #Button_OK"));
+                WaitForChannel(data, "Two");
+                h.SendEach(PlayFirstChannel);
+                SpinWait.SpinUntil(played, 30000);
+                lock (log)
+                    Assert.True(played(), text.ToString());
+                h.Quit();
+            }
+            finally
+            {
+                Delete(data);
+            }
+        }
+
+        [Fact]
         public void APlaylistUpdateAgainstA404EndsWithTheDownloadError()
         {
             using var srv = new ServedFolder();
