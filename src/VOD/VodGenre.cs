@@ -3,7 +3,7 @@ namespace VOD
 	/// <summary>A genre (or category) a source sorts its films into.</summary>
 	public class VodGenre
 	{
-		public enum ELevel { Root = 0, Second = 1, Category = 2 }
+		public enum ELevel { Root = 0, Second = 1, Category = Root }
 		public const string ALL_ID = "*";
 
 		public string ID;
@@ -54,6 +54,6 @@ namespace VOD
 		public static VodNode CreateNode(VodGenre g, VodNode parent = null) { return new VodNode(g.ID, new VodGenreFolder2(g), parent); }
 
 		public override string GetCaption() { return Genre.Caption; }
-		public override string IRequestPathItem_GetItemID() { return Genre.Level == VodGenre.ELevel.Category ? VodRequestParams.PathItemID.Category : VodRequestParams.PathItemID.Genre; }
+		public override string IRequestPathItem_GetItemID() { return VodRequestParams.PathItemID.Genre; }
 	}
 }

@@ -443,7 +443,7 @@ namespace Tests.Providers
 				vp.ConnectUI(ui, source);
 				try
 				{
-					Assert.Equal(new[] { "Film A", "Film B" }, ui.Next().Select(n => n.GetCaption()));
+					Assert.Equal(new[] { "Comedy", "Drama" }, ui.Next().Select(n => ((VOD.VodGenreFolder2)n.Item).Genre).Where(g => !g.IsAll).Select(g => g.Caption));
 					var genres = source.IVodSource_GetGenres(VOD.VodGenre.ELevel.Category);
 					Assert.Equal(new[] { "Comedy", "Drama" }, genres.Where(g => !g.IsAll).Select(g => g.Caption));
 					vp.DoSelectGenre(genres.Single(g => g.Caption == "Comedy"));
@@ -488,6 +488,7 @@ namespace Tests.Providers
 				vp.ConnectUI(ui, sources[1]);
 				try
 				{
+					Assert.True(vp.DoItem(ui.Next().Single(n => n.GetCaption() == "Sitcoms")));
 					var serial = Assert.Single(ui.Next());
 					Assert.Equal("Serial One", serial.GetCaption());
 					// the serial's info arrives as its details; the page then opens it again (UicVodPage.IVodProcessorOwner_FileDetailsReceived)
@@ -632,7 +633,7 @@ namespace Tests.Providers
 				vp.ConnectUI(ui, source);
 				try
 				{
-					Assert.True(vp.DoItem(Assert.Single(ui.Next())));
+					Assert.True(vp.DoItem(ui.Next().Single(n => n.GetCaption() == "Action")));
 					var films = ui.Next();
 					Assert.Equal(new[] { "Film501", "Film502" }, films.Select(n => n.GetCaption()));
 					Assert.Equal("About 502", ((VOD.VodFilm)films[1].Item).FilmInfo.LongDescription);

@@ -78,6 +78,27 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
+		/// <summary>An Xtream-like panel's film categories are the folders of its VOD source; the adult one opens with the parental password.</summary>
+		[Fact]
+		public void AnXtreamPanelsCategoriesAreFoldersWhoseAdultOneAsksForThePassword()
+		{
+			using var srv = new ServedFolder("accounts.txt", "demo demo\n", "vod/Action/Fast Car.mkv", "", "vod/Adult/Hot Night.mkv", "");
+			var data = HostSession.NewSilentDataDir("[ParentControl]\nPassword=1234\n");
+			using var h = HostSession.Start(data);
+			// the Xtream Codes row of the first start's TV sources: login, password, server, OK twice
+			h.SendEach(Enumerable.Repeat("Down", 7).Concat(new[] { "Enter", "Enter", "type demo", "Down", "Enter", "type demo", "Down", "Enter",
+				"type " + srv.Root, "click #Button_OK", "click #Button_OK" }).ToArray());
+			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			Assert.Contains("> #VOD_All\n- Action\n- Adult\n", h.Send("Enter", "- Adult", "Shift"));
+			h.Send("Right", "> Action");
+			h.Send("Right", "> Adult");
+			h.Send("Enter", "[focus]\nNativeEntry: [_]", "Shift");
+			h.SendEach("click #Parent Password", "type 1234");
+			h.Send("Enter", "Hot Night", "Shift");
+			Assert.DoesNotContain("Fast Car", h.LastScreen);
+			h.QuitClean();
+		}
+
 		/// <summary>An adult folder of a film list asks for the parental password: a wrong one keeps it closed, the right one opens it.</summary>
 		[Fact]
 		public void AnAdultFolderAsksForTheParentalPassword()
