@@ -21,6 +21,6 @@ namespace VOD
 			Step = step;
 		}
 
-		public FilmsReceiverParams(VodPath path, string error) : this(path, null, EListStep.LastItemsAppended2) { Error = error; }
+		public FilmsReceiverParams(VodPath path, string error) : this(path, null, EListStep.List) { Error = error; }
 	}
 }

@@ -91,6 +91,28 @@ namespace Tests.Lists
 			}
 		}
 
+		/// <summary>A list whose address failed is not kept as the source's films: opened again once the address answers, it loads.</summary>
+		[Fact]
+		public void AFailedListLoadsOnceItsAddressAnswers()
+		{
+			using var env = new ListsEnv();
+			var src = AddSource(Path.Combine(env.Dir, "later.m3u"));
+			var vp = Open(src, out var ui);
+			Assert.NotNull(ui.Next().Error);
+			vp.Stop();
+
+			env.WriteFile("later.m3u", "#EXTM3U\n#EXTINF:-1,Film A\nhttp://127.0.0.1/a.mp4\n");
+			vp = Open(src, out ui);
+			try
+			{
+				Assert.Equal("Film A", ui.Next().SubList.Single().GetCaption());
+			}
+			finally
+			{
+				vp.Stop();
+			}
+		}
+
 		[Fact]
 		public void JsonListGivesFilmsAndSerialsWithSeasons()
 		{
