@@ -210,5 +210,29 @@ namespace Tests.UIChannels
                 try { Directory.Delete(data, true); Directory.Delete(music, true); } catch { }
             }
         }
+
+        [Fact]
+        public void RightOnAChannelWithGuideEventsBesideTheVideoOpensItsDescriptionPanelWithTheEvents()
+        {
+            var start = DateTime.UtcNow.AddMinutes(-30);
+            string T(int h) => start.AddHours(h).ToString("yyyyMMddHHmm00") + " +0000";
+            using var server = new ServedFolder("guide.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<tv>\n<channel id=\"one.id\"><display-name>One</display-name></channel>\n" +
+                $"<programme start=\"{T(0)}\" stop=\"{T(1)}\" channel=\"one.id\"><title>show 0</title></programme>\n<programme start=\"{T(1)}\" stop=\"{T(2)}\" channel=\"one.id\"><title>show 1</title></programme>\n</tv>\n");
+            var (data, _, _) = ImportedList.Make($"#EXTM3U url-tvg=\"{server.Root}/guide.xml\"\n#EXTINF:-1 tvg-id=\"one.id\",One\nhttp://127.0.0.1:9/1.ts\n", hintsOff: "c",
+                read: d => Directory.Exists(Path.Combine(d, "EPG")) && Directory.GetFiles(Path.Combine(d, "EPG"), "Epg-*.dat").Length > 0);
+            try
+            {
+                // One plays; Left shows the channel list beside the video, Right on One: its panel with the two events
+                var (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "- One"), ("Enter", "left side: None  right side: Video2"),
+                    ("Left", "left side: ChannelList_TvRadio  right side: Video2"), ("Right", "(01:00)  show 1"));
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+                InOrder(steps[^1], "[focus]\n- One", "(01:00)  show 0", "(01:00)  show 1");
+            }
+            finally
+            {
+                ImportedList.Delete(data);
+            }
+        }
 }
 }

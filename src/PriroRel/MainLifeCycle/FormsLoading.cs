@@ -21,10 +21,11 @@ namespace PriroRel.MainLifeCycle
         }
 
         /// <summary>
-        /// The splash page is built right after this, so options and font sizes must be ready.
+        /// The splash page is built right after this, so the display format, options and font sizes must be ready.
         /// </summary>
         public void PreInitializationInitGuiValues()
         {
+            UIC.PlatformDepended.API.DisplayPlatformApi.UpdateDisplayFormat(ref UIC.DisplayState.DisplayFormat2);
             UIC.Helpers.ShortFunctions.LoadAllSettings(false);
             UIC.PlatformDepended.API.DisplayPlatformApi.UpdateFontSize();
         }
