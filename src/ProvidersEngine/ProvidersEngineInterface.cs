@@ -38,7 +38,7 @@ namespace ProvidersEngine
     }
 
     /// <summary>
-    /// The config files were replaced (import, reset): settings and TV sources are read again.
+    /// The config files were replaced (import, reset): settings, TV sources and channel lists are read again.
     /// </summary>
     public static void ReloadConfigs()
     {
@@ -47,6 +47,7 @@ namespace ProvidersEngine
       PEMain.st.peConfig.SetNotReadedState();
       Providers.TvSourcesManager._m.OnResetConfigs();
       Providers.TvSourcesManager._m.LoadTree(null, null, false);
+      PEMain.st.InitParameters.ChannelList?.Load(null, PEMain.st.InitParameters.bRemoveEmptyChannelTreesAfterLoad, null);
     }
 
     public static void Done()

@@ -108,10 +108,14 @@ namespace Tests.UIDialogs
             using (var h = HostSession.Start(fresh))
             {
                 h.SendEach(new[] { "Escape" }.Concat(appData).Concat(new[] { "click #ExportImport_Import", "pick " + zip }).ToArray());
-                WaitForTextInFolder(Path.Combine(fresh, "Channels"), "Channel One");
+                h.WaitFor("#Completed", "F11");
+                // the running program loads the imported lists, as a start does (which adds its last imported list)
+                Assert.StartsWith(File.ReadAllText(Path.Combine(data, "Channels", "Lists.txt")), File.ReadAllText(Path.Combine(fresh, "Channels", "Lists.txt")));
+                foreach (var page in new[] { "#OptionsRoot", "#Settings", "#Main menu" })
+                    h.Send("Escape", s => s.Contains("LeftMenuCaptionView: " + page), "F11");
+                Assert.Contains("CaptionLabel: #CustomM3uList", h.SendEach("click #Action_ChannelList"));
                 h.QuitClean();
             }
-            Assert.Equal(File.ReadAllText(Path.Combine(data, "Channels", "Lists.txt")), File.ReadAllText(Path.Combine(fresh, "Channels", "Lists.txt")));
         }
 
         [Fact]
