@@ -475,15 +475,19 @@ namespace ExchangeHub
         {
           m_Log.WriteLine("Task.OnFinish crash " + e);
         }
-        int left;
+        int left, mainLeft;
         lock (m_Queue)
         {
           m_Current = null;
         }
         AddTasks(newTasks);
+        // service tasks never end the running state, so only the main tasks left keep it
         lock (m_Queue)
+        {
           left = m_Queue.Count;
-        m_StateInfoStore.AfterOnFinish(left, t.m_bIsServiceTask);
+          mainLeft = m_Queue.FindAll(q => !q.m_bIsServiceTask).Count;
+        }
+        m_StateInfoStore.AfterOnFinish(mainLeft, t.m_bIsServiceTask);
         if (left == 0)
         {
           m_StateInfoStore.Clear();

@@ -122,6 +122,31 @@ namespace Tests.Base
             }
         }
 
+        /// <summary>A list import during which the user asks for the update check (Help → Update), as its action queues it.</summary>
+        class ImportAskingUpdate : ExchangeHub.Task
+        {
+            public ImportAskingUpdate() : base("list") { m_Caption = "list"; }
+            public override ESortIndex GetSortIndex() => ESortIndex.ChannelList;
+            public override bool TryOfflineUpdate(List<ExchangeHub.Task> newTasks, ref string ErrorOrNull)
+            {
+                var check = new List<ExchangeHub.Task>();
+                ExchangeHub.AppUpdate.VersionCheckerCreator._m.Create2(check, EForceMode.ShowError | EForceMode.ShowNoResult, null);
+                return TaskManager._m.AddTasks(check);
+            }
+        }
+
+        [Fact]
+        public void AFailedUpdateCheckAskedDuringAListImportEndsTheRunningState()
+        {
+            BaseEnv.Start();
+            using var server = new ServedFolder();
+            NoPCL.PEMain.st.InitParameters.m_HistoryFileUri = server.Root + "/missing.txt";
+            Assert.True(RunAll(new List<ExchangeHub.Task> { new ImportAskingUpdate() }));
+            lock (server.Requests)
+                Assert.Contains(server.Requests, r => r.StartsWith("GET /missing.txt"));
+            Assert.False(TaskManager._m.bAnyProcessesPresent);
+        }
+
         /// <summary>A channel list source as the IPTV and custom list providers are to the list task.</summary>
         class ListSource : global::Providers.IAutoUpdateInterface
         {
