@@ -3,9 +3,10 @@
 // when asked and keeps started in its config folder (as an engine keeps its devices), accepts the
 // device commands (DiSEqC, positioner) and has a scanner with no signal: each transponder ends at
 // once (told through the engine's back API, unlocked) and no channel is found. It keeps one playback
-// graph (ID 1) for the channel it is given, decoding nothing: it reports that graph in its graph list
-// and tells the program of each change through the back API's after-change-graph event, raised on the
-// UI thread call it asks for (as the engine does); stop and close drop the graph.
+// graph (ID 1) for the channel or file it is given, decoding nothing: it reports that graph in its graph
+// list and tells the program of each change through the back API's after-change-graph event, raised on
+// the UI thread call it asks for (as the engine does); stop and close drop the graph. A channel's graph
+// can be recorded (the program's licence check then decides).
 using BaseEngine;
 using BaseTypes;
 using EngineWrapper.ProgEngine;
@@ -54,6 +55,8 @@ namespace Host
         string _Channel;
         /// <summary>The playing channel's ID (the program gives its device and transponder in hex, the engine answers in decimal) and name.</summary>
         (string sid, uint dev, ulong tri, string cap) _ID;
+        /// <summary>The graph's type: a channel, or the kind of the file it plays.</summary>
+        GraphDescription.EType _Type;
         bool _GraphChanged;
 
         public override GraphID EnAPI_SetChannel(GraphID graphID, string chParams, string provParams, string extFields, long utcStartTime, ESetChildChannelMode setmode, int forcePlaybackMode, int IDOfSetChannelOperation, out bool isChannelChanged)
@@ -65,9 +68,29 @@ namespace Host
             isChannelChanged = _Channel != chParams;
             _Channel = chParams;
             _ID = (Field("sid"), Convert.ToUInt32(Field("dev"), 16), Convert.ToUInt64(Field("tri"), 16), Field("cap"));
+            _Type = GraphDescription.EType.DsChannel;
             SetGraph(new GraphID(1));
             return _Graph;
         }
+
+        /// <summary>
+        /// A file takes the graph as a channel does: named by its file name, typed by its extension.
+        /// </summary>
+        public override bool EnAPI_PlaybackFile(string fname, bool isTes, TimeSpan startTimet, TimeSpan chapterStart, TimeSpan chapterDuration)
+        {
+            _Channel = null;
+            _ID = ("0", 0, 0, Path.GetFileName(fname));
+            _Type = Providers.LocalFiles.LocalFilesProviderBase.IsTS(fname) ? GraphDescription.EType.FileTs :
+                Providers.LocalFiles.LocalFilesProviderBase.GetImageByExt(fname) == EChannelType.Radio ? GraphDescription.EType.FileAudio : GraphDescription.EType.FileVideo;
+            SetGraph(new GraphID(1));
+            return true;
+        }
+
+        /// <summary>
+        /// "rn", "pr", "pd": not recording, a channel can be recorded, nothing to download (a file: nothing).
+        /// </summary>
+        public override string EnAPI_Record_GetPossibility(GraphID graphID) =>
+            _Graph.IsGood && _Type == GraphDescription.EType.DsChannel && (graphID.IsCurrent || graphID.Equals(_Graph)) ? "rn0||pr1||pd0" : "";
 
         public override void EnAPI_StopChannel(GraphID graphID) => SetGraph(GraphID.Invalid());
 
@@ -98,7 +121,7 @@ namespace Host
             if (_Graph.IsInvalid)
                 return "";
             return string.Format("mx1||ct1||cu{0}||id{0}||dv{1}||si{2}||tr{3}||nm{4}||tp{5}||ed", _Graph.UnsafeID, _ID.dev,
-                _ID.sid, _ID.tri, _ID.cap, (int)GraphDescription.EType.DsChannel);
+                _ID.sid, _ID.tri, _ID.cap, (int)_Type);
         }
 
         void SetGraph(GraphID id)

@@ -87,12 +87,9 @@ namespace Tests.Host
                 Assert.Equal(0, second.ExitCode);
                 Assert.DoesNotContain("==== screen", second.StandardOutput.ReadToEnd());
             }
-            // the file plays; the TV sources of the first start give way to the channel list
-            h.WaitFor("left side: ChannelList_TvRadio  right side: Video2", "Focus");
-            h.Send("Back");
-            h.WaitFor("left side: None");
-            h.Send("Enter");
-            Assert.Contains("right side: Video2", h.WaitFor("CaptionLabel: " + Path.GetFileName(song), "Focus"));
+            // the file plays (the radio view, with its name); the TV sources of the first start give way to the channel list
+            h.WaitFor(o => o.Contains(HostSession.ScreenEnd) && h.LastScreen.Contains("left side: ChannelList_TvRadio  right side: Radio")
+                && h.LastScreen.Contains("CaptionLabel: " + Path.GetFileName(song)), "Focus");
             Assert.Equal(0, h.Quit());
         }
 
