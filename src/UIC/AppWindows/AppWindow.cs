@@ -639,6 +639,8 @@ namespace UIC.AppWindows
 
         public void RaisePopupDlgPanel(LeftSide.ELeftSideMode m, DialogPanels.DlgPanelInitParams pip)
         {
+            if (pip != null)
+                pip.OwnerAppWindowForPpopup = this;
             IUIMainApi_SwitchMode(
                 m,
                 RightSide.ERightSideMode.NoneNone,

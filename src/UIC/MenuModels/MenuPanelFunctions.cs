@@ -12,10 +12,19 @@ namespace UIC.MenuModels
 	{
 		/// <summary>
 		/// Shows the channel list in the mode it had (guide list or channels); returns whether the
-		/// left side shows it now.
+		/// left side shows it now. A popup raised in place of the left side (RaisePopupDlgPanel) stays
+		/// open: the list, with the right side from before the popup, is where its closing goes back to.
 		/// </summary>
 		public static bool ShowEpgOrTvChannelList(AppWindow wnd)
 		{
+			var popup = wnd.LeftSideManager?.CurrentMenuPanelParam;
+			if (popup != null && popup.OwnerAppWindowForPpopup == wnd)
+			{
+				var under = wnd.MenuHistory.PopPrevState(wnd);
+				wnd.MenuHistory.PushCurrentSate(ELeftSideMode.ChannelList_TvRadio, under?.RightSideMode ?? ERightSideMode.NoChange, new DlgPanelInitParams());
+				wnd.MenuHistory.PushCurrentSate(wnd.LeftSideManager.LeftSideMode, wnd.RightSideManager.RightSideMode, popup);
+				return false;
+			}
 			wnd.IUIMainApi_SwitchMode(ELeftSideMode.ChannelList_TvRadio, ERightSideMode.NoChange, new DlgPanelInitParams());
 			return wnd.LeftSideManager != null && LeftSideMode.IsChannelList(wnd.LeftSideManager.LeftSideMode);
 		}
