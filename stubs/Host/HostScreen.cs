@@ -214,6 +214,12 @@ namespace Host
                         ?.Invoke(tap, new object[] { view, null });
                     return true;
                 }
+                // A text box: the platform's renderer hands the press on as its touch (it takes the focus).
+                if (view is PriroRel.MyViews.NativeEntry entry)
+                {
+                    entry.CallTouch();
+                    return true;
+                }
                 if (w != null && w.FocusManager.IsPossibleFocusable(view) && w.FocusManager.DoRequestFocus(view))
                 {
                     foreach (bool down in new[] { true, false })

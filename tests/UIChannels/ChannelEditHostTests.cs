@@ -62,5 +62,43 @@ namespace Tests.UIChannels
             Assert.DoesNotContain("right side: Radio", up);
             ImportedList.Delete(data);
         }
+
+        [Fact]
+        public void PropertiesFromTheEditMenuOverTheVideoShowTheChannelsPageWhoseNewNameLastsAfterARestart()
+        {
+            var (data, _, _) = ImportedList.Make(ChannelListHostTests.ThreeChannels, hintsOff: "c");
+            // Chan One plays; over it Menu, Edit, Properties: the channel's page, a new caption, OK
+            var (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "- News"), ("Down", HostSession.ScreenEnd), ("Enter", "- 2. Chan Two"),
+                ("Enter", "right side: Video2"), ("Menu", "#Edit"), ("click #Edit", "#Properties"), ("click #Properties", HostSession.ScreenEnd),
+                ("Enter", "NativeEntry: [Chan One_]"), ("type Chan Props", "NativeEntry: [Chan Props_]"), ("click #Button_OK", HostSession.ScreenEnd));
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("left side: ChannelProperties", steps[6]);
+            Assert.Contains("[focus]\nNativeEntry: [Chan One_]", steps[7].Replace("\r", ""));
+
+            // after a restart: the list (its folder News, where the start returns) has the new name
+            using (var h = new HostSession(data))
+            {
+                h.WaitFor("- 1. Chan Props");
+                h.QuitClean();
+            }
+            ImportedList.Delete(data);
+        }
+
+        [Fact]
+        public void RenameFromTheLongPressMenuTakesANameTypedInItsBoxAfterATapOnItThatLastsAfterARestart()
+        {
+            var (data, _, _) = ImportedList.Make(ChannelListHostTests.ThreeChannels, hintsOff: "c");
+            // a long OK on Chan One, Rename; a tap on the popup's box focuses it; a new name, OK
+            var (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "- News"), ("Down", HostSession.ScreenEnd), ("Enter", "- 2. Chan Two"),
+                ("long Enter", "#Rename"), ("click #Rename", "NativeEntry: [Chan One_]"), ("click Chan One_", HostSession.ScreenEnd),
+                ("type Chan Tapped", "NativeEntry: [Chan Tapped_]"), ("click #Button_OK", HostSession.ScreenEnd), ("Back", "- 1. Chan Tapped"));
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("[focus]\nNativeEntry: [Chan One_]", steps[5].Replace("\r", ""));
+
+            (exitCode, output, _) = HostSession.Run(data, null, ("Enter", "- News"), ("Down", HostSession.ScreenEnd), ("Enter", "- 1. Chan Tapped"));
+            Assert.True(exitCode == 0, output);
+            Assert.DoesNotContain("UI thread:", output);
+            ImportedList.Delete(data);
+        }
     }
 }
