@@ -173,6 +173,29 @@ namespace Tests.UIDialogs
         }
 
         [Fact]
+        public void ATunerSwitchedOnInTvSourcesStaysOnAfterAScanBackOkAndARestart()
+        {
+            var data = NewDataFolder(true);
+            try
+            {
+                var s = HostSession.Start(data);
+                OpenTuner(s);
+                s.SendEach("click #Satellite positions", "Enter", "click #Button_OK", "click #Button_Scan");
+                s.WaitFor(Report, "Shift");
+                s.SendEach("click #Button_Back", "click #Button_OK");
+                s.QuitClean();
+
+                // the next start: no key switches it on again
+                s = HostSession.Start(data);
+                Assert.Contains("[x]\nFocusableCaptionLabel: " + Tuner, s.LastScreen);
+                s.QuitClean();
+                Assert.Equal("bda:0000||", File.ReadAllText(Path.Combine(data, "HostEngineStartedDevices.txt")));
+                Assert.Contains("State0=1", File.ReadAllText(Path.Combine(data, "EnabledDevices.ini")));
+            }
+            finally { Delete(data); }
+        }
+
+        [Fact]
         public void ASatIpScanRunsThroughTheTranspondersOfItsSatelliteInput()
         {
             var data = NewDataFolder(true);

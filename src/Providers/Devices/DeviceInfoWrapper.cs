@@ -129,7 +129,12 @@ namespace Providers.Devices
 				if (w.IsNetProvider)
 					net.Add(w.m_ID);
 				else if (w.m_Info != null)
+				{
+					// saved as started (Unknown taken as started, as StartDevicesAndUpdateTuners2 saves them): the engine's start runs only those
+					if (w.m_Info.m_State == EState.Unknown)
+						w.m_Info.m_State = EState.Started;
 					other.Add(w.m_Info);
+				}
 			}
 			EnabledNetDevicesList.SaveNetDeviceList(net);
 			EnabledOtherDevicesList.SaveEnabledDeviceList(other);
