@@ -218,8 +218,14 @@ namespace Providers
 		{
 		}
 
+		/// <summary>
+		/// Adds the tasks of a manual update and returns true; false for a source the DVB scanner
+		/// scans (its scan is the scanner page, CpcOwnerInUIC.DoScanProviders).
+		/// </summary>
 		public virtual bool ScanOrUpdate(MyDialogOwner parent, List<Task> tasks, bool forscan)
 		{
+			if ((GetAvailableFunctions() & AvailableFunctions.DvbScan) != 0)
+				return false;
 			var p = new UpdateProviderRequestParams(tasks, Task.EForceMode.ShowError | Task.EForceMode.UpdateIfSame);
 			p.bNeedChannelList = true;
 			p.IntervalMode = UpdateProviderRequestParams.EIntervalMode.Manual;

@@ -182,7 +182,10 @@ namespace Tests.UIDialogs
                 OpenTuner(s);
                 s.SendEach("click #Satellite positions", "Enter", "click #Button_OK", "click #Button_Scan");
                 s.WaitFor(Report, "Shift");
-                s.SendEach("click #Button_Back", "click #Button_OK");
+                s.SendEach("click #Button_Back");
+                // TV sources' OK closes them and offers a scan of the tuner's new source; the offer's OK runs it
+                s.Send("click #Button_OK", "#TvSourcesSomeSourcesAddOrUpdate  13.0° E :Test Sat A", "Shift");
+                s.Send("click #Button_OK", Report, "Shift");
                 s.QuitClean();
 
                 // the next start: no key switches it on again

@@ -91,7 +91,14 @@ namespace PriroRel.LeftSideForms
 			switch (btn)
 			{
 				case ELeftSideDialogButton.OK:
-					return Model.DoSelfOK(isHardwareKey) == BaseDlgPanel.EResult.NoClose;
+					var top = PopupDialogs.PopupDialogsManager.TopDialogOrNull();
+					if (Model.DoSelfOK(isHardwareKey) == BaseDlgPanel.EResult.NoClose)
+						return true;
+					if (PopupDialogs.PopupDialogsManager.TopDialogOrNull() == top)
+						return false;
+					// a popup the OK raised (the TV sources' scan offer) stays over the page it goes back to
+					_Wnd.IUIMainApi_Back(EBackType.NormalAndNoCloseMessageBox, ELeftSideDialogButton.OK);
+					return true;
 				case ELeftSideDialogButton.Cancel:
 					return Model.OnCancel();
 				case ELeftSideDialogButton.Custom:
