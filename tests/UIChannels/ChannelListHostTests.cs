@@ -56,6 +56,37 @@ namespace Tests.UIChannels
             ImportedList.Delete(data);
         }
 
+        [Fact]
+        public void AnAdultChannelPickedInTheListAsksThePasswordOverItRefusesAWrongOneAndPlaysWithTheRightOne()
+        {
+            var (data, _, _) = ImportedList.Make(ThreeChannels, "[ParentControl]\nPassword=1234\n");
+            try
+            {
+                // Chan One marked adult from its long-press menu (the password asked over the menu)
+                var (exitCode, output, _) = HostSession.Run(data, null, ("Enter", "- News"), ("Down", HostSession.ScreenEnd), ("Enter", "- 2. Chan Two"),
+                    ("long Enter", "#Adult channel"), ("click #Adult channel", "#Parent Password"), ("click #Parent Password", HostSession.ScreenEnd),
+                    ("type 1234", "NativeEntry: [1234_]"), ("Enter", HostSession.ScreenEnd));
+                Assert.True(exitCode == 0, output);
+
+                // the next start: Chan One picked in the list asks the password over the list, its box in focus
+                using var h = new HostSession(data);
+                h.WaitFor(HostSession.ScreenEnd);
+                h.Steps(("Enter", "- News"), ("Down", HostSession.ScreenEnd), ("Enter", "- 2. Chan Two"));
+                foreach (var (password, plays) in new[] { ("9999", false), ("1234", true) })
+                {
+                    Assert.Contains("- 1. Chan One", h.Send("Enter", x => x.Contains("#Parent Password\n[focus]\nNativeEntry: [_]"), "F11"));
+                    h.Send("type " + password, "NativeEntry: [" + password + "_]");
+                    var s = h.Send("Enter", x => !x.Contains("#Parent Password") && (!plays || x.Contains("CaptionLabel: 1. Chan One")), "F11");
+                    Assert.Equal(plays, s.Contains("right side: Video2"));
+                }
+                h.QuitClean();
+            }
+            finally
+            {
+                ImportedList.Delete(data);
+            }
+        }
+
         internal const string ThreeChannels = "#EXTM3U\n#EXTINF:-1 tvg-chno=\"1\" group-title=\"News\",Chan One\nhttp://127.0.0.1:9/one.ts\n" +
             "#EXTINF:-1 tvg-chno=\"2\" group-title=\"News\",Chan Two\nhttp://127.0.0.1:9/two.ts\n" +
             "#EXTINF:-1 tvg-chno=\"3\" group-title=\"Music\",Chan Three\nhttp://127.0.0.1:9/three.ts\n";

@@ -134,9 +134,11 @@ namespace PriroRel.Code
 		/// focus while a popup was open).</summary>
 		public bool FocusPrevious() => IsShown(_PreviousFocus) && DoRequestFocus(_PreviousFocus);
 
-		/// <summary>Focuses the first focusable view under root.</summary>
+		/// <summary>Focuses the first focusable view under root, unless the focus is already there.</summary>
 		public bool FindFocus(View root)
 		{
+			if (IsReallyFocused() && IsInside(_CurrentFocus, root))
+				return true;
 			var all = new List<View>();
 			Collect(root, all);
 			return all.Count > 0 && DoRequestFocus(all[0]);
