@@ -135,10 +135,13 @@ namespace Host
             }
             if (line.StartsWith("type "))
             {
-                // The keyboard's text goes to the focused text box.
-                var focused = (UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager.CurrentFocusRO;
+                // The keyboard's text goes to the focused text box, the cursor after it.
+                var focused = Focused();
                 if (focused is InputView input)
+                {
                     input.Text = line.Substring(5);
+                    input.CursorPosition = input.Text.Length;
+                }
                 Console.WriteLine(focused is InputView ? Print() : "no text box in focus");
                 return;
             }
@@ -166,15 +169,36 @@ namespace Host
                 return;
             }
             var w = UIC.AppWindows.AppWindowsManager.CurrentWindow;
-            // As the platform does: a key the window does not take goes to the focused view, then
+            // As the platform does: a key the window does not take goes to the focused view, then to the
+            // text box that had the focus when it came (a printable key types its character there), then
             // to the window's last step.
+            var box = Focused() as InputView;
             foreach (bool down in new[] { true, false })
             {
                 var args = new UIC.Helpers.UICKeyEventArgs(key, isLong && down ? 1 : 0, down) { bIsLongPress = isLong && down };
-                if (!w.DispatchKeyEvent(args, out _) && !w.DispatchKeyEventBack.MyKeyProcessor2(args))
+                if (!w.DispatchKeyEvent(args, out _) && !w.DispatchKeyEventBack.MyKeyProcessor2(args) && !TypeKey(box, args))
                     w.FinalDispatchNotProcessedKeyEvent(args);
             }
             Console.WriteLine(Print());
+        }
+
+        static View Focused() => (UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager.CurrentFocusRO;
+
+        /// <summary>The platform's text box: a printable key inserts its character at the cursor, over the selection.</summary>
+        static bool TypeKey(InputView box, UIC.Helpers.UICKeyEventArgs args)
+        {
+            string c = MyKeycodes.KeyCode2Char(args.Key);
+            if (box == null || box != Focused() || c == "")
+                return false;
+            if (args.bIsDown)
+            {
+                string text = box.Text ?? "";
+                int at = Math.Clamp(box.CursorPosition, 0, text.Length);
+                box.Text = text.Remove(at, Math.Clamp(box.SelectionLength, 0, text.Length - at)).Insert(at, c);
+                box.SelectionLength = 0;
+                box.CursorPosition = at + 1;
+            }
+            return true;
         }
 
         static bool TryKey(string name, out MyKeycode key)

@@ -87,6 +87,30 @@ namespace Tests.UIChannels
             }
         }
 
+        [Fact]
+        public void DigitAndLetterKeysTypeIntoTheFocusedBoxSoTwoDigitsPlayChannelTenAndLettersSearch()
+        {
+            var (data, _, _) = ImportedList.Make("#EXTM3U\n" + string.Concat(Enumerable.Range(1, 10).Select(i =>
+                $"#EXTINF:-1 tvg-chno=\"{i}\",{(i < 10 ? "Chan " + i : "Zulu")}\nhttp://127.0.0.1:9/{i}.ts\n")), hintsOff: "c");
+            try
+            {
+                // 1 opens the number box with its digit, the key 0 is typed into it: channel 10 plays;
+                // then C and H over the video: the search box holds both and finds the channels named so
+                using var h = new HostSession(data);
+                h.WaitFor(HostSession.ScreenEnd);
+                h.Steps(("1", "NativeEntry: [1_]"), ("0", "NativeEntry: [10_]"));
+                h.Send("F11", x => !x.Contains("- 1. Chan 1"), "F11");
+                h.Send("Enter", x => x.Contains("right side: Video2") && x.Contains("CaptionLabel: 10. Zulu"), "F11");
+                h.Steps(("C", "NativeEntry: [c_]"), ("H", "NativeEntry: [ch_]"));
+                Assert.Contains("- 9. Chan 9", h.Send("F11", x => !x.Contains("- 10. Zulu"), "F11"));
+                h.QuitClean();
+            }
+            finally
+            {
+                ImportedList.Delete(data);
+            }
+        }
+
         internal const string ThreeChannels = "#EXTM3U\n#EXTINF:-1 tvg-chno=\"1\" group-title=\"News\",Chan One\nhttp://127.0.0.1:9/one.ts\n" +
             "#EXTINF:-1 tvg-chno=\"2\" group-title=\"News\",Chan Two\nhttp://127.0.0.1:9/two.ts\n" +
             "#EXTINF:-1 tvg-chno=\"3\" group-title=\"Music\",Chan Three\nhttp://127.0.0.1:9/three.ts\n";
