@@ -156,24 +156,7 @@ namespace Tests.UIDialogs
         }
 
         [Fact]
-        public void ATunerScanRunsThroughTheTranspondersOfItsSatelliteAndEndsWithTheReport()
-        {
-            var data = NewDataFolder(true);
-            try
-            {
-                var s = HostSession.Start(data);
-                OpenTuner(s);
-                s.SendEach("click #Satellite positions", "Enter", "click #Button_OK", "click #Button_Scan");
-                s.WaitFor(Report, "Shift");
-                var output = s.QuitClean();
-                Assert.Contains("[engine] transponder 10719000: no signal", output);
-                Assert.Contains("[engine] transponder 11034000: no signal", output);
-            }
-            finally { Delete(data); }
-        }
-
-        [Fact]
-        public void ATunerSwitchedOnInTvSourcesStaysOnAfterAScanBackOkAndARestart()
+        public void ATunerScanRunsThroughItsSatellitesTranspondersAndTheTunerSwitchedOnInTvSourcesStaysOnAfterBackOkAndARestart()
         {
             var data = NewDataFolder(true);
             try
@@ -186,7 +169,9 @@ namespace Tests.UIDialogs
                 // TV sources' OK closes them and offers a scan of the tuner's new source; the offer's OK runs it
                 s.Send("click #Button_OK", "#TvSourcesSomeSourcesAddOrUpdate  13.0° E :Test Sat A", "Shift");
                 s.Send("click #Button_OK", Report, "Shift");
-                s.QuitClean();
+                var output = s.QuitClean();
+                Assert.Contains("[engine] transponder 10719000: no signal", output);
+                Assert.Contains("[engine] transponder 11034000: no signal", output);
 
                 // the next start: no key switches it on again
                 s = HostSession.Start(data);
