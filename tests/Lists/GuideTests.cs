@@ -110,6 +110,20 @@ namespace Tests.Lists
 			Assert.Equal("one.id show 1", st.FindGlobal(Ch(env, "One").m_ID).unsafeGetCurrentEventByChannelTime(start.AddMinutes(70)).GetDefaultCaption(st.MainBaseDefaultLanguage));
 		}
 
+		/// <summary>Job 86: a programme of a guide channel no channel takes does not drop the one before it.</summary>
+		[Fact]
+		public void TheLastProgrammeBeforeAnUnmappedChannelsProgrammeIsKept()
+		{
+			using var env = new ListsEnv();
+			var prov = Setup(env);
+			var start = new DateTime(2031, 3, 1, 10, 0, 0, DateTimeKind.Utc);
+			var xml = Xmltv(start).Replace("<tv>\n", "<tv>\n<channel id=\"n24\"><display-name>N24</display-name></channel>\n")
+				.Replace("</tv>", "<programme start=\"" + T(start) + "\" channel=\"n24\"><title>n24 show</title></programme>\n</tv>");
+			ImportGuide(prov, env.WriteFile("guide.xml", xml));
+			var st = EpgInstance.MainStorage;
+			Assert.Equal("x2 show 2", st.FindGlobal(Ch(env, "Second Channel").m_ID).unsafeGetCurrentEventByChannelTime(start.AddMinutes(150)).GetDefaultCaption(st.MainBaseDefaultLanguage));
+		}
+
 		[Fact]
 		public void PackedXmltvGzAndXzAreRead()
 		{

@@ -22,6 +22,17 @@ namespace Tests.UIDialogs
             try { Directory.Delete(data, true); } catch { }
         }
 
+        /// <summary>Job 105: out of Windows codecs mode the options root offers no Codecs page (its codecs are not loaded).</summary>
+        [Fact]
+        public void TheOptionsRootOffersNoCodecsPageOutOfCodecsMode()
+        {
+            var data = HostSession.NewDataDir();
+            var (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options");
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("CaptionLabel: #Color\nCaptionLabel: #Options_Playback\n", output.Replace("\r", ""));
+            try { Directory.Delete(data, true); } catch { }
+        }
+
         /// <summary>Job 102: each row of the key binding page names its action beside its keys.</summary>
         [Fact]
         public void EachBindRowNamesItsAction()

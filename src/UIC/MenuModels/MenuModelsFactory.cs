@@ -16,7 +16,8 @@ namespace UIC.MenuModels
 	public static class MenuModelsFactory
 	{
 		/// <summary>
-		/// The options pages of the options root, each with its page's caption.
+		/// The options pages of the options root, each with its page's caption; Codecs only in
+		/// Windows codecs mode, the only mode that loads the codecs it lists.
 		/// </summary>
 		static readonly (ELeftSideMode, string)[] OptionsPages =
 		{
@@ -61,7 +62,8 @@ namespace UIC.MenuModels
 				case EMenuMode.OptionsRoot:
 					if (!TALSALIA.Customization.Manager.Current.GetOptionsRoot(list, isGuiMenu))
 						foreach (var (page, caption) in OptionsPages)
-							list.AddProcItem(TALSALIA.Loc.g.GetString(caption), () => wnd.IUIMainApi_SwitchMode(page, RightSide.ERightSideMode.NoChange, new DlgPanelInitParams()));
+							if (page != ELeftSideMode.Options_VideoCodecs || TALSALIA.Customization.GlobalCPC.IsWinCodecsMode)
+								list.AddProcItem(TALSALIA.Loc.g.GetString(caption), () => wnd.IUIMainApi_SwitchMode(page, RightSide.ERightSideMode.NoChange, new DlgPanelInitParams()));
 					break;
 				case EMenuMode.ChannelContext:
 					GenChannelContextMenu.CreateContextMenu(list, imps.GraphID, isBindKey, isGuiMenu);

@@ -646,9 +646,10 @@ namespace EPG.Data.Xml
 									var xmlTvChannel = GetChannelByIDForProgram(channelIDProg);
 									if (xmlTvChannel == null)
 									{
-										// Clearing the current programme keeps titles and
-										// descriptions of an unknown channel's programme from
-										// landing on the previous one.
+										// The pending programme is stored; clearing it keeps titles
+										// and descriptions of an unknown channel's programme from
+										// landing on it.
+										ApplyCurrentProgram(this._CurrentTvProgramme);
 										this._CurrentTvProgramme = null;
 										break;
 									}
