@@ -3,10 +3,10 @@
 // when asked and keeps started in its config folder (as an engine keeps its devices), accepts the
 // device commands (DiSEqC, positioner) and has a scanner with no signal: each transponder ends at
 // once (told through the engine's back API, unlocked) and no channel is found. It keeps one playback
-// graph (ID 1) for the channel or file it is given, decoding nothing: it reports that graph in its graph
-// list and tells the program of each change through the back API's after-change-graph event, raised on
-// the UI thread call it asks for (as the engine does); stop and close drop the graph. A channel's graph
-// can be recorded (the program's licence check then decides).
+// graph (ID 1) for the channel or file it is given (a file's ID made from its path), decoding nothing:
+// it reports that graph in its graph list and tells the program of each change through the back API's
+// after-change-graph event, raised on the UI thread call it asks for (as the engine does); stop and
+// close drop the graph. A channel's graph can be recorded (the program's licence check then decides).
 using BaseEngine;
 using BaseTypes;
 using EngineWrapper.ProgEngine;
@@ -74,12 +74,15 @@ namespace Host
         }
 
         /// <summary>
-        /// A file takes the graph as a channel does: named by its file name, typed by its extension.
+        /// A file takes the graph as a channel does: named by its file name, typed by its extension, its ID's
+        /// transponder made from its path (as the program makes a file channel's), so each file is a new playback.
         /// </summary>
         public override bool EnAPI_PlaybackFile(string fname, bool isTes, TimeSpan startTimet, TimeSpan chapterStart, TimeSpan chapterDuration)
         {
             _Channel = null;
-            _ID = ("0", 0, 0, Path.GetFileName(fname));
+            var id = new ChannelID();
+            id.GenTransponderID(fname);
+            _ID = ("0", 0, id.m_TransponderID, Path.GetFileName(fname));
             _Type = Providers.LocalFiles.LocalFilesProviderBase.IsTS(fname) ? GraphDescription.EType.FileTs :
                 Providers.LocalFiles.LocalFilesProviderBase.GetImageByExt(fname) == EChannelType.Radio ? GraphDescription.EType.FileAudio : GraphDescription.EType.FileVideo;
             SetGraph(new GraphID(1));

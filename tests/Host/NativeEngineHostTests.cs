@@ -12,7 +12,7 @@ namespace Tests.Host
 
         /// <summary>
         /// An audio file given at start opens the radio view with its name; another one chosen through
-        /// File → Open file takes its place.
+        /// File → Open file takes its place, and so does the next one opened from the main menu.
         /// </summary>
         [Fact]
         public void AnAudioFileGivenAtStartOrOpenedPlaysWithItsName()
@@ -22,10 +22,13 @@ namespace Tests.Host
                 File.WriteAllBytes(Path.Combine(data, name), ServedFolder.Wav(1));
             using var h = new HostSession(data, Path.Combine(data, "song.wav"));
             h.WaitFor(o => o.Contains(HostSession.ScreenEnd) && h.LastScreen.Contains("right side: Radio") && h.LastScreen.Contains("CaptionLabel: song.wav"), "Focus");
-            h.SendEach("Escape", "click #File");
-            h.Send("click #OpenChannel", "file picker open");
-            h.WaitFor(HostSession.ScreenEnd);
-            h.Send("pick " + Path.Combine(data, "other.wav"), s => s.Contains("right side: Radio") && s.Contains("CaptionLabel: other.wav"), "Focus");
+            foreach (var (key, name) in new[] { ("Escape", "other.wav"), ("Home", "song.wav") })
+            {
+                h.SendEach(key, "click #File");
+                h.Send("click #OpenChannel", "file picker open");
+                h.WaitFor(HostSession.ScreenEnd);
+                h.Send("pick " + Path.Combine(data, name), s => s.Contains("right side: Radio") && s.Contains("CaptionLabel: " + name), "Focus");
+            }
             h.QuitClean();
             try { Directory.Delete(data, true); } catch { }
         }
