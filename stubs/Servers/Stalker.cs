@@ -6,7 +6,9 @@
 // that script's file (e.g. stalker_portal/server/load.php, empty). The box's MAC comes in the cookie; the
 // handshake gives it a token that every other request must bring as its bearer; a box whose MAC is not an
 // account of accounts.txt is refused ("Device is not registered"). Channels, guide and films come from the
-// folder (Folder.cs).
+// folder (Folder.cs); so do the series (type=series: get_categories, get_ordered_list: the series of a
+// category or, by movie_id, its seasons with their episodes; a season's cmd with &series= gives an episode's
+// link through vod create_link).
 using System.Text.RegularExpressions;
 
 namespace Servers
@@ -51,6 +53,8 @@ namespace Servers
                 total_items = all.Count, max_page_items = PageItems, selected_item = 0, cur_page = page,
                 data = all.Skip((page - 1) * PageItems).Take(PageItems).Select(item),
             };
+            if (Series(q, f, action, token) is Response series)
+                return series;
             switch (action)
             {
                 case "itv.get_genres":
@@ -93,6 +97,49 @@ namespace Servers
                     return film == null ? Js(new { error = "Video not found" }) : Js(new { id = film.Id.ToString(), cmd = "ffmpeg " + Token(f.UrlOf(film.File), token) });
             }
             return Js(Array.Empty<object>());
+        }
+
+        /// <summary>The series' answers (null: not one of them): series/CATEGORY/SERIES/[SEASON/]EPISODE.ext.</summary>
+        static Response Series(Request q, Folder f, string action, string token)
+        {
+            var all = Xtream.Series(f);
+            string Sid(List<Film> s) => (all.IndexOf(s) + 1).ToString();
+            switch (action)
+            {
+                case "series.get_categories":
+                    return Js(new[] { new { id = "*", title = "All", alias = "*" } }.Concat(f.Categories("series").Select((n, i) => new { id = (i + 1).ToString(), title = n, alias = n.ToLowerInvariant() })));
+                case "series.get_ordered_list" when q.Q("movie_id") != "":
+                    // the seasons of a series: each with its episodes' numbers and its link
+                    var one = all.FirstOrDefault(s => Sid(s) == q.Q("movie_id").Split(':')[0]);
+                    var seasons = one == null ? new List<IGrouping<int, Film>>() : one.GroupBy(e => e.Season).ToList();
+                    return Js(new
+                    {
+                        total_items = seasons.Count, max_page_items = seasons.Count, selected_item = 0, cur_page = 1,
+                        data = seasons.Select(g => new
+                        {
+                            id = Sid(one) + ":" + g.Key, name = "Season " + g.Key, o_name = "Season " + g.Key, description = one[0].I("plot"),
+                            screenshot_uri = one[0].Poster, series = g.Select((e, i) => i + 1), cmd = "/media/series_" + Sid(one) + "_" + g.Key + ".mpg",
+                        }),
+                    });
+                case "series.get_ordered_list":
+                    string cat = q.Q("category");
+                    var list = all.Where(s => cat == "" || cat == "*" || s[0].CategoryId.ToString() == cat).ToList();
+                    int page = Math.Max(1, int.TryParse(q.Q("p"), out int p) ? p : 1);
+                    return Js(new
+                    {
+                        total_items = list.Count, max_page_items = PageItems, selected_item = 0, cur_page = page,
+                        data = list.Skip((page - 1) * PageItems).Take(PageItems).Select(s => new
+                        {
+                            id = Sid(s), name = s[0].Series, o_name = s[0].Series, description = s[0].I("plot"), year = s[0].I("year"),
+                            rating_imdb = s[0].I("rating"), actors = s[0].I("cast"), screenshot_uri = s[0].Poster, category_id = s[0].CategoryId.ToString(),
+                        }),
+                    });
+                case "vod.create_link" when Regex.Match(q.Q("cmd"), @"/media/series_(\d+)_(\d+)\.mpg") is var m && m.Success:
+                    var episode = all.FirstOrDefault(s => Sid(s) == m.Groups[1].Value)?.Where(e => e.Season.ToString() == m.Groups[2].Value)
+                        .ElementAtOrDefault((int.TryParse(q.Q("series"), out int n) ? n : 1) - 1);
+                    return episode == null ? Js(new { error = "Video not found" }) : Js(new { id = episode.Id.ToString(), cmd = "ffmpeg " + Token(f.UrlOf(episode.File), token) });
+            }
+            return null;
         }
 
         static string Token(string url, string token) => url + (url.Contains('?') ? "&" : "?") + "play_token=" + token;

@@ -113,7 +113,7 @@ namespace Servers
 
         public static List<string> Groups(List<Channel> channels) => channels.Select(c => c.Group).Where(g => g != "").Distinct().ToList();
 
-        static List<List<Film>> Series(Folder f) => f.Films("series").GroupBy(e => (e.CategoryId, e.Series)).Select(g => g.ToList()).ToList();
+        public static List<List<Film>> Series(Folder f) => f.Films("series").GroupBy(e => (e.CategoryId, e.Series)).Select(g => g.ToList()).ToList();
 
         static int SeriesId(Folder f, Film first) => Series(f).FindIndex(s => s[0] == first || s[0].Id == first.Id) + 1;
     }

@@ -550,7 +550,8 @@ namespace Tests.Providers
 		/// <summary>
 		/// The folder of a Stalker-like portal at /stalker_portal/ (its script: server/load.php, or
 		/// portal.php for an older one): one box registered, channels One (News, with a guide of two
-		/// events from half an hour ago) and Two, films 501 and 502 of Action.
+		/// events from half an hour ago) and Two, films 501 and 502 of Action, the serial Serial One of
+		/// Sitcoms (two episodes in season 1, one in season 2).
 		/// </summary>
 		internal static ServedFolder StalkerPortal(string script = "server/load.php") => StalkerPortal(script, GuideStart());
 
@@ -567,7 +568,8 @@ namespace Tests.Providers
 				"tv.m3u", "#EXTM3U\n#EXTINF:-1 tvg-id=\"one\" group-title=\"News\",One\n{ROOT}/one.ts\n#EXTINF:-1,Two\n{ROOT}/two.ts\n",
 				"guide.xml", "<tv><programme start=\"" + T(t0) + "\" stop=\"" + T(t0.AddHours(1)) + "\" channel=\"one\"><title>Morning</title><desc>d1</desc></programme>" +
 					"<programme start=\"" + T(t0.AddHours(1)) + "\" stop=\"" + T(t0.AddHours(2)) + "\" channel=\"one\"><title>Noon</title><desc>d2</desc></programme></tv>",
-				"vod/Action/Film501.mpg", "", "vod/Action/Film502.mpg", "", "vod/Action/Film502.txt", "plot=About 502\nyear=1999\n");
+				"vod/Action/Film501.mpg", "", "vod/Action/Film502.mpg", "", "vod/Action/Film502.txt", "plot=About 502\nyear=1999\n",
+				"series/Sitcoms/Serial One/1/Pilot.mpg", "", "series/Sitcoms/Serial One/1/Second.mpg", "", "series/Sitcoms/Serial One/2/Return.mpg", "");
 		}
 
 		[Fact]
@@ -643,6 +645,49 @@ namespace Tests.Providers
 					var ch = ((VOD.VodFilm)film.Item).GetAsEngineChannel2(VOD.VodProcessor.CurrentSourceDeviceID, film, null);
 					Provider p = ProvidersManager._m.FindProviderForDeviceID(ch.m_ID.m_DevID);
 					Assert.Equal(srv.Root + "/vod/Action/Film501.mpg?play_token=T001A79000001", UrlReceiver.Get(p, ch, DateTime.MinValue));
+				}
+				finally
+				{
+					vp.Stop();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The portal's series source: a serial opens its seasons (its details, asked by its movie_id),
+		/// a season its episodes, and an episode plays through the season's link.
+		/// </summary>
+		[Fact]
+		public void StalkerSeriesOpenTheirSeasonsAndEpisodesWhichPlayThroughTheSeasonsLink()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = StalkerPortal())
+			{
+				AddThroughDialog<StalkerProviderType>(env, ENetProvID.Stalker, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/stalker_portal/c/");
+					((StalkerProviderType)t).IMacProperties_Set("00:1a:79:00:00:01");
+				});
+				var vp = new VOD.VodProcessor();
+				var ui = new VodUi();
+				vp.ConnectUI(ui, ProvidersManager._m.GetVodSourceList(false)[1]);
+				try
+				{
+					Assert.True(vp.DoItem(ui.Next().Single(n => n.GetCaption() == "Sitcoms")));
+					var serial = Assert.Single(ui.Next());
+					Assert.Equal("Serial One", serial.GetCaption());
+					// the seasons arrive as the serial's details; the page then opens it again
+					Assert.True(vp.DoItem(serial));
+					Assert.True(ui.Details.Wait(20000), "no seasons");
+					Assert.True(vp.DoItem(serial));
+					var seasons = ui.Next();
+					Assert.Equal(new[] { "Season 1", "Season 2" }, seasons.Select(n => n.GetCaption()));
+					Assert.True(vp.DoItem(seasons[0]));
+					var episodes = ui.Next();
+					Assert.Equal(new[] { "1", "2" }, episodes.Select(n => n.GetCaption()));
+					var ch = ((VOD.VodFilm)episodes[1].Item).GetAsEngineChannel2(VOD.VodProcessor.CurrentSourceDeviceID, episodes[1], null);
+					Provider p = ProvidersManager._m.FindProviderForDeviceID(ch.m_ID.m_DevID);
+					Assert.Equal(srv.Root + "/series/Sitcoms/Serial%20One/1/Second.mpg?play_token=T001A79000001", UrlReceiver.Get(p, ch, DateTime.MinValue));
 				}
 				finally
 				{

@@ -8,7 +8,8 @@ namespace Providers.Stalker
 {
 	/// <summary>
 	/// The films (or series) catalogue of a Ministra portal: categories from get_categories, lists
-	/// page by page from get_ordered_list (the portal's list already carries the details).
+	/// page by page from get_ordered_list (the portal's list already carries the details; a serial's
+	/// seasons come by its movie_id).
 	/// </summary>
 	class StalkerVodSource : VodSourceBase
 	{
@@ -58,6 +59,12 @@ namespace Providers.Stalker
 
 		public override bool IVodSource_RequestDetails(VodNode vn, ERequestDetailsTag tag)
 		{
+			// a serial's seasons (with their episodes) come from the portal
+			if (m_bSerial && vn.Item is VodSerialFolder)
+			{
+				((StalkerApiManager)ApiManagerBase).PushWithSession(new API.UpdateSerialCommand(ApiManagerBase, vn, Owner, tag));
+				return true;
+			}
 			IVodSourceOwner owner = Owner;
 			if (owner != null)
 				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => owner.IVodSourceOwner_FileDetailsReceived(vn, new ApiCommandErrorArgs(ApiCommandErrorArgs.EType.NoError), tag));
