@@ -46,6 +46,13 @@ namespace VOD
 			lock (m_Lists) m_Lists.RemoveAll(e => e.Path == key);
 		}
 
+		/// <summary>A source's address changed: the lists cached from it (its device's paths) are stale.</summary>
+		public void DropSource(DeviceID devID)
+		{
+			string key = devID.All.ToString("X");
+			lock (m_Lists) m_Lists.RemoveAll(e => e.Path == key || e.Path.StartsWith(key + "/"));
+		}
+
 		public void OnVodProcessorStop(VodNodesList list, DeviceID devID)
 		{
 			m_LastList = new VodNodesList { Path = list.Path, IsFinished = list.IsFinished };

@@ -41,6 +41,27 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
+		/// <summary>A film list given another link in its settings shows the new list's films at once, not the ones cached from the old link.</summary>
+		[Fact]
+		public void AFilmListGivenAnotherLinkShowsTheNewFilms()
+		{
+			var data = HostSession.NewDataDir();
+			var list = data + "-films.json";
+			File.WriteAllText(list, Films);
+			File.WriteAllText(data + "-other.json", "{\"films\":[{\"id\":\"g1\",\"name\":\"Gamma Film\",\"url\":\"http://127.0.0.1/g.mp4\"}]}");
+			AddVodList(data, list);
+
+			using var h = HostSession.Start(data);
+			h.Send("Ctrl, Shift, V", "Alpha Film", "Shift");
+			h.SendEach("Escape", "click #Settings");
+			h.Send("click #List of movies", "left side: IPTV_VodList");
+			h.Send("Enter", "#Edit");
+			h.SendEach("click #Edit", "type " + data + "-other.json", "click #Button_OK");
+			var s = h.Send("Ctrl, Shift, V", "Gamma Film", "Shift");
+			Assert.DoesNotContain("Alpha Film", s);
+			h.QuitClean();
+		}
+
 		/// <summary>Menu on the VOD page gives the focused film's menu; its Information opens the film page with the details.</summary>
 		[Fact]
 		public void MenuOnAFilmLeadsToItsFilmPage()

@@ -15,7 +15,12 @@ namespace VOD.VodSources.VODList
 		public VodListProvider(DeviceIDWT dev, ProviderType pt) : base(dev, pt) { }
 
 		public string Url { get { return m_Url; } }
-		public void SetUrl(string url) { m_Url = (url ?? "").Trim(); }
+		public void SetUrl(string url)
+		{
+			url = (url ?? "").Trim();
+			if (url != m_Url) VodCache._m.DropSource(GetDeviceID());
+			m_Url = url;
+		}
 
 		public override AvailableFunctions GetAvailableFunctions() { return AvailableFunctions.VOD; }
 		public override bool IsRequestSetup() { return string.IsNullOrEmpty(m_Url); }
