@@ -77,10 +77,11 @@ namespace Servers
                 case "vod.get_categories":
                     return Js(new[] { new { id = "*", title = "All", alias = "*" } }.Concat(f.Categories("vod").Select((n, i) => new { id = (i + 1).ToString(), title = n, alias = n.ToLowerInvariant() })));
                 case "vod.get_genres_by_category_alias":
-                    return Js(new[] { new { id = "*", title = "All" } });
+                    return Js(new[] { new { id = "*", title = "All" } }.Concat(FilmGenres(f, q.Q("cat_alias")).Select(g => new { id = g.Id, title = g.Name })));
                 case "vod.get_ordered_list":
                     string cat = q.Q("category");
-                    var films = f.Films("vod").Where(x => (cat == "" || cat == "*" || x.CategoryId.ToString() == cat) && (q.Q("movie_id") == "" || x.Id.ToString() == q.Q("movie_id"))).ToList();
+                    var films = f.Films("vod").Where(x => (cat == "" || cat == "*" || x.CategoryId.ToString() == cat) && (q.Q("movie_id") == "" || x.Id.ToString() == q.Q("movie_id"))
+                        && (q.Q("genre") is var gq && (gq == "" || gq == "*" || FilmGenres(f, "*").Any(g => g.Id == gq && g.Name == x.I("genre"))))).ToList();
                     return Js(Page(films, x => new
                     {
                         id = x.Id.ToString(), name = x.Name, o_name = x.Name, description = x.I("plot"), year = x.I("year"), rating_imdb = x.I("rating"),
@@ -93,6 +94,15 @@ namespace Servers
                     return film == null ? Js(new { error = "Video not found" }) : Js(new { id = film.Id.ToString(), cmd = "ffmpeg " + Token(f.UrlOf(film.File), token) });
             }
             return Js(Array.Empty<object>());
+        }
+
+        /// <summary>The genres (FILM.txt's genre=) of the films of a category (by its alias, "*": all), ID 1, 2, ... over all the films.</summary>
+        static IEnumerable<(string Id, string Name)> FilmGenres(Folder f, string alias)
+        {
+            var films = f.Films("vod");
+            var all = films.Select(x => x.I("genre")).Where(g => g != "").Distinct().OrderBy(g => g, StringComparer.Ordinal).ToList();
+            return all.Select((g, i) => ((i + 1).ToString(), g))
+                .Where(g => films.Any(x => x.I("genre") == g.Item2 && (alias == "*" || x.Category.ToLowerInvariant() == alias)));
         }
 
         static string Token(string url, string token) => url + (url.Contains('?') ? "&" : "?") + "play_token=" + token;

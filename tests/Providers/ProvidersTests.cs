@@ -634,6 +634,8 @@ namespace Tests.Providers
 				try
 				{
 					Assert.True(vp.DoItem(ui.Next().Single(n => n.GetCaption() == "Action")));
+					// the category's genres (here only "all"), which list its films
+					Assert.True(vp.DoItem(ui.Next().Single()));
 					var films = ui.Next();
 					Assert.Equal(new[] { "Film501", "Film502" }, films.Select(n => n.GetCaption()));
 					Assert.Equal("About 502", ((VOD.VodFilm)films[1].Item).FilmInfo.LongDescription);

@@ -99,6 +99,42 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
+		/// <summary>A Stalker-like portal's Genres menu offers its film categories, and in a category's genre that category's genres, each listing its films.</summary>
+		[Fact]
+		public void AStalkerPortalsGenresMenuOffersItsCategoriesThenACategorysGenres()
+		{
+			using var srv = new ServedFolder("stalker_portal/server/load.php", "", "accounts.txt", "00:1A:79:00:00:01\n",
+				"vod/Action/Fast Car.mkv", "", "vod/Action/Fast Car.txt", "genre=Chase\n", "vod/Action/Quiet Road.mkv", "", "vod/Action/Quiet Road.txt", "genre=Drama\n");
+			var data = HostSession.NewSilentDataDir();
+			using var h = HostSession.Start(data);
+			// the Ministra row of the first start's TV sources: the MAC, the portal, Login, OK twice
+			h.SendEach(Enumerable.Repeat("Down", 6).Concat(new[] { "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:01", "Down", "Down", "Down", "Down",
+				"Enter", "type " + srv.Root + "/stalker_portal/c/", "click #Button_Login" }).ToArray());
+			h.WaitFor("#state_Connected", "Shift");
+			h.SendEach("click #Button_OK", "click #Button_OK");
+			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			h.Send("Enter", "- Action", "Shift");
+			// a genre picked in the menu, which is then closed by the top bar's back (two Back keys at once would ask to exit)
+			void Pick(string genre)
+			{
+				h.Send("click " + genre, "====");
+				h.Send("click TopButtonBackButton", "#Sort By", "Shift");
+				h.Send("click TopButtonBackButton", "left side: VOD", "Shift");
+			}
+			h.SendEach("Menu");
+			Assert.Contains("CaptionLabel: Action", h.Send("click #Genres", "#VOD_All"));
+			Pick("Action");
+			h.Send("Shift", "- Drama", "Shift");
+			h.SendEach("Right");
+			h.Send("Enter", "Fast Car", "Shift");
+			h.SendEach("Menu");
+			Assert.Contains("CaptionLabel: Drama", h.Send("click #Genres", "#VOD_All"));
+			Pick("Drama");
+			h.Send("Shift", "Quiet Road", "Shift");
+			Assert.DoesNotContain("Fast Car", h.LastScreen);
+			h.QuitClean();
+		}
+
 		/// <summary>An adult folder of a film list asks for the parental password: a wrong one keeps it closed, the right one opens it.</summary>
 		[Fact]
 		public void AnAdultFolderAsksForTheParentalPassword()

@@ -7,13 +7,15 @@ using VOD;
 namespace Providers.Stalker
 {
 	/// <summary>
-	/// The films (or series) catalogue of a Ministra portal: categories from get_categories, lists
-	/// page by page from get_ordered_list (the portal's list already carries the details).
+	/// The films (or series) catalogue of a Ministra portal: categories from get_categories, a film
+	/// category's genres from get_genres_by_category_alias, lists page by page from get_ordered_list
+	/// (the portal's list already carries the details).
 	/// </summary>
 	class StalkerVodSource : VodSourceBase
 	{
 		private readonly bool m_bSerial;
 		private List<VodGenre> m_Categories = new List<VodGenre>();
+		private List<VodGenre> m_Genres = new List<VodGenre>();
 
 		internal StalkerVodSource(StalkerProviderType pt, bool isSerial, DeviceIDWT deviceID)
 			: base(pt.GetApiManager(), deviceID)
@@ -52,8 +54,32 @@ namespace Providers.Stalker
 
 		public override bool IVodSource_RequestFilms(VodRequestParams req, VodAdditionRequestParams arp)
 		{
+			// A film category opened from the root lists its genres as folders; a genre of it (or
+			// "all") lists its films, asked for by category and genre.
+			VodGenre category = req.RootGenre;
+			if (!m_bSerial && category != null && !category.IsAll && req.Path2.Count == 1)
+			{
+				VodPath path = req.VodPath;
+				((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestGenresCommand(ApiManagerBase, (genres, err, c, isLast) => GenresReceiver(genres, err, path), m_bSerial, category));
+				return true;
+			}
 			((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestFilmsCommand(ApiManagerBase, Owner, req, m_bSerial, arp));
 			return true;
+		}
+
+		private void GenresReceiver(List<VodGenre> genres, string err, VodPath path)
+		{
+			List<VodNode> nodes = new List<VodNode>();
+			if (genres != null)
+			{
+				m_Genres = genres;
+				foreach (VodGenre g in genres)
+					nodes.Add(VodGenreFolder2.CreateNode(g));
+			}
+			IVodSourceOwner owner = Owner;
+			if (owner != null)
+				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => owner.IVodSourceOwner_FilesReceived(string.IsNullOrEmpty(err)
+					? new FilmsReceiverParams(path, nodes, FilmsReceiverParams.EListStep.LastItemsAppended2) : new FilmsReceiverParams(path, err)));
 		}
 
 		public override bool IVodSource_RequestDetails(VodNode vn, ERequestDetailsTag tag)
@@ -83,7 +109,10 @@ namespace Providers.Stalker
 		{
 			if (level == VodGenre.ELevel.Category)
 				return m_Categories;
-			return new List<VodGenre>() { VodGenre.All2(level) };
+			// The genres of the category whose genre the path holds: the one picked in its place keeps
+			// the category. Elsewhere none, so the categories are offered.
+			IVodProcessor vp = Owner as IVodProcessor;
+			return vp != null && m_Genres.Contains(vp.GetLastGenreInPath()) ? m_Genres : new List<VodGenre>();
 		}
 	}
 }
