@@ -23,7 +23,7 @@ namespace Providers
 			public Provider Provider;
 			private readonly uint m_DeviceID;
 			private readonly ETunerType m_TunerType;
-			// a list source whose list address changed must be updated too
+			// a list source whose list address (a folder source's folder) changed must be updated too
 			private readonly string m_ListUrl;
 
 			public DetectChangesForUpdateData(Provider p)
@@ -31,7 +31,7 @@ namespace Providers
 				Provider = p;
 				m_DeviceID = p.GetDeviceID().All;
 				m_TunerType = p.GetTunerType();
-				m_ListUrl = p.GetAutoUpdateInterface()?.IAutoUpdateInterface_GetChannelListUrlForDownload();
+				m_ListUrl = p.GetAutoUpdateInterface()?.IAutoUpdateInterface_GetChannelListUrlForDownload() ?? (p as LocalFiles.LocalFilesProviderBase)?.GetRootFolder();
 			}
 
 			public virtual bool IsSameProvider(DetectChangesForUpdateData d)

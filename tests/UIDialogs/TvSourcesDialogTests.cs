@@ -97,5 +97,47 @@ namespace Tests.UIDialogs
                 File.Delete(m3u2);
             }
         }
+
+        /// <summary>
+        /// The video folder source saved with a folder that is missing: at the next start, the folder
+        /// now there, it gets its list; its folder changed to another in TV sources, OK, OK, it gets the
+        /// other folder's files, and that file plays.
+        /// </summary>
+        [Fact]
+        public void AFolderSourceSavedWithAMissingFolderGetsItsListOnceTheFolderIsThereAndWhenItsFolderChanges()
+        {
+            var data = HostSession.NewSilentDataDir();
+            string one = data + "-one", two = data + "-two", channels = Path.Combine(data, "Channels");
+            bool Saved(string clip) => Directory.GetFiles(channels, "ChBase-*.chb").Any(f => File.ReadAllText(f).Contains(clip));
+            try
+            {
+                using (var h = new HostSession(data))
+                {
+                    h.WaitFor("left side: TvSources");
+                    h.SendEach("click #My Video folder", "click _", "type " + one, "click #Button_OK");
+                    h.Send("click #Button_OK", "#Action_ChannelList");
+                    h.QuitClean();
+                }
+                Directory.CreateDirectory(one);
+                Directory.CreateDirectory(two);
+                foreach (var f in new[] { Path.Combine(one, "first.mkv"), Path.Combine(two, "clip_a.mkv"), Path.Combine(two, "clip_b.mp4") })
+                    File.WriteAllBytes(f, ServedFolder.Video(5));
+                using var h2 = new HostSession(data);
+                h2.WaitFor(_ => Saved("first"), "F11");
+                h2.Send("Ctrl, T", "left side: TvSources");
+                h2.SendEach("click #My Video folder", "click " + one + "_", "type " + two, "click #Button_OK", "click #Button_OK");
+                h2.WaitFor(_ => Saved("clip_b"), "F11");
+                h2.Send("click #Action_ChannelList", "#My Video folder");
+                h2.Send("click #My Video folder", "- clip_b");
+                h2.Send("Enter", "CaptionLabel: clip_a", "F11");
+                Assert.Contains("right side: Video2", h2.LastScreen);
+                h2.QuitClean();
+            }
+            finally
+            {
+                foreach (var d in new[] { data, one, two })
+                    try { Directory.Delete(d, true); } catch (IOException) { }
+            }
+        }
     }
 }

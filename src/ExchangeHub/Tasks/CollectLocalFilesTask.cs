@@ -21,6 +21,8 @@ class CollectLocalFilesTask : Task
         _Owner = owner;
         m_bNeedSetChannel = needSetChannel;
         m_Caption = owner.GetCaption();
+        // one task per folder source: the tasks of two sources are not one job
+        m_UniqClassID += owner.GetDeviceID().All;
     }
 
     public override ESortIndex GetSortIndex()
