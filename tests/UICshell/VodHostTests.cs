@@ -59,6 +59,25 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
+		/// <summary>Enter on the film page (Menu, Information) plays its film: the page's OK has the focus and opens the film it describes.</summary>
+		[Fact]
+		public void EnterOnTheFilmPagePlaysTheFilm()
+		{
+			using var server = new ServedFolder("films.json", "{\"films\":[{\"id\":\"f1\",\"name\":\"Alpha Film\",\"url\":\"{ROOT}/a.y4m\",\"year\":2001}]}");
+			server.Put("a.y4m", ServedFolder.Video(2));
+			var data = HostSession.NewDataDir();
+			AddVodList(data, server.Root + "/films.json");
+
+			using var h = HostSession.Start(data);
+			h.Send("Ctrl, Shift, V", "Alpha Film", "Shift");
+			h.Send("Menu", "#Information");
+			Assert.Contains("[focus]\nTextButtonView: #Button_OK", h.Send("click #Information", "left side: VODInfo"));
+			h.Send("Enter");
+			h.WaitFor(o => { lock (server.Requests) return server.Requests.Any(r => r.Contains("/a.y4m")); }, "Shift");
+			h.Send("Shift", s => s.Contains("right side: Video2"), "Shift");
+			h.QuitClean();
+		}
+
 		/// <summary>Ctrl+F on the VOD page opens its search; the text typed filters the films.</summary>
 		[Fact]
 		public void SearchFiltersTheFilms()

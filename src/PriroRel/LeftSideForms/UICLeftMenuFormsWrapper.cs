@@ -109,10 +109,11 @@ namespace PriroRel.LeftSideForms
 			return false;
 		}
 
+		/// <summary>The first focusable view of the page, else its first button (a page of texts only: OK takes Enter).</summary>
 		public bool FindFocus()
 		{
 			var fm = (_Wnd as AppWindowForms)?.FocusManager;
-			return fm != null && _Root != null && fm.FindFocus(_Root);
+			return fm != null && _Root != null && (fm.FindFocus(_Root) || _ButtonsPanel?.ButtonPanelView != null && fm.FindFocus(_ButtonsPanel.ButtonPanelView));
 		}
 
 		public bool IsChannelList()

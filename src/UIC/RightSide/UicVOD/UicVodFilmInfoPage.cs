@@ -97,6 +97,8 @@ namespace UIC.RightSide.UicVOD
 
         void OnImageCLick()
         {
+            // the page shows this film's description, so OnItemClick plays it rather than describing it again
+            UicVodManager._m._LastDescriptionModeNode = _FilmBase;
             if (_FilmBase.Item is VodSerialFolder)
                 UicVodManager._m.OnMenuForFilmSubItems(_FilmBase, false);
             else

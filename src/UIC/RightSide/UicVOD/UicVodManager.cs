@@ -35,7 +35,7 @@ namespace UIC.RightSide.UicVOD
 		private VodProcessor _VodProcessor;
 
 		private bool _bDescriptionMode;
-		private VOD.VodNode _LastDescriptionModeNode;
+		internal VOD.VodNode _LastDescriptionModeNode;
 
 		private AppWindows.AppWindow OwnerAppWindow
 		{
