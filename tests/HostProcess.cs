@@ -111,8 +111,16 @@ namespace Tests
             throw new Xunit.Sdk.XunitException("not shown: " + text + "\n" + Output);
         }
 
+        readonly Stopwatch _SinceSend = Stopwatch.StartNew();
+
+        /// <summary>
+        /// Sends the line, as a user would, not sooner than 0.6 s after the one before: the program takes a
+        /// second Back within 0.5 s for a double press (exit), and places a list's focus 0.1 s after filling it.
+        /// </summary>
         public void Send(string line)
         {
+            Thread.Sleep(Math.Max(0, 600 - (int)_SinceSend.ElapsedMilliseconds));
+            _SinceSend.Restart();
             _Mark = Output.Length;
             _Asked = 1;
             _Process.StandardInput.WriteLine(line);

@@ -51,10 +51,10 @@ namespace Host
         {
             Arrange();
             var sb = new StringBuilder("==== screen\n");
-            var w = UIC.AppWindows.AppWindowsManager.MainWindow;
+            var w = Window;
             if (w != null)
                 sb.AppendLine($"left side: {Name(w.IUIMainApi_GetMenuMode())}  right side: {w.IUIMainApi_VideoPanel_GetMode()}");
-            _Focused = (w as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager?.CurrentFocusRO;
+            _Focused = Focused();
             var page = Application.Current?.Windows.FirstOrDefault()?.Page;
             if (page != null)
                 Walk(page, 0, sb);
@@ -63,6 +63,18 @@ namespace Host
         }
 
         static View _Focused;
+
+        static HostUiLoop Loop => (HostUiLoop)TALSALIA.PlatformDepended.Sync;
+
+        /// <summary>
+        /// The screen once the UI's queued work has run, then a layout pass and the work that it queued
+        /// (a popup looks for its focus once it has its size).
+        /// </summary>
+        public static void PrintLater() => Loop.PostPrint(() =>
+        {
+            Arrange();
+            Loop.PostPrint(() => Console.WriteLine(Print()));
+        });
 
         static void Walk(IVisualTreeElement e, int depth, StringBuilder sb)
         {
@@ -142,21 +154,27 @@ namespace Host
                     input.Text = line.Substring(5);
                     input.CursorPosition = input.Text.Length;
                 }
-                Console.WriteLine(focused is InputView ? Print() : "no text box in focus");
+                if (focused is InputView)
+                    PrintLater();
+                else
+                    Console.WriteLine("no text box in focus");
                 return;
             }
             if (line == "pick" || line.StartsWith("pick "))
             {
                 // the screen once the choice has been handed on
                 if (HostFilePicker.Answer(line.Substring(4)))
-                    TALSALIA.PlatformDepended.Sync.UIRunAsync(() => Console.WriteLine(Print()));
+                    PrintLater();
                 else
                     Console.WriteLine("no file picker open");
                 return;
             }
             if (line.StartsWith("click "))
             {
-                Console.WriteLine(Click(line.Substring(6).Trim()) ? Print() : "no such view: " + line.Substring(6));
+                if (Click(line.Substring(6).Trim()))
+                    PrintLater();
+                else
+                    Console.WriteLine("no such view: " + line.Substring(6));
                 return;
             }
             // `long KEY`: the key held down, as the platform reports a long press.
@@ -168,7 +186,7 @@ namespace Host
                 Console.WriteLine("unknown key: " + line);
                 return;
             }
-            var w = UIC.AppWindows.AppWindowsManager.CurrentWindow;
+            var w = Window;
             // As the platform does: a key the window does not take goes to the focused view, then to the
             // text box that had the focus when it came (a printable key types its character there), then
             // to the window's last step.
@@ -179,10 +197,13 @@ namespace Host
                 if (!w.DispatchKeyEvent(args, out _) && !w.DispatchKeyEventBack.MyKeyProcessor2(args) && !TypeKey(box, args))
                     w.FinalDispatchNotProcessedKeyEvent(args);
             }
-            Console.WriteLine(Print());
+            PrintLater();
         }
 
-        static View Focused() => (UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms)?.FocusManager.CurrentFocusRO;
+        /// <summary>The window that takes the input, and whose screen and focus are printed.</summary>
+        static PriroRel.FtvAppWindows.AppWindowForms Window => UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
+
+        static View Focused() => Window?.FocusManager?.CurrentFocusRO;
 
         /// <summary>The platform's text box: a printable key inserts its character at the cursor, over the selection.</summary>
         static bool TypeKey(InputView box, UIC.Helpers.UICKeyEventArgs args)
@@ -211,8 +232,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Taps the first visible view showing that text: a button's click, else the tap gesture
-        /// of it or of the nearest parent that has one.
+        /// Taps the first visible view showing that text on top (see Find): a button's click, else the
+        /// tap gesture of it or of the nearest parent that has one.
         /// </summary>
         static bool Click(string text)
         {
@@ -225,11 +246,15 @@ namespace Host
             }
             // The innermost view that takes the tap: its tap gesture, or a view of the program's
             // own that takes focus (focus it and press OK on it).
-            var w = UIC.AppWindows.AppWindowsManager.CurrentWindow as PriroRel.FtvAppWindows.AppWindowForms;
+            var w = Window;
             for (var v = e as Element; v != null; v = v.Parent)
             {
                 if (v is not View view)
                     continue;
+                // A text box: the platform's renderer hands the press on as its touch (it takes the focus),
+                // and a tap gesture of its own runs too.
+                var entry = view as PriroRel.MyViews.NativeEntry;
+                entry?.CallTouch();
                 var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (tap != null)
                 {
@@ -238,12 +263,8 @@ namespace Host
                         ?.Invoke(tap, new object[] { view, null });
                     return true;
                 }
-                // A text box: the platform's renderer hands the press on as its touch (it takes the focus).
-                if (view is PriroRel.MyViews.NativeEntry entry)
-                {
-                    entry.CallTouch();
+                if (entry != null)
                     return true;
-                }
                 if (w != null && w.FocusManager.IsPossibleFocusable(view) && w.FocusManager.DoRequestFocus(view))
                 {
                     foreach (bool down in new[] { true, false })
@@ -261,6 +282,10 @@ namespace Host
             return false;
         }
 
+        /// <summary>
+        /// As a tap on the screen reaches what is on top: the open popups first, the last opened first,
+        /// and none of what lies under a popup whose background covers the window.
+        /// </summary>
         static IVisualTreeElement Find(IVisualTreeElement e, string text)
         {
             if (e is VisualElement ve && !ve.IsVisible)
@@ -268,9 +293,16 @@ namespace Host
             var t = TextOf(e);
             if (t != null && (t == text || t == "[" + text + "]" || t == "<" + text + ">"))
                 return e;
-            foreach (var c in e.GetVisualChildren())
+            var children = e.GetVisualChildren();
+            foreach (var p in children.OfType<PriroRel.PopupDialogs.PopupBaseDialog>().Reverse())
             {
-                var r = Find(c, text);
+                var r = Find(p, text);
+                if (r != null || (p.IsVisible && p.VerticalOptions.Alignment == LayoutAlignment.Fill))
+                    return r;
+            }
+            foreach (var c in children)
+            {
+                var r = c is PriroRel.PopupDialogs.PopupBaseDialog ? null : Find(c, text);
                 if (r != null)
                     return r;
             }

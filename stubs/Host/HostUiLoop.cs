@@ -6,28 +6,40 @@ using Microsoft.Maui.Dispatching;
 namespace Host
 {
     /// <summary>
-    /// The UI thread: one queue of actions, run in order by the thread that calls Run.
+    /// The UI thread: one queue of actions, run in order by the thread that calls Run. What prints a
+    /// screen runs only when that queue is empty, and a line of input only when no screen is left to print.
     /// </summary>
     class HostUiLoop : TALSALIA.PlatformDepended.ISync
     {
-        readonly BlockingCollection<Action> _Queue = new BlockingCollection<Action>();
+        readonly BlockingCollection<Action> _Queue = new BlockingCollection<Action>(), _Prints = new BlockingCollection<Action>(), _Input = new BlockingCollection<Action>();
         int _ThreadID = Environment.CurrentManagedThreadId;
         public int ExitCode;
 
         public bool IsUiThread => Environment.CurrentManagedThreadId == _ThreadID;
 
-        public void Post(Action a)
+        public void Post(Action a) => Add(_Queue, a);
+        public void PostPrint(Action a) => Add(_Prints, a);
+        public void PostInput(Action a) => Add(_Input, a);
+
+        static void Add(BlockingCollection<Action> queue, Action a)
         {
-            if (!_Queue.IsAddingCompleted)
-                _Queue.Add(a);
+            if (!queue.IsAddingCompleted)
+                queue.Add(a);
         }
 
-        public void Stop() => _Queue.CompleteAdding();
+        public void Stop()
+        {
+            _Queue.CompleteAdding();
+            _Prints.CompleteAdding();
+            _Input.CompleteAdding();
+        }
 
         public void Run()
         {
             _ThreadID = Environment.CurrentManagedThreadId;
-            foreach (var a in _Queue.GetConsumingEnumerable())
+            // each action from the first of these queues that holds one
+            var queues = new[] { _Queue, _Prints, _Input };
+            while (BlockingCollection<Action>.TryTakeFromAny(queues, out var a, Timeout.Infinite) >= 0)
             {
                 try
                 {

@@ -43,9 +43,9 @@ namespace Host
                 while ((line = Console.ReadLine()) != null)
                 {
                     var l = line;
-                    loop.Post(() => HostScreen.Command(l));
+                    loop.PostInput(() => HostScreen.Command(l));
                 }
-                loop.Post(() => HostScreen.Command("quit"));
+                loop.PostInput(() => HostScreen.Command("quit"));
             }) { IsBackground = true };
             input.Start();
             loop.Run();
@@ -65,7 +65,7 @@ namespace Host
                     UIC.AppWindows.AppWindowsManager.MainWindow.PlatformDependedWindowApi.IAppMainWindow_ForegroundMainWindow();
                 else
                     UIC.Actions.ActionsManager._m.ExecuteCommandLine(new TALSALIA.PEWrapper.DialogOwner(null), args, true);
-                Console.WriteLine(HostScreen.Print());
+                HostScreen.PrintLater();
             });
         }
 

@@ -58,6 +58,9 @@ namespace Tests.Host
             h.WaitFor("FocusableCaptionLabel: #Registration_Trial");
             h.Send("click #Registration_Trial");
             h.WaitFor("left side: AppRegistration");
+            // the page opens under About (on the desktop, in a window of its own): Back closes About
+            h.Send("Back");
+            h.WaitFor(o => o.Contains("====") && !o.Contains("#Credits"));
             foreach (var text in new[] { "Tester", "tester@example.org", "MADE-UP-KEY-123" })
             {
                 h.Send("click _");

@@ -29,7 +29,8 @@ namespace Tests.UIActions
                 using var h = new HostSession(new Dictionary<string, string> { ["UIACT_RUN"] = "1" }, data, m3u);
                 h.WaitFor("==== screen");
                 h.Send("Enter", "left side: IPTV_Properties");
-                h.Send("click #Button_OK", "act done");
+                h.Send("click #Button_OK");
+                h.WaitFor(_ => h.Output.Contains("act done")); // the hook may be done before the OK
                 var output = h.QuitClean();
                 Assert.Contains("act done", output);
                 Assert.DoesNotContain(": FAIL", output);

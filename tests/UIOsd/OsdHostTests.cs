@@ -93,7 +93,7 @@ namespace Tests.UIOsd
                 h.Send("click #My Music folder", "- song");
                 Assert.Contains("right side: Radio", h.Send("Enter", "<IndicatorToggleSpectr>", "Shift"));
                 Assert.Contains("CaptionLabel: #Subtitles_Disabled\nCaptionLabel: Modern waveform\nCaptionLabel: Mirror equalizer\nCaptionLabel: Circular spectrum\n" +
-                    "CaptionLabel: Digital rain\nCaptionLabel: DNA helix\nCaptionLabel: High density neon wave\nCaptionLabel: Neon fountain\n", h.Send("click IndicatorToggleSpectr", "Neon fountain"));
+                    "CaptionLabel: Digital rain\nCaptionLabel: DNA helix\nCaptionLabel: High density neon wave\nCaptionLabel: Neon fountain\n", h.Send("click IndicatorToggleSpectr", "Neon fountain").Replace("[focus]\n", ""));
                 h.Send("click Neon fountain", "AudioVisualizationItem_NeonFountain: (drawing)");
                 h.Send("click IndicatorToggleSpectr", "Mirror equalizer");
                 Assert.DoesNotContain("NeonFountain", h.Send("click Mirror equalizer", "AudioVisualizationItem_MirrorEqualizer: (drawing)").Split("==== screen")[^1]);
