@@ -24,12 +24,13 @@ namespace Tests.UIEpg
 			using var server = new ServedFolder("guide.xml", xml.Append("</tv>\n").ToString());
 			var (data, m3u, output) = ImportedList.Make($"#EXTM3U url-tvg=\"{server.Root}/guide.xml\"\n" +
 				"#EXTINF:-1 tvg-id=\"one.id\" catchup=\"shift\",One\nhttp://127.0.0.1:9/1.ts\n#EXTINF:-1,Two\nhttp://127.0.0.1:9/2.ts\n", hintsOff: "c",
-				read: d => Directory.Exists(Path.Combine(d, "EPG")) && Directory.GetFiles(Path.Combine(d, "EPG"), "Epg-*.dat").Length > 0);
+				read: d => Directory.Exists(Path.Combine(d, "EPG")) && Directory.GetFiles(Path.Combine(d, "EPG"), "Epg-*.dat").Length > 0,
+				pageShows: "/guide.xml");
 			try
 			{
 				// the playlist given at the start is taken as a source (OK in its properties): the guide of its url-tvg is read
 				Assert.True(server.Asked("GET /guide.xml"), output);
-				Assert.Contains("/guide.xml", output.Split("==== screen").First(x => x.Contains("left side: IPTV_Properties")));
+				Assert.Contains(output.Split("==== screen"), x => x.Contains("left side: IPTV_Properties") && x.Contains("/guide.xml"));
 
 				// the next start shows the channel lists (hint on the first digit seen already)
 				using (var h = new HostSession(data))
