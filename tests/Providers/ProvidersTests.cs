@@ -535,14 +535,17 @@ namespace Tests.Providers
 
 				// A refused account gives no list: the channels stay as they were, and its page shows the
 				// refusal, the panel's answer (auth 0) or the web server's (HTTP 401, under private/).
+				// The user confirms that page as it stands (the filling above would put the account back).
+				env.Dialogs.Fill = null;
 				pt.m_Password = "old";
 				TaskRunner.Update(tv);
 				Assert.Contains("GET /player_api.php?username=user&password=old&action=get_live_categories", srv.Requests);
 				Assert.Equal(2, ChList.ChannelList._m.FindTreeForProvider(tv).Enums_GetUniqueAllChannels().Count);
+				SpinWait.SpinUntil(() => env.Dialogs.Errors.Count >= 1, 20000);
 				pt.SetApiServerUrl(srv.Root + "/private/");
 				TaskRunner.Update(tv);
 				// (the web server's refusal reaches the page from the API's thread, after the update's task)
-				SpinWait.SpinUntil(() => env.Dialogs.Errors.Count >= 2, 20000);
+				Assert.True(SpinWait.SpinUntil(() => env.Dialogs.Errors.Count >= 2, 20000), string.Join("\n", srv.Requests));
 				Assert.Equal(new[] { "Login refused (auth 0)", "HTTP 401 Unauthorized" }, env.Dialogs.Errors);
 			}
 		}
