@@ -53,8 +53,10 @@ namespace Servers
                 total_items = all.Count, max_page_items = PageItems, selected_item = 0, cur_page = page,
                 data = all.Skip((page - 1) * PageItems).Take(PageItems).Select(item),
             };
-            if (Series(q, f, action, token) is Response series)
-                return series;
+            // the series: series/CATEGORY/SERIES/[SEASON/]EPISODE.ext, read when asked for
+            List<List<Film>> series = null;
+            List<List<Film>> AllSeries() => series ??= Xtream.Series(f);
+            string Sid(List<Film> s) => (AllSeries().IndexOf(s) + 1).ToString();
             switch (action)
             {
                 case "itv.get_genres":
@@ -79,39 +81,24 @@ namespace Servers
                     var link = channels.FirstOrDefault(c => "ffmpeg " + c.Url == q.Q("cmd") || c.Url == q.Q("cmd"));
                     return link == null ? Js(new { error = "Channel not found" }) : Js(new { id = link.Id.ToString(), cmd = "ffmpeg " + Token(link.Url, token) });
                 case "vod.get_categories":
-                    return Js(new[] { new { id = "*", title = "All", alias = "*" } }.Concat(f.Categories("vod").Select((n, i) => new { id = (i + 1).ToString(), title = n, alias = n.ToLowerInvariant() })));
+                case "series.get_categories":
+                    return Js(new[] { new { id = "*", title = "All", alias = "*" } }.Concat(f.Categories(action.Split('.')[0]).Select((n, i) => new { id = (i + 1).ToString(), title = n, alias = n.ToLowerInvariant() })));
                 case "vod.get_genres_by_category_alias":
                     return Js(new[] { new { id = "*", title = "All" } }.Concat(FilmGenres(f, q.Q("cat_alias")).Select(g => new { id = g.Id, title = g.Name })));
                 case "vod.get_ordered_list":
-                    string cat = q.Q("category");
+                    string cat = q.Q("category"), gq = q.Q("genre");
+                    string genre = FilmGenres(f, "*").FirstOrDefault(g => g.Id == gq).Name;
                     var films = f.Films("vod").Where(x => (cat == "" || cat == "*" || x.CategoryId.ToString() == cat) && (q.Q("movie_id") == "" || x.Id.ToString() == q.Q("movie_id"))
-                        && (q.Q("genre") is var gq && (gq == "" || gq == "*" || FilmGenres(f, "*").Any(g => g.Id == gq && g.Name == x.I("genre"))))).ToList();
+                        && (gq == "" || gq == "*" || genre == x.I("genre"))).ToList();
                     return Js(Page(films, x => new
                     {
                         id = x.Id.ToString(), name = x.Name, o_name = x.Name, description = x.I("plot"), year = x.I("year"), rating_imdb = x.I("rating"),
                         director = x.I("director"), actors = x.I("actors"), screenshot_uri = x.Poster, category_id = x.CategoryId.ToString(),
                         cmd = "/media/file_" + x.Id + ".mpg",
                     }));
-                case "vod.create_link":
-                    var fm = Regex.Match(q.Q("cmd"), @"/media/file_(\d+)\.mpg");
-                    var film = fm.Success ? f.Films("vod").FirstOrDefault(x => x.Id.ToString() == fm.Groups[1].Value) : null;
-                    return film == null ? Js(new { error = "Video not found" }) : Js(new { id = film.Id.ToString(), cmd = "ffmpeg " + Token(f.UrlOf(film.File), token) });
-            }
-            return Js(Array.Empty<object>());
-        }
-
-        /// <summary>The series' answers (null: not one of them): series/CATEGORY/SERIES/[SEASON/]EPISODE.ext.</summary>
-        static Response Series(Request q, Folder f, string action, string token)
-        {
-            var all = Xtream.Series(f);
-            string Sid(List<Film> s) => (all.IndexOf(s) + 1).ToString();
-            switch (action)
-            {
-                case "series.get_categories":
-                    return Js(new[] { new { id = "*", title = "All", alias = "*" } }.Concat(f.Categories("series").Select((n, i) => new { id = (i + 1).ToString(), title = n, alias = n.ToLowerInvariant() })));
                 case "series.get_ordered_list" when q.Q("movie_id") != "":
                     // the seasons of a series: each with its episodes' numbers and its link
-                    var one = all.FirstOrDefault(s => Sid(s) == q.Q("movie_id").Split(':')[0]);
+                    var one = AllSeries().FirstOrDefault(s => Sid(s) == q.Q("movie_id").Split(':')[0]);
                     var seasons = one == null ? new List<IGrouping<int, Film>>() : one.GroupBy(e => e.Season).ToList();
                     return Js(new
                     {
@@ -123,24 +110,22 @@ namespace Servers
                         }),
                     });
                 case "series.get_ordered_list":
-                    string cat = q.Q("category");
-                    var list = all.Where(s => cat == "" || cat == "*" || s[0].CategoryId.ToString() == cat).ToList();
-                    int page = Math.Max(1, int.TryParse(q.Q("p"), out int p) ? p : 1);
-                    return Js(new
+                    string scat = q.Q("category");
+                    return Js(Page(AllSeries().Where(s => scat == "" || scat == "*" || s[0].CategoryId.ToString() == scat).ToList(), s => new
                     {
-                        total_items = list.Count, max_page_items = PageItems, selected_item = 0, cur_page = page,
-                        data = list.Skip((page - 1) * PageItems).Take(PageItems).Select(s => new
-                        {
-                            id = Sid(s), name = s[0].Series, o_name = s[0].Series, description = s[0].I("plot"), year = s[0].I("year"),
-                            rating_imdb = s[0].I("rating"), actors = s[0].I("cast"), screenshot_uri = s[0].Poster, category_id = s[0].CategoryId.ToString(),
-                        }),
-                    });
-                case "vod.create_link" when Regex.Match(q.Q("cmd"), @"/media/series_(\d+)_(\d+)\.mpg") is var m && m.Success:
-                    var episode = all.FirstOrDefault(s => Sid(s) == m.Groups[1].Value)?.Where(e => e.Season.ToString() == m.Groups[2].Value)
+                        id = Sid(s), name = s[0].Series, o_name = s[0].Series, description = s[0].I("plot"), year = s[0].I("year"),
+                        rating_imdb = s[0].I("rating"), actors = s[0].I("cast"), screenshot_uri = s[0].Poster, category_id = s[0].CategoryId.ToString(),
+                    }));
+                case "vod.create_link" when Regex.Match(q.Q("cmd"), @"/media/series_(\d+)_(\d+)\.mpg") is var sm && sm.Success:
+                    var episode = AllSeries().FirstOrDefault(s => Sid(s) == sm.Groups[1].Value)?.Where(e => e.Season.ToString() == sm.Groups[2].Value)
                         .ElementAtOrDefault((int.TryParse(q.Q("series"), out int n) ? n : 1) - 1);
                     return episode == null ? Js(new { error = "Video not found" }) : Js(new { id = episode.Id.ToString(), cmd = "ffmpeg " + Token(f.UrlOf(episode.File), token) });
+                case "vod.create_link":
+                    var fm = Regex.Match(q.Q("cmd"), @"/media/file_(\d+)\.mpg");
+                    var film = fm.Success ? f.Films("vod").FirstOrDefault(x => x.Id.ToString() == fm.Groups[1].Value) : null;
+                    return film == null ? Js(new { error = "Video not found" }) : Js(new { id = film.Id.ToString(), cmd = "ffmpeg " + Token(f.UrlOf(film.File), token) });
             }
-            return null;
+            return Js(Array.Empty<object>());
         }
 
         /// <summary>The genres (FILM.txt's genre=) of the films of a category (by its alias, "*": all), ID 1, 2, ... over all the films.</summary>

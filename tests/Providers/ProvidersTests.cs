@@ -423,6 +423,21 @@ namespace Tests.Providers
 				Assert.True(Got.Wait(20000), "no list");
 				lock (Received) return Received[Received.Count - 1].SubList;
 			}
+
+			/// <summary>
+			/// Opens the category Sitcoms, then its one serial, Serial One: its details arrive, and the page
+			/// then opens it again (UicVodPage.IVodProcessorOwner_FileDetailsReceived). The serial and its seasons.
+			/// </summary>
+			public (VOD.VodNode Serial, List<VOD.VodNode> Seasons) OpenTheSerial(VOD.VodProcessor vp)
+			{
+				Assert.True(vp.DoItem(Next().Single(n => n.GetCaption() == "Sitcoms")));
+				var serial = Assert.Single(Next());
+				Assert.Equal("Serial One", serial.GetCaption());
+				Assert.True(vp.DoItem(serial));
+				Assert.True(Details.Wait(20000), "no serial details");
+				Assert.True(vp.DoItem(serial));
+				return (serial, Next());
+			}
 		}
 
 		[Fact]
@@ -488,14 +503,8 @@ namespace Tests.Providers
 				vp.ConnectUI(ui, sources[1]);
 				try
 				{
-					Assert.True(vp.DoItem(ui.Next().Single(n => n.GetCaption() == "Sitcoms")));
-					var serial = Assert.Single(ui.Next());
-					Assert.Equal("Serial One", serial.GetCaption());
-					// the serial's info arrives as its details; the page then opens it again (UicVodPage.IVodProcessorOwner_FileDetailsReceived)
-					Assert.True(vp.DoItem(serial));
-					Assert.True(ui.Details.Wait(20000), "no serial info");
-					Assert.True(vp.DoItem(serial));
-					var seasons = ui.Next();
+					// the serial's info arrives as its details
+					var (serial, seasons) = ui.OpenTheSerial(vp);
 					Assert.Equal(new[] { "1", "2" }, seasons.Select(n => n.GetCaption()));
 					Assert.Equal("Cast X", serial.FilmInfo_Get().Actors);
 					Assert.True(vp.DoItem(seasons[0]));
@@ -678,14 +687,8 @@ namespace Tests.Providers
 				vp.ConnectUI(ui, ProvidersManager._m.GetVodSourceList(false)[1]);
 				try
 				{
-					Assert.True(vp.DoItem(ui.Next().Single(n => n.GetCaption() == "Sitcoms")));
-					var serial = Assert.Single(ui.Next());
-					Assert.Equal("Serial One", serial.GetCaption());
-					// the seasons arrive as the serial's details; the page then opens it again
-					Assert.True(vp.DoItem(serial));
-					Assert.True(ui.Details.Wait(20000), "no seasons");
-					Assert.True(vp.DoItem(serial));
-					var seasons = ui.Next();
+					// the seasons arrive as the serial's details
+					var seasons = ui.OpenTheSerial(vp).Seasons;
 					Assert.Equal(new[] { "Season 1", "Season 2" }, seasons.Select(n => n.GetCaption()));
 					Assert.True(vp.DoItem(seasons[0]));
 					var episodes = ui.Next();
