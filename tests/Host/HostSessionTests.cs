@@ -97,6 +97,24 @@ namespace Tests.Host
         }
 
         /// <summary>
+        /// A second launch with a template's URL hands it to the running copy, which downloads the
+        /// template and installs it (its TV source ticked on the TV sources page).
+        /// </summary>
+        [Fact]
+        public void ASecondLaunchWithATemplateUrlInstallsItInTheFirstCopy()
+        {
+            using var srv = new ServedFolder("web.tvst", "[Template]\nID=78\nCaption=Web Template\n[Url0]\nCaption=Web List\nUrl={ROOT}/list.m3u\n");
+            var data = HostSession.NewDataDir();
+            using var h = new HostSession(data);
+            h.WaitFor("left side: TvSources");
+            using (var second = Process.Start(HostProcess.StartInfo("/data", data, srv.Root + "/web.tvst")))
+                Assert.True(second.WaitForExit(60000), "the second launch did not end");
+            Assert.Contains("[x]\nFocusableCaptionLabel: Web Template", h.WaitFor(o => o.Contains("Web Template") || o.Contains("#Network error")).Replace("\r", ""));
+            Assert.True(srv.Asked("GET /web.tvst"));
+            Assert.Equal(0, h.Quit());
+        }
+
+        /// <summary>
         /// Two copies at once, each on its own data folder, each updating its playlist source: the
         /// copy that exits while the other's download is under way leaves that download whole.
         /// </summary>

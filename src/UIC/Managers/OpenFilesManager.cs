@@ -100,7 +100,7 @@ namespace UIC.Managers
             if (ext == ".tvst")
             {
                 var way = EStartupWay.None;
-                return new OpenFilesManager().TryDoTVST(AppWindowsManager.CurrentWindow, "file://" + fname, ref way);
+                return new OpenFilesManager().TryDoTVST(AppWindowsManager.CurrentWindow, fname.Contains("://") ? fname : "file://" + fname, ref way);
             }
             else if (XspfImport.IsXspf(NoPCL.API.Owner.File_FromUri(fname)))
             {
