@@ -49,9 +49,11 @@ namespace PriroRel.PopupDialogs
             pip.PopupDoCloseOnwer2 += new SimpleEventHandler(Close);
             _UIEContext = DlgPanelsFactory.Create(cp, pip);
 
-			// If the factory returns no panel, nothing is shown and false goes back to the caller.
+			// If the factory returns no panel, nothing is shown and false goes back to the caller; the popup,
+			// counted open since its constructor, is closed (else the next Back closes it instead of what is shown).
 			if (_UIEContext == null)
 			{
+				Close();
 				return false;
 			}
 			SetCaption(_UIEContext.GetCaption());
