@@ -99,6 +99,36 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
+		/// <summary>At the first start's TV sources, the Ministra row: the MAC, the portal, Login, OK twice; then the VOD page.</summary>
+		static HostSession StartWithStalker(ServedFolder srv)
+		{
+			var h = HostSession.Start(HostSession.NewSilentDataDir());
+			h.SendEach(Enumerable.Repeat("Down", 6).Concat(new[] { "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:01", "Down", "Down", "Down", "Down",
+				"Enter", "type " + srv.Root + "/stalker_portal/c/", "click #Button_Login" }).ToArray());
+			h.WaitFor("#state_Connected", "Shift");
+			h.SendEach("click #Button_OK", "click #Button_OK");
+			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			return h;
+		}
+
+		/// <summary>A Stalker-like portal's film (its details in the portal's list): Menu, Information opens its page, whose OK plays it.</summary>
+		[Fact]
+		public void AStalkerPortalsFilmPageOpensAndPlaysTheFilm()
+		{
+			using var srv = new ServedFolder("stalker_portal/server/load.php", "", "accounts.txt", "00:1A:79:00:00:01\n",
+				"vod/Action/Fast Car.txt", "plot=About fast car\n");
+			srv.Put("vod/Action/Fast Car.y4m", ServedFolder.Video(2));
+			using var h = StartWithStalker(srv);
+			h.Send("Enter", "- Action", "Shift");
+			h.Send("Enter", "> Fast Car", "Shift");
+			h.Send("Menu", "#Information");
+			Assert.Contains("About fast car", h.Send("click #Information", "left side: VODInfo"));
+			h.Send("Enter");
+			h.WaitFor(o => { lock (srv.Requests) return srv.Requests.Any(r => r.Contains("/Fast%20Car.y4m")); }, "Shift");
+			h.Send("Shift", s => s.Contains("right side: Video2"), "Shift");
+			h.QuitClean();
+		}
+
 		/// <summary>Ctrl+F on the VOD page opens its search; the text typed filters the films.</summary>
 		[Fact]
 		public void SearchFiltersTheFilms()
@@ -145,14 +175,7 @@ namespace Tests.UICshell
 		{
 			using var srv = new ServedFolder("stalker_portal/server/load.php", "", "accounts.txt", "00:1A:79:00:00:01\n",
 				"vod/Action/Fast Car.mkv", "", "vod/Action/Fast Car.txt", "genre=Chase\n", "vod/Action/Quiet Road.mkv", "", "vod/Action/Quiet Road.txt", "genre=Drama\n");
-			var data = HostSession.NewSilentDataDir();
-			using var h = HostSession.Start(data);
-			// the Ministra row of the first start's TV sources: the MAC, the portal, Login, OK twice
-			h.SendEach(Enumerable.Repeat("Down", 6).Concat(new[] { "Enter", "Enter", "Down", "Down", "Enter", "type 00:1A:79:00:00:01", "Down", "Down", "Down", "Down",
-				"Enter", "type " + srv.Root + "/stalker_portal/c/", "click #Button_Login" }).ToArray());
-			h.WaitFor("#state_Connected", "Shift");
-			h.SendEach("click #Button_OK", "click #Button_OK");
-			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			using var h = StartWithStalker(srv);
 			h.Send("Enter", "- Action", "Shift");
 			// a genre picked in the menu, which is then closed by the top bar's back (two Back keys at once would ask to exit)
 			void Pick(string genre)

@@ -90,10 +90,8 @@ namespace Providers.Stalker
 				((StalkerApiManager)ApiManagerBase).PushWithSession(new API.UpdateSerialCommand(ApiManagerBase, vn, Owner, tag));
 				return true;
 			}
-			IVodSourceOwner owner = Owner;
-			if (owner != null)
-				TALSALIA.PlatformDepended.Sync.UIRunAsync(() => owner.IVodSourceOwner_FileDetailsReceived(vn, new ApiCommandErrorArgs(ApiCommandErrorArgs.EType.NoError), tag));
-			return true;
+			// a film's details came with the list: nothing is asked, so the processor counts it as described
+			return false;
 		}
 
 		public override List<VodSortType> IVodSource_GetSortTypes(bool isAfterFinish)
