@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BaseTypes;
-using ExchangeHub;
 using Providers.OTTBase;
 using VOD;
 
