@@ -91,10 +91,16 @@ namespace Tests.UICshell
 
 			using var h = HostSession.Start(data);
 			h.Send("Ctrl, Shift, V", "Alpha Film", "Shift");
+			PlayFromTheFilmPage(h, server, "[focus]\nTextButtonView: #Button_OK", "/a.y4m");
+		}
+
+		/// <summary>Menu, Information on the focused film: its page shows <paramref name="shown"/>; Enter requests the film's file and plays it.</summary>
+		static void PlayFromTheFilmPage(HostSession h, ServedFolder srv, string shown, string file)
+		{
 			h.Send("Menu", "#Information");
-			Assert.Contains("[focus]\nTextButtonView: #Button_OK", h.Send("click #Information", "left side: VODInfo"));
+			Assert.Contains(shown, h.Send("click #Information", "left side: VODInfo"));
 			h.Send("Enter");
-			h.WaitFor(o => { lock (server.Requests) return server.Requests.Any(r => r.Contains("/a.y4m")); }, "Shift");
+			h.WaitFor(o => { lock (srv.Requests) return srv.Requests.Any(r => r.Contains(file)); }, "Shift");
 			h.Send("Shift", s => s.Contains("right side: Video2"), "Shift");
 			h.QuitClean();
 		}
@@ -121,12 +127,7 @@ namespace Tests.UICshell
 			using var h = StartWithStalker(srv);
 			h.Send("Enter", "- Action", "Shift");
 			h.Send("Enter", "> Fast Car", "Shift");
-			h.Send("Menu", "#Information");
-			Assert.Contains("About fast car", h.Send("click #Information", "left side: VODInfo"));
-			h.Send("Enter");
-			h.WaitFor(o => { lock (srv.Requests) return srv.Requests.Any(r => r.Contains("/Fast%20Car.y4m")); }, "Shift");
-			h.Send("Shift", s => s.Contains("right side: Video2"), "Shift");
-			h.QuitClean();
+			PlayFromTheFilmPage(h, srv, "About fast car", "/Fast%20Car.y4m");
 		}
 
 		/// <summary>Ctrl+F on the VOD page opens its search; the text typed filters the films.</summary>
