@@ -87,7 +87,7 @@ namespace Servers
                     return Js(new[] { new { id = "*", title = "All" } }.Concat(FilmGenres(f, q.Q("cat_alias")).Select(g => new { id = g.Id, title = g.Name })));
                 case "vod.get_ordered_list":
                     string cat = q.Q("category"), gq = q.Q("genre");
-                    string genre = FilmGenres(f, "*").FirstOrDefault(g => g.Id == gq).Name;
+                    string genre = gq == "" || gq == "*" ? null : FilmGenres(f, "*").FirstOrDefault(g => g.Id == gq).Name;
                     var films = f.Films("vod").Where(x => (cat == "" || cat == "*" || x.CategoryId.ToString() == cat) && (q.Q("movie_id") == "" || x.Id.ToString() == q.Q("movie_id"))
                         && (gq == "" || gq == "*" || genre == x.I("genre"))).ToList();
                     return Js(Page(films, x => new
