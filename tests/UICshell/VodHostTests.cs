@@ -170,12 +170,13 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
-		/// <summary>A Stalker-like portal's Genres menu offers its film categories, and in a category's genre that category's genres, each listing its films.</summary>
+		/// <summary>A Stalker-like portal's Genres menu offers its film categories, and in a category's genre that category's genres (also in a category gone back into, its genres from the cache), each listing its films.</summary>
 		[Fact]
 		public void AStalkerPortalsGenresMenuOffersItsCategoriesThenACategorysGenres()
 		{
 			using var srv = new ServedFolder("stalker_portal/server/load.php", "", "accounts.txt", "00:1A:79:00:00:01\n",
-				"vod/Action/Fast Car.mkv", "", "vod/Action/Fast Car.txt", "genre=Chase\n", "vod/Action/Quiet Road.mkv", "", "vod/Action/Quiet Road.txt", "genre=Drama\n");
+				"vod/Action/Fast Car.mkv", "", "vod/Action/Fast Car.txt", "genre=Chase\n", "vod/Action/Quiet Road.mkv", "", "vod/Action/Quiet Road.txt", "genre=Drama\n",
+				"vod/Comedy/Funny Hat.mkv", "", "vod/Comedy/Funny Hat.txt", "genre=Slapstick\n");
 			using var h = StartWithStalker(srv);
 			h.Send("Enter", "- Action", "Shift");
 			// a genre picked in the menu, which is then closed by the top bar's back (two Back keys at once would ask to exit)
@@ -185,14 +186,18 @@ namespace Tests.UICshell
 				h.Send("click TopButtonBackButton", "#Sort By", "Shift");
 				h.Send("click TopButtonBackButton", "left side: VOD", "Shift");
 			}
-			h.SendEach("Menu");
-			Assert.Contains("CaptionLabel: Action", h.Send("click #Genres", "#VOD_All"));
-			Pick("Action");
-			h.Send("Shift", "- Drama", "Shift");
+			// Action (its genres asked), Comedy (asked), then Action again (its genres from the cache)
+			foreach (var (category, genre) in new[] { ("Action", "- Drama"), ("Comedy", "- Slapstick"), ("Action", "- Drama") })
+			{
+				h.SendEach("Menu");
+				Assert.Contains("CaptionLabel: " + category, h.Send("click #Genres", "#VOD_All"));
+				Pick(category);
+				h.Send("Shift", genre, "Shift");
+			}
 			h.SendEach("Right");
 			h.Send("Enter", "Fast Car", "Shift");
 			h.SendEach("Menu");
-			Assert.Contains("CaptionLabel: Drama", h.Send("click #Genres", "#VOD_All"));
+			Assert.Contains("CaptionLabel: Chase\nCheckImageView: [x]\nCaptionLabel: Drama", h.Send("click #Genres", "#VOD_All"));
 			Pick("Drama");
 			h.Send("Shift", "Quiet Road", "Shift");
 			Assert.DoesNotContain("Fast Car", h.LastScreen);

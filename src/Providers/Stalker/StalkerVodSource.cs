@@ -14,7 +14,8 @@ namespace Providers.Stalker
 	{
 		private readonly bool m_bSerial;
 		private List<VodGenre> m_Categories = new List<VodGenre>();
-		private List<VodGenre> m_Genres = new List<VodGenre>();
+		// the genres of each film category asked for, by the category's ID
+		private readonly Dictionary<string, List<VodGenre>> m_Genres = new Dictionary<string, List<VodGenre>>();
 
 		internal StalkerVodSource(StalkerProviderType pt, bool isSerial, DeviceIDWT deviceID)
 			: base(pt.GetApiManager(), deviceID)
@@ -59,19 +60,20 @@ namespace Providers.Stalker
 			if (!m_bSerial && category != null && !category.IsAll && req.Path2.Count == 1)
 			{
 				VodPath path = req.VodPath;
-				((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestGenresCommand(ApiManagerBase, (genres, err, c, isLast) => GenresReceiver(genres, err, path), m_bSerial, category));
+				((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestGenresCommand(ApiManagerBase, (genres, err, c, isLast) => GenresReceiver(genres, err, path, category), m_bSerial, category));
 				return true;
 			}
 			((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestFilmsCommand(ApiManagerBase, Owner, req, m_bSerial, arp));
 			return true;
 		}
 
-		private void GenresReceiver(List<VodGenre> genres, string err, VodPath path)
+		private void GenresReceiver(List<VodGenre> genres, string err, VodPath path, VodGenre category)
 		{
 			List<VodNode> nodes = new List<VodNode>();
 			if (genres != null)
 			{
-				m_Genres = genres;
+				lock (m_Genres)
+					m_Genres[category.ID] = genres;
 				foreach (VodGenre g in genres)
 					nodes.Add(VodGenreFolder2.CreateNode(g));
 			}
@@ -112,10 +114,16 @@ namespace Providers.Stalker
 		{
 			if (level == VodGenre.ELevel.Category)
 				return m_Categories;
-			// The genres of the category whose genre the path holds: the one picked in its place keeps
-			// the category. Elsewhere none, so the categories are offered.
+			// The genres of the category whose genre the path holds, among those of every category
+			// asked for (one gone back into lists them from the cache, not asked again): the one
+			// picked in its place keeps the category. Elsewhere none, so the categories are offered.
 			IVodProcessor vp = Owner as IVodProcessor;
-			return vp != null && m_Genres.Contains(vp.GetLastGenreInPath()) ? m_Genres : new List<VodGenre>();
+			VodGenre genre = vp != null ? vp.GetLastGenreInPath() : null;
+			lock (m_Genres)
+				foreach (List<VodGenre> genres in m_Genres.Values)
+					if (genres.Contains(genre))
+						return genres;
+			return new List<VodGenre>();
 		}
 	}
 }
