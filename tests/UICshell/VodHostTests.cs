@@ -149,17 +149,45 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
+		/// <summary>At the first start's TV sources, the Xtream Codes row: login, password, server, OK twice; then the VOD page.</summary>
+		static HostSession StartWithXtream(ServedFolder srv, string data)
+		{
+			var h = HostSession.Start(data);
+			h.SendEach(Enumerable.Repeat("Down", 7).Concat(new[] { "Enter", "Enter", "type demo", "Down", "Enter", "type demo", "Down", "Enter",
+				"type " + srv.Root, "click #Button_OK", "click #Button_OK" }).ToArray());
+			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			return h;
+		}
+
+		/// <summary>An Xtream-like panel given another server in its settings lists and plays that server's films, not the ones cached from the old one.</summary>
+		[Fact]
+		public void AnXtreamPanelGivenAnotherServerListsAndPlaysItsFilms()
+		{
+			using var srv = new ServedFolder("accounts.txt", "demo demo\n", "vod/Action/Alpha Film.mkv", "");
+			using var other = new ServedFolder("accounts.txt", "demo demo\n");
+			other.Put("vod/Drama/Bravo Film.y4m", ServedFolder.Video(2));
+			using var h = StartWithXtream(srv, HostSession.NewSilentDataDir());
+			h.Send("Enter", "- Action", "Shift");
+			h.Send("Right", "> Action");
+			h.Send("Enter", "Alpha Film", "Shift");
+			int asked = srv.Requests.Count;
+			h.SendEach("Escape", "Escape", "Escape", "click #Settings", "click Xtream Codes", "click " + srv.Root + "_", "type " + other.Root, "click #Button_OK");
+			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			h.Send("Enter", "- Drama", "Shift");
+			h.Send("Right", "> Drama");
+			Assert.DoesNotContain("Alpha Film", h.Send("Enter", "Bravo Film", "Shift"));
+			h.Send("Enter");
+			h.WaitFor(o => { lock (other.Requests) return other.Requests.Any(r => r.Contains("/movie/demo/demo/1.y4m")); }, "Shift");
+			h.QuitClean();
+			Assert.Equal(asked, srv.Requests.Count);
+		}
+
 		/// <summary>An Xtream-like panel's film categories are the folders of its VOD source; the adult one opens with the parental password.</summary>
 		[Fact]
 		public void AnXtreamPanelsCategoriesAreFoldersWhoseAdultOneAsksForThePassword()
 		{
 			using var srv = new ServedFolder("accounts.txt", "demo demo\n", "vod/Action/Fast Car.mkv", "", "vod/Adult/Hot Night.mkv", "");
-			var data = HostSession.NewSilentDataDir("[ParentControl]\nPassword=1234\n");
-			using var h = HostSession.Start(data);
-			// the Xtream Codes row of the first start's TV sources: login, password, server, OK twice
-			h.SendEach(Enumerable.Repeat("Down", 7).Concat(new[] { "Enter", "Enter", "type demo", "Down", "Enter", "type demo", "Down", "Enter",
-				"type " + srv.Root, "click #Button_OK", "click #Button_OK" }).ToArray());
-			h.Send("Ctrl, Shift, V", "#Vod_Series2", "Shift");
+			using var h = StartWithXtream(srv, HostSession.NewSilentDataDir("[ParentControl]\nPassword=1234\n"));
 			Assert.Contains("> #VOD_All\n- Action\n- Adult\n", h.Send("Enter", "- Adult", "Shift"));
 			h.Send("Right", "> Action");
 			h.Send("Right", "> Adult");

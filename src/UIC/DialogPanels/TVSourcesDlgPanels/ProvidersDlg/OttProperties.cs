@@ -640,6 +640,11 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 				bNeedLogout = true;
 			}
 
+			// Another account or server: the film and series lists cached from the old one are stale.
+			if (bNeedLogout)
+				foreach (Provider p in tp.GetProvidersOfTuner(EGetProvidersType.VOD))
+					VOD.VodCache._m.DropSource(p.GetDeviceID());
+
 			return bNeedLogout;
 		}
 
