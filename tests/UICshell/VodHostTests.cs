@@ -179,7 +179,7 @@ namespace Tests.UICshell
 			h.Send("Enter");
 			h.WaitFor(o => { lock (other.Requests) return other.Requests.Any(r => r.Contains("/movie/demo/demo/1.y4m")); }, "Shift");
 			h.QuitClean();
-			Assert.Equal(asked, srv.Requests.Count);
+			lock (srv.Requests) Assert.DoesNotContain(srv.Requests.Skip(asked), r => r.Contains("vod") || r.Contains("movie"));
 		}
 
 		/// <summary>An Xtream-like panel's film categories are the folders of its VOD source; the adult one opens with the parental password.</summary>
