@@ -89,7 +89,7 @@ namespace Servers
                     string cat = q.Q("category"), gq = q.Q("genre");
                     string genre = gq == "" || gq == "*" ? null : FilmGenres(f, "*").FirstOrDefault(g => g.Id == gq).Name;
                     var films = f.Films("vod").Where(x => (cat == "" || cat == "*" || x.CategoryId.ToString() == cat) && (q.Q("movie_id") == "" || x.Id.ToString() == q.Q("movie_id"))
-                        && (gq == "" || gq == "*" || genre == x.I("genre"))).ToList();
+                        && (genre == null || genre == x.I("genre"))).ToList();
                     return Js(Page(films, x => new
                     {
                         id = x.Id.ToString(), name = x.Name, o_name = x.Name, description = x.I("plot"), year = x.I("year"), rating_imdb = x.I("rating"),
