@@ -20,6 +20,9 @@ namespace Providers
 		internal DeviceIDWT _SerialsDeviceID;
 		private readonly StalkerApiManager m_Api;
 		private readonly OTTBaseProvider m_Series;
+		// the film and series catalogues, kept (with the genres of each category asked) from one VOD view to the next
+		private StalkerVodSource m_VodSource;
+		private StalkerVodSource m_SeriesSource;
 
 		public StalkerProviderType(DeviceIDWT devID)
 			: base(devID)
@@ -66,12 +69,18 @@ namespace Providers
 
 		public override VOD.IVodSource ProviderExtApi_GetVodSource()
 		{
-			return new StalkerVodSource(this, false, _VodDeviceID);
+			return m_VodSource ??= new StalkerVodSource(this, false, _VodDeviceID);
 		}
 
 		public override VOD.IVodSource ProviderExtApi_GetSeriesSource()
 		{
-			return new StalkerVodSource(this, true, _SerialsDeviceID);
+			return m_SeriesSource ??= new StalkerVodSource(this, true, _SerialsDeviceID);
+		}
+
+		public override void DropVodSources()
+		{
+			m_VodSource = null;
+			m_SeriesSource = null;
 		}
 
 		public override bool IsRequestSetup()

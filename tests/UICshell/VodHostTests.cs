@@ -198,7 +198,7 @@ namespace Tests.UICshell
 			h.QuitClean();
 		}
 
-		/// <summary>A Stalker-like portal's Genres menu offers its film categories, and in a category's genre that category's genres (also in a category gone back into, its genres from the cache), each listing its films.</summary>
+		/// <summary>A Stalker-like portal's Genres menu offers its film categories, and in a category's genre that category's genres (also in a category gone back into after VOD was left and opened again), each listing its films.</summary>
 		[Fact]
 		public void AStalkerPortalsGenresMenuOffersItsCategoriesThenACategorysGenres()
 		{
@@ -214,13 +214,19 @@ namespace Tests.UICshell
 				h.Send("click TopButtonBackButton", "#Sort By", "Shift");
 				h.Send("click TopButtonBackButton", "left side: VOD", "Shift");
 			}
-			// Action (its genres asked), Comedy (asked), then Action again (its genres from the cache)
+			// Action (its genres asked), Comedy (asked), VOD left for the TV sources and opened again
+			// (their Cancel), then Action again (its list cached before)
 			foreach (var (category, genre) in new[] { ("Action", "- Drama"), ("Comedy", "- Slapstick"), ("Action", "- Drama") })
 			{
 				h.SendEach("Menu");
 				Assert.Contains("CaptionLabel: " + category, h.Send("click #Genres", "#VOD_All"));
 				Pick(category);
 				h.Send("Shift", genre, "Shift");
+				if (category == "Comedy")
+				{
+					h.Send("Ctrl, T", "left side: TvSources");
+					h.Send("click #Button_Cancel", "- Slapstick", "Shift");
+				}
 			}
 			h.SendEach("Right");
 			h.Send("Enter", "Fast Car", "Shift");

@@ -89,6 +89,13 @@ namespace Providers.OTTBase
 			return null;
 		}
 
+		/// <summary>
+		/// Another account or server: the VOD catalogues kept from the old one are dropped.
+		/// </summary>
+		public virtual void DropVodSources()
+		{
+		}
+
 		public EpgAliasFileID GetEpgSourceFileID()
 		{
 			return new EpgAliasFileID("ott" + GetDeviceID().GetNetBaseDeviceID().All.ToString("X8"));

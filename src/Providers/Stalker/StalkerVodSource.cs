@@ -16,6 +16,8 @@ namespace Providers.Stalker
 		private List<VodGenre> m_Categories = new List<VodGenre>();
 		// the genres of each film category asked for, by the category's ID
 		private readonly Dictionary<string, List<VodGenre>> m_Genres = new Dictionary<string, List<VodGenre>>();
+		// the category of a path restored inside one of its genres (the path's genres rebuilt from the settings)
+		private VodGenre m_RestoredCategory;
 
 		internal StalkerVodSource(StalkerProviderType pt, bool isSerial, DeviceIDWT deviceID)
 			: base(pt.GetApiManager(), deviceID)
@@ -31,11 +33,26 @@ namespace Providers.Stalker
 		public override bool IVodSource_RequestInitData(IVodSourceOwner owner, VodRequestParams req)
 		{
 			Owner = owner;
+			// VOD opened again (or after a restart) inside a genre of a film category: that
+			// category's genres are asked unless known, for the Genres menu to offer them.
+			m_RestoredCategory = !m_bSerial && req.Path2.Count > 1 ? req.RootGenre : null;
+			lock (m_Genres)
+				if (m_RestoredCategory != null && !m_Genres.ContainsKey(m_RestoredCategory.ID))
+					((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestGenresCommand(ApiManagerBase, (genres, err, c, isLast) =>
+					{
+						if (genres != null)
+							lock (m_Genres)
+								m_Genres[c.ID] = genres;
+					}, m_bSerial, m_RestoredCategory));
 			if (m_Categories.Count > 0)
 			{
 				Owner.IVodSourceOwner_InitDataReceived(null);
 				return true;
 			}
+			// A new catalogue (the TV sources loaded again): the film lists cached from the one
+			// before list category genres it does not know, so they are asked again.
+			if (!m_bSerial)
+				VodCache._m.DropSource(m_DeviceID.m_ID);
 			((StalkerApiManager)ApiManagerBase).PushWithSession(new API.VodRequestGenresCommand(ApiManagerBase, CategoriesReceiver, m_bSerial, null));
 			return true;
 		}
@@ -116,13 +133,18 @@ namespace Providers.Stalker
 				return m_Categories;
 			// The genres of the category whose genre the path holds, among those of every category
 			// asked for (one gone back into lists them from the cache, not asked again): the one
-			// picked in its place keeps the category. Elsewhere none, so the categories are offered.
+			// picked in its place keeps the category; a genre of a restored path, rebuilt, is found
+			// by its ID among its category's. Elsewhere none, so the categories are offered.
 			IVodProcessor vp = Owner as IVodProcessor;
 			VodGenre genre = vp != null ? vp.GetLastGenreInPath() : null;
 			lock (m_Genres)
+			{
 				foreach (List<VodGenre> genres in m_Genres.Values)
 					if (genres.Contains(genre))
 						return genres;
+				if (m_RestoredCategory != null && m_Genres.TryGetValue(m_RestoredCategory.ID, out List<VodGenre> restored) && restored.Exists(g => g.IsSame(genre)))
+					return restored;
+			}
 			return new List<VodGenre>();
 		}
 	}

@@ -640,10 +640,14 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 				bNeedLogout = true;
 			}
 
-			// Another account or server: the film and series lists cached from the old one are stale.
+			// Another account or server: the film and series lists cached from the old one, and the
+			// catalogues kept with its categories and genres, are stale.
 			if (bNeedLogout)
+			{
 				foreach (Provider p in tp.GetProvidersOfTuner(EGetProvidersType.VOD))
 					VOD.VodCache._m.DropSource(p.GetDeviceID());
+				tp.DropVodSources();
+			}
 
 			return bNeedLogout;
 		}
