@@ -215,7 +215,7 @@ namespace Tests.UICshell
 				h.Send("click TopButtonBackButton", "left side: VOD", "Shift");
 			}
 			// Action (its genres asked), Comedy (asked), VOD left for the TV sources and opened again
-			// (their Cancel), then Action again (its list cached before)
+			// (their Cancel), then Action again
 			foreach (var (category, genre) in new[] { ("Action", "- Drama"), ("Comedy", "- Slapstick"), ("Action", "- Drama") })
 			{
 				h.SendEach("Menu");
