@@ -25,12 +25,12 @@ namespace Tests.UIActions
             File.WriteAllText(m3u, "#EXTM3U\n#EXTINF:-1 tvg-chno=\"1\",Chan One\nhttp://127.0.0.1:9/one.ts\n#EXTINF:-1 tvg-chno=\"2\",Chan Two\nhttp://127.0.0.1:9/two.ts\n");
             try
             {
-                // the list given at start: the question OK, the source's properties OK; the hook then plays both channels and runs the actions
+                // the list given at start: the question OK; the hook then plays both channels (which leaves the
+                // source's properties, maybe before the screen after the OK is printed) and runs the actions
                 using var h = new HostSession(new Dictionary<string, string> { ["UIACT_RUN"] = "1" }, data, m3u);
                 h.WaitFor("==== screen");
-                h.Send("Enter", "left side: IPTV_Properties");
-                h.Send("click #Button_OK");
-                h.WaitFor(_ => h.Output.Contains("act done")); // the hook may be done before the OK
+                h.Send("Enter");
+                h.WaitFor(_ => h.Output.Contains("act done"));
                 var output = h.QuitClean();
                 Assert.Contains("act done", output);
                 Assert.DoesNotContain(": FAIL", output);
