@@ -130,7 +130,11 @@ namespace Tests.UICshell
 			PlayFromTheFilmPage(h, srv, "About fast car", "/Fast%20Car.y4m");
 		}
 
-		/// <summary>Ctrl+F on the VOD page opens its search; the text typed filters the films.</summary>
+		/// <summary>
+		/// Ctrl+F on the VOD page opens its search; the text typed filters the films. A film played from
+		/// the search (after another one, so that no channel list comes in between) leaves its text kept:
+		/// VOD opens again at once, its list filtered by it.
+		/// </summary>
 		[Fact]
 		public void SearchFiltersTheFilms()
 		{
@@ -141,11 +145,18 @@ namespace Tests.UICshell
 
 			using var h = HostSession.Start(data);
 			h.Send("Ctrl, Shift, V", "Beta Film", "Shift");
+			h.Send("Enter", "right side: Video2", "Shift");
+			h.Send("Ctrl, Shift, V", "Beta Film", "Shift");
 			h.Send("Ctrl, F", "NativeEntry: [_]", "Shift");
 			var s = h.Send("type alp", "====");
 			Assert.Contains("Alpha Film", s);
 			Assert.DoesNotContain("Beta Film", s);
 			Assert.Contains("FocusableCaptionLabel: 1", s);
+			h.Send("Down", "> Alpha Film");
+			h.Send("Enter", "left side: None", "Shift");
+			s = h.Send("Ctrl, Shift, V", o => o.Contains("Alpha Film"), "Shift");
+			Assert.Contains("NativeEntry: [alp_]", s);
+			Assert.DoesNotContain("Beta Film", s);
 			h.QuitClean();
 		}
 

@@ -80,9 +80,9 @@ namespace UIC.RightSide.UicVOD
 
         public override void ISearchingImplementation_OnTextChanged(string txt)
         {
-            // Keeps the window awake on typing. It dereferences _VodPage before the null check
-            // below, so it must not run after disconnect.
-            _VodPage.OwnerAppWindow.IUIMainApi_AnyEventForNotSleep();
+            // Keeps the window awake on typing. The page is still null while the base constructor
+            // restores the saved search text.
+            OwnerAppWindow.IUIMainApi_AnyEventForNotSleep();
             if (_VodPage != null)
             {
                 _VodPage.OnSearchTextChanged(txt);
