@@ -66,7 +66,10 @@ namespace Tests.UIDialogs
                 // the playlist source: its properties, the URL box's menu, Edit, the URL; OK, then OK of the TV sources
                 h.SendEach("Down", "Down", "Enter", "Enter", "Enter", "type " + m3u, "click #Button_OK", "click #Button_OK");
                 WaitForText(tree, "Url=" + m3u);
-                var chBase = Directory.GetFiles(Path.Combine(data, "Channels"), "ChBase-*.chb");
+                // the channel base is written after the source's settings, once the list is imported
+                var channels = Path.Combine(data, "Channels");
+                h.WaitFor(o => Directory.Exists(channels) && Directory.GetFiles(channels, "ChBase-*.chb").Length > 0);
+                var chBase = Directory.GetFiles(channels, "ChBase-*.chb");
                 Assert.Single(chBase);
                 WaitForText(chBase[0], "Chan Two");
                 // Settings, TV sources, the source: another URL, Cancel
