@@ -132,6 +132,8 @@ namespace BaseEngine
             newObj.m_DvbEpgParseMode = m_DvbEpgParseMode;
             newObj.m_bDisableUseUrlForEmptyName = m_bDisableUseUrlForEmptyName;
             newObj.m_bEnableModules = m_bEnableModules;
+            newObj.m_bSlowScanMode = m_bSlowScanMode;
+            newObj.m_bCloseSocketBeforeOpenNew = m_bCloseSocketBeforeOpenNew;
             newObj.m_NetInterface = m_NetInterface;
 
             return newObj;
