@@ -140,15 +140,15 @@ namespace BaseTypes
             {
                 return EFecValues.FEC_9_10;
             }
-            else if (fec == "14")
+            else if (fec == "1/4")
             {
                 return EFecValues.FEC_1_4;
             }
-            else if (fec == "13")
+            else if (fec == "1/3")
             {
                 return EFecValues.FEC_1_3;
             }
-            else if (fec == "25")
+            else if (fec == "2/5")
             {
                 return EFecValues.FEC_2_5;
             }
