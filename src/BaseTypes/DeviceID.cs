@@ -17,7 +17,7 @@ namespace BaseTypes
 			}
 			set
 			{
-				All = (All & 4294934527u) | (uint)(value ? 32768 : 0);
+				All = (All & 0x7FFFFFFFu) | (value ? 0u : 0x80000000u);
 			}
 		}
 
