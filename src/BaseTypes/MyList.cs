@@ -105,7 +105,7 @@ namespace BaseTypes
             String name = GetLanguageID3();
             // Returns the full ';' alias list for the language's name, e.g. "cze;czh;ces" for any
             // Czech code. It returns the plain code when the code or its name is not found.
-            if (!m_3ToName.TryGetValue(name, out String nameOfLanguage))
+            if (name == null || !m_3ToName.TryGetValue(name, out String nameOfLanguage))
                 return name;
             if (!m_NameTo3_.TryGetValue(nameOfLanguage, out String id))
                 return name;
