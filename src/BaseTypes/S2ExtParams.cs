@@ -50,13 +50,13 @@ namespace BaseTypes
 			{
 				// Bits outside the mask are dropped on read, so a code wider than the mask does
 				// not read back whole.
-				return Value & 0x3AFFFu;
+				return Value & 0x3FFFFu;
 			}
 			set
 			{
 				// The value is OR-ed in unmasked, so bits above the code field also land in the
 				// flag and type bits.
-				Value = (Value & 0xFFFC5000u) | value;
+				Value = (Value & 0xFFFC0000u) | value;
 			}
 		}
 
