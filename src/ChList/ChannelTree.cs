@@ -803,6 +803,8 @@ namespace ChList
 			var v = ChannelList._m.GetUiChannelTreeIfCurrent(this);
 			v?.BeginUpdate();
 			List<Node> after_for_select = new();
+			lock (_csNodes)
+			{
 			for (int i = 0; i < lines.Length; i++)
 			{
 				string line = lines[i].Trim();
@@ -867,6 +869,7 @@ namespace ChList
 					after_for_select.Add(node);
 					after = true;
 				}
+			}
 			}
 			if (v != null)
 			{
