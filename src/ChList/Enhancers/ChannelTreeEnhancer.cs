@@ -73,7 +73,7 @@ namespace ChList.Enhancers
                 if (bVertDivCut)
                 {
                     var div1 = caption.IndexOf('|');
-                    if (div1>=0)
+                    if (div1>=0 && (i == 0 || list[i - 1].m_FolderName != ch.m_FolderName))
                     {
                         var endPos = FindEndOfFolder(list, i);
                         // The prefix before the first '|' is cut from every row in the folder only
@@ -101,7 +101,7 @@ namespace ChList.Enhancers
             var val = list[firstIndex].m_Caption.Substring(0,div);
             for (int i = firstIndex+1; i <= endFolderIndex; i++)
             {
-                if(list[i].m_Caption.Length<=div || list[i].m_Caption.Substring(0,div)!= val)
+                if(list[i].m_Caption.Length<=div || list[i].m_Caption[div] != '|' || list[i].m_Caption.Substring(0,div)!= val)
                     return false;
             }
             return true;
