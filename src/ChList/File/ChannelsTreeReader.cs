@@ -73,14 +73,15 @@ namespace ChList.File
 
         /// <summary>
         /// Layout is header id, parameters, optional scan points, optional deleted channels, then
-        /// the root node list, then TAG_END. This always returns true, even when writing failed,
-        /// because failures are only logged.
+        /// the root node list, then TAG_END. This returns false when writing or closing the file
+        /// fails, and the error is logged.
         /// </summary>
         public static bool Save(PclFile file, ChannelTree tree)
         {
             System.IO.Stream stream=null;
             System.IO.BinaryWriter bw = null;
             System.IO.BufferedStream bs = null;
+            bool ok = true;
 
             try
             {
@@ -105,6 +106,7 @@ namespace ChList.File
             }
             catch (Exception e)
             {
+                ok = false;
                 ChannelList.g_Log.WriteLine("Save Error " + e.ToString());
             }
             finally
@@ -124,11 +126,13 @@ namespace ChList.File
                         file.AfterCloseLastStream();
                     }
                 }
-                catch
+                catch (Exception e)
                 {
+                    ok = false;
+                    ChannelList.g_Log.WriteLine("Save Error " + e.ToString());
                 }
             }
-            return true;
+            return ok;
         }
 
         static void WriteParameters(BinaryWriter bw, ChannelTree tree)
