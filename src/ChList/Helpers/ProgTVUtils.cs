@@ -10,21 +10,26 @@ namespace ChList.Helpers
 	public class XmlConvertor
 	{
 		/// <summary>
-		/// Values are written as they are, without XML escaping. Null or empty values are skipped
+		/// Values are XML-escaped before writing. Null or empty values are skipped
 		/// entirely.
 		/// </summary>
 		static void MakeLine(StringBuilder result, string name, string value)
 		{
 			if (String.IsNullOrEmpty(value))
 				return;
-			result.AppendLine(string.Format("\t<{0}>{1}</{0}>", name, value));
+			result.AppendLine(string.Format("\t<{0}>{1}</{0}>", name, EscapeXml(value)));
+		}
+
+		static string EscapeXml(string s)
+		{
+			return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 		}
 
 		static void MakeSubLine(StringBuilder result, string name, string value)
 		{
 			if (String.IsNullOrEmpty(value))
 				return;
-			result.AppendLine(string.Format("\t\t\t<{0}>{1}</{0}>", name, value));
+			result.AppendLine(string.Format("\t\t\t<{0}>{1}</{0}>", name, EscapeXml(value)));
 		}
 
 		/// <summary>
