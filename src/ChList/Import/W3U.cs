@@ -142,6 +142,7 @@ namespace ChList.Import
 			W3UChannel c = null;
 			Tools.JsonReader jr = new Tools.JsonReader(strUniText);
 			string strGroupName = "";
+			Stack<ELevels> levels = new Stack<ELevels>();
 			try
 			{
 				bool bSucc = true;
@@ -154,6 +155,7 @@ namespace ChList.Import
 							break;
 						case Tools.JsonReader.EToken.StartArray:
 							{
+								levels.Push(eLev);
 								switch (jr.PropertyName)
 								{
 									case "groups":
@@ -167,6 +169,7 @@ namespace ChList.Import
 							}
 						case Tools.JsonReader.EToken.StartObject:
 							{
+								levels.Push(eLev);
 								switch (eLev)
 								{
 									// A nested object inside a station does not reset the current
@@ -181,9 +184,12 @@ namespace ChList.Import
 							}
 						case Tools.JsonReader.EToken.EndObject:
 							{
+								ELevels eParent = levels.Count > 0 ? levels.Pop() : eLev;
 								switch (eLev)
 								{
 									case ELevels.Channel:
+										if (eParent != ELevels.Channels)
+											break;
 										if (c != null)
 										{
 											// Every channel gets the most recent group "name".
@@ -196,6 +202,13 @@ namespace ChList.Import
 										eLev = ELevels.Channels;
 										break;
 								}
+								eLev = eParent;
+								break;
+							}
+						case Tools.JsonReader.EToken.EndArray:
+							{
+								if (levels.Count > 0)
+									eLev = levels.Pop();
 								break;
 							}
 						case Tools.JsonReader.EToken.NotString:
