@@ -186,12 +186,14 @@ namespace ChList.Import
 												}
 											case "vlc:node":
 												FolderXspfNode newNode = new FolderXspfNode();
+												bool isEmptyNode = reader.IsEmptyElement;
 												if(reader.MoveToAttribute("title"))
 												newNode.Caption = reader.Value;
 												
 												curNode.SubChannels.Add(newNode);
 												newNode.Owner = curNode;
-												curNode = newNode;
+												if (!isEmptyNode)
+													curNode = newNode;
 												break;
 										}
 										break;
