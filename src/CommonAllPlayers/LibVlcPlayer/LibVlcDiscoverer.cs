@@ -35,6 +35,7 @@ namespace CommonAllPlayers.LibVlcPlayer
     class LibVlcDiscoverer : IDiscoverer
     {
         private LibVLCSharp.Shared.MediaDiscoverer? _MediaDiscoverer;
+        private readonly object _Lock = new object();
 
         /// <summary>
         /// Takes a LibVLC reference that Stop never releases. The list is reported once, on a
@@ -70,31 +71,37 @@ namespace CommonAllPlayers.LibVlcPlayer
 
                 List<Item> list = new List<Item>();
 
-                try
+                lock (_Lock)
                 {
-                    foreach (LibVLCSharp.Shared.Media m in md.MediaList)
+                    if (_MediaDiscoverer != md)
+                        return;
+
+                    try
                     {
-                        Item i = new Item();
-
-                        var p = m.Parse();
-                        // Waits up to five seconds per item; after a timeout the item is still
-                        // added, and its Type may not be known yet.
-                        if (!p.Wait(5000))
-                            TALSALIA.Engines.Log.WriteLine("VLC.Discoverer parse timeout " + m.Mrl);
-
-                        i.IsFolder = m.Type == LibVLCSharp.Shared.MediaType.Directory;
-                        i.Name = m.Mrl;
-                        i.Url = m.Mrl;
-                        list.Add(i);
-
-                        foreach (LibVLCSharp.Shared.Media m2 in m.SubItems )
+                        foreach (LibVLCSharp.Shared.Media m in md.MediaList)
                         {
+                            Item i = new Item();
+
+                            var p = m.Parse();
+                            // Waits up to five seconds per item; after a timeout the item is still
+                            // added, and its Type may not be known yet.
+                            if (!p.Wait(5000))
+                                TALSALIA.Engines.Log.WriteLine("VLC.Discoverer parse timeout " + m.Mrl);
+
+                            i.IsFolder = m.Type == LibVLCSharp.Shared.MediaType.Directory;
+                            i.Name = m.Mrl;
+                            i.Url = m.Mrl;
+                            list.Add(i);
+
+                            foreach (LibVLCSharp.Shared.Media m2 in m.SubItems )
+                            {
+                            }
                         }
                     }
-                }
-                catch(Exception ex)
-                {
-                    TALSALIA.Engines.Log.WriteLine("VLC.Discoverer " + ex.Message);
+                    catch(Exception ex)
+                    {
+                        TALSALIA.Engines.Log.WriteLine("VLC.Discoverer " + ex.Message);
+                    }
                 }
 
                 try
@@ -122,27 +129,30 @@ namespace CommonAllPlayers.LibVlcPlayer
         /// </summary>
         public override void Stop()
         {
-            LibVLCSharp.Shared.MediaDiscoverer? md = _MediaDiscoverer;
-            _MediaDiscoverer = null;
+            lock (_Lock)
+            {
+                LibVLCSharp.Shared.MediaDiscoverer? md = _MediaDiscoverer;
+                _MediaDiscoverer = null;
 
-            if (md == null)
-                return;
+                if (md == null)
+                    return;
 
-            try
-            {
-                md.Stop();
-            }
-            catch(Exception ex)
-            {
-                TALSALIA.Engines.Log.WriteLine("VLC.Discoverer.Stop " + ex.Message);
-            }
+                try
+                {
+                    md.Stop();
+                }
+                catch(Exception ex)
+                {
+                    TALSALIA.Engines.Log.WriteLine("VLC.Discoverer.Stop " + ex.Message);
+                }
 
-            try
-            {
-                md.Dispose();
-            }
-            catch
-            {
+                try
+                {
+                    md.Dispose();
+                }
+                catch
+                {
+                }
             }
         }
     }
