@@ -206,7 +206,8 @@ namespace EPG.Data
             epgChannel2._EpgEvents = new EpgEventList();
             // The clone gets its own list holding the same event objects, so the save can walk it
             // while the live list changes.
-            epgChannel2._EpgEvents.Events.AddRange(this.Events.Events);
+            lock (this.Events.csEvents)
+                epgChannel2._EpgEvents.Events.AddRange(this.Events.Events);
             return epgChannel2;
         }
 
@@ -258,8 +259,10 @@ namespace EPG.Data
             // The list is created before any check, so a failed load leaves an empty list and
             // later calls return true without retrying.
             _EpgEvents = new EpgEventList();
-            if (_Owner == null || _DatFileOffset <= 0)
+            if (_Owner == null)
                 return false;
+            if (_DatFileOffset <= 0)
+                return true;
             // Once one channel's load has failed, the owner flag stops every later lazy load, each
             // of which then gets an empty list.
             if (_Owner.m_bLastLoadInErrorResult)
@@ -351,6 +354,7 @@ namespace EPG.Data
                         // A channel missing from the current list is reported as skipped with a
                         // true result, so the caller can go on with the next record.
                         SkipThisChannel = true;
+                        br_index.ReadUInt32();
                         return true;
                     }
                     _DatFileOffset = br_index.ReadUInt32();
@@ -365,6 +369,12 @@ namespace EPG.Data
                     if (OrigenalChannel == null)
                     {
                         SkipThisChannel = true;
+                        int cntSkip = br.ReadInt32();
+                        for (int i = 0; i < cntSkip; i++)
+                        {
+                            if (new EpgEvent().Load2(br) == false)
+                                return false;
+                        }
                         return true;
                     }
                     TimeSpan archSpan = OrigenalChannel.ArchiveRecordTime;
