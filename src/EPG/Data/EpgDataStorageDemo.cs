@@ -82,13 +82,15 @@ namespace EPG.Data
 
             long StartPoint = GC.GetTotalMemory(true);
             byte add = 5;
+            List<EpgDataStorage> demos = new List<EpgDataStorage>(add);
             for (int i = 0; i < add; i++)
             {
-                MakeDemo();
+                demos.Add(MakeDemo());
             }
 
             // Averaged over the five builds, since add is 5.
             long size = (GC.GetTotalMemory(true) - StartPoint) / add;
+            GC.KeepAlive(demos);
 
 
             DateTime dt = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
