@@ -358,8 +358,8 @@ namespace EPG.Data
 
             try
             {
-                using (FileStream fsPdt = new FileStream(PdtFileName, FileMode.Open))
-                using (FileStream fsNdx = new FileStream(NdxFileName, FileMode.Open))
+                using (FileStream fsPdt = new FileStream(PdtFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (FileStream fsNdx = new FileStream(NdxFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     encEnd = DetectEncodingByLargesString(fsPdt, fsNdx, defEncoding);
                 }
@@ -457,8 +457,8 @@ namespace EPG.Data
 
             try
             {
-                using (FileStream fsPdt = new FileStream(PdtFileName, FileMode.Open))
-                using (FileStream fsNdx = new FileStream(NdxFileName, FileMode.Open))
+                using (FileStream fsPdt = new FileStream(PdtFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (FileStream fsNdx = new FileStream(NdxFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     Ret = RawReadJTVList(fsPdt, fsNdx, enc, NdxFileName);
                 }
