@@ -53,13 +53,14 @@ namespace NoPCLImp
 
       try
       {
-        // Errors raised after the start arrive through the completion callback; only synchronous
-        // start failures are logged here.
+        // Errors raised after the start arrive through the completion callback; a synchronous
+        // start failure is logged here and reported through it too.
         _Client.DownloadFileAsync(address, localFolder, userToken);
       }
       catch (Exception e)
       {
         TaskManager._m.m_Log.WriteLine(e.ToString());
+        _Client.DownloadFileCompletedProc?.Invoke(e, false, userToken);
       }
     }
 
@@ -73,6 +74,8 @@ namespace NoPCLImp
       }
       catch (Exception e)
       {
+        TaskManager._m.m_Log.WriteLine(e.ToString());
+        _Client.DownloadStringCompletedProc?.Invoke(e, false, userToken, null);
       }
     }
 
