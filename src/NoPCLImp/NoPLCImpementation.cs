@@ -17,6 +17,15 @@ namespace NoPCLImp
     {
         #region MyTimer 
 
+        private class ThreadTimerInfo
+        {
+            public int IntervalMS;
+            public bool Running = true;
+        }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.Threading.Timer, ThreadTimerInfo> m_ThreadTimers =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<System.Threading.Timer, ThreadTimerInfo>();
+
         /// <summary>
         /// A positive delay selects a threading timer that first fires after the delay; otherwise a
         /// System.Timers.Timer fires first after one interval and is started immediately.
@@ -30,7 +39,9 @@ namespace NoPCLImp
                 //the timer api is the nightmare of different window, android with specifities
                 //and even the base library here is having a different behavior if a delay is specified
                 //for the first callback (the System.Thread will call the callback immediatly)
-                rez.Tag = new System.Threading.Timer(tag => { proc(); }, this, delayAfterM, intervalMS);
+                var tt = new System.Threading.Timer(tag => { proc(); }, this, delayAfterM, intervalMS);
+                rez.Tag = tt;
+                m_ThreadTimers.Add(tt, new ThreadTimerInfo { IntervalMS = intervalMS });
             }
             else
             {
@@ -51,6 +62,17 @@ namespace NoPCLImp
         {
             if (timer.Tag is System.Timers.Timer)
                 (timer.Tag as System.Timers.Timer).Interval = intervalMS;
+            else if (timer.Tag is System.Threading.Timer)
+            {
+                var tt = timer.Tag as System.Threading.Timer;
+                ThreadTimerInfo info;
+                if (m_ThreadTimers.TryGetValue(tt, out info))
+                {
+                    info.IntervalMS = intervalMS;
+                    if (info.Running)
+                        tt.Change(intervalMS, intervalMS);
+                }
+            }
         }
 
         /// <summary>
@@ -62,6 +84,16 @@ namespace NoPCLImp
 
             if (timer.Tag is System.Timers.Timer)
                 (timer.Tag as System.Timers.Timer).Start();
+            else if (timer.Tag is System.Threading.Timer)
+            {
+                var tt = timer.Tag as System.Threading.Timer;
+                ThreadTimerInfo info;
+                if (m_ThreadTimers.TryGetValue(tt, out info))
+                {
+                    info.Running = true;
+                    tt.Change(info.IntervalMS, info.IntervalMS);
+                }
+            }
         }
 
         public void Timer_Stop(NoPCL.Timer timer)
@@ -70,6 +102,14 @@ namespace NoPCLImp
 
             if (timer.Tag is System.Timers.Timer)
                 (timer.Tag as System.Timers.Timer).Stop();
+            else if (timer.Tag is System.Threading.Timer)
+            {
+                var tt = timer.Tag as System.Threading.Timer;
+                ThreadTimerInfo info;
+                if (m_ThreadTimers.TryGetValue(tt, out info))
+                    info.Running = false;
+                tt.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            }
         }
 
         public void Timer_Destroy(NoPCL.Timer timer)
