@@ -41,8 +41,8 @@ internal class AudioVisualizationItem_DigitalRain : AudioVisualizationBaseItem
             float colSpeed = Speed * (0.6f + 0.4f * (float)Math.Sin(col * 1.7f));
             // The modulo wraps the head over height plus the streak length, so a streak fully
             // leaves the bottom before it reappears. The col * 37 term staggers the columns.
-            float head = height - (((_phase * colSpeed * 100f) + col * 37f) % (height + rainLen));
-            if (head > height) continue;
+            float head = ((_phase * colSpeed * 100f) + col * 37f) % (height + rainLen);
+            if (head - rainLen > height) continue;
             var paint = new LinearGradientPaint
             {
                 StartColor = RainColor.WithAlpha(0f),
