@@ -33,8 +33,8 @@ internal class AudioVisualizationItem_MirrorEqualizer : AudioVisualizationBaseIt
             float t = (float)i / count;
             float value = SampleSpectrum(t, count);
             // Bars are at most 55% of the view height, plus a 2-unit minimum so silent bins stay
-            // visible.
-            float barHeight = (value * (height * 0.55f)) + 2f;
+            // visible, and never taller than the room above the horizon.
+            float barHeight = Math.Min((value * (height * 0.55f)) + 2f, horizon);
             float x = (spacing * i) + ((spacing - barWidth) / 2f);
             var grad = new LinearGradientPaint
             {
