@@ -20,8 +20,8 @@ internal class AudioVisualizationItem_NeonFountain : AudioVisualizationBaseItem
     public float SaturateMul { get; set; } = 1f;
 
     /// <summary>
-    /// Unlike the neon wave particles, this generator persists across frames, so the launch
-    /// strength and spread change every frame.
+    /// This generator is reseeded at the start of every frame, so each particle keeps the same
+    /// launch strength and spread from frame to frame.
     /// </summary>
     private Random _random = new Random(1234);
 
@@ -42,6 +42,7 @@ internal class AudioVisualizationItem_NeonFountain : AudioVisualizationBaseItem
         canvas.FillColor = FunnelColor.WithAlpha(0.12f);
         canvas.FillRectangle(0, baseY - (30f + (kick * 60f)), width, 30f + (kick * 60f));
         canvas.RestoreState();
+        _random = new Random(1234);
         for (int i = 0; i < ParticleCount; i++)
         {
             float seed = i * 61.7f;
