@@ -29,7 +29,7 @@ namespace PriroRel
 
         public static Rect FromUICRect(UIC.UICRect r)
         {
-            return new Rect(r.Top, r.Left, r.Width, r.Height);
+            return new Rect(r.Left, r.Top, r.Width, r.Height);
         }
 
         public static void GridAdd(this Grid g, View v, int left, int top = 0)
