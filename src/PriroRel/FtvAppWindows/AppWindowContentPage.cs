@@ -75,12 +75,12 @@ namespace PriroRel.FtvAppWindows
                 // A plain resize is sent only when this is not the first allocation and the
                 // orientation has not changed; rotations go to OnOrientationChanged after the base
                 // layout instead.
-                if (!stepResize && !wasFirst && !orientationChanged)
+                if (!stepResize && !wasFirst && !orientationChanged && MyAppWindow != null)
                 {
                     MyAppWindow.OnResize(width, height);
                 }
                 base.OnSizeAllocated(width, height);
-                if (!wasFirst && orientationChanged && !stepResize)
+                if (!wasFirst && orientationChanged && !stepResize && MyAppWindow != null)
                 {
                     OnOrientationChanged(width, height);
                 }
