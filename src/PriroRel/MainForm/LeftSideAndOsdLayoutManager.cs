@@ -282,7 +282,7 @@ namespace PriroRel.MainForm
 							if (flag)
 							{
 								FTVDisplayState.OsdSafeAreaPadding = new Thickness(safeAreaPadding.Left, safeAreaPadding.Top, 0.0, safeAreaPadding.Bottom);
-								FTVDisplayState.MenuSafeAreaPadding = new Thickness(0.0, safeAreaPadding.Bottom, safeAreaPadding.Right, safeAreaPadding.Bottom);
+								FTVDisplayState.MenuSafeAreaPadding = new Thickness(0.0, safeAreaPadding.Top, safeAreaPadding.Right, safeAreaPadding.Bottom);
 								break;
 							}
 							break;
