@@ -445,7 +445,7 @@ namespace PriroRel.MainForm
 			// above the views added earlier.
 			FrameworkConverter.GridAdd(_RootLayout, p, 0, 0);
             Microsoft.Maui.Controls.Grid.SetRowSpan(p,
-                _RootLayout.RowDefinitions.Count);
+                Math.Max(1, _RootLayout.RowDefinitions.Count));
 
 		}
 		internal void RemovePopupDialog(PriroRel.PopupDialogs.PopupBaseDialog p)
