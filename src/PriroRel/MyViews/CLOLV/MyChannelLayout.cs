@@ -278,7 +278,7 @@ internal class MyChannelLayout : Grid, IChannelListContextMenuOwner
 
         //platform-specific
 #if WINDOWS
-        if (this.Handler.PlatformView is Microsoft.UI.Xaml.Controls.ListView lv)
+        if (this.Handler?.PlatformView is Microsoft.UI.Xaml.Controls.ListView lv)
         {
             lv.FocusVisualPrimaryThickness = new Microsoft.UI.Xaml.Thickness(0);
             lv.FocusVisualSecondaryThickness = new Microsoft.UI.Xaml.Thickness(0);
