@@ -157,6 +157,7 @@ namespace PriroRel.MyViews
 			{
 				ls = ls + "                                                     ";
 			}
+			iEnd = ls.Length;
 			var colorPx = OwnerAppWindow.DisplayState.PixelsToDip( 0.8f);
 			for (int row = 0; row < 25; row++)
 			{
