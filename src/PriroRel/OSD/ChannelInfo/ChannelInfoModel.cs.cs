@@ -149,8 +149,8 @@ namespace PriroRel.OSD.ChannelInfo
       _ProgTVViews._TryAgainButton.IsVisible = errorState;
       _ProgTVViews._CurrentEpgDescription.bForceHide = errorState || OwnerAppWindow.DisplayState.bForceAllScreenOnSmallScreen;
       _ProgTVViews._CurrentEpgCaption.bForceHide = errorState;
-      // In error state the right panel shows only when the next-event frame is needed.
-      _ProgTVViews.Zones.bRightPanelVisible = (errorState && _EpgFields.bNeedNextEpgFrame);
+      // Outside error state the right panel shows only when the next-event frame is needed.
+      _ProgTVViews.Zones.bRightPanelVisible = (!errorState && _EpgFields.bNeedNextEpgFrame);
     }
 
     /// <summary>A tap on the record size switches between the size and the duration of the recording.</summary>
