@@ -219,12 +219,12 @@ namespace PriroRel.OSD.GuideInfo
     
       if (_bRightPanelVisible)
       {
-        // The panel may still sit in the bottom row; detach it and drop that row before moving it
-        // to the side column.
+        // The panel may still sit in the bottom row; detach it and drop that row, unless portrait
+        // style owns it, before moving it to the side column.
         if( RightPanelZone.Parent != null )
         {
           _Grid.Children.Remove(RightPanelZone);
-          if (_Grid.RowDefinitions.Count > BOTTOM_RIGHT_PABEL_ROW)
+          if (!_PortretPhoneStyle && _Grid.RowDefinitions.Count > BOTTOM_RIGHT_PABEL_ROW)
           {
             _Grid.RowDefinitions.RemoveAt(BOTTOM_RIGHT_PABEL_ROW);
           }
