@@ -231,7 +231,7 @@ namespace PriroRel.OSD
 					{
 						// Left or Right on the reset button moves focus back to the first slider
 						// instead of changing a value.
-						if (_ParametersView.Count == _FocusedIndex) 
+						if (_ParametersView.Count == _FocusedIndex || _FocusedIndex < 0) 
 							SetFocusIndex(0);
 						else
 							_ParametersView[_FocusedIndex].ColorParameter.DoDecStep();
@@ -241,7 +241,7 @@ namespace PriroRel.OSD
 				case MyKeycode.DpadRight:
 					if (args.bIsDown)
 					{
-						if (_ParametersView.Count == _FocusedIndex)
+						if (_ParametersView.Count == _FocusedIndex || _FocusedIndex < 0)
 							SetFocusIndex(0);
 						else
 							_ParametersView[_FocusedIndex].ColorParameter.DoIncStep();
