@@ -1004,7 +1004,7 @@ namespace PriroRel.PlaybackEngines
 						p.m_AudioPid = 100;
 					}
 
-					if (player.TitleCount > 0)
+					if (player.SpuCount > 0)
 					{
 						p.m_IsSubtitlesPresent = true;
 					}
@@ -1058,13 +1058,13 @@ namespace PriroRel.PlaybackEngines
 						{
 							var rti = ch.Mpeg.m_LngStreams[(int)ch.Mpeg.m_rawCurrentSubtitle];
 						}
-						for (int i = 0; i < player.TitleCount; i++)
+						for (int i = 0; i < player.SpuCount; i++)
 						{
-							var it = player.TitleDescription[i];
+							var it = player.SpuDescription[i];
 							int titleID = it.Id;
 							if (titleID >= 0)
 							{
-								if (player.Title == titleID)
+								if (player.Spu == titleID)
 								{
 									current = res.Count;
 								}
@@ -1094,13 +1094,13 @@ namespace PriroRel.PlaybackEngines
 				{
 					if (item == null)
 					{
-						player.Title = -1;
+						player.SetSpu(-1);
 					}
 					else if (item.IsSubtitles)
 					{
-						player.Title = Settings.EnginesSettings.bEnableSubtitles
+						player.SetSpu(Settings.EnginesSettings.bEnableSubtitles
 							   ? item.IndexFromPid
-							   : -1;
+							   : -1);
 					}
 					else
 					{
@@ -1225,9 +1225,9 @@ namespace PriroRel.PlaybackEngines
 				if (_LastPlayParams != null && _LastPlayParams.Channel != null && _LastPlayParams.Channel.Mpeg != null)
 				{
 					int subsIdx = Settings.EnginesSettings.bEnableSubtitles ? _LastPlayParams.Channel.Mpeg.GetSubtitlesIndexOrMinus() : -1;
-					if (subsIdx >= 0 && player.TitleCount > 1)
+					if (subsIdx >= 0 && player.SpuCount > 1)
 					{
-						player.Title = _LastPlayParams.Channel.Mpeg.m_LngStreams[subsIdx].ID;
+						player.SetSpu(_LastPlayParams.Channel.Mpeg.m_LngStreams[subsIdx].ID);
 					}
 
 					int audioIndex = _LastPlayParams.Channel.Mpeg.slowGetAudioIndex();
