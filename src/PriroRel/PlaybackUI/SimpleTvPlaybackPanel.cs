@@ -941,6 +941,8 @@ namespace PriroRel.PlaybackUI
 
                
             }
+            _LastMySurfaceEvents = receiver;
+
             // The geometry gets the receiver before CreateNewSurface, which may reuse the existing
             // view.
             _VideoWindowGeo.OnPlayerEngineConnect(receiver);
