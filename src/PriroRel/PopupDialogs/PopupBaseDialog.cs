@@ -598,7 +598,7 @@ public class PopupBaseDialog : Grid
             {
                 var parent = this.Parent as Microsoft.Maui.Controls.Layout;
                 if (parent.Opacity < 1)
-                    Task.Run(() => { parent.Opacity = 1; });
+                    TALSALIA.PlatformDepended.Sync.UIRunAsync(() => { parent.Opacity = 1; });
             }
         }
     }
