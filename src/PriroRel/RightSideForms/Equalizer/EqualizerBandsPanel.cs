@@ -84,7 +84,7 @@ namespace PriroRel.RightSideForms.Equalizer
                         _Bands[_Bands.Count - 1]._FormsMyControlHelper.MyKeyPress += LastBandMyKeyPress;
                     }
                     OnLayoutChange();
-                    UpdateValues(own);
+                    if (_Bands.Count > 0) UpdateValues(own);
                 }
             }
         }
