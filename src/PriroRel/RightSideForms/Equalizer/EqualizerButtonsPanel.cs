@@ -223,10 +223,8 @@ internal class EqualizerButtonsPanel
             }
             if (_TimeshiftSwitcherImageButton != null)
             {
-                // Timeshift shows only when pause is possible, the view is not in TV mode and the
-                // file is not old. IsTvMode is always true whenever this button exists, so this
-                // branch as written always hides it.
-                if (HybridTimeShift._m.IsPausePossible && !IsTvMode && !HybridTimeShift._m.IsFileOld)
+                // Timeshift shows only when pause is possible and the file is not old.
+                if (HybridTimeShift._m.IsPausePossible && !HybridTimeShift._m.IsFileOld)
                 {
                     _TimeshiftSwitcherImageButton.IsVisible = (isPossible && Settings.EnginesSettings.TimeShift.IsTimeshiftEnabled);
                     _TimeshiftSwitcherImageButton.Opacity = (isPossibleNow ? 1f : 0.5f);
@@ -272,8 +270,8 @@ internal class EqualizerButtonsPanel
                 }
                 break;
 
-            // Right goes to timeshift if it is visible, otherwise to spectrum. When a bands panel
-            // also exists, DoRightKey runs as well on the same press.
+            // Right goes to timeshift if it is visible, otherwise to spectrum. Without either, it
+            // goes on to the bands panel when one exists.
             case MyKeycode.DpadRight:
                 var b = _TimeshiftSwitcherImageButton;
                 if(b is null || !b.IsVisible)
@@ -288,7 +286,7 @@ internal class EqualizerButtonsPanel
                     }
                     handled = true;
                 }
-                if (_EqualizerPanel.EqualizerBandsPanel != null)
+                else if (_EqualizerPanel.EqualizerBandsPanel != null)
                 {
                     if (args.bIsDown)
                     {
