@@ -409,8 +409,8 @@ internal class EqualizerPanel : IEqualizerIternalApi
             eq.SetPreset(id);
         }
         UpdateEqImageAndPresetText(eq);
-        // eq is used here without the null check made above.
-        if (!eq.IsEqualizerNone())
+        // eq is checked for null again before use here.
+        if (eq != null && !eq.IsEqualizerNone())
         {
             EnableEqBands(IsNeedEqBand(), false);
         }
