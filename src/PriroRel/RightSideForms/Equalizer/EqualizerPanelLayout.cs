@@ -193,9 +193,11 @@ namespace PriroRel.RightSideForms.Equalizer
         {
             if (_EqualizerBandsPanel != null)
             {
-                // Bands follow the grid's own height, clamped to 0..300; Height is -1 before the
-                // first layout, hence the lower clamp.
+                // Bands follow the grid's own height (half of it while the visualization is shown),
+                // clamped to 0..300; Height is -1 before the first layout, hence the lower clamp.
                 double bottomIsolationSize = _RootLayout.Height;
+                if (IsVisualizationEnabled)
+                    bottomIsolationSize /= 2;
                 if (bottomIsolationSize < 0)
                     bottomIsolationSize = 0;
                 if (bottomIsolationSize > 300)
