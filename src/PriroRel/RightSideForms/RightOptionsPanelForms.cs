@@ -26,6 +26,7 @@ namespace PriroRel.RightSideForms
         UICLeftMenuFormsWrapper _UICLeftMenuFormsWrapper;
         PriroRel.FtvAppWindows.FtvTopMainMenu.WindowHeaderButtons _WindowHeaderButtons;
         View _LastModelView;
+        View _LastAddition;
         public RightOptionsPanelForms(AppWindow wnd, ELeftSideMode panelMode, DlgPanelInitParams mpip)
             : base((AppWindow)wnd)
         {
@@ -83,6 +84,8 @@ namespace PriroRel.RightSideForms
         { 
             if (_LastModelView != null)
                 _MainLayout.Children.Remove(_LastModelView);
+            if (_LastAddition != null)
+                _MainLayout.Children.Remove(_LastAddition);
 
             View addition = null;
             _LastModelView = _UICLeftMenuFormsWrapper.CreateView(state, null, ref addition);
@@ -98,12 +101,13 @@ namespace PriroRel.RightSideForms
             // Spans both columns, so the view also runs under the header-button column.
             Grid.SetColumnSpan(_LastModelView, 2);
 
+            _LastAddition = addition;
             if (addition != null)
             {
-                // A new Auto row is appended on each call that yields an addition, and rows are
-                // never removed, so a later addition lands in row 2 while extra empty rows build
-                // up.
-                _MainLayout.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+                // The Auto row 2 is appended on the first call that yields an addition and is
+                // reused by later additions.
+                if (_MainLayout.RowDefinitions.Count < 3)
+                    _MainLayout.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
                 FrameworkConverter.GridAdd(_MainLayout, addition, 0, 2);
                 Grid.SetColumnSpan(addition, 2);
             }
