@@ -124,6 +124,7 @@ namespace PriroRel.RightSideForms.SwipeActions
         }
         public override void OnCancel()
         {
+            if (_ColorParameter != null) _ColorParameter.SetValue(UIC.Managers.VideoColorsController.FromFloat((float)_StartValue));
             if (OwnerAppWindow.OSD != null) OwnerAppWindow.OSD.AfterSwipe();
         }
     }
