@@ -65,6 +65,8 @@ namespace PriroRel.RightSideForms
         {
             if(playbackEngineType == TALSALIA.Engines.EPlaybackEngineType.Chromecast || playbackEngineType == TALSALIA.Engines.EPlaybackEngineType.ChromecastPlus)
             {
+                if (_ChromecastIDLabel != null)
+                    _RootLayout.Children.Remove(_ChromecastIDLabel);
                 _ChromecastIDLabel = new MyViews.CaptionLabel
 				{
                     Text="Chromecast",
