@@ -663,8 +663,14 @@ namespace PriroRel.RightSideForms.VODui
 
         public void IVodContextMenuOwner_UpdateItemFavoriteAttr(VodNode node)
         {
-            VodFilmsCollectionItemModel? item = this.BindingContext as VodFilmsCollectionItemModel;
-            item?.UpdateAttrID();
+            foreach (VodFilmsCollectionItemModel item in _ItemsModels)
+            {
+                if (item._VodNode == node)
+                {
+                    item.UpdateAttrID();
+                    break;
+                }
+            }
         }
 
         public void IVodCollectionModelView_BeforeDestroy()
