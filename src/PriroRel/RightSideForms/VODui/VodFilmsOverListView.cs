@@ -105,7 +105,7 @@ class VodFilmsOverListView : Microsoft.Maui.Controls.ListView, IVodCollectionMod
     /// </summary>
     public void SetVodsItems(bool isFirst, List<VodNode> items, int newSelected)
     {
-        int nColumnCount = Math.Min(8, (int)(Width / GetFilmWidth()));
+        int nColumnCount = Math.Max(1, Math.Min(8, (int)(Width / GetFilmWidth())));
         // A changed column count makes existing rows invalid, so the call turns into a full
         // rebuild.
         if (nColumnCount != _ColumnCount) isFirst = true;
@@ -246,12 +246,12 @@ class VodFilmsOverListView : Microsoft.Maui.Controls.ListView, IVodCollectionMod
             _ItemsModels[rowI].UpdateBackground(index % _ColumnCount);
         }
 
-        if (scroll) ScrollTo(rowI, Microsoft.Maui.Controls.ScrollToPosition.MakeVisible, true);
+        if (scroll) ScrollTo(_ItemsModels[rowI], Microsoft.Maui.Controls.ScrollToPosition.MakeVisible, true);
 
-        // The owner gets the previous node, not the new one.
+        // The owner gets the newly selected node.
         if (_SelectedVodItem != prev)
         {
-            _Model.OnSelectNode(prev);
+            _Model.OnSelectNode(_SelectedVodItem);
         }
     }
 
@@ -433,9 +433,9 @@ class VodFilmsOverListView : Microsoft.Maui.Controls.ListView, IVodCollectionMod
     {
         // With no selection, the first row is selected so the keys can work; with no rows the key
         // is not handled.
-        if (SelectedItem == null)
+        if (SelectedItem == null || _SelectedVodItem == null)
         {
-            if (_ItemsModels.Count > 0) SelectedItem = _ItemsModels[0];
+            if (_ItemsModels.Count > 0) SelectItemByIndex(0, false);
             else return false;
         }
 
