@@ -49,7 +49,7 @@ namespace PriroRel.UIElements.Scaner
 
     /// <summary>
     /// Hiding the panel alone would leave its star column taking half the width. Zeroing the width
-    /// and spacing gives the right panel the whole grid. Only the hide path changes the columns.
+    /// and spacing gives the right panel the whole grid. Showing it restores the star width and spacing.
     /// </summary>
     public void IScannerLayoutView_SetLeftVisible(bool v)
     {
@@ -58,6 +58,11 @@ namespace PriroRel.UIElements.Scaner
       {
         ColumnDefinitions[0].Width = 0;
         ColumnSpacing = 0;
+      }
+      else
+      {
+        ColumnDefinitions[0].Width = GridLength.Star;
+        ClearValue(ColumnSpacingProperty);
       }
       // The column change takes effect only after a layout pass, so one is forced here.
       FrameworkConverter.ForceLayout(this);
