@@ -111,7 +111,8 @@ namespace PriroRel.UIEpg
                         {
                             // localPositionCounter has already been incremented here, so the
                             // caption uses the 1-based row position.
-                            this[this.Count - 1].NodeCaption = UIC.ScreenShotSamples.GetChannelName(localPositionCounter, epgch.OrigenalChannel);
+                            if (epgch != null)
+                                this[this.Count - 1].NodeCaption = UIC.ScreenShotSamples.GetChannelName(localPositionCounter, epgch.OrigenalChannel);
                         }
                         else
                         {
