@@ -55,12 +55,12 @@ namespace PriroRel.UIEpg
         /// </summary>
         void ActionsManager_UiZoom(bool plus)
         {
-            // If the current zoom is not in the array, idx is -1: zoom out then reads index -2 and
-            // throws, while zoom in moves to the first entry.
+            // If the current zoom is not in the array, idx is -1: zoom out then plays the error
+            // sound, while zoom in moves to the first entry.
             var idx = Array.IndexOf(UIC.OptionsElements.EpgGridSettings.Grid_Zooms, UIC.OptionsElements.EpgGridSettings.GridZoom);
             if (!plus)
             {
-                if (idx == 0)
+                if (idx <= 0)
                     UIC.PlatformDepended.API.UiSounds.PlayError();
                 else
                 {
