@@ -287,7 +287,7 @@ namespace PriroRel.UIEpg
 			// Row index comes from y already shifted by scroll and caption. Example: y=130 with
 			// RowHeightDip=50 gives row 2. A negative y between -1 and 0 truncates to row 0.
 			int rowIndex = (int)(y / _GridChannelList._State.RowHeightDip);
-			if (_GridChannelList.Count <= rowIndex)
+			if (rowIndex < 0 || _GridChannelList.Count <= rowIndex)
 				return false;
             if (OwnerAppWindow.RightSideManager.RightSideMode == ERightSideMode.EPG_GridTV && !_GridChannelList[rowIndex].IsFolder)
 			{
