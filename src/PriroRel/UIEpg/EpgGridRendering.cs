@@ -235,11 +235,11 @@ namespace PriroRel.UIEpg
 					ChY += RowHeight;
 				}
 				canvas.RestoreState();
-
-				// Event positions start to the right of the channel column when it sits on the
-				// left; in RightMenuMode the added value is 0.
-				shiftX += leftShiftChannelsFirst;
 			}
+
+			// Event positions start to the right of the channel column when it sits on the
+			// left; in RightMenuMode the added value is 0.
+			shiftX += leftShiftChannelsFirst;
 
 			if (!(state.IsEventsPresent))
 				return;
@@ -320,7 +320,7 @@ namespace PriroRel.UIEpg
 							}
 							else
 							{
-								if (HasFocus && _GridChannelList[RowNumber].IsFolder)
+								if (HasFocus)
 									canvas.FillColor = _EpgGridFocusControl._bMyPressed ? ProgSharedRes.MyColors.PressedColor : ProgSharedRes.MyColors.FocusedColor;
 								else
 									canvas.FillColor = ProgSharedRes.MyColors.ActiveButNotFocusedColor;
