@@ -25,8 +25,8 @@ namespace PriroRel.UIEpg
 		{
 			// After a resize, offsets beyond the new maximum are pulled back so the content edge
 			// stays in view.
-			double newScrollX = Math.Min(Content.Width - Width, ScrollX);
-			double newScrollY = Math.Min(Content.Height - Height, ScrollY);
+			double newScrollX = Math.Max(0, Math.Min(Content.Width - Width, ScrollX));
+			double newScrollY = Math.Max(0, Math.Min(Content.Height - Height, ScrollY));
 			if (newScrollX != ScrollX || newScrollY != ScrollY)
 			{
 				if (Scrolled != null)
@@ -38,16 +38,20 @@ namespace PriroRel.UIEpg
 		{
 			x = Math.Max(0, x);
 			double deltaX = Content.Width - Width;
-			// When the content fits inside the view the maximum offset is not applied, and x is
-			// then held at 0 by the next line.
+			// When the content fits inside the view there is no room to scroll, and x is
+			// held at 0.
 			if (deltaX > 0)
 				x = Math.Min(deltaX, x);
+			else
+				x = 0;
 			x = Math.Max(0, x);
 
 			y = Math.Max(0, y);
 			double deltaY = Content.Height - Height;
 			if (deltaY > 0)
 				y = Math.Min(Content.Height - Height, y);
+			else
+				y = 0;
 
 
 			if (Scrolled != null)
