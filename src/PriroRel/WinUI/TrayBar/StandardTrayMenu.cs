@@ -171,8 +171,7 @@ public sealed class StandardTrayMenu : IDisposable
         // code.
         if (code == NativeMethods.WM_CONTEXTMENU
             || code == NativeMethods.WM_LBUTTONUP
-            || code == WM_LBUTTONDBLCLK
-            || code == NativeMethods.WM_RBUTTONUP)
+            || code == WM_LBUTTONDBLCLK)
         {
             Show();
 
