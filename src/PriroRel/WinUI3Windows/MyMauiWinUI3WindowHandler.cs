@@ -180,7 +180,10 @@ namespace PriroRel.WinUI3Windows
 			
 			WinUI3DropFilesManager.RegisterDrop(WinUI3Window.Content);
 
-			CommonWin32.PipeCommandLine.ReceiveCommand += OnReceiveCommandLine;
+			if (OwnerAppWindow.WindowClassID == UIC.AppWindows.EAppWindowClassIDs.Main)
+			{
+				CommonWin32.PipeCommandLine.ReceiveCommand += OnReceiveCommandLine;
+			}
 			AppWindowsManager.RaiseInitWindowBase(OwnerAppWindow, this);
 			AppWindowsManager.RaiseInitWindowTopMenu(OwnerAppWindow, this);
 
@@ -369,10 +372,13 @@ namespace PriroRel.WinUI3Windows
 
 		private void W_Closed(object sender, WindowEventArgs args)
 		{	
-			// This is set before saving and shutdown so other code can tell the app is closing.
+			// For the main window this is set before saving and shutdown so other code can tell the app is closing.
 			// The pipe is stopped first so no command line arrives during teardown.
-			InClosingProcess = true;
-			CommonWin32.PipeCommandLine.Done();
+			if (OwnerAppWindow != null && OwnerAppWindow.WindowClassID == UIC.AppWindows.EAppWindowClassIDs.Main)
+			{
+				InClosingProcess = true;
+				CommonWin32.PipeCommandLine.Done();
+			}
 			SaveWindowPositionOnClosing();
 
 			if (OwnerAppWindow != null && OwnerAppWindow.WindowClassID == UIC.AppWindows.EAppWindowClassIDs.Main)
