@@ -26,6 +26,8 @@ internal class WinUI3AppMainWindow : IAppMainWindow
 
     private bool _NeedSkipEvent;
 
+    private PointInt32 _DragStartPosition;
+
     public WinUI3AppMainWindow (IAppWindowHandler nativeWinUI3WindowManager)
     {
         _MyMauiWinUI3Window = nativeWinUI3WindowManager as MyMauiWinUI3WindowHandler;
@@ -115,8 +117,8 @@ internal class WinUI3AppMainWindow : IAppMainWindow
                     var d = DisplayArea.GetFromPoint(new PointInt32(w.WinUI3Window.AppWindow.Position.X+2, w.WinUI3Window.AppWindow.Position.Y+2), DisplayAreaFallback.Nearest);
                     if (d != null)
                     {
-                        // Outer bounds cover the whole monitor, including the taskbar area.
-                        RectInt32 x = d.OuterBounds;       //чистые 
+                        // The work area leaves out the taskbar area.
+                        RectInt32 x = d.WorkArea;       //чистые 
                                                            //В WinUI3 убран даже в Win32 WM_NCCALC_SIZE -> так что убираем дополнительно здесь
                         r = new UICRectInt(x.X, x.Y, x.Width, x.Height);
                     }
@@ -197,7 +199,7 @@ internal class WinUI3AppMainWindow : IAppMainWindow
 
                     // A shift beyond 15 pixels on either axis counts as a real drag, so the
                     // release is reported as consumed rather than as a tap.
-                    if (np.X > 15 || np.Y > 15)
+                    if (System.Math.Abs(np.X - _DragStartPosition.X) > 15 || System.Math.Abs(np.Y - _DragStartPosition.Y) > 15)
                     {
                         _NeedSkipEvent = true;
                     }
@@ -208,6 +210,7 @@ internal class WinUI3AppMainWindow : IAppMainWindow
                 case EMyTouchAction.Down:
                     // Each press starts out treated as a tap until movement proves otherwise.
                     _NeedSkipEvent = false;
+                    _DragStartPosition = _MyMauiWinUI3Window.WinUI3AppWindow.Position;
                     //Отметит – что от точки будем перемещать окно
                     mou.FirstPressForMoveWindow(true);
                     break;
