@@ -150,8 +150,8 @@ namespace PriroRel.WinUI3Windows {
         internal static void SetWin10EmptyTitleBar(WinUI3WindowManager w) {
         }
         public static void Fullscreen(WinUI3WindowManager w, UIC.PlatformDepended.EAppMainWindowFullScreenMode state) {
-            // enTb is true whenever the OS title bar is wanted, or in fullscreen or maximization.
-            var enTb = bNeedWindowsTitleBar || state == UIC.PlatformDepended.EAppMainWindowFullScreenMode.Fullscreen || state == UIC.PlatformDepended.EAppMainWindowFullScreenMode.Maximization;
+            // enTb is true in fullscreen or maximization.
+            var enTb = state == UIC.PlatformDepended.EAppMainWindowFullScreenMode.Fullscreen || state == UIC.PlatformDepended.EAppMainWindowFullScreenMode.Maximization;
             // The presenter must be switched before it is cast. In fullscreen it is not an
             // OverlappedPresenter, so the border step is skipped.
             w.MauiWindow.SetPresenter(state == UIC.PlatformDepended.EAppMainWindowFullScreenMode.Fullscreen ? AppWindowPresenterKind.FullScreen : AppWindowPresenterKind.Overlapped);
