@@ -11,7 +11,7 @@ namespace ProgSharedRes
         /// </summary>
         public static Color FromTransparency(double tr) { return new Color(0, 0, 0, (float)tr); }
 
-        public static string ToHex(this Color s) => s.ToString();
+        public static string ToHex(this Color s) => s.ToArgbHex(true);
 
         public static Color MultiplyAlpha(Color s, double alpha) => s.MultiplyAlpha((float)alpha);
 
