@@ -139,8 +139,10 @@ namespace Providers.FendeVel
 
                 if (TALSALIA.Customization.CpcEnginesCustomManager.Current.GetDefault_BoolValue(TALSALIA.Customization.ECpcBool.BrariRoNotSaveVODPosition))
                 {
-                    if (m_GenresSecondLevel.Count > 0)
+                    if (err == null && m_GenresSecondLevel.Count > 0)
                         this.CustomOpenGenreByIndex(0);
+                    else
+                        this.Owner.IVodSourceOwner_InitDataReceived(err);
                 }
                 else
                 {
