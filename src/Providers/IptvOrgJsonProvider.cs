@@ -62,7 +62,7 @@ namespace Providers
         public override bool ScanOrUpdate(MyDialogOwner parent, List<Task> tasks, bool forscan)
         {
            var js = new IptvOrgJsonChannelList();
-		   js.Import(new NoPCLImp.PclFileImp("D:\\temp\\IptvOrg\\channels.json"), this);
+		   js.Import(IAutoUpdateInterface_GetLocalFileName(), this);
 
             return true;
         }
