@@ -102,6 +102,7 @@ namespace Providers.LocalFiles
 			{
 				var c = new Channel();
 				c.m_Url = fname;
+				ch = c;
 			}
 
 			// Recreated after Done() set it to null, which starts a fresh worker thread.
