@@ -70,6 +70,22 @@ namespace Providers.LocalFiles
 			return System.IO.Path.GetDirectoryName(path) ?? string.Empty;
 		}
 
+		private static bool IsUnderRoot(string dir, string root)
+		{
+			if (root.Length == 0)
+			{
+				return true;
+			}
+			if (dir.Length < root.Length || string.CompareOrdinal(dir, 0, root, 0, root.Length) != 0)
+			{
+				return false;
+			}
+			char last = root[root.Length - 1];
+			return dir.Length == root.Length
+				|| last == Path.DirectorySeparatorChar || last == Path.AltDirectorySeparatorChar
+				|| dir[root.Length] == Path.DirectorySeparatorChar || dir[root.Length] == Path.AltDirectorySeparatorChar;
+		}
+
 		public override List<Channel> ReadFolders(ref bool bTerminate)
 		{
 			var result = new List<Channel>();
@@ -86,13 +102,13 @@ namespace Providers.LocalFiles
 					foreach (var f in m_Files)
 					{
 						string dir = SafeGetDirectoryName(f);
-						// Trimming root to dir's length first keeps the Substring below in range.
-						if (dir.Length < root.Length)
+						// Walking root up until it is no longer than dir keeps it a real directory.
+						while (dir.Length < root.Length)
 						{
-							root = root.Substring(0, dir.Length);
+							root = SafeGetDirectoryName(root);
 						}
 
-						while (dir.Substring(0, root.Length) != root)
+						while (!IsUnderRoot(dir, root))
 						{
 							root = SafeGetDirectoryName(root);
 							// Files on different drives share no root; an empty root makes every
@@ -101,7 +117,6 @@ namespace Providers.LocalFiles
 							{
 								break;
 							}
-							dir = dir.Substring(0, root.Length);
 						}
 					}
 
