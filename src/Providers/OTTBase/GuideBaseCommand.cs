@@ -63,6 +63,15 @@ namespace Providers.OTTBase
             m_Step += 1;
             if (m_Step >= GetStepCount())
             {
+                // Guide data gathered by earlier steps is still imported when the last step fails.
+                if (m_Result != null && m_Result.Count > 0)
+                {
+                    BaseTypes.EpgAliasFileID source = ((OTTBase.OTTBaseProviderType)_Provider.GetProviderType()).GetEpgSourceFileID();
+                    EPG.EpgInstance.PreImportAndInportItems(m_Result, source.ID, source, _Provider, false);
+                    ApiManagerBase.m_Log.WriteLine(string.Format("Guide imported for {0} channels", m_Result.Count));
+                    EPG.Data.EpgDataStorage.DisposeEpgListAndSetNull(ref m_Result);
+                }
+
                 // The owning task is only told the run is over after the last step, whether it
                 // failed or not.
                 if (m_Task != null)
