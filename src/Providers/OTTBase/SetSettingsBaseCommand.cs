@@ -29,7 +29,7 @@ namespace Providers.OTTBase
             BaseTypes.Channel ch = CurrentChannelStore.UI_GetCurrent_Channel();
             if (ch != null)
             {
-                if (ch.m_ID.m_DevID.Compare(ApiManagerBase.GetProviderType().GetTvProvider().GetDeviceID()) == 0 ||
+                if ((ApiManagerBase.GetProviderType().GetTvProvider() != null && ch.m_ID.m_DevID.Compare(ApiManagerBase.GetProviderType().GetTvProvider().GetDeviceID()) == 0) ||
                     (ApiManagerBase.GetProviderType().GetVodProvider() != null && ch.m_ID.m_DevID.Compare(ApiManagerBase.GetProviderType().GetVodProvider().GetDeviceID()) == 0))
                     m_ResetThisChannel = ch.m_ID;
             }
