@@ -259,10 +259,10 @@ namespace Providers.RodinaTV
 								switch (CfgString.ToLower(reader.Name))
 								{
 									// Closing any parameter sub-array returns to ChannelParams,
-									// and closing the channels array returns to Root. The Icons
-									// level is left only when a row ends.
+									// and closing the channels or categories array returns to
+									// Root. The Icons level is left only when a row ends.
 									case "array":
-										if (level == ELevel.Channels)
+										if (level == ELevel.Channels || level == ELevel.Categories)
 											level = ELevel.Root;
 										else
 											if (level == ELevel.ChannelParams || level == ELevel.ParametersBitrate || level == ELevel.ParametersCategories || level == ELevel.ParametersLanguages)
@@ -1027,7 +1027,7 @@ namespace Providers.RodinaTV
 			// SID must come from the same earlier exchange held by the manager.
 			password = CalculateMD5Hash((ApiManagerBase as RodinaTVApiManager).m_lastRandomString + CalculateMD5Hash(password));
 			return string.Format("{0}/auth.xml?sid={1}&login={2}&passwd={3}",
-				ApiManagerBase.GetProviderType().ApiServerUrl, (ApiManagerBase as RodinaTVApiManager).m_lastSID, ApiManagerBase.GetLogin(), password);
+				ApiManagerBase.GetProviderType().ApiServerUrl, (ApiManagerBase as RodinaTVApiManager).m_lastSID, Uri.EscapeDataString(ApiManagerBase.GetLogin()), password);
 		}
 
 		public override void OnError(ApiCommandErrorArgs args)
