@@ -29,7 +29,7 @@ namespace Providers.Satellite.TranspondersBase
             try
             {
                 //доступ к файлу 
-                stream = new FileStream(file.GetLongFileName(), FileMode.Open);
+                stream = new FileStream(file.GetLongFileName(), FileMode.Open, FileAccess.Read);
                 Encoding inf = null;
                 // The stream is passed by reference, so the helper may replace it; the finally
                 // block disposes whatever instance is held at the end.
@@ -164,18 +164,17 @@ namespace Providers.Satellite.TranspondersBase
                                             case "fec_inner":
                                                 switch (xml.Value)
                                                 {
-                                                    // Codes 0, 6 and 9 all map to automatic FEC, and 5
-                                                    // and 7 both map to 7/8; any other code leaves the
-                                                    // default.
+                                                    // Codes 0 and 9 map to automatic FEC; any other code
+                                                    // leaves the default.
                                                     case "0": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_AUTO; break;
                                                     case "1": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_1_2; break;
                                                     case "2": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_2_3; break;
                                                     case "3": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_3_4; break;
                                                     case "4": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_5_6; break;
                                                     case "5": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_7_8; break;
-                                                    case "6": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_AUTO; break;
-                                                    case "7": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_7_8; break;
-                                                    case "8": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_8_9; break;
+                                                    case "6": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_8_9; break;
+                                                    case "7": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_3_5; break;
+                                                    case "8": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_4_5; break;
                                                     case "9": transponder.m_DvbModulationPack.FEC = EFecValues.FEC_AUTO; break;
                                                 }
                                                 break;
