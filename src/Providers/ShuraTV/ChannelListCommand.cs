@@ -72,8 +72,7 @@ namespace Providers.ShuraTV
                                             AddChannelToList(list, ref item);
                                             // Only the first attribute is checked, so an id is
                                             // picked up only when it is written first.
-                                            xmlReader.MoveToAttribute(0);
-                                            if (CfgString.ToLower(xmlReader.Name) == "id")
+                                            if (xmlReader.MoveToFirstAttribute() && CfgString.ToLower(xmlReader.Name) == "id")
                                             {
                                                 item.ID = new OttID(EOttIdType.Channel, xmlReader.Value);
                                                 item.IsTV = true;
