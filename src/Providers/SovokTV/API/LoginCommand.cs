@@ -14,8 +14,8 @@ namespace Providers.SovokTV.API
 
         protected override string MakeUrl()
         {
-            // The login and password go into the query string as they are, without URL encoding.
-            return string.Format("{0}/xml/login?login={1}&pass={2}", ApiManagerBase.GetProviderType().ApiServerUrl, ApiManagerBase.GetLogin(), ApiManagerBase.GetPassword());
+            // The login and password go into the query string URL encoded.
+            return string.Format("{0}/xml/login?login={1}&pass={2}", ApiManagerBase.GetProviderType().ApiServerUrl, System.Uri.EscapeDataString(ApiManagerBase.GetLogin()), System.Uri.EscapeDataString(ApiManagerBase.GetPassword()));
         }
 
         protected override string ErrorXmlHelper(System.Xml.XmlReader reader)
