@@ -274,9 +274,9 @@ namespace Providers.Stalker.API
             {
                 _AdualtChannels.AddRange(res);
                 _ImportDelayedChannels.AddRange(res);
-                // An empty page also asks for another page here, so the loop only ends once the
-                // gathered count reaches total.
-                if (_AdualtChannels.Count<total || res.Count==0)
+                // An empty page ends the loop; otherwise it ends once the gathered count reaches
+                // total.
+                if (_AdualtChannels.Count<total && res.Count!=0)
                 {
                     _Index++;
                     isrepeat = true;
