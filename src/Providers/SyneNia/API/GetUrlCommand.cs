@@ -90,11 +90,18 @@ namespace Providers.SyneNia.API
                                         break;
                                 }
 
-                        // The error text is read from wherever the reader stopped, after the loop
-                        // ended.
+                        // The error text is read after the loop ended, from a second reader
+                        // positioned on the error element.
                         if (needError)
                         {
-                            err = ((ApiManager)ApiManagerBase).ErrorXmlHelper(reader);
+                            using (StringReader errSr = new StringReader(text))
+                                using (XmlReader errReader = Tools.MyFileFunctions.CreateXmlReader(errSr))
+                                {
+                                    while (errReader.Read() && !(errReader.NodeType == XmlNodeType.Element && Tools.CfgString.ToLower(errReader.Name) == "error"))
+                                    {
+                                    }
+                                    err = ((ApiManager)ApiManagerBase).ErrorXmlHelper(errReader);
+                                }
                             newUrlResult = ENewUrlResult.Error;
                         }
                     }
