@@ -118,11 +118,10 @@ public class TricolorTVProvider : BaseNetProvider, IAutoUpdateInterface
         {
             RequestList(p.Result);
         }
-        if (p.bNeedEpg)
+        if (p.bNeedEpg && CheckUpdateInterval(p, "guide"))
         {
-            // For the guide only the interval check runs here; no guide task is queued by this
-            // method.
-            CheckUpdateInterval(p, "guide");
+            // The guide task is queued only when the guide interval is due.
+            p.Result.Add(CreateGuideTask(ExchangeHub.Task.EForceMode.UpdateIfSame));
         }
     }
 
