@@ -165,6 +165,10 @@ namespace Providers.XtreamCodes
                                             season.SeasonInfo.ID = season.Films[0].Season;
                                         }
                                     }
+                                    if (season.SeasonInfo == null)
+                                    {
+                                        season.SeasonInfo = new SeasonInfo();
+                                    }
                                     result.Add(season);
                                     // Season names become their 1-based order in the reply, for
                                     // example "1", "2", "3". This replaces any "name" read from
@@ -357,7 +361,11 @@ namespace Providers.XtreamCodes
                                         string[] ds = JSR.Value.Split('-');
                                         if (ds.Length == 3)
                                         {
-                                            glInfo.ReleaseDate = new DateTime(MyStrings.SafeToInt(ds[0]), MyStrings.SafeToInt(ds[1]), MyStrings.SafeToInt(ds[2]));
+                                            int y = MyStrings.SafeToInt(ds[0]), m = MyStrings.SafeToInt(ds[1]), d = MyStrings.SafeToInt(ds[2]);
+                                            if (y >= 1 && y <= 9999 && m >= 1 && m <= 12 && d >= 1 && d <= DateTime.DaysInMonth(y, m))
+                                            {
+                                                glInfo.ReleaseDate = new DateTime(y, m, d);
+                                            }
                                         }
                                     }
                                     break;
@@ -496,6 +504,7 @@ namespace Providers.XtreamCodes
  
                 }
           
+                UpdateAdditionLinks(chDest, result);
                 OnFinishUpdateOfChannel(chDest);
                 GenChannelList(result);
 
