@@ -85,6 +85,8 @@ namespace Providers.XtreamCodes
 			char firstChar = string.IsNullOrEmpty(text) ? ' ' : text[0];
 			if (firstChar != '{' && firstChar != '[' && firstChar != '(')
 			{
+				if (m_Step + 1 == OldEpgChannels.Count)
+					ChList.ChannelList._m.SaveExtData(_CurrentEpgChannel.Channel.m_ID.m_DevID);
 				OnError(new ApiCommandErrorArgs(ApiCommandErrorArgs.EType.NoError)); // чтоб не выдавало ошибку
 				return true; // это не JSon
 			}
@@ -222,10 +224,9 @@ namespace Providers.XtreamCodes
 			if (strings.Length > 0)
 			{
 			    _CurrentEpgChannel.Channel.m_Description = strings.ToString();
-				if (m_Step + 1 == OldEpgChannels.Count)
-					ChList.ChannelList._m.SaveExtData(_CurrentEpgChannel.Channel.m_ID.m_DevID);
-				
 			}
+			if (m_Step + 1 == OldEpgChannels.Count)
+				ChList.ChannelList._m.SaveExtData(_CurrentEpgChannel.Channel.m_ID.m_DevID);
 	   
 			return true;
 		}
