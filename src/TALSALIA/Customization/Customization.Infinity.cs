@@ -83,7 +83,7 @@ namespace TALSALIA.Customization
                 {
                     // The logo key is the first word of the caption, lower-cased. For example,
                     // "NBA 05 Lakers" gives "nba", which becomes .../logos/nba.jpg.
-                    string logo = config.m_Caption.ToLower();
+                    string logo = (config.m_Caption ?? "").ToLower();
                     int pos = logo.IndexOf(' ');
                     if (pos > 0)
                         logo = logo.Substring(0, pos);
