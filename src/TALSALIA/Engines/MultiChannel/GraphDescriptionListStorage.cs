@@ -70,9 +70,9 @@ namespace TALSALIA.Engines.MultiChannel
 			// focus changes.
 			if (_CurrentGraphID.IsInvalid)
 				return false;
-			// Walks _List without the lock, unlike the other readers; Main.GetGraph and Select run
+			// Walks a copy of _List taken under the lock; Main.GetGraph and Select run
 			// inside the loop.
-			foreach (BaseEngine.GraphDescription description in _List)
+			foreach (BaseEngine.GraphDescription description in GetGraphDescriptions())
 			{
 				// Only entries that are not background playback count as a visible channel.
 				if (!description.IsNotBackgroundPlayback)
