@@ -88,7 +88,7 @@ namespace TALSALIA.Engines
 
             // Once back from an external player, the after-back type is used so the engine is
             // rebuilt instead of relaunching the player.
-            if (_bBackAfterExternalPlayer)
+            if (_bBackAfterExternalPlayer && (tag == BaseTypes.EPlayerWay.ExternalPlayerPlus || tag == BaseTypes.EPlayerWay.ExternalPlayer))
                 return EPlaybackEngineType.ExternalPlayerAfterBack;
             if (tag == BaseTypes.EPlayerWay.ExternalPlayerPlus || tag == BaseTypes.EPlayerWay.ExternalPlayer)
                 return TALSALIA.Engines.Settings.EnginesSettings.bUseEngineForExternalPlayer ? EPlaybackEngineType.ExternalPlayerPlus : EPlaybackEngineType.ExternalPlayer;
