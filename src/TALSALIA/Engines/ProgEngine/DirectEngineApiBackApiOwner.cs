@@ -487,7 +487,7 @@ namespace TALSALIA.Engines.ProgEngine
         public void OnMosaicImage(EResult result, String? chID, nint bmp)
         {
             if (StaticEngineEvents.OnMosaicImageReceive != null)
-                StaticEngineEvents.OnMosaicImageReceive(result, JniToChannelID(chID), bmp);
+                StaticEngineEvents.OnMosaicImageReceive(result, JniToChannelID(chID ?? ""), bmp);
         }
 
         public void OnRequestRecreateOfSurface(GraphID graphid)
