@@ -386,9 +386,8 @@ namespace TALSALIA.Engines.ProgEngine
                         return;
                     }
 
-                    // The tag is read by SafeToUInt32 from the whole item, including the ':' and
-                    // the text after it.
-                    uint tag = MyStrings.SafeToUInt32(p1);
+                    // The tag is read by SafeToUInt32 from the part of the item before the ':'.
+                    uint tag = MyStrings.SafeToUInt32(p1.Substring(0, pos));
 
                     string t = p1.Substring(pos + 1);
                     // Takes in the next item as the second text part. If there is none, that part
