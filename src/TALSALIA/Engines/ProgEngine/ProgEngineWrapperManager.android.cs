@@ -52,14 +52,13 @@ namespace TALSALIA.Engines.ProgEngine
         {
             _OwnerEngine = ownerEngine;
 
-			// The not-supported-channel handler is added here and again a few lines below, and
-			// OnDestroy removes it twice to match. Keep the add and remove counts equal when
+			// The not-supported-channel handler is added once here, and OnDestroy removes it
+			// once to match. Keep the add and remove counts equal when
 			// changing either list.
 			_EnginePlatformApi._BackApi.NotSupportedChannel_AddEvent(new EngineBackApi.OnNotSupportedChannelHandler(OnNotSupportedChannel));
 
 			StaticEngineEvents.TunerStatusChanged += new StaticEngineEvents.OnTunerStatusHandler(OnTunerStatusChanged);
 
-            _EnginePlatformApi._BackApi.NotSupportedChannel_AddEvent(new EngineBackApi.OnNotSupportedChannelHandler(OnNotSupportedChannel));
             StaticEngineEvents.MediaPropertiesChanged += new StaticEngineEvents.OnMediaPropertiesHandler(OnMediaPropertiesChanged);
 
             _EnginePlatformApi._BackApi.UpdateDynamicUrl_AddEvent(new EngineBackApi.OnUpdateDynamicUrlHandler(UpdateDynamicUrl));
@@ -77,7 +76,6 @@ namespace TALSALIA.Engines.ProgEngine
 
             StaticEngineEvents.TunerStatusChanged -= new StaticEngineEvents.OnTunerStatusHandler(OnTunerStatusChanged);
 
-            _EnginePlatformApi._BackApi.NotSupportedChannel_RemoveEvent(new EngineBackApi.OnNotSupportedChannelHandler(OnNotSupportedChannel));
             StaticEngineEvents.MediaPropertiesChanged -= new StaticEngineEvents.OnMediaPropertiesHandler(OnMediaPropertiesChanged);
 
             _EnginePlatformApi._BackApi.UpdateDynamicUrl_RemoveEvent(new EngineBackApi.OnUpdateDynamicUrlHandler(UpdateDynamicUrl));
@@ -750,7 +748,7 @@ namespace TALSALIA.Engines.ProgEngine
 					isModified = isModified || ((fromList.ChannelType == BaseTypes.EChannelType.Tv) != (info.m_VideoPresentOrMinus > 0));
 				}
                             
-                if (isModified)
+                if (isModified && info.m_VideoPresentOrMinus >= 0)
                     fromList.ChannelType = info.m_VideoPresentOrMinus > 0 ? EChannelType.Tv : EChannelType.Radio;
 
                 if (!fromList.IsUserChangedFlag(EUserChangedFlags.Caption))
