@@ -55,9 +55,9 @@ namespace TALSALIA.Engines
                             _lock = (jni.Substring(lastl, 5) == "lock1");
                         else
                             AddNewChannel(result, jni.Substring(lastl, p - lastl), currentTr);
-                        // Advances by only 2, so the next entry begins with "||"; the parser for
-                        // later entries must accept that prefix.
-                        lastl = p + 2;
+                        // Advances past the whole separator, so the next entry begins at its
+                        // first character.
+                        lastl = p + 4;
                         p = jni.IndexOf("||||", lastl);
                     }
                     if (lastl < jni.Length)
@@ -96,7 +96,7 @@ namespace TALSALIA.Engines
                         var info = JniTextConvertor.Jni2DeliverySystemInfo(jni.Substring(lastl, p - lastl));
                         if (info != null)
                             result.Add(info);
-                        // Same advance-by-2 behaviour as GetChannels, so later entries start with
+                        // Advances by only 2, so later entries start with
                         // "||".
                         lastl = p + 2;
                         p = jni.IndexOf("||||", lastl);
