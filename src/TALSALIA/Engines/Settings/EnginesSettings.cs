@@ -69,8 +69,8 @@ namespace TALSALIA.Engines.Settings
             }
             else if (GlobalCPC.IsExoplayerPossible)
             {
-                // When Exoplayer is possible, this returns ExternalPlayer, not EEngine.ExoPlayer.
-                return EEngine.ExternalPlayer;
+                // When Exoplayer is possible, this returns EEngine.ExoPlayer.
+                return EEngine.ExoPlayer;
             }
             else if (GlobalCPC.IsMediaPlayerPossible)
             {
