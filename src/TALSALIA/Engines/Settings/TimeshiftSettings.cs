@@ -89,7 +89,7 @@ namespace TALSALIA.Engines.Settings
         public void GetOldEngine(NetIniFile ini)
         {
             m_MaxRecordSpeed = ini.ReadInt("SoftwareRender", "MaxRecordSpeed", m_MaxRecordSpeed);
-            m_TsBufferSize = (long)ini.ReadInt("SoftwareRender", "BufferSize", (int)(m_TsBufferSize >> 20)) << 20;
+            m_TsBufferSize = ini.ReadInt("SoftwareRender", "BufferSize", (int)(m_TsBufferSize >> 20));
 
             var storageType = (BaseEngine.ETimeshiftStoreType)ini.ReadInt("SoftwareRender", "TsStorageType", -1);
             // A missing or unknown storage type becomes Memory with 200 MB.
