@@ -62,6 +62,7 @@ namespace TALSALIA.Engines.Storage
         {   
             ListID = p.ListID;
             ChannelID = p.ChannelID;
+            _IsAllChannels = p._IsAllChannels;
 
             _CacheValue = p._CacheValue;
         }
@@ -170,6 +171,7 @@ namespace TALSALIA.Engines.Storage
             else
             {
                 ChannelID = g_ForceChannelID;
+                ListID = "";
                 g_ForceChannelID = new BaseTypes.ChannelID();
             }
         }
