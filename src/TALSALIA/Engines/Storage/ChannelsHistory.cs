@@ -321,7 +321,7 @@ namespace TALSALIA.Engines.Storage
                 int secondFromStart = (int)(HybridTimeShift._m.UtcViewTime - HybridTimeShift._m.UtcBeginTime).TotalSeconds;
                 if (secondToEnd > END_ACCURACY_FILE_SEC && secondFromStart > BEGIN_ACCURACY_SEC)
                 {
-                    m_CurrentChannelID.SecondFromStart = secondFromStart;
+                    m_CurrentChannelID.m_UtcLastPlaybackTime = HybridTimeShift._m.UtcViewTime;
                 }
                 else
                 {
