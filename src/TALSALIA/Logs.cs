@@ -538,12 +538,11 @@ namespace TALSALIA
                 // "German.txt" are treated alike. A name not found in the region table falls back
                 // to DEFAULT_LANG.
                 if (Path.GetExtension(defLanguage) == "") defLanguage = defLanguage + ".txt";
+                if (m_LngRegionsMaps.Count == 0) InitRegionsMap();
                 if (!IsCorrectLocalizationFile(defLanguage)) defLanguage = DEFAULT_LANG;
                 settingsLocName = defLanguage;
                 g_InitDefaultRegionWidtoutSettings = defLanguage;
                 Tools.StartupLog.stWriteLine("loc: " + region);
-
-                if (m_LngRegionsMaps.Count == 0) InitRegionsMap();
 
                 // A region match overrides defLanguage, and the first matching entry wins. For
                 // "sr" that is the Latin Serbian file, which is listed before the Cyrillic one.
@@ -563,6 +562,8 @@ namespace TALSALIA
             // below therefore fills the fallback map as well.
             if (settingsLocName == DEFAULT_LANG)
                 m_DefaultMap = m_Map;
+            else if (m_DefaultMap == m_Map)
+                m_DefaultMap = null;
             Load(m_Map, settingsLocName);
         }
 
@@ -746,8 +747,8 @@ namespace TALSALIA
             m_LngRegionsMaps.Add(new RegionInfo("Russian.txt", "Russian", "ru", "rus"));
             m_LngRegionsMaps.Add(new RegionInfo("Serbian(Lat).txt", "Serbian(Lat)", "sr", "srp"));
             m_LngRegionsMaps.Add(new RegionInfo("Serbian(Cyr).txt", "Serbian(Cyr)", "sr", "srp"));
-            m_LngRegionsMaps.Add(new RegionInfo("Slovak.txt", "Slovak", "slo", "sk"));
-            m_LngRegionsMaps.Add(new RegionInfo("Swedish.txt", "Swedish", "sve", "sv"));
+            m_LngRegionsMaps.Add(new RegionInfo("Slovak.txt", "Slovak", "sk", "slo"));
+            m_LngRegionsMaps.Add(new RegionInfo("Swedish.txt", "Swedish", "sv", "sve"));
             m_LngRegionsMaps.Add(new RegionInfo("Spanish.txt", "Spanish", "es", "spa"));
             m_LngRegionsMaps.Add(new RegionInfo("Turkish.txt", "Turkish", "tr", "trk"));
             m_LngRegionsMaps.Add(new RegionInfo("Ukrainian.txt", "Ukrainian", "uk", "urk"));
