@@ -403,7 +403,7 @@ namespace TALSALIA.Scheduler
 				var end_time = utc_current_time.ToLocalTime();
 				var end_time2 = end_window_time.ToLocalTime();
 				var st_time = stim.ToLocalTime();
-				if (IsGoodDayLocal(utc_current_time))
+				if (IsGoodDayLocal(end_time))
 				{ // change date, not time :(
 					st_time = utc_current_time.ToLocalTime().Date + st_time.ToLocalTime().TimeOfDay;
 					// This reports today's start back to the caller; the set-channel call receives
