@@ -163,12 +163,13 @@ namespace Tools.ChLogos
             if (ch.m_ID.m_DevID.NetProviderID == Providers.Devices.ENetProvID.YouTube)
                 tp = LogosDownloader.EType.YouTube;
             NoPCL.PclFile pcl_lfn = LogosDownloader.GetLocalFileNameForHttp(tp, ch.m_LogoUrl);
+            bool bWasPending = ch.m_LogoFileNameCache == "!";
             SetLogoFileNameCacheToSubFolder(ch, pcl_lfn);
             bool bFileIsOld, bFileExists;
             LogosDownloader.TryTakeLocalName(pcl_lfn, TTL_ChannelLogos, out bFileIsOld, out bFileExists);
             // A stale file is queued for download again unless a download is already pending; it
             // can still be shown below while the new one downloads.
-            if (bFileIsOld && ch.m_LogoFileNameCache != "!")
+            if (bFileIsOld && !bWasPending)
             {
                 LogosDownloader._m.AddTask(tp, ch.m_LogoUrl, pcl_lfn, ch.m_ID);
             }
