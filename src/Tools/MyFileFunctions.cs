@@ -271,7 +271,12 @@ namespace Tools
                                 Directory.CreateDirectory(fullname);
                         }
                         else
+                        {
+                            string parentDir = Path.GetDirectoryName(fullname);
+                            if (!string.IsNullOrEmpty(parentDir))
+                                Directory.CreateDirectory(parentDir);
                             zipEntry.ExtractToFile(fullname, true);
+                        }
                     }
                     catch (Exception ex)
                     {
