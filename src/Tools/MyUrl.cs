@@ -173,19 +173,20 @@ namespace Tools
                 // The search runs on the lowercased copy, so the suffix keys match in any letter
                 // case; a match at position 0 is ignored.
                 int i = lwound.IndexOf("|user-agent=");
+                int j = lwound.IndexOf("|referer=");
                 if (i > 0)
                 {
                     r.m_Url = ch.m_Url.Substring(0, i);
-                    UserAgent = ch.m_Url.Substring(i + "|user-agent=".Length);
+                    UserAgent = ch.m_Url.Substring(i + "|user-agent=".Length, (j > i ? j : ch.m_Url.Length) - i - "|user-agent=".Length);
                     // Surrounding double quotes are stripped only when both are there.
                     if (UserAgent.Length > 1 && UserAgent[0] == '"' && UserAgent[UserAgent.Length - 1] == '"')
                         UserAgent = UserAgent.Substring(1, UserAgent.Length - 2);
                 }
-                i = lwound.IndexOf("|referer=");
-                if (i > 0)
+                if (j > 0)
                 {
-                    r.m_Url = ch.m_Url.Substring(0, i);
-                    string Referer = ch.m_Url.Substring(i + "|Referer=".Length);
+                    if (i <= 0 || j < i)
+                        r.m_Url = ch.m_Url.Substring(0, j);
+                    string Referer = ch.m_Url.Substring(j + "|Referer=".Length, (i > j ? i : ch.m_Url.Length) - j - "|Referer=".Length);
                     if (r.Network == null) r.Network = new BaseTypes.Channel.NetworkChannelBlock();
                     if (Referer.Length > 1 && Referer[0] == '"' && Referer[Referer.Length - 1] == '"')
                         r.Network.m_IptvReferer = Referer.Substring(1, Referer.Length - 2);
@@ -199,11 +200,10 @@ namespace Tools
                             pp.m_UserAgent = UserAgent;
                 }
             }
-            // Unpacking checks the original URL, so a packed URL that also has a suffix gets its
-            // URL replaced by the unpacked one.
+            // Unpacking checks the original URL but unpacks the URL with its suffixes removed.
             if(!string.IsNullOrEmpty(ch.m_Url) && ch.m_Url[0] == ';')
             {
-                var pui = new Tools.PackedUrlInfo(ch.m_Url);
+                var pui = new Tools.PackedUrlInfo(r.m_Url);
                 r.m_Url = pui.Url;
                 if(!string.IsNullOrEmpty(pui.Login))
                 {
