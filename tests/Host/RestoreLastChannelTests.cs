@@ -22,10 +22,8 @@ namespace Tests.Host
             {
                 Assert.Contains("left side: IPTV_Properties", output);
 
-                // run 2: main menu > channel list > the list > the folder Music > its channel
-                var (exitCode, run2, _) = HostSession.Run(data, null, ("Down", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd),
-                    ("Enter", "LeftMenuCaptionView: #Action_ChannelList"), ("Down", HostSession.ScreenEnd), ("Enter", "- #CustomM3uList"),
-                    ("Enter", "- Music"), ("Enter", "- 2. Chan Two"), ("Enter", "left side: None"));
+                // run 2: the channel list at the start (the TV tree holds channels) > the list > the folder Music > its channel
+                var (exitCode, run2, _) = HostSession.Run(data, null, ("Enter", "- Music"), ("Enter", "- 2. Chan Two"), ("Enter", "left side: None"));
                 Assert.True(exitCode == 0, run2);
                 var last = run2.Split("==== screen")[^1];
                 Assert.True(last.Contains("right side: Video2") || last.Contains("right side: Radio"), run2);

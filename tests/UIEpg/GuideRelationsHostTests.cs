@@ -36,10 +36,11 @@ namespace Tests.UIEpg
 			}
 			try
 			{
-				// Settings → the source → Relations: the commands
+				// from the channel list at the start back to the main menu → Settings → the source → Relations: the commands
 				using (var h = new HostSession(data))
 				{
-					h.WaitFor(HostSession.ScreenEnd);
+					h.WaitFor("#ChannelList_LastImported");
+					h.Send("click <TopButtonBackButton>", x => x.Contains("#Settings"), "F11");
 					h.Send("click #Settings", x => x.Contains("#CustomM3uList"), "F11");
 					h.Send("click #CustomM3uList", x => x.Contains("#Relations channels with guide channels"), "F11");
 					Assert.Contains("Sport 1 HD  00", h.Send("click #Relations channels with guide channels", x => x.Contains("#Strict auto set"), "F11"));

@@ -29,8 +29,8 @@ namespace UIC.AppWindows
             {
                 var trees = ChList.ChannelList._m.GetTreesList();
                 // Index 0 is the TV tree and index 1 is radio; the list counts as possible only
-                // when both exist and the TV tree is empty.
-                return trees != null && trees.Count > 1 && trees[0].Info_IsEmpty();   // 0-tv, 1 - radio
+                // when both exist and the TV tree is not empty.
+                return trees != null && trees.Count > 1 && !trees[0].Info_IsEmpty();   // 0-tv, 1 - radio
             }
 
             private static bool  IsChannelPlaybackIsRoot (AppWindow w)
