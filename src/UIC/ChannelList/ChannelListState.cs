@@ -545,7 +545,7 @@ namespace UIC.ChannelList
               if (selected_node == null || selected_node.Type == Node.EType.Root)
               {
                   ChannelTree tree = ChList.ChannelList._m.GetCurrentTree();
-                  current = selected_node != null ? selected_node : (current != null ? tree.RootNode : null);
+                  current = selected_node != null ? selected_node : (tree != null ? tree.RootNode : null);
                   foreach (ChannelTree tree_tmp in ChList.ChannelList._m.GetTreesList())
                       search_tmp.Add(tree_tmp.RootNode);
               }
