@@ -34,7 +34,15 @@ namespace UIC.ChannelList.CpcOwner
 			{
 				return;
 			}
-			if (m_SourceTree != null)
+			if (m_OrigenalSourceTree != null)
+			{
+				m_Mask = "";
+				m_SourceTree = m_OrigenalSourceTree;
+				m_OrigenalSourceTree = null;
+				m_SourceTree.m_SavedState = m_StateBeforeMask;
+				m_StateBeforeMask = null;
+			}
+			else if (m_SourceTree != null)
 			{
 				// The outgoing tree keeps its view state, which is restored when it is selected
 				// again.
