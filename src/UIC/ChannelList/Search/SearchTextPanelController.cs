@@ -96,7 +96,7 @@ namespace UIC.ChannelList.Search
                 Panel.SearchText.SetNotShowVirtualKeyboard(true);
             }
 
-            _RcNumberTextBoxHelper.EnableCharByNumberMode(__SearchMode == SearchState.ESearchMode.RcCharsByNumbers);
+            _RcNumberTextBoxHelper.EnableCharByNumberMode(mode == SearchState.ESearchMode.RcCharsByNumbers);
 
             {
                 if (mode != SearchState.ESearchMode.Disabled)
