@@ -217,7 +217,7 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
 
                 if (this._CW != null && this._bCwEnabled)
                 {
-                    if ((ch.DVB != null ? ch.m_TextDescription.m_CW : 0) != (this._Channel.DVB != null ? this._Channel.m_TextDescription.m_CW : 0))
+                    if ((ch.m_TextDescription != null ? ch.m_TextDescription.m_CW : 0) != (this._Channel.m_TextDescription != null ? this._Channel.m_TextDescription.m_CW : 0))
                         this._CW.SetEnabled(this._bCwEnabled = false);
                 }
             }
@@ -264,6 +264,12 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies
 
             if (this._Number != null)
                 this._Number.SetValue(this._Channel.m_ChannelNumber);
+
+            if (this._Folder != null)
+                this._Folder.SetUIText(this._Channel.m_FolderName);
+
+            if (this._CW != null)
+                this._CW.SetUIText(this._Channel.m_TextDescription != null ? String.Format("{0:X}", this._Channel.m_TextDescription.m_CW) : "");
 
             if(this._ChannelPropertiesFlagsHelpers != null)
                 this._ChannelPropertiesFlagsHelpers.OnChangeSelectedChannel(this._Channel);
