@@ -53,6 +53,9 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies.Helpers
         public void OnChangeSelectedChannel(Channel channel)
         {
             this._Adult.SetValue(this._OrigenalAdultChannel = ChList.ChListOptions.g_ParentControl.IsAdultChannel(channel.m_ID));
+            this._Radio.SetValue(channel.ChannelType == EChannelType.Radio);
+            if(this._3D != null)
+                this._3D.SetValue(Values.Is3D(channel.m_3DFormat));
         }
         public void DisableDifferentFields(List<Channel> channels, Channel currentChannel)
         {
