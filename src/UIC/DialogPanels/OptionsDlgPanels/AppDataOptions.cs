@@ -177,8 +177,10 @@ public class AppDataOptions : BaseDlgPanel
                     DoImportFromZip(fname, streamOrNull);
                     if (streamOrNull != null) streamOrNull.Dispose();
                 }
-                catch
+                catch (Exception ex2)
                 {
+                    TALSALIA.UILog.Log($"Error! Import data crash: {ex2}");
+                    OnExportFinish(ex2.Message);
                 }
             });
         }, false);
