@@ -170,7 +170,7 @@ namespace UIC.DialogPanels.OptionsDlgPanels.Helpers
 			UpdateComoboxs();
 			if (m_Current != null)
 			{
-				string current_type = GetTypeIDFromCodecID(m_Current.ID);
+				string current_type = string.IsNullOrEmpty(m_Current.ID) ? TypeComboBox.GetID() : GetTypeIDFromCodecID(m_Current.ID);
 				UpdateDeviceListForID(current_type);
 			}
 		}
@@ -210,12 +210,12 @@ namespace UIC.DialogPanels.OptionsDlgPanels.Helpers
 					DeviceComboBox._CodecsList[id] = GetNameWithoutType(val);
 					m_Renders.Add(id);
 					// The current ID is preferred; otherwise the first device of this type is
-					// picked. The combo is set by the stripped name, not by the ID.
+					// picked. The combo is set by the ID.
 					if (m_Current.ID == id) current = id;
 					if (string.IsNullOrEmpty(current)) current = id;
 				}
 			}
-			DeviceComboBox.SetValueByID(GetNameWithoutType(current));
+			DeviceComboBox.SetValueByID(current);
 		}
 		#endregion
 		#region GetValue
