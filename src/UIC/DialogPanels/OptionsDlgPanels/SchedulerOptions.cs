@@ -51,8 +51,8 @@ namespace UIC.DialogPanels.OptionsDlgPanels
     /// </summary>
     private void OnScheChange(int index, string value)
     {
-      _schLogin.SetEnabled(index == 1);
-      _schPassword.SetEnabled(index == 1);
+      _schLogin?.SetEnabled(index == 1);
+      _schPassword?.SetEnabled(index == 1);
     }
 
     public override string GetCaption()
