@@ -39,8 +39,7 @@ namespace UIC.DialogPanels.Other
             else
                 _RecordID = _Graph.IsAnyRecordingInGraph();
 
-            // With no recording, status stays null and UpdateStatus, GetCaption and the timer
-            // dereference it.
+            // With no recording, status stays null: no status update, no timer, an empty caption.
             if (null != _RecordID)
             {
                 _RecordStatus = _RecordID.GetStatus();
@@ -60,8 +59,9 @@ namespace UIC.DialogPanels.Other
                 }
                 new LabelModel(this, Creator.RootGroup, MyFolders.RemoveRecordPathIfNeed(_RecordStatus.m_FileName), false, false, false);
             }
-            UpdateStatus();
-             if (null == _Timer)
+            if (null != _RecordStatus)
+                UpdateStatus();
+             if (null == _Timer && null != _RecordID)
                 _Timer = new System.Threading.Timer(new System.Threading.TimerCallback(OnTimer), this, 100, 500);
         }
 
@@ -71,7 +71,7 @@ namespace UIC.DialogPanels.Other
             {
                 return _GraphDescription.m_Caption;
             }
-            return MyFolders.RemoveRecordPathIfNeed(_RecordStatus.m_FileName);
+            return _RecordStatus != null ? MyFolders.RemoveRecordPathIfNeed(_RecordStatus.m_FileName) : "";
         }
 
         public override string GetCancelCaption()
