@@ -29,8 +29,8 @@ namespace UIC.DialogPanels.Other
         }
 
         /// <summary>
-        /// False when the page is rebuilt from saved state; InitScanner then skips creating a
-        /// processor, so _ScannerProcessor stays null on that path.
+        /// False when the page is rebuilt from saved state; InitScanner then creates a processor
+        /// only if none exists yet.
         /// </summary>
         bool _bFirstStart = true;
         EStatus _Status;
@@ -381,7 +381,7 @@ namespace UIC.DialogPanels.Other
 
             lock (_csScan)
             {
-                if (_bFirstStart)
+                if (_bFirstStart || _ScannerProcessor == null)
                 {
                     _ScannerProcessor = new ChannelsScannerProcessor();
                     _ScannerProcessor.OnNewScan(_Params, this);
