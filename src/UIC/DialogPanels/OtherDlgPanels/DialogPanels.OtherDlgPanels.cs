@@ -82,7 +82,7 @@ namespace UIC.DialogPanels.OtherDlgPanels
 
 			_Params = pip;
 			_Text = new LabelModel(this, Creator.RootGroup, TALSALIA.Loc.g.GetString("Press a key"), true, true);
-			// The handlers stay on the static events until a key arrives and ClearEvents runs.
+			// The handlers stay on the static events until a key arrives or the panel is destroyed.
 			ActionsManager.GlobalKeyHookEvent += GlobalKeyHookEventProc;
 			ActionsManager.GlobalRcKeyHookEvent += GlobalRcKeyHookEventProc;
 		}
@@ -90,6 +90,12 @@ namespace UIC.DialogPanels.OtherDlgPanels
 		public override string GetCancelCaption()
 		{
 			return TALSALIA.Loc.g.GetString("Button_Clear");
+		}
+
+		public override void BeforeDestroy()
+		{
+			ClearEvents();
+			base.BeforeDestroy();
 		}
 
 		public override string GetCaption()
@@ -481,7 +487,7 @@ namespace UIC.DialogPanels.OtherDlgPanels
 				utcFinishTime = _UtcStartTime + _Duration.Value;
 			}
 			// _FileName is created only when rename is possible, so it is null otherwise.
-			BaseEngine.AllGraphs.Record_SetClipParameters(_RecordingID, _FileName.GetValueFromUI(), utcFinishTime, (int)_FinishAction.Value);
+			BaseEngine.AllGraphs.Record_SetClipParameters(_RecordingID, _FileName != null ? _FileName.GetValueFromUI() : _RecordingID.GetStatus().m_FileName, utcFinishTime, (int)_FinishAction.Value);
 		}
 	}
 	class RecordingEditDlgPanel : BaseDlgPanel
