@@ -157,7 +157,8 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
 
         private void _m_OnAfterUpdateFilesEvent()
         {
-            _PositionComboBox.Update();
+            if (_PositionComboBox != null)
+                _PositionComboBox.Update();
         }
         internal void BeforeDestroy()
         {
