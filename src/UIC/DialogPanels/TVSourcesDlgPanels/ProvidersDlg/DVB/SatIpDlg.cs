@@ -150,7 +150,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
             if (prov != null)
                 _ProviderType = (Providers.DvbTunerProviderType)(object)prov.GetProviderType();
             else
-                _ProviderType = (Providers.DvbTunerProviderType)(object)Providers.TvSourcesManager._m.GetTunerForDevice(p.Imps.DeviceID);
+                _ProviderType = p.Imps != null ? (Providers.DvbTunerProviderType)(object)Providers.TvSourcesManager._m.GetTunerForDevice(p.Imps.DeviceID) : null;
 
             // No tuner found: the panel stays empty, and the OK, scan and cancel handlers check
             // for this.
@@ -224,6 +224,8 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
         /// </summary>
         public override string GetCustomButtonCaptionOrNull()
         {
+            if (_ProviderType == null)
+                return null;
             BaseTypes.ETunerType tt = _ProviderType.GetTunerType();
             if (tt == BaseTypes.ETunerType.TUNER_ERROR || tt == BaseTypes.ETunerType.OnlineTV)
                 return null;
