@@ -63,7 +63,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg.DVB
 
             UIC.UIElementModels.UIElementModelsViewCreator.Factory.CreateVerticalDivForButtonsView(Creator.RootGroup);
 
-            if (imps.bShowDisableTvSource)
+            if (imps != null && imps.bShowDisableTvSource)
             {
                 new UIC.UIElementModels.OptionsDisableTvSourceButton2(this, _ProviderType.DeviceInfo, _ResultAction);
             }
