@@ -69,7 +69,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
             GenUrlIptvProviderType prov = (GenUrlIptvProviderType)_Provider.GetProviderType();
 
             // Compares against the stored values before they are overwritten.
-            bool bNeedReload = prov.m_Login == _Login.GetValueFromUI() || (_Password != null && prov.m_Password== _Password.GetValueFromUI());
+            bool bNeedReload = prov.m_Login != _Login.GetValueFromUI() || (_Password != null && prov.m_Password!= _Password.GetValueFromUI());
 
             prov.m_Login = _Login.GetValueFromUI();
             if(_Password != null)
