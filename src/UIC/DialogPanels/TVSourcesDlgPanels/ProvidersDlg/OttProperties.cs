@@ -254,7 +254,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 			}
 
 			// When the provider needs a login from settings, the guide shift is hidden.
-			bool bNeedLogin = (ProviderType.GetProviderExtApi().ProviderExtApi_GetNeedLogin() & ENeedLogin.Settings) != 0;
+			bool bNeedLogin = (ProviderType.GetProviderExtApi() != null) && (ProviderType.GetProviderExtApi().ProviderExtApi_GetNeedLogin() & ENeedLogin.Settings) != 0;
 			_ProviderEpgShift.SetVisible(!bNeedLogin);
 
 			if (ProviderType.IsNeedUseHLS())
@@ -275,7 +275,7 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
 
 			// Kept in a field so the custom Login button caption and the first settings request in
 			// AfterCreateLeftPanel can test it.
-			_bNeedLogin = (ProviderType.GetProviderExtApi().ProviderExtApi_GetNeedLogin() & ENeedLogin.Settings) != 0;
+			_bNeedLogin = bNeedLogin;
 		}
 
 		public override string GetCustomButtonCaptionOrNull()
