@@ -70,9 +70,9 @@ namespace UIC.DialogPanels.TVSourcesDlgPanels.ProvidersDlg
         protected override bool ApplyProviderParams()
         {
             var providerType = (Providers.XtreamCodesProviderType)(object)_Provider.GetProviderType();
-            // Returns true when the login or the password equals the stored value, compared before
+            // Returns true when the login or the password differs from the stored value, compared before
             // the new values are written.
-            bool needStop = providerType.m_Login == _Login.GetValueFromUI() || providerType.m_Password == _Password.GetValueFromUI();
+            bool needStop = providerType.m_Login != _Login.GetValueFromUI() || providerType.m_Password != _Password.GetValueFromUI();
             providerType.m_Login = _Login.GetValueFromUI();
             providerType.m_Password = _Password.GetValueFromUI();
             return needStop;
