@@ -163,7 +163,7 @@ namespace UIC.LifeCycle
 			// По умолчанию не пропускать
 			_bSkipStartMainActivity = false;
 
-			lock(_csSkipStartMainActivity)
+			lock(_csIsPossibleUpdate)
 			{
 				_IsPossibleUpdate = false;
 			}
