@@ -133,9 +133,6 @@ namespace UIC.Managers
             if (_State== EState.WaitTime)
             {
                 var t = TimeSpan.FromMinutes(Options.SleepTimerDelay);
-                // A one-minute setting is shortened to 4 seconds.
-                if (t == TimeSpan.FromMinutes(1))
-                    t = TimeSpan.FromSeconds(4);
 
                 // Fires only when enabled for this run, the delay is non-zero, the idle time is
                 // longer than the delay and nothing is recording.
