@@ -111,10 +111,10 @@ namespace UIC.Managers
 			EVideoTapModeOSD menuModeOSD=OwnerAppWindow.OSD.GetCurrentTapMode();
 
 			// In mobile portrait mode a tap only toggles the OSD, closing the left side when it is
-			// in None mode.
+			// not in None mode.
 			if(OwnerAppWindow.DisplayState.IsMobilePortraitMode)
 			{
-				if(OwnerAppWindow.LeftSideManager.LeftSideMode == UIC.LeftSide.ELeftSideMode.None)
+				if(OwnerAppWindow.LeftSideManager.LeftSideMode != UIC.LeftSide.ELeftSideMode.None)
 				{
 					OwnerAppWindow.IUIMainApi_SwitchMode(UIC.LeftSide.ELeftSideMode.None,
 					                                             UIC.RightSide.ERightSideMode.NoChange, 
