@@ -93,6 +93,11 @@ namespace UIC.Managers
 		{
 			UIC.PlatformDepended.API.VoiceToText.Request();
 
+			if(_InProcess && !_OldMuteValue)
+			{
+				Audio._m.bMute = false;
+			}
+
 			if(GlobalCPC.CpcPlatform!=ECpcPlatform.Android)
 			{
 				_SearchTextPanelModel.SetVoiceSearchModeForTextBox(false);
@@ -124,11 +129,12 @@ namespace UIC.Managers
 
 					if(GlobalCPC.CpcPlatform!=ECpcPlatform.Android)
 					{
+						var panelModel = _SearchTextPanelModel;
 						TALSALIA.PlatformDepended.Sync.UIRunAsync(
 							()=>{
-								if(_SearchTextPanelModel!=null)
+								if(panelModel!=null)
 								{
-									_SearchTextPanelModel.SetVoiceSearchModeForTextBox(false);
+									panelModel.SetVoiceSearchModeForTextBox(false);
 								}
 							});
 					}
