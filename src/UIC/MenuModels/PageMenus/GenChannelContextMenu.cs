@@ -247,7 +247,7 @@ namespace UIC.MenuModels.PageMenus
                                                                         }
                                                                         else
                                                                         {
-                                                                            graph.Select();
+                                                                            if (graph != null) graph.Select();
                                                                         }
 
                                                                           // After either action the left side is closed and
@@ -380,8 +380,8 @@ namespace UIC.MenuModels.PageMenus
             Channel ch = node.Channel;
             if (ch == null) return;
 
-            // The quick favorite item toggles the current favorites group. Its check mark,
-            // however, shows whether the channel is in any group, because Favorites is a bit mask.
+            // The quick favorite item toggles the current favorites group; its check mark shows
+            // whether the channel is in that group.
             UicMenuItem item_fav = new UicMenuItem(list.OwnerAppWindow, PredefindedTreeCaptions._m.GetFavoritesCaption(ChListOptions._m.m_CurrentFavoriteBitIndex),
                                                         (wmd, index, param) => {
                                                                 FavoriteStateSwitch.SwitchFavoriteState(false, ChListOptions._m.m_CurrentFavoriteBitIndex, node);
@@ -392,7 +392,7 @@ namespace UIC.MenuModels.PageMenus
                                                                 if (GuiMenu == false) list.OwnerAppWindow.IUIMainApi_Back(list.OwnerAppWindow.MenuHistory.IsChannelListInStack() ? EBackType.Back_Context : EBackType.Back_Arrow, ELeftSideDialogButton.Unknow, false);
 
                                                             }, 0);
-            item_fav.Checked = ch.Favorites != 0;
+            item_fav.Checked = ((ch.Favorites >> ChListOptions._m.m_CurrentFavoriteBitIndex) & 1) != 0;
             item_fav.IsCheckable = true;
 
             list.Add(item_fav);
