@@ -130,7 +130,7 @@ namespace UIC.MenuModels.PopupContextMenus
             #region Clear
             // Only the history and most-popular trees, found by their file name, get a "Clear"
             // item.
-            if (tree.Parameters.m_FileName != null)
+            if (tree != null && tree.Parameters.m_FileName != null)
             {
                 if (tree.Parameters.m_FileName == ChList.ChListHistoryTree.FILE_NAME)
                 {
