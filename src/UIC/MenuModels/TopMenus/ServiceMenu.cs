@@ -197,9 +197,9 @@ namespace UIC.MenuModels.TopMenus
                     UicMenuItemList ch = new UicMenuItemList(list.OwnerAppWindow);
                     SubChannelsMenuGenerator.InitSubChannelsMenuItem(TALSALIA.Engines.Main.GetCurrentGraph(), ch, AdditionStreamUrlManager.EFilter.ForDownload, ref noneed1, null );
                     // One plain Download item appears when download is possible and no per-stream
-                    // entries were built, or when it is not possible and some were. Otherwise a
+                    // entries were built. Otherwise a
                     // single entry is renamed Download, and several go into a Download sublist.
-                    if (is_Download == (ch.Count == 0))
+                    if (is_Download && ch.Count == 0)
                     {
                         list.AddProcItem(TALSALIA.Loc.g.GetString("Download"), delegate ()
                         {
