@@ -846,8 +846,8 @@ namespace UIC.OSD.ChannelInfo.Indicators
         {
             if (_bNoKey != value)
             {
-                // Sets false whatever the incoming value is.
-                _bNoKey = false;
+                // Stores the incoming value.
+                _bNoKey = value;
                 Sync.UIRunAsync(() => //> Use UI-Thread, because of a stack overflow otherwise after starting a record.
                 {
                     try
