@@ -178,9 +178,10 @@ namespace UIC.OSD.ChannelInfo
             {
                 if (touchPresent)
                 {
-                    // With Options alone, Pause heads the options group; with All, it is added
-                    // between the seek buttons instead, so exactly one Pause is ever created.
-                    if (eButtons == EButtons.Options)
+                    // With Options alone, or on a platform without the seek group, Pause heads the
+                    // options group; otherwise with All, it is added between the seek buttons
+                    // instead, so exactly one Pause is ever created.
+                    if (eButtons == EButtons.Options || GlobalCPC.CpcPlatform == ECpcPlatform.Windows_ProgDVB)
                         _AllButtons.Add(_IndicatorPause = new Indicators.IndicatorPause(_Parent, factory, ts, inOsdChannelInfo));
                     _AllButtons.Add(_IndicatorOpenFiles = new Indicators.IndicatorOpenFiles(_Parent, factory));
                     _AllButtons.Add(factory.CreateButtonsDiv(_Parent));
