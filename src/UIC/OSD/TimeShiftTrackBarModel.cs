@@ -1086,7 +1086,7 @@ namespace UIC.OSD.Timeshift
                         lock (ch.Events.csEvents)
                         {
                             var ev = ch.Events.unsafeFindEventForTime(_UtcCurrentTime);
-                            if (ev + 1 < ch.Events.Events.Count)
+                            if (ev >= 0 && ev + 1 < ch.Events.Events.Count)
                             {
                                 newDate = ch.Events.Events[ev + 1].UtcTimeAsDT;
                                 if (DateTime.UtcNow < newDate) newDate = DateTime.UtcNow;
