@@ -761,8 +761,8 @@ namespace UIC
             {
                 // The list is compared element by element, and the file is written only when the
                 // count or any value differs. The values are saved as "a;b;c", with the trailing
-                // ';' removed. An empty list that differs from the current one would hit Remove at
-                // index -1. Both lists must not be null, so this is valid only after
+                // ';' removed. An empty list is saved as an empty string.
+                // Both lists must not be null, so this is valid only after
                 // LoadSettingsIfFirstTime has created _UserPresetValues.
                 bool bEquals = _UserPresetValues.Count == value.Count;
                 for (int i = 0; bEquals && (i < value.Count); i++)
@@ -777,7 +777,8 @@ namespace UIC
                         str.Append(v);
                         str.Append(';');
                     }
-                    str = str.Remove(str.Length - 1, 1);
+                    if (str.Length > 0)
+                        str = str.Remove(str.Length - 1, 1);
                     // The caller's list is stored by reference. Changing that list afterwards,
                     // without assigning it again, is not saved.
                     _UserPresetValues = value;
