@@ -163,8 +163,9 @@ namespace UIC.OptionsElements
                     // Index 0 turns visualization off; any other index enables it and stores that
                     // entry's name.
                     SetCurrentMode(wnd, index != 0, names[index]);
-                    // Assumes RightSideManager is not null when an item is chosen.
-                    wnd.RightSideManager.SendSimpleCommand(UIC.AppWindows.EUICSimpleCommands.ApplyVisualization);
+                    // The command is sent only when a right side manager exists.
+                    if (wnd.RightSideManager != null)
+                        wnd.RightSideManager.SendSimpleCommand(UIC.AppWindows.EUICSimpleCommands.ApplyVisualization);
                 }, false);
         }
         
