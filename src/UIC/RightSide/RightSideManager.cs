@@ -45,7 +45,7 @@ namespace UIC.RightSide
         {
             OwnerAppWindow = wnd;
             // The multichannel singleton exists only for ProgTV windows. OnSuspend calls it
-            // whatever the window class.
+            // only for ProgTV windows.
             if (wnd.WindowClassID == AppWindows.EAppWindowClassID.Main)
                 ProgTVMultiChannelManager._m = new ProgTVMultiChannelManager(wnd);
         }
@@ -133,7 +133,8 @@ namespace UIC.RightSide
 
         public void OnSuspend()
         {
-            ProgTVMultiChannelManager._m.OnSuspend();
+            if (OwnerAppWindow.WindowClassID == AppWindows.EAppWindowClassID.Main)
+                ProgTVMultiChannelManager._m.OnSuspend();
             if (_UiFragment != null)
                 _UiFragment.OnSuspend();
         }
