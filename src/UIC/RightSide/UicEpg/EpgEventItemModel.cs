@@ -240,9 +240,9 @@ public class EpgListItemModelsList : List<EpgEventItemModel>
 					}
 					else
 					{
-						// The first header takes the date from the first event's end, so an event
-						// that started before midnight falls under the next day's header.
-						DateTime oldDay = evL.Events[0].UtcEndTimeAsDT.ToLocalTime().Date;
+						// The first header takes the date from the first event's start, so an event
+						// that started before midnight falls under its start day's header.
+						DateTime oldDay = evL.Events[0].UtcTimeAsDT.ToLocalTime().Date;
 						Add(ItemFactory.CreateItem(prms, EPG.Data.EpgEvent.CreateFakeEventForDayHeader(oldDay.ToString("ddd, yyyy MMM d"))));
 
 						foreach (EPG.Data.EpgEvent ev in evL.Events)
