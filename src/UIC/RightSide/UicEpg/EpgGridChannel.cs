@@ -83,8 +83,8 @@ namespace UIC.RightSide.UicEpg
 			}
 			if (GlobalCPC.bScreenShortModeHideCaptions)
 			{
-				// In screenshot mode the caption is replaced; this reads epgCh directly.
-				NodeCaption = ScreenShotSamples.GetChannelName(row, epgCh.OrigenalChannel);
+				// In screenshot mode the caption is replaced; this reads the resolved EpgChannel field.
+				NodeCaption = ScreenShotSamples.GetChannelName(row, EpgChannel?.OrigenalChannel);
 			}
 		}
 
