@@ -235,6 +235,7 @@ namespace UIC.RightSide.UicEpg
             {
                 node = _LastSetEventsListNode;
             }
+            _LastSetEventsListNode = node;
 
             CurrentEpgChannel2 = epgChannel;
 
@@ -729,7 +730,10 @@ namespace UIC.RightSide.UicEpg
             }
 
             // If the channel is not in the map, ChannelNode is left null.
-            _NodesMap.TryGetValue(epgContextMenuParams.EpgChannel2, out epgContextMenuParams.ChannelNode);
+            if (epgContextMenuParams.EpgChannel2 != null)
+            {
+                _NodesMap.TryGetValue(epgContextMenuParams.EpgChannel2, out epgContextMenuParams.ChannelNode);
+            }
 
             epgContextMenuParams.LanguageID = LanguageID;
 
@@ -785,7 +789,7 @@ namespace UIC.RightSide.UicEpg
                 return true;
             }
 
-            if (_BaseListKeyImp.OnKeyPress(args, iowner.IBaseListKeyImpOwner_GetCurrentItemIndex(), iowner.IBaseListKeyImpOwner_GetItemCount()))
+            if (_BaseListKeyImp != null && iowner != null && _BaseListKeyImp.OnKeyPress(args, iowner.IBaseListKeyImpOwner_GetCurrentItemIndex(), iowner.IBaseListKeyImpOwner_GetItemCount()))
             {
                 return true;
             }
