@@ -452,9 +452,10 @@ namespace UIC.RightSide.UicVOD
 				return false;
 			}
 
-			ch.m_Caption = film.GetCaption() + " - ";
-			// This line reads file directly, so a null file fails here. The menu path passes null.
-			ch.m_Caption += file.GetCaptionOrFormat();
+			ch.m_Caption = film.GetCaption();
+			// The menu path passes a null file; then the caption is the film caption alone.
+			if(file != null)
+				ch.m_Caption += " - " + file.GetCaptionOrFormat();
 
 			string dir = TALSALIA.PlatformDepended.FileSystem.GetRecordDirectoryAndAsk();
 			// Null means the user cancelled choosing a folder.
