@@ -73,6 +73,7 @@ namespace UIC.RightSide.UicVOD
 		public override void BeforeDestroy()
 		{
             g_UicVodPageForSearch = null;
+			_bIsWorking = false;
 			OwnerAppWindow.AppWindowSearchManager.OnBeforeDestroySearchTextPanelModel(_VodSearchingImplementation);
 
 			_VodCollectionModel.BeforeDestroy();
