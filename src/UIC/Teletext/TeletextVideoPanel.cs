@@ -106,8 +106,10 @@ namespace UIC.Teletext
         {
             lock (this)
             {
-                if (_Timer != null)
+                if (_Timer != null) {
                     NoPCL.API.Owner.Timer_Destroy(_Timer);
+                    _Timer = null;
+                }
             }
 
             if (_API != null)
