@@ -125,7 +125,7 @@ namespace UIC.UIElementModels.CheckBox
             bool ch, first;
             TimeSpan delay;
             AudioProcessorSettings s = AudioProcessorSettings.APSettings;
-            if (s != null)
+            if ((s != null) && (EnginesSettings.UsedEngine == EnginesSettings.EEngine.ProgDVBEngine))
             {
                 // Reads the current triple first, so that only the first-period flag is replaced.
                 s.GetAgcSettings(out ch, out first, out delay);
