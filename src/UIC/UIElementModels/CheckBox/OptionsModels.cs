@@ -802,6 +802,7 @@ namespace UIC.UIElementModels.CheckBox
     /// </summary>
     class HiContrastFocusOptions : BaseModel
     {
+        bool _OldValue = Options.bHiContrastFocus;
 
         public HiContrastFocusOptions(BaseDlgPanel context)
             : base(context)
@@ -810,7 +811,7 @@ namespace UIC.UIElementModels.CheckBox
 
         public override EApplyDialogResult OnOK()
         {
-            if (Options.bHiContrastFocus == GetValueFromUI())
+            if (_OldValue == GetValueFromUI())
                 return EApplyDialogResult.NoChanged;
 
             Options.bHiContrastFocus = GetValueFromUI();
