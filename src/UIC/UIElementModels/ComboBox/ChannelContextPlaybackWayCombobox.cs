@@ -217,7 +217,7 @@ namespace UIC.UIElementModels.ComboBox
         if (it.Caption == cur)
         {
           // Compared as a byte because the channel keeps its playback tag in that form.
-          if ((byte)it.Tag != _Channel.m_PlaybackTag)
+          if (_Channel != null && (byte)it.Tag != _Channel.m_PlaybackTag)
           {
             PlaybackEnginesManager.SetPlaybackTagOfChannelAndSetChannel(new SetChannelParams(_Channel, false), it.Tag, true, false);
             return EApplyDialogResult.ChangedNeedRefreshChannel;
