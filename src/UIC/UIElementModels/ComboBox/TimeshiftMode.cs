@@ -127,7 +127,7 @@ namespace UIC.UIElementModels.ComboBox
     /// Context: UI thread.
     protected override string GetCaption()
     {
-      return g.GetString("SchedulerMode");
+      return g.GetString(GetValueName());
     }
 
     /// <summary>
