@@ -600,8 +600,9 @@ namespace UIC.UIElementModels.ComboBox
 			UIC.PlatformDepended.API.PlatformDialogs.ShowCustomListDlg(list, selected, GetCaption(), index =>
 				{
 					// The item list starts with "None" for non-ATSC types, so list index i maps to
-					// table entry i - 1 and index 0 clears the ID.
-					_CurrentID = index == 0 ? Providers.Satellite.CTransponderListID.Empty : _CableList[index - 1].m_ID;
+					// table entry i - 1 and index 0 clears the ID. ATSC has no "None" entry.
+					int offset = GetTunerType() == ETunerType.ATSC ? 0 : 1;
+					_CurrentID = index < offset ? Providers.Satellite.CTransponderListID.Empty : _CableList[index - offset].m_ID;
 					SetValue(GetValue());
 				}, false);
 		}
@@ -634,7 +635,8 @@ namespace UIC.UIElementModels.ComboBox
 				return;
 
 			int index = _SatTotalPositionsCaptions.IndexOf(v);			
-			_CurrentID = index <= 0 ? Providers.Satellite.CTransponderListID.Empty : _CableList[index - 1].m_ID;
+			int offset = GetTunerType() == ETunerType.ATSC ? 0 : 1;
+			_CurrentID = index < offset ? Providers.Satellite.CTransponderListID.Empty : _CableList[index - offset].m_ID;
 		}	
 	}
 	class Terristeral2 : Cable
