@@ -22,8 +22,8 @@ namespace UIC.UIElementModels.ComboBox
             _Parent = parent;
             _PortIndex = portIndex;
             // Port 0 of the source and the port at portIndex may be the same object only when
-            // portIndex is 0. The constructor reads the port at portIndex, while OnOK rewires port
-            // 0 of the source.
+            // portIndex is 0. The constructor reads the port at portIndex, and OnOK rewires that
+            // same port of the source.
             var cur = _Parent.GetPort(portIndex);
             _Current = BaseTypes.EDiseqTypes.DT_NONE;
             if (cur != null)
@@ -116,7 +116,7 @@ namespace UIC.UIElementModels.ComboBox
                     return EApplyDialogResult.Changed;
                 }
             }
-            // The device on port 0 of the source is the installed switch or positioner, and that
+            // The device on the chosen port of the source is the installed switch or positioner, and that
             // device's own port 0 is the next device down. Each relinking below sets both the port
             // and the parent, so the chain stays consistent in both directions.
             if (form == BaseTypes.EDiseqTypes.DT_Positioner)
@@ -127,7 +127,7 @@ namespace UIC.UIElementModels.ComboBox
                 // check, so this path expects the port to be occupied.
                 if (_Current == BaseTypes.EDiseqTypes.DT_NONE)
                 {
-                    thisSource.SetPort(0, newInstall);
+                    thisSource.SetPort(_PortIndex, newInstall);
                     newInstall.SetParent(thisSource);
                     newInstall.SetPort(0, oldInstall);
                     oldInstall.SetParent(newInstall);
@@ -141,7 +141,7 @@ namespace UIC.UIElementModels.ComboBox
                         oldDevice.SetParent(newInstall);
                     newInstall.SetPort(0, oldDevice);
                     newInstall.SetParent(thisSource);
-                    thisSource.SetPort(0, newInstall);
+                    thisSource.SetPort(_PortIndex, newInstall);
                 }
             }
             else if (form == BaseTypes.EDiseqTypes.DT_NONE)
@@ -150,7 +150,7 @@ namespace UIC.UIElementModels.ComboBox
                 // ports of the removed device are dropped. The child may be null, which leaves the
                 // source port empty.
                 var inst_0 = oldInstall.GetPort(0);
-                thisSource.SetPort(0, inst_0);
+                thisSource.SetPort(_PortIndex, inst_0);
                 if (inst_0 != null)
                     inst_0.SetParent(thisSource);
             }
@@ -166,7 +166,7 @@ namespace UIC.UIElementModels.ComboBox
                 {
                     var newInstall = new Providers.Satellite.Objects.Switch(thisSource);
                     newInstall.SetSwitchType(form);
-                    thisSource.SetPort(0, newInstall);
+                    thisSource.SetPort(_PortIndex, newInstall);
                     newInstall.SetParent(thisSource);
                     // Going from positioner to switch carries over only the positioner's single
                     // downstream device, and only when there is one.
