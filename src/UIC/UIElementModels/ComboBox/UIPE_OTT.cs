@@ -262,6 +262,8 @@ namespace UIC.UIElementModels.ComboBox {
 		public OttApiServers(UIC.DialogPanels.BaseDlgPanel context, Providers.OTTBase.OTTBaseProviderType pt) : base(context) {
 			_ProviderType = pt;
 			_Servers = pt.GetApiServerUrlCasesOrNull();
+			if (_Servers == null)
+				_Servers = new string[0];
 			_Names = pt.GetApiServerNamesCasesOrNull();
 			if (_Names == null)
 				_Names = _Servers;
@@ -275,7 +277,7 @@ namespace UIC.UIElementModels.ComboBox {
 			if (index < 0)
 				index = 0;
 
-			return _Names[index];
+			return index < _Names.Length ? _Names[index] : "";
 		}
 
 		protected override string GetValueName() {
