@@ -223,10 +223,11 @@ namespace UIC.UIElementModels.DateTimePicker
         public void _EditText_AfterTextChanged(string text)
         {
             // Typed text is clamped to the range, e.g. 75 with max 59 becomes 59. The text is
-            // rewritten only when clamping changed it, so ordinary typing keeps the caret.
+            // rewritten only when the number is above the maximum, so ordinary typing keeps the caret
+            // and a partial number below the minimum can still be completed.
             int v = Tools.MyStrings.SafeToInt(text);
             _Value = Math.Min(_Max, Math.Max(_Min, v));
-            if (_Value != v)
+            if (v > _Max)
             {
                 UpdateText();
             }
