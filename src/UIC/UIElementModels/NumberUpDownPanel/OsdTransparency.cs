@@ -17,13 +17,14 @@ namespace UIC.UIElementModels.NumberUpDownPanel
 		{
 			// Loads the live OSD transparency into the picker on creation.
 			UpdateTransparencyValue();
+			_OldValue = _Current;
 		}
 
 
 		public override EApplyDialogResult OnOK()
 		{
 			int v = GetValueFromUI();
-			if (v == GetValue())
+			if (v == _OldValue)
 				return EApplyDialogResult.NoChanged;
 			ConverAndSetValue(v);
 			return EApplyDialogResult.Changed;
@@ -47,6 +48,7 @@ namespace UIC.UIElementModels.NumberUpDownPanel
 		{
 			if (_Current != v)
 			{
+				_Current = v;
 				if (v == 100)
 					v = 255;
 				else
@@ -59,6 +61,8 @@ namespace UIC.UIElementModels.NumberUpDownPanel
 
 
 		int _Current;
+		// The value shown on opening; each step already stores the option, so OK compares with this.
+		int _OldValue;
 
 
 		/// <summary>
