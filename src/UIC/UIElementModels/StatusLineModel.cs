@@ -14,6 +14,7 @@ namespace UIC.UIElementModels
     {
         private ILabelView _View;
         private bool _onErrorUsed;
+        private TaskReportManager.FinishEventHandler _afterUpdateHandler;
         // An error of the update round stays shown at its end.
         private bool _bErrorShown;
         public StatusLineModel(BaseDlgPanel context, IGroup group) : base(context)
@@ -35,6 +36,11 @@ namespace UIC.UIElementModels
                 ExchangeHub.TaskReportManager._m.OnErrorEvent -= new TaskReportManager.ErrorEventHandler(SetErrorText);
                 ExchangeHub.TaskReportManager._m.OnFinishEvent -= new TaskReportManager.FinishEventHandler(_m_OnFinishEvent);
             }
+            if (_afterUpdateHandler != null)
+            {
+                ExchangeHub.TaskReportManager._m.OnFinishEvent -= _afterUpdateHandler;
+                _afterUpdateHandler = null;
+            }
         }
         /// <summary>
         /// Tasks are collected first, handlers attached, and only then queued, so a fast finish or
@@ -52,10 +58,17 @@ namespace UIC.UIElementModels
                 ExchangeHub.TaskReportManager._m.OnErrorEvent += new TaskReportManager.ErrorEventHandler(SetErrorText);
                 ExchangeHub.TaskReportManager._m.OnFinishEvent += new TaskReportManager.FinishEventHandler(_m_OnFinishEvent);
             }
-            // This lambda is never detached in OnDestroy, and each call adds one more, so repeated
-            // updates run every earlier callback on finish.
+            // Only the latest callback stays attached; it is detached in OnDestroy.
+            if (_afterUpdateHandler != null)
+            {
+                ExchangeHub.TaskReportManager._m.OnFinishEvent -= _afterUpdateHandler;
+                _afterUpdateHandler = null;
+            }
             if (afterUpdate != null)
-                ExchangeHub.TaskReportManager._m.OnFinishEvent += new TaskReportManager.FinishEventHandler(() => { afterUpdate(); });
+            {
+                _afterUpdateHandler = new TaskReportManager.FinishEventHandler(() => { afterUpdate(); });
+                ExchangeHub.TaskReportManager._m.OnFinishEvent += _afterUpdateHandler;
+            }
             _onErrorUsed = true;
             ExchangeHub.TaskManager._m.AddTasks(list);
         }
