@@ -32,7 +32,7 @@ namespace UIC.UIElementModels.TopButtons
 				// In header mode the button starts hidden in portrait, and each orientation change
 				// recomputes its visibility.
 				_bEnabled = !_ButtonBaseParams.OwnerAppWindow.DisplayState.IsPortrait;
-				_ButtonBaseParams.OwnerAppWindow.DisplayState.OnChangeOrientation += () => { OnUpdateVisible(_ButtonBaseParams.OwnerAppWindow.LeftSideManager.LeftSideMode, _ButtonBaseParams.OwnerAppWindow.RightSideManager.RightSideMode); };
+				_ButtonBaseParams.OwnerAppWindow.DisplayState.OnChangeOrientation += OnOrientationChanged;
 			}
 			else
 			{
@@ -56,6 +56,7 @@ namespace UIC.UIElementModels.TopButtons
 
 			if (_IsAppHeaderMode)
 			{
+				_ButtonBaseParams.OwnerAppWindow.DisplayState.OnChangeOrientation -= OnOrientationChanged;
 				if (bBackButtonOnTop)
 				{
 					_ButtonBaseParams.OwnerAppWindow.BackButton = null;
@@ -66,6 +67,11 @@ namespace UIC.UIElementModels.TopButtons
 				_ButtonBaseParams.OwnerAppWindow.AppWindowHeaderApi.RemoveVisibleEvent(OnVisibleChange);
 				_ButtonBaseParams.OwnerAppWindow.AppWindowHeaderApi.ResetBackButtonApi();
 			}
+		}
+
+		private void OnOrientationChanged()
+		{
+			OnUpdateVisible(_ButtonBaseParams.OwnerAppWindow.LeftSideManager.LeftSideMode, _ButtonBaseParams.OwnerAppWindow.RightSideManager.RightSideMode);
 		}
 
 		void State_EditModeChanged()
@@ -199,9 +205,9 @@ namespace UIC.UIElementModels.TopButtons
 					// instead. The image refreshes only when the logo flag actually changes.
 					if (!_bEnabled)
 					{
+						_bEnabled = true;
 						if (!_bAppLogoMode)
 						{
-							_bEnabled = true;
 							_bAppLogoMode = true;
 							_TopButtonView.ITopButtonView_UpdateImage(false);
 						}
