@@ -80,8 +80,8 @@ namespace UIC.UIElementModels.TopButtons
 			}
 			else
 			{
-				// Visible only over a channel list while edit mode is already on.
-				_bEnabled = LeftSide.LeftSideMode.IsChannelList(m) && _ButtonBaseParams.OwnerAppWindow.EditModeManager.Enabled;
+				// Visible only over a channel list that is not at its root.
+				_bEnabled = LeftSide.LeftSideMode.IsChannelList(m) && !_ButtonBaseParams.OwnerAppWindow.ChannelListState.IsRoot;
 			}
 
 			ApplyVisible();
