@@ -63,8 +63,7 @@ namespace VOD.OfflineStore
 		/// </summary>
 		internal const UInt32 VodStorageFileHeaderID = 0x766F6461;
         /// <summary>
-        /// Errors are only logged and the method returns true in every case, so callers cannot tell
-        /// a failed save from a good one.
+        /// Errors are logged and the method then returns false.
         /// </summary>
         public static bool Save(PclFile file, ICollection<VodNode> nodes)
 		{
@@ -90,6 +89,7 @@ namespace VOD.OfflineStore
                     {
                         VodOfflineStorageNode.WriteNode(bw, node);
                     }
+                    bw.Flush();
                     ChList.ChannelList.g_Log.WriteLine(string.Format("Saved {0}", nodes.Count));
                 }
 
@@ -97,6 +97,7 @@ namespace VOD.OfflineStore
 			catch(Exception exp)
 			{
 				ChList.ChannelList.g_Log.WriteLine("Save vod Exp " + exp.ToString());
+				return false;
 			}
             finally
             {
