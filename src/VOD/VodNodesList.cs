@@ -163,7 +163,7 @@ namespace VOD
 
 		/// <summary>
 		/// Appends the new tail of the part without duplicates when the part holds films or the
-		/// list is empty; otherwise appends the whole part as is.
+		/// list is empty; otherwise appends the new tail as is.
 		/// </summary>
 		void AddEniqToFilms(List<VodNode> list, int FilmsInSubListBeforeThisStep)
 		{
@@ -204,7 +204,10 @@ namespace VOD
 			}
 			else
 			{
-				_Films.AddRange(list);
+				for (int i = FilmsInSubListBeforeThisStep; i < list.Count; i++)
+				{
+					_Films.Add(list[i]);
+				}
 			}
 		}
 
