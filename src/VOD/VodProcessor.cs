@@ -183,7 +183,10 @@ namespace VOD
                 _TimeOfNextEvent.Set();
                 _RequestDetailsDelayThread.Join();
                 _TimeOfNextEvent.Dispose();
+                _TimeOfNextEvent = null;
+                _RequestDetailsDelayThread = null;
             }
+            lock (_csDelay) { _TimeOfNextUpdateDetails = 0; }
         }
         public void SwitchCurrentSource(IVodSource sr)   // null - вернуться к списку источников
         {
@@ -467,6 +470,11 @@ namespace VOD
 
         long _DebugTimeOfStartUpdateDetails;
 
+        private static long TickMs()
+        {
+            return System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
+        }
+
         public override bool RequestDetails(VodNode vn, ERequestDetailsTag tag, TimeSpan delay)
         {
             if (_CurrentSource == null) { g_Log.WriteLine("RequestDetails skipped"); return false; }
@@ -485,10 +493,10 @@ namespace VOD
                 if (_TimeOfNextUpdateDetails > Int32.MinValue) 
                 {
                     _DelayedVodNode = vn; _DelayedDetailsTag = tag;
-                    // Deadline in TickCount milliseconds. For example, TickCount 1000 with a 300
+                    // Deadline in milliseconds of a monotonic clock. For example, a clock of 1000 with a 300
                     // ms delay gives 1300. A later call before 1300 replaces both the node and the
                     // deadline.
-                    _TimeOfNextUpdateDetails = System.Environment.TickCount + (long)delay.TotalMilliseconds;
+                    _TimeOfNextUpdateDetails = TickMs() + (long)delay.TotalMilliseconds;
                     _DebugTimeOfStartUpdateDetails = System.Environment.TickCount;
                     // Wakes the delay thread so it recomputes the wait for the new deadline. On
                     // the first call the event does not exist yet and the thread is created below.
@@ -510,7 +518,7 @@ namespace VOD
         /// <summary>
         /// Runs on its own thread. _TimeOfNextUpdateDetails holds the state: Int32.MinValue means
         /// stopped and the loop exits, 0 or less means nothing is pending, and a positive value is
-        /// the TickCount deadline of the delayed details request.
+        /// the clock deadline of the delayed details request.
         /// </summary>
         void ThreadProc()
         {
@@ -535,7 +543,7 @@ namespace VOD
                 {
                     lock (_csDelay)
                     {
-                        td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - System.Environment.TickCount;
+                        td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - TickMs();
                     }
                     if (td > 0)
                     {
@@ -548,7 +556,7 @@ namespace VOD
 
                         lock (_csDelay)
                         {
-                            td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - System.Environment.TickCount;
+                            td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - TickMs();
                         }
                     }
                 }
@@ -556,7 +564,7 @@ namespace VOD
 
                 // A value of 0 here means Request or an immediate RequestDetails cancelled the
                 // pending delayed request during the wait, so nothing is sent.
-                if (_TimeOfNextUpdateDetails != 0) 
+                if (_TimeOfNextUpdateDetails > 0) 
                 {
                     if (g_Log.IsLogEnabled) g_Log.WriteLine($"Process of VOD details after {System.Environment.TickCount - _DebugTimeOfStartUpdateDetails}ms after {loops} loops");
 
@@ -778,7 +786,7 @@ namespace VOD
 
                 // Undoes the skip made in Request. A node with a single child that was passed over
                 // is removed as well, so going back does not land on it and jump forward again.
-                if (_LastRequest.Path2.Count > 1 && IsSkipChildsOfThisNode(_LastRequest.LastItemInPathOrNull))
+                if (_LastRequest.Path2.Count > 0 && IsSkipChildsOfThisNode(_LastRequest.LastItemInPathOrNull))
                 {
                     _LastRequest.Path2.RemoveAt(_LastRequest.Path2.Count - 1);
                 }
@@ -899,7 +907,7 @@ namespace VOD
 
             // Results for a path other than the current one come from an older request and are
             // dropped, so a slow answer cannot overwrite the list the user has moved on to.
-            if (p == null || p.VodPath.IsSame(_VodPath))
+            if (p != null && p.VodPath.IsSame(_VodPath))
             {
                 // Read before UpdateList, because after it the list is no longer empty.
                 bool isfirst = _Films.IsEmpty;
@@ -923,13 +931,13 @@ namespace VOD
 
                 if (_Owner != null) _Owner.IVodProcessorOwner_FilesReceived(p, isfirst);
             }
-            else g_Log.WriteLine("FilesReceived Skiped!!!! " + p.VodPath.FolderStringID);
+            else g_Log.WriteLine("FilesReceived Skiped!!!! " + (p == null ? "null" : p.VodPath.FolderStringID));
         }
         public void IVodSourceOwner_Progress(VodPath path, String progress)
         {
             if (path == null || path.IsSame(_VodPath))
             {
-                _Owner.IVodProcessorOwner_Progress(progress);
+                if (_Owner != null) _Owner.IVodProcessorOwner_Progress(progress);
             }
         }
         public void IVodSourceOwner_FileDetailsReceived(VodNode vn, ApiCommandErrorArgs args, ERequestDetailsTag tag)
