@@ -64,6 +64,21 @@ namespace Tests.Lists
 		}
 
 		[Fact]
+		public void W3uEachGroupKeepsItsOwnStations()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/g.w3u");
+			string w3u = "{\"name\":\"Radio\",\"groups\":[" +
+				"{\"name\":\"Music\",\"stations\":[{\"name\":\"Jazz\",\"url\":\"http://127.0.0.1/jazz\"}]}," +
+				"{\"name\":\"News\",\"stations\":[{\"name\":\"World\",\"url\":\"http://127.0.0.1/world\"}]}]}";
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("g.w3u", w3u)), ref err));
+			var all = env.List.GetAllChannels().OrderBy(c => c.m_Caption).ToList();
+			Assert.Equal(new[] { "Jazz", "World" }, all.Select(c => c.m_Caption));
+			Assert.Equal(new[] { "Music", "News" }, all.Select(c => c.m_FolderName));
+		}
+
+		[Fact]
 		public void ExportedPlaylistReadsBackWithGroupsNumbersAndLogos()
 		{
 			using var env = new ListsEnv();
