@@ -47,6 +47,23 @@ namespace Tests.Lists
 		}
 
 		[Fact]
+		public void XspfEmptyFolderLeavesLaterFoldersAtTop()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/e.xspf");
+			string xspf = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
+				"<title>My list</title><trackList>" +
+				"<track><location>http://127.0.0.1/1.ts</location><title>One</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>0</vlc:id></extension></track>" +
+				"<track><location>http://127.0.0.1/2.ts</location><title>Two</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>1</vlc:id></extension></track>" +
+				"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:node title=\"Empty\"/><vlc:node title=\"Films\"><vlc:item tid=\"1\"/></vlc:node></extension></playlist>\n";
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("e.xspf", xspf)), ref err));
+			var all = env.List.GetAllChannels().OrderBy(c => c.m_IndexInSourceList).ToList();
+			Assert.Equal(new[] { "Two", "One" }, all.Select(c => c.m_Caption));
+			Assert.Equal(new[] { "Films", "" }, all.Select(c => c.m_FolderName));
+		}
+
+		[Fact]
 		public void W3uStationsGetGroupAndHeaders()
 		{
 			using var env = new ListsEnv();
