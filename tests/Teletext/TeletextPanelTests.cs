@@ -120,6 +120,20 @@ namespace Tests.Teletext
 			Assert.Contains(("N", Colors.White, Colors.Black), canvas.Drawn);
 		}
 
+		/// <summary>A page the engine gives shorter than 25 rows: its missing rows are blank, none kept from the page before.</summary>
+		[Fact]
+		public void AShortPageKeepsNoRowOfThePageBefore()
+		{
+			_Engine.Receive(100, 0, TeletextEngine.Page("P100", "Index", "Sport 301"));
+			_Engine.Receive(200, 0, "P200".PadRight(40) + "Weather");
+			Tick();
+			Draw();
+			_Panel._TeletextPageNumber.OnTextChanged("200");
+			Draw();
+			Assert.Equal("200/00 Weather", (Row(0).Substring(0, 6) + " " + Row(1)).TrimEnd());
+			Assert.Equal("", Row(2).Trim());
+		}
+
 		/// <summary>The page number typed in the box, its arrows, a tap on a number, Home, and the subpage button.</summary>
 		[Fact]
 		public void PagesAreChosenByNumberArrowsTapAndHomeAndSubpagesInTurn()
