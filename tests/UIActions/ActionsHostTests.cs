@@ -46,6 +46,7 @@ namespace Tests.UIActions
                 // the picture: brightness a step up and down, zoom in and out, the next ratio, the next letterbox mode
                 Assert.Contains("bright=10 ", After(output, "act BrightnessPlus:"));
                 Assert.Contains("bright=0 ", After(output, "act BrightnessMinus:"));
+                Assert.Contains("bright=20 ", After(output, "act brightness Right:")); // Left, then Right a step up, on the panel its key shows
                 Assert.Contains("zoom=105", After(output, "act ZoomIn:"));
                 Assert.Contains("zoom=100", After(output, "act ZoomOut:"));
                 Assert.Contains("ratio=4:3", After(output, "act SwitchRatio:"));

@@ -86,6 +86,16 @@ namespace Tests.UIActions
             Play(Channel(0));
             Play(Channel(1));
             Console.WriteLine("act start: " + State());
+            // the brightness panel its key shows (a single slider here), Left and Right on it as the OSD gets them, then the value of the start again
+            Ui(() => ActionsManager._m.Execute(EAction.BrightnessPlus));
+            foreach (var (name, key) in new[] { ("Left", MyKeycode.DpadLeft), ("Right", MyKeycode.DpadRight) })
+            {
+                string r;
+                try { Ui(() => { bool gui = false; AppWindowsManager.MainWindow.OSD.OsdOnKeypress(new UIC.Helpers.UICKeyEventArgs(key, true), ref gui); }); r = "ok " + State(); }
+                catch (Exception ex) { r = "FAIL " + ex.ToString().Replace('\n', ' '); }
+                Console.WriteLine("act brightness " + name + ": " + r);
+            }
+            Ui(() => UIC.Managers.VideoColorsController.GetBrightnessColorParameter().Reset());
             var list = ActionsManager._m.ActionsList;
             int k = 0;
             foreach (var t in typeof(BaseAction).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(BaseAction)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
