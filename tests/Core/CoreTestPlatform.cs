@@ -80,7 +80,7 @@ namespace Tests.Core
 		public void ErrorMessageBox(string error) => Shown.Add("error:" + error);
 		public void ShowPromptDialog(string txt) => Shown.Add("prompt:" + txt);
 		public void ShowRecordErrorMessage(BaseEngine.ERecordResult rr, string fname) => Shown.Add("record:" + rr);
-		public void ShowNotSupportError(bool ac3, string typeOrNull) { }
+		public void ShowNotSupportError(bool ac3, string typeOrNull) => Shown.Add("notsupported:" + typeOrNull);
 		public void ShowOptionsAfterError(PlatformDepended.EOptionsPages page) { }
 		public void ShowSpeedResult(int frames, int durationMS, int scale100ms) { }
 		public void ShowReminder(TALSALIA.Scheduler.SReminderParams p) => Shown.Add("reminder:" + p.m_Text);

@@ -88,6 +88,20 @@ namespace Tests.Core
 			}
 		}
 
+		[Fact]
+		public void TheEngineNoticeOfAnUnplayableStreamShowsOneError()
+		{
+			string file = Path.Combine(_P.Dir, "clip.ts");
+			File.WriteAllBytes(file, new byte[188]);
+			Assert.False(Main.SetCurrentChannel(SetChannelParams.PlaybackAnyUrl(file, false)).IsInvalid);
+			// the engine opens a window for it, then tells once that it cannot play the stream
+			var window = new GraphDescription { m_GraphID = new GraphID(1), m_Type = GraphDescription.EType.FileTs };
+			Main.AddNewGraphsIfNeedAndSelectCurrent(new[] { window }, window.m_GraphID);
+			TALSALIA.Engines.ProgEngine.EnginePlatformApiCPCImp.g_DefaultEnginePlatformApi._BackApi.DoNotSupportedChannel(file, "hevc",
+				(int)TALSALIA.Engines.ProgEngine.EngineBackApi.ENotSupportOperation.ErrorMessage, false);
+			Assert.Equal(new[] { "notsupported:hevc" }, _P.Shown);
+		}
+
 		[LibVlcFact]
 		public void TheEngineIsReplacedWhenTheNextPlaybackNeedsAnother()
 		{
