@@ -73,5 +73,26 @@ namespace Tests.Core
 			Assert.Equal("buf", EnginesSettings.TimeShift.m_TsFolder);
 			Assert.True(EnginesSettings.TimeShift.IsTimeshiftEnabled);
 		}
+
+		[Fact]
+		public void TheOlderEngineSettingsAreTakenOverAtTheFirstStart()
+		{
+			// the older engine's settings file in the data folder: a 300 MB timeshift buffer in memory
+			string old = System.IO.Path.Combine(Tools.MyFolders.GetDataPath().GetPath(), "ProgDVBEngine.ini");
+			System.IO.File.WriteAllText(old, "[SoftwareRender]\nBufferSize=300\nTsStorageType=1\n");
+			var platform = TALSALIA.Customization.GlobalCPC.CpcPlatform;
+			TALSALIA.Customization.GlobalCPC.CpcPlatform = TALSALIA.Customization.ECpcPlatform.Windows_ProgDVB;
+			EnginesSettings._bFirstLoad = true;
+			try
+			{
+				_P.LoadSettings();
+				Assert.Equal(300L << 20, EnginesSettings.TimeShift.m_TsBufferSize);
+			}
+			finally
+			{
+				TALSALIA.Customization.GlobalCPC.CpcPlatform = platform;
+				System.IO.File.Delete(old);
+			}
+		}
 	}
 }
