@@ -37,8 +37,8 @@ namespace Providers.Stalker.API
             if (ApiManagerBase.GetLogin() != "")
                 api = String.Format("{0}?type=stb&action=do_auth&login={1}&password={2}&device_id={3}&device_id2={4}&JsHttpRequest=1-xml",
                                     api,
-                                    ApiManagerBase.GetLogin(),
-                                    ApiManagerBase.GetPassword(),
+                                    Uri.EscapeDataString(ApiManagerBase.GetLogin()),
+                                    Uri.EscapeDataString(ApiManagerBase.GetPassword()),
                                     device_id1,
                                     device_id2);
             else
