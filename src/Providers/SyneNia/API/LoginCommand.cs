@@ -23,8 +23,8 @@ namespace Providers.SyneNia.API
             string LoginHash = ApiManagerBase.GetLogin();
             string PassHash = CalculateMD5Hash(CfgString.ToLower(CalculateMD5Hash(LoginHash) + CalculateMD5Hash(PwdHash)));
 
-            // The login goes in the URL unchanged; only the password is sent in hashed form.
-            return string.Format("{0}/login?login={1}&pass={2}", ApiManagerBase.GetProviderType().ApiServerUrl, LoginHash, PassHash);
+            // The login goes in the URL encoded; only the password is sent in hashed form.
+            return string.Format("{0}/login?login={1}&pass={2}", ApiManagerBase.GetProviderType().ApiServerUrl, Uri.EscapeDataString(LoginHash), PassHash);
         }
 
         protected override string GetDebugXmlText()
