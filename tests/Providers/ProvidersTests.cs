@@ -351,6 +351,26 @@ namespace Tests.Providers
 				Assert.All(channels, c => Assert.Equal(EChannelType.Radio, c.ChannelType));
 			}
 		}
+
+		[Fact]
+		public void FilesOpenedFromSiblingFoldersWhoseNamesShareABeginningKeepTheirOwnFolders()
+		{
+			using (var env = new ProvidersEnv())
+			{
+				string music = Path.Combine(env.Dir, "music");
+				Directory.CreateDirectory(Path.Combine(music, "Live"));
+				Directory.CreateDirectory(Path.Combine(music, "Live2"));
+				File.WriteAllText(Path.Combine(music, "Live", "a.mp3"), "x");
+				File.WriteAllText(Path.Combine(music, "Live2", "b.mp3"), "x");
+				// the files opened together (OpenFilesManager), then their list's update run
+				global::Providers.LocalFiles.FilesPlaybackListProvider.CreatePlaylistAndOpenFirst(null, new[] { Path.Combine(music, "Live", "a.mp3"), Path.Combine(music, "Live2", "b.mp3") });
+				var p = ProvidersManager._m.FindProviderForDeviceID(NetProviders.g_LocalFiles_PlaybackList.m_BaseDeviceID.m_ID);
+
+				Assert.Equal(ExchangeHub.Task.EResult.Success, TaskRunner.Update(p)[0]);
+				var channels = ChList.ChannelList._m.FindTreeForProvider(p).Enums_GetUniqueAllChannels().OrderBy(c => c.m_Caption).ToList();
+				Assert.Equal(new[] { "a|Live", "b|Live2" }, channels.Select(c => c.m_Caption + "|" + c.m_FolderName));
+			}
+		}
 	}
 
 	public class MediaClientTests
