@@ -22,6 +22,18 @@ namespace Tests.UIDialogs
             try { Directory.Delete(data, true); } catch { }
         }
 
+        /// <summary>Job 62: OK on the audio page with the LibVLC engine keeps the stored "AGC only by first period" flag.</summary>
+        [Fact]
+        public void OkOnTheAudioPageKeepsTheAgcFirstPeriodFlagOfAnotherEngine()
+        {
+            var data = HostSession.NewSilentDataDir("\n[ProgEngine]\nEnabled=4\n");
+            File.WriteAllText(Path.Combine(data, "ProgTV.ini"), "[AudioProcessor]\nAgcOnlyFirstPeriud=1\n");
+            var (exitCode, output) = Run(data, null, "Home", "click #Settings", "click #Options", "click #Options_Audio", "click #Button_OK");
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("AgcOnlyFirstPeriud=1", File.ReadAllText(Path.Combine(data, "ProgTV.ini")));
+            try { Directory.Delete(data, true); } catch { }
+        }
+
         /// <summary>Job 105: out of Windows codecs mode the options root offers no Codecs page (its codecs are not loaded).</summary>
         [Fact]
         public void TheOptionsRootOffersNoCodecsPageOutOfCodecsMode()
