@@ -28,7 +28,7 @@ namespace TALSALIA.Customization
         DefaultMediaPlayerForTsPlayback,
         SelectNotAc3AudioIfPossible,
         SkipTVSTFiles,
-		NotUseGlobalVolume,
+		UseGlobalVolume,
         OpenGLRenderer,
         Renderer32Bit,
         HideHistoryList,
@@ -75,9 +75,9 @@ namespace TALSALIA.Customization
                     return false;
 
 
-                case ECpcBool.NotUseGlobalVolume:
+                case ECpcBool.UseGlobalVolume:
                     // With no audio platform API, this falls back to false, which means global
-                    // volume is used.
+                    // volume is not used.
                     if (PlatformDepended.AudioPlatformApi == null)
                         return false;
                     return PlatformDepended.AudioPlatformApi.IsUseGlobalVolume();

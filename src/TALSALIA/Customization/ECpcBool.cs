@@ -12,7 +12,7 @@ namespace TALSALIA.Customization
 		DefaultMediaPlayerForTsPlayback,
 		SelectNotAc3AudioIfPossible,
 		SkipTVSTFiles,
-		NotUseGlobalVolume,
+		UseGlobalVolume,
 		OpenGLRenderer,
 		Renderer32Bit,
 		HideHistoryList,

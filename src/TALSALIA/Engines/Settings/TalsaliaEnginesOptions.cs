@@ -237,7 +237,7 @@ namespace TALSALIA.Engines.Settings
 			_LogEnabled = (ELogMode)_CommonIni.ReadInt("Debug", "Logs", (int)CpcEnginesCustomManager.Current.GetDefault_LogMode());
 			_bStopRadioInBackground = _CommonIni.ReadBool(ControlKey, "StopRadioInBackground", false);
 			_bStopEngineInBackground = _CommonIni.ReadBool(ControlKey, "StopEngineInBackground", false);
-			_bUseGlobalVolume = _OsIni.ReadBool("Audio", "bUseGlobalVolume", CpcEnginesCustomManager.Current.GetDefault_BoolValue(ECpcBool.NotUseGlobalVolume));
+			_bUseGlobalVolume = _OsIni.ReadBool("Audio", "bUseGlobalVolume", CpcEnginesCustomManager.Current.GetDefault_BoolValue(ECpcBool.UseGlobalVolume));
 			// The platform's default volume is used when no volume is stored, and 100 when no
 			// audio API exists; a stored value is not clamped here.
 			_Volume = _CommonIni.ReadInt("Audio", "Volume", PlatformDepended.AudioPlatformApi!=null ? PlatformDepended.AudioPlatformApi.GetDefaultIndexVolume() : _Volume);
