@@ -44,7 +44,7 @@ namespace Tests
         public static void ChannelListsAtStart(string data, string hintsOff = "")
         {
             if (NoPCL.API.Owner == null)
-                NoPCLImp.NoPLCImpementation.Init(null);
+                NoPCLImp.NoPCLImplementation.Init(null);
             var ini = new Tools.NetIniFile(new NoPCLImp.PclFileImp(Path.Combine(data, "ProgTV.ini")), true, null);
             ini.WriteInt("Controls", "SetLastChannelOnStart", 3);
             if (hintsOff != "")

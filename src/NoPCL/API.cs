@@ -1,7 +1,7 @@
 namespace NoPCL;
 
 /// <summary>
-/// The platform services the start installs (NoPLCImpementation.Init).
+/// The platform services the start installs (NoPCLImplementation.Init).
 /// </summary>
 public static class API
 {

@@ -133,7 +133,7 @@ namespace ProgDVBPlatformDependedCode
         {
             // The file layer must be initialised before the save hook is replaced. Otherwise Init
             // could overwrite the hook again.
-            NoPCLImp.NoPLCImpementation.Init(null);
+            NoPCLImp.NoPCLImplementation.Init(null);
 
             NoPCLImp.PclFileImp.SaveTextProc = iOsSimpleSaveTextProc;
         }

@@ -31,7 +31,7 @@ namespace Tests.Base
         /// </summary>
         public static string Start()
         {
-            NoPCLImp.NoPLCImpementation.Init(null);
+            NoPCLImp.NoPCLImplementation.Init(null);
             TALSALIA.Loc.g ??= new TestLoc();
             string tmp = NewDir();
             var dir = NoPCL.API.Owner.Folder_FromPath(tmp);

@@ -79,7 +79,7 @@ namespace Tests.Base
         [Fact]
         public void TimersFireUntilDestroyed()
         {
-            NoPCLImp.NoPLCImpementation.Init(null);
+            NoPCLImp.NoPCLImplementation.Init(null);
             int plain = 0, delayed = 0;
             // both kinds the callers make: plain, and with a first delay (VOD update indicator)
             var t1 = NoPCL.API.Owner.Timer_Create(30, () => Interlocked.Increment(ref plain), 0);

@@ -40,7 +40,7 @@ namespace Tests.Core
 		{
 			Directory.CreateDirectory(Dir);
 			if (NoPCL.API.Owner == null)
-				NoPLCImpementation.Init(null);
+				NoPCLImplementation.Init(null);
 			PlatformDepended.Sync = this;
 			PlatformDepended.Dialogs = this;
 			PlatformDepended.FileSystem = new Files { Dir = Dir };

@@ -42,7 +42,7 @@ namespace Tests.Lists
 		public ListsEnv()
 		{
 			if (NoPCL.API.Owner == null)
-				NoPLCImpementation.Init(null);
+				NoPCLImplementation.Init(null);
 			TALSALIA.PlatformDepended.FileSystem ??= new TestFileSystem();
 			Dir = Path.Combine(Root, Path.GetRandomFileName());
 			Directory.CreateDirectory(Path.Combine(Dir, "Channels"));

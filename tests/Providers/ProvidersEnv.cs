@@ -30,7 +30,7 @@ namespace Tests.Providers
 		public ProvidersEnv()
 		{
 			if (API.Owner == null)
-				NoPLCImpementation.Init(null);
+				NoPCLImplementation.Init(null);
 			if (TALSALIA.PlatformDepended.FileSystem == null)
 				TALSALIA.PlatformDepended.FileSystem = new TestFileSystem();
 			TALSALIA.PlatformDepended.Sync = UiThread.It;

@@ -36,7 +36,7 @@ namespace Tests.Teletext
 		}
 
 		/// <summary>The window's timers while the panel is made: the test ticks the panel's own.</summary>
-		sealed class ManualTimers : NoPCLImp.NoPLCImpementation, NoPCL.INoPCL
+		sealed class ManualTimers : NoPCLImp.NoPCLImplementation, NoPCL.INoPCL
 		{
 			public NoPCL.SimpleEventHandler Tick;
 			public new NoPCL.Timer Timer_Create(int intervalMS, NoPCL.SimpleEventHandler proc, int delayAfterMS) { Tick = proc; return new NoPCL.Timer(); }

@@ -17,7 +17,7 @@ namespace Tests.UIChannels
         public void PlaylistChannelsKeepTvOrRadioInTheChannelBase()
         {
             if (NoPCL.API.Owner == null)
-                NoPCLImp.NoPLCImpementation.Init(null);
+                NoPCLImp.NoPCLImplementation.Init(null);
             var p = new BaseImportedChannel.ConvertParams();
             p.m_DevID.m_TunerType = ETunerType.IPTV;
             var imported = new List<BaseImportedChannel>

@@ -71,7 +71,7 @@ namespace UIC.LifeCycle
 		{
 			// Files, threads, timers and web access of the core; a platform may have set its own.
 			if (NoPCL.API.Owner == null)
-				NoPCLImp.NoPLCImpementation.Init(null);
+				NoPCLImp.NoPCLImplementation.Init(null);
 			TALSALIA.PlatformDepended.Localization = new UICLocalization();
 		}
 

@@ -13,7 +13,7 @@ namespace NoPCLImp
     /// <summary>
     /// Very basic implementation of the INoPCL abstract functions
     /// </summary>
-    public class NoPLCImpementation : INoPCL
+    public class NoPCLImplementation : INoPCL
     {
         #region MyTimer 
 
@@ -284,7 +284,7 @@ namespace NoPCLImp
                 myapi = api;
             else
             {
-                var impl = new NoPLCImpementation();
+                var impl = new NoPCLImplementation();
                 myapi = impl;
             }
 
