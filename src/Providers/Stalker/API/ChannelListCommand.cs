@@ -32,7 +32,7 @@ namespace Providers.Stalker.API
         /// Counts only the adult rows gathered so far, so they can be compared against total_items
         /// from the latest page.
         /// </summary>
-        List<BaseImportedChannel> _AdualtChannels = new List<BaseImportedChannel>();
+        List<BaseImportedChannel> _AdultChannels = new List<BaseImportedChannel>();
         internal ChannelListCommand(ApiManagerBase manager, OTTBaseProvider ownProvider)
             : base(manager, ownProvider, null)
         {
@@ -272,11 +272,11 @@ namespace Providers.Stalker.API
             }
             else
             {
-                _AdualtChannels.AddRange(res);
+                _AdultChannels.AddRange(res);
                 _ImportDelayedChannels.AddRange(res);
                 // An empty page ends the loop; otherwise it ends once the gathered count reaches
                 // total.
-                if (_AdualtChannels.Count<total && res.Count!=0)
+                if (_AdultChannels.Count<total && res.Count!=0)
                 {
                     _Index++;
                     isrepeat = true;
