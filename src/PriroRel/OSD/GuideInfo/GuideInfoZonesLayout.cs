@@ -69,7 +69,7 @@ namespace PriroRel.OSD.GuideInfo
     /// Index of the extra fifth row; the base grid built in Init has rows 0 to 3, so this row
     /// exists only while added in portrait phone style or when the right panel moves below.
     /// </summary>
-    private const int BOTTOM_RIGHT_PABEL_ROW = 4;
+    private const int BOTTOM_RIGHT_PANEL_ROW = 4;
 
     protected UIC.AppWindows.AppWindow OwnerAppWindow;
 
@@ -184,20 +184,20 @@ namespace PriroRel.OSD.GuideInfo
 
       if (_PortretPhoneStyle)
       {
-        // Appended as the fifth row, which must be the BOTTOM_RIGHT_PABEL_ROW index for the
+        // Appended as the fifth row, which must be the BOTTOM_RIGHT_PANEL_ROW index for the
         // indicator placement below to match.
         _Grid.RowDefinitions.Add(new Microsoft.Maui.Controls.RowDefinition() { Height = new Microsoft.Maui.GridLength(0, Microsoft.Maui.GridUnitType.Auto) }); //indicators under desc
 
         if(bNeedIndicatorsInOsd)
         {
-          Microsoft.Maui.Controls.Grid.SetRow(IndicatorsZone2, BOTTOM_RIGHT_PABEL_ROW);
+          Microsoft.Maui.Controls.Grid.SetRow(IndicatorsZone2, BOTTOM_RIGHT_PANEL_ROW);
           IndicatorsZone2.HorizontalOptions = Microsoft.Maui.Controls.LayoutOptions.Center;
         }
       }
       else
       {
         // Assumes the row appended on entering portrait style is still the last one at index 4.
-        _Grid.RowDefinitions.RemoveAt(BOTTOM_RIGHT_PABEL_ROW);
+        _Grid.RowDefinitions.RemoveAt(BOTTOM_RIGHT_PANEL_ROW);
 
         if (bNeedIndicatorsInOsd)
         {
@@ -224,9 +224,9 @@ namespace PriroRel.OSD.GuideInfo
         if( RightPanelZone.Parent != null )
         {
           _Grid.Children.Remove(RightPanelZone);
-          if (!_PortretPhoneStyle && _Grid.RowDefinitions.Count > BOTTOM_RIGHT_PABEL_ROW)
+          if (!_PortretPhoneStyle && _Grid.RowDefinitions.Count > BOTTOM_RIGHT_PANEL_ROW)
           {
-            _Grid.RowDefinitions.RemoveAt(BOTTOM_RIGHT_PABEL_ROW);
+            _Grid.RowDefinitions.RemoveAt(BOTTOM_RIGHT_PANEL_ROW);
           }
         }
         // The column is added before the panel is placed in column 2, so the index is valid when
@@ -251,12 +251,12 @@ namespace PriroRel.OSD.GuideInfo
         {
           // Adds the bottom row only if portrait style has not already created it, so two fifth
           // rows never exist.
-          if (_Grid.RowDefinitions.Count <= BOTTOM_RIGHT_PABEL_ROW)
+          if (_Grid.RowDefinitions.Count <= BOTTOM_RIGHT_PANEL_ROW)
           {
             _Grid.RowDefinitions.Add(new Microsoft.Maui.Controls.RowDefinition() { Height = Microsoft.Maui.GridLength.Auto });
           }
         
-          FrameworkConverter.GridAdd(_Grid, RightPanelZone, 0, BOTTOM_RIGHT_PABEL_ROW); //in phone
+          FrameworkConverter.GridAdd(_Grid, RightPanelZone, 0, BOTTOM_RIGHT_PANEL_ROW); //in phone
            Microsoft.Maui.Controls.Grid.SetColumnSpan(RightPanelZone, 2);
         }
         
