@@ -1061,14 +1061,14 @@ namespace PriroRel.PlaybackEngines
 						for (int i = 0; i < player.SpuCount; i++)
 						{
 							var it = player.SpuDescription[i];
-							int titleID = it.Id;
-							if (titleID >= 0)
+							int spuID = it.Id;
+							if (spuID >= 0)
 							{
-								if (player.Spu == titleID)
+								if (player.Spu == spuID)
 								{
 									current = res.Count;
 								}
-								res.Add(new BaseEngine.StreamItem(ch, it.Name, titleID, !needAudio));
+								res.Add(new BaseEngine.StreamItem(ch, it.Name, spuID, !needAudio));
 							}
 						}
 
