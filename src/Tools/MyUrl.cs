@@ -169,11 +169,11 @@ namespace Tools
             if(pps != null && r.m_Url != null)
             {
                 string UserAgent = r.Network != null ? r.Network.m_IptvUserAgent : string.Empty;
-                string lwound = Tools.CfgString.ToLower(r.m_Url);
+                string lowerUrl = Tools.CfgString.ToLower(r.m_Url);
                 // The search runs on the lowercased copy, so the suffix keys match in any letter
                 // case; a match at position 0 is ignored.
-                int i = lwound.IndexOf("|user-agent=");
-                int j = lwound.IndexOf("|referer=");
+                int i = lowerUrl.IndexOf("|user-agent=");
+                int j = lowerUrl.IndexOf("|referer=");
                 if (i > 0)
                 {
                     r.m_Url = ch.m_Url.Substring(0, i);
