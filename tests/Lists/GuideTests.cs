@@ -110,7 +110,7 @@ namespace Tests.Lists
 			Assert.Equal("one.id show 1", st.FindGlobal(Ch(env, "One").m_ID).unsafeGetCurrentEventByChannelTime(start.AddMinutes(70)).GetDefaultCaption(st.MainBaseDefaultLanguage));
 		}
 
-		/// <summary>Job 86: a programme of a guide channel no channel takes does not drop the one before it.</summary>
+		/// <summary>A programme of a guide channel no channel takes does not drop the one before it.</summary>
 		[Fact]
 		public void TheLastProgrammeBeforeAnUnmappedChannelsProgrammeIsKept()
 		{

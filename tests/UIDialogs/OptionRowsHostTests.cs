@@ -6,7 +6,7 @@ namespace Tests.UIDialogs
     /// <summary>Rows of the options pages on the Linux host: number rows and the key binding rows.</summary>
     public class OptionRowsHostTests
     {
-        /// <summary>Job 108: the proxy port row shows the port and takes it typed; it is kept after a restart.</summary>
+        /// <summary>The proxy port row shows the port and takes it typed; it is kept after a restart.</summary>
         [Fact]
         public void TheProxyPortIsShownAndSetByTyping()
         {
@@ -22,7 +22,7 @@ namespace Tests.UIDialogs
             try { Directory.Delete(data, true); } catch { }
         }
 
-        /// <summary>Job 62: OK on the audio page with the LibVLC engine keeps the stored "AGC only by first period" flag.</summary>
+        /// <summary>OK on the audio page with the LibVLC engine keeps the stored "AGC only by first period" flag.</summary>
         [Fact]
         public void OkOnTheAudioPageKeepsTheAgcFirstPeriodFlagOfAnotherEngine()
         {
@@ -34,7 +34,7 @@ namespace Tests.UIDialogs
             try { Directory.Delete(data, true); } catch { }
         }
 
-        /// <summary>Job 105: out of Windows codecs mode the options root offers no Codecs page (its codecs are not loaded).</summary>
+        /// <summary>Out of Windows codecs mode the options root offers no Codecs page (its codecs are not loaded).</summary>
         [Fact]
         public void TheOptionsRootOffersNoCodecsPageOutOfCodecsMode()
         {
@@ -45,7 +45,7 @@ namespace Tests.UIDialogs
             try { Directory.Delete(data, true); } catch { }
         }
 
-        /// <summary>Job 102: each row of the key binding page names its action beside its keys.</summary>
+        /// <summary>Each row of the key binding page names its action beside its keys.</summary>
         [Fact]
         public void EachBindRowNamesItsAction()
         {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests.UIEpg
 {
 	/// <summary>
-	/// The relations page of an IPTV source (job 88) in the running program: a playlist whose
+	/// The relations page of an IPTV source in the running program: a playlist whose
 	/// channel names differ slightly from those of its XMLTV guide, served on this machine.
 	/// </summary>
 	public class GuideRelationsHostTests
