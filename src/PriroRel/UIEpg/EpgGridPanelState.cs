@@ -80,7 +80,7 @@ namespace PriroRel.UIEpg
 
 		public void DoUpdateNow()
 		{
-			NowValueInDip = (float)((EpgEvent.DataTime2Seconds(DateTime.UtcNow) - MinDateTimeSec) * ScaleMulDip);
+			NowValueInDip = (EpgEvent.DataTime2Seconds(DateTime.UtcNow) - MinDateTimeSec) * ScaleMulDip;
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace TALSALIA.Scanner
 				return;
 			if (a2 < a1 || p2 < p1 || p1 < 0 || p2 > 65535)
 				return;
-			steps = (long)(a2 - a1 + 1) * (p2 - p1 + 1);
+			steps = (a2 - a1 + 1) * (p2 - p1 + 1);
 			if (resList == null)
 				return;
 			for (long a = a1; a <= a2 && resList.Count < maxSteps; a++)

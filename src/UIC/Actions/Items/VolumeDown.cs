@@ -22,7 +22,7 @@ namespace UIC.Actions.Items
         /// <summary>volume 0..100</summary>
         public static float GetVolume()
         {
-            return (float)Audio._m.Volume100;
+            return Audio._m.Volume100;
         }
         public static void SetVolume(float v100)
         {

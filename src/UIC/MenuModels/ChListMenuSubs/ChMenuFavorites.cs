@@ -42,10 +42,10 @@ namespace UIC.MenuModels.ChListMenuSubs
 					// Toggles the current favourite bit for all selected channels, using the first
 					// channel's state: if it has the current favourite bit set, the bit is cleared for
 					// all.
-					MarkFavorite(firstChannel != null && ((firstChannel.Favorites & ((uint)1 << ChListOptions._m.m_CurrentFavoriteBitIndex)) != 0), ChListOptions._m.m_CurrentFavoriteBitIndex);
+					MarkFavorite(firstChannel != null && ((firstChannel.Favorites & (1u << ChListOptions._m.m_CurrentFavoriteBitIndex)) != 0), ChListOptions._m.m_CurrentFavoriteBitIndex);
 				});
 			mi.bEnabled = firstChannel != null && (lc & EListCaps.Favorites) != 0;
-			mi.SetChecked(firstChannel != null && (firstChannel.Favorites & ((uint)1 << ChListOptions._m.m_CurrentFavoriteBitIndex)) != 0);
+			mi.SetChecked(firstChannel != null && (firstChannel.Favorites & (1u << ChListOptions._m.m_CurrentFavoriteBitIndex)) != 0);
 
 			BaseAction action = ActionsManager._m.FintByID(EAction.FavoriteStateSwitch);
 			if (action != null)
