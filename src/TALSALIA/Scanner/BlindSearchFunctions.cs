@@ -24,7 +24,7 @@ namespace TALSALIA.Scanner
 			int p1, p2;
 			if (!ParseIPv4(fromMulticast, out a1) || !ParseIPv4(toMulticast, out a2) || !int.TryParse(fromPort, out p1) || !int.TryParse(toPort, out p2))
 				return;
-			if (a2 < a1 || p2 < p1 || p1 < 0 || p2 > 65535)
+			if (a2 < a1 || p2 < p1 || p1 < 0 || p2 > IPEndPoint.MaxPort)
 				return;
 			steps = (a2 - a1 + 1) * (p2 - p1 + 1);
 			if (resList == null)

@@ -10,7 +10,7 @@ namespace UIC.Teletext
 	{
 		const int MinPage = 100, MaxPage = 899, MaxSubPages = 16;
 		TeletextApi _API;
-		int _Page = 100, _SubPage;
+		int _Page = MinPage, _SubPage;
 		readonly bool[] _Pages = new bool[900];
 		readonly bool[] _SubPages = new bool[MaxSubPages];
 
