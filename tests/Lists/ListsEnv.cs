@@ -102,6 +102,10 @@ namespace Tests.Lists
 			ProvidersManager._m.InitFromTvSources(new System.Collections.Generic.List<Provider>());
 			ExchangeHub.TaskManager._m.StopAllExludeSave();
 			Xunit.Assert.True(System.Threading.SpinWait.SpinUntil(() => !ExchangeHub.TaskManager._m.bAnyProcessesPresent, 20000), "a background task did not end");
+			// The tag reader's worker ends with its queue: a file of this test read during the next would look its
+			// source up among the next test's sources and keep that answer (none) for the device.
+			global::Providers.LocalFiles.FileMetaDataReaderManager.Done();
+			global::Providers.LocalFiles.FileMetaDataReaderManager.Init();
 		}
 	}
 }
