@@ -470,11 +470,6 @@ namespace VOD
 
         long _DebugTimeOfStartUpdateDetails;
 
-        private static long TickMs()
-        {
-            return System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
-        }
-
         public override bool RequestDetails(VodNode vn, ERequestDetailsTag tag, TimeSpan delay)
         {
             if (_CurrentSource == null) { g_Log.WriteLine("RequestDetails skipped"); return false; }
@@ -496,7 +491,7 @@ namespace VOD
                     // Deadline in milliseconds of a monotonic clock. For example, a clock of 1000 with a 300
                     // ms delay gives 1300. A later call before 1300 replaces both the node and the
                     // deadline.
-                    _TimeOfNextUpdateDetails = TickMs() + (long)delay.TotalMilliseconds;
+                    _TimeOfNextUpdateDetails = System.Environment.TickCount64 + (long)delay.TotalMilliseconds;
                     _DebugTimeOfStartUpdateDetails = System.Environment.TickCount;
                     // Wakes the delay thread so it recomputes the wait for the new deadline. On
                     // the first call the event does not exist yet and the thread is created below.
@@ -543,7 +538,7 @@ namespace VOD
                 {
                     lock (_csDelay)
                     {
-                        td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - TickMs();
+                        td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - System.Environment.TickCount64;
                     }
                     if (td > 0)
                     {
@@ -556,7 +551,7 @@ namespace VOD
 
                         lock (_csDelay)
                         {
-                            td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - TickMs();
+                            td = _TimeOfNextUpdateDetails <= 0 ? 0 : _TimeOfNextUpdateDetails - System.Environment.TickCount64;
                         }
                     }
                 }

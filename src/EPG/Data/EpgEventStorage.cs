@@ -697,10 +697,7 @@ namespace EPG.Data
         {
             try
             {
-                byte[] hdr = br.ReadBytes(15);
-                if (hdr.Length != 15)
-                    throw new EndOfStreamException();
-                Buffer.BlockCopy(hdr, 0, g_Tmp, 0, 15);
+                br.BaseStream.ReadExactly(g_Tmp, 0, 15);
 
                 // Little-endian, matching BinaryWriter.Write(long).
                 UInt64 ticks = (UInt64)g_Tmp[7] << 56 | (UInt64)g_Tmp[6] << 48 | (UInt64)g_Tmp[5] << 40 | (UInt64)g_Tmp[4] << 32 |
@@ -913,19 +910,15 @@ namespace EPG.Data
         public bool Load(BinaryReader br)
         {
             // Same header as Save, read little-endian.
-            byte[] hdr = br.ReadBytes(10);
-            if (hdr.Length != 10)
-                throw new EndOfStreamException();
-            Buffer.BlockCopy(hdr, 0, g_Tmp, 0, 10);
+            br.BaseStream.ReadExactly(g_Tmp, 0, 10);
 
             LngID32 = (uint)g_Tmp[3] << 24 | (uint)g_Tmp[2] << 16 | (uint)g_Tmp[1] << 8 | g_Tmp[0];
             UInt16 textlength = (UInt16)(g_Tmp[5] << 8 | g_Tmp[4]);
             m_CaptionLen = (UInt16)(g_Tmp[7] << 8 | g_Tmp[6]);
             m_DescriptionLen = (UInt16)(g_Tmp[9] << 8 | g_Tmp[8]);
 
-            byte[] textBytes = br.ReadBytes(textlength);
-            if (textBytes.Length != textlength)
-                throw new EndOfStreamException();
+            byte[] textBytes = new byte[textlength];
+            br.BaseStream.ReadExactly(textBytes);
             m_Text = System.Text.Encoding.UTF8.GetString(textBytes);
 
             // True when chars follow the caption and description, which means an additional
