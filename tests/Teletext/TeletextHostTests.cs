@@ -30,7 +30,9 @@ namespace Tests.Teletext
 			h.Send("1", "txt page 301/1: one");
 			h.Send("click #Teletext_Subpage 1", "txt page 301/2: two");
 			h.Send("click #M3u Codepage", "CaptionLabel: Turkish");
-			h.Send("click German", "txt closed"); // the code page list: the engine decodes in it
+			h.Send("click German", s => s.Contains("\nCaptionLabel: German")); // the code page list: the engine decodes in it
+			File.WriteAllText(file + ".close", ""); // the hook closes the panel once that screen is printed
+			h.WaitFor("txt closed");
 			h.Quit();
 			var o = h.Output;
 			try { Directory.Delete(data, true); } catch (IOException) { }
@@ -103,7 +105,7 @@ namespace Tests.Teletext
 				});
 				if (now != null && now != last)
 					Console.WriteLine(last = now);
-				if (now != null && now.EndsWith("codepage=" + (int)BaseEngine.TeletextApi.ECodePage.German)) // the teletext button again: the panel closes
+				if (now != null && now.EndsWith("codepage=" + (int)BaseEngine.TeletextApi.ECodePage.German) && File.Exists(file + ".close")) // the teletext button again: the panel closes
 					Ui(() => UIC.Actions.ActionsManager._m.Execute(UIC.Actions.EAction.Teletext));
 			}
 			Console.WriteLine("txt closed parser=" + engine.Parser);
