@@ -41,6 +41,8 @@ namespace PriroRel.PlaybackEngines
 		private readonly object _sync = new object();
 		private readonly SemaphoreSlim _nativeGate = new SemaphoreSlim(1, 1);
 		bool _destroying;
+		// The work of the player's events, run off LibVLC's event thread one after another: a player is disposed only once it is done
+		Task _EventWork = Task.CompletedTask;
 		volatile bool _Paused;
 		volatile bool _bStillNoOnVideoChange;
 		bool _MuteGraphLevel;
@@ -351,7 +353,7 @@ namespace PriroRel.PlaybackEngines
 				return;
 			}
 			// Off LibVLC's event thread, as in _MediaPlayer_Playing: LibVLC must not be called from its own event.
-			Task.Run(() =>
+			RunEventWork(() =>
 			{
 			if (this._bTerminated)
 				return;
@@ -404,7 +406,7 @@ namespace PriroRel.PlaybackEngines
 			}
 			// Off LibVLC's event thread: a native call (aspect ratio, zoom ...) made inside its callback
 			// deadlocks with a Stop and event detach that run at the same time (stop at playback start).
-			Task.Run(() =>
+			RunEventWork(() =>
 			{
 				if (this._bTerminated)
 					return;
@@ -447,6 +449,12 @@ namespace PriroRel.PlaybackEngines
 					Thread.Sleep(100);
 				}
 			});
+		}
+
+		void RunEventWork(Action work)
+		{
+			lock (this._sync)
+				this._EventWork = this._EventWork.ContinueWith(_ => work(), TaskScheduler.Default);
 		}
 
 		/// <summary>
@@ -560,6 +568,10 @@ namespace PriroRel.PlaybackEngines
 					Log.g_EngineLog?.WriteLineNoEOF("VLC.Dispose MediaPlayer ");
 					RunNative("Destroy.Dispose", () =>
 					{
+						Task eventWork;
+						lock (this._sync)
+							eventWork = this._EventWork;
+						eventWork.Wait(); // an event's work may still call the player
 						try
 						{
 							player.Dispose();
