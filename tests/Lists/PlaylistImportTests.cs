@@ -64,6 +64,25 @@ namespace Tests.Lists
 		}
 
 		[Fact]
+		public void XspfTrackOfANestedFolderIsALinkOfTheChannelBefore()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/n.xspf");
+			string xspf = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
+				"<title>My list</title><trackList>" +
+				"<track><location>http://127.0.0.1/1.ts</location><title>One</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>0</vlc:id></extension></track>" +
+				"<track><location>http://127.0.0.1/2.ts</location><title>Two</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>1</vlc:id></extension></track>" +
+				"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:node title=\"Films\"><vlc:item tid=\"0\"/><vlc:node title=\"HD\"><vlc:item tid=\"1\"/></vlc:node></vlc:node></extension></playlist>\n";
+			string err = null;
+			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("n.xspf", xspf)), ref err));
+			var one = Assert.Single(env.List.GetAllChannels());
+			Assert.Equal(("One", "Films"), (one.m_Caption, one.m_FolderName));
+			Assert.NotNull(one.SubStreams);
+			var link = Assert.Single(one.SubStreams.m_AdditionLinks);
+			Assert.Equal(("Films\\HD\\Two", "http://127.0.0.1/2.ts"), (link.m_Caption, link.m_Url));
+		}
+
+		[Fact]
 		public void W3uStationsGetGroupAndHeaders()
 		{
 			using var env = new ListsEnv();

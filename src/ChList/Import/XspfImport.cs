@@ -296,8 +296,9 @@ namespace ChList.Import
 		}
 
 		/// <summary>
-		/// Only root tracks and tracks directly inside a top-level folder become channels. Deeper
-		/// levels are not visited here. List indices start at 1 and go up by one per channel.
+		/// Only root tracks and tracks directly inside a top-level folder become channels. Tracks of
+		/// deeper folders become extra links (AddXspfFolderToBaseChannels). List indices start at 1
+		/// and go up by one per channel.
 		/// </summary>
 		private static List<BaseTypes.Channel> ConvertToBaseChannels(FolderXspfNode folder, BaseTypes.DeviceIDWT devID)
 		{
@@ -315,6 +316,8 @@ namespace ChList.Import
 				{
 					if (curSN is ChannelXspfNode)
 						AddXspfChannelToBaseChannels(result, (ChannelXspfNode)curSN, curN.Caption, devID, ref curix);
+					else
+						AddXspfFolderToBaseChannels(result, (FolderXspfNode)curSN, curN.Caption + NodesDiv + curSN.Caption, devID, ref curix);
 				}
 			}
 			return result;
