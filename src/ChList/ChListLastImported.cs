@@ -61,11 +61,11 @@ namespace ChList
 		{
 			if (TimeZoneShift == uint.MaxValue)
 			{
-				TimeZoneShift = (uint)TimeZoneInfo.Local.BaseUtcOffset.TotalSeconds;
+				TimeZoneShift = (uint)(int)TimeZoneInfo.Local.BaseUtcOffset.TotalSeconds;
 			}
 			// Turns seconds into a local day number, e.g. with a +3h shift, 86000+10800 = 96800,
-			// and 96800/86400 = day 1. A negative offset cast to uint wraps, and the addition
-			// relies on that wraparound.
+			// and 96800/86400 = day 1. A negative offset, cast through int to uint, wraps, and the
+			// addition relies on that wraparound.
 			return (t + TimeZoneShift) / (60 * 60 * 24);
 		}
 
@@ -127,7 +127,8 @@ namespace ChList
 				}
 				foreach (KeyValuePair<uint, string> row in temp)
 				{
-					DateTime dtTime = ImportTimeTools.ImportTimeDays2DateTime(row.Key).ToLocalTime();
+					// The key already counts local days, so its date is the local date.
+					DateTime dtTime = ImportTimeTools.ImportTimeDays2DateTime(row.Key);
 					string caption = string.Format("{0:d2}.{1:d2}.{2:d2}", dtTime.Year, dtTime.Month, dtTime.Day);
 					daysTestTable[row.Key] = caption;
 				}

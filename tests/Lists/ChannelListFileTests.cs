@@ -61,6 +61,28 @@ namespace Tests.Lists
 		}
 
 		[Fact]
+		public void LocalFilesOfOneLocalDayWestOfUtcShareTheFolderOfThatDay()
+		{
+			using var env = new ListsEnv();
+			string tz = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "America/New_York");
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				// 10:00 and 22:00 of 9 January in New York (UTC-5), the second already 10 January in UTC
+				var files = new[] { new DateTime(2026, 1, 9, 15, 0, 0, DateTimeKind.Utc), new DateTime(2026, 1, 10, 3, 0, 0, DateTimeKind.Utc) }
+					.Select(t => new Channel { m_ImportTime = ImportTimeTools.DateTime2ImportTime(t) }).ToList();
+				ChListLastImported.CreateLocalFilesFolders(new ChListLastImported(), files, out var days);
+				Assert.Equal(new[] { "2026.01.09" }, days.Values);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", tz);
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
+
+		[Fact]
 		public void ChannelRecordKeepsLongTextsAndTaggedFields()
 		{
 			using var env = new ListsEnv();
