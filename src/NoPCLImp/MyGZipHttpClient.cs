@@ -20,8 +20,8 @@ namespace NoPCLImp
     private HttpClient _Client;
     private MyWebClientExtParams _MyWebClientExtParams; //this would contain the extra params
     /// <summary>
-    /// Set only by CancelAsync and never reset, so after one cancel every later download on this
-    /// instance stops early and reports canceled.
+    /// Set by CancelAsync and reset when a download starts, so a cancel stops only the download
+    /// under way.
     /// </summary>
     private bool _bCanceled;
     private bool _bBusy;
@@ -123,6 +123,7 @@ namespace NoPCLImp
       // Must run before the request, because the handler reads these params during the send.
       SetExtParams(extParams);
       System.Exception error = null;
+      _bCanceled = false;
       _bBusy = true;
 
       try
@@ -185,6 +186,7 @@ namespace NoPCLImp
 
     public override async void DownloadStringAsync(Uri address, object userToken)
     {
+      _bCanceled = false;
       _bBusy = true;
 
       System.Exception error = null;

@@ -74,6 +74,27 @@ namespace Tests.Base
             }
         }
 
+        [Fact]
+        public void TheHttpClientDownloadsInFullAfterAnEarlierDownloadWasCanceled()
+        {
+            string tmp = BaseEnv.Start();
+            using var server = new ServedFolder();
+            server.Put("big.bin", new byte[1000000]);
+            using var wc = new NoPCLImp.MyGZipHttpClient();
+            bool canceled = false;
+            using var done = new AutoResetEvent(false);
+            wc.AddDownloadFileCompletedProc((e, c, token) => { canceled = c; done.Set(); });
+            // the user cancels the first download once it shows progress
+            wc.AddDownloadProgressChangedProc((percent, token, total, got) => { if ((string)token == "first") wc.CancelAsync(); });
+            wc.DownloadFileAsync(new Uri(server.Root + "/big.bin"), NoPCL.API.Owner.File_FromUri(Path.Combine(tmp, "first.bin")), "first", null);
+            Assert.True(done.WaitOne(20000));
+            Assert.True(canceled);
+            wc.DownloadFileAsync(new Uri(server.Root + "/big.bin"), NoPCL.API.Owner.File_FromUri(Path.Combine(tmp, "second.bin")), "second", null);
+            Assert.True(done.WaitOne(20000));
+            Assert.False(canceled);
+            Assert.Equal(1000000, new FileInfo(Path.Combine(tmp, "second.bin")).Length);
+        }
+
         static string Login(string basic) => basic.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))) : "";
 
         [Fact]
