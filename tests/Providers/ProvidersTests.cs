@@ -818,5 +818,30 @@ namespace Tests.Providers
 				Assert.Equal("1", RequestSettings(pt).m_SourceServer);
 			}
 		}
+
+		[Fact]
+		public void SyneNiaSettingsGiveTheTimeShiftCachingAndBitrateChoicesOnEveryRequest()
+		{
+			using (var env = new ProvidersEnv())
+			using (var srv = new ServedFolder("api/login", "<response><sid>s1</sid></response>",
+				"api/get_settings", "<response><settings><media_servers><item><id>m1</id><title>EU</title></item></media_servers><media_server_id>m1</media_server_id>" +
+					"<timeshift><list><item>0</item><item>3</item></list></timeshift><http_caching><list><item>1000</item><item>3000</item></list></http_caching>" +
+					"<bitrate><list><item><id>1500</id><title>SD</title></item><item><id>3000</id><title>HD</title></item></list></bitrate></settings></response>"))
+			{
+				var pt = AddThroughDialog<SyneNiaProviderType>(env, ENetProvID.SyneNia, t =>
+				{
+					t.SetApiServerUrl(srv.Root + "/api");
+					t.m_Login = "u1";
+					t.m_Password = "pw";
+				});
+				RequestSettings(pt);
+				// the source's page opened again asks again: the same choices, none twice
+				var ss = RequestSettings(pt);
+				Assert.Equal(new[] { "m1|EU" }, ss.m_SourceServerValues.Select(x => x.ID + "|" + x.Caption));
+				Assert.Equal(new[] { TimeSpan.Zero, TimeSpan.FromHours(3) }, ss.m_TimeZoneValues);
+				Assert.Equal(new[] { 1000, 3000 }, ss.m_HttpCachingValues);
+				Assert.Equal(new[] { "1500|SD", "3000|HD" }, ss.m_Bitrates.Select(x => x.ID + "|" + x.Caption));
+			}
+		}
 	}
 }

@@ -63,10 +63,12 @@ namespace Providers.SyneNia.API
                 ? new SessionSettings() 
                 : oldSettings;
 
-            // Only the server list is rebuilt here. The time zone, caching and bitrate lists are
-            // only appended to, so repeated parses into the same settings object add duplicates to
-            // them.
+            // The lists are rebuilt here, so repeated parses into the same settings object add no
+            // duplicates to them.
             settings.m_SourceServerValues.Clear();
+            settings.m_TimeZoneValues.Clear();
+            settings.m_HttpCachingValues.Clear();
+            settings.m_Bitrates.Clear();
 
             while (reader.Read())
             {
@@ -88,12 +90,23 @@ namespace Providers.SyneNia.API
                                 case "media_servers":
                                     level = ELevel.stream_server;
                                     break;
+                                case "timeshift":
+                                    level = ELevel.timeshift;
+                                    break;
+                                case "http_caching":
+                                    level = ELevel.http_caching;
+                                    break;
+                                case "bitrate":
+                                    level = ELevel.bitrate;
+                                    break;
                                 case "media_server_id":
                                     settings.m_SourceServer = reader.ReadString();
                                     break;
                                 case "title":
                                     if (level == ELevel.stream_server_item)
                                         ss.Caption = reader.ReadString();
+                                    else if (level == ELevel.bitrate)
+                                        bt.Caption = reader.ReadString();
                                     break;
                                 case "item":
                                     switch (level)
@@ -101,7 +114,7 @@ namespace Providers.SyneNia.API
                                         case ELevel.timeshift:
                                             // Hour offsets that do not parse count as zero through
                                             // SafeToInt.
-                                            settings.m_TimeZone.Add(TimeSpan.FromHours(MyStrings.SafeToInt(reader.ReadString())));
+                                            settings.m_TimeZoneValues.Add(TimeSpan.FromHours(MyStrings.SafeToInt(reader.ReadString())));
                                             break;
                                         case ELevel.stream_server:
                                             level = ELevel.stream_server_item;
@@ -114,6 +127,8 @@ namespace Providers.SyneNia.API
                                 case "id":
                                     if (level == ELevel.stream_server_item)
                                         ss.ID = ss.Addr = reader.ReadString();
+                                    else if (level == ELevel.bitrate)
+                                        bt.ID = reader.ReadString();
                                     break;
                             }
                         }
