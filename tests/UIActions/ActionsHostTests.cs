@@ -71,6 +71,8 @@ namespace Tests.UIActions
                 Assert.Contains("wnd=Maximization ", After(output, "act MainAppWindowMaximization:"));
                 Assert.Contains("wnd=TvWindow ", After(output, "act MainAppWindowTvWindow:"));
                 Assert.Contains("wnd=Fullscreen ", After(output, "act MainAppWindowTvWindowFullScreenNormal:"));
+                // the keys saved and loaded again: each action has the key it was bound (the window's minimize too, not the adult mark's)
+                Assert.Equal("act keys loaded, not the own: ;", After(output, "act keys loaded"));
                 // the exit question; sleep and power off reach the system functions
                 Assert.Contains("#Show confirmation dialog on exit", After(output, "act Exit:"));
                 Assert.Contains("[system] sleep", output);

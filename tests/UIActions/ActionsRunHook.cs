@@ -106,9 +106,10 @@ namespace Tests.UIActions
                 }
             // the marks of the playing channel first, while a channel plays (Stop comes early in the list);
             // the teletext page last, so the window-mode actions before it start from the list
+            var keys = new Dictionary<BaseAction, MyKeycode>();
             foreach (var a in list.OrderBy(a => a.GetID() switch { EAction.ToggleDislike => 0, EAction.FavoriteStateSwitch => 1, EAction.ToggleAdult => 2, EAction.Teletext => 4, _ => 3 }).ToList())
             {
-                var key = (MyKeycode)(0x7000 | (0x400 + k++));
+                var key = keys[a] = (MyKeycode)(0x7000 | (0x400 + k++));
                 string r;
                 try
                 {
@@ -126,6 +127,9 @@ namespace Tests.UIActions
                 Console.WriteLine("act " + a.GetType().Name + ": " + r);
                 Ui(() => PriroRel.PopupDialogs.PopupDialogsManager.CloseAll());
             }
+            // the keys as the key page's OK saves them and the next start loads them: each action gets its own key back
+            Ui(() => { ActionsManager._m.Save(); ActionsManager._m.Load(); });
+            Console.WriteLine("act keys loaded, not the own: " + string.Join(",", keys.Where(p => p.Key.BindUserKey != p.Value).Select(p => p.Key.GetType().Name)) + ";");
             // a change of the list the Edit menu works on, for Undo and Redo
             var tree = UIC.Actions.MenuHotKeysActions.UndoMenuHotKeyAction.EditTree();
             Ui(() => tree.Creator_Sort(global::ChList.Tree.ESortType.Caption));

@@ -31,7 +31,7 @@ namespace UIC.Actions
         ChannelMinus = 14,
         FavoriteStateSwitch = 26,
         ToggleDislike = 86,
-        ToggleAdult = 91,
+        ToggleAdult = 92,
         LastChannel = 27,
         PIP = 44,
         ChannelProperties = 45,
