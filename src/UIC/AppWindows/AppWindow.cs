@@ -104,7 +104,10 @@ namespace UIC.AppWindows
             var vm = RightSide.ERightSideMode.NoneNone;
             // Any rewrite or true result from the hook is ignored here. This only notifies the
             // subscribers.
-            SwitchModeHook(ref m, ref vm, new DlgPanelInitParams());
+            if (SwitchModeHook != null)
+            {
+                SwitchModeHook(ref m, ref vm, new DlgPanelInitParams());
+            }
         }
 
         public MultiAppWindow.EWCID WindowClassID { get; private set; }
