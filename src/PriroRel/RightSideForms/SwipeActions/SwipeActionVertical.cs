@@ -137,13 +137,13 @@ namespace PriroRel.RightSideForms.SwipeActions
         {
             _IsVert = isVert;
             _PrevXY = isVert ? y : x;
-            _PrevValue = 0;
+            _PrevValue = _PrevXY;
         }
         public override void OnMove(float x, float y)
         {
             float val = _IsVert ? y : x;
-            // The change is measured from the previous position, which starts at 0, not from the
-            // start position, and is scaled by screen width.
+            // The change is measured from the previous position, which starts where the swipe began,
+            // and is scaled by screen width.
             double diffDip = val - _PrevValue;
             double diffWindow = diffDip / AppWindowsManager.CurrentWindow.DisplayState.ScreenWidthDip;
 
