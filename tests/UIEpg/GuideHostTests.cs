@@ -96,5 +96,29 @@ namespace Tests.UIEpg
 				ImportedList.Delete(data);
 			}
 		}
+
+		/// <summary>
+		/// The guide list opened and left (by the hook, in one step of the UI thread) before its
+		/// start-up work, posted from a worker, reaches the UI thread: that work does not start the
+		/// list torn down, whose selection would stay what the guide's event menu acts on.
+		/// </summary>
+		[Fact]
+		public void AGuideListLeftBeforeItsStartUpWorkRunsIsNotStarted()
+		{
+			var (data, m3u, output) = ImportedList.Make("#EXTM3U\n#EXTINF:-1,One\nhttp://127.0.0.1:9/1.ts\n", hintsOff: "c");
+			try
+			{
+				using var h = new HostSession(new Dictionary<string, string> { ["UIEPG_LEAVE"] = "1" }, data);
+				h.WaitFor("guide left:");
+				Assert.True(h.Quit() == 0, h.Output);
+				Assert.Contains("guide opened: EPG_List", h.Output);
+				Assert.Contains("guide left: event menu none", h.Output);
+				Assert.DoesNotContain("UI thread:", h.Output);
+			}
+			finally
+			{
+				ImportedList.Delete(data);
+			}
+		}
 	}
 }

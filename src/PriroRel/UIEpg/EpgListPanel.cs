@@ -121,6 +121,7 @@ namespace PriroRel.UIEpg
 
 		public override void OnBeforeDestroyView()
 		{
+			_bDestroed = true;
 			// The search implementation is removed from the window search manager before the
 			// toolbar and model are torn down.
 			OwnerAppWindow.AppWindowSearchManager.OnBeforeDestroySearchTextPanelModel(_EpgSearchingImplementation);
