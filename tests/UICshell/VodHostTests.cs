@@ -193,6 +193,26 @@ namespace Tests.UICshell
 			lock (srv.Requests) Assert.DoesNotContain(srv.Requests.Skip(asked), r => r.Contains("vod") || r.Contains("movie"));
 		}
 
+		/// <summary>The search key on a VOD page already searching keeps its filtered films: a source without online search is not asked for them again.</summary>
+		[Fact]
+		public void TheSearchKeyWhileSearchingAsksNoSourceWithoutOnlineSearch()
+		{
+			using var srv = new ServedFolder("accounts.txt", "demo demo\n", "vod/Action/Alpha Film.mkv", "", "vod/Action/Beta Film.mkv", "");
+			using var h = StartWithXtream(srv, HostSession.NewSilentDataDir());
+			h.Send("Enter", "- Action", "Shift");
+			h.Send("Right", "> Action");
+			h.Send("Enter", "Beta Film", "Shift");
+			h.Send("Ctrl, F", "NativeEntry: [_]", "Shift");
+			h.Send("type alp", "====");
+			h.Send("Down", "> Alpha Film");
+			int asked;
+			lock (srv.Requests) asked = srv.Requests.Count;
+			var s = h.Send("Search", o => o.Contains("> Alpha Film"), "Shift");
+			Assert.DoesNotContain("Beta Film", s);
+			h.QuitClean();
+			lock (srv.Requests) Assert.DoesNotContain(srv.Requests.Skip(asked), r => r.Contains("get_vod_streams"));
+		}
+
 		/// <summary>An Xtream-like panel's film categories are the folders of its VOD source; the adult one opens with the parental password.</summary>
 		[Fact]
 		public void AnXtreamPanelsCategoriesAreFoldersWhoseAdultOneAsksForThePassword()

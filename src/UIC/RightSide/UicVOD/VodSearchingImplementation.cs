@@ -54,12 +54,14 @@ namespace UIC.RightSide.UicVOD
             if (_SearchTextPanelController == null)
                 return;
 
-            // While in search mode the button sends the request directly. Outside search mode it
-            // hands the button to the panel on the UI thread, so the panel can enter search mode.
+            // While in search mode the button sends the request directly, when the source supports
+            // online search. Outside search mode it hands the button to the panel on the UI thread,
+            // so the panel can enter search mode.
             if (_SearchTextPanelController.IsSearchMode)
             {
-                UicVodManager._m.VodProcessor.SearchRequest(
-                    new VodFilterParams() { Name = this.CurrentText });
+                if (bOnlineRequest)
+                    UicVodManager._m.VodProcessor.SearchRequest(
+                        new VodFilterParams() { Name = this.CurrentText });
             }
             else
             {
