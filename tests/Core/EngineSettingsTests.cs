@@ -74,6 +74,42 @@ namespace Tests.Core
 			Assert.True(EnginesSettings.TimeShift.IsTimeshiftEnabled);
 		}
 
+		/// <summary>A screen whose brightness the program may set, as a phone's is.</summary>
+		sealed class Screen : PriroRel.PlatformDependedCode.FtvDisplayPlatformApi
+		{
+			public double Brightness = 0.3;
+			public override void GetScreenSize(UIC.AppWindows.AppWindow w, out double width, out double height, out double density) => width = height = density = 1;
+			public override void SetKeepScreenOn(bool enabled) { }
+			public override double GetBrightness() => Brightness;
+			public override void SetBrightness(double v) => Brightness = v;
+		}
+
+		[Fact]
+		public void TheBrightnessSettingIsSetAgainOnEveryResume()
+		{
+			var display = UIC.PlatformDepended.API.DisplayPlatformApi;
+			var screen = new Screen();
+			UIC.PlatformDepended.API.DisplayPlatformApi = screen;
+			TALSALIA.Customization.GlobalUI.bIsBrightnessPossible = true;
+			try
+			{
+				CpcEnginesOptions.Brightness = 30;
+				// the start, a pause (the system's brightness back) and a resume, as the life cycle calls them
+				UIC.Managers.VideoColorsController.OnResume();
+				Assert.Equal(0.65, screen.Brightness, 3);
+				UIC.Managers.VideoColorsController.OnPause();
+				Assert.Equal(0.3, screen.Brightness, 3);
+				UIC.Managers.VideoColorsController.OnResume();
+				Assert.Equal(0.65, screen.Brightness, 3);
+			}
+			finally
+			{
+				UIC.PlatformDepended.API.DisplayPlatformApi = display;
+				TALSALIA.Customization.GlobalUI.bIsBrightnessPossible = false;
+				CpcEnginesOptions.Brightness = 0;
+			}
+		}
+
 		[Fact]
 		public void TheOlderEngineSettingsAreTakenOverAtTheFirstStart()
 		{

@@ -150,16 +150,17 @@ namespace UIC.Managers
 			public void OnResume()
 			{
 				// Captures the screen brightness only on the first resume; later resumes keep the
-				// first value, and the stored setting is not reapplied.
+				// first value. The stored setting is applied on every resume, as OnPause put the
+				// system's value back.
 				if(_ValueBeforeStart == double.MinValue)//только один раз это выполняем
 				{
 					_ValueBeforeStart = PlatformDepended.API.DisplayPlatformApi.GetBrightness();
-					// Zero is the neutral setting, so the screen is left as the system had it
-					// until the user changes brightness.
-					if(CpcEnginesOptions.Brightness!=0)
-					{
-						PlatformDepended.API.DisplayPlatformApi.SetBrightness(ToFloat(CpcEnginesOptions.Brightness));
-					}
+				}
+				// Zero is the neutral setting, so the screen is left as the system had it
+				// until the user changes brightness.
+				if(CpcEnginesOptions.Brightness!=0)
+				{
+					PlatformDepended.API.DisplayPlatformApi.SetBrightness(ToFloat(CpcEnginesOptions.Brightness));
 				}
 			}
 		}
