@@ -149,9 +149,8 @@ namespace UIC.ChannelList
             ChList.Node current;
             ChList.ChannelTree currentTree;
             List<Node> list = _IChNodesSource.GetCurrentItems(out current, out currentTree);
-            // The index is computed before the null check below, so a null list would throw here
-            // first.
-            int currentIndex = list.IndexOf(current);
+            // A null list has no current node; it is replaced by an empty one below.
+            int currentIndex = list == null ? -1 : list.IndexOf(current);
             int selectedIndex = (currentIndex >= 0) ? currentIndex : 0;
             if (list == null)
             {
