@@ -215,6 +215,41 @@ namespace Tests.UIChannels
             }
         }
 
+        [Fact]
+        public void ASortAndASecondSourceChosenInOneOkOfTheListPropertiesShowBothSourcesChannelsSorted()
+        {
+            // a list whose channels stand out of name order; a second list given at the next start
+            var (data, _, _) = ImportedList.Make("#EXTM3U\n#EXTINF:-1,Zulu\nhttp://127.0.0.1:9/1.ts\n#EXTINF:-1,Alpha\nhttp://127.0.0.1:9/2.ts\n");
+            var second = data + "-second.m3u";
+            File.WriteAllText(second, "#EXTM3U\n#EXTINF:-1,Yankee\nhttp://127.0.0.1:9/3.ts\n#EXTINF:-1,Bravo\nhttp://127.0.0.1:9/4.ts\n");
+            try
+            {
+                using (var h = new HostSession(data, second))
+                {
+                    h.WaitFor("#Do you wish use this file like list of channels");
+                    h.Send("Enter", "left side: IPTV_Properties");
+                    h.Send("click #Button_OK", HostSession.ScreenEnd);
+                    Assert.True(h.Quit() == 0, h.Output);
+                }
+
+                // the first list, its properties: sort by name and the other source's box (the second), in one OK
+                var (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "LeftMenuCaptionView: #CustomM3uList"), ("Menu", "#Properties"), ("click #Properties", "left side: ChannelList_Properties"),
+                    ("click #Sort By", "#SortBy_Name"), ("click #SortBy_Name", "Label: #SortBy_Name"), ("Down", HostSession.ScreenEnd), ("Down", HostSession.ScreenEnd),
+                    ("Enter", "[focus]\nFocusableCaptionLabel: #CustomM3uList\nCheckImageView: [x]"), ("click #Button_OK", "left side: Menu"), ("Back", "- Alpha\n- Bravo\n- Yankee\n- Zulu"));
+                Assert.True(exitCode == 0, output);
+                Assert.DoesNotContain("UI thread:", output);
+
+                // the next start: the same order
+                (exitCode, output, steps) = HostSession.Run(data, null, ("Enter", "- Alpha\n- Bravo\n- Yankee\n- Zulu"));
+                Assert.True(exitCode == 0, output);
+            }
+            finally
+            {
+                ImportedList.Delete(data);
+                File.Delete(second);
+            }
+        }
+
         /// <summary>One second of a tone.</summary>
         static byte[] Wav(int hz)
         {

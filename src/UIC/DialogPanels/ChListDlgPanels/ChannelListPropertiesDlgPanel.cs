@@ -397,6 +397,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 			// regrouped, then both the tree and the base are saved.
 			if (m_bNewFormMode)
 			{
+				_TreeParams.m_SortType = _SortBy.GetUIMode();
 				_Tree.Creator_RecreateDynamicTreeWithoutSave(lc);
 
 				var grType = GetGroupTypeFromUI();
@@ -423,7 +424,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 				_Tree.Parameters.m_GroupType = grType;
 
 
-				// Only one rebuild kind runs here; a regroup sorts by the sort chosen with it.
+				// Only one rebuild kind runs here; a regroup or a rebuild sorts by the sort chosen with it.
 				switch (eRes)
 				{
 					case EChangeResult.None:
@@ -439,6 +440,7 @@ namespace UIC.DialogPanels.ChListDlgPanels
 						break;
 
 					case EChangeResult.Recreate:
+						_TreeParams.m_SortType = _SortBy.GetUIMode();
 						_Tree.Creator_RecreateDynamicTree(lc);
 						break;
 				}
