@@ -116,9 +116,10 @@ namespace UIC.DialogPanels.ChListDlgPanels.ChannelProperies.Helpers
 
             if(this._b3DEnabled && this._3D != null && this._3D.GetValueFromUI() != Values.Is3D(ch.m_3DFormat))
             {
-                // 3D on always stores SideBySide. This change does not alter the returned result.
+                // 3D on always stores SideBySide.
                 ch.m_3DFormat = this._3D.GetValueFromUI() ? E3DFormat.SideBySide : E3DFormat.None;
                 ch.m_UserChangedFlags = ch.m_UserChangedFlags | EUserChangedFlags.Video3D;
+                eres |= EApplyDialogResult.Changed;
             }
 
             if(this._RadioCodepage != null && this._RadioCodepageEnabled)
