@@ -9,6 +9,18 @@ namespace Tests.UIDialogs
     /// </summary>
     public class DialogPanelsWalkTests
     {
+        [Fact]
+        public void APanelSavedWithoutInitParamsIsRestoredWithoutThoseOfAPanelSavedBefore()
+        {
+            UIC.DialogPanels.SavedBundleParams.SaveInstanceState(new UIC.UIElementModels.MyBundle(), UIC.LeftSide.ELeftSideMode.ChannelList_Properties, new UIC.DialogPanels.DlgPanelInitParams());
+            var state = new UIC.UIElementModels.MyBundle();
+            UIC.DialogPanels.SavedBundleParams.SaveInstanceState(state, UIC.LeftSide.ELeftSideMode.Menu, null);
+            var given = new UIC.DialogPanels.DlgPanelInitParams();
+            var imps = given;
+            UIC.DialogPanels.SavedBundleParams.RestoreInstanceState(state, ref imps);
+            Assert.Same(given, imps);
+        }
+
         static string Ini(string data) => File.Exists(Path.Combine(data, "ProgTV.win.ini")) ? File.ReadAllText(Path.Combine(data, "ProgTV.win.ini")) : "";
 
         [Fact]

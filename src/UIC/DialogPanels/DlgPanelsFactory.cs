@@ -533,10 +533,10 @@ internal class SavedBundleParams
         // The panel mode is always stored, even when there are no init params, so restore can pick
         // the panel again.
         state.PutInt("MenuPanelMode", (int)MenuPanelMode);
+        _SavedInitPeram = p;
 
         if (p != null)
             {
-            _SavedInitPeram = p;
             // MenuMode is stored only for the main menu, because only the menu panel reads it on
             // restore.
             if (MenuPanelMode == ELeftSideMode.Menu)
