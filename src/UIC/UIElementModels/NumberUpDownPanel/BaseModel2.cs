@@ -19,7 +19,9 @@ namespace UIC.UIElementModels.NumberUpDownPanel
 		{
 			_Min = min;
 			_Max = max;
-			_Vaule = current;
+			// The base constructor reads the saved state before the caption (the value name) is set,
+			// so a saved dialog state under the caption is taken here, over the passed value.
+			_Vaule = context.State == null ? current : context.State.GetInt(caption, current);
 			_Capption = caption;
 			// Caption and value are pushed to the control only after all fields are set.
 			UpdateCaption();
