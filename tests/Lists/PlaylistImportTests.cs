@@ -10,6 +10,13 @@ namespace Tests.Lists
 {
 	public class PlaylistImportTests
 	{
+		/// <summary>An XSPF playlist "My list" of tracks http://127.0.0.1/1.ts, 2.ts, ... with the given titles (vlc ids from 0), and the given vlc:node tree.</summary>
+		static string Xspf(string nodes, params string[] titles) =>
+			"<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
+			"<title>My list</title><trackList>" +
+			string.Concat(titles.Select((t, i) => $"<track><location>http://127.0.0.1/{i + 1}.ts</location><title>{t}</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>{i}</vlc:id></extension></track>")) +
+			"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\">" + nodes + "</extension></playlist>\n";
+
 		[Fact]
 		public void SameNamesInOneGroupStayTwoChannels()
 		{
@@ -28,12 +35,7 @@ namespace Tests.Lists
 		{
 			using var env = new ListsEnv();
 			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/p.xspf");
-			string xspf = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
-				"<title>My list</title><trackList>" +
-				"<track><location>http://127.0.0.1/1.ts</location><title>One</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>0</vlc:id></extension></track>" +
-				"<track><location>http://127.0.0.1/2.ts</location><title>Two</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>1</vlc:id></extension></track>" +
-				"<track><location>http://127.0.0.1/3.ts</location><title>Three</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>2</vlc:id></extension></track>" +
-				"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:node title=\"Films\"><vlc:item tid=\"1\"/><vlc:item tid=\"2\"/></vlc:node></extension></playlist>\n";
+			string xspf = Xspf("<vlc:node title=\"Films\"><vlc:item tid=\"1\"/><vlc:item tid=\"2\"/></vlc:node>", "One", "Two", "Three");
 			string err = null;
 			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("p.xspf", xspf)), ref err));
 			var all = env.List.GetAllChannels().OrderBy(c => c.m_IndexInSourceList).ToList();
@@ -51,11 +53,7 @@ namespace Tests.Lists
 		{
 			using var env = new ListsEnv();
 			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/e.xspf");
-			string xspf = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
-				"<title>My list</title><trackList>" +
-				"<track><location>http://127.0.0.1/1.ts</location><title>One</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>0</vlc:id></extension></track>" +
-				"<track><location>http://127.0.0.1/2.ts</location><title>Two</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>1</vlc:id></extension></track>" +
-				"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:node title=\"Empty\"/><vlc:node title=\"Films\"><vlc:item tid=\"1\"/></vlc:node></extension></playlist>\n";
+			string xspf = Xspf("<vlc:node title=\"Empty\"/><vlc:node title=\"Films\"><vlc:item tid=\"1\"/></vlc:node>", "One", "Two");
 			string err = null;
 			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("e.xspf", xspf)), ref err));
 			var all = env.List.GetAllChannels().OrderBy(c => c.m_IndexInSourceList).ToList();
@@ -68,11 +66,7 @@ namespace Tests.Lists
 		{
 			using var env = new ListsEnv();
 			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/n.xspf");
-			string xspf = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<playlist xmlns=\"http://xspf.org/ns/0/\" xmlns:vlc=\"http://www.videolan.org/vlc/playlist/ns/0/\" version=\"1\">\n" +
-				"<title>My list</title><trackList>" +
-				"<track><location>http://127.0.0.1/1.ts</location><title>One</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>0</vlc:id></extension></track>" +
-				"<track><location>http://127.0.0.1/2.ts</location><title>Two</title><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:id>1</vlc:id></extension></track>" +
-				"</trackList><extension application=\"http://www.videolan.org/vlc/playlist/0\"><vlc:node title=\"Films\"><vlc:item tid=\"0\"/><vlc:node title=\"HD\"><vlc:item tid=\"1\"/></vlc:node></vlc:node></extension></playlist>\n";
+			string xspf = Xspf("<vlc:node title=\"Films\"><vlc:item tid=\"0\"/><vlc:node title=\"HD\"><vlc:item tid=\"1\"/></vlc:node></vlc:node>", "One", "Two");
 			string err = null;
 			Assert.True(prov.ImportFile(new PclFileImp(env.WriteFile("n.xspf", xspf)), ref err));
 			var one = Assert.Single(env.List.GetAllChannels());
