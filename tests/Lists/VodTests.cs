@@ -167,5 +167,33 @@ namespace Tests.Lists
 			Assert.Equal("http://127.0.0.1/a.mp4", ((VodFilm)fav.Item).SingleFile.Url);
 			vp.Stop();
 		}
+
+		sealed class SourceOwner : IVodSourceOwner
+		{
+			public FilmsReceiverParams Films;
+			public void IVodSourceOwner_InitDataReceived(string err) { }
+			public void IVodSourceOwner_Request(List<VodNode> path) { }
+			public void IVodSourceOwner_FilesReceived(FilmsReceiverParams p) { Films = p; }
+			public void IVodSourceOwner_FileDetailsReceived(VodNode vn, ApiCommandErrorArgs args, ERequestDetailsTag tag) { }
+			public void IVodSourceOwner_Progress(VodPath path, string progress) { }
+		}
+
+		/// <summary>A channel list saved in the VOD path (by its raw ID, as VodRequestParams.Load reads it) opens again in that list.</summary>
+		[Fact]
+		public void ChannelListRestoredByRawIdIsListedAgain()
+		{
+			using var env = new ListsEnv();
+			var prov = ListsEnv.NewIptvSource("http://127.0.0.1/r.m3u");
+			string err = null;
+			Assert.True(prov.ImportFile(new NoPCLImp.PclFileImp(env.WriteFile("r.m3u", "#EXTM3U\n#EXTINF:-1,One\nhttp://127.0.0.1/1.ts\n")), ref err));
+			var req = new VodRequestParams();
+			VOD.VodSources.ChListVodSource.DoRawPathIfNeed(req, new List<string> { env.List.FindTreeForProvider(prov).RootNode.Text });
+			var src = new VOD.VodSources.ChListVodSource();
+			var owner = new SourceOwner();
+			src.IVodSource_RequestInitData(owner, req);
+			src.IVodSource_RequestFilms(req, new VodAdditionRequestParams());
+			src.IVodSource_BeforeDestroy();
+			Assert.Equal(new[] { "One" }, owner.Films.SubList.Select(n => n.GetCaption()));
+		}
 }
 }

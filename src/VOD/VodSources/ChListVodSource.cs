@@ -273,6 +273,7 @@ namespace VOD.VodSources
             if (node != null)
             {
                 DeviceID devID = GetDeviceIDForNode(node);
+                req.Path2.Add(new VodNode(rawPath[0], new VodChListFolder(node, devID), null));
             }
         }
 
