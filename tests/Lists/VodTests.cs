@@ -178,7 +178,7 @@ namespace Tests.Lists
 			public void IVodSourceOwner_Progress(VodPath path, string progress) { }
 		}
 
-		/// <summary>A channel list saved in the VOD path (by its raw ID, as VodRequestParams.Load reads it) opens again in that list.</summary>
+		/// <summary>A channel list saved in the VOD path (by the ID the source gives it, as VodRequestParams.Load reads it back) opens again in that list.</summary>
 		[Fact]
 		public void ChannelListRestoredByRawIdIsListedAgain()
 		{
@@ -187,10 +187,13 @@ namespace Tests.Lists
 			string err = null;
 			Assert.True(prov.ImportFile(new NoPCLImp.PclFileImp(env.WriteFile("r.m3u", "#EXTM3U\n#EXTINF:-1,One\nhttp://127.0.0.1/1.ts\n")), ref err));
 			var req = new VodRequestParams();
-			VOD.VodSources.ChListVodSource.DoRawPathIfNeed(req, new List<string> { env.List.FindTreeForProvider(prov).RootNode.Text });
 			var src = new VOD.VodSources.ChListVodSource();
 			var owner = new SourceOwner();
 			src.IVodSource_RequestInitData(owner, req);
+			// the list's folder as the source lists it, its ID as Save writes it
+			src.IVodSource_RequestFilms(req, new VodAdditionRequestParams());
+			string id = owner.Films.SubList.Single(n => n.GetCaption() == env.List.FindTreeForProvider(prov).RootNode.Text).ID;
+			VOD.VodSources.ChListVodSource.DoRawPathIfNeed(req, new List<string> { id });
 			src.IVodSource_RequestFilms(req, new VodAdditionRequestParams());
 			src.IVodSource_BeforeDestroy();
 			Assert.Equal(new[] { "One" }, owner.Films.SubList.Select(n => n.GetCaption()));

@@ -338,7 +338,7 @@ namespace VOD.VodSources
                 if (n.Type == Node.EType.Channel)
                     result.Add(new VodNode(n.Channel.m_ID.GetAsString(), new VodChListFilm(n), req.LastItemInPathOrNull));
                 else if (n.Type == Node.EType.Folder || n.Type == Node.EType.Root)
-                    result.Add(new VodNode(n is ChannelTreeRootNode r ? r.Tree.Parameters.m_FileName : n.Text, new VodChListFolder(n, GetDeviceIDForNode(n)), req.LastItemInPathOrNull));
+                    result.Add(new VodNode(n.Text, new VodChListFolder(n, GetDeviceIDForNode(n)), req.LastItemInPathOrNull));
             }
 
             // Always returns false after calling the owner synchronously with the result list.
