@@ -443,7 +443,7 @@ namespace EPG.Data
             catch (Exception ex)
             {
                 ExchangeHub.TaskManager._m.m_Log.WriteLine("Error! ReaderEpg Crash " + ex.Message);
-                return null;
+                ret = null;
             }
 
             // Only streams opened here are disposed; AfterCloseLastStream runs once the underlying
