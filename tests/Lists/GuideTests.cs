@@ -232,6 +232,32 @@ namespace Tests.Lists
 		}
 
 		[Fact]
+		public void UtcTimesWrittenWestOfUtcReadBackAsTheSameInstants()
+		{
+			using var env = new ListsEnv();
+			var prov = Setup(env);
+			var start = new DateTime(2031, 7, 1, 10, 0, 0, DateTimeKind.Utc);
+			string tz = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "America/New_York");
+			TimeZoneInfo.ClearCachedData();
+			string xml;
+			try
+			{
+				// the first show's start and stop written by the XMLTV time writer (New York in summer time, UTC-4)
+				xml = Xmltv(start).Replace(T(start), EpgStrings.XmltTV_DateTime2StringUtc(start))
+					.Replace(T(start.AddHours(1)), EpgStrings.XmltTV_DateTime2StringUtc(start.AddHours(1)));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", tz);
+				TimeZoneInfo.ClearCachedData();
+			}
+			ImportGuide(prov, env.WriteFile("guide.xml", xml));
+			var ev = EpgInstance.MainStorage.FindGlobal(Ch(env, "One").m_ID).Events.Events;
+			Assert.Equal(new[] { start, start.AddHours(1), start.AddHours(2) }, ev.Select(e => e.UtcTimeAsDT));
+		}
+
+		[Fact]
 		public void ChannelRelatedByHandTakesThatGuideChannelAlsoAfterAListUpdate()
 		{
 			using var env = new ListsEnv();

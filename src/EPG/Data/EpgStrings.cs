@@ -56,17 +56,15 @@ namespace EPG.Data
         /// </summary>
         public static string XmltTV_DateTime2StringUtc(DateTime dtUtc)
         {
-            // BaseUtcOffset is the standard offset of the local zone, without daylight saving. The
-            // suffix therefore does not follow DST, and the date and time fields are written from
-            // dtUtc unchanged.
-            var tzSpan = TimeZoneInfo.Local.BaseUtcOffset;
+            // The date and time fields are written from dtUtc unchanged, so the suffix is the UTC
+            // offset +0000 whatever the local zone (XMLTV readers subtract the suffix offset).
+            var tzSpan = TimeSpan.Zero;
             var isneg = tzSpan.Ticks < 0;
             // The sign is printed separately and the span is made positive, because a negative
             // TimeSpan would give negative Hours and Minutes to the d2 format.
             if (isneg) tzSpan = -tzSpan;
 
-            // Example: 2024-03-05 07:08:09 with a local base offset of -05:30 gives
-            // "20240305070809 -0530".
+            // Example: 2024-03-05 07:08:09 UTC gives "20240305070809 +0000".
             return String.Format("{0:d4}{1:d2}{2:d2}{3:d2}{4:d2}{5:d2} {6}{7:d2}{8:d2}"
                 , dtUtc.Year, dtUtc.Month, dtUtc.Day, dtUtc.Hour, dtUtc.Minute, dtUtc.Second
                 , isneg ? "-" : "+", tzSpan.Hours, tzSpan.Minutes);
