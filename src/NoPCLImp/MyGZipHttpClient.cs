@@ -108,12 +108,15 @@ namespace NoPCLImp
     }
 
     /// <summary>
-    /// Despite the synchronous name this returns before the file is written; completion arrives
-    /// through the file-completed callback.
+    /// Returns once the file is written and throws on a failure, as WebClient.DownloadFile does; the
+    /// request runs on the thread pool, so waiting on the UI thread cannot hang on the handler's await.
     /// </summary>
     public override void DownloadFile(string address, PclFile fileName, MyWebClientExtParams extParams)
     {
-      DownloadFileAsync(new Uri(address), fileName, null, extParams);
+      SetExtParams(extParams);
+      using (Stream out_stream = fileName.CreateStreamForWrite())
+      using (Stream stream = System.Threading.Tasks.Task.Run(() => _Client.GetStreamAsync(address)).GetAwaiter().GetResult())
+        stream.CopyTo(out_stream);
     }
 
     public override async void DownloadFileAsync(Uri address, PclFile fileName, object userToken, MyWebClientExtParams extParams)

@@ -95,6 +95,18 @@ namespace Tests.Base
             Assert.Equal(1000000, new FileInfo(Path.Combine(tmp, "second.bin")).Length);
         }
 
+        [Fact]
+        public void TheHttpClientsDownloadFileReturnsWithTheFileWritten()
+        {
+            string tmp = BaseEnv.Start();
+            using var server = new ServedFolder();
+            server.Put("big.bin", new byte[1000000]);
+            using var wc = new NoPCLImp.MyGZipHttpClient();
+            // as a template url given at the start is fetched and then read (OpenFilesManager)
+            wc.DownloadFile(server.Root + "/big.bin", NoPCL.API.Owner.File_FromUri(Path.Combine(tmp, "got.bin")), null);
+            Assert.Equal(1000000, new FileInfo(Path.Combine(tmp, "got.bin")).Length);
+        }
+
         static string Login(string basic) => basic.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(basic.Substring(6))) : "";
 
         [Fact]
