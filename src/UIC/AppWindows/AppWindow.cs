@@ -314,7 +314,7 @@ namespace UIC.AppWindows
                 else
                 {
                     int fid;
-                    var ml = MenuModels.MenuModelsFactory.CreateMenus3(this, r.MenuMode, new DlgPanelInitParams() { ObjectParam = r.IsBindKey }, out fid, true);
+                    var ml = MenuModels.MenuModelsFactory.CreateMenus3(this, r.MenuMode, new DlgPanelInitParams(r.MenuMode) { ObjectParam = r.SetChannelParams, BoolParam = r.IsBindKey }, out fid, true);
                     var buttonSizeInPixels = menuEventParams.ButtonSize;
                     UIC.PlatformDepended.API.Menus.ShowContextMenu(ml, this, BaseEngine.GraphID.Current(), menuEventParams.View, null, 0, buttonSizeInPixels);
                 }
